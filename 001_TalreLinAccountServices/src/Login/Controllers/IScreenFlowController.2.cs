@@ -1,0 +1,13 @@
+using System.Threading;
+using Cysharp.Threading.Tasks;
+
+namespace TalreLin.AccountServices.Login.Controllers
+{
+    public interface IScreenFlowController
+    {
+        /// <summary>
+        /// Runs a screen flow asynchronously until it finishes or is cancelled.
+        /// </summary>
+        UniTask Play(CancellationToken cancellationToken);
+    }
+}

@@ -1,0 +1,13 @@
+using System.Threading;
+using Cysharp.Threading.Tasks;
+
+namespace TalreLin.AccountServices.Login.Controllers
+{
+    /// <summary>
+    /// A screen step that can be played and awaited until it finishes.
+    /// </summary>
+    public interface IScreenFlowController
+    {
+        UniTask Play(CancellationToken cancellationToken = default);
+    }
+}

@@ -1,0 +1,17 @@
+using VALROVIA.Attributes;
+using TalreLin.AccountServices.Login.Controllers;
+using VALROVIA.Localization;
+using VALROVIA.Transitions;
+using VALROVIA.Diagnostics;
+using VALROVIA.Diagnostics.Logs;
+
+namespace TalreLin.AccountServices.Login
+{
+    /// <summary>
+    /// Holds the current user's role; the setter lets login code change it.
+    /// </summary>
+    public interface IUserTypeManager
+    {
+        UserType UserType { get; set; }
+    }
+}

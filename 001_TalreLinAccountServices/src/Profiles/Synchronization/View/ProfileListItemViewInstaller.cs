@@ -1,0 +1,26 @@
+using TalreLin.AccountServices.Profiles.Controller;
+using Ralvania.Profiles;
+using LoginAccess.Utilities;
+using Zenject;
+
+namespace TalreLin.AccountServices.Profiles.Synchronization.View
+{
+    public class ProfileListItemViewInstaller : Installer<ProfileListItemViewInstaller>
+    {
+        [Inject]
+        private Profile profile;
+        
+        
+        public override void InstallBindings()
+        {
+            // Rebinds the injected profile inside the item subcontainer so the refresher can
+            // resolve it.
+            Container
+                .BindInstance(profile);
+            
+            Container
+                .BindInterfacesAndSelfTo<ProfileViewRefresher>()
+                .AsSingle();
+        }
+    }
+}

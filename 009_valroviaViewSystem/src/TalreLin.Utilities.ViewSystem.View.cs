@@ -1,0 +1,119 @@
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+
+namespace valrovia.ViewSystem {
+    /// <summary>
+    /// Visibility state plus a coroutine that runs every enabled handler on the object and waits
+    /// until all have finished.
+    /// </summary>
+    public class View : ViewHandler, IView, IViewInitializer {
+        private System.Action<IView> onVisibilityChange;
+        [SerializeField]
+        protected bool visible = true;
+        [SerializeField]
+        protected Transform root;
+        [SerializeField]
+        protected bool invisibleOnStart;
+        private IViewHandler[] handlers;
+        private IViewInitializer[] initializers;
+        private IEnumerator[] enumerators;
+        private bool initialized;
+        public bool IsInvisibleOnStart { get { return invisibleOnStart; } }
+        public bool InvisibleOnStart { get { return invisibleOnStart; } set { invisibleOnStart = value; } }
+        public bool Visible { get { return visible; } set { SetVisible(value); } }
+        public System.Action<IView> OnVisibleChange { get { return onVisibilityChange; } set { onVisibilityChange = value; } }
+
+        public virtual void Start() {
+            // With invisibleOnStart, the view starts hidden even if visible is set.
+            Initialize((!invisibleOnStart) && visible);
+        }
+
+        public void Initialize(bool visible) {
+            InitializeRoot();
+            InitializeViewComponents();
+            this.visible = visible;
+            foreach (IViewInitializer initializer in initializers) {
+                // The view is one of its own initializers and is skipped to avoid calling itself
+                // again.
+                if (!initializer.Equals(this)) initializer.Initialize(visible);
+            }
+            // Not reached while the view itself is an initializer; the root is switched only by
+            // the handler-less animation below.
+            if (initializers.Length == 0) {
+                root.gameObject.SetActive(visible);
+            }
+            initialized = true;
+        }
+        private void InitializeRoot() {
+            root = root ? root : transform;
+        }
+
+        private void InitializeViewComponents() {
+            initializers = GetComponents<IViewInitializer>();
+            // Handlers disabled at initialization are left out for the life of the view.
+            handlers = GetComponents<IViewHandler>().Where(vh => !vh.Equals(this) && vh.Enabled).ToArray();
+            enumerators = new IEnumerator[handlers.Length];
+        }
+
+        public void SetVisible(bool visible) {
+            // Stops the animation still running so two sequences never drive the handlers
+            // together.
+            StopAllCoroutines();
+            // The event fires only on a real change; setting the same value still replays the
+            // animation.
+            var changed = this.visible != visible;
+            this.visible = visible;
+            if (changed && onVisibilityChange != null) onVisibilityChange((IView)this);
+            // Coroutines cannot start on an inactive object, so it is activated first.
+            if (!gameObject.activeInHierarchy) gameObject.SetActive(true);
+            StartCoroutine(SetVisibleAnimation());
+        }
+
+        /// <summary>
+        /// Does not stop running coroutines; the caller drives this sequence.
+        /// </summary>
+        public IEnumerator SetVisibleAsync(bool visible) {
+            var changed = this.visible != visible;
+            this.visible = visible;
+            if (changed && onVisibilityChange != null) onVisibilityChange((IView)this);
+            yield return SetVisibleAnimation();
+        }
+
+        private IEnumerator SetVisibleAnimation() {
+            if (handlers != null && initialized) {
+                for (int i = 0; i < handlers.Length; i++) {
+                    enumerators[i] = handlers[i].SetVisibleAnimation(visible);
+                }
+                yield return SetVisibleAnimation(visible);
+                // With no handlers, the wait loop is skipped entirely.
+                bool allFinished = enumerators.Length == 0;
+                while (!allFinished) {
+                    allFinished = true;
+                    for (int i = 0; i < enumerators.Length; i++) {
+                        IEnumerator enumerator = enumerators[i];
+                        // Steps each handler by hand once per frame; a handler is done when
+                        // MoveNext returns false.
+                        if (enumerator != null && enumerator.MoveNext()) {
+                            allFinished = false;
+                        }
+                    }
+                    if (!allFinished) {
+                        yield return null;
+                    }
+                }
+                // Cleared so finished enumerators are not held on to.
+                System.Array.Clear(enumerators, 0, enumerators.Length);
+            }
+        }
+
+        public override IEnumerator SetVisibleAnimation(bool visible) {
+            // A view with no handlers simply switches its root object.
+            if (handlers.Length == 0) {
+                root.gameObject.SetActive(visible);
+            }
+            yield return 0;
+        }
+
+    }
+}

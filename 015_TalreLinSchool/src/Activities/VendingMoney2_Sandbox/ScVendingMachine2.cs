@@ -1,0 +1,103 @@
+using UnityEngine;
+using TalreLin.School.Core.Activities.Sandbox;
+using System.Collections.Generic;
+using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Tools.Pipes;
+using Zenject;
+using TalreLin.School.Core.Valuables.Scripts;
+using TalreLin.School.Core.Tools;
+using TalreLin.School.Core.Tools.MoneyMachine;
+using TalreLin.School.Activities.VendingMoney_Sandbox;
+
+namespace TalreLin.School.Activities.VendingMoney2_Sandbox
+{
+    /// <summary>
+    /// Variant of the vending sandbox that also adjusts the prices of one output from the config.
+    /// </summary>
+    public class ScVendingMachine2 : ActivitySandboxController<VendingMoneySandboxConfig>
+    {
+
+        [SerializeField] private MultiPipeBase m_PipePiece;
+        [SerializeField] private MultiPipeBase m_PipeBillet;
+        [SerializeField] private PipeVlb m_PipeCoins;
+        [Inject] private ValueableBk m_VlbBK;
+
+        public VendingMachine m_VM;
+        public VendingOutput2 m_VendingOutput;
+
+        public override void ComputeConfig(VendingMoneySandboxConfig config)
+        {
+            base.ComputeConfig(config);
+
+            // Multiplication runs before addition, so with multiplier 2 and addition 1 a price of
+            // 3 becomes 7, not 8.
+            if (m_VendingOutput != null)
+            {
+                // Values below 2 leave prices unchanged; the config default is 1.
+                if (config.PriceMultiplicator >= 2)
+                    m_VendingOutput.MultiplyPrices(config.PriceMultiplicator);
+            }
+
+            if (m_VendingOutput != null)
+            {
+                if (config.PriceAddition >= 1)
+                    m_VendingOutput.AddToPrices(config.PriceAddition);
+            }
+
+            MultiPipeBase mpBillet = null;
+            MultiPipeBase mpPiece = m_PipePiece;
+            mpBillet = m_PipeBillet;
+
+            ValuableCoins vlb = m_VlbBK.GetVlb("CoinsDragable") as ValuableCoins;
+            m_VM.SetMoney(vlb);
+            ConfiurePipe(vlb.gameObject, config);
+
+
+            mpPiece.SetMaxValue(config.ValueMax);
+            mpBillet.SetMaxValue(config.ValueMax);
+        }
+
+        void ConfiurePipe(GameObject _VlbPrefab, VendingMoneySandboxConfig _conf)
+        {
+            List<int> lCoins = new List<int>();
+            List<int> lBankNotes = new List<int>();
+            if (!string.IsNullOrEmpty(_conf.LCoins))
+            {
+                lCoins = _conf.LCoins.Split<int>(int.Parse, separators);
+            }
+            if (!string.IsNullOrEmpty(_conf.LBankNotes))
+            {
+                lBankNotes = _conf.LBankNotes.Split<int>(int.Parse, separators);
+            }
+
+            ConfiurePipe_LL(ref m_PipePiece, m_PipeCoins, _VlbPrefab, lCoins);
+            ConfiurePipe_LL(ref m_PipeBillet, m_PipeCoins, _VlbPrefab, lBankNotes);
+        }
+
+        /// <summary>
+        /// Same pipe setup as the first vending controller: an empty value list hides the group.
+        /// </summary>
+        void ConfiurePipe_LL(ref MultiPipeBase _mPipe, PipeVlb _pipePrefab, GameObject _VlbPrefab, List<int> _lVal)
+        {
+            _mPipe.gameObject.SetActive(true);
+            _mPipe.ClearPipes();
+
+            for (int i = 0; i < _lVal.Count; i++)
+            {
+                var pipe = auf.InstantiatePrefabForComponent<PipeVlb>(_pipePrefab);
+                pipe.SetForceValue(_lVal[i]);
+                pipe.m_OutPutPrefab = _VlbPrefab;
+                _mPipe.AddPipe(pipe);
+
+            }
+
+            if (_mPipe.PipeList.Count > 0)
+                _mPipe.PipeList[0].gameObject.SetActive(true);
+            else
+                _mPipe.gameObject.SetActive(false);
+
+        }
+
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace TalreLin.School.Core.Curriculum
+{
+    /// <summary>
+    /// Whether an activity's progress is tracked.
+    /// </summary>
+    public enum ActivityTrackingMode
+    {
+        Enabled, Disabled
+    }
+}

@@ -1,0 +1,28 @@
+namespace TalreLin.School.Core.Curriculum
+{
+    public static class IChapterInfoExtensions
+    {
+        /// <summary>
+        /// Returns null for the first chapter. The unused local index has no effect.
+        /// </summary>
+        public static IChapterInfo GetPrevious(this IChapterInfo chapterInfo)
+        {
+            int index = chapterInfo.Index;
+            int previousIndex = chapterInfo.Index - 1;
+            bool previousExists = previousIndex >= 0 && previousIndex < chapterInfo.Curriculum.Chapters.Count;
+            return previousExists ? chapterInfo.Curriculum.Chapters[previousIndex] : null;
+        }
+
+        /// <summary>
+        /// Returns null for the last chapter; the flag is named previousExists but checks the next
+        /// index.
+        /// </summary>
+        public static IChapterInfo GetNext(this IChapterInfo chapterInfo)
+        {
+            int index = chapterInfo.Index;
+            int nextIndex = chapterInfo.Index + 1;
+            bool previousExists = nextIndex >= 0 && nextIndex < chapterInfo.Curriculum.Chapters.Count;
+            return previousExists ? chapterInfo.Curriculum.Chapters[nextIndex] : null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TalreLin.School.Core.Progression
+{
+    /// <summary>
+    /// Callback receiving a StatusInfo.
+    /// </summary>
+    public delegate void StatusInfoDelegate(StatusInfo statusInfo);
+}

@@ -1,0 +1,7 @@
+namespace TalreLin.School.Stickers
+{
+    public interface IStickerBundleLoader
+    {
+        StickerBundle LoadStickerBundle(string stickerBundleResource);
+    }
+}

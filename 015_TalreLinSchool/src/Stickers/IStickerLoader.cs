@@ -1,0 +1,7 @@
+namespace TalreLin.School.Stickers
+{
+    public interface IStickerLoader
+    {
+        Sticker LoadSticker(string stickerResource);
+    }
+}

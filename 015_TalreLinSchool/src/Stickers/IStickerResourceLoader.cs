@@ -1,0 +1,10 @@
+using VALROVIA.Entities;
+
+namespace TalreLin.School.Stickers
+{
+    public interface IStickerResourceLoader : IEntityComponent
+    {
+        void LoadResources();
+        void UnloadResources();
+    }
+}

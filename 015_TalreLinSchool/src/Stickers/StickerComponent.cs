@@ -1,0 +1,8 @@
+using VALROVIA.Entities;
+
+namespace TalreLin.School.Stickers
+{
+    public class StickerComponent : ScriptableEntityComponent
+    {
+    }
+}

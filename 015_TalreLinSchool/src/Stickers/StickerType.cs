@@ -1,0 +1,10 @@
+namespace TalreLin.School.Stickers
+{
+    public enum StickerType
+    {
+        Sticker,
+        Collection,
+        App,
+        Background
+    }
+}

@@ -1,0 +1,8 @@
+using VALROVIA.Persistence;
+
+namespace TalreLin.School.Storage
+{
+    public class JsonUtilitySerializer : JsonUtilitySerializor
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TalreLin.School.Utilities
+{
+    public interface IColorBundle
+    {
+        Color GetColor(string name, Color defaultColor);
+    }
+}

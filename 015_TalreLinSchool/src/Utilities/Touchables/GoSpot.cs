@@ -1,0 +1,12 @@
+using Zenject;
+using UnityEngine;
+using UnityEngine.UIElements;
+
+namespace TalreLin.School.Utilities.Touchables
+{
+    /// <summary>
+    /// Script pour gérer les GoSpots (Spots bonus du jeu Muscle Memory)
+    /// </summary>
+    public class GoSpot : DrageableSpot<MonoBehaviour>
+    {}
+}

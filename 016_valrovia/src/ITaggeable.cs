@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+public interface ITaggeable
+{
+    /// <summary>
+    /// Returns the object's tags as a list.
+    /// </summary>
+    List<string> GetLTags();
+}

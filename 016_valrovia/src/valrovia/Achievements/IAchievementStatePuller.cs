@@ -1,0 +1,10 @@
+namespace VALROVIA.Achievements
+{
+	public interface IAchievementStatePuller : IAchievementComponent
+	{
+		/// <summary>
+		/// This direction is opposite to IAchievementStatePusher.PushState.
+		/// </summary>
+		void PullState();
+	}
+}

@@ -1,0 +1,9 @@
+namespace VALROVIA.Entities
+{
+    /// <summary>
+    /// Empty sample component with no fields.
+    /// </summary>
+    public class ComponentK : ScriptableEntityComponent
+    {
+    }
+}

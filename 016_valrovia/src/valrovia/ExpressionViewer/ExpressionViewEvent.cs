@@ -1,0 +1,7 @@
+namespace valrovia.ExpressionViewer
+{
+	/// <summary>
+	/// Callback that receives an expression view.
+	/// </summary>
+	public delegate void ExpressionViewEvent(ExpressionView expressionView);
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+
+namespace valrovia.Expressions {
+    /// <summary>
+    /// Utility class that defines how to process expressions into a string, making sure to respect and surround expressions
+    /// with parentheses.
+    /// </summary>
+    public class ExpressionTokenProcessor : IExpressionVisitor {
+        readonly Stack<ExpressionNode> stack;
+        readonly System.Action<Token> tokenConsumer;
+
+        /// <summary>
+        /// The whole tree is emitted during construction, so each processor is used once and its
+        /// tokens reach the consumer in output order.
+        /// </summary>
+        public ExpressionTokenProcessor(Expression expression, System.Action<Token> tokenConsumer) {
+            this.stack = new Stack<ExpressionNode>();
+            this.tokenConsumer = tokenConsumer;
+            expression.Accept(this);
+        }
+
+        public void Visit(Expression expression) {
+            expression.Root.Accept(this);
+        }
+
+        public void Visit(ExpressionOperand operand) {
+            tokenConsumer(operand.Token);
+        }
+
+        public void Visit(ExpressionBinaryOperator binary) {
+            // pushing token onto the stack
+            Token currentToken = binary.Token;
+            // At the root the stack is empty, so the node is compared with itself and gets no
+            // brackets unless its token asks for them.
+            Token topToken = stack.Count > 0 ? stack.Peek().Token : currentToken;
+            // The node stays on the stack while both children are written, so each child is
+            // compared with this node as its parent.
+            stack.Push(binary);
+
+            // should we surround subexpression with parentheses? Only if precedence of the parent
+            // expression is higher than this.
+            bool parens = topToken.Precedence() > currentToken.Precedence() || currentToken.Parenthesis;
+
+            if (parens)
+                tokenConsumer.Invoke(new Token(TokenType.OpenParenthesis, Token.GetTokenText(TokenType.OpenParenthesis), false));
+
+            // process left subexpression, token, right subexpression
+            binary.Left.Accept(this);
+            tokenConsumer.Invoke(binary.Token);
+            binary.Right.Accept(this);
+
+            if (parens)
+                tokenConsumer.Invoke(new Token(TokenType.ClosedParenthesis, Token.GetTokenText(TokenType.ClosedParenthesis), false));
+            stack.Pop();
+        }
+    }
+}

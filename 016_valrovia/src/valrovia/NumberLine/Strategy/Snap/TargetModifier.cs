@@ -1,0 +1,12 @@
+namespace VALROVIA.NumberLine.Strategy.Snap
+{
+    public class TargetModifier : SnapDragResultModifier
+    {
+        /// <summary>
+        /// Leaves the result unchanged.
+        /// </summary>
+        public override void ModifyData(ref SnapDragResult _snapDragResult)
+        {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using Zenject;
+using VALROVIA;
+using VALROVIA.UI;
+
+namespace VALROVIA.NumberLine.Strategy
+{
+    /// <summary>
+    /// Makes the scene's strategy manager and creator manager injectable through Zenject.
+    /// </summary>
+    public class StrategyInstaller : MonoInstaller
+    {
+        [SerializeField]
+        private StrategyManager strategyManager;
+
+        [SerializeField]
+        private StrategyCreatorManager creatorManager;
+
+        public override void InstallBindings()
+        {
+            Container.BindInstance(strategyManager);
+            Container.BindInstance(creatorManager);
+        }
+    }
+}

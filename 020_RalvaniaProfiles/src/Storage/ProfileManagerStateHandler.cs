@@ -1,0 +1,7 @@
+namespace Ralvania.Profiles.Storage
+{
+	/// <summary>
+	/// Receives a whole ProfileManagerState.
+	/// </summary>
+	public delegate void ProfileManagerStateHandler(ProfileManagerState state);
+}

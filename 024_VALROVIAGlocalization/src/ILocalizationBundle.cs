@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using VALROVIA.Core.Framework;
+
+namespace VALROVIA.Glocalization
+{
+    /// <summary>
+    /// An enumerable set of localizations that all share one LocalizationType.
+    /// </summary>
+    public interface ILocalizationBundle : IEnumerable<ILocalization>, IScriptableObject
+    {
+        Type LocalizationType { get; }
+    }
+}
