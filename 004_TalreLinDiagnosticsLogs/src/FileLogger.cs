@@ -52,9 +52,9 @@ namespace TalreLin.Diagnostics.Logs
             try
             {
                 Initialize();
-                // Stack traces are appended only for Unity log types numbered above Warning, and
-                // only when non-empty.
-                string stackTraceMessage = stacktrace.Length > 0 && (int)type > (int)LogType.Warning ? $"\nStackTrace: {stacktrace}" : string.Empty;
+                // Stack traces are appended only for errors, asserts and exceptions, and only when
+                // non-empty.
+                string stackTraceMessage = stacktrace.Length > 0 && type != LogType.Log && type != LogType.Warning ? $"\nStackTrace: {stacktrace}" : string.Empty;
                 string logMessage = $"[{ToStringUTC(DateTime.Now)}] {type}: {message}{stackTraceMessage}\n";
                 // Rotation happens before writing, so the main file can exceed MaxSize by one
                 // entry. Only one backup is kept: the old -prev file is deleted first because

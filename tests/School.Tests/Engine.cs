@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine.StandIn;
+
+namespace School.Tests
+{
+    /// <summary>Boots the stand-in player on a fresh persistent-data folder for each test class.</summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected readonly string DataPath;
+
+        protected EngineTest(params string[] resourceFolders)
+        {
+            DataPath = Path.Combine(Path.GetTempPath(), "school-tests", Guid.NewGuid().ToString("N"));
+            Player.Boot(DataPath, resourceFolders);
+            Player.Reset();
+        }
+
+        /// <summary>A folder of the repository (for the data that ships with the parts).</summary>
+        protected static string RepoPath(string relative)
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "School.csproj"))) dir = dir.Parent;
+            return Path.Combine(dir.FullName, relative);
+        }
+
+        /// <summary>Sets a serialized field as the scene or asset would (the scenes are not here).</summary>
+        protected static T Serialized<T>(T target, string field, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (info == null) continue;
+                info.SetValue(target, value);
+                return target;
+            }
+            throw new ArgumentException(field);
+        }
+
+        public virtual void Dispose() => Player.Reset();
+    }
+}
