@@ -94,7 +94,7 @@ public class NbrMorphMgr
 
 			for (int i = 0; i < m_MorphedFeatures.Count; i++) {
 				KeyValuePair<NbrRecoStrokeBase, NbrRecoStrokeBase> p = m_LMatch[i];
-				m_MorphedFeatures[i] = InterpStrokeBase(p.Key, p.Value, pctComplete, Ease.InOutCubic);
+				m_MorphedFeatures[i] = InterpStrokeBase(p.Key, p.Value, pctComplete, Ease.CubicInOut);
 			}
 			m_LastStepWasMorphing = true;
 

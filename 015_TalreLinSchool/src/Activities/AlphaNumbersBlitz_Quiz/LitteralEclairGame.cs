@@ -314,7 +314,7 @@ namespace TalreLin.School.Activities.AlphaNumbersBlitz_Quiz
             // The celebration scales both sides from 0 up to 3 over one second, then shrinks them
             // back to 0 over 0.3 seconds.
             ActionInterpolate ActInt = new ActionInterpolate(
-            Ease.InCirc,
+            Ease.CircIn,
             0,
             3.0f,
             1.0f,
@@ -329,7 +329,7 @@ namespace TalreLin.School.Activities.AlphaNumbersBlitz_Quiz
             };
 
             ActionInterpolate ActInt2 = new ActionInterpolate(
-            Ease.OutQuad,
+            Ease.QuadOut,
             3.0f,
             0,
             0.3f,

@@ -457,7 +457,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 				{
 					Vector3 _posLeft = m_BoxLeft.transform.position;
 
-					ActionInterpolateVec3 _actInt5 = new ActionInterpolateVec3(Ease.cubicInOut, _posLeft, _posLeft + new Vector3(-2.5f, 0.0f, 0.0f), 0.5f);
+					ActionInterpolateVec3 _actInt5 = new ActionInterpolateVec3(Ease.CubicInOut, _posLeft, _posLeft + new Vector3(-2.5f, 0.0f, 0.0f), 0.5f);
 					_actInt5.m_UpdateValue += delegate ()
 					{
 						m_BoxLeft.transform.position = _actInt5.GetValue();
@@ -492,7 +492,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 
 			if (!m_DisplayBoxLeft || !m_DisplayBoxRight)
 			{
-				ActionInterpolate _actInt3 = new ActionInterpolate(Ease.backOut, 0.0f, 1.0f, 0.7f);
+				ActionInterpolate _actInt3 = new ActionInterpolate(Ease.BackOut, 0.0f, 1.0f, 0.7f);
 				_actInt3.m_UpdateValue += delegate ()
 				{
 					if (!m_DisplayBoxLeft && _LNumsL.Count > 0)
@@ -586,7 +586,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 				{
 					Vector3 _startPosShiftSecondPart = posLNumsL2 + new Vector3(0.0f, 10.0f, 0.0f);
 
-					ActionInterpolateVec3 _actInt4 = new ActionInterpolateVec3(Ease.cubicInOut, _startPosShiftSecondPart, posLNumsR2, 0.5f);
+					ActionInterpolateVec3 _actInt4 = new ActionInterpolateVec3(Ease.CubicInOut, _startPosShiftSecondPart, posLNumsR2, 0.5f);
 					_actInt4.m_UpdateValue += delegate ()
 					{
 						SecondPartUnitRight.transform.position = _actInt4.GetValue();
@@ -606,7 +606,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 		//helper, action movement
 		private void AddActionMovement(ActionSerie actionSerie, MonoBehaviour monoBehavior, Vector3 startPos, Vector3 endPos, bool isLocal)
 		{
-			ActionInterpolateVec3 _actInt3 = new ActionInterpolateVec3(Ease.cubicInOut, startPos, endPos, 0.5f);
+			ActionInterpolateVec3 _actInt3 = new ActionInterpolateVec3(Ease.CubicInOut, startPos, endPos, 0.5f);
 			_actInt3.m_UpdateValue += delegate ()
 			{
 				if (isLocal)
@@ -663,7 +663,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			//Animation du remplacement des boites, s'occupe aussi de l'affichage des bars et de la box gauche pour des dés sans barre et boîte droite
 			if (!m_DisplayBoxLeft || !m_DisplayBoxRight)
 			{
-				ActionInterpolate _actInt3 = new ActionInterpolate(Ease.backOut, 0.0f, 1.0f, 0.7f);
+				ActionInterpolate _actInt3 = new ActionInterpolate(Ease.BackOut, 0.0f, 1.0f, 0.7f);
 				_actInt3.m_UpdateValue += delegate ()
 				{
 					if (!m_DisplayBoxLeft)
@@ -706,7 +706,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 				// lands after the right unit.
 				Vector3 _endPos = _startPos + new Vector3((_LNumsR.Count + padding) * 1.2f, 0.0f, 0.0f);
 
-				ActionInterpolateVec3 _actInt3 = new ActionInterpolateVec3(Ease.cubicInOut, _startPos, _endPos, 0.5f);
+				ActionInterpolateVec3 _actInt3 = new ActionInterpolateVec3(Ease.CubicInOut, _startPos, _endPos, 0.5f);
 				_actInt3.m_UpdateValue += delegate ()
 				{
 					_unitLeft.transform.localPosition = _actInt3.GetValue();
@@ -721,7 +721,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			Vector3 _endPosBoxRight = m_BoxLeft.transform.position;
 			_endPosBoxRight.x += (initialCount) * 1.2f;
 
-			ActionInterpolateVec3 _actInt4 = new ActionInterpolateVec3(Ease.cubicInOut, _startPosBoxRight, _endPosBoxRight, 0.5f);
+			ActionInterpolateVec3 _actInt4 = new ActionInterpolateVec3(Ease.CubicInOut, _startPosBoxRight, _endPosBoxRight, 0.5f);
 			_actInt4.m_UpdateValue += delegate ()
 			{
 				m_BoxRight.transform.position = _actInt4.GetValue();
@@ -771,7 +771,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			Vector3 _startPos = Nbx.transform.position;
 			Vector3 _pipePos = Pipe.transform.position;
 
-			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.cubicInOut, _startPos, _pipePos, 1.0f);
+			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.CubicInOut, _startPos, _pipePos, 1.0f);
 			ActIntPos.m_UpdateValue += delegate ()
 			{
 				Nbx.transform.position = ActIntPos.GetValue();
@@ -804,7 +804,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			// Duration grows with distance at 0.1 s per unit, e.g. 12 units take 1.2 s.
 			float duration = Vector3.Distance(_startPos1, _endPos1) * 0.1f;
 
-			ActionInterpolateVec3 ActIntEnd = new ActionInterpolateVec3(Ease.cubicInOut, _startPos1, _endPos1, duration);
+			ActionInterpolateVec3 ActIntEnd = new ActionInterpolateVec3(Ease.CubicInOut, _startPos1, _endPos1, duration);
 			ActIntEnd.m_UpdateValue += delegate ()
 			{
 				NbxToFill.transform.position = ActIntEnd.GetValue();
@@ -845,7 +845,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 				Vector3 _startPos = m_BoxLeft.transform.localPosition;
 				Vector3 _endPos = _startPos - new Vector3(decadesToRemove, 0, 0);
 
-				ActionInterpolateVec3 _actIntSh2 = new ActionInterpolateVec3(Ease.cubicInOut, _startPos, _endPos, 0.5f);
+				ActionInterpolateVec3 _actIntSh2 = new ActionInterpolateVec3(Ease.CubicInOut, _startPos, _endPos, 0.5f);
 				_actIntSh2.m_UpdateValue += delegate ()
 				{
 					m_BoxLeft.transform.localPosition = _actIntSh2.GetValue();
@@ -957,7 +957,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 				Vector3 _startPos = m_BoxLeft.transform.localPosition;
 				Vector3 _endPos = _startPos - new Vector3(nbrDecadesToRemove * 1.2f, 0, 0);
 
-				ActionInterpolateVec3 shiftDecades = new ActionInterpolateVec3(Ease.cubicInOut, _startPos, _endPos, 0.5f);
+				ActionInterpolateVec3 shiftDecades = new ActionInterpolateVec3(Ease.CubicInOut, _startPos, _endPos, 0.5f);
 				shiftDecades.m_UpdateValue += delegate ()
 				{
 					m_BoxLeft.transform.localPosition = shiftDecades.GetValue();

@@ -278,7 +278,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
                 Vector3 End = Start;
                 End.y = Camera.main.orthographicSize + 6f;
 
-                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.CubeOut, Start, End, m_CurtainDuration, null);
+                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.CubicOut, Start, End, m_CurtainDuration, null);
                 ActInt.m_UpdateValue += () =>
                 {
                     Curt.transform.localPosition = ActInt.GetValue();

@@ -132,9 +132,9 @@ namespace TalreLin.School.Activities.CountFingers_Quiz
         private ActionBase ActZoomHand(bool _Left)
         {
             ActionSerie ActSerMain = new ActionSerie();
-            ActionInterpolateVec3 ActIntL = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QUADIN_OUT, Vector3.one, Vector3.one * 1.5f, 0.3f);
+            ActionInterpolateVec3 ActIntL = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, Vector3.one, Vector3.one * 1.5f, 0.3f);
             ActIntL.m_UpdateValue += () => { m_HandLeft.transform.localScale = ActIntL.GetValue(); m_RAL.Compute(); };
-            ActionInterpolateVec3 ActIntR = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QUADIN_OUT, Vector3.one, Vector3.one * 1.5f, 0.3f);
+            ActionInterpolateVec3 ActIntR = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, Vector3.one, Vector3.one * 1.5f, 0.3f);
             ActIntR.m_UpdateValue += () => { m_HandRight.transform.localScale = ActIntR.GetValue(); m_RAR.Compute(); };
 
             ActSerMain.AddAction(ActIntL);

@@ -268,7 +268,7 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
         {
             _t = Mathf.Clamp01(_t);
             // Moves the shape-to-count icon from a local y of 11.45 to 8.45 as t goes from 0 to 1.
-            var newLocalY = Interpolation.Interpolate(11.45f, 8.45f, _t, 1, Ease.CircularIn);
+            var newLocalY = Interpolation.Interpolate(11.45f, 8.45f, _t, 1, Ease.CircIn);
 
             var pos = m_SpriteToCount.transform.parent.localPosition;
             pos.y = newLocalY;

@@ -38,11 +38,11 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
             float OffsetY = ((Number - 1) % 10) * 1F + 0.6F;
 
             //Update the interpolation
-            Interpolx = new ActionInterpolate(VALROVIA.Core.Math.Ease.CircularIn, m_MovingObject.transform.position.x,
+            Interpolx = new ActionInterpolate(VALROVIA.Core.Math.Ease.CircIn, m_MovingObject.transform.position.x,
                 m_Boite.transform.position.x + OffsetX, m_Duration);
-            Interpoly = new ActionInterpolate(VALROVIA.Core.Math.Ease.CircularOut, m_MovingObject.transform.position.y,
+            Interpoly = new ActionInterpolate(VALROVIA.Core.Math.Ease.CircOut, m_MovingObject.transform.position.y,
                 m_Boite.transform.position.y + OffsetY, m_Duration);
-            Interpolz = new ActionInterpolate(VALROVIA.Core.Math.Ease.CircularIn, m_MovingObject.transform.position.z,
+            Interpolz = new ActionInterpolate(VALROVIA.Core.Math.Ease.CircIn, m_MovingObject.transform.position.z,
                 m_Boite.transform.position.z - 1f, m_Duration);
         }
 

@@ -595,13 +595,13 @@ namespace TalreLin.School.Activities.Customer_Quiz
             Vector3 startPosition = new Vector3(-10, arrivalPosition.y, arrivalPosition.z);
             customer.transform.localPosition = startPosition;
             customer.bodyState = Customer.BodyState.D;
-            StartCoroutine(customer.Walk(startPosition, arrivalPosition, duration, Ease.OutBack));
+            StartCoroutine(customer.Walk(startPosition, arrivalPosition, duration, Ease.BackOut));
             yield return new WaitForSeconds(duration * 0.6f);
             customer.bodyState = Customer.BodyState.A;
             SoundMgr.PlaySoundOnCam(customer.bodyClipA);
             yield return new WaitForSeconds(duration * 0.4f);
             yield return StartCoroutine(AnimationUtils.Move(customer.transform, customer.transform.localPosition, arrivalPosition,
-                0.2f, Ease.Linear, Ease.OutBack));
+                0.2f, Ease.Linear, Ease.BackOut));
         }
 
         private IEnumerator AnimateUntilGoodCashRegisterAmount()
@@ -809,7 +809,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
             endArmPosition.y = -Camera.main.orthographicSize + moneyDropZoneDistributor.LineCount * 0.6f;
             endArmPosition.y += 0.5f;
             endArmPosition.x = sellerArm.position.x;
-            StartCoroutine(AnimationUtils.Move(sellerArm, sellerArm.position, endArmPosition, 1, Ease.Linear, Ease.OutBounce, true));
+            StartCoroutine(AnimationUtils.Move(sellerArm, sellerArm.position, endArmPosition, 1, Ease.Linear, Ease.BounceOut, true));
 
             // The world target is converted to the drop zone parent's space, because the zone is
             // moved with local positions. Keeping the zone's own x means only its height follows
@@ -818,10 +818,10 @@ namespace TalreLin.School.Activities.Customer_Quiz
             endArmPosition.x = moneyDropZonePosition.x;
 
             SoundMgr.PlaySoundOnCam(soundSettings.sellerTakeMoney);
-            yield return StartCoroutine(AnimationUtils.Move(customerMoneyDropZoneTransform, moneyDropZonePosition, endArmPosition, 1, Ease.Linear, Ease.OutBounce));
+            yield return StartCoroutine(AnimationUtils.Move(customerMoneyDropZoneTransform, moneyDropZonePosition, endArmPosition, 1, Ease.Linear, Ease.BounceOut));
 
             yield return new WaitForSeconds(0.5f);
-            StartCoroutine(AnimationUtils.Move(sellerArm, sellerArm.position, sellerArmOriginalPosition, 0.5f, Ease.Linear, Ease.OutBounce, true));
+            StartCoroutine(AnimationUtils.Move(sellerArm, sellerArm.position, sellerArmOriginalPosition, 0.5f, Ease.Linear, Ease.BounceOut, true));
         }
 
         private IEnumerator AnimateShopWhile(Func<bool> predicate)
@@ -928,7 +928,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
 
         private IEnumerator AnimateMoneyToCashRegister()
         {
-            StartCoroutine(AnimationUtils.Move(sellerArm, sellerArm.position, sellerArmOriginalPosition, 0.5f, Ease.Linear, Ease.OutBounce, true));
+            StartCoroutine(AnimationUtils.Move(sellerArm, sellerArm.position, sellerArmOriginalPosition, 0.5f, Ease.Linear, Ease.BounceOut, true));
 
             Coroutine coroutine = null;
             // Auto-layout is paused so the remaining payment coins do not slide into the freed
@@ -969,7 +969,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyFly);
                 currency.StartCoroutine(AnimationUtils.Move(currency.transform, localPosition, endPosition, 0.5f, Ease.ElasticOut, Ease.ElasticOut, true));
-                coroutine = currency.StartCoroutine(AnimationUtils.Scale(currency.transform, currency.transform.localScale.x, currency.transform.localScale.x / 4, 0.5f, Ease.InQuad, Ease.InQuad, Ease.InQuad));
+                coroutine = currency.StartCoroutine(AnimationUtils.Scale(currency.transform, currency.transform.localScale.x, currency.transform.localScale.x / 4, 0.5f, Ease.QuadIn, Ease.QuadIn, Ease.QuadIn));
                 yield return new WaitForSeconds(0.2f);
             }
             // The scale tweens run 0.5 seconds and are started 0.2 seconds apart, so waiting on
@@ -995,7 +995,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyFly);
                 currency.StartCoroutine(AnimationUtils.Move(currency.transform, localPosition, endPosition, 0.5f, Ease.ElasticOut, Ease.ElasticOut, true));
-                coroutine = currency.StartCoroutine(AnimationUtils.Scale(currency.transform, currency.transform.localScale.x, currency.transform.localScale.x / 4, 0.5f, Ease.InQuad, Ease.InQuad, Ease.InQuad));
+                coroutine = currency.StartCoroutine(AnimationUtils.Scale(currency.transform, currency.transform.localScale.x, currency.transform.localScale.x / 4, 0.5f, Ease.QuadIn, Ease.QuadIn, Ease.QuadIn));
                 yield return new WaitForSeconds(0.2f);
             }
             yield return coroutine;
@@ -1034,7 +1034,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
             // The customer walks 15 units to the right before being destroyed along with their
             // items.
             destination.x += 15;
-            yield return StartCoroutine(customer.Walk(origin, destination, 1.5f, Ease.OutBounce));
+            yield return StartCoroutine(customer.Walk(origin, destination, 1.5f, Ease.BounceOut));
 
             Destroy(customer.gameObject);
             customerItems.ForEach(i => Destroy(i.gameObject));

@@ -382,7 +382,7 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 
 			m_CrtCpt.gameObject.SetActive (false);
 
-			ActionInterpolate ActInt3 = new ActionInterpolate (Ease.OutBack, 0f, 1f, 0.5f);
+			ActionInterpolate ActInt3 = new ActionInterpolate (Ease.BackOut, 0f, 1f, 0.5f);
 			ActInt3.m_UpdateValue += () => {
 
 				if (!m_DisplayDice1) {
@@ -396,20 +396,20 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 
 			s.AddAction (new ActionWait (1.5f));
 
-			ActionInterpolate ActIntRot = new ActionInterpolate (Ease.InSine, 0f, -90f, 0.75f);
+			ActionInterpolate ActIntRot = new ActionInterpolate (Ease.SineIn, 0f, -90f, 0.75f);
 			ActIntRot.m_UpdateValue += () => {
 				m_RootRot.transform.localRotation = Quaternion.Euler (new Vector3(0, 0, ActIntRot.GetValue()));
 			};
 
 			// The left position is negated so both interpolations run on a positive distance from
 			// the centre, and the left side is mirrored back when applied.
-			ActionInterpolate ActIntM = new ActionInterpolate (Ease.InOutQuad, -m_RootVlb1.transform.localPosition.x, 1.1f, 0.75f);
+			ActionInterpolate ActIntM = new ActionInterpolate (Ease.QuadInOut, -m_RootVlb1.transform.localPosition.x, 1.1f, 0.75f);
 			ActIntM.m_UpdateValue += () => {
 				Vector3 v = m_RootVlb1.transform.localPosition;
 				v.x = -ActIntM.GetValue ();
 				m_RootVlb1.transform.localPosition = v;
 			};
-			ActionInterpolate ActIntM2 = new ActionInterpolate (Ease.InOutQuad, m_RootVlb2.transform.localPosition.x, 1.1f, 0.75f);
+			ActionInterpolate ActIntM2 = new ActionInterpolate (Ease.QuadInOut, m_RootVlb2.transform.localPosition.x, 1.1f, 0.75f);
 			ActIntM2.m_UpdateValue += () => {
 				Vector3 v = m_RootVlb2.transform.localPosition;
 				v.x = ActIntM2.GetValue ();
@@ -437,7 +437,7 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 		{
 			ActionSerie serie = new ActionSerie ();
 			int Val = m_DiceXL.IntValue + m_DiceXR.IntValue;
-			ActionInterpolateVec3 ActIntAdd = new ActionInterpolateVec3 (Ease.InOutQuad, m_DiceXL.transform.position, m_DiceXR.transform.position, 0.5f);
+			ActionInterpolateVec3 ActIntAdd = new ActionInterpolateVec3 (Ease.QuadInOut, m_DiceXL.transform.position, m_DiceXR.transform.position, 0.5f);
 			ActIntAdd.m_UpdateValue += () => {
 				m_DiceXL.transform.position = ActIntAdd.GetValue ();
 			};
@@ -458,7 +458,7 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 				actDel1.StartActionEvent += () => {
 					m_DiceXL.SetValue (Val - 5);
 				};
-				ActionInterpolateVec3 ActIntBack = new ActionInterpolateVec3 (Ease.InOutQuad, m_DiceXR.transform.position, m_DiceXL.transform.position, 0.5f);
+				ActionInterpolateVec3 ActIntBack = new ActionInterpolateVec3 (Ease.QuadInOut, m_DiceXR.transform.position, m_DiceXL.transform.position, 0.5f);
 				ActIntBack.m_UpdateValue += () => {
 					m_DiceXL.transform.position = ActIntBack.GetValue ();
 				};
@@ -484,7 +484,7 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 			Vector3 posB = PB.transform.position;
 			posB.y += 2;
 
-			ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3 (Ease.InOutQuad, posA, posB, 0.35f);
+			ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3 (Ease.QuadInOut, posA, posB, 0.35f);
 			ActInt1.m_UpdateValue += () => {
 				_vlb.transform.position = ActInt1.GetValue ();
 			};

@@ -342,7 +342,7 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 
 	        if (!m_DisplayDice)
 	        {
-		        ActionInterpolate ActInt3val = new ActionInterpolate(Ease.OutElastic, 0f, 1f, 0.5f);
+		        ActionInterpolate ActInt3val = new ActionInterpolate(Ease.ElasticOut, 0f, 1f, 0.5f);
 		        ActInt3val.m_UpdateValue += () =>
 		        {
 			        m_RootDice.transform.localScale = Vector3.one * ActInt3val.GetValue();
@@ -378,7 +378,7 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 	        // in.
 	        to.y += 2f;
 	        
-	        ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3(Ease.InOutSine, from, to, 0.35f);
+	        ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3(Ease.SineInOut, from, to, 0.35f);
 	        ActInt1.m_UpdateValue += () =>
 	        {
 		        _vlb.transform.position = ActInt1.GetValue();

@@ -432,7 +432,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
             // over 0.7 s; visible ones are left as they are.
             if (!m_DisplayBoxLeft || !m_DisplayBoxRight)
             {
-                var ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.ELASTIC_OUT, 0, 1, 0.7f);
+                var ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.ElasticOut, 0, 1, 0.7f);
                 ActInt.m_UpdateValue += () => {
                     if (!m_DisplayBoxLeft)
                         m_BoxLeft.transform.localScale = Vector3.one * ActInt.GetValue();
@@ -450,7 +450,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
             ActionSerie _actS = new ActionSerie();
             if (!m_DisplayBoxLeft)
             {
-                var ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.ELASTIC_OUT, 0, 1, 0.7f);
+                var ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.ElasticOut, 0, 1, 0.7f);
                 ActInt.m_UpdateValue += () => {
                     if (!m_DisplayBoxLeft)
                         m_BoxLeft.transform.localScale = Vector3.one * ActInt.GetValue();

@@ -147,13 +147,13 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz_Quiz
             actS.AddAction(ActionStarBarSetVisible(true));
 
             //Move the right and left NumBox
-            ActionInterpolateVec3 ActIntL = new ActionInterpolateVec3(Ease.easeInOutCubic, m_AnchorL.transform.position, m_AnchorML.transform.position, 0.3f);
+            ActionInterpolateVec3 ActIntL = new ActionInterpolateVec3(Ease.CubicInOut, m_AnchorL.transform.position, m_AnchorML.transform.position, 0.3f);
             ActIntL.m_UpdateValue += () =>
             {
                 m_NBx.transform.position = ActIntL.GetValue();
             };
 
-            ActionInterpolateVec3 ActIntR = new ActionInterpolateVec3(Ease.easeInOutCubic, m_AnchorR.transform.position, m_AnchorMR.transform.position, 0.3f);
+            ActionInterpolateVec3 ActIntR = new ActionInterpolateVec3(Ease.CubicInOut, m_AnchorR.transform.position, m_AnchorMR.transform.position, 0.3f);
             ActIntR.m_UpdateValue += () =>
             {
                 m_NBxAnswer.transform.position = ActIntR.GetValue();
@@ -231,13 +231,13 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz_Quiz
             // It drops 4 units, then climbs back out and is destroyed.
             Vector3 vN3 = vN2 - new Vector3(0, 4, 0);
 
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.easeInOutCubic, vN2, vN3, 0.5f);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.CubicInOut, vN2, vN3, 0.5f);
             ActInt.m_UpdateValue += () =>
             {
                 VlbN.transform.localPosition = ActInt.GetValue();
             };
 
-            ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(Ease.easeInOutCubic, vN3, vN2, 0.3f);
+            ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(Ease.CubicInOut, vN3, vN2, 0.3f);
             ActInt2.m_UpdateValue += () =>
             {
                 VlbN.transform.localPosition = ActInt2.GetValue();

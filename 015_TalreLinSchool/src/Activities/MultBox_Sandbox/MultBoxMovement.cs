@@ -137,7 +137,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 
 			// Scale goes from 1 to 0 over m_DestructionLength (0.75 s) with an InBack ease; z
 			// stays at 1.
-			float size = Interpolation.Interpolate(1f, 0f, timeDestruction, m_DestructionLength, VALROVIA.Core.Math.Ease.InBack);
+			float size = Interpolation.Interpolate(1f, 0f, timeDestruction, m_DestructionLength, VALROVIA.Core.Math.Ease.BackIn);
 			transform.localScale = new Vector3(size, size, 1);
 		}
 

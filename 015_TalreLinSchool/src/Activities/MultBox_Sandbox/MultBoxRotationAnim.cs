@@ -42,7 +42,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 					return;
 				}
 
-				m_Alpha = Interpolation.Interpolate(m_AlphaStart, m_AlphaTarget, Time.time - m_TimeStart, m_Duration, VALROVIA.Core.Math.Ease.InOutBack);
+				m_Alpha = Interpolation.Interpolate(m_AlphaStart, m_AlphaTarget, Time.time - m_TimeStart, m_Duration, VALROVIA.Core.Math.Ease.BackInOut);
 				transform.eulerAngles = new Vector3(0, 0, m_Alpha);
 			}
 		}

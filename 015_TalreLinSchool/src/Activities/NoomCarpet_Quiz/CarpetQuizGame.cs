@@ -109,10 +109,10 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
 			/* Anim */
 			ActionParallel ActPar = new ActionParallel();
 			// Rot
-			ActionInterpolate ActIntRot = new ActionInterpolate( VALROVIA.Core.Math.Ease.LINEAR, QuatInit.eulerAngles.z, -90F, 0.2F );
+			ActionInterpolate ActIntRot = new ActionInterpolate( VALROVIA.Core.Math.Ease.Linear, QuatInit.eulerAngles.z, -90F, 0.2F );
 			ActIntRot.m_UpdateValue += () => { AppUtils.SetZRot( Vlb.gameObject, ActIntRot.GetValue() ); };
 			// Position
-			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3( VALROVIA.Core.Math.Ease.EASE_IN_QUAD, PosInit, PosEnd, 1 );
+			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3( VALROVIA.Core.Math.Ease.QuadIn, PosInit, PosEnd, 1 );
 			ActIntPos.m_UpdateValue += () => { Vlb.transform.position = ActIntPos.GetValue(); };
 			// Parallel
 			ActPar.AddAction( ActIntRot );
@@ -182,7 +182,7 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
 				// Anchored at the bottom so the brick grows upward from the row's base while its y
 				// scale eases from 0 to 1.
 				RA.m_Decal = new Vector3( 0, -0.5F, 0 );
-				ActionInterpolate ActInt = new ActionInterpolate( VALROVIA.Core.Math.Ease.EASE_OUT_BACK, 0, 1, 0.5F );
+				ActionInterpolate ActInt = new ActionInterpolate( VALROVIA.Core.Math.Ease.BackOut, 0, 1, 0.5F );
 				ActInt.m_UpdateValue += () =>
 				{
 					Vector3 Sc = NewBr.transform.localScale;

@@ -72,9 +72,9 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
             ActionSerie Res = new ActionSerie() { m_IsLooping = true };
             float R1 = 10F;
             float R2 = 3F;
-            ActionInterpolate ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.EASE_IN_OUT_CUBIC, R1, -R1, R2);
+            ActionInterpolate ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.CubicInOut, R1, -R1, R2);
             ActInt.m_UpdateValue += () => { m_Root.SetZRot(ActInt.GetValue(), true); };
-            ActionInterpolate ActInt2 = new ActionInterpolate(VALROVIA.Core.Math.Ease.EASE_IN_OUT_CUBIC, -R1, R1, R2);
+            ActionInterpolate ActInt2 = new ActionInterpolate(VALROVIA.Core.Math.Ease.CubicInOut, -R1, R1, R2);
             ActInt2.m_UpdateValue += () => { m_Root.SetZRot(ActInt2.GetValue(), true); };
 
             Res.AddAction(ActInt);

@@ -413,7 +413,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             ActionParallel actPar = new ActionParallel();
             if (!m_DisplayBoxLeft)
             {
-                ActionInterpolate ActIntLeft = new ActionInterpolate(Ease.OutSin, 0, 1, 0.5f);
+                ActionInterpolate ActIntLeft = new ActionInterpolate(Ease.SineOut, 0, 1, 0.5f);
                 ActIntLeft.m_UpdateValue += () =>
                 {
                     m_RALeft.transform.localScale = Vector3.one * ActIntLeft.GetValue();
@@ -422,7 +422,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             }
             if (!m_DisplayBoxRight)
             {
-                ActionInterpolate ActIntRight = new ActionInterpolate(Ease.OutSin, 0, 1, 0.5f);
+                ActionInterpolate ActIntRight = new ActionInterpolate(Ease.SineOut, 0, 1, 0.5f);
                 ActIntRight.m_UpdateValue += () =>
                 {
                     m_RARight.transform.localScale = Vector3.one * ActIntRight.GetValue();
@@ -446,7 +446,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             // The landing point is lifted by the larger block's value, assuming one unit of height
             // per unit of value. For example, 9 lifts it by 9.
             Vector3 posMax = VlbMax.transform.position + new Vector3(0, VlbMax.IntValue, 0);
-            ActionInterpolateVec3 ActIntMove = new ActionInterpolateVec3(Ease.InOutExpo, posMin, posMax, 0.5f);
+            ActionInterpolateVec3 ActIntMove = new ActionInterpolateVec3(Ease.ExpoInOut, posMin, posMax, 0.5f);
             ActIntMove.m_UpdateValue += () =>
             {
                 VlbMin.transform.position = ActIntMove.GetValue();
@@ -468,7 +468,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             Vector3 MaxPos0 = VlbMax.transform.position;
             Vector3 MaxPos1 = MaxPos0;
             MaxPos1.x = -1;
-            ActionInterpolateVec3 ActIntM2 = new ActionInterpolateVec3(Ease.InOutExpo, MaxPos0, MaxPos1, 0.5f);
+            ActionInterpolateVec3 ActIntM2 = new ActionInterpolateVec3(Ease.ExpoInOut, MaxPos0, MaxPos1, 0.5f);
             ActIntM2.m_UpdateValue += () =>
             {
                 VlbMax.transform.position = ActIntM2.GetValue();
@@ -477,7 +477,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             Vector3 VlbPos0 = m_VlbA.transform.position;
             Vector3 VlbPos1 = VlbPos0;
             VlbPos1.x = 1;
-            ActionInterpolateVec3 ActIntM3 = new ActionInterpolateVec3(Ease.InOutExpo, VlbPos0, VlbPos1, 0.5f);
+            ActionInterpolateVec3 ActIntM3 = new ActionInterpolateVec3(Ease.ExpoInOut, VlbPos0, VlbPos1, 0.5f);
             ActIntM3.m_UpdateValue += () =>
             {
                 m_VlbA.transform.position = ActIntM3.GetValue();
@@ -506,7 +506,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             Vector3 targetPos = PB.transform.position;
             targetPos.y += 2;
 
-            ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3(Ease.InOutExpo, posVlb, targetPos, 0.35f);
+            ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3(Ease.ExpoInOut, posVlb, targetPos, 0.35f);
             ActInt1.m_UpdateValue += () =>
             {
                 _vlb.transform.position = ActInt1.GetValue();

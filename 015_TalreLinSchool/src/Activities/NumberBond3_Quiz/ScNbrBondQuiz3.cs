@@ -614,10 +614,10 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
 
             ActionParallel ActParaPlopEtPos = new ActionParallel();
 
-            var ActIntPos = new ActionInterpolateVec3(Ease.OutQuad, startPos, endPos, duration);
+            var ActIntPos = new ActionInterpolateVec3(Ease.QuadOut, startPos, endPos, duration);
             ActIntPos.m_UpdateValue = () => GO.transform.localPosition = ActIntPos.GetValue();
 
-            var ActIntScl = new ActionInterpolateVec3(Ease.OutBack, Vector3.zero, Vector3.one, duration);
+            var ActIntScl = new ActionInterpolateVec3(Ease.BackOut, Vector3.zero, Vector3.one, duration);
             ActIntScl.m_UpdateValue = () => GO.transform.localScale = ActIntScl.GetValue();
 
             ActSrePlopEtPos.AddAction(() => SoundMgr.PlaySoundOnCam("Sounds/chtonk2", 0.4f));
@@ -672,7 +672,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             GOGhost.transform.localPosition = _startPos;
             GOGhost.transform.localScale = Vector3.zero;
 
-            var ActIntScl = new ActionInterpolateVec3(Ease.OutBack, Vector3.zero, Vector3.one, 1f);
+            var ActIntScl = new ActionInterpolateVec3(Ease.BackOut, Vector3.zero, Vector3.one, 1f);
             ActIntScl.m_UpdateValue = () => GOGhost.transform.localScale = ActIntScl.GetValue();
 
             return ActIntScl;
@@ -743,7 +743,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             if (m_ShowEquationAtStart || (currentKeybordableBond != m_LeftDsp))
                 ActSreEqt.AddAction(ActEqt_LL(m_LeftDsp.Bond, m_EqtL, duration));
 
-            var ActIntPlus = new ActionInterpolate(Ease.OutBack, 0, 1, duration);
+            var ActIntPlus = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
             m_EqtPlus.text = "+";
             ActIntPlus.m_UpdateValue = () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
             ActSreEqt.AddAction(ActIntPlus);
@@ -762,7 +762,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             if (m_ShowEquationAtStart || (currentKeybordableBond != m_RightDsp))
                 ActSreEqt.AddAction(ActEqt_LL(m_RightDsp.Bond, m_EqtR, duration));
 
-            var ActIntEqual = new ActionInterpolate(Ease.OutBack, 0, 1, duration);
+            var ActIntEqual = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
             ActIntEqual.m_UpdateValue = () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
             ActSreEqt.AddAction(ActIntEqual);
 
@@ -801,7 +801,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             ActSreEqt.AddAction(new ActionWait(1f));
             ActSreEqt.AddAction(ActEqt_LL(m_MainDsp.Bond, m_EqtL, duration));
 
-            var ActIntPlus = new ActionInterpolate(Ease.OutBack, 0, 1, duration);
+            var ActIntPlus = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
             m_EqtPlus.GetComponent<TextMesh>().text = "-";
             ActIntPlus.m_UpdateValue = () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
             ActSreEqt.AddAction(ActIntPlus);
@@ -809,7 +809,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             keyboardWithKnown.Bond.SetValue((UnknownIsLeftMember()? m_RightVal : m_LeftVal).ToString());
             ActSreEqt.AddAction(ActEqt_LL(keyboardWithKnown.Bond, m_EqtR, duration));
 
-            var ActIntEqual = new ActionInterpolate(Ease.OutBack, 0, 1, duration);
+            var ActIntEqual = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
             ActIntEqual.m_UpdateValue = () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
             ActSreEqt.AddAction(ActIntEqual);
 
@@ -869,14 +869,14 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             {
                 ActSreEqt.AddAction(ActEqt_LL(m_MainDsp.Bond, m_EqtL, duration));
 
-                var ActIntPlus = new ActionInterpolate(Ease.OutBack, 0, 1, duration);
+                var ActIntPlus = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
                 m_EqtPlus.GetComponent<TextMesh>().text = "-";
                 ActIntPlus.m_UpdateValue = () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
                 ActSreEqt.AddAction(ActIntPlus);
 
                 ActSreEqt.AddAction(ActEqt_LL(keyboardWithKnown.Bond, m_EqtR, duration));
 
-                var ActIntEqual = new ActionInterpolate(Ease.OutBack, 0, 1, duration);
+                var ActIntEqual = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
                 ActIntEqual.m_UpdateValue = () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
                 ActSreEqt.AddAction(ActIntEqual);
             }
@@ -909,7 +909,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             ActDel.StartActionEvent += () => Txm.gameObject.SetActive(true);
             ActSreProj.AddAction(ActDel);
 
-            var ActInt = new ActionInterpolateVec3(Ease.OutQuad, _startPos, _endPos, duration);
+            var ActInt = new ActionInterpolateVec3(Ease.QuadOut, _startPos, _endPos, duration);
             ActInt.m_UpdateValue = () => Txm.transform.position = ActInt.GetValue();
             ActSreProj.AddAction(ActInt);
 

@@ -434,7 +434,7 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
             ActSound.StartActionEvent += delegate { SoundMgr.PlaySoundOnCam("Sounds/puuu"); };
 
             // Grows to twice the size and then shrinks to zero: 0.5 s elastic up, 0.25 s down.
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.ELASTICOUT, Vector3.one,
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.ElasticOut, Vector3.one,
                 Vector3.one * 2, 0.5f);
 
             ActInt.m_UpdateValue += delegate
@@ -442,7 +442,7 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
                 m_RootBTPM.transform.localScale = ActInt.GetValue();
             };
 
-            ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QUADIN, Vector3.one * 2,
+            ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadIn, Vector3.one * 2,
                 Vector3.zero, 0.25f);
 
             ActInt2.m_UpdateValue += delegate
@@ -549,13 +549,13 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
             ActionSerie as1 = new ActionSerie();
 
             // Scales 1 to 1.5 and back to 1, over 0.75 s plus 0.25 s.
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.ELASTICOUT, Vector3.one,
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.ElasticOut, Vector3.one,
                 Vector3.one * 1.5f, 0.75f);
 
             ActInt.m_UpdateValue += delegate { _go.transform.localScale = ActInt.GetValue(); };
 
             ActionInterpolateVec3 ActInt2 =
-                new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QUADIN, Vector3.one * 1.5f, Vector3.one, 0.25f);
+                new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadIn, Vector3.one * 1.5f, Vector3.one, 0.25f);
 
             ActInt2.m_UpdateValue += delegate { _go.transform.localScale = ActInt2.GetValue(); };
 

@@ -398,7 +398,7 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			EndPos.y-=0.8f;
 			m_Tag.transform.localPosition = EndPos;
 
-			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, Vector3.zero, Vector3.one, 0.75f);
+			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, Vector3.zero, Vector3.one, 0.75f);
 
 			ActIntScl.m_UpdateValue += ()=> { m_Tag.transform.localScale = ActIntScl.GetValue(); m_RATag.Compute(); };
 
@@ -427,14 +427,14 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			_cd.transform.localPosition = StartPos;
 
 			// Scale to normal
-			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, _cd.transform.localScale, Vector3.one, 0.35f);
+			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, _cd.transform.localScale, Vector3.one, 0.35f);
 			ActIntScl.m_UpdateValue += ()=> { _cd.transform.localScale = ActIntScl.GetValue();};
 
 			// Push position
-			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, StartPos, EndPos, dist);
+			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, StartPos, EndPos, dist);
 			ActIntPos.m_UpdateValue += ()=> { _cd.transform.localPosition = ActIntPos.GetValue();};
 
-			ActionInterpolateVec3 ActIntScl2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OutQuad, Vector3.one, Vector3.one*0.175f, 0.35f);
+			ActionInterpolateVec3 ActIntScl2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, Vector3.one, Vector3.one*0.175f, 0.35f);
 			ActIntScl2.m_UpdateValue += ()=> { _cd.transform.localScale = ActIntScl2.GetValue();};
 			ActionDelegate actDel = new ActionDelegate();
 			// Pushes the card back in z by one after the shrink so it ends behind the line at slot
@@ -500,10 +500,10 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 
 			ActRFServ.AddAction(()=> {errorNotifier.DisplayError(); SoundMgr.PlaySoundOnCam("Sounds/chtonk2",0.4f,false);_go.transform.parent=null;});
 
-			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, StartPos, EndPos, 0.35f);
+			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, StartPos, EndPos, 0.35f);
 			ActIntPos.m_UpdateValue+= ()=> {_go.transform.position = ActIntPos.GetValue();};
 
-			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, StartScl, EndScl, 0.35f);
+			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, StartScl, EndScl, 0.35f);
 			ActIntScl.m_UpdateValue+= ()=> {_go.transform.localScale = ActIntScl.GetValue();};
 
 			// Parallele action
@@ -591,9 +591,9 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			Vector3 endScale = Vector3.one * 0.175f;
 
 			// Position to Nbr line
-			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OutQuad, StartPos, EndPos, 0.35f);
+			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, StartPos, EndPos, 0.35f);
 			ActIntPos.m_UpdateValue += ()=> { _cd.transform.localPosition = ActIntPos.GetValue();};
-			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OutQuad,   startScale, endScale, 0.35f);
+			ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut,   startScale, endScale, 0.35f);
 			ActIntScl.m_UpdateValue += ()=> { _cd.transform.localScale = ActIntScl.GetValue();};
 			ActionParallel actPrl = new ActionParallel();
 			actPrl.AddAction(ActIntPos);

@@ -87,7 +87,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
 
     ActionBase ActScaleVlb(){
       var act = new ActionSerie();
-      var ActIntScl = new ActionInterpolateVec3(Ease.EaseInBack, m_CurrentV.transform.localScale, Vector3.one, 0.35f,null);
+      var ActIntScl = new ActionInterpolateVec3(Ease.BackIn, m_CurrentV.transform.localScale, Vector3.one, 0.35f,null);
       ActIntScl.m_UpdateValue += () =>{
         m_CurrentV.transform.localScale = ActIntScl.GetValue();
         m_RootVlb.Compute();

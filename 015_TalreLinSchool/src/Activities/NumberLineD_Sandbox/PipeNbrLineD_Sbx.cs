@@ -137,7 +137,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
         Graduate_LL(Value);
       };
 
-      var act_GSclUnitR = new ActionInterpolate(Ease.EaseInSine,0,1,m_TimeToAddOne,null);
+      var act_GSclUnitR = new ActionInterpolate(Ease.SineIn,0,1,m_TimeToAddOne,null);
       act_GSclUnitR.m_UpdateValue += () => {
         Go.transform.localScale = Vector3.one * act_GSclUnitR.GetValue();
       };
@@ -187,7 +187,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
         if(m_OnStartFilling != null){m_OnStartFilling();}
         if(m_EvtStartFilling != null){m_EvtStartFilling();}
       });
-      var ActIntScl = new ActionInterpolateVec3(Ease.EaseInBack, m_CurrentV.transform.localScale, Vector3.one, 0.35f,null);
+      var ActIntScl = new ActionInterpolateVec3(Ease.BackIn, m_CurrentV.transform.localScale, Vector3.one, 0.35f,null);
       ActIntScl.m_UpdateValue += () =>{
         m_CurrentV.transform.localScale = ActIntScl.GetValue();
         m_RootVlb.Compute();

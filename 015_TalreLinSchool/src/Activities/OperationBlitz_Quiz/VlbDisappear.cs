@@ -179,12 +179,12 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
           mat.SetColor("_OutlineColor", glowColor);
           render.material = mat;
 
-          ActionInterpolate glowExpense = new ActionInterpolate(Ease.ELASTIC_OUT, 0, glowEdgeSize, glowExpendingTime / _speed, null);
+          ActionInterpolate glowExpense = new ActionInterpolate(Ease.ElasticOut, 0, glowEdgeSize, glowExpendingTime / _speed, null);
           glowExpense.m_UpdateValue += () => { mat.SetFloat("_OutlineWidth", glowExpense.GetValue()); };
-          ActionInterpolate disappear = new ActionInterpolate(Ease.ELASTIC_OUT, 1, 0, 1f / _speed, null);
+          ActionInterpolate disappear = new ActionInterpolate(Ease.ElasticOut, 1, 0, 1f / _speed, null);
           disappear.m_UpdateValue += () => { Color c = mat.color; c.a = disappear.GetValue(); mat.color = c; };
           Vector3 size = GO.transform.localScale;
-          ActionInterpolate shrink = new ActionInterpolate(Ease.ELASTIC_OUT, 1, 0, shrinkingTime / _speed, null);
+          ActionInterpolate shrink = new ActionInterpolate(Ease.ElasticOut, 1, 0, shrinkingTime / _speed, null);
           shrink.m_UpdateValue += () => { GO.transform.localScale = size * shrink.GetValue(); };
 
           ActionSerie AS = new ActionSerie();
@@ -211,9 +211,9 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
           Color previousColor = mat.color;
           // The wait between the two colour moves matches the fade time, so extra objects turn
           // back to their colour while the circles shrink.
-          ActionInterpolateColor glowExpenseEquivalent = new ActionInterpolateColor(Ease.ELASTIC_OUT, previousColor, glowColor, glowExpendingTime / _speed, null);
+          ActionInterpolateColor glowExpenseEquivalent = new ActionInterpolateColor(Ease.ElasticOut, previousColor, glowColor, glowExpendingTime / _speed, null);
           glowExpenseEquivalent.m_UpdateValue += () => { mat.color = glowExpenseEquivalent.GetValue(); };
-          ActionInterpolateColor shrinkEquivalent = new ActionInterpolateColor(Ease.ELASTIC_OUT, glowColor, previousColor, shrinkingTime / _speed, null);
+          ActionInterpolateColor shrinkEquivalent = new ActionInterpolateColor(Ease.ElasticOut, glowColor, previousColor, shrinkingTime / _speed, null);
           shrinkEquivalent.m_UpdateValue += () => { mat.color = shrinkEquivalent.GetValue(); };
 
           ActionSerie AS = new ActionSerie();
@@ -262,11 +262,11 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
           // The current scale is taken as the final size, and grow starts from zero, so the circle
           // pops out of nothing.
           Vector3 size = GO.transform.localScale;
-          ActionInterpolate grow = new ActionInterpolate(Ease.ELASTIC_OUT, 0, 1, shrinkingTime / _speed, null);
+          ActionInterpolate grow = new ActionInterpolate(Ease.ElasticOut, 0, 1, shrinkingTime / _speed, null);
           grow.m_UpdateValue += () => { GO.transform.localScale = size * grow.GetValue(); };
-          ActionInterpolate appear = new ActionInterpolate(Ease.ELASTIC_OUT, 0, 1, 1f / _speed, null);
+          ActionInterpolate appear = new ActionInterpolate(Ease.ElasticOut, 0, 1, 1f / _speed, null);
           appear.m_UpdateValue += () => { Color d = mat.color; d.a = appear.GetValue(); mat.color = d; };
-          ActionInterpolate glowDisappear = new ActionInterpolate(Ease.ELASTIC_OUT, glowEdgeSize, 0, glowExpendingTime / _speed, null);
+          ActionInterpolate glowDisappear = new ActionInterpolate(Ease.ElasticOut, glowEdgeSize, 0, glowExpendingTime / _speed, null);
           glowDisappear.m_UpdateValue += () => { mat.SetFloat("_OutlineWidth", glowDisappear.GetValue()); };
 
           ActionSerie AS = new ActionSerie();
@@ -290,9 +290,9 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
           }
           Material mat = render.material;
           Color previousColor = mat.color;
-          ActionInterpolateColor glowExpenseEquivalent = new ActionInterpolateColor(Ease.ELASTIC_OUT, previousColor, glowColor, glowExpendingTime / _speed, null);
+          ActionInterpolateColor glowExpenseEquivalent = new ActionInterpolateColor(Ease.ElasticOut, previousColor, glowColor, glowExpendingTime / _speed, null);
           glowExpenseEquivalent.m_UpdateValue += () => { mat.color = glowExpenseEquivalent.GetValue(); };
-          ActionInterpolateColor shrinkEquivalent = new ActionInterpolateColor(Ease.ELASTIC_OUT, glowColor, previousColor, shrinkingTime / _speed, null);
+          ActionInterpolateColor shrinkEquivalent = new ActionInterpolateColor(Ease.ElasticOut, glowColor, previousColor, shrinkingTime / _speed, null);
           shrinkEquivalent.m_UpdateValue += () => { mat.color = shrinkEquivalent.GetValue(); };
 
           ActionSerie AS = new ActionSerie();

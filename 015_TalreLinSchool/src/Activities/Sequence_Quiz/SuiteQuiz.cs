@@ -232,7 +232,7 @@ namespace TalreLin.School.Activities.Sequence_Quiz
                 var H = H_List[i];
 
                 var Ac_Si = new ActionSerie();
-                var ActInt = new ActionInterpolate(Ease.OutBack, 0, 1.0f, 0.75f);
+                var ActInt = new ActionInterpolate(Ease.BackOut, 0, 1.0f, 0.75f);
                 ActInt.m_UpdateValue += delegate { H.transform.localScale = Vector3.one * ActInt.GetValue(); };
 
                 Ac_Si.AddAction(new ActionWait(i * 0.25f));
@@ -262,7 +262,7 @@ namespace TalreLin.School.Activities.Sequence_Quiz
                     var H = H_List[i];
 
                     var Ac_Si = new ActionSerie();
-                    var ActInt = new ActionInterpolate(Ease.OutBack, 1f, 0.6f, 0.5f);
+                    var ActInt = new ActionInterpolate(Ease.BackOut, 1f, 0.6f, 0.5f);
                     ActInt.m_UpdateValue += delegate
                     {
                         H.transform.localScale = Vector3.one * ActInt.GetValue();
@@ -306,7 +306,7 @@ namespace TalreLin.School.Activities.Sequence_Quiz
                     H.transform.localPosition = pos;
                 };
 
-                var ActInt = new ActionInterpolate(Ease.OutElastic, 1, 1.2f, 0.35f);
+                var ActInt = new ActionInterpolate(Ease.ElasticOut, 1, 1.2f, 0.35f);
                 ActInt.m_UpdateValue += delegate { H.transform.localScale = Vector3.one * ActInt.GetValue(); };
 
                 var Ac_D2 = new ActionDelegate();

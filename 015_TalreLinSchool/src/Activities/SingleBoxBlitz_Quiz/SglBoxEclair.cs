@@ -478,7 +478,7 @@ namespace TalreLin.School.Activities.SingleBoxBlitz_Quiz
 
                 if (m_DisplayBoxLeft == false)
                 {
-                    var actIntLeft = new ActionInterpolate(Ease.OutBounce, 0, 1, 0.5f);
+                    var actIntLeft = new ActionInterpolate(Ease.BounceOut, 0, 1, 0.5f);
                     actIntLeft.m_UpdateValue += () =>
                     {
                         m_RALeft.transform.localScale = Vector3.one * actIntLeft.GetValue();
@@ -489,7 +489,7 @@ namespace TalreLin.School.Activities.SingleBoxBlitz_Quiz
 
                 if (m_DisplayBoxRight == false)
                 {
-                    var actIntRight = new ActionInterpolate(Ease.OutBounce, 0, 1, 0.5f);
+                    var actIntRight = new ActionInterpolate(Ease.BounceOut, 0, 1, 0.5f);
                     actIntRight.m_UpdateValue += () =>
                     {
                         m_RARight.transform.localScale = Vector3.one * actIntRight.GetValue();
@@ -546,7 +546,7 @@ namespace TalreLin.School.Activities.SingleBoxBlitz_Quiz
             endPos.y += 2;
 
             {
-                var actIntp = new ActionInterpolateVec3(Ease.OutQuart, initPos, endPos, 0.35f);
+                var actIntp = new ActionInterpolateVec3(Ease.QuartOut, initPos, endPos, 0.35f);
                 actIntp.m_UpdateValue += () => {
                     _vlb.transform.position = actIntp.GetValue();
                 };

@@ -565,14 +565,14 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
 
             // The characters grow from 0 to 3 over 1 s with an overshoot, then shrink back to 0 in
             // 0.3 s.
-            ActionInterpolate ActInt = new ActionInterpolate(Ease.EaseOutBack, 0f, 3, 1.0f, null);
+            ActionInterpolate ActInt = new ActionInterpolate(Ease.BackOut, 0f, 3, 1.0f, null);
             ActInt.m_UpdateValue += () =>
             {
                 m_GPLeft.transform.localScale = Vector3.one * ActInt.GetValue();
                 m_GPRight.transform.localScale = Vector3.one * ActInt.GetValue();
             };
 
-            ActionInterpolate ActInt2 = new ActionInterpolate(Ease.EaseOutQuad, 3, 0f, 0.3f, null);
+            ActionInterpolate ActInt2 = new ActionInterpolate(Ease.QuadOut, 3, 0f, 0.3f, null);
             ActInt2.m_UpdateValue += () =>
             {
                 m_GPLeft.transform.localScale = Vector3.one * ActInt2.GetValue();

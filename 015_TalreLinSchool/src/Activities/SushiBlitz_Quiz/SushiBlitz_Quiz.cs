@@ -120,7 +120,7 @@ namespace TalreLin.School.Activities.SushiBlitz_Quiz
         /// </summary>
         IEnumerator AnimateVerificationView(VerificationView _view, Color _color) {
             _view.SetColor(_color);
-            var lerp = AnimationUtils.Lerp(0.25f, 1, 1.5f, Ease.OutElastic);    
+            var lerp = AnimationUtils.Lerp(0.25f, 1, 1.5f, Ease.ElasticOut);    
             while (lerp.MoveNext()) {
                 if (lerp.Current is float currentValue) {
                     _view.transform.localScale = Vector3.one * currentValue;

@@ -253,7 +253,7 @@ namespace TalreLin.School.Core.Layouts
                 }
 
                 // Toggles between scaleFactor and the original size on each request.
-                scaleCoroutine = StartCoroutine(ScaleAnimation(scaled ? 1f : scaleFactor, 1f, scaleAnchorIndex, Ease.InOutQuad));
+                scaleCoroutine = StartCoroutine(ScaleAnimation(scaled ? 1f : scaleFactor, 1f, scaleAnchorIndex, Ease.QuadInOut));
                 scaled = !scaled;
             }
 

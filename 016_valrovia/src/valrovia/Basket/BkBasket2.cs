@@ -990,7 +990,7 @@ namespace VALROVIA.Basket
             // The card springs a third of a column width to the left, toward the column it carries
             // into.
             Vector3 target = new Vector3(-m_Level.GetCollumnWidth() / 3, 0, 0);
-            var act = new ActionMoveGameObject(tricky, Ease.outElastic, pos + target, 0.6f, null);
+            var act = new ActionMoveGameObject(tricky, Ease.ElasticOut, pos + target, 0.6f, null);
             m_ActionMgr.Add(act);
 
             #endregion CREATE CARD
@@ -1841,7 +1841,7 @@ namespace VALROVIA.Basket
 
                         // Offset falls from 1 to 0 with an elastic overshoot and is scaled by 8
                         // into the item's own displacement.
-                        float Y = Interpolation.Interpolate(1, 0, durationLocal, 1, Ease.outElastic);
+                        float Y = Interpolation.Interpolate(1, 0, durationLocal, 1, Ease.ElasticOut);
 
                         t.m_TrayItemMgr.GetItem(i).FX_BasketMove(Y * 8);
                     }

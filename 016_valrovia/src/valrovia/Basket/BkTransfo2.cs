@@ -332,7 +332,7 @@ namespace VALROVIA.Basket
                 m_Pack.gameObject.transform.position = _transfo.GetPos();
             };
             ASOut.AddAction(AD);
-            ActionMoveGameObject AMGO = new ActionMoveGameObject(m_Pack.gameObject, Ease.InOutQuart, Pos, 0.25f);
+            ActionMoveGameObject AMGO = new ActionMoveGameObject(m_Pack.gameObject, Ease.QuartInOut, Pos, 0.25f);
             ASOut.AddAction(AMGO);
             ActionDelegate AD1 = new ActionDelegate();
             AD1.StartActionEvent += delegate ()
@@ -381,7 +381,7 @@ namespace VALROVIA.Basket
             float Factor = Tray.GetInternWidth() / 15f;
             Vector3 Pos = TrayCenter + new Vector3(WheelPos.x, WheelPos.y, 0f) + new Vector3(Random.Range(-Factor, Factor), Random.Range(-Factor, Factor), 0f);
             Pos = Tray.FindNearestGlobalInternPos(Pos);
-            ActionMoveGameObject AMGO = new ActionMoveGameObject(m_Item.gameObject, Ease.InOutQuart, Pos, 0.25f);
+            ActionMoveGameObject AMGO = new ActionMoveGameObject(m_Item.gameObject, Ease.QuartInOut, Pos, 0.25f);
             ASOut.AddAction(AMGO);
             ActionDelegate AD1 = new ActionDelegate();
             AD1.StartActionEvent += delegate ()

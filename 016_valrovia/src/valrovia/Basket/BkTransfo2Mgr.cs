@@ -270,7 +270,7 @@ namespace VALROVIA.Basket
                         TrayCenter += ItemPos;
                         m_TransfoSup.m_LItem[i].m_GO.transform.localScale = Vector3.one;
                         _Hand.PlaceItemInTray(m_TransfoSup.m_LItem[i], Tray);
-                        ActionMoveGameObject AMGO = new ActionMoveGameObject(m_TransfoSup.m_LItem[i].gameObject, Ease.InOutQuart, TrayCenter, 0.25f);
+                        ActionMoveGameObject AMGO = new ActionMoveGameObject(m_TransfoSup.m_LItem[i].gameObject, Ease.QuartInOut, TrayCenter, 0.25f);
                         m_TransfoSup.m_ActionMgr.Add(AMGO);
                     }
                     m_TransfoSup.SetOnOff(false);
@@ -294,7 +294,7 @@ namespace VALROVIA.Basket
                         TrayCenter += ItemPos;
                         _Hand.PlaceItemInTray(_Hand.m_LItem[i], Tray);
                         _Hand.SetLItemScale(1f);
-                        ActionMoveGameObject AMGO = new ActionMoveGameObject(_Hand.m_LItem[i].gameObject, Ease.InOutQuart, TrayCenter, 0.25f);
+                        ActionMoveGameObject AMGO = new ActionMoveGameObject(_Hand.m_LItem[i].gameObject, Ease.QuartInOut, TrayCenter, 0.25f);
                         m_TransfoInf.m_ActionMgr.Add(AMGO);
                     }
                     _Hand.m_LItem.Clear();

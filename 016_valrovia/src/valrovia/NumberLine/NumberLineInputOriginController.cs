@@ -102,7 +102,7 @@ namespace VALROVIA.NumberLine
 		System.Collections.IEnumerator Initertia(double _x, float _t)
 		{
 			double endValue = numberLineController.OriginPosition;
-			yield return NumberLineAnimationUtils.Lerp(endValue, endValue + _x, _t, Ease.OutQuint, numberLineController.SetOriginPosition);
+			yield return NumberLineAnimationUtils.Lerp(endValue, endValue + _x, _t, Ease.QuintOut, numberLineController.SetOriginPosition);
 		}
 		#endregion
 		#endregion

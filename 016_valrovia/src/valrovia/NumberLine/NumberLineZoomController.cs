@@ -217,7 +217,7 @@ namespace VALROVIA.NumberLine
         IEnumerator ZoomAsync(float _zoomTo, Vector3 _screenPos, float _duration)
         {
             double start = numberLineController.LineZoom;
-            IEnumerator zoomIterator = NumberLineAnimationUtils.Lerp(start, _zoomTo, _duration, Ease.InOutQuad, null);
+            IEnumerator zoomIterator = NumberLineAnimationUtils.Lerp(start, _zoomTo, _duration, Ease.QuadInOut, null);
 
             while (zoomIterator.MoveNext())
             {

@@ -23,8 +23,8 @@ namespace VALROVIA.NumberLine
 		IEnumerator BumpSpline()
 		{
 			// Grows from 0.1 to 0.3 over 0.4 s, then settles back over 0.25 s.
-			yield return NumberLineAnimationUtils.Lerp(0.1f, 0.3f, 0.4f, Ease.InBounce, spline.SetTicknes);
-			yield return NumberLineAnimationUtils.Lerp(0.3f, 0.1f, 0.25f, Ease.InOutSine, spline.SetTicknes);
+			yield return NumberLineAnimationUtils.Lerp(0.1f, 0.3f, 0.4f, Ease.BounceIn, spline.SetTicknes);
+			yield return NumberLineAnimationUtils.Lerp(0.3f, 0.1f, 0.25f, Ease.SineInOut, spline.SetTicknes);
 		}
 		#endregion
 		#endregion

@@ -105,7 +105,7 @@ namespace TalreLin.School.Activities.CardLine.CardLine
         public IEnumerator CenterScrollAnimation()
         {
             yield return AnimationUtils.Move(scrollRect.content, scrollRect.content.localPosition,
-                Vector3.zero, 0.5f, VALROVIA.Core.Math.Ease.EaseOutCubic);
+                Vector3.zero, 0.5f, VALROVIA.Core.Math.Ease.CubicOut);
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace TalreLin.School.Activities.CardLine.CardLine
                 SoundMgr.PlaySoundOnCam(settings.audioDeckMove, 0.4f);
             }
 
-            yield return AnimationUtils.Move(transform, start, end, 0.8f, VALROVIA.Core.Math.Ease.EaseInCubic, VALROVIA.Core.Math.Ease.EaseInCubic);
+            yield return AnimationUtils.Move(transform, start, end, 0.8f, VALROVIA.Core.Math.Ease.CubicIn, VALROVIA.Core.Math.Ease.CubicIn);
         }
 
         public IEnumerator AnimatePlayerDeckIn()
@@ -273,7 +273,7 @@ namespace TalreLin.School.Activities.CardLine.CardLine
                 SoundMgr.PlaySoundOnCam(settings.audioDeckMove, 0.4f);
             }
 
-            yield return AnimationUtils.Move(transform, start, end, 0.8f, VALROVIA.Core.Math.Ease.EaseOutCubic, VALROVIA.Core.Math.Ease.EaseOutCubic);
+            yield return AnimationUtils.Move(transform, start, end, 0.8f, VALROVIA.Core.Math.Ease.CubicOut, VALROVIA.Core.Math.Ease.CubicOut);
         }
 
         public void CreateGameDeck(List<Card.Model.Card> cards, bool showBack = true)

@@ -159,11 +159,11 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
 
         private IEnumerator StartMovementCoroutine(Transform _object, Vector3 origin, Vector3 target, float duration)
         {
-            var moveEnd = Ease.EaseOutSine;
+            var moveEnd = Ease.SineOut;
             // Downward moves end with an accelerating ease so they read as a drop.
             if (target.y < origin.y)
             {
-                moveEnd = Ease.EaseInExpo;
+                moveEnd = Ease.ExpoIn;
             }
             return AnimationUtils.Move(_object, origin, target, duration, Ease.Linear, moveEnd, true);
         }

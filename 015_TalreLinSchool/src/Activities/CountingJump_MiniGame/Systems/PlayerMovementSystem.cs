@@ -153,7 +153,7 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
                 GetSystem<MusicSystem>().Happy();
             }
             yield return new WaitUntil(() => { return player.IsJumpReady; });
-            yield return StartCoroutine(AnimationUtils.Move(player.transform, origin, target, duration, Ease.Linear, Ease.EaseOutSine, false));
+            yield return StartCoroutine(AnimationUtils.Move(player.transform, origin, target, duration, Ease.Linear, Ease.SineOut, false));
 
             player.numberOver = player.number;
             playerMovingMap[player] = false;
@@ -186,7 +186,7 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
             playerMovingMap[player] = true;
 
             //This movement is incorrect but it does the job.
-            yield return StartCoroutine(AnimationUtils.Move(player.transform, origin, target, distance * 0.05f, Ease.Linear, Ease.EaseInSine, false));
+            yield return StartCoroutine(AnimationUtils.Move(player.transform, origin, target, distance * 0.05f, Ease.Linear, Ease.SineIn, false));
             player.LookDown(1f);
             yield return new WaitForSeconds(1.3f);
             origin = player.transform.localPosition;

@@ -72,7 +72,7 @@ namespace TalreLin.School.Activities.Customer_Quiz.CashRegister
             // from mid-swing.
             var origin = transform.localEulerAngles.z;
             var target = showAngle;
-            var ease = Ease.CircularIn;
+            var ease = Ease.CircIn;
 
             while (elapsed < duration)
             {
@@ -105,7 +105,7 @@ namespace TalreLin.School.Activities.Customer_Quiz.CashRegister
             var elapsed = 0.0f;
             var origin = transform.localEulerAngles.z;
             var target = hideAngle;
-            var ease = Ease.QuarticInOut;
+            var ease = Ease.QuartInOut;
 
 
             while (elapsed < duration)

@@ -135,7 +135,7 @@ namespace TalreLin.School.Activities.FractionShape_Sandbox.InputTools
                         circlePartMerger.circleConfig = circleConfigure.circleConfig;
                     }
 
-                    instance.StartCoroutine(AnimationUtils.Move(instance.transform, start, end, 0.5f, VALROVIA.Core.Math.Ease.CircEaseOut));
+                    instance.StartCoroutine(AnimationUtils.Move(instance.transform, start, end, 0.5f, VALROVIA.Core.Math.Ease.CircOut));
 
                     cirlceList.Add(instance);
                 }

@@ -168,14 +168,14 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 			Vector3 baseScale = _Obj.transform.localScale;
 			Vector3 endScale = _Obj.transform.localScale *1.5f ;
 			BoxCollider Col = _Obj.gameObject.GetComponent<BoxCollider>();
-			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3 (Ease.OutBack, baseScale, endScale, 0.3f);
+			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3 (Ease.BackOut, baseScale, endScale, 0.3f);
 			ActInt.m_UpdateValue += delegate {
 				if (_Obj != null) {
 					_Obj.transform.localScale = ActInt.GetValue ();
 				}
 			};
 
-			ActionInterpolateVec3 ActIntBack = new ActionInterpolateVec3 (Ease.OutBack, endScale, baseScale, 0.3f);
+			ActionInterpolateVec3 ActIntBack = new ActionInterpolateVec3 (Ease.BackOut, endScale, baseScale, 0.3f);
 			ActIntBack.m_UpdateValue += delegate {
 				if (_Obj != null) {
 					_Obj.transform.localScale = ActIntBack.GetValue ();

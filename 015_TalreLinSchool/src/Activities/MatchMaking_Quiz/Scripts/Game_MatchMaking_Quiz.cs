@@ -339,7 +339,7 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
                 //Action
                 ActionSerie ActSer = new ActionSerie();
                 // Each card grows from zero back to its own scale over 0.2 s.
-                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.backin, Vector3.zero, Scl, 0.2f);
+                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.BackIn, Vector3.zero, Scl, 0.2f);
                 ActInt.m_UpdateValue += delegate {
                     Go.transform.localScale = ActInt.GetValue();
                 };

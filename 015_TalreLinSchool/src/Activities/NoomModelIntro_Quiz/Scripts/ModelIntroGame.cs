@@ -118,7 +118,7 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
       {
 
         actionManager.Add(ActionUtils.ActGOFall(m_LGoModel[i], m_LGoModel[i].transform.position, 1,
-        Ease.EaseOutBounce));
+        Ease.BounceOut));
       }
 
 
@@ -169,7 +169,7 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
       // Rounds y to a whole unit so the model lines up on the unit grid.
       totalpos.y = Mathf.RoundToInt(totalpos.y);
 
-      actionManager.Add(new ActionGoTo(m.gameObject, totalpos, 1, Ease.EaseOutBack));
+      actionManager.Add(new ActionGoTo(m.gameObject, totalpos, 1, Ease.BackOut));
 
       // Every value dropped into the slot is checked against the slot's expected value.
       m_CurrentSlot.m_OnNewAnswerVlb += OnNewAnswer;
@@ -249,7 +249,7 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
       for (int i = 0; i < m_LGoInput.Count; i++)
       {
         actionManager.Add(ActionUtils.ActGOFall(m_LGoInput[i], m_LGoInput[i].transform.position, 1,
-        Ease.EaseOutBack));
+        Ease.BackOut));
       }
 
     }

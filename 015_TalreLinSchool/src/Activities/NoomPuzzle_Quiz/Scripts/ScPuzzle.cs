@@ -313,14 +313,14 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
             _go.transform.position = posStart;
             _go.transform.localScale = Vector3.zero;
 
-            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.EaseOutBack, posStart, posEnd);
+            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.BackOut, posStart, posEnd);
             ActIntPos.m_UpdateValue += () =>
             {
                 // The null check keeps the tween from touching a block destroyed mid-animation.
                 if(_go != null) _go.transform.position = ActIntPos.GetValue();
             };
 
-            ActionInterpolate ActIntScl = new ActionInterpolate(Ease.EaseOutElastic, 0, 1, 1.5f);
+            ActionInterpolate ActIntScl = new ActionInterpolate(Ease.ElasticOut, 0, 1, 1.5f);
             ActIntScl.m_UpdateValue += () =>
             {
                 if(_go != null) _go.transform.localScale = Vector3.one * ActIntScl.GetValue();
@@ -376,13 +376,13 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
         {
             var actions = new ActionSerie();
 
-            var actCrcSize = new ActionInterpolate(Ease.EaseOutElastic, 1, 2f, 0.75f);
+            var actCrcSize = new ActionInterpolate(Ease.ElasticOut, 1, 2f, 0.75f);
             actCrcSize.m_UpdateValue += () =>
             {
                 m_RootPzl.transform.localScale = Vector3.one * actCrcSize.GetValue();
             };
             
-            var actCrcSize2 = new ActionInterpolate(Ease.EaseOutBack, 2, 1f, 0.5f);
+            var actCrcSize2 = new ActionInterpolate(Ease.BackOut, 2, 1f, 0.5f);
             actCrcSize2.m_UpdateValue += () =>
             {
                 m_RootPzl.transform.localScale = Vector3.one * actCrcSize2.GetValue();
@@ -527,12 +527,12 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
 
         private ActionBase ActHidePzlPs(List<PuzzlePieceBase> _lPzlP)
         {
-            return ActDisplayPzlPs_LL(_lPzlP, Vector3.one, Vector3.zero, false, Ease.EaseInBack);
+            return ActDisplayPzlPs_LL(_lPzlP, Vector3.one, Vector3.zero, false, Ease.BackIn);
         }
         
         private ActionBase ActShowPzlPs(List<PuzzlePieceBase> _lPzlP)
         {
-            return ActDisplayPzlPs_LL(_lPzlP, Vector3.zero, Vector3.one, true, Ease.EaseOutElastic);
+            return ActDisplayPzlPs_LL(_lPzlP, Vector3.zero, Vector3.one, true, Ease.ElasticOut);
         }
 
         private ActionBase ActDisplayPzlPs_LL(List<PuzzlePieceBase> _lPzlP, Vector3 _start, Vector3 _end, bool _fillable, Ease _eqt)

@@ -53,7 +53,7 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 		{
 			m_ActMgr.Clear();
 			m_IsOpen = true;
-			m_ActMgr.Add(Open_LL(m_IsOpen,Ease.InCirc));
+			m_ActMgr.Add(Open_LL(m_IsOpen,Ease.CircIn));
 		}
 
 
@@ -61,7 +61,7 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 		{
 			m_ActMgr.Clear();
 			m_IsOpen = false;
-			m_ActMgr.Add(Open_LL(m_IsOpen, Ease.InOutSin));
+			m_ActMgr.Add(Open_LL(m_IsOpen, Ease.SineInOut));
 		}
 
 		public void Toogle()

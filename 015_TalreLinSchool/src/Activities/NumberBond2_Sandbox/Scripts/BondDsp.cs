@@ -107,7 +107,7 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 			float to = _value ? 1 : 0;
 			float duration = 1;
 
-			ActionInterpolate ActInt = new ActionInterpolate(Ease.InCirc, from, to, duration);
+			ActionInterpolate ActInt = new ActionInterpolate(Ease.CircIn, from, to, duration);
 
 			ActInt.m_UpdateValue += () => { m_Rnd.GetMat().SetFloat("_Alpha", ActInt.GetValue()); };
 

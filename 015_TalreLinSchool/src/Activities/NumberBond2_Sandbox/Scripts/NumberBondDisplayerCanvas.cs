@@ -95,7 +95,7 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 			float to = _value ? 0 : 1;
 			float duration = 1;
 
-			ActionInterpolate ActInt = new ActionInterpolate(Ease.InCirc, from, to, duration);
+			ActionInterpolate ActInt = new ActionInterpolate(Ease.CircIn, from, to, duration);
 
 			ActInt.m_UpdateValue += (() => cacheRenderer.fillAmount = ActInt.GetValue());
 

@@ -413,7 +413,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
         {
             ActionSerie actS = new ActionSerie();
 
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(Ease.OutBack, Vector3.zero, Vector3.one, 0.5f);
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(Ease.BackOut, Vector3.zero, Vector3.one, 0.5f);
             ActIntScl.m_UpdateValue += () => { m_BtNext.transform.localScale = ActIntScl.GetValue();};
             actS.AddAction(ActIntScl);
 
@@ -428,7 +428,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
             ActionSerie actS = new ActionSerie();
 
             //Pop
-            ActionInterpolateVec3 ActIntV3 = new ActionInterpolateVec3(Ease.OutBack, Vector3.one,
+            ActionInterpolateVec3 ActIntV3 = new ActionInterpolateVec3(Ease.BackOut, Vector3.one,
                 Vector3.one * 2f, 0.5f);
             ActIntV3.m_UpdateValue += () => { _bsq.transform.localScale = ActIntV3.GetValue(); };
             //Explode
@@ -440,7 +440,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
                 _bsq.Reset();
             };
             //Revive
-            ActionInterpolateVec3 ActIntV3Exp = new ActionInterpolateVec3(Ease.OutExponential, Vector3.one * 2f,
+            ActionInterpolateVec3 ActIntV3Exp = new ActionInterpolateVec3(Ease.ExpoOut, Vector3.one * 2f,
                 Vector3.one, 0.35f);
             ActIntV3Exp.m_UpdateValue += () => { _bsq.transform.localScale = ActIntV3Exp.GetValue(); };
 
@@ -457,7 +457,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
             ActionSerie actS = new ActionSerie();
 
             //Appear
-            ActionInterpolateVec3 ActIntV3 = new ActionInterpolateVec3(Ease.OutBack, Vector3.one,
+            ActionInterpolateVec3 ActIntV3 = new ActionInterpolateVec3(Ease.BackOut, Vector3.one,
                 Vector3.one * 2f, 0.5f);
             // The null check guards against the spot being destroyed during the 0.5 s animation,
             // for example by TestQuiz replacing the tool.
@@ -468,7 +468,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
             actP.StartActionEvent += () => { SoundMgr.PlaySoundOnCam("Sounds/victory"); };
             actS.AddAction(actP);
             //Success
-            ActionInterpolateVec3 ActIntV3Exp = new ActionInterpolateVec3(Ease.OutExponential, Vector3.one * 2f,
+            ActionInterpolateVec3 ActIntV3Exp = new ActionInterpolateVec3(Ease.ExpoOut, Vector3.one * 2f,
                 Vector3.one, 0.35f);
             ActIntV3Exp.m_UpdateValue += () => { if(_bsq != null) _bsq.transform.localScale = ActIntV3Exp.GetValue(); };
             actS.AddAction(ActIntV3Exp);

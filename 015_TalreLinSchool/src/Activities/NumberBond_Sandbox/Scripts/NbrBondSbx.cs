@@ -253,7 +253,7 @@ namespace TalreLin.School.Activities.NumberBond_Sandbox.Scripts {
             Vector3 start = GOX.transform.position;
             Vector3 end = _pos;
             end.z = start.z;
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3 (VALROVIA.Core.Math.Ease.OutQuad, start, end, 1);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3 (VALROVIA.Core.Math.Ease.QuadOut, start, end, 1);
             ActInt.m_UpdateValue += () => {
                                         GOX.transform.position = ActInt.GetValue ();
                                     };
@@ -440,14 +440,14 @@ namespace TalreLin.School.Activities.NumberBond_Sandbox.Scripts {
             Vector3 endPos = _rslt.transform.position;
             Vector3 startScl = _source.transform.localScale;
             Vector3 endScl = _rslt.transform.lossyScale;
-            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3 (VALROVIA.Core.Math.Ease.OutQuad,
+            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3 (VALROVIA.Core.Math.Ease.QuadOut,
                                                              startPos,
                                                              endPos,
                                                              1.5f);
             ActIntPos.m_UpdateValue += () => {
                                            _source.transform.position = ActIntPos.GetValue ();
                                        };
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3 (VALROVIA.Core.Math.Ease.OutQuad,
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3 (VALROVIA.Core.Math.Ease.QuadOut,
                                                              startScl,
                                                              endScl,
                                                              1.5f);

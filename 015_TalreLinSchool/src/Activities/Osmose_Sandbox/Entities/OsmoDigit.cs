@@ -61,7 +61,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
         [Tooltip("Controls the pulsion")]
         public bool pulsion;
         [SerializeField] float pulseInterval;
-        [SerializeField] Ease pulseEase = Ease.CIRC_OUT;
+        [SerializeField] Ease pulseEase = Ease.CircOut;
         [SerializeField] bool pulseSlots;
         [SerializeField] bool pulseAtoms;
         Coroutine pulsionAnimation;

@@ -22,7 +22,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
 		[Header ("Long Press (not supported anymore)")]
 		[SerializeField] float longPressDuration = 1.5f;
 		[SerializeField] bool longPressEnabled = true;
-		[SerializeField] VALROVIA.Core.Math.Ease longPressSignifierEase = VALROVIA.Core.Math.Ease.InOutQuart;
+		[SerializeField] VALROVIA.Core.Math.Ease longPressSignifierEase = VALROVIA.Core.Math.Ease.QuartInOut;
 		[SerializeField] float longPressSignifierEaseFactor = 2;
 
 		[Header ("Multiple Tap")]

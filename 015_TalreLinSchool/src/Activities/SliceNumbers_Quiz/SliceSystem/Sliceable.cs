@@ -341,14 +341,14 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
                 notOverlappingSlice.GetComponent<Renderer>().material.color = color;
 
                 StartCoroutine(Utilities.AnimationUtils.Move(overlappingSlice, originalOverappingPoint, intersectionOverlappingPoint, duration * .75f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
                 
                 StartCoroutine(Utilities.AnimationUtils.Move(notOverlappingSlice, originalNotOverlappingPoint, intersectionNotOverlappingPoint1, duration * .75f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
                 
                 if(fixSlice)
                     StartCoroutine(Utilities.AnimationUtils.Move(fixSlice, originalFixPoint, intersectionFixPoint, duration * .75f,
-                        Ease.OutCubic, Ease.OutCubic, true));
+                        Ease.CubicOut, Ease.CubicOut, true));
                 
                 // The scaling and shaking start 20% of the way in while the moves are still
                 // running; 0.2 + 0.8 of the duration passes before the explosion.
@@ -473,13 +473,13 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
                 this.fixSlice            = fixSlice;
 
                 StartCoroutine(Utilities.AnimationUtils.Move(overlappingSlice, originalOverappingPoint, intersectionOverlappingPoint, duration * .75f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
                 
                 StartCoroutine(Utilities.AnimationUtils.Move(notOverlappingSlice, originalNotOverlappingPoint, intersectionNotOverlappingPoint1, duration * .75f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
                 
                 StartCoroutine(Utilities.AnimationUtils.Move(fixSlice, originalFixPoint, intersectionFixPoint, duration * .75f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
 
                 // The pieces move apart over 75% of the duration, then snap back over the last
                 // 25%.
@@ -491,13 +491,13 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
                 yield return new WaitForSeconds(duration * .25f);
 
                 StartCoroutine(Utilities.AnimationUtils.Move(overlappingSlice, intersectionOverlappingPoint, originalOverappingPoint , duration * .25f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
                 
                 StartCoroutine(Utilities.AnimationUtils.Move(notOverlappingSlice, intersectionNotOverlappingPoint1, originalNotOverlappingPoint, duration * .25f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
                 
                 StartCoroutine(Utilities.AnimationUtils.Move(fixSlice, intersectionFixPoint, originalFixPoint, duration * .25f,
-                    Ease.OutCubic, Ease.OutCubic, true));
+                    Ease.CubicOut, Ease.CubicOut, true));
                 
                 yield return new WaitForSeconds(duration * .25f);
                 

@@ -239,14 +239,14 @@ namespace TalreLin.School.Activities.Square100Blitz_Quiz.Scripts
             };
             // Both markers share one scale, rising toward 3 with an elastic ease and then falling
             // back toward 0 with a sine ease.
-            var ActInt = new ActionInterpolate(Ease.OutElastic, 0, 3, 1);
+            var ActInt = new ActionInterpolate(Ease.ElasticOut, 0, 3, 1);
             ActInt.m_UpdateValue += () =>
             {
                 m_GPLeft.transform.localScale = Vector3.one * ActInt.GetValue();
                 m_GPRight.transform.localScale = Vector3.one * ActInt.GetValue();
             };
 
-            var ActInt2 = new ActionInterpolate(Ease.InOutSine, 3, 0, 0.3f);
+            var ActInt2 = new ActionInterpolate(Ease.SineInOut, 3, 0, 0.3f);
             ActInt2.m_UpdateValue += () =>
             {
                 m_GPLeft.transform.localScale = Vector3.one * ActInt2.GetValue();

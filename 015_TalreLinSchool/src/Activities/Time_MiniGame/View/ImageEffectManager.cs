@@ -124,7 +124,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View
             {
                 elapsed = Mathf.Clamp(elapsed + Time.deltaTime, 0, duration);
                 float delta = target - origin;
-                this.chromaticAberration.chromaticAberration = Interpolation.Interpolate(origin, origin + delta, elapsed, duration, Ease.OutQuandratic);
+                this.chromaticAberration.chromaticAberration = Interpolation.Interpolate(origin, origin + delta, elapsed, duration, Ease.QuadOut);
 
                 yield return null;
             }

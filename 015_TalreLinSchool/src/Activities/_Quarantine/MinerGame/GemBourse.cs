@@ -46,7 +46,7 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
             _go.transform.SetParent(this.transform);
             
             ActionSerie Act = new ActionSerie();
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OutQuad, _go.transform.localPosition, Vector3.zero, 0.5f);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, _go.transform.localPosition, Vector3.zero, 0.5f);
             ActInt.m_UpdateValue += () => { _go.transform.localPosition = ActInt.GetValue(); };
             
             ActionDelegate ActD = new ActionDelegate();
@@ -54,11 +54,11 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
             ActD.StartActionEvent += () => { Destroy(_go); m_TextM.text = m_Value.ToString("000"); };
 
             // Grow to double size then shrink back to 1, about 1.1 s in all.
-            ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InBack, Vector3.one, Vector3.one * 2f, 0.75f);
+            ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.BackIn, Vector3.one, Vector3.one * 2f, 0.75f);
             ActInt2.m_UpdateValue += () => { m_Root.transform.localScale = ActInt2.GetValue(); };
 
 
-            ActionInterpolateVec3 ActInt3 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OutQuad, Vector3.one * 2f, Vector3.one, 0.34f);
+            ActionInterpolateVec3 ActInt3 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, Vector3.one * 2f, Vector3.one, 0.34f);
             ActInt3.m_UpdateValue += () => { m_Root.transform.localScale = ActInt3.GetValue(); };
 
             Act.AddAction(ActInt);

@@ -345,7 +345,7 @@ namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
             // Detached from the box so it keeps its place when the box moves.
             Unit.transform.SetParent(null);
             Value -= Unit.IntValue;
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.OutQuad, Unit.transform.position, Pipe.transform.position, 1f);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.QuadOut, Unit.transform.position, Pipe.transform.position, 1f);
             ActInt.m_UpdateValue += () => { Unit.transform.position = ActInt.GetValue(); };
             ActionDelegate ActD = new ActionDelegate();
             ActD.StartActionEvent += () => { Pipe.SetVlb(Unit, true); };
@@ -392,7 +392,7 @@ namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
                 // Shifted left by one unit per sub-box plus a 0.25 gap, so a box of 3 sub-boxes
                 // stops 3.25 units left of the other.
                 To.x -= ((BoxToMove.m_lBox.Count + 0.25f));
-                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.OutQuad, From, To, 1f);
+                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.QuadOut, From, To, 1f);
                 ActInt.m_UpdateValue += () => { BoxToMove.transform.position = ActInt.GetValue(); };
                 Act.AddAction(ActInt);
             }
@@ -419,7 +419,7 @@ namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
 
             Vector3 From = OtherBox.transform.position;
             Vector3 To = Pipe.transform.position;
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.OutQuad, From, To, 1f);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.QuadOut, From, To, 1f);
             ActInt.m_UpdateValue += () => { OtherBox.transform.position = ActInt.GetValue(); };
             ActionDelegate ActD = new ActionDelegate();
             ActD.StartActionEvent += () => { Pipe.SetVlb(OtherBox, true); };

@@ -120,7 +120,7 @@ namespace TalreLin.School.Core.Tools.Bumper
 			Ease anEasing = Ease.Linear;
 			if (_DoBounce)
 			{
-				anEasing = Ease.OutBounce;
+				anEasing = Ease.BounceOut;
 			}
 
 			var anOutput = new ActionMoveGameObject(m_SpriteBumper.gameObject, anEasing, aPosition, 0.5f, null);

@@ -126,7 +126,7 @@ namespace TalreLin.School.Core.Tools.Centinette
         {
             float div = (m_Value) / 100;
             div *= 90;
-            div = Interpolation.Interpolate(0, 0 + div, 0.5f, 1f, Ease.BackInAndOut);
+            div = Interpolation.Interpolate(0, 0 + div, 0.5f, 1f, Ease.BackInOut);
             m_Aiguille.SetZRot(div);
         }
 
@@ -241,7 +241,7 @@ namespace TalreLin.School.Core.Tools.Centinette
                     var GO = lGO[i];
                     var finalPos = GO.transform.position;
                     finalPos.y -= 20f;
-                    ActionGoTo actGo = new ActionGoTo(GO, finalPos, 2.0f, Ease.BackInAndOut);
+                    ActionGoTo actGo = new ActionGoTo(GO, finalPos, 2.0f, Ease.BackInOut);
                     var seqTime = new ActionSerie();
                     seqTime.AddAction(new ActionWait(totTime));
                     seqTime.AddAction(actGo);
@@ -575,7 +575,7 @@ namespace TalreLin.School.Core.Tools.Centinette
                 var GO2 = LGO2[i];
                 Vector3 startVec3 = GO1.transform.position;
                 Vector3 endVec3 = GO2.transform.position;
-                ActionInterpolateVec3 ActIntV = new ActionInterpolateVec3(Ease.BackInAndOut, startVec3, endVec3, 1.25f);
+                ActionInterpolateVec3 ActIntV = new ActionInterpolateVec3(Ease.BackInOut, startVec3, endVec3, 1.25f);
                 ActIntV.m_UpdateValue += () => { GO2.transform.position = ActIntV.GetValue(); };
                 act_parr.AddAction(ActIntV);
             }

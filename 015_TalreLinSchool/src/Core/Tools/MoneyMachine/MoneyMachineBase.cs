@@ -316,13 +316,13 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
             GO.transform.localPosition = start;
             GO.transform.localScale = Vector3.one * .1f;
 
-            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.easeOutBack, start, end,.35f, null);
+            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.BackOut, start, end,.35f, null);
             ActIntPos.m_UpdateValue += () =>
             {
                 GO.transform.localPosition = ActIntPos.GetValue();
             };
 
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.easeOutBack, Vector3.one * .1f, Vector3.one, .35f, null);
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.BackOut, Vector3.one * .1f, Vector3.one, .35f, null);
             ActIntScl.m_UpdateValue += () =>
             {
                 GO.transform.localScale = ActIntScl.GetValue();

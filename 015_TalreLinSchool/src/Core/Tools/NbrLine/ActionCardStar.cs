@@ -39,19 +39,19 @@ namespace TalreLin.School.Core.Tools.NbrLine
                 m_Star.transform.localScale = m_StartScl;
             };
             AddAction(ActCD);
-            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.QuadEaseOut, m_StartPos, m_EndPos, 0.35f);
+            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.QuadOut, m_StartPos, m_EndPos, 0.35f);
             ActIntPos.m_UpdateValue += () =>
             {
                 m_Star.transform.position = ActIntPos.GetValue();
             };
 
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(Ease.QuadEaseOut, m_StartScl, m_EndScl, 0.35f);
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(Ease.QuadOut, m_StartScl, m_EndScl, 0.35f);
             ActIntScl.m_UpdateValue += () =>
             {
                 m_Star.transform.localScale = ActIntScl.GetValue();
             };
             // 720 degrees about Z gives two full turns during the 0.35 second flight.
-            ActionInterpolateVec3 ActIntRot = new ActionInterpolateVec3(Ease.QuadEaseOut, Vector3.zero, new Vector3(0, 0, 720), 0.35f);
+            ActionInterpolateVec3 ActIntRot = new ActionInterpolateVec3(Ease.QuadOut, Vector3.zero, new Vector3(0, 0, 720), 0.35f);
             ActIntRot.m_UpdateValue += () =>
             {
                 m_Star.transform.rotation = Quaternion.Euler(ActIntRot.GetValue());
@@ -72,7 +72,7 @@ namespace TalreLin.School.Core.Tools.NbrLine
             });
             // Alpha goes from 1 to 0 over 0.5 seconds on the material's tint colour after the
             // cheer starts.
-            ActionInterpolate ActIntAlpha = new ActionInterpolate(Ease.QuadEaseOut, 1, 0, 0.5f);
+            ActionInterpolate ActIntAlpha = new ActionInterpolate(Ease.QuadOut, 1, 0, 0.5f);
             ActIntAlpha.m_UpdateValue += () =>
             {
                 var color = m_Star.GetComponent<Renderer>().GetMat().GetColor("_TintColor");

@@ -399,7 +399,7 @@ namespace TalreLin.School.Core.Tools.NbrLineC
             // The duration is 0.1 s per unit travelled, so moving 20 units takes 2 s and a zero
             // move is instant.
             float t = Vector3.Magnitude(p - pt) * 0.1f;
-            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OUTSINE, p, pt, t);
+            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SineOut, p, pt, t);
 
             ActIntPos.m_UpdateValue += () =>
             {

@@ -555,7 +555,7 @@ namespace TalreLin.School.Core.Tools.NbrLineD
             Vector3 initPos = m_RootBox.transform.localPosition;
             // The line moves halfway back toward the origin, not fully.
             initPos.x /= 2;
-            return new ActionGoTo(m_RootBox, initPos, 4, VALROVIA.Core.Math.Ease.INOUTSINE);
+            return new ActionGoTo(m_RootBox, initPos, 4, VALROVIA.Core.Math.Ease.SineInOut);
         }
 
         ActionBase ComputeActEmpty()

@@ -278,7 +278,7 @@ namespace TalreLin.School.Core.Tools.NumBox
         {
             ActionSerie Act = new ActionSerie();
             Box Bx = _bx;
-            ActionInterpolate ActInt = new ActionInterpolate(Ease.InQuad, _start, _end, 0.25f, null);
+            ActionInterpolate ActInt = new ActionInterpolate(Ease.QuadIn, _start, _end, 0.25f, null);
             ActInt.m_UpdateValue += delegate ()
             {
                 float V = ActInt.GetValue();

@@ -240,7 +240,7 @@ namespace TalreLin.School.Core.Tools.NumBox
                 // seen.
                 _bx.ShowBox_LL(false, _side);
             };
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.OutQuad, GO.transform.localPosition, _pos, 0.5f, null);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.QuadOut, GO.transform.localPosition, _pos, 0.5f, null);
             ActInt.m_UpdateValue += delegate ()
             {
                 GO.transform.localPosition = ActInt.GetValue();
@@ -268,7 +268,7 @@ namespace TalreLin.School.Core.Tools.NumBox
             for (int i = 0; i < L.Count; i++)
             {
                 Box Bx = L[i];
-                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.InBack, Bx.transform.localScale, Vector3.zero, 0.5f, null);
+                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.BackIn, Bx.transform.localScale, Vector3.zero, 0.5f, null);
                 ActInt.m_UpdateValue += delegate ()
                 {
                     Bx.transform.localScale = ActInt.GetValue();

@@ -384,7 +384,7 @@ namespace TalreLin.School.Core.Tools.NumBox
             var pos = m_NBx.GetCurrentBox().GetSlot(V).transform.position;
             pos = transform.InverseTransformPoint(pos);
             
-            var goTo = new ActionGoTo(GoNum, pos, speedToAddOne,Ease.InQuad, true);
+            var goTo = new ActionGoTo(GoNum, pos, speedToAddOne,Ease.QuadIn, true);
             
             Serie.AddAction(() => SoundMgr.PlaySoundOnCam("Sounds/chtonk2"));
             Serie.AddAction(goTo);

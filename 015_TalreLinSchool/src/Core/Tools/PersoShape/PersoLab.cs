@@ -226,7 +226,7 @@ namespace TalreLin.School.Core.Tools.PersoShape
 		{
 			ActionSerie tmp = new ActionSerie();
 			// EaseOutBack overshoots past 1 before settling, giving a pop over 0.6 seconds.
-			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.EaseOutBack, Vector3.zero,Vector3.one,0.6f, null);
+			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.BackOut, Vector3.zero,Vector3.one,0.6f, null);
 			ActInt.m_UpdateValue += ()=>
 			{
 				m_CurrentPerso.transform.localScale = ActInt.GetValue();

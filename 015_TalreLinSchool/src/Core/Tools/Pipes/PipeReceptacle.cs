@@ -90,13 +90,13 @@ public class PipeReceptacle : MonoBehaviour
 		
 		Vector3 vAnc = GetAnchorPos(_go) + PosDecal;
 
-		ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.SINE_IN_OUT, _go.transform.position, vAnc, 0.5f);
+		ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.SineInOut, _go.transform.position, vAnc, 0.5f);
 		ActInt.m_UpdateValue += () => {
 			if( _go != null )
 				_go.transform.position = ActInt.GetValue();
 		};
 		
-		ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(Ease.SINE_IN_OUT, Vector3.zero, Vector3.one, 0.5f);
+		ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(Ease.SineInOut, Vector3.zero, Vector3.one, 0.5f);
 		ActIntScl.m_UpdateValue += () => {
 			if( _go != null )
 				_go.transform.localScale = ActIntScl.GetValue();

@@ -255,8 +255,8 @@ namespace TalreLin.School.Core.Tools.Pipes
 			Vector3 origin = CreationPoint;
 			origin.z = 0;
 			Vector3 target = this.spawnPoint.transform.position;
-			var moveRoutine = StartCoroutine(AnimationUtils.Move(goSpawner.transform, origin, target, 0.7f, Ease.SINE_OUT, Ease.SINE_OUT, true));
-			var scaleRoutine = AnimationUtils.Scale(goSpawner.transform, 0f, 1f, 0.75f, Ease.BOUNCE_OUT, Ease.QUINT_IN);
+			var moveRoutine = StartCoroutine(AnimationUtils.Move(goSpawner.transform, origin, target, 0.7f, Ease.SineOut, Ease.SineOut, true));
+			var scaleRoutine = AnimationUtils.Scale(goSpawner.transform, 0f, 1f, 0.75f, Ease.BounceOut, Ease.QuintIn);
 			// Only the scale routine is awaited; the move finishes sooner, at 0.7s against 0.75s.
 			yield return scaleRoutine;
 

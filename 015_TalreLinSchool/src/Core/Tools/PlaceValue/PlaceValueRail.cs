@@ -320,7 +320,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                     StopAllCoroutines();
                     // Chooses the easing for the zoom direction: ease out when moving toward lower
                     // indexes, ease in toward higher ones.
-                    Ease easeScale = Mathf.Sign(currentIdx - _idx) > 0 ? Ease.EaseOutCubic : Ease.EaseInCubic;
+                    Ease easeScale = Mathf.Sign(currentIdx - _idx) > 0 ? Ease.CubicOut : Ease.CubicIn;
 
                     // Duration grows with distance: jumping three columns at 0.5 takes 1.5
                     // seconds.

@@ -124,7 +124,7 @@ namespace TalreLin.School.Core.Tools.Poubelle
             Vector3 Scl = this.m_RootHole.transform.localScale;
             // At 0.25 s per unit of scale distance, a hole opening from zero takes about 0.43 s.
             float Duration = Vector3.Distance(Scl, Vector3.one) * 0.25f;
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OutElastic, Scl, Vector3.one, Duration, null);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.ElasticOut, Scl, Vector3.one, Duration, null);
             ActInt.m_UpdateValue += () => this.m_RootHole.transform.localScale = ActInt.GetValue();
             ActOpenSerie.AddAction(ActInt);
 
@@ -174,7 +174,7 @@ namespace TalreLin.School.Core.Tools.Poubelle
             ActionSerie ActDestrSerieu = new ActionSerie();
 
             Vector3 Scl = _go.transform.localScale;
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InQuad, Scl, new Vector3(0.01f, 0.01f, 0.01f), 0.35f, null);
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadIn, Scl, new Vector3(0.01f, 0.01f, 0.01f), 0.35f, null);
             ActIntScl.m_UpdateValue += () => { if (_go != null) { _go.transform.localScale = ActIntScl.GetValue(); this.m_RADst.Compute(); } };
             ActDestrSerieu.AddAction(ActIntScl);
 

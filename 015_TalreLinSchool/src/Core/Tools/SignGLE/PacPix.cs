@@ -222,14 +222,14 @@ namespace TalreLin.School.Core.Tools.SignGLE
         /// </summary>
         private ActionBase ActOpenMouth()
         {
-            return this.OpenMouth_LL(1f, VALROVIA.Core.Math.Ease.InOutQuad, 1f);
+            return this.OpenMouth_LL(1f, VALROVIA.Core.Math.Ease.QuadInOut, 1f);
         }
         /// <summary>
         /// Closing runs three times faster than opening.
         /// </summary>
         private ActionBase ActCloseMouth()
         {
-            return this.OpenMouth_LL(0f, VALROVIA.Core.Math.Ease.InOutQuad, 3f);
+            return this.OpenMouth_LL(0f, VALROVIA.Core.Math.Ease.QuadInOut, 3f);
         }
         /// <summary>
         /// Clears every queued action, including talking and beats, before the hit reaction; any
@@ -243,8 +243,8 @@ namespace TalreLin.School.Core.Tools.SignGLE
             ActHitSerie.AddAction(()=> SoundMgr.PlaySoundOnCam("Sounds/Canard"));
             // Both steps are built now, so the reopen starts from the pose at the hit, not from
             // closed.
-            ActHitSerie.AddAction(this.OpenMouth_LL(0f, VALROVIA.Core.Math.Ease.InQuad, 3.5f));
-            ActHitSerie.AddAction(this.OpenMouth_LL(1f, VALROVIA.Core.Math.Ease.InQuad, 4f));
+            ActHitSerie.AddAction(this.OpenMouth_LL(0f, VALROVIA.Core.Math.Ease.QuadIn, 3.5f));
+            ActHitSerie.AddAction(this.OpenMouth_LL(1f, VALROVIA.Core.Math.Ease.QuadIn, 4f));
             this.m_ActMgr.Add(ActHitSerie);
         }
 
@@ -267,16 +267,16 @@ namespace TalreLin.School.Core.Tools.SignGLE
             });
 
             ActionParallel ActParallZoom = new ActionParallel();
-            ActionInterpolate ActZoom = new ActionInterpolate(VALROVIA.Core.Math.Ease.InOutQuad, BaseSize, Size, 0.3f, null);
+            ActionInterpolate ActZoom = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadInOut, BaseSize, Size, 0.3f, null);
             ActZoom.m_UpdateValue += () => this.transform.localScale = Vector3.one * ActZoom.GetValue();
 
             // Lunges 3 units opposite to the sign value, then the back phase returns it to the
             // local origin, whatever position it had before.
-            ActionInterpolateVec3 ActMove = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, Vector3.zero, new Vector3(3 * -(int)this.currentSign, 0, 0), 0.3f, null);
+            ActionInterpolateVec3 ActMove = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, Vector3.zero, new Vector3(3 * -(int)this.currentSign, 0, 0), 0.3f, null);
             ActMove.m_UpdateValue += () => this.transform.localPosition = ActMove.GetValue();
 
             ActionSerie ActSerieOpen = new ActionSerie();
-            ActSerieOpen.AddAction(this.OpenMouth_LL(1.5f, VALROVIA.Core.Math.Ease.InOutQuad, 1.25f));
+            ActSerieOpen.AddAction(this.OpenMouth_LL(1.5f, VALROVIA.Core.Math.Ease.QuadInOut, 1.25f));
             // Inserted at run time so the close starts from the wide 1.5 pose just reached.
             ActSerieOpen.AddAction(new ActionInsertAction(this.ActCloseMouth));
             if (_OnBeatInt != null)
@@ -295,9 +295,9 @@ namespace TalreLin.School.Core.Tools.SignGLE
             ActSerie.AddAction(ActParallZoom);
 
             ActionParallel ActParallBackZoom = new ActionParallel();
-            ActionInterpolate ActDeZoom = new ActionInterpolate(VALROVIA.Core.Math.Ease.InOutQuad, Size, BaseSize, 0.3f, null);
+            ActionInterpolate ActDeZoom = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadInOut, Size, BaseSize, 0.3f, null);
             ActDeZoom.m_UpdateValue += () => this.transform.localScale = Vector3.one * ActDeZoom.GetValue();
-            ActionInterpolateVec3 ActMoveBack = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, new Vector3(3 * -(int)this.currentSign, 0, 0), Vector3.zero, 0.3f, null);
+            ActionInterpolateVec3 ActMoveBack = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, new Vector3(3 * -(int)this.currentSign, 0, 0), Vector3.zero, 0.3f, null);
             ActMoveBack.m_UpdateValue += () => this.transform.localPosition = ActMoveBack.GetValue();
 
             // Reopens to the normal size while shrinking back, which leaves the mouth open after a
@@ -319,7 +319,7 @@ namespace TalreLin.School.Core.Tools.SignGLE
             Vector3 BaseScl = this.m_EyeL.transform.localScale;
             this.m_EyeL.transform.localScale = Vector3.zero;
             this.m_EyeR.transform.localScale = Vector3.zero;
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.OutElastic, Vector3.zero, BaseScl, 0.7f, null);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.ElasticOut, Vector3.zero, BaseScl, 0.7f, null);
             ActInt.m_UpdateValue += () => { this.m_EyeL.transform.localScale = ActInt.GetValue(); this.m_EyeR.transform.localScale = ActInt.GetValue(); };
             this.m_ActMgr.Add(ActInt);
         }
@@ -338,7 +338,7 @@ namespace TalreLin.School.Core.Tools.SignGLE
             ActIntCol.m_UpdateValue += () => this.m_Col = ActIntCol.GetValue();
 
             Vector3 Scl = this.m_EyeL.transform.localScale;
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InOutQuad, Scl, Vector3.zero, 0.5f, null);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, Scl, Vector3.zero, 0.5f, null);
             ActInt.m_UpdateValue += () => { this.m_EyeL.transform.localScale = ActInt.GetValue(); this.m_EyeR.transform.localScale = ActInt.GetValue(); };
 
             ActParallDie.AddAction(ActIntCol);

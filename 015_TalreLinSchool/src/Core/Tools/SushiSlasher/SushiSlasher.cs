@@ -203,7 +203,7 @@ namespace TalreLin.School.Core.Tools.SushiSlasher
 						up.y += 1;
 						up.z = 0;
 						SoundMgr.PlaySoundOnCam("Sounds/chtonk2", 0.3f, false);
-						yield return AnimationUtils.Move(currentSushi.transform, currentSushi.transform.position, up, 0.05f, VALROVIA.Core.Math.Ease.EaseOutCubic);
+						yield return AnimationUtils.Move(currentSushi.transform, currentSushi.transform.position, up, 0.05f, VALROVIA.Core.Math.Ease.CubicOut);
 					}
 					else
 					{

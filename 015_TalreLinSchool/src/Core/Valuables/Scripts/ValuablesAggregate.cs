@@ -281,7 +281,7 @@ namespace TalreLin.School.Core.Valuables.Scripts {
         void Detached() {
             if (m_Avoidance != null) {
                 m_Avoidance.transform.localScale = Vector3.zero;
-                ActionInterpolateVec3 ActIntCol = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.e_OutBack, Vector3.zero, Vector3.one, 1);
+                ActionInterpolateVec3 ActIntCol = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.BackOut, Vector3.zero, Vector3.one, 1);
                 ActIntCol.m_UpdateValue += () => {
                     m_Avoidance.transform.localScale = ActIntCol.GetValue();
                 };

@@ -17,7 +17,7 @@ namespace TalreLin.School.Stickers.Views.Desktop
         private float selectedNavigationDuration = 0.5f;
 
         [SerializeField]
-        private VALROVIA.Core.Math.Ease selectedNavigationEase = VALROVIA.Core.Math.Ease.InOutCubic;
+        private VALROVIA.Core.Math.Ease selectedNavigationEase = VALROVIA.Core.Math.Ease.CubicInOut;
 
         /// <summary>
         /// When true, an out-of-range index is clamped onto the nearest item instead of hiding the

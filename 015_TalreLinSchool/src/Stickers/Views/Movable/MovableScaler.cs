@@ -17,8 +17,8 @@ namespace TalreLin.School.Stickers.Views.Movable
         [SerializeField] private float moveScaleFactor = 1.5f;
         [SerializeField] private float moveBeginScaleDuration = 0.2f;
         [SerializeField] private float moveEndScaleDuration = 0.2f;
-        [SerializeField] private Ease moveBeginScaleEase = Ease.OutBack;
-        [SerializeField] private Ease moveEndScaleEase = Ease.InBack;
+        [SerializeField] private Ease moveBeginScaleEase = Ease.BackOut;
+        [SerializeField] private Ease moveEndScaleEase = Ease.BackIn;
         [SerializeField] private float moveScaleSpeed = 10;
 
         [Header("Dependencies")]

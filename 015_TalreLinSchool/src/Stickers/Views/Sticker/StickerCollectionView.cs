@@ -565,7 +565,7 @@ namespace TalreLin.School.Stickers.Views.Sticker
 
 			StartCoroutine(AnimationUtils.Scale(
 				expandedMovable.transform, 0.2f, expandedOriginalScale, expandAnimationDuration,
-				Ease.InBack, Ease.InBack));
+				Ease.BackIn, Ease.BackIn));
 
 			if (expandAtCenter)
 			{
@@ -576,7 +576,7 @@ namespace TalreLin.School.Stickers.Views.Sticker
 
 				StartCoroutine(AnimationUtils.Move(
 					expandedMovable.transform, expandedMovable.transform.position, targetPosition, expandAnimationDuration,
-					Ease.OutQuad, Ease.OutQuad));
+					Ease.QuadOut, Ease.QuadOut));
 			}
 
 			yield return new WaitForSeconds(0.1f);
@@ -622,11 +622,11 @@ namespace TalreLin.School.Stickers.Views.Sticker
 				targetPosition.z = expandedMovable.transform.localPosition.z;
 				StartCoroutine(AnimationUtils.Move(
 					expandedMovable.transform, expandedMovable.transform.localPosition, targetPosition, expandAnimationDuration,
-					Ease.InBack, Ease.InBack, false));
+					Ease.BackIn, Ease.BackIn, false));
 			}
 			StartCoroutine(AnimationUtils.Scale(
 				expandedMovable.transform, expandedMovable.transform.localScale.x, 0.2f, expandAnimationDuration,
-				Ease.OutBack, Ease.OutBack));
+				Ease.BackOut, Ease.BackOut));
 
 			// Partway through the shrink the small album is reopened underneath, so something is
 			// visible before the enlarged view is hidden.
@@ -680,11 +680,11 @@ namespace TalreLin.School.Stickers.Views.Sticker
 				float bigScale = defaultScale * 1.5f;
 				element.transform.SetAsLastSibling();
 
-				StartCoroutine(AnimationUtils.Scale(transform, defaultScale, bigScale, animItemDuration * 0.75f, Ease.OutBounce, Ease.OutBounce));
+				StartCoroutine(AnimationUtils.Scale(transform, defaultScale, bigScale, animItemDuration * 0.75f, Ease.BounceOut, Ease.BounceOut));
 				// The shrink back starts after the grow and the optional hold (bigScaleDuration).
 				// Only the coroutine for the last element is awaited.
 				last =
-				StartCoroutine(AnimationUtils.Scale(bigScaleDuration + (animItemDuration * 0.75f), transform, bigScale, defaultScale, animItemDuration * 0.25f, Ease.OutBounce, Ease.OutBounce));
+				StartCoroutine(AnimationUtils.Scale(bigScaleDuration + (animItemDuration * 0.75f), transform, bigScale, defaultScale, animItemDuration * 0.25f, Ease.BounceOut, Ease.BounceOut));
 
 				if (animItemDelay > 0)
 				{
@@ -781,7 +781,7 @@ namespace TalreLin.School.Stickers.Views.Sticker
 				{
 					onCollectionItemSnapBegin?.Invoke(this, itemView);
 					yield return
-					AnimationUtils.Move(transform, transform.localPosition, new Vector3(item.position.x, item.position.y, itemView.transform.localPosition.z), 0.5f, Ease.OutElastic, Ease.OutElastic, false);
+					AnimationUtils.Move(transform, transform.localPosition, new Vector3(item.position.x, item.position.y, itemView.transform.localPosition.z), 0.5f, Ease.ElasticOut, Ease.ElasticOut, false);
 					onCollectionItemSnapEnd?.Invoke(this, itemView);
 
 					// When a snap distance is set, completion is checked again after each snap, so

@@ -713,12 +713,12 @@ namespace TalreLin.School.Stickers.Views.Sticker
                     // that is 0.8 and then 1.12, before going back to origin at the end.
                     var grow = origin * 0.8f;
                     collectionView.GetComponent<MovableScaler>().enabled = false;
-                    StartCoroutine(AnimationUtils.Scale(rect, origin, grow, 1.0f, Ease.InOutCubic, Ease.InOutCubic, Ease.Linear));
+                    StartCoroutine(AnimationUtils.Scale(rect, origin, grow, 1.0f, Ease.CubicInOut, Ease.CubicInOut, Ease.Linear));
 
                     yield return StartCoroutine(AnimationUtils.Shake(collectionView.transform, 1f, .15f, false, true, null));
                     var from = rect.localScale.x;
                     var to = from * 1.4f;
-                    StartCoroutine(AnimationUtils.Scale(rect, from, to, 0.3f, Ease.InOutQuad, Ease.InOutQuad, Ease.Linear));
+                    StartCoroutine(AnimationUtils.Scale(rect, from, to, 0.3f, Ease.QuadInOut, Ease.QuadInOut, Ease.Linear));
                     yield return new WaitForSeconds(0.15f);
 
                     collectionView.SetOpen(true, false);
@@ -735,10 +735,10 @@ namespace TalreLin.School.Stickers.Views.Sticker
                         r.gameObject.SetActive(true);
                         // Each reward grows to three times the element scale; with scale 0.5 that
                         // runs from 0.5 to 1.5.
-                        last = StartCoroutine(AnimationUtils.Scale(tr, f, t, 0.8f, Ease.InOutQuad, Ease.InOutQuad, Ease.Linear));
+                        last = StartCoroutine(AnimationUtils.Scale(tr, f, t, 0.8f, Ease.QuadInOut, Ease.QuadInOut, Ease.Linear));
                         var from2 = collectionView.transform.position;
                         var to2 = new Vector3(UnityEngine.Random.Range(-3, 3), UnityEngine.Random.Range(-2, 3));
-                        StartCoroutine(AnimationUtils.Move(tr, from2, to2, 1.5f, Ease.InOutCubic, Ease.InOutCubic, true));
+                        StartCoroutine(AnimationUtils.Move(tr, from2, to2, 1.5f, Ease.CubicInOut, Ease.CubicInOut, true));
 
                         yield return new WaitForSeconds(0.2f);
                     }
@@ -758,7 +758,7 @@ namespace TalreLin.School.Stickers.Views.Sticker
 
                     from = rect.localScale.x;
                     to = origin;
-                    yield return StartCoroutine(AnimationUtils.Scale(rect, from, to, 0.5f, Ease.InOutQuad, Ease.InOutQuad, Ease.Linear));
+                    yield return StartCoroutine(AnimationUtils.Scale(rect, from, to, 0.5f, Ease.QuadInOut, Ease.QuadInOut, Ease.Linear));
                     collectionView.GetComponent<MovableScaler>().enabled = true;
 
                     multiDesktop.SetInteractable(true);

@@ -338,7 +338,7 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 				// on again with the new scale as its original.
 				sticker.GetComponent<MovableScaler>().enabled = false;
 
-				animation = StartCoroutine(AnimationUtils.Scale(stickerTransform, currentScale, targetScale, 0.6f, Ease.OutBack, Ease.OutBack, Ease.Linear));
+				animation = StartCoroutine(AnimationUtils.Scale(stickerTransform, currentScale, targetScale, 0.6f, Ease.BackOut, Ease.BackOut, Ease.Linear));
 
 				Vector3 startPosition = position;
 
@@ -346,7 +346,7 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 				// which excludes 5. y is a float between -4 and 3.
 				Vector3 endPosition = new Vector3(Random.Range(-5, 5), Random.Range(3.0f, -4.0f), sticker.transform.position.z);
 
-				StartCoroutine(AnimationUtils.Move(stickerTransform, startPosition, endPosition, 1.5f, Ease.InQuad, Ease.InQuad, true));
+				StartCoroutine(AnimationUtils.Move(stickerTransform, startPosition, endPosition, 1.5f, Ease.QuadIn, Ease.QuadIn, true));
 
 				if (stickerPackExplosionAudio) SoundMgr.PlaySoundOnCam(stickerPackExplosionAudio, 0.4f, false);
 
@@ -382,14 +382,14 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 			
 			foreach (var sticker in recollectedStickers)
 			{
-				sticker.StartCoroutine(AnimationUtils.Scale(sticker.transform, 1.0f, 1.5f, 0.5f, Ease.OutQuad, Ease.OutQuad, Ease.OutQuad));
+				sticker.StartCoroutine(AnimationUtils.Scale(sticker.transform, 1.0f, 1.5f, 0.5f, Ease.QuadOut, Ease.QuadOut, Ease.QuadOut));
 			}
 
 			yield return new WaitForSeconds(1.3f);
 			
 			foreach (var sticker in recollectedStickers)
 			{
-				sticker.StartCoroutine(AnimationUtils.Scale(sticker.transform, 1.5f, 1.0f, 1.0f, Ease.OutElastic, Ease.OutElastic, Ease.OutElastic));
+				sticker.StartCoroutine(AnimationUtils.Scale(sticker.transform, 1.5f, 1.0f, 1.0f, Ease.ElasticOut, Ease.ElasticOut, Ease.ElasticOut));
 			}
 
 			yield return new WaitForSeconds(0.6f);

@@ -248,7 +248,7 @@ namespace TalreLin.School.Activities.CardLine.Card.View
 
             var sX = sTarget;
             SoundMgr.PlaySoundOnCam(settings.audioFly, 0.4f);
-            yield return AnimationUtils.Scale(transform, sOri, sTarget, 0.55f, VALROVIA.Core.Math.Ease.EaseOutBack, VALROVIA.Core.Math.Ease.EaseOutBack);
+            yield return AnimationUtils.Scale(transform, sOri, sTarget, 0.55f, VALROVIA.Core.Math.Ease.BackOut, VALROVIA.Core.Math.Ease.BackOut);
 
             var elapsed = 0.0f;
             var duration = 1.5f;
@@ -257,7 +257,7 @@ namespace TalreLin.School.Activities.CardLine.Card.View
 
             var flipElapsed = 0.0f;
             var flipDuration = 0.1f;
-            var flipEase = VALROVIA.Core.Math.Ease.EaseInSine;
+            var flipEase = VALROVIA.Core.Math.Ease.SineIn;
 
             // The loop only exits once the time is used up and the card is face-up at full width,
             // so it never stops mid-flip.
@@ -302,10 +302,10 @@ namespace TalreLin.School.Activities.CardLine.Card.View
 
             // Pops the card to 2.5x its original scale, then settles back elastically. The waits
             // overlap the scale coroutines rather than waiting for them to finish.
-            StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, sOri * 2.5f, 0.3f, VALROVIA.Core.Math.Ease.EaseOutCubic, VALROVIA.Core.Math.Ease.EaseOutCubic));
+            StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, sOri * 2.5f, 0.3f, VALROVIA.Core.Math.Ease.CubicOut, VALROVIA.Core.Math.Ease.CubicOut));
             SoundMgr.PlaySoundOnCam(settings.audioChosen, 0.4f);
             yield return new WaitForSeconds(0.8f);
-            StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, sOri, 0.6f, VALROVIA.Core.Math.Ease.EaseOutElastic, VALROVIA.Core.Math.Ease.EaseOutElastic));
+            StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, sOri, 0.6f, VALROVIA.Core.Math.Ease.ElasticOut, VALROVIA.Core.Math.Ease.ElasticOut));
             yield return new WaitForSeconds(0.4f);
 
             SuccessAnimation();

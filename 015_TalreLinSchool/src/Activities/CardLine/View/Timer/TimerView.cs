@@ -87,7 +87,7 @@ namespace TalreLin.School.Activities.CardLine.View.Timer
             yield return StartCoroutine(AnimationUtils.Scale(transform, 0.5f, 1.5f, duration * 0.5f, VALROVIA.Core.Math.Ease.CIRCLIN_OUT, VALROVIA.Core.Math.Ease.CIRCLIN_OUT, VALROVIA.Core.Math.Ease.CIRCLIN_OUT));
             // The second half starts from the current scale, so the bounce continues from where
             // the first half ended.
-            yield return StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, 1f, duration * 0.5f, VALROVIA.Core.Math.Ease.BOUNCEOUT, VALROVIA.Core.Math.Ease.BOUNCEOUT, VALROVIA.Core.Math.Ease.BOUNCEOUT));
+            yield return StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, 1f, duration * 0.5f, VALROVIA.Core.Math.Ease.BounceOut, VALROVIA.Core.Math.Ease.BounceOut, VALROVIA.Core.Math.Ease.BounceOut));
         }
 
         public IEnumerator DestroyAnimation(float duration, bool destroy)

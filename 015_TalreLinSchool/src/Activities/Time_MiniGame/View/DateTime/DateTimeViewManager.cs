@@ -34,10 +34,10 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.DateTime
         private float timeOffsetX = 2.8f;
 
         [SerializeField]
-        private Ease closeEase = Ease.InQuad;
+        private Ease closeEase = Ease.QuadIn;
 
         [SerializeField]
-        private Ease openEase = Ease.OutQuad;
+        private Ease openEase = Ease.QuadOut;
 
         private MonoBehaviour openViewWhenHidden;
 

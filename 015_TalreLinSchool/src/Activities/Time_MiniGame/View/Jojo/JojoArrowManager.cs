@@ -40,7 +40,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Jojo
         private float arrowJumpDuration = 0.5f;
 
         [SerializeField]
-        private Ease arrowJumpEase = Ease.OutSine;
+        private Ease arrowJumpEase = Ease.SineOut;
 
         private float currentAnimation = 0.0f;
 

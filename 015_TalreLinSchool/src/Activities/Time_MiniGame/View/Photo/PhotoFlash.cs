@@ -13,7 +13,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
         #region Variables
 
         [SerializeField] private float duration = 1f;                         
-        [SerializeField] private Ease ease = Ease.OutCircular;                
+        [SerializeField] private Ease ease = Ease.CircOut;                
         public CanvasGroup canvasGroup;                                       
         [SerializeField] private bool flash;                                  
         #endregion

@@ -284,7 +284,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
             // continues smoothly.
             visibleCoroutine = StartCoroutine(AnimationUtils.Move(this         
                 .transform, this   . transform.position,
-                visiblePosition, 0.5f, Ease.OutBounce, Ease.OutBounce, true));             
+                visiblePosition, 0.5f, Ease.BounceOut, Ease.BounceOut, true));             
             
             yield return visibleCoroutine;                                            
             
@@ -297,7 +297,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
             
             visibleCoroutine = StartCoroutine(AnimationUtils.Move(this     
                 .transform, this   . transform.position,
-                invisiblePosition, 0.5f, Ease.InBounce, Ease.InBounce, true));             
+                invisiblePosition, 0.5f, Ease.BounceIn, Ease.BounceIn, true));             
             
             yield return visibleCoroutine;                                            
             

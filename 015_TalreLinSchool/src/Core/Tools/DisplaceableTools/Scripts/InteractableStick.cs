@@ -138,7 +138,7 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
             float timer = Time.time;
             while (Time.time - timer < duration)
             {
-                var t = Interpolation.GetEasingFromEnum(Ease.OutBack)(Time.time - timer, 0, 1, duration);
+                var t = Interpolation.GetEasingFromEnum(Ease.BackOut)(Time.time - timer, 0, 1, duration);
                 var angle = Mathf.LerpAngle(startAngle, endAngle, t);
                 Rotate(angle);
 

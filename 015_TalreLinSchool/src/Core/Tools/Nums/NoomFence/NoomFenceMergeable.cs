@@ -703,7 +703,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             float moveDuration = Vector2.Distance(from, to) / 11.0f;
             moveDuration = Mathf.Clamp(moveDuration, 0.4f, 0.8f); 
 
-            yield return AnimationUtils.Move(transform, from, to, moveDuration, Ease.InOutSine, global);
+            yield return AnimationUtils.Move(transform, from, to, moveDuration, Ease.SineInOut, global);
         }
         
         public void RemoveFromScene()

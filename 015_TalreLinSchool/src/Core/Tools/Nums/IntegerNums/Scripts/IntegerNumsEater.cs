@@ -257,7 +257,7 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
             // 5.5 units gives 0.5 s.
             float duration = Vector2.Distance(from, to) / 11f;
             duration = Mathf.Clamp(duration, 0.4f, 0.8f);
-            yield return AnimationUtils.Move(transform, from, to, duration, Ease.EaseOutSine, global);
+            yield return AnimationUtils.Move(transform, from, to, duration, Ease.SineOut, global);
         }
     }
 }
