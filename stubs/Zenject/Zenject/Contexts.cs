@@ -8,7 +8,8 @@
 //    ScriptableObjectInstallers / NormalInstallers there. ProjectContext.Instance then installs and runs its kernel.
 //  - SceneContext: add one to an inactive GameObject of a loaded scene, set Installers, ContractNames,
 //    ParentContractNames..., then activate it: its Awake installs and injects every MonoBehaviour of the scene.
-//    SceneContext.Create(scene, configure) does exactly this. The static ParentContainers and
+//    SceneContext.Create(scene, configure) does exactly this; SceneContext.RegisterScene(name, configure) does it each
+//    time a scene of that name is loaded through SceneManager. The static ParentContainers and
 //    ExtraBindings(Late)InstallMethod hooks are used once by the next SceneContext that installs.
 using System;
 using System.Collections.Generic;
@@ -270,6 +271,27 @@ namespace Zenject
             go.SetActive(true);
             return context;
         }
+
+        static readonly Dictionary<string, Action<SceneContext>> sceneSetups = new Dictionary<string, Action<SceneContext>>();
+        static bool listening;
+
+        /// <summary>
+        /// Host hook standing in for a scene file's SceneContext object: each time a scene of this name loads, a
+        /// SceneContext is created in it with Create, configured by configure (installers, contracts, the scene's
+        /// objects made under context.transform so that they wake after injection).
+        /// </summary>
+        public static void RegisterScene(string sceneName, Action<SceneContext> configure)
+        {
+            sceneSetups[sceneName] = configure;
+            if (listening) return;
+            listening = true;
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (sceneSetups.TryGetValue(scene.name, out var setup)) Create(scene, setup);
+            };
+        }
+
+        public static void UnregisterScene(string sceneName) => sceneSetups.Remove(sceneName);
 
         public virtual void Awake()
         {
