@@ -221,8 +221,6 @@ namespace Zenject
             return new NameTransformScopeConcreteIdArgConditionCopyNonLazyBinder(container, bindInfo);
         }
 
-        static DiContainer Finish(DiContainer sub, DiContainer c, InjectContext ctx, Type t) => sub;
-
         public NameTransformScopeConcreteIdArgConditionCopyNonLazyBinder ByMethod(Action<DiContainer> installMethod) =>
             Set((c, args, ctx) =>
             {
