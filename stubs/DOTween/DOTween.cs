@@ -45,11 +45,11 @@ namespace DG.Tweening
             return n;
         }
 
-        /// <summary>True while a live, playing tween has this target, itself or nested in a sequence.</summary>
+        /// <summary>True while a live (not killed) tween has this target, itself or nested in a sequence.</summary>
         public static bool IsTweening(object targetOrId)
         {
             foreach (var t in TweenManager.Live())
-                if (t.isPlaying && (ReferenceEquals(t.target, targetOrId) || (t is Sequence s && s.Contains(targetOrId))))
+                if (ReferenceEquals(t.target, targetOrId) || (t is Sequence s && s.Contains(targetOrId)))
                     return true;
             return false;
         }
