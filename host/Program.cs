@@ -7,6 +7,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using Zenject;
 
 namespace School.Host
 {
@@ -57,9 +58,15 @@ namespace School.Host
             Player.Paced = false;
             Player.Boot(dataPath, ResourceFolders());
             Debug.Log($"Host: persistentDataPath {Application.persistentDataPath}");
+            // Unity creates the project context (the ProjectContext prefab and its installers) before the first scene.
+            ProjectContext.Setup = ProjectInstallers.Install;
+            var context = ProjectContext.Instance;
+            Debug.Log($"Host: project context ready ({System.Linq.Enumerable.Count(context.Installers)} installers)");
             SceneManager.LoadScene(firstScene);
-            return new App();
+            return new App { Context = context };
         }
+
+        public ProjectContext Context { get; private set; }
 
         /// <summary>The Resources folders that ship with the parts (NNN_Part/Resources).</summary>
         public static string[] ResourceFolders()
