@@ -93,7 +93,7 @@ namespace Ralvania.Profiles
         }
 
         public ProfileManager() {
-            profiles = new List<IProfile>();
+            profiles = new List<IProfile>(defaultCapacity);
         }
 
         public ProfileManager(int capacity = defaultCapacity) {

@@ -59,7 +59,7 @@ namespace Ralvania.Synchronization
 			pausedUntilTimestamp = DateTime.MinValue;
 		}
 
-		protected CloudStorageSynchronizer(ICloudStorageServiceWithRefreshableToken cloudStorageService, IEnumerable<ISynchronizationTrigger> triggers, Settings settings) : base(triggers, settings.debug, settings.debugColor)
+		protected CloudStorageSynchronizer(ICloudStorageServiceWithRefreshableToken cloudStorageService, IEnumerable<ISynchronizationTrigger> triggers, Settings settings) : base(triggers, new DebugSettings { enabled = settings.debug, color = settings.debugColor })
 		{
 		    this.settings = settings;
 			CloudStorageService = cloudStorageService;
@@ -97,6 +97,10 @@ namespace Ralvania.Synchronization
 				{
 					case SynchronizationState.Recover:
 						return await RecoverState(state, requestId, cancellationToken);
+					// The states SynchronizerBase leaves a synchronizer in resolve against the remote again.
+					case SynchronizationState.None:
+					case SynchronizationState.Done:
+					case SynchronizationState.Faulted:
 					case SynchronizationState.ResolveOnline:
 					case SynchronizationState.ResolveLocal:
 					case SynchronizationState.ResolveRemote:

@@ -29,6 +29,7 @@ namespace Ralvania.Synchronization
     {
         private readonly List<ISynchronizationTrigger> synchronizationTriggers = new List<ISynchronizationTrigger>();
         private readonly DebugSettings debugSettings;
+        protected IEnumerable<ISynchronizationTrigger> Triggers => synchronizationTriggers;
 
         public SynchronizationState State { get; protected set; } = SynchronizationState.None;
         public SynchronizationException Fault { get; protected set; }

@@ -17,6 +17,9 @@ namespace Ralvania.CloudStorage
         protected string baseUrl;
         protected int timeout;
 
+        public string Uri { get => baseUrl; protected set => baseUrl = value; }
+        public int Timeout { get => timeout; protected set => timeout = value; }
+
         public abstract string StorageVersion { get; }
         
         protected abstract IEnumerable<KeyValuePair<string, string>> GetHeaders();

@@ -236,13 +236,14 @@ namespace Ralvania.CloudStorage.Stubs
 
             // Any non-success status is thrown as a backend exception whose message is the enum
             // name.
-            if (!NetworkStub.HttpStatusCode.IsSuccessStatusCode())
+            var statusCode = NetworkStub.HttpStatusCode;
+            if (!statusCode.IsSuccessStatusCode())
             {
                 if (NetworkStub.SingleError)
                     NetworkStub.HttpStatusCode = HttpStatusCode.OK;
 
-                throw new CloudStorageBackendException(NetworkStub.HttpStatusCode,
-                    NetworkStub.HttpStatusCode.ToString());
+                throw new CloudStorageBackendException(statusCode,
+                    statusCode.ToString());
             }
 
             // The delay is in seconds and applies only when neither failure is simulated.

@@ -36,6 +36,7 @@ namespace Ralvania.Profiles.Synchronization.Service
                     // Runs again with the state in which the fault was recorded.
                     await SynchronizeState(Fault.State, requestId, cancellationToken);
                     break;
+                case SynchronizationState.None:
                 case SynchronizationState.Changed:
                 case SynchronizationState.Outdated:
                     var profileFromService = await service.Get(Profile.Id, cancellationToken);

@@ -29,7 +29,11 @@ namespace Ralvania.Profiles.Synchronization.State
             this.profile = profile;
         }
 
-        public IDisposable Subscribe(IObserver<ICommit> observer) => new Unsubscriber<ICommit>(observers, observer);
+        public IDisposable Subscribe(IObserver<ICommit> observer)
+        {
+            observers.Add(observer);
+            return new Unsubscriber<ICommit>(observers, observer);
+        }
 
         public int CompareTo(ICommit other) => commit.CompareTo(other);
 
