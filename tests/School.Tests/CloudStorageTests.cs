@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Ralvania.CloudStorage;
+using Ralvania.CloudStorage.Config;
+using Ralvania.CloudStorage.FrontEndProxy;
+using Ralvania.CloudStorage.Models;
+using Ralvania.CloudStorage.SasProvider;
+using TalreLin.Net.Http;
+using UnityEngine;
+using Xunit;
+
+namespace School.Tests
+{
+    public class CloudStorageTests : IDisposable
+    {
+        const string path = "saves/slot.json";
+        readonly LocalServer.Server server = LocalServer.Server.Start();
+
+        public CloudStorageTests() => SyncFrames.Boot();
+
+        public void Dispose() => server.Dispose();
+
+        /// <summary>The config's Local URI points at the replacement server.</summary>
+        CloudStorageConfig Config() =>
+            JsonUtility.FromJson<CloudStorageConfig>($"{{\"authToken\":\"token\",\"localUri\":\"{server.BaseUri}\"}}");
+
+        static byte[] Bytes(string text) => Encoding.UTF8.GetBytes(text);
+
+        static Dictionary<string, string> Slot() => new Dictionary<string, string> { { "slot", "1" } };
+
+        void CreateReadUpdateListDelete(ICloudStorageService cloud)
+        {
+            SyncFrames.Run(cloud.Create(new CreateRequest { File = Bytes("one"), Metadata = Slot() }, path));
+            var read = SyncFrames.Run(cloud.Read(path));
+            Assert.Equal("one", Encoding.UTF8.GetString(read.File));
+            Assert.Equal("1", read.Metadata["slot"]);
+
+            SyncFrames.Run(cloud.Update(new UpdateRequest { File = Bytes("two"), Metadata = Slot(), Identifier = read.GetIdentifier() }, path));
+            Assert.Equal("two", Encoding.UTF8.GetString(SyncFrames.Run(cloud.Read(path)).File));
+            Assert.Equal(new[] { path }, SyncFrames.Run(cloud.GetMetadataList()).Inventory.Keys);
+
+            SyncFrames.Run(cloud.Delete(path, SyncFrames.Run(cloud.GetMetadata(path)).GetIdentifier()));
+            var missing = Assert.Throws<CloudStorageBackendException>(() => SyncFrames.Run(cloud.GetMetadata(path)));
+            Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+        }
+
+        [Fact]
+        public void FrontEndProxyClientWorksAgainstTheServer()
+        {
+            var config = Config();
+            CreateReadUpdateListDelete(new CloudStorageFrontEndProxyWithAuthTokenService(config.AuthToken, config.Uri));
+        }
+
+        [Fact]
+        public void SasClientWorksThroughAccessLinks()
+        {
+            var config = Config();
+            CreateReadUpdateListDelete(new CloudStorageSasService(new SasProviderWithAuthTokenService(config.AuthToken, config.Uri), new BlobStorageService()));
+        }
+
+        [Fact]
+        public void UpdateOfAnOutdatedVersionIsRefused()
+        {
+            var config = Config();
+            ICloudStorageService cloud = new CloudStorageFrontEndProxyWithAuthTokenService(config.AuthToken, config.Uri);
+            SyncFrames.Run(cloud.Create(new CreateRequest { File = Bytes("one"), Metadata = Slot() }, path));
+
+            var refused = Assert.Throws<CloudStorageBackendException>(() =>
+                SyncFrames.Run(cloud.Update(new UpdateRequest { File = Bytes("two"), Metadata = Slot(), Identifier = "stale" }, path)));
+            Assert.Equal(HttpStatusCode.PreconditionFailed, refused.StatusCode);
+        }
+    }
+}
