@@ -13,7 +13,7 @@ namespace TalreLin.NumericalInput.Write
 
             string valueString = currentValue.ToString();
             // Box 0 holds the lowest digit: 305 gives box0=5, box1=0, box2=3.
-            for (int i = 0; i < valueString.Length; ++i)
+            for (int i = 0; i < valueString.Length && i < content.Boxes.Length; ++i)
             {
                 int currentDigit = int.Parse(valueString[valueString.Length - 1 - i].ToString());
                 content.Boxes[i].CurrentNumber = currentDigit;
