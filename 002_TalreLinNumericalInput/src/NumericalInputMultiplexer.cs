@@ -13,7 +13,7 @@ namespace TalreLin.NumericalInput
     /// Routes value requests to registered pads, matched by value type and optionally by input
     /// kind; keeps at most one pending request per pad.
     /// </summary>
-    public class NumericalInputMultiplexer : INumericalInputMultiplexer
+    public class NumericalInputMultiplexer : INumericalInputMultiplexer, IDisposable
     {
         public IEnumerable<INumericalInput> Inputs { get { return inputs; } }
 

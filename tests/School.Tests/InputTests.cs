@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Cysharp.Threading.Tasks;
 using Google.Protobuf;
 using TalreLin.NumberRecognitionBox;
 using TalreLin.NumberRecognitionBox.NumberRecognizer;
