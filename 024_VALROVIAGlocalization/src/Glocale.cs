@@ -305,9 +305,10 @@ namespace VALROVIA.Glocalization
 
         public void SetLocaleUI(Glocale locale)
         {
-            // The result of this check is ignored and it tests CurrentLocale rather than the
-            // argument, so any locale can be set as the UI locale here.
-            IsAvailable(CurrentLocale);
+            if (!IsAvailable(locale))
+            {
+                throw new ArgumentOutOfRangeException($"The given locale ({locale.CultureName}) is not available in the current settings");
+            }
 
             if (CurrentLocaleUI != locale)
             {

@@ -11,4 +11,11 @@ namespace VALROVIA.Glocalization
     {
         Type LocalizationType { get; }
     }
+
+    /// <summary>
+    /// A bundle whose localizations are all of type T, enumerable as such.
+    /// </summary>
+    public interface ILocalizationBundle<T> : ILocalizationBundle, IEnumerable<ILocalization<T>>
+    {
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using TalreLin.Core;
 using UnityEngine;
 
 namespace VALROVIA.Glocalization
@@ -30,7 +29,7 @@ namespace VALROVIA.Glocalization
         private string localizationTypeName;
 
         /// <summary>
-        /// Resource path, in case the bundle mode is 'Resource'
+        /// Resource path, in case the bundle mode is 'Standard'
         /// </summary>
         public string LocalizationBundleResourcePath
         {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using TalreLin.Core;
-using TalreLin.View;
 using VALROVIA.Glocalization;
 
 namespace VALROVIA.Glocalization
@@ -244,9 +242,9 @@ namespace VALROVIA.Glocalization
         /// </summary>
         public void Load()
         {
-            if (LocaleManagementPolicy == LocaleManagementPolicy.Fixed)
+            if (LocaleManagementPolicy == LocaleManagementPolicy.Manual)
             {
-                // Under Fixed, locales loaded earlier are never unloaded here; only a missing
+                // Under Manual, locales loaded earlier are never unloaded here; only a missing
                 // localeUI is added.
                 if (!loadedLocales.Contains(localeUI))
                 {
@@ -284,7 +282,7 @@ namespace VALROVIA.Glocalization
             }
 
             // Type managers are notified on every Load, even when no locale had to be loaded.
-            // Under Fixed only localeUI is loaded, while the managers still receive both locale
+            // Under Manual only localeUI is loaded, while the managers still receive both locale
             // and localeUI.
             localizationTypeManagers.ForEach(m => m.OnLocaleSet(locale, localeUI));
         }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TalreLin.Core;
 using UnityEngine;
 
 namespace VALROVIA.Glocalization

@@ -4,7 +4,6 @@ using Zenject;
 using UnityEngine;
 using UnityEngine.UI;
 using VALROVIA.Core;
-using VALROVIA.Core.Serialization.Binary;
 using IO = System.IO;
 
 namespace VALROVIA.Glocalization
@@ -88,7 +87,7 @@ namespace VALROVIA.Glocalization
     /// <summary>
     /// Every entry is resolved eagerly into one list, in module order. The first missing resource,
     /// empty path or unmatched parser throws and discards everything loaded so far. An entry whose
-    /// mode is neither Resource nor External adds nothing.
+    /// mode is neither Standard nor External adds nothing.
     /// </summary>
     public IEnumerable<ILocalizationBundle> LoadLocalizationModules(Glocale locale)
     {
@@ -104,7 +103,7 @@ namespace VALROVIA.Glocalization
             continue;
           }
 
-          if(entry.LocalizationBundleMode == LocalizationBundleMode.Resource)
+          if(entry.LocalizationBundleMode == LocalizationBundleMode.Standard)
           {
             var resourcePath = entry.LocalizationBundleResourcePath;
             // The "as" cast turns an asset that is not an ILocalizationBundle into null, so a

@@ -124,7 +124,7 @@ namespace VALROVIA.Glocalization
           // A member of a type that implements ILocalizable is treated as a single nested object,
           // never as an enumerable. So Custom and IsEnumerable never both hold.
           LocalizableMode = GlocalizationUtils.Implements(FieldInfo.FieldType, typeof(ILocalizable)) ?
-            LocalizableType.Custom : LocalizableType.Undefined;
+            LocalizableType.Custom : LocalizableType.BuiltIn;
           IsEnumerable = LocalizableMode == LocalizableType.Custom ?
             false : GlocalizationUtils.IsEnumerableLocalizable(FieldInfo.FieldType);
         }
@@ -136,7 +136,7 @@ namespace VALROVIA.Glocalization
             memberType = LocalizedFieldMemberType.Property;
 
             LocalizableMode = GlocalizationUtils.Implements(PropertyInfo.PropertyType, typeof(ILocalizable)) ?
-              LocalizableType.Custom : LocalizableType.Undefined;
+              LocalizableType.Custom : LocalizableType.BuiltIn;
             IsEnumerable = LocalizableMode == LocalizableType.Custom ?
               false : GlocalizationUtils.IsEnumerableLocalizable(PropertyInfo.PropertyType);
           }

@@ -122,7 +122,7 @@ namespace VALROVIA.Glocalization
         memberType = LocalizedFieldMemberType.Field;
 
         LocalizableMode = GlocalizationUtils.Implements(FieldInfo.FieldType, typeof(ILocalizable)) ?
-          LocalizableType.Custom : LocalizableType.Undefined;
+          LocalizableType.Custom : LocalizableType.BuiltIn;
         IsEnumerable = LocalizableMode == LocalizableType.Custom ?
           false : GlocalizationUtils.IsEnumerableLocalizable(FieldInfo.FieldType);
       }
@@ -135,7 +135,7 @@ namespace VALROVIA.Glocalization
           memberType = LocalizedFieldMemberType.Property;
 
           LocalizableMode = GlocalizationUtils.Implements(PropertyInfo.PropertyType, typeof(ILocalizable)) ?
-            LocalizableType.Custom : LocalizableType.Undefined;
+            LocalizableType.Custom : LocalizableType.BuiltIn;
           IsEnumerable = LocalizableMode == LocalizableType.Custom ?
             false : GlocalizationUtils.IsEnumerableLocalizable(PropertyInfo.PropertyType);
         }
@@ -288,7 +288,7 @@ namespace VALROVIA.Glocalization
             memberType = LocalizedFieldMemberType.Field;
 
             LocalizableMode = GlocalizationUtils.Implements(FieldInfo.FieldType, typeof(ILocalizable)) ?
-              LocalizableType.Custom : LocalizableType.Undefined;
+              LocalizableType.Custom : LocalizableType.BuiltIn;
             IsEnumerable = LocalizableMode == LocalizableType.Custom ?
               false : GlocalizationUtils.IsEnumerableLocalizable(FieldInfo.FieldType);
           }
@@ -300,7 +300,7 @@ namespace VALROVIA.Glocalization
               memberType = LocalizedFieldMemberType.Property;
 
               LocalizableMode = GlocalizationUtils.Implements(PropertyInfo.PropertyType, typeof(ILocalizable)) ?
-                LocalizableType.Custom : LocalizableType.Undefined;
+                LocalizableType.Custom : LocalizableType.BuiltIn;
               IsEnumerable = LocalizableMode == LocalizableType.Custom ?
                 false : GlocalizationUtils.IsEnumerableLocalizable(PropertyInfo.PropertyType);
             }
