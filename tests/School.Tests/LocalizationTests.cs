@@ -1,0 +1,149 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using VALROVIA.Glocalization;
+using VALROVIA.Glocalization.Plugin;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace School.Tests
+{
+    /// <summary>Localization (024 and its TMP font plug-in 006), bound by GlocalizationScriptableInstaller from the shipped assets.</summary>
+    public class LocalizationTests : EngineTest
+    {
+        static readonly string Root = RepoPath("024_VALROVIAGlocalization/Resources");
+        readonly DiContainer container;
+
+        public LocalizationTests() : base(Root)
+        {
+            LinkAssets();
+            var installer = (GlocalizationScriptableInstaller)Resources.Load("Glocalization/GlocalizationScriptableInstaller");
+            container = SceneContext.Create(SceneManager.GetActiveScene(), c => c.ScriptableObjectInstallers = new[] { installer }).Container;
+            Player.Frame();
+        }
+
+        T Get<T>() => container.Resolve<T>();
+
+        [Fact]
+        public void LocaleAndUiLocaleAreSetCascadingToBaseLocalesAndAnUnavailableOneIsRefused()
+        {
+            var locales = Get<LocaleManager>();
+            Assert.Equal("en", locales.CurrentLocaleUI.CultureName);
+
+            locales.SetLocale("fr");
+            locales.SetLocaleUI("fr");
+
+            Assert.Equal("fr", locales.CurrentLocale.CultureName);
+            Assert.True(Get<LocalizationManager>().IsLocaleLoaded(locales.GetLocale("en")));
+            var german = ScriptableObject.CreateInstance<Glocale>();
+            Assert.Throws<ArgumentOutOfRangeException>(() => locales.SetLocaleUI(german));
+            Assert.Throws<ArgumentOutOfRangeException>(() => locales.SetLocale("de"));
+            Assert.Equal("fr", locales.CurrentLocaleUI.CultureName);
+        }
+
+        [Fact]
+        public void KeyIsTranslatedFromTheTextBundleFallingBackToTheBaseLocale()
+        {
+            var localization = Get<LocalizationManager>();
+            Get<LocaleManager>().SetLocaleUI("fr");
+
+            Assert.Equal("Bonjour", localization.Get<string>("hello"));
+            Assert.Equal("Only in English", localization.Get<string>("only.en"));
+            Assert.Null(localization.GetObject("missing", Get<LocaleManager>().CurrentLocaleUI));
+            Assert.Throws<ArgumentException>(() => localization.Get<string>("missing"));
+        }
+
+        [Fact]
+        public void LocalizerSetsTextAndFontAndFollowsTheLocale()
+        {
+            AddFonts<LocalizationFontBundle, LocalizationFont, Font>(() => new Font());
+            var text = Localized<Text>(("text", "hello"), ("font", "font.text"));
+            Assert.Equal(("Hello", "LatinSans"), (text.text, text.font.name));
+
+            Get<LocaleManager>().SetLocaleUI("fr");
+
+            Assert.Equal(("Bonjour", "LatinSerif"), (text.text, text.font.name));
+        }
+
+        [Fact]
+        public void TmpFontPluginSwapsTheFontAssetPerLocale()
+        {
+            AddFonts<LocalizationTMPFontBundle, LocalizationTMPFont, TMP_FontAsset>(ScriptableObject.CreateInstance<TMP_FontAsset>);
+            var text = Localized<TextMeshProUGUI>(("font", "font.text"));
+            Assert.Equal("LatinSans", text.font.name);
+
+            Get<LocaleManager>().SetLocaleUI("fr");
+
+            Assert.Equal("LatinSerif", text.font.name);
+        }
+
+        /// <summary>
+        /// A font bundle per locale ("font.text": LatinSans in en, LatinSerif in fr), given to the type manager the plug-in
+        /// binds. Built here: the stand-in's Resources cannot read a bundle (an enumerable ScriptableObject) from JSON yet.
+        /// </summary>
+        void AddFonts<TBundle, TFont, T>(Func<T> font) where TBundle : LocalizationBundle<T> where TFont : Localization<T>, new() where T : Object
+        {
+            foreach (var locale in Get<LocaleManager>().AvailableLocales)
+            {
+                var resource = font();
+                resource.name = locale.CultureName == "en" ? "LatinSans" : "LatinSerif";
+                var localization = Serialized(Serialized(new TFont(), "key", "font.text"), "resource", resource);
+                var bundle = Serialized(ScriptableObject.CreateInstance<TBundle>(), "localizations", new List<TFont> { localization });
+                ((LocalizationTypeManager<T>)Get<ILocalizationTypeManager<T>>()).Add(bundle, locale);
+            }
+        }
+
+        /// <summary>A scene object with a Localizer binding fields of its T component to keys, woken after injection.</summary>
+        T Localized<T>(params (string field, string key)[] bindings) where T : Component
+        {
+            var go = new GameObject("Localized");
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            var fields = new List<LocalizedComponentField>();
+            foreach (var (field, key) in bindings) fields.Add(new LocalizedComponentField(component, field, key));
+            Serialized(go.AddComponent<Localizer>(), "localizedFields", fields);
+            container.InjectGameObject(go);
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>
+        /// The stand-in's Resources reads no references between assets: the data writes each one as the Resources path of the
+        /// asset it points at, and this sets them as Unity's loader would, for every asset of the folder.
+        /// </summary>
+        static void LinkAssets()
+        {
+            foreach (var file in Directory.GetFiles(Root, "*.asset.json", SearchOption.AllDirectories))
+            {
+                var path = Path.GetRelativePath(Root, file).Replace('\\', '/');
+                Link(Resources.Load(path.Substring(0, path.Length - ".asset.json".Length)), JObject.Parse(File.ReadAllText(file)));
+            }
+        }
+
+        static void Link(object target, JObject json)
+        {
+            foreach (var property in json.Properties())
+            {
+                FieldInfo field = null;
+                for (var type = target.GetType(); field == null && type != null; type = type.BaseType)
+                    field = type.GetField(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field == null) continue;
+                if (property.Value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(field.FieldType))
+                    field.SetValue(target, Resources.Load((string)property.Value));
+                else if (property.Value is JArray items && field.GetValue(target) is IList list)
+                    for (int i = 0; i < items.Count; i++)
+                        if (items[i] is JObject item) Link(list[i], item);
+                        else if (items[i].Type == JTokenType.String && list[i] == null) list[i] = Resources.Load((string)items[i]);
+            }
+        }
+    }
+}
