@@ -29,8 +29,8 @@ namespace School.Tests
             for (int i = 0; i < 5; i++) Debug.Log("line " + i);
             logger.Dispose();
             Debug.Log("after dispose");
-            Assert.True(File.Exists(Path.Combine(DataPath, "logs", "debugger-prev.log")));
-            Assert.True(new FileInfo(path).Length < 200);
+            Assert.Contains("first error", File.ReadAllText(Path.Combine(DataPath, "logs", "debugger-prev.log")));
+            Assert.DoesNotContain("first error", File.ReadAllText(path));
             Assert.DoesNotContain("after dispose", File.ReadAllText(path));
         }
 

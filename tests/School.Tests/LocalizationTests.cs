@@ -25,7 +25,6 @@ namespace School.Tests
 
         public LocalizationTests() : base(Root)
         {
-            LinkAssets();
             var installer = (GlocalizationScriptableInstaller)Resources.Load("Glocalization/GlocalizationScriptableInstaller");
             container = SceneContext.Create(SceneManager.GetActiveScene(), c => c.ScriptableObjectInstallers = new[] { installer }).Container;
             Player.Frame();
@@ -114,36 +113,6 @@ namespace School.Tests
             container.InjectGameObject(go);
             go.SetActive(true);
             return component;
-        }
-
-        /// <summary>
-        /// The stand-in's Resources reads no references between assets: the data writes each one as the Resources path of the
-        /// asset it points at, and this sets them as Unity's loader would, for every asset of the folder.
-        /// </summary>
-        static void LinkAssets()
-        {
-            foreach (var file in Directory.GetFiles(Root, "*.asset.json", SearchOption.AllDirectories))
-            {
-                var path = Path.GetRelativePath(Root, file).Replace('\\', '/');
-                Link(Resources.Load(path.Substring(0, path.Length - ".asset.json".Length)), JObject.Parse(File.ReadAllText(file)));
-            }
-        }
-
-        static void Link(object target, JObject json)
-        {
-            foreach (var property in json.Properties())
-            {
-                FieldInfo field = null;
-                for (var type = target.GetType(); field == null && type != null; type = type.BaseType)
-                    field = type.GetField(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (field == null) continue;
-                if (property.Value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(field.FieldType))
-                    field.SetValue(target, Resources.Load((string)property.Value));
-                else if (property.Value is JArray items && field.GetValue(target) is IList list)
-                    for (int i = 0; i < items.Count; i++)
-                        if (items[i] is JObject item) Link(list[i], item);
-                        else if (items[i].Type == JTokenType.String && list[i] == null) list[i] = Resources.Load((string)items[i]);
-            }
         }
     }
 }
