@@ -61,7 +61,7 @@ namespace School.Host
             // Unity creates the project context (the ProjectContext prefab and its installers) before the first scene.
             ProjectContext.Setup = ProjectInstallers.Install;
             var context = ProjectContext.Instance;
-            Debug.Log($"Host: project context ready ({System.Linq.Enumerable.Count(context.Installers)} installers)");
+            Debug.Log($"Host: project context ready ({System.Linq.Enumerable.Count(context.Installers) + System.Linq.Enumerable.Count(context.ScriptableObjectInstallers)} installers)");
             SceneManager.LoadScene(firstScene);
             return new App { Context = context };
         }

@@ -1,5 +1,8 @@
-// The project-level installers that Unity's ProjectContext prefab would hold, with the settings assets they are handed.
-// It grows as the parts that bind project services come into the build.
+// The project-level installers that Unity's ProjectContext prefab would hold, with the settings assets they are handed
+// (shipped as data next to the parts, read through the stand-in's Resources). It grows as the parts that bind
+// project services come into the build.
+using UnityEngine;
+using VALROVIA.Glocalization;
 using Zenject;
 
 namespace School.Host
@@ -8,6 +11,11 @@ namespace School.Host
     {
         public static void Install(ProjectContext context)
         {
+            // Localization: the account services installer installs it in the project context with these assets.
+            context.ScriptableObjectInstallers = new ScriptableObjectInstaller[]
+            {
+                Resources.Load<GlocalizationScriptableInstaller>("Glocalization/GlocalizationScriptableInstaller"),
+            };
         }
     }
 }

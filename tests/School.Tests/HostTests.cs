@@ -22,6 +22,7 @@ namespace School.Tests
 
             Assert.Contains(logs, line => line.StartsWith("Host: project context ready"));
             Assert.Same(app.Context.Container, ProjectContext.Instance.Container);
+            Assert.Equal("en", app.Context.Container.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI.CultureName);
             Assert.Equal(App.FirstScene, SceneManager.GetActiveScene().name);
         }
     }
