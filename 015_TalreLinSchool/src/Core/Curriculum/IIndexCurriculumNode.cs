@@ -9,6 +9,7 @@ namespace TalreLin.School.Core.Curriculum
     public interface IIndexCurriculumNode<TIndexKey> : IIndexedCurriculumNode
         where TIndexKey : ICurriculumNode
     {
+        ICurriculumContainer<TIndexKey> Container { get; }
     }
 
     /// <summary>
