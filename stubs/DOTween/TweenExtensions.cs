@@ -75,7 +75,8 @@ namespace DG.Tweening
 
         public static void Kill(this Tween t, bool complete = false)
         {
-            if (!t.active || t.parent != null) return;
+            // A tween field that was never set may be killed: nothing happens.
+            if (t == null || !t.active || t.parent != null) return;
             if (complete)
             {
                 t.Complete();
