@@ -1,0 +1,7 @@
+namespace TalreLin.ApplicationEvents {
+    /// <summary>
+    /// Marker for the handlers ApplicationEventManager dispatches to: sleep and resume handlers.
+    /// </summary>
+    public interface IApplicationEventHandler {
+    }
+}
