@@ -294,7 +294,7 @@ namespace UnityEngine
         public WWWForm() { }
         public void AddField(string fieldName, string value) => m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-        public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => Networking.UnityWebRequest.EscapeURL(f.Key) + "=" + Networking.UnityWebRequest.EscapeURL(f.Value))));
+        public Dictionary<string, string> headers => IsMultipart ? MultipartHeaders : new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
+        public byte[] data => IsMultipart ? MultipartData() : Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => Networking.UnityWebRequest.EscapeURL(f.Key) + "=" + Networking.UnityWebRequest.EscapeURL(f.Value))));
     }
 }
