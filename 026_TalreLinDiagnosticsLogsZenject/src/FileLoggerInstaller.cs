@@ -34,6 +34,9 @@ namespace TalreLin.Diagnostics.Logs.Zenject
             {
                 defer = true
             });
+            // Starts the deferred logger as soon as it is installed, also in a container that
+            // was already initialized.
+            ApplicationLoggerInitializer.Install(Container);
         }
     }
 }
