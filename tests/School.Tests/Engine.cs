@@ -14,6 +14,9 @@ namespace School.Tests
             DataPath = Path.Combine(Path.GetTempPath(), "school-tests", Guid.NewGuid().ToString("N"));
             Player.Boot(DataPath, resourceFolders);
             Player.Reset();
+            // UniRx keeps its dispatcher and "quitting" flag in statics, which outlive Player.Reset: each test starts afresh.
+            foreach (var name in new[] { "isQuitting", "initialized" })
+                typeof(UniRx.MainThreadDispatcher).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
         /// <summary>A folder of the repository (for the data that ships with the parts).</summary>

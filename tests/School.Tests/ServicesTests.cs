@@ -201,9 +201,6 @@ namespace School.Tests
         public void ApplicationEventManager_CallsSleepOnceAndResumeWithTheInactivity()
         {
             var handler = new Handler();
-            // UniRx keeps its dispatcher and "quitting" in statics across player runs (Player.Reset); this run starts afresh.
-            foreach (var name in new[] { "isQuitting", "initialized" })
-                typeof(UniRx.MainThreadDispatcher).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             Context(c =>
             {
                 UniRx.MainThreadDispatcher.Initialize();
