@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TALRETRA.Math.Equation;
 using TALRETRA.Utils;
-using TALRETRA.Math.Utils;
 
 namespace TALRETRA.Math.Equation
 {

@@ -122,7 +122,7 @@ namespace TALRETRA.Math.Equation
                         simplify |= s;
                         if (s)
                         {
-                            Logger.Log(_simplifyFunc[j].Method.Name + "\n" + a + "\n" + _startTrm.GetRoot().Print(-1), "Simplification");
+                            TALRETRA.Utils.Logger.Log(_simplifyFunc[j].Method.Name + "\n" + a + "\n" + _startTrm.GetRoot().Print(-1), "Simplification");
                         }
                     }
                 }
