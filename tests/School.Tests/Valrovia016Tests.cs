@@ -1,5 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using TALRETRA.Math.Equation;
+using UnityEngine;
+using valrovia.Expressions;
+using VALROVIA.Achievements;
+using VALROVIA.Core;
 using Xunit;
+using Zenject;
 
 namespace School.Tests
 {
@@ -12,6 +21,83 @@ namespace School.Tests
             var eqt = new MthEquation(parser.Execute("2*x+3"), parser.Execute("7"));
             MthEquationSimplifier.SimplifyEquation(eqt);
             Assert.Equal("2", new MthEquationSolver(eqt, "x").Solve().Print(-1));
+        }
+
+        [Fact]
+        public void BuildsEvaluatesMergesAndUndoesAnExpression()
+        {
+            var expression = new Expression("x+2+3*(4-1)");
+            var context = new EvaluationContext { EvaluateParameter = (name, c) => 10 };
+            Assert.Equal(21, expression.Evaluate(context));
+
+            var history = new ExpressionHistory(10);
+            history.Push(expression);
+            // 4-1 becomes 3, then 3*3 becomes 9, then x+2+9 regroups as x+11.
+            var sub = ((ExpressionBinaryOperator)((ExpressionBinaryOperator)expression.Root).Right).Right;
+            expression.Merge(sub);
+            expression.Merge(((ExpressionBinaryOperator)expression.Root).Right);
+            expression.Merge(expression.Root);
+            Assert.Equal("x+11", expression.Print());
+            Assert.Equal(21, expression.Evaluate(context));
+            Assert.Equal("x+2+3*(4-1)", history.Pop().Print());
+        }
+
+        [Fact]
+        public void ASubtractionIsNotRegroupedAcrossAnotherSubtraction()
+        {
+            var expression = new Expression("x-2-3");
+            Assert.False(expression.CanMerge(expression.Root));
+            Assert.Throws<FormatException>(() => new Expression("2*(3+"));
+        }
+
+        class Score : IStateable<int>
+        {
+            public int Value;
+            public int GetState() => Value;
+            public void SetState(int state) => Value = state;
+        }
+
+        class ScoreGoal : AchievementComponent<int> { }
+
+        class MemoryLoader : IAchievementLoader
+        {
+            public bool Supports(string achievementResource) => achievementResource.StartsWith("mem:");
+
+            public IAchievement Load(string achievementResource)
+            {
+                var achievement = ScriptableObject.CreateInstance<Achievement>();
+                achievement.name = achievementResource;
+                achievement.AddComponent<ScoreGoal>().Target = 10;
+                return achievement;
+            }
+        }
+
+        [Fact]
+        public void AchievementManagerLoadsEvaluatesAndAwards()
+        {
+            var score = new Score { Value = 3 };
+            var container = new DiContainer();
+            // The kernel's DisposableManager, given ready-made: the stand-in container cannot yet build it
+            // around AchievementManager, which injects it into a field (a cycle Zenject allows).
+            container.BindInstance(new DisposableManager(null, null, container));
+            container.Bind<IStateable<int>>().FromInstance(score);
+            AchievementManagerInstaller.Install(container);
+            Installer<IEnumerable<Type>, AchievementLoaderInstaller>.Install(container, new[] { typeof(MemoryLoader) });
+            Installer<IEnumerable<string>, AchievementResourceInstaller>.Install(container, new[] { "mem:ten" });
+            container.Instantiate<InitializableManager>().Initialize();
+
+            var manager = container.Resolve<IAchievementManager>();
+            var achievement = manager.Achievements.Single();
+            Assert.Equal("mem:ten", achievement.Guid);
+            Assert.False(manager.Evaluate(achievement));
+            score.Value = 10;
+            Assert.True(manager.Evaluate(achievement));
+            IAchievement awarded = null;
+            manager.onAchievementAccomplished += a => awarded = a;
+            manager.Achieve(achievement);
+            Assert.Same(achievement, awarded);
+            Assert.True(achievement.GetState().accomplished);
+            Assert.Throws<AchievementLoaderException>(() => manager.Load("disk:ten"));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace VALROVIA.Achievements
     /// <summary>
     /// Implementation of <see cref="IAchievementManager"/>
     /// </summary>
-    public class AchievementManager : IAchievementManager
+    public class AchievementManager : IAchievementManager, IInitializable
     {
         [Inject]
         readonly DiContainer container;

@@ -5,11 +5,6 @@ using Object = UnityEngine.Object;
 
 namespace VALROVIA.Achievements
 {
-    public interface IAchievementView
-    {
-        bool Accomplished { get; }
-    }
-
     public class AchievementMenuView : valrovia.ViewSystem.View
     {
         [Inject]

@@ -6,12 +6,11 @@ namespace VALROVIA.Achievements
     public static class IAchievementExtensions
     {
         /// <summary>
-        /// Compares Target against the evaluator's Source property as a whole, not against a state
-        /// read from it.
+        /// Compares Target against the state read from the evaluator's Source.
         /// </summary>
         public static bool Evaluate<T>(this IAchievementStateEvaluator<T> evaluator)
         {
-            return evaluator.Target.Equals(evaluator.Source);
+            return evaluator.Target.Equals(evaluator.Source.GetState());
         }
     }
 }

@@ -8,3 +8,13 @@ namespace VALROVIA.Achievements
 		void PullState();
 	}
 }
+
+namespace VALROVIA.Achievements
+{
+	/// <summary>
+	/// Pulls a state of type T.
+	/// </summary>
+	public interface IAchievementStatePuller<T> : IAchievementStatePuller
+	{
+	}
+}

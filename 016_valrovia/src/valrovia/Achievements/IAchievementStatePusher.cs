@@ -8,3 +8,13 @@ namespace VALROVIA.Achievements
 		void PushState();
 	}
 }
+
+namespace VALROVIA.Achievements
+{
+	/// <summary>
+	/// Pushes a state of type T.
+	/// </summary>
+	public interface IAchievementStatePusher<T> : IAchievementStatePusher
+	{
+	}
+}

@@ -53,5 +53,29 @@ namespace valrovia.Expressions {
                 tokenConsumer.Invoke(new Token(TokenType.ClosedParenthesis, Token.GetTokenText(TokenType.ClosedParenthesis), false));
             stack.Pop();
         }
+
+        public void Visit(ExpressionUnaryOperator unary) {
+            tokenConsumer.Invoke(unary.Token);
+            // The operand is compared with the unary operator, so a binary operand gets brackets.
+            stack.Push(unary);
+            unary.Operand.Accept(this);
+            stack.Pop();
+        }
+
+        public void Visit(ExpressionFunction function) {
+            tokenConsumer.Invoke(function.Token);
+            tokenConsumer.Invoke(new Token(TokenType.OpenParenthesis, Token.GetTokenText(TokenType.OpenParenthesis), false));
+            // Arguments are compared with the function (precedence 0), so they get no brackets of their own.
+            stack.Push(function);
+            bool first = true;
+            foreach (var argument in function.Args) {
+                if (!first)
+                    tokenConsumer.Invoke(new Token(TokenType.SEPARATOR, Token.GetTokenText(TokenType.SEPARATOR), false));
+                argument.Accept(this);
+                first = false;
+            }
+            stack.Pop();
+            tokenConsumer.Invoke(new Token(TokenType.ClosedParenthesis, Token.GetTokenText(TokenType.ClosedParenthesis), false));
+        }
     }
 }
