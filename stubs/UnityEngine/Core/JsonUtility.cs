@@ -37,6 +37,10 @@ namespace UnityEngine
                 return p;
             }
 
+            // Engine objects are written field by field even when they are also collections (a bundle asset).
+            protected override JsonContract CreateContract(Type objectType) =>
+                typeof(Object).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var c = base.CreateObjectContract(objectType);
@@ -56,7 +60,8 @@ namespace UnityEngine
             Converters = { new ObjectReferenceConverter() },
         };
 
-        /// <summary>References to engine objects are written as their instance id, as Unity does, and not read back.</summary>
+        /// <summary>References to engine objects are written as their instance id, as Unity does. In the assets that ship
+        /// as data, a reference is written as the other asset's Resources path and read back through Resources.Load.</summary>
         sealed class ObjectReferenceConverter : JsonConverter
         {
             public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
@@ -64,7 +69,12 @@ namespace UnityEngine
             {
                 w.WriteStartObject(); w.WritePropertyName("instanceID"); w.WriteValue(value is Object o && o ? o.GetInstanceID() : 0); w.WriteEndObject();
             }
-            public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s) { r.Skip(); return existing; }
+            public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s)
+            {
+                if (r.TokenType == JsonToken.String) return Resources.Load((string)r.Value, t);
+                r.Skip();
+                return existing;
+            }
         }
 
         public static string ToJson(object obj) => ToJson(obj, false);
@@ -112,7 +122,7 @@ namespace UnityEngine
             {
                 var p = contract.Properties.GetClosestMatchProperty(prop.Name);
                 if (p == null || p.Ignored) continue;
-                if (typeof(Object).IsAssignableFrom(p.PropertyType)) continue;
+                if (typeof(Object).IsAssignableFrom(p.PropertyType) && prop.Value.Type != Newtonsoft.Json.Linq.JTokenType.String) continue;
                 p.ValueProvider.SetValue(objectToOverwrite, prop.Value.ToObject(p.PropertyType, s));
             }
             if (objectToOverwrite is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
