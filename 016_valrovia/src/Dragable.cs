@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using VALROVIA.Core.Singleton;
 using VALROVIA.Core.Math;
 
 

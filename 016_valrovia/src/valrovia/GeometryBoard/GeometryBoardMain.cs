@@ -5,7 +5,6 @@ using Zenject;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.Math;
 
 namespace VALROVIA.GeometryBoard
 {

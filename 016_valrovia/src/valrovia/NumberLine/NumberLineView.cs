@@ -1,4 +1,3 @@
-using VALROVIA.Animation;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalreLin;
-using TalreLin.View;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using VALROVIA.CoreBase;
 using VALROVIA.NumberLine.Strategy.Snap;
 using Zenject;
 

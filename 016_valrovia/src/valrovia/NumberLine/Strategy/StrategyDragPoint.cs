@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using TalreLin;
-using TalreLin.View;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using VALROVIA.NumberLine.Strategy.Snap;

@@ -1,6 +1,5 @@
 using System.Linq;
 using TalreLin;
-using TalreLin.View;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Zenject;

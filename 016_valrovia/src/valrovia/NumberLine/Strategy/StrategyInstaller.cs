@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenject;
 using VALROVIA;
-using VALROVIA.UI;
 
 namespace VALROVIA.NumberLine.Strategy
 {
