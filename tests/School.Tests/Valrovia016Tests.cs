@@ -7,6 +7,8 @@ using UnityEngine;
 using valrovia.Expressions;
 using VALROVIA.Achievements;
 using VALROVIA.Core;
+using VALROVIA.GeometryBoard;
+using VALROVIA.NumberLine;
 using Xunit;
 using Zenject;
 
@@ -48,6 +50,45 @@ namespace School.Tests
             var expression = new Expression("x-2-3");
             Assert.False(expression.CanMerge(expression.Root));
             Assert.Throws<FormatException>(() => new Expression("2*(3+"));
+        }
+
+        [Fact]
+        public void NumberLinePointsKeepExactValues()
+        {
+            var point = new NumberLinePoint(31, -1);
+            Assert.Equal(3.1m, point.DecimalValue);
+            point.AddNumber(0.25);
+            Assert.Equal(-2, point.TenPower);
+            Assert.Equal(335, point.Value);
+            Assert.Equal(new NumberLinePoint(30, -1), new NumberLinePoint(3, 0));
+            Assert.Equal("0.3", NumberLineUtils.CreateNumberLinePointFromValue(0.1 + 0.2).ToString());
+        }
+
+        [Fact]
+        public void BornParametersPassZoomToTheNextTenPowerAtTheSameScale()
+        {
+            INumberLineParameters parameters = new NumberlineParameters();
+            var born = new NumberLineBornParameters { MinimumTenPower = -1, MaximumTenPower = 1 };
+            double scale = parameters.GraduationStep * (1 + 0.91 * 6);
+            born.CalculateTenPowerTransitionFromZoom(6, ref parameters);
+            Assert.Equal(-1, parameters.GradutationTenPower);
+            Assert.Equal(scale, parameters.GraduationStepZoomed * 10, 6);
+            // -1 is the lowest born power: no further zoom in.
+            born.CalculateTenPowerTransitionFromZoom(6, ref parameters);
+            Assert.Equal(-1, parameters.GradutationTenPower);
+            Assert.Equal(0, parameters.LineZoom);
+            Assert.Equal(1, born.BornTenPower(4));
+        }
+
+        [Fact]
+        public void GeometryShapeDetectorClassifiesShapes()
+        {
+            var square = new List<Vector2> { new Vector2(0, 0), new Vector2(0, 1), new Vector2(0, 2), new Vector2(2, 2), new Vector2(2, 0) };
+            Assert.Equal(GeometryTypes.Square, GeometryShapeDetector.GetGeometryType(square));
+            var triangle = new List<Vector2> { new Vector2(0, 0), new Vector2(2, 0), new Vector2(0, 2) };
+            Assert.Equal(GeometryTypes.TriangleRightAngle | GeometryTypes.TriangleIsosceles, GeometryShapeDetector.GetGeometryType(triangle));
+            var folded = new List<Vector2> { new Vector2(0, 0), new Vector2(2, 0), new Vector2(1, 0) };
+            Assert.Equal(GeometryTypes.None, GeometryShapeDetector.GetGeometryType(folded));
         }
 
         class Score : IStateable<int>

@@ -31,7 +31,7 @@ namespace VALROVIA.GeometryBoard
                 }
 
                 ElasticData other = obj as ElasticData;
-                if (this.geometryType != GeometryTypes.NONE && other.geometryType != GeometryTypes.NONE)
+                if (this.geometryType != GeometryTypes.None && other.geometryType != GeometryTypes.None)
                 {
                     if (this.geometryType != other.geometryType)
                     {
