@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using VALROVIA.Core.Singleton;
 using VALROVIA.Core.Math;
 
 
@@ -57,7 +56,7 @@ public class Dragable : Touchable
 			Vector3 l_NewPos = l_LastPos;			
 			Vector3 l_DiffPos = l_Pos - l_LastPos;
 			// m_DgblInterpolation of 1 follows the finger exactly; lower values lag behind.
-			l_NewPos += Interpolation.Interpolate(Vector3.zero, Vector3.zero + l_DiffPos, m_DgblInterpolation);
+			l_NewPos += Interpolation.Interpolate(Vector3.zero, Vector3.zero + l_DiffPos, m_DgblInterpolation, 1f, Ease.Linear);
 
 			// Locked axes are held at the drag start position.
 			if (m_DragAxis.x == 0)

@@ -1,4 +1,11 @@
 /// <summary>
+/// Any bank, whatever its element type.
+/// </summary>
+public interface IBank
+{
+}
+
+/// <summary>
 /// Typed bank: look up, load and register elements by name.
 /// </summary>
 public interface IBank<T> : IBank

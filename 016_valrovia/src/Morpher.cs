@@ -80,7 +80,7 @@ public class Morpher {
 				var delta = _l[i] - m_LOrigine[i];
 				// Each frame adds an interpolated share of the remaining gap, so points approach
 				// the target fast at first, then slow down.
-				m_LOrigine[i] += Interpolation.Interpolate( Vector3.zero, Vector3.zero + delta, _t,1 );
+				m_LOrigine[i] += Interpolation.Interpolate( Vector3.zero, Vector3.zero + delta, _t,1, Ease.Linear );
 			}
 			m_LOrigine = CleanLPnt(m_LOrigine);
 			m_LR.SetVertexCount(m_LOrigine.Count);

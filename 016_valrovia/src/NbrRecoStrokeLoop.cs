@@ -64,7 +64,7 @@ public class NbrRecoStrokeLoop : NbrRecoStrokeBase
         m_Center = Vector2.zero;
         for(int i=0; i<m_LPnt.Count; i++)
         {
-            m_Center += m_LPnt[i] / m_LPnt.Count;
+            m_Center += (Vector2)m_LPnt[i] / m_LPnt.Count;
         }
         float D = 0;
         for(int i=0; i<m_LPnt.Count; i++)

@@ -1,0 +1,149 @@
+// Additions to the stand-in engine for the root files of 016 (touch input, IMGUI debug drawing, camera viewport, raycasts,
+// layers, sounds, TextMesh), written for this project from their callers. The player has no touch screen, mouse, keyboard,
+// audio device or physics world: nothing is pressed, touched or hit unless a driver sets the input state; IMGUI draws
+// nothing and no button is clicked; renderers and sources keep what is set on them.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    // NOTE for the merge: services' ForServices.cs declares KeyCode { None, Escape } too; keep this one (it holds both).
+    public enum KeyCode { None = 0, Escape = 27, RightControl = 305, LeftControl = 306 }
+
+    /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
+    public partial struct Touch
+    {
+        int m_FingerId;
+        Vector2 m_Position;
+        Vector2 m_PositionDelta;
+        float m_TimeDelta;
+        int m_TapCount;
+        TouchPhase m_Phase;
+
+        public int fingerId => m_FingerId;
+        public Vector2 position => m_Position;
+        public Vector2 deltaPosition => m_PositionDelta;
+        public float deltaTime => m_TimeDelta;
+        public int tapCount => m_TapCount;
+        public TouchPhase phase => m_Phase;
+    }
+
+    public static partial class Input
+    {
+        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+        static readonly bool[] s_ButtonDown = new bool[3], s_ButtonUp = new bool[3];
+
+        public static Vector3 mousePosition { get; set; }
+        public static Touch[] touches { get; set; } = new Touch[0];
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        public static bool GetKey(KeyCode key) => s_Held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
+        public static bool GetMouseButtonDown(int button) => s_ButtonDown[button];
+        public static bool GetMouseButtonUp(int button) => s_ButtonUp[button];
+    }
+
+    /// <summary>Immediate-mode GUI: draws nothing, and no control is ever clicked or edited.</summary>
+    public static partial class GUI
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawTexture(Rect position, Texture image) { }
+        public static bool Button(Rect position, string text) => false;
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => value;
+        public static string TextField(Rect position, string text) => text;
+        public static int Toolbar(Rect position, int selected, string[] texts) => selected;
+    }
+
+    public static partial class GUIUtility
+    {
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        public static void RotateAroundPivot(float angle, Vector2 pivotPoint) { }
+    }
+
+    public partial struct Ray
+    {
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+    }
+
+    public partial struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+    }
+
+    public partial struct RaycastHit2D
+    {
+        public Collider2D collider { get; internal set; }
+    }
+
+    /// <summary>No physics world: rays hit nothing.</summary>
+    public static partial class Physics
+    {
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+    }
+
+    public static partial class Physics2D
+    {
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default;
+    }
+
+    /// <summary>The built-in layers of a new Unity project.</summary>
+    public partial struct LayerMask
+    {
+        static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        public static int NameToLayer(string layerName) => System.Array.IndexOf(s_Names, layerName) is int i && i >= 0 && layerName != "" ? i : -1;
+        public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
+    }
+
+    public partial class Camera
+    {
+        /// <summary>Viewport (0..1 across the screen) to world, through the orthographic screen mapping.</summary>
+        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            var p = WorldToScreenPoint(position);
+            return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
+        }
+        /// <summary>Orthographic ray: from the screen point on the near plane, along the camera's forward axis.</summary>
+        public Ray ScreenPointToRay(Vector3 position) => new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), transform.forward);
+    }
+
+    public partial class Collider
+    {
+        /// <summary>World box of a BoxCollider (its centre and scaled size); other colliders give an empty box at their position.</summary>
+        public Bounds bounds => this is BoxCollider box
+            ? new Bounds(transform.TransformPoint(box.center), Vector3.Scale(box.size, transform.lossyScale))
+            : new Bounds(transform.position, Vector3.zero);
+    }
+
+    public partial class Renderer
+    {
+        public int sortingLayerID { get; set; }
+    }
+
+    public partial class LineRenderer
+    {
+        public void SetVertexCount(int count) => positionCount = count;
+    }
+
+    public partial class TrailRenderer : Renderer
+    {
+        public void Clear() { }
+    }
+
+    public partial class AudioSource : Behaviour
+    {
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public float volume { get; set; } = 1f;
+    }
+
+    public partial class TextMesh : Component
+    {
+        public string text { get; set; }
+        public Font font { get; set; }
+    }
+}
