@@ -119,7 +119,7 @@ public class ScDrawNumber : MonoBehaviour {
 
 	void UpdateEdit()
 	{
-		if (m_TouchableMgr.CurrentState != MultiTouchMgr.MTMState.Idle)
+		if (m_TouchableMgr.CurrentState != MultiTouchMgr.TouchState.None)
 			return;
 
 		Vector2 Pos = (Vector2)Input.mousePosition;
@@ -146,7 +146,7 @@ public class ScDrawNumber : MonoBehaviour {
 	/// </summary>
 	void UpdatePlay()
 	{
-		if (m_TouchableMgr.CurrentState == MultiTouchMgr.MTMState.Idle)
+		if (m_TouchableMgr.CurrentState == MultiTouchMgr.TouchState.None)
 		{
 			Vector2 Pos = (Vector2)Input.mousePosition;
 		

@@ -147,3 +147,14 @@ namespace UnityEngine
         public Font font { get; set; }
     }
 }
+
+namespace UnityEngine
+{
+    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+
+    public sealed partial class AudioListener : Behaviour
+    {
+        /// <summary>No audio plays in the stand-in: the spectrum is silent (all zeros).</summary>
+        public static void GetSpectrumData(float[] samples, int channel, FFTWindow window) => System.Array.Clear(samples, 0, samples.Length);
+    }
+}
