@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+using VALROVIA.Core.Math;
+using Xunit;
+
+namespace School.Tests
+{
+    /// <summary>The root (global namespace) classes of 016: action framework and app utilities.</summary>
+    public class Root016Tests : EngineTest
+    {
+        [Fact]
+        public void SequencedActionsAdvanceWithTheFrames()
+        {
+            var log = new List<string>();
+            var interp = new ActionInterpolate(Ease.Linear, 10f, 4f, 1f);
+            var parallel = new ActionParallel();
+            parallel.AddAction(interp);
+            parallel.AddAction(new ActionWait(0.5f));
+            var serie = new ActionSerie();
+            serie.AddAction(() => log.Add("start"));
+            serie.AddAction(new ActionWait(0.5f));
+            serie.AddAction(parallel);
+            serie.AddAction(() => log.Add("end"));
+            var mgr = new ActionMgr();
+            mgr.Add(serie);
+
+            int frames = 0;
+            float midValue = float.NaN;
+            while (mgr.GetNbAction() > 0 && frames < 600)
+            {
+                Player.Frame();
+                mgr.Update();
+                frames++;
+                if (frames == 30 + 30) midValue = interp.GetValue();
+            }
+
+            Assert.Equal(new[] { "start", "end" }, log);
+            // Half a second of waiting, then the one-second interpolation (the parallel wait is shorter).
+            Assert.InRange(frames, 88, 96);
+            Assert.InRange(midValue, 6.5f, 7.5f);
+            Assert.Equal(4f, interp.GetValue());
+        }
+
+        public class PipeConfig : IConfig
+        {
+            public string Name { get; set; }
+            public int MaxValue { get; set; } = -1;
+            public bool UseContainer { get; set; }
+            public float ForceValue { get; set; }
+        }
+
+        [Fact]
+        public void CsvBecomesConfigs()
+        {
+            var configs = AppUtils.CSVToConfig<PipeConfig>("Name;MaxValue;UseContainer;ForceValue;\nsmall;5;true;0.5;\nbig;100;false;2;\n");
+
+            Assert.Equal(2, configs.Count);
+            Assert.Equal(("small", 5, true, 0.5f), (configs[0].Name, configs[0].MaxValue, configs[0].UseContainer, configs[0].ForceValue));
+            Assert.Equal(("big", 100, false, 2f), (configs[1].Name, configs[1].MaxValue, configs[1].UseContainer, configs[1].ForceValue));
+
+            var matcher = new ConfigMatcher();
+            matcher.AddMatchingRule(typeof(PipeConfig), typeof(PipeConfig), "MaxValue", "UseContainer");
+            Assert.True(matcher.Match(configs[0], new PipeConfig { Name = "other", MaxValue = 5, UseContainer = true }));
+            Assert.False(matcher.Match(configs[0], configs[1]));
+        }
+
+        [Fact]
+        public void CsvLineWithWrongValuesNamesTheLine()
+        {
+            var e = Assert.Throws<System.FormatException>(() => AppUtils.CSVToConfig<PipeConfig>("Name;MaxValue\na;1\nb;many\n"));
+            Assert.StartsWith("Line 2:", e.Message);
+        }
+    }
+}
