@@ -41,7 +41,7 @@ public class Test : MonoBehaviour
     {
         // First, don't forget to start a profiling session:
 
-        Profiler.BeginSession(new ProfilingOnlineReporter("https://files.example/upload/upload_perf.php"), sessionFrameSize: 10);
+        Profiler.BeginSession(new ProfilingOnlineReporter("https://files.example/upload/upload_perf.php"), capacity: 10);
         // Here we use reporter "ProfilingOnlineReporter" and specify its "reportUrl" parameter.
     }
 
@@ -120,7 +120,7 @@ public class Test : MonoBehaviour
         if (Profiler.Running)
             Profiler.EndSession();
         else
-            Profiler.BeginSession(sessionFrameSize: 10);
+            Profiler.BeginSession(capacity: 10);
 
         yield return null;
     }
