@@ -32,8 +32,12 @@ namespace UnityEngine
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var p = base.CreateProperty(member, memberSerialization);
+                // Unity's field rules only: Newtonsoft's own attributes (JsonIgnore, JsonProperty) do not apply.
+                p.PropertyName = member.Name;
+                p.Ignored = false;
                 p.Readable = true;
                 p.Writable = true;
+                if (member.IsDefined(typeof(SerializeReference))) p.TypeNameHandling = p.ItemTypeNameHandling = TypeNameHandling.Auto;
                 return p;
             }
 
@@ -77,6 +81,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>[SerializeReference] fields keep the types of what they hold.</summary>
+        static JsonSerializer References(JsonSerializer s)
+        {
+            var settings = Settings(s.Formatting == Formatting.Indented);
+            settings.TypeNameHandling = TypeNameHandling.Auto;
+            return JsonSerializer.Create(settings);
+        }
+
         public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool prettyPrint)
         {
@@ -93,7 +105,7 @@ namespace UnityEngine
                 {
                     if (p.Ignored) continue;
                     w.WritePropertyName(p.PropertyName);
-                    s.Serialize(w, p.ValueProvider.GetValue(obj));
+                    (p.TypeNameHandling == TypeNameHandling.Auto ? References(s) : s).Serialize(w, p.ValueProvider.GetValue(obj), p.PropertyType);
                 }
                 w.WriteEndObject();
             }
@@ -123,7 +135,7 @@ namespace UnityEngine
                 var p = contract.Properties.GetClosestMatchProperty(prop.Name);
                 if (p == null || p.Ignored) continue;
                 if (typeof(Object).IsAssignableFrom(p.PropertyType) && prop.Value.Type != Newtonsoft.Json.Linq.JTokenType.String) continue;
-                p.ValueProvider.SetValue(objectToOverwrite, prop.Value.ToObject(p.PropertyType, s));
+                p.ValueProvider.SetValue(objectToOverwrite, prop.Value.ToObject(p.PropertyType, p.TypeNameHandling == TypeNameHandling.Auto ? References(s) : s));
             }
             if (objectToOverwrite is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }

@@ -33,15 +33,29 @@ namespace Zenject
                 this.create = create;
             }
 
+            [ThreadStatic] static Stack<CachedProvider> s_Creating;
+
             public object Get(InjectContext ctx)
             {
                 if (hasValue) return value;
                 if (creating)
                     throw new ZenjectException($"Circular dependency found while creating '{type?.PrettyName()}' ({ctx})");
                 creating = true;
+                (s_Creating ??= new Stack<CachedProvider>()).Push(this);
                 try { value = create(ctx); hasValue = true; }
-                finally { creating = false; }
+                catch { value = null; hasValue = false; throw; }
+                finally { creating = false; s_Creating.Pop(); }
                 return value;
+            }
+
+            /// <summary>A single instance is shared as soon as it is constructed, so cycles through injected fields resolve.</summary>
+            internal static void Constructed(Type type, object instance)
+            {
+                if (s_Creating != null && s_Creating.Count > 0 && s_Creating.Peek() is var top && top.type == type && !top.hasValue)
+                {
+                    top.value = instance;
+                    top.hasValue = true;
+                }
             }
         }
 
@@ -537,6 +551,7 @@ namespace Zenject
                     throw;
                 }
             }
+            CachedProvider.Constructed(type, instance);
             InjectExplicit(instance, type, args, parentContext);
             return instance;
         }
