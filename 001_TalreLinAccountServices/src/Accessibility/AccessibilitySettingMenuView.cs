@@ -4,8 +4,6 @@ using TalreLin.Analytics;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using VALROVIA.ApplicationEvents;
-using VALROVIA.Diagnostics.Logs;
 using valrovia.ViewSystem;
 using Zenject;
 

@@ -4,7 +4,6 @@ using TalreLin.Analytics;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using VALROVIA.Diagnostics.Logs;
 using Zenject;
 
 namespace TalreLin.AccountServices.Analytics

@@ -16,7 +16,6 @@ using TalreLin.AccountServices.Utilities;
 using TalreLin.Accessibility;
 using TalreLin.ApplicationEvents;
 using TalreLin.Diagnostics.Logs.Zenject;
-using TalreLin.LoginAccess;
 using TalreLin.SceneFieldUtility;
 using TalreLin.Transitions;
 using UnityEngine.Serialization;

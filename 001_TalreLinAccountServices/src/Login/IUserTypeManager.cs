@@ -1,9 +1,5 @@
-using VALROVIA.Attributes;
 using TalreLin.AccountServices.Login.Controllers;
-using VALROVIA.Localization;
-using VALROVIA.Transitions;
 using VALROVIA.Diagnostics;
-using VALROVIA.Diagnostics.Logs;
 
 namespace TalreLin.AccountServices.Login
 {

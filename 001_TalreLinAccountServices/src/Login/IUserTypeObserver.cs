@@ -1,8 +1,4 @@
-using VALROVIA.Attributes;
 using TalreLin.AccountServices.Login.Controllers;
-using VALROVIA.Diagnostics.Logs;
-using VALROVIA.Models.Animation;
-using VALROVIA.Shortcuts.Input;
 
 namespace TalreLin.AccountServices.Login
 {

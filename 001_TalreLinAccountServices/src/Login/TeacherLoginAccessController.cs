@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Cysharp.Threading.Tasks;
-using TalreLin.AccountServices.Async;
+using Ralvania.Profiles.Synchronization.Utilities;
 using TalreLin.AccountServices.Storage;
 using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.AccountServices.UserSession;

@@ -1,6 +1,4 @@
-using VALROVIA.Threading;
 using UnityEngine;
-using VALROVIA.Async;
 
 namespace TalreLin.AccountServices.SceneCustomizer
 {

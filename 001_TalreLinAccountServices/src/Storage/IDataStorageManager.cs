@@ -1,8 +1,5 @@
 using System;
 using VALROVIA.Persistence;
-using VALROVIA.Threading;
-using uniumlib.Optional;
-using VALROVIA.Future;
 
 namespace TalreLin.AccountServices.Storage
 {

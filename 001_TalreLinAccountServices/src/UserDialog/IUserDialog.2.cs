@@ -1,7 +1,4 @@
 using System;
-using VALROVIA.Threading;
-using VALROVIA.Transitions;
-using VALROVIA.View;
 using valrovia.ViewSystem;
 
 namespace TalreLin.AccountServices.UserDialog

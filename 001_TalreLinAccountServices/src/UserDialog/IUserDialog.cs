@@ -1,5 +1,4 @@
 using System;
-using VALROVIA.Threading;
 using valrovia.ViewSystem;
 
 namespace TalreLin.AccountServices.UserDialog

@@ -1,9 +1,5 @@
 using Cysharp.Threading.Tasks;
-using TalreLin.Core;
-using VALROVIA.Diagnostics.Logs;
-using VALROVIA.Zenject;
 using Zenject;
-using ILogger = VALROVIA.Diagnostics.Logs.ILogger;
 
 namespace TalreLin.AccountServices.UserSession
 {

@@ -1,9 +1,4 @@
 using Cysharp.Threading.Tasks;
-using TalreLin.Backend;
-using VALROVIA.Backend.LoginAccess;
-using VALROVIA.Future;
-using VALROVIA.Result;
-using uniumlib.Optional;
 using VALROVIA.Diagnostics;
 
 namespace TalreLin.AccountServices.AppVersion.Releases

@@ -8,6 +8,9 @@ namespace TalreLin.AccountServices.Login.Controllers
     /// </summary>
     public interface IScreenFlowController
     {
+        /// <summary>
+        /// Runs a screen flow asynchronously until it finishes or is cancelled.
+        /// </summary>
         UniTask Play(CancellationToken cancellationToken = default);
     }
 }

@@ -287,8 +287,9 @@ namespace TalreLin.AccountServices.Login.Controllers
                             await StartStudentSession(token);
                             return; // EXIT
                         }
-                    // The freemium and paid teacher types share one path; any other user type
+                    // The teacher types share one path; any other user type
                     // leaves the switch and the method returns without starting a session.
+                    case UserType.Teacher:
                     case UserType.TeacherFreemium:
                     case UserType.TeacherPaid:
                         {

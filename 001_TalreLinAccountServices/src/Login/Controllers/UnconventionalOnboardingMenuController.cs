@@ -4,7 +4,6 @@ using TalreLin.AccountServices.Login.Views;
 using Cysharp.Threading.Tasks;
 using TalreLin.AccountServices.UserDialog;
 using TalreLin.AccountServices.UserDialog.Choice;
-using Ralvania.Cloud.Client;
 using UniRx;
 using UnityEngine;
 using VALROVIA.Backend.UserBackend;

@@ -1,11 +1,6 @@
-using TalreLin.Backend;
-using VALROVIA.Backend.LoginAccess;
-using VALROVIA.View;
 using valrovia.ViewSystem;
-using uniumlib.Optional;
 using Zenject;
 using VALROVIA.Diagnostics;
-using VALROVIA.Diagnostics.Logs;
 
 namespace TalreLin.AccountServices.Login.Controllers
 {
@@ -17,5 +12,11 @@ namespace TalreLin.AccountServices.Login.Controllers
         Student,
         Teacher,
         Parent,
+        TeacherAdmin,
+        TeacherFreemium,
+        TeacherPaid,
+        StudentTokenFirstAccess,
+        Explorer,
+        NA,
     }
 }

@@ -5,7 +5,6 @@ using TalreLin.AccountServices.StatusMenu.Controllers;
 using TalreLin.Analytics;
 using System.Collections.Generic;
 using System.Threading;
-using Ralvania.Cloud.Client;
 using UnityEngine;
 using Zenject;
 

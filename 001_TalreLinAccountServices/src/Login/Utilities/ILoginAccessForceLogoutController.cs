@@ -1,8 +1,6 @@
-using TalreLin.AccountServices.Login.Services;
 using Zenject;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
-using VALROVIA.Backend.LoginAccess;
 using VALROVIA.Backend.UserBackend;
 
 namespace TalreLin.AccountServices.Login.Utilities

@@ -1,8 +1,6 @@
 using System;
 using Ralvania.Profiles;
 using VALROVIA.Core;
-using VALROVIA.Diagnostics.Logs;
-using VALROVIA.Threading;
 
 namespace TalreLin.AccountServices.Profiles.Controller
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VALROVIA.Commands;
 using Zenject;
 using Ralvania.Profiles;
 

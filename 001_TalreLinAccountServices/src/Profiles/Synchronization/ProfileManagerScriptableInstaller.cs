@@ -1,12 +1,9 @@
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Profiles.Controller;
 using TalreLin.AccountServices.Profiles.Views;
-using LoginAccess.Utilities;
 using Cysharp.Threading.Tasks;
 using Ralvania.Profiles;
-using Ralvania.Profiles.LocalStorage;
 using Ralvania.Profiles.Synchronization;
-using UWP;
 using UniRx;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,4 @@
 using Ralvania.Profiles;
-using Ralvania.Profiles.LocalStorage;
 using Ralvania.Profiles.Synchronization;
 using Ralvania.Synchronization;
 using Zenject;

@@ -9,8 +9,6 @@ using UserBackend.Student;
 using System.Collections.Generic;
 using System.Linq;
 using VALROVIA.Backend.UserBackend;
-using TalreLin.AccountServices.Session;
-using TalreLin.AccountServices.Session.Extensions;
 using Debug = UnityEngine.Debug;
 
 using ILoginAccessController = VALROVIA.LoginAccess.ILoginAccessController;

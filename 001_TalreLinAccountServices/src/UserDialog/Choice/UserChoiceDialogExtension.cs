@@ -22,5 +22,14 @@ namespace TalreLin.AccountServices.UserDialog.Choice
     {
       return manager.Request<bool>(title, message, ok, cancel, progress);
     }
+
+    /// <summary>
+    /// A single button, no cancel; hideButtons turns the progress view on.
+    /// </summary>
+    public static IObservable<bool>
+      RequestChoice(this IUserDialogManager manager, string title, string message, string choicesA, bool hideButtons = false)
+    {
+      return manager.Request<bool>(title, message, choicesA, null, hideButtons);
+    }
   }
 }

@@ -1,6 +1,5 @@
 using TalreLin.AccountServices.Profiles.Controller;
 using Ralvania.Profiles;
-using LoginAccess.Utilities;
 using Zenject;
 
 namespace TalreLin.AccountServices.Profiles.Synchronization.View
