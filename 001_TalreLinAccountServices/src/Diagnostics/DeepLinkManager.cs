@@ -4,7 +4,6 @@ using Zenject;
 
 namespace TalreLin.AccountServices.Diagnostics
 {
-    using IDeepLinkListener = AccountServices.Diagnostics.IDeepLinkListener;
 
     public class DeepLinkManager : IInitializable
     {

@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace TalreLin.AccountServices.Profiles
 {
-    public class ProfileSessionCommand : CommandScriptableObject
+    public abstract class ProfileSessionCommand : CommandScriptableObject
     {
     }
     

@@ -16,7 +16,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization.CloudStorage
     /// Per-profile cloud storage that authenticates its own requests with a bearer token fetched
     /// for the profile.
     /// </summary>
-    public class ProfileCloudStorageService : ICloudStorageServiceWithRefreshableToken, IInitializable, IAuthenticator
+    public class ProfileCloudStorageService : ICloudStorageServiceWithRefreshableToken, global::Zenject.IInitializable, IAuthenticator
     {
         private readonly IAuthenticableCloudStorageService service;
         private readonly IExternalAuthorizationProviderService authProvider;

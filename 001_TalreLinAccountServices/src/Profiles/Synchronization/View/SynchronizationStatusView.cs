@@ -12,7 +12,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization.View
     /// <summary>
     /// Shows one icon per synchronization state and raises onTouch when tapped.
     /// </summary>
-    public class SynchronizationStatusView : View, ISynchronizationStatusView, IPointerClickHandler
+    public class SynchronizationStatusView : valrovia.ViewSystem.View, ISynchronizationStatusView, IPointerClickHandler
     {
         [Serializable]
         private class SynchronizationStateIcon

@@ -11,7 +11,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization.View
     /// <summary>
     /// Mirrors the synchronizer's state stream onto the status view until disposed.
     /// </summary>
-    public class SynchronizationStatusViewController : IInitializable, IDisposable
+    public class SynchronizationStatusViewController : global::Zenject.IInitializable, IDisposable
     {
         private readonly ISynchronizer synchronizer;
         private readonly ISynchronizationStatusView statusView;
