@@ -1,0 +1,67 @@
+using System.IO;
+using TalreLin.AccountServices.Installers;
+using TalreLin.AccountServices.Storage;
+using TalreLin.AccountServices.TeacherAccess;
+using UnityEngine;
+using UnityEngine.StandIn;
+using VALROVIA.Persistence;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    public class Account001Tests : EngineTest
+    {
+        /// <summary>The app storage as StorageScriptableInstaller binds it, with the DataStorageManager over it.</summary>
+        private DiContainer StorageContainer()
+        {
+            var container = new DiContainer();
+            var storage = ScriptableObject.CreateInstance<StorageScriptableInstaller>();
+            storage.filePath = "app.json";
+            storage.Install(container);
+            DataStorageManagerInstaller.Install(container, new DataStorageManager.Settings());
+            container.Resolve<DataStorageManager>().Initialize();
+            return container;
+        }
+
+        [Fact]
+        public void DataStorageManagerSavesChangedStorageOnPause()
+        {
+            var container = StorageContainer();
+            var manager = container.Resolve<DataStorageManager>();
+            var persisted = 0;
+            manager.onDataModelPersisted += (id, storage) => persisted++;
+            Player.Pause(true);
+            Player.RunFrames(2);
+            Assert.Equal(0, persisted);
+
+            container.Resolve<IFullDataStorage>().SetString("greeting", "hello");
+            Player.Pause(false);
+            Player.Pause(true);
+            Player.RunFrames(2);
+
+            Assert.Equal(1, persisted);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "app.json")));
+        }
+
+        [Fact]
+        public void TeacherModeUnlocksWithTheAskedCodeAndDrawsAnotherWhenLeft()
+        {
+            var container = StorageContainer();
+            container.BindInstance(new TeacherMode.Settings { codes = new[] { 1234, 5678 } });
+            container.Bind<TeacherMode>().AsSingle();
+            var mode = container.Resolve<TeacherMode>();
+            var changes = 0;
+            mode.onTeacherModeChanged += active => changes++;
+
+            var asked = mode.CheckCode(1234) ? 1234 : 5678;
+            Assert.False(mode.TryToActivate(asked == 1234 ? 5678 : 1234));
+            Assert.True(mode.TryToActivate(asked));
+            Assert.True(container.Resolve<IFullDataStorage>().Get<TeacherMode.State>("TeacherMode").active);
+
+            mode.Active = false;
+            Assert.Equal(2, changes);
+            Assert.False(mode.CheckCode(asked));
+        }
+    }
+}
