@@ -21,24 +21,31 @@ namespace School.Tests
             storage.Install(container);
             DataStorageManagerInstaller.Install(container, new DataStorageManager.Settings());
             container.Resolve<DataStorageManager>().Initialize();
+            managers.Add(container.Resolve<DataStorageManager>());
             return container;
         }
 
+        private readonly System.Collections.Generic.List<DataStorageManager> managers = new System.Collections.Generic.List<DataStorageManager>();
+
+        public override void Dispose()
+        {
+            managers.ForEach(manager => manager.LateDispose());
+            base.Dispose();
+        }
+
         [Fact]
-        public void DataStorageManagerSavesChangedStorageOnPause()
+        public void DataStorageManagerSavesOnlyChangedStorage()
         {
             var container = StorageContainer();
             var manager = container.Resolve<DataStorageManager>();
+            var storage = container.Resolve<IFullDataStorage>();
             var persisted = 0;
-            manager.onDataModelPersisted += (id, storage) => persisted++;
-            Player.Pause(true);
-            Player.RunFrames(2);
+            manager.onDataModelPersisted += (id, saved) => persisted++;
+            manager.PersistChanges();
             Assert.Equal(0, persisted);
 
-            container.Resolve<IFullDataStorage>().SetString("greeting", "hello");
-            Player.Pause(false);
-            Player.Pause(true);
-            Player.RunFrames(2);
+            storage.SetString("greeting", "hello");
+            manager.Remove(storage);
 
             Assert.Equal(1, persisted);
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "app.json")));
