@@ -29,9 +29,15 @@ namespace TMPro
     public abstract partial class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         public TMP_FontAsset font { get; set; }
+        public virtual string text { get; set; }
     }
 
     public partial class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    /// <summary>The world-space TextMeshPro text: holds what is set on it.</summary>
+    public partial class TextMeshPro : TMP_Text
     {
     }
 }
