@@ -20,7 +20,7 @@ using Xunit;
 namespace School.Tests
 {
     /// <summary>The OAuth server and user backend replacement, and a browser in which a user signs in.</summary>
-    public abstract class BackendTestBase : IDisposable
+    public abstract class BackendTestBase : EngineTest
     {
         protected readonly Server server = Server.Start();
         protected readonly string dir = Directory.CreateTempSubdirectory().FullName;
@@ -28,7 +28,6 @@ namespace School.Tests
 
         protected BackendTestBase()
         {
-            Player.Boot(dir);
             BrowserUtils.PlatformBrowser = browser;
             server.Backend.Clients["school"] = "secret";
             server.Backend.AddUser("s1", "Ada");
@@ -36,11 +35,11 @@ namespace School.Tests
             server.Backend.AddGroup("g1", "Class A", "ABC", "t1");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             BrowserUtils.PlatformBrowser = new DefaultBrowser();
             server.Dispose();
-            Player.Reset();
+            base.Dispose();
         }
 
         protected OAuthManager NewOAuthManager()

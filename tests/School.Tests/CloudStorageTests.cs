@@ -12,14 +12,12 @@ using Xunit;
 
 namespace School.Tests
 {
-    public class CloudStorageTests : IDisposable
+    public class CloudStorageTests : EngineTest
     {
         const string path = "saves/slot.json";
         readonly LocalServer.Server server = LocalServer.Server.Start();
 
-        public CloudStorageTests() => SyncFrames.Boot();
-
-        public void Dispose() => server.Dispose();
+        public override void Dispose() { server.Dispose(); base.Dispose(); }
 
         /// <summary>The config's Local URI points at the replacement server.</summary>
         CloudStorageConfig Config() =>

@@ -13,9 +13,8 @@ using Xunit;
 
 namespace School.Tests
 {
-    public class ProfilesTests
+    public class ProfilesTests : EngineTest
     {
-        public ProfilesTests() => SyncFrames.Boot();
 
         [Fact]
         public void ProfileManagerAddsSelectsRemovesWithinItsCapacity()

@@ -21,12 +21,6 @@ namespace School.Tests
     /// <summary>Boots the stand-in engine and runs UniTasks on its frames.</summary>
     static class SyncFrames
     {
-        public static void Boot()
-        {
-            Player.Reset();
-            Player.Boot(Path.Combine(Path.GetTempPath(), "school-sync-" + Guid.NewGuid().ToString("N")));
-        }
-
         public static T Run<T>(UniTask<T> task)
         {
             var awaiter = task.GetAwaiter();
@@ -42,9 +36,8 @@ namespace School.Tests
         public static void Run(UniTask task) => Run(task.ContinueWith(() => 0));
     }
 
-    public class SyncTests
+    public class SyncTests : EngineTest
     {
-        public SyncTests() => SyncFrames.Boot();
 
         [Fact]
         public void SynchronizerGoesThroughStatesFaultsAndRetries()
