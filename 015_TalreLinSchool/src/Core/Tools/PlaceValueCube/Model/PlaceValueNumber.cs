@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TalreLin.School.Core.Tools.PlaceValueCube.Interfaces;
 using TalreLin.School.Core.Utilities;
 using UnityEngine;
 
