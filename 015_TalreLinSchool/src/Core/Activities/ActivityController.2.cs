@@ -367,12 +367,12 @@ namespace TalreLin.School.Core.Activities
         
         /// <summary>
         /// Updates the held progression in place and returns that same object. time is the time
-        /// loaded at start plus the tracker's Elapsed.Seconds.
+        /// loaded at start plus the tracker's elapsed seconds.
         /// </summary>
         public virtual P GetState()
         {
             progression.name = GetActivityName();
-            progression.time = ( timeAccumulated + timeTracker.Elapsed.Seconds );
+            progression.time = ( timeAccumulated + (float)timeTracker.Elapsed.TotalSeconds );
             return progression;
         }
 

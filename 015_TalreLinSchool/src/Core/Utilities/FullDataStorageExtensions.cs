@@ -1,7 +1,8 @@
 using System;
 using UnityEngine;
+using VALROVIA.Persistence;
 
-namespace VALROVIA.Persistence
+namespace TalreLin.AccountServices.Utilities
 {
     /// <summary>
     /// Typed reads that do not throw: an entry that is missing or cannot be read as T gives the

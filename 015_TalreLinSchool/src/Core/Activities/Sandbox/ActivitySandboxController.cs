@@ -82,7 +82,7 @@ namespace TalreLin.School.Core.Activities.Sandbox
 			int nachievements = progression.Achievements.Count;
 			int raccomplished = progression.Achievements.Count(a=> a.Value.accomplished);
 			// Uses the same time sum as GetState: the saved time plus this session's tracker.
-			bool hasStayedLongEnough = timeAccumulated + timeTracker.Elapsed.Seconds >= settings.threeStarZeroAchievementStayTime;
+			bool hasStayedLongEnough = timeAccumulated + timeTracker.Elapsed.TotalSeconds >= settings.threeStarZeroAchievementStayTime;
 			var twoStarsThreshold = settings.twoStarsAchievementProgressionThreshold;
 			var threeStarsThreshold = settings.threeStarsAchievementProgressionThreshold;
 			return SandboxUtility.GetStarsFromAchievements(nachievements, raccomplished, hasStayedLongEnough, twoStarsThreshold, threeStarsThreshold);

@@ -20,4 +20,11 @@ namespace TalreLin.School.Core.Tools.Pipes2D
 
         void CreateNumByClick();
     }
+
+    /// <summary>
+    /// Pipe that creates T objects (its pipeType).
+    /// </summary>
+    public interface IPipe<T> : IPipe
+    {
+    }
 }

@@ -20,4 +20,11 @@ namespace TalreLin.School.Core.Tools.Pipes2D
 
         void SetActive(bool active);
     }
+
+    /// <summary>
+    /// Pipe button that creates T objects.
+    /// </summary>
+    public interface IPipeButton<T> : IPipeButton, IPipe<T>
+    {
+    }
 }

@@ -10,5 +10,9 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
         void SetPlaceValue(int place, int value);
         
         void SetPlaceValueLabel(int place, string value);
+
+        void SetUpPlaceValueColors();
+
+        void SetUpPlaceValueLabelColors();
     }
 }

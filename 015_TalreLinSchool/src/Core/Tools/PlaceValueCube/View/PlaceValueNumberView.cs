@@ -6,17 +6,6 @@ using Zenject;
 
 namespace TalreLin.School.Core.Tools.PlaceValueCube.View
 {
-    /// <summary>
-    /// Contract for any readout that follows place values and their localized labels.
-    /// </summary>
-    public interface IPlaceValueNumberView : IView
-    {
-        void SetPlaceValue(int place, int value);
-        void SetPlaceValueLabel(int place, string value);
-        void SetUpPlaceValueColors();
-        void SetUpPlaceValueLabelColors();
-    }
-    
     public abstract class PlaceValueNumberView : valrovia.ViewSystem.View, IPlaceValueNumberView
     {
         [Inject] protected PlaceValueEntityManager.Settings settings;
