@@ -1,4 +1,5 @@
 using TalreLin.AccountServices.Utilities;
+using TalreLin.School.Core.Curriculum;
 using VALROVIA.Persistence;
 using Zenject;
 

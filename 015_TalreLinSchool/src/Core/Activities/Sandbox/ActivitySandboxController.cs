@@ -4,6 +4,7 @@ using VALROVIA.Core;
 using VALROVIA.Achievements;
 using TalreLin.School.Core.Activities.Quiz.Views;
 using TalreLin.School.Core.Achievements.Adapter;
+using TalreLin.School.Core.Curriculum;
 using Zenject;
 
 namespace TalreLin.School.Core.Activities.Sandbox
