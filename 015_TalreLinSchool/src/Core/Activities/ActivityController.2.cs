@@ -10,7 +10,6 @@ using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.School.Core.Configs;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Menus.ControlPanel;
-using TalreLin.School.Core.Menus.ControlPanel.Model;
 using TalreLin.School.Core.Menus.ControlPanel.View;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Hub;

@@ -1,5 +1,4 @@
 using TalreLin.AccountServices.Localization;
-using TalreLin.AccountServices.Lookup;
 using UnityEngine;
 using UnityEngine.UI;
 using VALROVIA.Achievements;

@@ -1,5 +1,4 @@
 using TalreLin.AccountServices.Localization;
-using TalreLin.AccountServices.Lookup;
 using TalreLin.School.Core.Achievements.Components;
 using UnityEngine;
 using UnityEngine.UI;

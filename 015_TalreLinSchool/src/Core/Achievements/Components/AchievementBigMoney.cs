@@ -1,4 +1,3 @@
-using TalreLin.School.Core.Tools.Cashbox;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using VALROVIA.Achievements;

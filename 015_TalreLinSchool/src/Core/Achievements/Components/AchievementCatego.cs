@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.School.Core.Tools.Cashbox;
 using TalreLin.School.Core.Tools.PersoShape;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;

@@ -1,7 +1,5 @@
-using TalreLin.School.Activities.Centrinette.Scripts;
 using TalreLin.School.Core.Tools.Centinette;
 using TalreLin.School.Core.Tools.NumBox;
-using TalreLin.School.Core.Tools.Cashbox;
 using UnityEngine;
 using VALROVIA.Achievements;
 

@@ -1,14 +1,13 @@
 using System;
 using System.Linq;
 using TalreLin.AccountServices.Localization;
-using TalreLin.Humanizer;
+using Humanizer;
 using TalreLin.School.Activities.GroupingMachine_Quiz;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Models;
 using TalreLin.School.Activities.SoundBlitz_Quiz;
 using TalreLin.School.Utilities;
 using UnityEngine;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using valrovia.Expressions;
 using Zenject;
 

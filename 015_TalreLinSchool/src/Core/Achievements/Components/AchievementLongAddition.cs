@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using TalreLin.School.Activities.LongAddition_Sandbox.Scripts;
-using TalreLin.School.Tools.WorkingTable.Scripts;
 using UnityEngine;
 using TalreLin.School.Activities.LongAddition_Sandbox;
-using kb;
 
 namespace TalreLin.School.Core.Achievements.Components
 {

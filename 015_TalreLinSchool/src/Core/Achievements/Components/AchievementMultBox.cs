@@ -3,7 +3,6 @@ using TalreLin.School.Activities.MultBox_Sandbox.Achievement;
 using TalreLin.School.Utilities;
 using UnityEngine;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using Zenject;
 
 namespace TalreLin.School.Core.Achievements.Components

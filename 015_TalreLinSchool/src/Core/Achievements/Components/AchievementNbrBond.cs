@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using TalreLin.School.Activities.NumberBond2_Sandbox.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;

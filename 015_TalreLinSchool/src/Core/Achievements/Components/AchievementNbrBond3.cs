@@ -1,7 +1,5 @@
 using System;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
-using TalreLin.School.Activities.NumberBond3_Sandbox.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using System.Collections.Generic;

@@ -1,13 +1,11 @@
 using System.Linq;
 using TalreLin.AccountServices.Localization;
-using TalreLin.Humanizer;
+using Humanizer;
 using TalreLin.School.Activities.SoundBlitz_Quiz;
 using TalreLin.School.Core.Tools.Nums.NoomFence.Scripts;
 using TalreLin.School.Utilities;
-using kb;
 using UnityEngine;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using valrovia.Expressions;
 using Zenject;
 

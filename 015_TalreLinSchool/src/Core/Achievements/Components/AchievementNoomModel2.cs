@@ -4,7 +4,6 @@ using TalreLin.School.Core.Tools.Model;
 using TalreLin.School.Core.Tools.Nums.NoomFence.Scripts;
 using UnityEngine;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using Object = UnityEngine.Object;
 
 namespace TalreLin.School.Core.Achievements.Components

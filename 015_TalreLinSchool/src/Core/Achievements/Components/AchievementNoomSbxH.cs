@@ -1,6 +1,4 @@
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
-using TalreLin.School.Core.Tools.Common;
 using TalreLin.School.Core.Tools.Meuleuse;
 using UnityEngine;
 

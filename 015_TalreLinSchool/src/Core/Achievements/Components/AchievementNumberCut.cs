@@ -1,5 +1,4 @@
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using TalreLin.School.Activities.NumberCut_Sandbox;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using TalreLin.School.Core.Tools.NbrLineD;
 using UnityEngine;
 

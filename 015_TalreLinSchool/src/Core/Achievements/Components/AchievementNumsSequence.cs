@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using UnityEngine;
 

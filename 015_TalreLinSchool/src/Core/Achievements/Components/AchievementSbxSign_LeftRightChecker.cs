@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using TalreLin.School.Activities.Sign_Sandbox;
 using TalreLin.School.Core.Tools.SignGLE;
 using TalreLin.School.Core.Valuables.Scripts;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALROVIA.Achievements;
-using VALROVIA.Core.Components;
 using TalreLin.School.Core.Tools.DisplaceableTools.Scripts;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using TalreLin.School.Core.Tools.OldScanner;

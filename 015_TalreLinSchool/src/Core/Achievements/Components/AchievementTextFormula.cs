@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using TalreLin.School.Core.Tools.MoneyMachine;
-using TalreLin.School.Core.Tools.Serializable;
 using TalreLin.School.Core.Valuables.Scripts;
 
 namespace TalreLin.School.Core.Achievements.Components

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Products;
-using Ralvania.Profiles.Persistence;
 using UnityEngine;
 using Zenject;
 using valrovia.ViewSystem;

@@ -2,7 +2,6 @@ using TalreLin.AccountServices.Storage;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Configs;
 using TalreLin.School.Core.Curriculum;
-using Ralvania.CloudStorage.Client;
 using Ralvania.Profiles.Session;
 using Ralvania.Profiles.Synchronization;
 using System;

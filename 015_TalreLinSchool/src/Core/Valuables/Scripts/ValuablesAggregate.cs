@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 #pragma warning disable 649
 
-using TalreLin.School.Core.Commands;
 using TalreLin.School.Core.Tools.Nums.Scripts;
-using TalreLin.School.Tools.Nums.Scripts;
-using TalreLin.School.Core.Tools.Nums.Command;
 
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,3 @@
-using TalreLin.School.Core.Commands;
-using Ralvania.Math.Numbers;
 using UnityEngine;
 using Zenject;
 

@@ -1,4 +1,3 @@
-using Ralvania.Profiles.Persistence;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Ralvania.Profiles.Persistence;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Ralvania.Profiles.Persistence;
 using Zenject;
 using valrovia.ViewSystem;
 
