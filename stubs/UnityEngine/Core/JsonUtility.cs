@@ -32,10 +32,18 @@ namespace UnityEngine
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var p = base.CreateProperty(member, memberSerialization);
+                // Unity's field rules only: Newtonsoft's own attributes (JsonIgnore, JsonProperty) do not apply.
+                p.PropertyName = member.Name;
+                p.Ignored = false;
                 p.Readable = true;
                 p.Writable = true;
+                if (member.IsDefined(typeof(SerializeReference))) p.TypeNameHandling = p.ItemTypeNameHandling = TypeNameHandling.Auto;
                 return p;
             }
+
+            // Engine objects are written field by field even when they are also collections (a bundle asset).
+            protected override JsonContract CreateContract(Type objectType) =>
+                typeof(Object).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
 
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
@@ -56,7 +64,8 @@ namespace UnityEngine
             Converters = { new ObjectReferenceConverter() },
         };
 
-        /// <summary>References to engine objects are written as their instance id, as Unity does, and not read back.</summary>
+        /// <summary>References to engine objects are written as their instance id, as Unity does. In the assets that ship
+        /// as data, a reference is written as the other asset's Resources path and read back through Resources.Load.</summary>
         sealed class ObjectReferenceConverter : JsonConverter
         {
             public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
@@ -64,7 +73,20 @@ namespace UnityEngine
             {
                 w.WriteStartObject(); w.WritePropertyName("instanceID"); w.WriteValue(value is Object o && o ? o.GetInstanceID() : 0); w.WriteEndObject();
             }
-            public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s) { r.Skip(); return existing; }
+            public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s)
+            {
+                if (r.TokenType == JsonToken.String) return Resources.Load((string)r.Value, t);
+                r.Skip();
+                return existing;
+            }
+        }
+
+        /// <summary>[SerializeReference] fields keep the types of what they hold.</summary>
+        static JsonSerializer References(JsonSerializer s)
+        {
+            var settings = Settings(s.Formatting == Formatting.Indented);
+            settings.TypeNameHandling = TypeNameHandling.Auto;
+            return JsonSerializer.Create(settings);
         }
 
         public static string ToJson(object obj) => ToJson(obj, false);
@@ -83,7 +105,7 @@ namespace UnityEngine
                 {
                     if (p.Ignored) continue;
                     w.WritePropertyName(p.PropertyName);
-                    s.Serialize(w, p.ValueProvider.GetValue(obj));
+                    (p.TypeNameHandling == TypeNameHandling.Auto ? References(s) : s).Serialize(w, p.ValueProvider.GetValue(obj), p.PropertyType);
                 }
                 w.WriteEndObject();
             }
@@ -112,8 +134,8 @@ namespace UnityEngine
             {
                 var p = contract.Properties.GetClosestMatchProperty(prop.Name);
                 if (p == null || p.Ignored) continue;
-                if (typeof(Object).IsAssignableFrom(p.PropertyType)) continue;
-                p.ValueProvider.SetValue(objectToOverwrite, prop.Value.ToObject(p.PropertyType, s));
+                if (typeof(Object).IsAssignableFrom(p.PropertyType) && prop.Value.Type != Newtonsoft.Json.Linq.JTokenType.String) continue;
+                p.ValueProvider.SetValue(objectToOverwrite, prop.Value.ToObject(p.PropertyType, p.TypeNameHandling == TypeNameHandling.Auto ? References(s) : s));
             }
             if (objectToOverwrite is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }

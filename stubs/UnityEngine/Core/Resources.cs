@@ -62,6 +62,7 @@ namespace UnityEngine
     public static partial class Resources
     {
         [ThreadStatic] static int s_LoadingAsset;
+        [ThreadStatic] static HashSet<string> s_Loading;
         internal static bool LoadingAsset => s_LoadingAsset > 0;
         internal static string[] Folders = new string[0];
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
@@ -81,11 +82,17 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
-            var key = systemTypeInstance.FullName + "|" + path;
-            lock (s_Cache) if (s_Cache.TryGetValue(key, out var cached) && cached) return cached;
-            var asset = LoadUncached(path, systemTypeInstance);
-            if (asset != null) lock (s_Cache) s_Cache[key] = asset;
-            return asset;
+            // One asset per path, whatever type it is asked as; an asset that refers back to one being loaded gets null.
+            lock (s_Cache) if (s_Cache.TryGetValue(path, out var cached) && cached && systemTypeInstance.IsInstanceOfType(cached)) return cached;
+            s_Loading ??= new HashSet<string>();
+            if (!s_Loading.Add(path)) return null;
+            try
+            {
+                var asset = LoadUncached(path, systemTypeInstance);
+                if (asset != null) lock (s_Cache) s_Cache[path] = asset;
+                return asset;
+            }
+            finally { s_Loading.Remove(path); }
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
