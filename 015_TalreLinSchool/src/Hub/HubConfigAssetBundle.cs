@@ -23,7 +23,7 @@ namespace TalreLin.School.Hub
     /// Loads the bundle when bindings are installed and registers itself as IDisposable so the
     /// container unloads it on disposal.
     /// </summary>
-    public class HubConfigAssetBundleInstaller : Zenject.Installer<HubConfig, IProductResourceLoader, HubConfigAssetBundleInstaller>, IDisposable
+    public class HubConfigAssetBundleInstaller : global::Zenject.Installer<HubConfig, IProductResourceLoader, HubConfigAssetBundleInstaller>, IDisposable
     {
         [Inject] HubConfig hubConfig;
         [Inject] IProductResourceLoader loader;

@@ -84,6 +84,21 @@ public static class GameObjectExtension
         return bounds;
     }
 
+    /// <summary>
+    /// World bounds of the colliders of the object (and of its children when _recu is set); an
+    /// object without colliders gives an empty box at its position.
+    /// </summary>
+    public static Bounds BoundsCollider(this GameObject _go, bool _recu = false)
+    {
+        Collider[] colliders = _recu ? _go.GetComponentsInChildren<Collider>(true) : _go.GetComponents<Collider>();
+        if (colliders.Length == 0)
+            return new Bounds(_go.transform.position, Vector3.zero);
+        Bounds bounds = colliders[0].bounds;
+        foreach (Collider collider in colliders)
+            bounds.Encapsulate(collider.bounds);
+        return bounds;
+    }
+
     /// <summary>Turns the object to _rot degrees about Z (local rotation unless _local is false).</summary>
     public static void SetZRot(this GameObject _go, float _rot, bool _local = true)
     {

@@ -8,7 +8,7 @@ namespace TalreLin.School.Hub.Navigation
 	{
 		private RectTransform anchoredRectTransform;
 
-		public RectTransformExtension.AnchorPosition anchoredPosition = RectTransformExtension.AnchorPosition.Center;
+		public Customizable.RectTransformExtension.AnchorPosition anchoredPosition = Customizable.RectTransformExtension.AnchorPosition.Center;
 		[SerializeField, Range(-100, 100)]
 		private float decal;
 		[SerializeField]
