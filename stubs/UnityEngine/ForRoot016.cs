@@ -1,7 +1,8 @@
 // Additions to the stand-in engine for the root files of 016 (touch input, IMGUI debug drawing, camera viewport, raycasts,
-// layers, sounds, TextMesh), written for this project from their callers. The player has no touch screen, mouse, keyboard,
+// layers, sounds, TextMesh, gizmos, materials, PNG encoding), written for this project from their callers. The player has no touch screen, mouse, keyboard,
 // audio device or physics world: nothing is pressed, touched or hit unless a driver sets the input state; IMGUI draws
 // nothing and no button is clicked; renderers and sources keep what is set on them.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -141,10 +142,109 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
     }
 
+    public partial class AudioSource
+    {
+        public void Stop() => isPlaying = false;
+    }
+
+    public enum TextAlignment { Left, Center, Right }
+
     public partial class TextMesh : Component
     {
         public string text { get; set; }
         public Font font { get; set; }
+        public TextAnchor anchor { get; set; }
+        public TextAlignment alignment { get; set; }
+        public float characterSize { get; set; } = 1f;
+        public int fontSize { get; set; }
+    }
+
+    public sealed partial class Font
+    {
+        Material m_Material;
+
+        /// <summary>The font's own material (its glyph atlas), made on first use.</summary>
+        public Material material { get => m_Material ??= new Material(); set => m_Material = value; }
+    }
+
+    public partial class Renderer
+    {
+        /// <summary>The stand-in makes no per-renderer copies: the shared material is the renderer's material.</summary>
+        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
+    }
+
+    public partial class Material
+    {
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+        public Vector2 mainTextureOffset { get; set; }
+    }
+
+    public sealed partial class ParticleSystem
+    {
+        /// <summary>Removes the live particles; the stand-in emits none.</summary>
+        public void Clear() { }
+    }
+
+    /// <summary>Editor scene-view drawing: the player draws nothing.</summary>
+    public static partial class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawSphere(Vector3 center, float radius) { }
+    }
+
+    public sealed partial class Texture2D
+    {
+        /// <summary>The pixels as an 8-bit RGBA PNG (top row first, unfiltered rows, zlib-compressed).</summary>
+        public byte[] EncodeToPNG()
+        {
+            var raw = new System.IO.MemoryStream();
+            for (int y = height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < width; x++)
+                {
+                    Color32 c = GetPixel(x, y);
+                    raw.Write(new[] { c.r, c.g, c.b, c.a }, 0, 4);
+                }
+            }
+            var idat = new System.IO.MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(idat, System.IO.Compression.CompressionLevel.Optimal, true))
+                raw.WriteTo(z);
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            var header = new byte[13];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, width);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
+            header[8] = 8; header[9] = 6;
+            PngChunk(png, "IHDR", header);
+            PngChunk(png, "IDAT", idat.ToArray());
+            PngChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void PngChunk(System.IO.Stream png, string type, byte[] data)
+        {
+            var typed = new byte[4 + data.Length];
+            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, typed, 0);
+            data.CopyTo(typed, 4);
+            var word = new byte[4];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(word, data.Length);
+            png.Write(word, 0, 4);
+            png.Write(typed, 0, typed.Length);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(word, Crc32(typed));
+            png.Write(word, 0, 4);
+        }
+
+        static uint Crc32(byte[] bytes)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (var b in bytes)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            return ~crc;
+        }
     }
 }
 
