@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 using UnityEngine.StandIn;
 using VALROVIA.Core.Math;
 using Xunit;
@@ -69,6 +70,35 @@ namespace School.Tests
         {
             var e = Assert.Throws<System.FormatException>(() => AppUtils.CSVToConfig<PipeConfig>("Name;MaxValue\na;1\nb;many\n"));
             Assert.StartsWith("Line 2:", e.Message);
+        }
+        /// <summary>A pen stroke through the given corners (screen pixels), one point every 5 pixels, as a finger gives them.</summary>
+        static List<Vector2> Stroke(params float[] xy)
+        {
+            var points = new List<Vector2> { new Vector2(xy[0], xy[1]) };
+            for (int i = 2; i < xy.Length; i += 2)
+            {
+                Vector2 from = new Vector2(xy[i - 2], xy[i - 1]), to = new Vector2(xy[i], xy[i + 1]);
+                int steps = Mathf.CeilToInt(Vector2.Distance(from, to) / 5f);
+                for (int k = 1; k <= steps; k++) points.Add(Vector2.Lerp(from, to, k / (float)steps));
+            }
+            return points;
+        }
+
+        [Fact]
+        public void HandwrittenDigitsAreRecognised()
+        {
+            var reco = new GameObject("reco").AddComponent<OCR_NbrReco>();
+            reco.m_SaveOnline = false;
+
+            // A 1 with its flag, in one stroke: up the flag, then down the bar.
+            int one = reco.Recognition(new List<List<Vector2>> { Stroke(170, 340, 200, 400, 200, 100) }, out _);
+            // A 7 as the model draws it: the top bar left to right, then the diagonal down to the bottom left.
+            int seven = reco.Recognition(new List<List<Vector2>> { Stroke(140, 400, 260, 400, 140, 100) }, out var model7);
+            // A scribble: six times to and fro, more than ten times the box's size in ink.
+            int none = reco.Recognition(new List<List<Vector2>> { Stroke(100, 200, 300, 200, 100, 200, 300, 200, 100, 200, 300, 200, 100, 200, 300, 200, 100, 200, 300, 200, 100, 200, 300, 210) }, out _);
+
+            Assert.Equal((1, 7, -1), (one, seven, none));
+            Assert.Equal("7", model7.Model.m_Name);
         }
     }
 }
