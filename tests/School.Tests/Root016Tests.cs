@@ -71,6 +71,7 @@ namespace School.Tests
             var e = Assert.Throws<System.FormatException>(() => AppUtils.CSVToConfig<PipeConfig>("Name;MaxValue\na;1\nb;many\n"));
             Assert.StartsWith("Line 2:", e.Message);
         }
+
         /// <summary>A pen stroke through the given corners (screen pixels), one point every 5 pixels, as a finger gives them.</summary>
         static List<Vector2> Stroke(params float[] xy)
         {
