@@ -4,6 +4,7 @@ using VALROVIA.Core;
 using VALROVIA.Achievements;
 using TalreLin.School.Core.Activities.Quiz.Views;
 using TalreLin.School.Core.Achievements.Adapter;
+using TalreLin.School.Core.Curriculum;
 using Zenject;
 
 namespace TalreLin.School.Core.Activities.Sandbox
@@ -82,7 +83,7 @@ namespace TalreLin.School.Core.Activities.Sandbox
 			int nachievements = progression.Achievements.Count;
 			int raccomplished = progression.Achievements.Count(a=> a.Value.accomplished);
 			// Uses the same time sum as GetState: the saved time plus this session's tracker.
-			bool hasStayedLongEnough = timeAccumulated + timeTracker.Elapsed.Seconds >= settings.threeStarZeroAchievementStayTime;
+			bool hasStayedLongEnough = timeAccumulated + timeTracker.Elapsed.TotalSeconds >= settings.threeStarZeroAchievementStayTime;
 			var twoStarsThreshold = settings.twoStarsAchievementProgressionThreshold;
 			var threeStarsThreshold = settings.threeStarsAchievementProgressionThreshold;
 			return SandboxUtility.GetStarsFromAchievements(nachievements, raccomplished, hasStayedLongEnough, twoStarsThreshold, threeStarsThreshold);
