@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace TalreLin.School.Core.Tools.Additionneur
 {
+    using Nums = TalreLin.School.Core.Tools.Nums.Scripts.Nums;
     /// <summary>
     /// Stacks two number rods on m_Rglt to show an addition. The first number dropped becomes the
     /// down rod and the next becomes the up rod, placed on top. Arrows, the halo and the detector

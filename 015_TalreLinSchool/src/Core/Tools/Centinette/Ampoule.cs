@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using VALROVIA.Monobehaviours;
 
 namespace TalreLin.School.Core.Tools.Centinette
 {

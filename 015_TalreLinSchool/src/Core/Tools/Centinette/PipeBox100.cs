@@ -9,6 +9,7 @@ using Math = VALROVIA.Core.Math;
 
 namespace TalreLin.School.Core.Tools.Centinette
 {
+    using Nums = TalreLin.School.Core.Tools.Nums.Scripts.Nums;
 	public class PipeBox100 : PipeBox, IController
 	{
 		public event System.Action<IControllable, IController> onReleaseControllable;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using EA;
 using UnityEngine;
-using TalreLin.Transition;
-using TalreLin.Transition.Sequence;
 
 namespace TalreLin.School.Core.Tools.EqtDisplayer
 {

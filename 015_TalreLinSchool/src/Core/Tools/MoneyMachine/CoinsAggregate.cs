@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using TalreLin.School.Core.Valuables.Scripts;
-using Debug = TalreLin.Diagnostics.Logs.Debug;
 
 namespace TalreLin.School.Core.Tools.MoneyMachine
 {

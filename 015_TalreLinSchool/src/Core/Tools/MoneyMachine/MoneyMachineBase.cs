@@ -4,14 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using VALROVIA.Core;
-using VALROVIA.Template;
-using CWT.Math;
-using CWT.Diag;
-using VALROVIA.Diag;
-using VALROVIA.Commands;
-using VALROVIA.Diag.Reports;
-using VALROVIA.MaDatabase;
-using VALROVIA.MaStructure;
 using TalreLin.School.Activities.Square100Blitz_Quiz.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
 

@@ -3,12 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using VALROVIA.Core;
-using VALROVIA.Commands;
-using CWT.Math;
-using CWT.Diag;
-using VALROVIA.MaDatabase;
-using VALROVIA.Diag.Reports;
-using VALROVIA.Diag;
 using TalreLin.School.Core.Valuables.Scripts;
 
 namespace TalreLin.School.Core.Tools.MoneyMachine

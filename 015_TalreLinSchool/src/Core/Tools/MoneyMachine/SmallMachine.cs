@@ -3,12 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using VALROVIA.Core;
-using VALROVIA.Commands;
-using VALROVIA.Diag;
-using CWT.Math;
-using CWT.Diag;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.Structure;
 
 namespace TalreLin.School.Core.Tools.MoneyMachine
 {

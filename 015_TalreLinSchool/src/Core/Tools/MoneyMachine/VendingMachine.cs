@@ -7,9 +7,6 @@ using VALROVIA.Core;
 
 using TalreLin.School.Core.Valuables.Scripts;
 
-using CWT.Diag;
-using CWT.Math;
-using VALROVIA.Template;
 
 namespace TalreLin.School.Core.Tools.MoneyMachine
 {

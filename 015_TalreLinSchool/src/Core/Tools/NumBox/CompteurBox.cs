@@ -31,7 +31,7 @@ namespace TalreLin.School.Core.Tools.NumBox
         private CentiNumConfig m_ConfD = null;
 
         [SerializeField]
-        private Bumper m_BumperHideTens = null;
+        private Bumper.Bumper m_BumperHideTens = null;
 
         /// <summary>
         /// Configs are parsed before the first refresh because SetValue_LL applies them; the

@@ -1,4 +1,3 @@
-using Fabric;
 
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,6 +35,8 @@ namespace TalreLin.School.Core.Tools.NumBox
     /// Ten-slot counting box. m_LSLot holds the filled flags and parallels m_LGOSlot index for
     /// index. Both must have 10 entries.
     /// </summary>
+    public enum BoxDoorState { Open, InBetween, Close }
+
     public class Box : MonoBehaviour
     {
         [SerializeField] protected List<GameObject> m_LGOSlot = new List<GameObject>();    // [Size = 10]
@@ -69,9 +70,9 @@ namespace TalreLin.School.Core.Tools.NumBox
             m_TxtValue.text = m_DisplayValue.ToString();
         }
 
-        public int DoorState
+        public BoxDoorState DoorState
         {
-            get { return m_DoorState; }
+            get { return (BoxDoorState)m_DoorState; }
         }
         public bool IsFull
         {

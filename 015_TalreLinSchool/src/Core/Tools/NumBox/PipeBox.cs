@@ -2,7 +2,6 @@ using System;
 using TalreLin.School.Core.Tools.NbrLineD;
 using TalreLin.School.Core.TagIcons;
 using TalreLin.School.Core.Valuables.Scripts;
-using Helpers;
 using UnityEngine;
 using UnityEngine.Events;
 using VALROVIA.Core.Math;

@@ -198,7 +198,7 @@ namespace TalreLin.School.Core.Tools.PersoShape
 	/// <summary>
 	/// Mode holds one of NORMAL, HAUT or TROIS_D.
 	/// </summary>
-	public class PersoShapeConfig : global::TalreLin.IConfig
+	public class PersoShapeConfig : global::IConfig
 	{
 		public const string NORMAL 		= "normal";
 

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.Math;
-using TalreLin.School.Core.Sound;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using UnityEngine.Events;
 using VALROVIA.Core.Math;
-using VALROVIA.Core.Sound;
 using Zenject;
 
 namespace TalreLin.School.Core.Tools.Pipes {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TalreLin.School.Core.Tools.Pipes2D;
-using Ralvania.ApplicationFlow;
 using UnityEngine;
 using Zenject;
 

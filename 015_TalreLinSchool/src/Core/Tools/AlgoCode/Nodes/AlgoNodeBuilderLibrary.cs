@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.School.Core.Tools.AlgoCode.Action;
-using TalreLin.School.Core.Tools.AlgoCode.Action.Format;
-using TalreLin.School.Core.Tools.AlgoCode.Parser;
 using UnityEngine;
 
 namespace TalreLin.School.Core.Tools.AlgoCode.Nodes

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TalreLin.School.Core.Tools.AlgoCode.Action;
-using TalreLin.School.Core.Tools.AlgoCode.Parser;
-using TalreLin.School.Core.Tools.AlgoCode.Views.Actions;
 using Zenject;
 
 namespace TalreLin.School.Core.Tools.AlgoCode.Nodes

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using valrovia.ViewSystem;
-using VALROVIA.Collections;
 
 namespace TalreLin.School.Core.Tools.AlgoCode.Views
 {

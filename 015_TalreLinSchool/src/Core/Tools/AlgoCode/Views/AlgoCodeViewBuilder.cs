@@ -3,14 +3,7 @@ using TalreLin.School.Core.Tools.AlgoCode.Views.Definition;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using VALROVIA.Collections.PathFinder;
-using valrovia.Expressions.Validators;
-using valrovia.Options;
 using valrovia.Expressions;
-using valrovia.Expressions.Builder;
-using valrovia.Expressions.Collections;
-using valrovia.Expressions.Evaluable;
-using valrovia.Expressions.Storages;
 
 namespace TalreLin.School.Core.Tools.AlgoCode.Views
 {

@@ -2,7 +2,6 @@ using TalreLin.School.Core.Tools.Centinette;
 using TalreLin.School.Core.Tools.Poubelle;
 using System;
 using UnityEngine;
-using VALROVIA.Monobehaviours;
 
 namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using VALROVIA.Monobehaviours;
 
 namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
 {

@@ -9,7 +9,6 @@ using TalreLin.School.Core.Tools.EntitySystem.EntityType;
 using TalreLin.School.Core.Tools.EntitySystem.Manager;
 using TalreLin.School.Core.Tools.EntitySystem.Spawner;
 using TalreLin.School.Core.Tools.PlaceValueCube.Controllers;
-using TalreLin.School.Core.Tools.PlaceValueCube.ViewController;
 using TalreLin.School.Core.Tools.Pipes2D;
 using UniRx;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using TalreLin.School.Core.Tools.Interactable.Scripts;
 using UnityEngine;
 using UnityEngine.Events;
 using Zenject;

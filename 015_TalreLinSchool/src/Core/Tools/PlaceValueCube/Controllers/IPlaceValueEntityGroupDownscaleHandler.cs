@@ -7,6 +7,6 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
     /// </summary>
     public interface IPlaceValueEntityGroupDownscaleHandler
     {
-        void PlaceValueEntityGroupDownscaled(PlaceValueCube downscaledCube, PlaceValueCube[] newCubesCreated);
+        void PlaceValueEntityGroupDownscaled(Entity.PlaceValueCube downscaledCube, Entity.PlaceValueCube[] newCubesCreated);
     }
 }

@@ -8,6 +8,6 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
     /// </summary>
     public interface IPlaceValueEntityGroupUpscaleAdditionHandler
     {
-        void GroupUpscaled(List<PlaceValueCube> newCubesCreated);
+        void GroupUpscaled(List<Entity.PlaceValueCube> newCubesCreated);
     }
 }

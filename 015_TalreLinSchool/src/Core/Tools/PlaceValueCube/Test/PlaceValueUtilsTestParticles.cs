@@ -11,7 +11,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Test
     public class PlaceValueUtilsTestParticles : MonoBehaviour
     {
         [SerializeField] private ParticleSystem particleSystem;
-        [SerializeField] private CameraPerspective perspective;
+        [SerializeField] private CameraPerspective.Scripts.CameraPerspective perspective;
         public Entity.PlaceValueCube prefab;
 
         public int count = 1000;

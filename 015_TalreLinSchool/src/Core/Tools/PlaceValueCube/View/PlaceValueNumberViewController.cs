@@ -56,7 +56,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
             OnInteractionEnd?.Invoke(this);
         }
 
-        private void OnPlaceValueChanged(PlaceValue placeValue)
+        private void OnPlaceValueChanged(Model.PlaceValue placeValue)
         {
             foreach (var view in views)
             {

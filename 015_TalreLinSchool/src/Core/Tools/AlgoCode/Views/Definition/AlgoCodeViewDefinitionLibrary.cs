@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.School.Core.Tools.AlgoCode.Parser;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;

@@ -1,8 +1,5 @@
 using TalreLin.AccountServices.Localization;
-using TalreLin.School.Core.Tools.AlgoCode.Action;
-using TalreLin.School.Core.Tools.AlgoCode.Action.Inspectors;
 using TalreLin.School.Core.Tools.AlgoCode.Nodes;
-using TalreLin.School.Core.Tools.AlgoCode.Parser;
 using UnityEngine;
 using Zenject;
 

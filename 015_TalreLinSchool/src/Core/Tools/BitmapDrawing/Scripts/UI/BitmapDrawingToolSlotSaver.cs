@@ -1,5 +1,3 @@
-using TalreLin.School.Tools.BitmapDrawing;
-using TalreLin.School.Tools.BitmapDrawing.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.School.Animations;
 using TalreLin.School.Utilities;
 
 namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.Nums.Scripts;
-using TalreLin.School.Animations;
 using TalreLin.School.Utilities;
 using VALROVIA.Core.Math;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using TalreLin.Library;
-using TalreLin.School.Animations;
 using TalreLin.School.Utilities;
 
 namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts

@@ -1,4 +1,3 @@
-using TalreLin.School.Core.Tools.PlaceValueCube.Anim;
 using System.Collections.Generic;
 using UnityEngine;
 

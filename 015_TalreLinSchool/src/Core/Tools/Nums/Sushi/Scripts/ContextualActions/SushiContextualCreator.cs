@@ -2,11 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using TalreLin.School.Assets.Scripts.School.Core.Constants.ColorPallet;
-using TalreLin.School.Core.Configurations.Nums;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions;
-using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions.Requirements;
-using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Configurations;
 using TalreLin.School.Utilities.QuickTimeButton;
 using TalreLin.Zenject;
 using UniRx;
@@ -16,8 +12,6 @@ using UnityEngine.UI;
 using Zenject;
 using System.Linq;
 using Cysharp.Threading.Tasks;
-using SushiFastHideAnimation = TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Animations.SushiFastHideAnimation;
-using SushiSpawnAnimation = TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Animations.SushiSpawnAnimation;
 
 namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions
 {

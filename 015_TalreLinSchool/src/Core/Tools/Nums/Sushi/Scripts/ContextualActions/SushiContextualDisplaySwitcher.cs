@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions.Requirements;
 using TalreLin.School.Core.Tools.PlaceValueCube.View;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;
 using TalreLin.School.Utilities.QuickTimeButton;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using TalreLin.School.Core.Tools.PlaceValueCube.View;
-using TalreLin.School.Core.Tools.TML.Scripts;
 using TalreLin.School.Utilities;
 using UnityEngine;
 using UnityEngine.UI;

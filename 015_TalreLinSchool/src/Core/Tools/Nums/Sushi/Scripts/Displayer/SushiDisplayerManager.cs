@@ -1,4 +1,3 @@
-using TalreLin.Common.Tools;
 using System.Collections.Generic;
 using UnityEngine;
 

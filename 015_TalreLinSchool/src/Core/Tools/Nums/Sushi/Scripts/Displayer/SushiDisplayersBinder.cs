@@ -1,4 +1,3 @@
-using TalreLin.Common.Tools;
 using UnityEngine;
 
 namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 using Zenject;
-using TalreLin.ZenjectExtensions;
 
 
 namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.DragCreator

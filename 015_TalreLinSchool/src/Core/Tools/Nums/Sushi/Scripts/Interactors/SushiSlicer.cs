@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using TalreLin.ZenjectExtensions;
 using Zenject;
 
 

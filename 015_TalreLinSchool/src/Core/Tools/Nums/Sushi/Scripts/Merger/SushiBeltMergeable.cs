@@ -1,5 +1,4 @@
 using System.Collections;
-using TalreLin.School.Core.Extention;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors;
 using UnityEngine;
 using TalreLin.School.Utilities;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using TalreLin.School.Core.Extention;
 using UnityEngine;
 
 namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger

@@ -1,4 +1,3 @@
-using TalreLin.School.Utilities.AttributeUtilities;
 using UnityEngine;
 
 namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.ArrayValueHider

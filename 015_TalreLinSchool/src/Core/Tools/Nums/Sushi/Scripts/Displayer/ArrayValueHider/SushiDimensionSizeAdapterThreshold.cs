@@ -1,5 +1,4 @@
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.DotsArray;
-using TalreLin.School.Utilities.AttributeUtilities;
 using UnityEngine;
 
 namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.ArrayValueHider

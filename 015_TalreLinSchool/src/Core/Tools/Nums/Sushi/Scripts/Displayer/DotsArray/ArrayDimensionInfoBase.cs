@@ -1,5 +1,4 @@
 using TalreLin.School.Core.Tools.TextDisplayer;
-using TalreLin.Common.Tools;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -15,7 +15,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.DotsArray
         /// </summary>
         event Action<IArrayDimensionInfo> onArraySizeChange;
 
-        DotsArrayDimensionAnchor Anchor { get; set; }
+        DotsArray.DotsArrayDimensionAnchor Anchor { get; set; }
         Vector2 Offset { get; set; }
         Vector2Int ArraySize { get; set; }
     }
