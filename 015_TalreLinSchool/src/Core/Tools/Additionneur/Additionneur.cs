@@ -79,7 +79,7 @@ namespace TalreLin.School.Core.Tools.Additionneur
         private void NumDownUpdated(Nums _n)
         {
             float div = m_FullValue;
-            int nbr = AppUtils.NbrV(ref div);
+            int nbr = AppUtils.NbrV(ref div, 10);
             // Regroups only when the down value first climbs from below 10*nbr to at least 10*nbr.
             // With nbr 1, down 10 and up 2, rest is 2 and the rod becomes [10, 2].
             if (m_StartValue < 10 * nbr && _n.IntValue >= 10 * nbr)

@@ -69,7 +69,7 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Nodes
 			var top = expressionNodeStack.Peek();
 			// Only operands directly under a function call are evaluated into arguments; others
 			// are dropped.
-			if (top.Token.Type == TokenType.Function) // deal with primitive values
+			if (top.Token.Type == TokenType.FUNCTION) // deal with primitive values
 			{
 				argumentStack.Peek().Add(o.Evaluate(evaluationContext));
 			}
