@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
-using TalreLin.School.Core.Tools.AlgoCode.Parser;
 using TalreLin.School.Core.Tools.AlgoCode.Views;
 using TalreLin.School.Core.Tools.AlgoCode.Views.Definition;
 using UnityEngine;
 using VALROVIA;
 using valrovia.Expressions;
 using VALROVIA.Diagnostics;
-using VALROVIA.Parser;
 using Zenject;
 using Object = System.Object;
 
@@ -71,7 +69,7 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Nodes
 			var top = expressionNodeStack.Peek();
 			// Only operands directly under a function call are evaluated into arguments; others
 			// are dropped.
-			if (top.Token.Type == TokenType.Function) // deal with primitive values
+			if (top.Token.Type == TokenType.FUNCTION) // deal with primitive values
 			{
 				argumentStack.Peek().Add(o.Evaluate(evaluationContext));
 			}

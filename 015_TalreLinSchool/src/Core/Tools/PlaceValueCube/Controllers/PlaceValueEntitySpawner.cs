@@ -70,7 +70,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
             cellCenter += scatterPadding * (placeValuesCount - 1);
 
             int placeIndex = placeValuesCount - 1;
-            foreach (PlaceValue placeValue in placeValueNumber.PlaceValues.Reverse())
+            foreach (Model.PlaceValue placeValue in placeValueNumber.PlaceValues.Reverse())
             {
                 var placePosition = cellCenter - new Vector3(placeIndex * placeWidthX * 2.0f, cellCenter.y);
                 Vector2 scatter = new Vector2(placeWidthX * 0.65f, extentsY * 0.25f);

@@ -55,7 +55,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger
             Vector3 center = Vector3.zero;
             if (_sushi.IsVertical)
             {
-                if (mergerOrientation == MergerOrientation.Vertical)
+                if (mergerOrientation == MergerOrientation.VERTICAL)
                     size = new Vector3(_sushi.Multiplicand + 1.25f, _sushi.Multiplier * colliderReductor, 1);
                 else
                     size = new Vector3(_sushi.Multiplicand * colliderReductor, _sushi.Multiplier + 1.25f, 1);
@@ -66,7 +66,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger
             }
             else
             {
-                if (mergerOrientation == MergerOrientation.Vertical)
+                if (mergerOrientation == MergerOrientation.VERTICAL)
                     size = new Vector3(_sushi.Multiplier + 1.25f, _sushi.Multiplicand * colliderReductor, 1);
                 else
                     size = new Vector3(_sushi.Multiplier * colliderReductor, _sushi.Multiplicand + 1.25f, 1);
@@ -165,7 +165,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger
 
             else if (_m1.Orientation == _m2.Orientation && _m1.Orientation == SushiMergeableOrientation.VERTICAL)
             {
-                if (mergerOrientation == MergerOrientation.Vertical)
+                if (mergerOrientation == MergerOrientation.VERTICAL)
                 {
                     areMergeable = _m1.Multiplier == _m2.Multiplier;
                 }
@@ -176,7 +176,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger
             }
             else if (_m1.Orientation == _m2.Orientation && _m1.Orientation == SushiMergeableOrientation.HORIZONTAL)
             {
-                if (mergerOrientation == MergerOrientation.Vertical)
+                if (mergerOrientation == MergerOrientation.VERTICAL)
                 {
                     areMergeable = _m1.Multiplicand == _m2.Multiplicand;
                 }
