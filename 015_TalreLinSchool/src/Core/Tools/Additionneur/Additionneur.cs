@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace TalreLin.School.Core.Tools.Additionneur
 {
+    using Nums = TalreLin.School.Core.Tools.Nums.Scripts.Nums;
     /// <summary>
     /// Stacks two number rods on m_Rglt to show an addition. The first number dropped becomes the
     /// down rod and the next becomes the up rod, placed on top. Arrows, the halo and the detector
@@ -78,7 +79,7 @@ namespace TalreLin.School.Core.Tools.Additionneur
         private void NumDownUpdated(Nums _n)
         {
             float div = m_FullValue;
-            int nbr = AppUtils.NbrV(ref div);
+            int nbr = AppUtils.NbrV(ref div, 10);
             // Regroups only when the down value first climbs from below 10*nbr to at least 10*nbr.
             // With nbr 1, down 10 and up 2, rest is 2 and the rod becomes [10, 2].
             if (m_StartValue < 10 * nbr && _n.IntValue >= 10 * nbr)

@@ -203,10 +203,10 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 						newEntity.animation.StartScale(delay);
 
 						// color animation
-						newEntity.animation.StartColor(this.colorMode == PlaceValueEntityColorMode.Original ? targetSettings.color : Color.white);
+						newEntity.animation.StartColor(this.colorMode == PlaceValueEntityColorMode.Color ? targetSettings.color : Color.white);
 						// Each new block starts in the parent's colour and fades to its own place
 						// colour.
-						newEntity.SetColor(this.colorMode == PlaceValueEntityColorMode.Original ? settings.color : Color.white);
+						newEntity.SetColor(this.colorMode == PlaceValueEntityColorMode.Color ? settings.color : Color.white);
 					}
 
 					yield return newEntity;

@@ -63,7 +63,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.ArrayValueHide
             }
 
             // Horizontal merge
-            else if (mergeOrientation == MergerOrientation.HORIZONTAL)
+            else if (mergeOrientation == MergerOrientation.LATERAL)
             {
                 // In a horizontal division merge, a covered side blocks the sum unless its
                 // multiplicand is 1.
@@ -89,7 +89,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.ArrayValueHide
             {
                 if (mergeOrientation == MergerOrientation.VERTICAL)
                     sushiArrayCoverMerger.divisionCoverController.SetCover(false);
-                else if (mergeOrientation == MergerOrientation.HORIZONTAL)
+                else if (mergeOrientation == MergerOrientation.LATERAL)
                 {
                     sushiArrayCoverMerger.divisionCoverController.SetCover(true);
                     sushiArrayCoverMerger.divisionCoverController.SetCoverExpression(
