@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Core.Tools.PlaceValueCube.Model;
 using VALROVIA.Persistence;
@@ -62,6 +63,18 @@ namespace School.Tests
             Assert.False(units.Equals(tens));
             Assert.Throws<ArgumentException>(() => units.AddValue(0, -13));
             Assert.Equal(12, units.GetValue(0));
+        }
+
+        [Fact]
+        public void SandboxStarsComeFromTheShareOfGoalsMet()
+        {
+            Assert.Equal(3, SandboxUtility.GetStarsFromAchievements(4, 4, false, 0.75f, 1f));
+            Assert.Equal(2, SandboxUtility.GetStarsFromAchievements(4, 3, false, 0.75f, 1f));
+            Assert.Equal(1, SandboxUtility.GetStarsFromAchievements(4, 1, false, 0.75f, 1f));
+            Assert.Equal(0, SandboxUtility.GetStarsFromAchievements(4, 0, true, 0.75f, 1f));
+            // Without goals only staying long enough counts.
+            Assert.Equal(3, SandboxUtility.GetStarsFromAchievements(0, 0, true, 0.75f, 1f));
+            Assert.Equal(0, SandboxUtility.GetStarsFromAchievements(0, 0, false, 0.75f, 1f));
         }
     }
 }
