@@ -19,7 +19,7 @@ using Ralvania.Profiles;
 using Ralvania.Profiles.Storage;
 using UnityEngine;
 using VALROVIA.Persistence;
-using VALROVIA.Persistence.FileBaseDataStorage;
+using static VALROVIA.Persistence.FileBaseDataStorage;
 using DataPersistenceObjectModel = VALROVIA.Persistence.DataPersistenceObjectModel;
 using TeacherMode = TalreLin.AccountServices.TeacherAccess.TeacherMode.State;
 
@@ -202,8 +202,8 @@ namespace TalreLin.School.Storage
             var cardLineGameLevelMismatch = Mismatch<CardLineGame.State>("CardLineGameLevel");
             var statSnapshotsMismatch = Mismatch<StatState>("Stat_Snapshots");
             var activityReportsQueueMismatch =
-                Mismatch<ActivityReportManager>("ActivityReportManager.ReportsToSendQueue");
-            var activityReportsMaxMismatch = Mismatch<ActivityReportManager>("ActivityReportManager.MaximumReportsReachedOccurences");
+                Mismatch<StringWrapper>("ActivityReportManager.ReportsToSendQueue");
+            var activityReportsMaxMismatch = Mismatch<StringWrapper>("ActivityReportManager.MaximumReportsReachedOccurences");
             if (statusMismatch || progressionStatusMismatch)
             {
                 data.Clear();

@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using VALROVIA.Core;
 using VALROVIA.Persistence;
-using VALROVIA.Persistence.FileBaseDataStorage;
+using static VALROVIA.Persistence.FileBaseDataStorage;
 using DataPersistenceObjectModel = VALROVIA.Persistence.DataPersistenceObjectModel;
 
 namespace TalreLin.School.Storage

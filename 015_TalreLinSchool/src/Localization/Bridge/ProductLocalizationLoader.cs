@@ -36,16 +36,16 @@ namespace TalreLin.School.Localization.Bridge
         
         public void OnLocaleSet(Glocale locale, Glocale localeUI)
         {
-            // When the content locale changes, modules are removed from the previous locale.
-            if (productLocale && productLocale != locale)
+            // When the UI locale changes, modules are removed from the previous one.
+            if (productLocale && productLocale != localeUI)
             {
                 CleanProductLocalizationModules(product, productLocale);
             }
 
-            productLocale = locale;
+            productLocale = localeUI;
            
-            // Adds the module for localeUI, not locale, and does not reload. First throws if the
-            // product has no module for that locale.
+            // Adds the module for localeUI and does not reload. First throws if the product has no
+            // module for that locale.
             AddProductLocalizationModules(product, localeUI, localizationManager, forceReload: false);
         }
 
