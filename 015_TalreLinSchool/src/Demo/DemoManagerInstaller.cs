@@ -1,6 +1,7 @@
 using TalreLin.School.Products;
 using TalreLin.Commands;
 using TalreLin.Analytics;
+using TalreLin.Treatments;
 using Zenject;
 using UnityEngine;
 using System;
@@ -29,6 +30,7 @@ namespace TalreLin.School.Demo
 
     public override void InstallBindings()
     {
+      Container.Bind<TreatmentsManager>().AsSingle();
       // Set first; the settings block below may then override the user flags.
       demoManager.ProductHasDemo = productEnvironmentSettings.hasDemo;
       if (settings != null && settings.isDemoMode)
