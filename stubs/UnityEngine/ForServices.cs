@@ -20,9 +20,6 @@ namespace UnityEngine
         public static Rendering.GraphicsDeviceType graphicsDeviceType => Rendering.GraphicsDeviceType.Null;
     }
 
-    /// <summary>Only the keys that the code names. (The r016 helper declares this enum too: keep one with all members.)</summary>
-    public enum KeyCode { None = 0, Escape = 27 }
-
     public static partial class Input
     {
         static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
