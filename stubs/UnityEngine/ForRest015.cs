@@ -15,6 +15,37 @@ namespace UnityEngine
         public override string ToString() => $"{width} x {height}";
     }
 
+    /// <summary>Editor gizmos: nothing is drawn in a player; the colour is kept.</summary>
+    public static partial class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+    }
+
+    public static partial class Input
+    {
+        /// <summary>The scroll of the mouse wheel this frame (set by the driver, zero by default).</summary>
+        public static Vector2 mouseScrollDelta { get; set; }
+
+        public static int touchCount => touches.Length;
+
+        public static Touch GetTouch(int index) => touches[index];
+
+        /// <summary>The one axis the code reads, "Mouse ScrollWheel": the wheel's vertical scroll.</summary>
+        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? mouseScrollDelta.y : 0f;
+    }
+
+    public partial class TextMesh
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public sealed partial class ParticleSystem
+    {
+        public void Stop() => isPlaying = false;
+    }
+
     public static partial class Screen
     {
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
@@ -27,6 +58,15 @@ namespace UnityEngine
             fullScreenMode = mode;
             SetResolution(w, h, mode != FullScreenMode.Windowed);
         }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public static partial class LayoutRebuilder
+    {
+        /// <summary>No layout is computed in the stand-in: the rect keeps its size.</summary>
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
     }
 }
 
@@ -74,7 +114,10 @@ namespace UnityEngine.EventSystems
         public virtual void OnScroll(PointerEventData eventData) => Execute(EventTriggerType.Scroll, eventData);
     }
 
-    public partial class PhysicsRaycaster : BaseRaycaster { }
+    public partial class PhysicsRaycaster : BaseRaycaster
+    {
+        public LayerMask eventMask { get; set; }
+    }
 
     public partial class Physics2DRaycaster : PhysicsRaycaster { }
 }

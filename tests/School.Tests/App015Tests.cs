@@ -3,9 +3,13 @@
 using TalreLin.Analytics;
 using TalreLin.School.Demo;
 using TalreLin.School.Products;
+using TalreLin.School.Utilities;
 using TalreLin.Treatments;
+using System.Globalization;
+using Humanizer;
 using UniRx;
 using UnityEngine;
+using valrovia.Expressions;
 using Xunit;
 using Zenject;
 
@@ -47,6 +51,15 @@ namespace School.Tests
             treatments.SetAccountID("teacher-2");
             DemoManager.HasCompletedDemoQuery(treatments).Subscribe(c => completed = c);
             Assert.False(completed);
+        }
+    
+        [Fact]
+        public void ExpressionHumanizer_WritesNumbersAsWordsAndParenthesisesOnlyWherePrecedenceNeedsIt()
+        {
+            var expression = new Expression("(3+4)*x");
+            Assert.Equal("(3+4)*x", expression.Humanize());
+            Assert.Equal("(three + four) * ?", expression.Humanize(DisplayTypeEnum.Words, new CultureInfo("en"), ExpressionDisplayTypeOptions.ReplaceVariablesByQuestionMarks));
+            Assert.Equal("3+4*5", new Expression("3+4*5").Humanize());
         }
     }
 }

@@ -51,13 +51,14 @@ namespace TalreLin.School.Utilities
         {
             switch (operand.Token.Type)
             {
-                case TokenType.NUMBER:
+                case TokenType.LITERAL_INTEGER:
+                case TokenType.LITERAL_FLOAT:
                     // Number operands are cast to int before humanizing, so any fractional part is
                     // dropped.
                     int number = (int)operand.Value;
                     this.output.Append(number.Humanize(displayType, culture));
                     break;
-                case TokenType.VARIABLE:
+                case TokenType.LITERAL_PARAMETER:
                     // With ReplaceVariablesByQuestionMarks set, every variable prints as "?",
                     // hiding its name.
                     if((options & ExpressionDisplayTypeOptions.ReplaceVariablesByQuestionMarks) == ExpressionDisplayTypeOptions.ReplaceVariablesByQuestionMarks)
@@ -83,7 +84,7 @@ namespace TalreLin.School.Utilities
             // parentheses. Example: a + under * gives (a+b)*c.
             bool needsParenthesis = (topToken.Precedence() > rootToken.Precedence() || rootToken.Parenthesis);
             if (needsParenthesis)
-                this.output.Append(Token.GetTokenText(TokenType.OPEN_PARENTHESES));
+                this.output.Append(Token.GetTokenText(TokenType.OpenParenthesis));
 
             binary.Left.Accept(this);
             // Numerical output is written tight, as "2+3"; other display types get spaces around
@@ -101,7 +102,7 @@ namespace TalreLin.School.Utilities
             binary.Right.Accept(this);
 
             if (needsParenthesis)
-                this.output.Append(Token.GetTokenText(TokenType.CLOSE_PARENTHESES));
+                this.output.Append(Token.GetTokenText(TokenType.ClosedParenthesis));
 
             // Pops only after both children are written, so each child sees this node as its
             // parent.
