@@ -24,7 +24,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
                 {
                         // Skips cubes that are already showing their original colour in Original
                         // mode. A newly added cube is recoloured instantly rather than animated.
-                        if ((colorMode != PlaceValueEntityColorMode.Original) || (!entity.color.Equals(entity.originalColor)))
+                        if ((colorMode != PlaceValueEntityColorMode.Color) || (!entity.color.Equals(entity.originalColor)))
                         {
                             SetEntityColorMode(this.colorMode, entity, false);
                         }
@@ -66,7 +66,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 			// Any mode other than Original or BlackAndWhite leaves the colour as default
 			// (transparent black).
 			Color color = default;
-			if (mode == PlaceValueEntityColorMode.Original)
+			if (mode == PlaceValueEntityColorMode.Color)
 			{
 				color = entity.originalColor;
 			}
