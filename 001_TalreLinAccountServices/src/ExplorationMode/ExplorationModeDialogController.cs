@@ -1,5 +1,5 @@
 using TalreLin.AccountServices.TeacherAccess;
-using TalreLin.AccountServices.TeacherAccess.TeacherWeb;
+using static TalreLin.AccountServices.TeacherAccess.TeacherWeb;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -29,8 +29,8 @@ namespace TalreLin.AccountServices.Installers
     using TalreLin.Commands;
     using TalreLin.AccountServices.Analytics;
     using TalreLin.Analytics;
-    using TalreLin.AccountServices.Profiles.ProfileSessionCommandManager;
-    using TalreLin.AccountServices.Profiles.ProfileSessionCommandManager.Session;
+    using static TalreLin.AccountServices.Profiles.ProfileSessionCommandManager;
+    using static TalreLin.AccountServices.Profiles.ProfileSessionCommandManager.Session;
     using UnityEngine;
     using UnityEngine.Serialization;
     using global::Zenject;

@@ -9,7 +9,7 @@ using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.AccountServices.UserSession;
 using Ralvania.Profiles;
 using Ralvania.Profiles.Synchronization;
-using Ralvania.Synchronization.CloudStorageSynchronizer;
+using static Ralvania.Synchronization.CloudStorageSynchronizer;
 using VALROVIA.Backend.UserBackend;
 using VALROVIA.Glocalization;
 using VALROVIA.LoginAccess;

@@ -2,7 +2,7 @@ namespace TalreLin.AccountServices.Diagnostics.Installers
 {
     using TalreLin.Diagnostics.Reports;
     using VALROVIA.Backend.OAuth;
-    using Zenject;
+    using global::Zenject;
 
     /// <summary>
     /// Takes the report endpoint as its install argument.

@@ -4,6 +4,7 @@ using TalreLin.AccountServices.Login.Utilities;
 using TalreLin.AccountServices.StatusMenu.Views;
 using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.AccountServices.UserDialog;
+using VALROVIA.LoginAccess;
 using UniRx;
 using UnityEngine;
 using Zenject;

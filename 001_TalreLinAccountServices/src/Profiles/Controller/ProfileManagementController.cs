@@ -21,7 +21,7 @@ using Ralvania.CloudStorage.Models;
 using Ralvania.Profiles;
 using Ralvania.Profiles.Synchronization;
 using Ralvania.Synchronization;
-using Ralvania.Synchronization.CloudStorageSynchronizer;
+using static Ralvania.Synchronization.CloudStorageSynchronizer;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -22,7 +22,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization
         /// </summary>
         public override ISynchronizer<IProfile> Create(IProfile entity)
         {
-            if (Contains(entity))
+            if (this.Contains(entity))
             {
                 throw new ProfileException(entity, "{0} synchronizer already created");
             }

@@ -13,7 +13,7 @@ namespace TalreLin.AccountServices.StatusMenu.Controllers
     {
         [SerializeField] private LoginAccessSimpleDialogView simpleDialogView;
 
-        [Zenject.Inject] private IAnalytics analytics;
+        [global::Zenject.Inject] private IAnalytics analytics;
         
         public void Start()
         {

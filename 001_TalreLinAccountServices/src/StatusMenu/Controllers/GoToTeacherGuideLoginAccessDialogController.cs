@@ -1,6 +1,6 @@
 using UnityEngine;
 using TalreLin.AccountServices.StatusMenu.Views;
-using TalreLin.AccountServices.TeacherAccess.TeacherWeb;
+using static TalreLin.AccountServices.TeacherAccess.TeacherWeb;
 using Zenject;
 
 namespace TalreLin.AccountServices.StatusMenu.Controllers

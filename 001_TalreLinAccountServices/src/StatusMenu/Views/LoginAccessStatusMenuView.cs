@@ -20,9 +20,9 @@ namespace TalreLin.AccountServices.StatusMenu.Views
         public event Action OnChangeProfile;
         public event Action<ProfileViewData.Group> OnDisplayClassCode;
 
-        [Zenject.Inject] private IUserTypeManager userTypeManager;
-        [Zenject.Inject] private TeacherMode teacherMode;
-        [Zenject.Inject(Optional = true)] private ISettingsMenuView settingsMenuView;
+        [global::Zenject.Inject] private IUserTypeManager userTypeManager;
+        [global::Zenject.Inject] private TeacherMode teacherMode;
+        [global::Zenject.Inject(Optional = true)] private ISettingsMenuView settingsMenuView;
 
         [SerializeField] private LoginAccessButton loginAccessButton;
         [SerializeField] private LoginAccessUserView loginAccessUserView;

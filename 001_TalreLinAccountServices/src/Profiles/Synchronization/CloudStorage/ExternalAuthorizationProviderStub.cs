@@ -45,7 +45,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization.CloudStorage
             // null token.
             return entry != null ? 
                 UniTask.FromResult(entry.authToken) : 
-                UniTask.FromException<string>(new BackendException(HttpStatusCode._404_NotFound, $"UserId {userId} is not known"));
+                UniTask.FromException<string>(new BackendException(HttpStatusCode.NotFound, $"UserId {userId} is not known"));
         }
         
         public IAuthenticator Authenticator { get; set; }

@@ -33,7 +33,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization.CloudStorage
             this.service.Authenticator = this;
             // The token provider itself authenticates with the injected authenticator, not the
             // profile token.
-            this.authProvider.Authenticator = authenticator;
+            ((IAuthenticable)this.authProvider).Authenticator = authenticator;
         }
 
         public string Token { get; private set; }

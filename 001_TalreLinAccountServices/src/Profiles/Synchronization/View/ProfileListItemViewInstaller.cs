@@ -7,7 +7,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization.View
     public class ProfileListItemViewInstaller : Installer<ProfileListItemViewInstaller>
     {
         [Inject]
-        private Profile profile;
+        private IProfile profile;
         
         
         public override void InstallBindings()

@@ -1,0 +1,7 @@
+namespace TalreLin.AccountServices.StatusMenu.Views
+{
+    public interface ISettingsMenuView
+    {
+        void SetVisible(bool visible);
+    }
+}
