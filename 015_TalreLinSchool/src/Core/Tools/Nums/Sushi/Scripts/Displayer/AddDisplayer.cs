@@ -86,7 +86,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer
             int nTotalDecimaux;
             // After this call fFloatValue holds what remains beyond the full tens, which are drawn
             // as height-10 quads.
-            nTotalDecimaux = AppUtils.NbrV(ref fFloatValue);
+            nTotalDecimaux = AppUtils.NbrV(ref fFloatValue, 10);
 
             for (int n = 0; n < nTotalDecimaux; n++)
             {
