@@ -1,4 +1,6 @@
 using System.IO;
+using TalreLin.AccountServices.AppVersion;
+using TalreLin.AccountServices.AppVersion.Releases;
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Storage;
 using TalreLin.AccountServices.TeacherAccess;
@@ -69,6 +71,21 @@ namespace School.Tests
             mode.Active = false;
             Assert.Equal(2, changes);
             Assert.False(mode.CheckCode(asked));
+        }
+
+        [Fact]
+        public void AppVersionIsOutdatedBelowTheStoredMinimalVersionAndOfflineReleasesKeepIt()
+        {
+            var container = StorageContainer();
+            container.Resolve<IFullDataStorage>().Set("AppVersion", new AppVersionManager.State { minimalVersion = "9.0" });
+            AppVersionInstaller.Install(container);
+            AppReleaseServiceInstaller.Install(container, new AppReleaseServiceSettings { useStub = true });
+            var manager = container.Resolve<AppVersionManager>();
+
+            manager.RefreshMinimalVersionAsync().GetAwaiter().GetResult();
+
+            Assert.True(manager.IsOutdated);
+            Assert.Equal(new System.Version(9, 0), manager.MinimalVersion.Value);
         }
     }
 }
