@@ -8,48 +8,6 @@ namespace UnityEngine.EventSystems
     }
 }
 
-namespace UnityEngine.EventSystems
-{
-    public enum EventTriggerType
-    {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected,
-        Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
-    }
-
-    /// <summary>Calls the callbacks of its entries for the pointer events it receives.</summary>
-    public partial class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
-    {
-        [System.Serializable] public partial class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
-
-        [System.Serializable]
-        public partial class Entry
-        {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
-            public TriggerEvent callback = new TriggerEvent();
-        }
-
-        [SerializeField] private System.Collections.Generic.List<Entry> m_Delegates;
-
-        public System.Collections.Generic.List<Entry> triggers
-        {
-            get => m_Delegates ?? (m_Delegates = new System.Collections.Generic.List<Entry>());
-            set => m_Delegates = value;
-        }
-
-        private void Execute(EventTriggerType id, BaseEventData eventData)
-        {
-            foreach (var entry in triggers.ToArray())
-                if (entry.eventID == id) entry.callback?.Invoke(eventData);
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
-        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
-        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
-        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
-    }
-}
-
 namespace UnityEngine.UI
 {
     /// <summary>Layout values only: the stand-in lays nothing out.</summary>
@@ -81,7 +39,6 @@ namespace UnityEngine.UI
     /// <summary>The stand-in lays nothing out, so a rebuild has nothing to do.</summary>
     public static partial class LayoutRebuilder
     {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
         public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 

@@ -185,13 +185,6 @@ namespace UnityEngine
         public void Clear() { }
     }
 
-    /// <summary>Editor scene-view drawing: the player draws nothing.</summary>
-    public static partial class Gizmos
-    {
-        public static Color color { get; set; } = Color.white;
-        public static void DrawSphere(Vector3 center, float radius) { }
-    }
-
     public sealed partial class Texture2D
     {
         /// <summary>The pixels as an 8-bit RGBA PNG (top row first, unfiltered rows, zlib-compressed).</summary>
