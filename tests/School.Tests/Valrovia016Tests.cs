@@ -7,8 +7,10 @@ using UnityEngine;
 using valrovia.Expressions;
 using VALROVIA.Achievements;
 using VALROVIA.Core;
+using VALROVIA.Diagnostics;
 using VALROVIA.GeometryBoard;
 using VALROVIA.NumberLine;
+using VALROVIA.WebCache;
 using Xunit;
 using Zenject;
 
@@ -139,6 +141,34 @@ namespace School.Tests
             Assert.Same(achievement, awarded);
             Assert.True(achievement.GetState().accomplished);
             Assert.Throws<AchievementLoaderException>(() => manager.Load("disk:ten"));
+        }
+
+        [Fact]
+        public void ProfilerReportsASessionOnTheConsole()
+        {
+            var logs = new List<string>();
+            Application.LogCallback collect = (message, stack, type) => logs.Add(message);
+            Application.logMessageReceived += collect;
+            Profiler.BeginSession();
+            Profiler.BeginSample("load").SetReport();
+            Profiler.EndSample();
+            Profiler.EndSession();
+            Application.logMessageReceived -= collect;
+            // The session root reports itself with its one child, "load", at 1 call.
+            Assert.Contains(logs, l => l.Contains("load") && l.Contains("(00001x)"));
+        }
+
+        [Fact]
+        public void LocalResourcesCacheReturnsOnlyRegisteredFiles()
+        {
+            var dir = System.IO.Directory.CreateTempSubdirectory().FullName;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "book.txt"), "page");
+            UnityEngine.StandIn.Player.Boot(dir, dir);
+            var cache = new LocalResourcesCache();
+            Assert.Null(cache.GetResource("book.txt"));
+            cache.Register(new List<string> { "book.txt" });
+            Assert.Equal(ResourceStatus.Cached, cache.GetResourceStatus("book.txt"));
+            Assert.Equal("page", System.Text.Encoding.UTF8.GetString(cache.GetResource("book.txt").Bytes));
         }
     }
 }

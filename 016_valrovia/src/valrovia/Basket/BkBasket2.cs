@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using RecoLetter;
 using UnityEngine;
 using VALROVIA.Core.Math;
 using Zenject;

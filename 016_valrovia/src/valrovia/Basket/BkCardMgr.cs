@@ -1,7 +1,5 @@
 using TalreLin.School.Utilities;
-using TalreLin.Skeleton.RSG;
 using UnityEngine;
-using TalreLin.School.Application;
 
 namespace VALROVIA.Basket
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using TalreLin.School.FindTheNumber;
-using TalreLin.Curve;
 
 namespace VALROVIA.Basket
 {

@@ -1,5 +1,3 @@
-using TalreLin.School.FindTheNumber;
-using TalreLin.Skeleton.RSG;
 using System.Collections.Generic;
 using UnityEngine;
 

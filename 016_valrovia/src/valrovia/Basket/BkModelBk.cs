@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using TalreLin.Generics.Optional;
 using UnityEngine.Events;
 using System.Linq;
 using DG.Tweening;

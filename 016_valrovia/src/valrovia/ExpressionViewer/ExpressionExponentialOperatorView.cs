@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace valrovia.ExpressionViewer {
     public class ExpressionExponentialOperatorView : ExpressionOperatorView {
@@ -20,5 +21,20 @@ namespace valrovia.ExpressionViewer {
 
             return base.AddChild(child, worldPositionStays);
         }
+
+        /// <summary>
+        /// The exponent sits beside the base, raised by half its height: widths add up, the height is the base plus
+        /// half the exponent. Height is worked out here too, so the vertical pass is empty.
+        /// </summary>
+        public override void CalculateLayoutInputHorizontal() {
+            preferredSize = Vector2.zero;
+            if (Base) { preferredSize = new Vector2(Base.preferredWidth, Base.preferredHeight); }
+            if (Exponent) {
+                preferredSize.x += Exponent.preferredWidth;
+                preferredSize.y =  Mathf.Max(preferredSize.y + Exponent.preferredHeight * 0.5f, Exponent.preferredHeight);
+            }
+        }
+
+        public override void CalculateLayoutInputVertical() {}
     }
 }

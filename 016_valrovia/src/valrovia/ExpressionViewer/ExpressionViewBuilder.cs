@@ -118,6 +118,32 @@ namespace valrovia.ExpressionViewer
             viewStack.Pop();
         }
 
+        /// <summary>
+        /// Visits the unary operator and its operand; the bundle decides whether the token has a view.
+        /// </summary>
+        public void Visit(ExpressionUnaryOperator unary)
+        {
+            stack.Push(unary);
+            viewStack.Push(viewStack.Peek().AddChild(bundle.Instantiate(injector, unary.Token, viewStack.Peek().transform)));
+            onCreate?.Invoke(unary, viewStack.Peek());
+            unary.Operand.Accept(this);
+            stack.Pop();
+            viewStack.Pop();
+        }
+
+        /// <summary>
+        /// Visits the function and its arguments in order; the bundle decides whether the token has a view.
+        /// </summary>
+        public void Visit(ExpressionFunction function)
+        {
+            stack.Push(function);
+            viewStack.Push(viewStack.Peek().AddChild(bundle.Instantiate(injector, function.Token, viewStack.Peek().transform)));
+            onCreate?.Invoke(function, viewStack.Peek());
+            foreach (var argument in function.Args) argument.Accept(this);
+            stack.Pop();
+            viewStack.Pop();
+        }
+
         #endregion
     }
 }

@@ -37,6 +37,11 @@ namespace VALROVIA.MultWario
             myTransform = null;
         }
 
+        /// <summary>Sound categories, each played on its own channel.</summary>
+        public enum Categories { SFX = 0 }
+
+        public static void PlayASound(Categories category, AudioClip audio = null) => PlayASound((int)category, audio);
+
         /// <summary>
         /// Index is a channel number; missing channels are created as children of the manager so
         /// every index up to it exists.

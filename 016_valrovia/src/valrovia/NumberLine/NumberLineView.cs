@@ -190,7 +190,7 @@ namespace VALROVIA.NumberLine
 
         private IEnumerator LerpAsyncCoroutine(GraduationsDisplayer _displayer, float _from, float _to, float _duration, System.Action<float> _func, Coroutine _coroutine)
         {
-            yield return NumberLineAnimationUtils.Lerp(_from, _to, _duration, Math.Ease.OutQuad, _func);
+            yield return NumberLineAnimationUtils.Lerp(_from, _to, _duration, Math.Ease.QuadOut, _func);
         }
 
         /// <summary>

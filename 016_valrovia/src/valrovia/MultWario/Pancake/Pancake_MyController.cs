@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using MultWario;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using VALROVIA.MultWario;

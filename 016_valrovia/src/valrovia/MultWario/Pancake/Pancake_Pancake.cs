@@ -1,6 +1,5 @@
 using System.Linq;
 using DG.Tweening;
-using MultWario;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using MultWario;
 using VALROVIA.MultWario.Tools;
 
 namespace VALROVIA.MultWario.Pancake

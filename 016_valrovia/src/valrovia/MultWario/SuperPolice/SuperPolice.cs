@@ -559,7 +559,7 @@ namespace VALROVIA.MultWario.SuperPolice
                 return;
 
             SuperPolice_Tile tileS = target.GetComponent<SuperPolice_Tile>();
-            tileS.StopMove(isShowVisuel:true);
+            tileS.StopMove(true);
             GameObject car = CreateAPoliceCar();
             SuperPolice_PoliceCar carScript = car.GetComponent<SuperPolice_PoliceCar>();
             carScript.Init(tableNumber, target);

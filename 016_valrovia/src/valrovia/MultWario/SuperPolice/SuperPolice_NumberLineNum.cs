@@ -29,7 +29,7 @@ namespace VALROVIA.MultWario.SuperPolice
         /// Show or hide number text
 		/// </summary>
         /// <param name="num">= null, hide text, != null show text, with the num given. Animator "idle" is played</param>
-		public void SetNumberTextNumber(int? num)
+		public void SetNumberTextNumber(int? num = null)
 		{
 			// A null number hides the text but keeps the last stored number, so GetNumber still
 			// returns it.

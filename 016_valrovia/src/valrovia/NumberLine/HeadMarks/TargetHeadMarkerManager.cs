@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,5 +12,20 @@ namespace VALROVIA.NumberLine.HeadMarks
 		[SerializeField]
 		private HeadMarkViewManager headMarkViewManager;
 		private List<NumberLinePoint> targetPoints = new List<NumberLinePoint>();
+
+		/// <summary>
+		/// In target mode the two target points get head marks; marks of former target points go.
+		/// </summary>
+		public void RefreshPoints(Strategy.StrategyData _strategy)
+		{
+			var points = new List<NumberLinePoint>();
+			if (_strategy.mode == Strategy.StrategyMode.Target)
+				points.AddRange(_strategy.TargetModePoints.Where(p => p != null));
+			foreach (var point in targetPoints.Where(p => !points.Contains(p)))
+				headMarkViewManager.RemoveView(point);
+			foreach (var point in points)
+				headMarkViewManager.AddView(point);
+			targetPoints = points;
+		}
 	}
 }

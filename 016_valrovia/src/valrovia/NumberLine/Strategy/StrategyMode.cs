@@ -6,6 +6,10 @@ namespace VALROVIA.NumberLine.Strategy
     public enum StrategyMode
     {
         Jump = 0,
-        Target
+        Target,
+        /// <summary>A click with no last point: a new strategy starts.</summary>
+        NEW,
+        /// <summary>A click after a last point: the chain goes on.</summary>
+        NEW_CHAIN
     }
 }

@@ -1,0 +1,6 @@
+namespace VALROVIA.NumberLine
+{
+	public interface IGraduationDisplayerParameters : IGraduationDisplayerParametersGetters, IGraduationDisplayerParametersSetters
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace VALROVIA.NumberLine
+{
+	public interface ISplineParametersModifier : IDataModifier<INumberLineSplineParameters>
+	{
+	}
+}

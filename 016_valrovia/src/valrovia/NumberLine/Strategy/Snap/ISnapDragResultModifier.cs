@@ -1,0 +1,6 @@
+namespace VALROVIA.NumberLine.Strategy.Snap
+{
+    public interface ISnapDragResultModifier : IDataModifier<SnapDragResult>
+    {
+    }
+}
