@@ -1,6 +1,5 @@
 using TalreLin.AccountServices.Localization;
 using TalreLin.School.Core.Tools.AlgoCode.Nodes;
-using TalreLin.School.Core.Tools.AlgoCode.Parser;
 using UnityEngine;
 using Zenject;
 
