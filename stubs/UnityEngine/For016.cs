@@ -186,25 +186,6 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public interface ILayoutElement
-    {
-        void CalculateLayoutInputHorizontal();
-        void CalculateLayoutInputVertical();
-        float minWidth { get; }
-        float preferredWidth { get; }
-        float flexibleWidth { get; }
-        float minHeight { get; }
-        float preferredHeight { get; }
-        float flexibleHeight { get; }
-        int layoutPriority { get; }
-    }
-
-    public interface ILayoutController
-    {
-        void SetLayoutHorizontal();
-        void SetLayoutVertical();
-    }
-
     public interface ILayoutGroup : ILayoutController { }
 
     public static partial class LayoutRebuilder
