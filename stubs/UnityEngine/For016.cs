@@ -177,7 +177,6 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
-        protected virtual void Start() { }
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnRectTransformDimensionsChange() { }
@@ -187,12 +186,6 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine.UI
 {
     public interface ILayoutGroup : ILayoutController { }
-
-    public static partial class LayoutRebuilder
-    {
-        /// <summary>The stand-in lays nothing out between frames: marking is a no-op.</summary>
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 
     public partial class Text
     {
