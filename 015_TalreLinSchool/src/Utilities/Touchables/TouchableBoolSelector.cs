@@ -3,9 +3,6 @@ using UnityEngine.Events;
 
 
 
-[System.Serializable]
-public class Eventbool: UnityEvent<bool>
-{}
 
 namespace TalreLin.School.Utilities.Touchables
 {

@@ -3,9 +3,6 @@ using UnityEngine.Events;
 
 
 
-[System.Serializable]
-public class EventColor: UnityEvent<Color>
-{}
 
 
 namespace TalreLin.School.Utilities.Touchables

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-[System.Serializable]
-public class EventInt: UnityEvent<int>
-{}
 
 namespace TalreLin.School.Utilities.Touchables
 {

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-[System.Serializable]
-public class EventString: UnityEvent<string>
-{}
 
 namespace TalreLin.School.Utilities.Touchables
 {
