@@ -3,7 +3,6 @@ using UnityEngine.Events;
 
 
 
-
 namespace TalreLin.School.Utilities.Touchables
 {
     public class TouchableBoolSelector : TouchableValueSelector<bool>

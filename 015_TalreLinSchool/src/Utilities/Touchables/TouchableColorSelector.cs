@@ -3,8 +3,6 @@ using UnityEngine.Events;
 
 
 
-
-
 namespace TalreLin.School.Utilities.Touchables
 {
     public class TouchableColorSelector : TouchableValueSelector<Color>

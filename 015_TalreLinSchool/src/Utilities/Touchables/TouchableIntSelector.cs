@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-
 namespace TalreLin.School.Utilities.Touchables
 {
     public class TouchableIntSelector : TouchableValueSelector<int>

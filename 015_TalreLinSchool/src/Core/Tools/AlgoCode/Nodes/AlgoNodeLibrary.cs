@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TalreLin.School.Core.Tools.AlgoCode.Parser;
 using Zenject;
 
 namespace TalreLin.School.Core.Tools.AlgoCode.Nodes

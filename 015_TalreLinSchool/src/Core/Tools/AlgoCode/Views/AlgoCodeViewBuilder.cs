@@ -51,7 +51,7 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Views
 
             // Words keep their own definition; numbers and other literals share the Value
             // definition.
-            var tokenName = token.Type == TokenType.Word ? token.Text : ValueToken;
+            var tokenName = token.Type == TokenType.LITERAL_PARAMETER ? token.Text : ValueToken;
 
             // Unlike functions, operands have no null check on their definition, so every word and
             // the Value token need one in the library.

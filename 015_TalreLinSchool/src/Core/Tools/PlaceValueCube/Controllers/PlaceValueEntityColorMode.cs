@@ -5,6 +5,6 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
     /// </summary>
     public enum PlaceValueEntityColorMode
     {
-        Color, BlackAndWhite
+        Color, BlackAndWhite, CubeOnly, HalfMarkOnly
     }
 }

@@ -10,7 +10,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Utilities
     /// Turns a cube count into grid coordinates, and grid coordinates into world positions with
     /// spacing that widens at each power-of-ten boundary.
     /// </summary>
-    public class PlaceValueLayoutUtility
+    public static class PlaceValueLayoutUtility
     {
         /// <summary>
         /// Count is counted from 1, so the cube at count n goes to index n − 1. Count 0 or more
@@ -103,7 +103,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Utilities
         /// Takes the 2D screen bounds of the cubes after shifting each one by lens shift. Only the
         /// cubes on the front edge of every block of ten, plus the first cube, are added.
         /// </summary>
-        public static Bounds CalculateBounds2D(System.Collections.Generic.IEnumerable<Entity.PlaceValueCube> entities, int place,
+        public static Bounds CalculateBounds2D(this System.Collections.Generic.IEnumerable<Entity.PlaceValueCube> entities, int place,
                                              Vector3 perspectiveCameraPosition)
         {
             int index = 0;
@@ -141,7 +141,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Utilities
         /// <summary>
         /// Covers every cube's position. An empty sequence gives zero bounds at the origin.
         /// </summary>
-        public static Bounds CalculateBounds(IEnumerable<Entity.PlaceValueCube> entities, int place)
+        public static Bounds CalculateBounds(this IEnumerable<Entity.PlaceValueCube> entities, int place)
         {
             int index = 0;
             Bounds bounds = new Bounds();

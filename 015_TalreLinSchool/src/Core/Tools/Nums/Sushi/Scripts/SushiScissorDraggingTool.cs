@@ -56,7 +56,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts
 				// Anchors the tool at the array's top-left corner, half a unit left of the first
 				// dot, so local x runs 0..width and local y runs 0..-height over the array.
 				transform.position                       =  currentSushi.transform.position  + new Vector3(-0.5f, sushiSize.y, 0);
-				this.sushiCenterDimension                = currentSushi.GetComponentsInChildren<ArrayDimensionInfoBase>().FirstOrDefault(x => x.gameObject.activeInHierarchy && x.Anchor == DotsArray.DotsArray.DotsArrayDimensionAnchor.CENTER);
+				this.sushiCenterDimension                = currentSushi.GetComponentsInChildren<ArrayDimensionInfoBase>().FirstOrDefault(x => x.gameObject.activeInHierarchy && x.Anchor == DotsArray.DotsArrayDimensionAnchor.CENTER);
 			}
 			else
 			{

@@ -270,13 +270,13 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions
             {
                 button.Launch();
                 // Any end state other than Success, including Cancel, ends without rotating.
-                while (button.State == Utilities.QuickTimeButton.QuickTimeState.Run)
+                while (button.State == TalreLin.School.Utilities.QuickTimeButton.QuickTimeState.Run)
                 {
                     UpdatePosition();
                     yield return 0;
                 }
 
-                if (button.State == Utilities.QuickTimeButton.QuickTimeState.Success)
+                if (button.State == TalreLin.School.Utilities.QuickTimeButton.QuickTimeState.Success)
                 {
                     rotator.RotateSushi(sushi);
                 }
@@ -289,7 +289,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions
 
             public bool IsAlreadyShowingButton(Sushi sushi)
             {
-                return this.sushi == sushi && button.State == Utilities.QuickTimeButton.QuickTimeState.Run;
+                return this.sushi == sushi && button.State == TalreLin.School.Utilities.QuickTimeButton.QuickTimeState.Run;
             }
         }
     }

@@ -139,7 +139,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger
             Vector3 otherCenter = _mergeable.GetCenter();
             Vector3 currentPos = sushi.transform.position;
 
-            if (_mergerOrientation == MergerOrientation.Vertical)
+            if (_mergerOrientation == MergerOrientation.VERTICAL)
             {
                 _mergeable.SetValues(_mergeable.Multiplier, _mergeable.Multiplicand + sushi.Multiplicand);
 
@@ -165,7 +165,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger
             Vector3 otherCenter = _mergeable.GetCenter();
             Vector3 currentPos = sushi.transform.position;
 
-            if (_mergerOrientation == MergerOrientation.Vertical)
+            if (_mergerOrientation == MergerOrientation.VERTICAL)
             {
                 _mergeable.SetValues(_mergeable.Multiplier + sushi.Multiplier, _mergeable.Multiplicand);
 
