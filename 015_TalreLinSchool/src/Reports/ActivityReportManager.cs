@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using TalreLin.AccountServices.Utilities;
+using TalreLin.Analytics.AmplitudeWeb;
 using TalreLin.School.Utilities;
 using Newtonsoft.Json;
 using UnityEngine;

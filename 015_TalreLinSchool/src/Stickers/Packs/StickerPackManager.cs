@@ -305,7 +305,7 @@ namespace TalreLin.School.Stickers.Packs
             // Row 0 is the header.
             for (int lineIndex = 1; lineIndex < readerCommon.Lines; ++lineIndex)
             {
-                if (readerCommon.CheckEmptyCellInLine(lineIndex, 0, 1))
+                if (readerCommon.CheckEmptyCellInLine(lineIndex, new[] { 0, 1 }))
                 {
                     // Adding 1 makes the reported line number one-based, matching the table view.
                     throw new ParsingException("Wrong number of cells at line " + (lineIndex + 1) + " " +  dataBaseFile.name);
