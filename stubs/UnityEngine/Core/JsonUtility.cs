@@ -38,7 +38,21 @@ namespace UnityEngine
                 p.Readable = true;
                 p.Writable = true;
                 if (member.IsDefined(typeof(SerializeReference))) p.TypeNameHandling = p.ItemTypeNameHandling = TypeNameHandling.Auto;
+                else if (IsList(p.PropertyType)) p.ValueProvider = new EmptyListProvider(p.ValueProvider, p.PropertyType);
                 return p;
+            }
+
+            internal static bool IsList(Type t) => t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
+
+            /// <summary>Unity has no null lists or arrays in serialized fields: a null one is written and read as empty.</summary>
+            sealed class EmptyListProvider : IValueProvider
+            {
+                readonly IValueProvider inner;
+                readonly Type type;
+                public EmptyListProvider(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
+                object Empty() => type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type);
+                public object GetValue(object target) => inner.GetValue(target) ?? Empty();
+                public void SetValue(object target, object value) => inner.SetValue(target, value ?? Empty());
             }
 
             // Engine objects are written field by field even when they are also collections (a bundle asset).
