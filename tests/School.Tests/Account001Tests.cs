@@ -88,4 +88,27 @@ namespace School.Tests
             Assert.Equal(new System.Version(9, 0), manager.MinimalVersion.Value);
         }
     }
+    /// <summary>The account stack as the shipped AccountServicesScriptableInstaller asset binds it (offline mode).</summary>
+    public class AccountServicesTests : EngineTest
+    {
+        readonly DiContainer container;
+
+        public AccountServicesTests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
+        {
+            var installer = (AccountServicesScriptableInstaller)Resources.Load("AccountServices/AccountServicesScriptableInstaller");
+            var uap = new GameObject("UAP").AddComponent<UAP_AccessibilityManager>();
+            SceneContext.ExtraBindingsEarlyInstallMethod = c => c.BindInstance(uap);
+            container = SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), c => c.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { (ScriptableObjectInstaller)Resources.Load("AccountServices/SceneContextHierarchyScriptableInstaller"), installer }).Container;
+            Player.Frame();
+        }
+
+        [Fact]
+        public void InstallerBindsStorageLoginSessionAndProfiles()
+        {
+            Assert.True(container.HasBinding<IFullDataStorage>());
+            Assert.True(container.HasBinding<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
+            Assert.True(container.HasBinding<Ralvania.Profiles.Synchronization.ISyncProfileManager>());
+            Assert.True(container.HasBinding<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>());
+        }
+    }
 }
