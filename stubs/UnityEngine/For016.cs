@@ -292,3 +292,19 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    public static partial class Gizmos
+    {
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+    }
+
+    public static partial class Input
+    {
+        static readonly bool[] s_ButtonHeld = new bool[3];
+
+        /// <summary>Whether the mouse button is held (no driver presses one, so false).</summary>
+        public static bool GetMouseButton(int button) => s_ButtonHeld[button];
+    }
+}

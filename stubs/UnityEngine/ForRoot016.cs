@@ -10,7 +10,7 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     // NOTE for the merge: services' ForServices.cs declares KeyCode { None, Escape } too; keep this one (it holds both).
-    public enum KeyCode { None = 0, Return = 13, Space = 32, Escape = 27, RightControl = 305, LeftControl = 306 }
+    public enum KeyCode { None = 0, Return = 13, Space = 32, Escape = 27, RightControl = 305, LeftControl = 306, UpArrow = 273, DownArrow = 274 }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
     public partial struct Touch
