@@ -97,7 +97,12 @@ namespace School.Tests
         {
             var installer = (AccountServicesScriptableInstaller)Resources.Load("AccountServices/AccountServicesScriptableInstaller");
             var uap = new GameObject("UAP").AddComponent<UAP_AccessibilityManager>();
-            SceneContext.ExtraBindingsEarlyInstallMethod = c => c.BindInstance(uap);
+            // As AppInstaller does before it installs the account services.
+            SceneContext.ExtraBindingsEarlyInstallMethod = c =>
+            {
+                c.BindInstance(uap);
+                DataStorageManagerInstaller.Install(c, new DataStorageManager.Settings());
+            };
             container = SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), c => c.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { (ScriptableObjectInstaller)Resources.Load("AccountServices/SceneContextHierarchyScriptableInstaller"), installer }).Container;
             Player.Frame();
         }
@@ -105,10 +110,10 @@ namespace School.Tests
         [Fact]
         public void InstallerBindsStorageLoginSessionAndProfiles()
         {
-            Assert.True(container.HasBinding<IFullDataStorage>());
-            Assert.True(container.HasBinding<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
-            Assert.True(container.HasBinding<Ralvania.Profiles.Synchronization.ISyncProfileManager>());
-            Assert.True(container.HasBinding<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>());
+            Assert.NotNull(container.Resolve<IFullDataStorage>());
+            Assert.NotNull(container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
+            Assert.NotNull(container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>());
+            Assert.NotNull(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>());
         }
     }
 }

@@ -10,11 +10,12 @@ namespace TalreLin.AccountServices.Analytics
     /// </summary>
     public class CrashReportMetadataUpdater : IInitializable, IUserTypeObserver
     {
-        [Inject] private IUserTypeManager userTypeManager;
+        // Lazy: the manager is built with its observers, this one among them.
+        [Inject] private LazyInject<IUserTypeManager> userTypeManager;
 
         public void Initialize()
         {
-            OnUserType(userTypeManager.UserType);
+            OnUserType(userTypeManager.Value.UserType);
         }
 
         public void OnUserType(UserType userType)
