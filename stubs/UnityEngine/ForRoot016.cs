@@ -9,7 +9,7 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     // NOTE for the merge: services' ForServices.cs declares KeyCode { None, Escape } too; keep this one (it holds both).
-    public enum KeyCode { None = 0, Escape = 27, RightControl = 305, LeftControl = 306 }
+    public enum KeyCode { None = 0, Escape = 27, H = 104, K = 107, L = 108, M = 109, RightArrow = 275, LeftArrow = 276, RightControl = 305, LeftControl = 306 }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
     public partial struct Touch

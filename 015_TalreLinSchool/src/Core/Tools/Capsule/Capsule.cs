@@ -67,7 +67,7 @@ namespace TalreLin.School.Core.Tools.Capsule
 				// over 0.3 s.
 				created.transform.localScale = Vector3.zero;
 				ActionSerie serie = new ActionSerie();
-				ActionInterpolateVec3 actInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.EaseOut, new Vector3(0.01f, 0.01f, 1f), targetScale, 0.3f, null);
+				ActionInterpolateVec3 actInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, new Vector3(0.01f, 0.01f, 1f), targetScale, 0.3f, null);
 				actInt.m_UpdateValue += () =>
 				{
 					created.transform.localScale = actInt.GetValue();

@@ -41,12 +41,12 @@ namespace TalreLin.School.Core.Tools.HandMaster
 
 		private void UpFinger() {
 			if( m_TchMgr != null ) {
-				if ( m_TchMgr.CurrentState == MultiTouchMgr.TouchState.NoTouch ) {
+				if ( m_TchMgr.CurrentState == MultiTouchMgr.TouchState.None ) {
 					var t_color = Color.white;
 					t_color.a = 1f;
 					m_Finger.color = t_color;
 				}
-				else if ( m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Touch ) {
+				else if ( m_TchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown ) {
 					var t_color = Color.white;
 					// Half-transparent while a touch is down, opaque otherwise.
 					t_color.a = 0.5f;

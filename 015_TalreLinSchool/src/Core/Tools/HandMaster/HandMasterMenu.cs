@@ -48,13 +48,13 @@ namespace TalreLin.School.Core.Tools.HandMaster {
         {
             // A touch that stays gives a solid pointer, and a new touch gives a half-faded one;
             // other states keep the previous colour.
-            if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.STAY)
+            if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Stationnary)
             {
                 Color l_Col = Color.white;
                 l_Col.a = 1f; 
                 m_Finger.color = l_Col;
             }
-            else if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.DOWN)
+            else if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown)
             {
                 Color l_Col = Color.white;
                 l_Col.a = 0.5f; 

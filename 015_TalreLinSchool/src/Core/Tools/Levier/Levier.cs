@@ -225,7 +225,7 @@ namespace TalreLin.School.Core.Tools.Levier
                 ComputeColor();
             };
 
-            var ActInt = new ActionInterpolate(Ease.FctLowInOutDot4,
+            var ActInt = new ActionInterpolate(Ease.SineInOut,
                 start, endPoint, val);
             ActInt.m_UpdateValue += () => {
                 SetRot(ActInt.GetValue());

@@ -53,7 +53,7 @@ namespace TalreLin.School.Core.Tools.SushiMultiPedestal
             // empty; lateral drops and other mergeable kinds are ignored.
             if (this.currentSushi == null
                 && (_mergeable is SushiMergeable)
-                && _mergeable.Orientation == MergerOrientation.VERTICAL)
+                && _mergeable.Orientation == SushiMergeableOrientation.VERTICAL)
             {
                 var sushi = ((SushiMergeable) _mergeable).Sushi;
                 if (this.currentSushi == null && sushi.Multiplicand == 1)

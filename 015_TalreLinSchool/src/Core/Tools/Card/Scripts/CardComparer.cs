@@ -231,7 +231,7 @@ namespace TalreLin.School.Core.Tools.Card.Scripts
 			from.z = to.z = -1f;
 			// Speed is constant: 10 units of travel take 1 second.
 			float duration = Vector3.Distance(from, to) * 0.1f;
-			ActionInterpolateVec3 actInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.EaseIn, from, to, duration, null);
+			ActionInterpolateVec3 actInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadIn, from, to, duration, null);
 			actInt.m_UpdateValue += () =>
 			{
 				m_Cd.transform.position = actInt.GetValue();

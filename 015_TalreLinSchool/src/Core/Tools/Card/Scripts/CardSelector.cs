@@ -49,12 +49,12 @@ namespace TalreLin.School.Core.Tools.Card.Scripts
 			Vector3 to = _scl;
 			// Duration grows with the scale change, so a small lift is quick.
 			float duration = Vector3.Distance(from, to) * 0.4f;
-			ActionInterpolateVec3 actInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.EaseIn, from, to, duration, null);
+			ActionInterpolateVec3 actInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadIn, from, to, duration, null);
 			actInt.m_UpdateValue += () =>
 			{
 				m_Cd.transform.localScale = actInt.GetValue();
 			};
-			ActionInterpolate actIntShadow = new ActionInterpolate(VALROVIA.Core.Math.Ease.EaseIn, m_Shadow.transform.localScale.x, _Shadow, duration, null);
+			ActionInterpolate actIntShadow = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadIn, m_Shadow.transform.localScale.x, _Shadow, duration, null);
 			actIntShadow.m_UpdateValue += () =>
 			{
 				m_Shadow.transform.localScale = Vector3.one * actIntShadow.GetValue();

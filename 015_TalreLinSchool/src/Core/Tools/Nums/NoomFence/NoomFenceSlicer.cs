@@ -46,7 +46,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
         void Update()
         {
             //initialize drag when mouse/pointer/finger goes down
-            if (touchMgr.GetTouchCount() < 2 && !isDraging && touchMgr.CurrentState == MultiTouchMgr.TouchState.DOWN && touchMgr.CurrentTouchable == null)
+            if (touchMgr.GetTouchCount() < 2 && !isDraging && touchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown && touchMgr.CurrentTouchable == null)
             {
                 OnStartDrag();
             }
@@ -55,7 +55,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             {
                 // Clears the list on every frame of the drag.
                 numsJusteCreated.Clear();
-                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.DOWN)
+                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
                 {
                     // Walks from the last position to the current one in 1-pixel steps, so a fast
                     // swipe between frames still hits every fence it crosses.
@@ -83,8 +83,8 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
                 }
 
                 //stop drag on mouse up or another finger touch
-                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.UP
-                    || touchMgr.CurrentState == MultiTouchMgr.TouchState.CLICK
+                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp
+                    || touchMgr.CurrentState == MultiTouchMgr.TouchState.None
                     || touchMgr.GetTouchCount() >= 2)
                 {
                     OnEndDrag();

@@ -89,7 +89,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
                 m_Mid.GetMat().mainTextureScale = new Vector2(1, _value);
 
                 m_RA.m_AnchorH = RendererAnchor.AnchorTypeH.DOWN;
-                m_RA.m_AnchorW = RendererAnchor.AnchorTypeW.CENTER;
+                m_RA.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
             }
             else
             {
@@ -104,7 +104,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 
                 m_Mid.GetMat().mainTextureScale = new Vector2(_value,1);
 
-                m_RA.m_AnchorH = RendererAnchor.AnchorTypeH.CENTER;
+                m_RA.m_AnchorH = RendererAnchor.AnchorTypeH.MIDDLE;
                 m_RA.m_AnchorW = RendererAnchor.AnchorTypeW.LEFT;
             }
 

@@ -39,7 +39,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors
             // touchable, so pinches and object drags never slice.
             if (m_TouchMgr.GetTouchCount() < 2
                 && !m_IsDraging
-                && m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Moved
+                && m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Drag
                 && m_TouchMgr.CurrentTouchable == null)
             {
                 OnStartDrag();
@@ -49,7 +49,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors
             {
                 // This list is cleared every frame but never filled here.
                 m_LNumsJusteCreated.Clear();
-                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Moved)
+                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
                 {
                     // The swipe since last frame is sampled every screen pixel, so a fast swipe
                     // cannot jump over a thin block between two frames.
@@ -75,8 +75,8 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors
                 v.z = 0;
                 m_CurrentParticle.transform.position = v;
                 // A second finger ends the drag so pinch gestures stop slicing immediately.
-                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Ended
-                    || m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Canceled
+                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp
+                    || m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.None
                     || (m_TouchMgr.GetTouchCount() >= 2 && m_IsDraging)
                     )
                 {
