@@ -3,11 +3,6 @@ using UnityEngine.Events;
 
 
 
-[System.Serializable]
-public class EventColor: UnityEvent<Color>
-{}
-
-
 namespace TalreLin.School.Utilities.Touchables
 {
     public class TouchableColorSelector : TouchableValueSelector<Color>
