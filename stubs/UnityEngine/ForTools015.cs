@@ -151,8 +151,42 @@ namespace UnityEngine
         public Vector2 offset { get; set; }
     }
 
+    /// <summary>Per-renderer property overrides; the renderer keeps the block it is given.</summary>
     public sealed partial class MaterialPropertyBlock
     {
+        readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+        readonly Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
+        public void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
+        public void SetColor(int nameID, Color value) => m_Colors[nameID] = value;
+    }
+
+    public partial class Renderer
+    {
+        MaterialPropertyBlock m_PropertyBlock;
+        public void SetPropertyBlock(MaterialPropertyBlock properties) => m_PropertyBlock = properties;
+    }
+
+    /// <summary>No physics world: forces move nothing.</summary>
+    public partial class Rigidbody
+    {
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+    }
+
+    public partial struct Vector2
+    {
+        public static float SqrMagnitude(Vector2 a) => a.SqrMagnitude();
+    }
+
+    /// <summary>Editor scene-view drawing: the player draws nothing.</summary>
+    public static partial class Gizmos
+    {
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+
+    public sealed partial class TextGenerator
+    {
+        public int fontSizeUsedForBestFit { get; internal set; }
     }
 
     public partial class CircleCollider2D : Collider2D
@@ -170,6 +204,11 @@ namespace UnityEngine
 
 namespace UnityEngine.EventSystems
 {
+    public partial struct RaycastResult
+    {
+        public BaseRaycaster module;
+    }
+
     public abstract partial class BaseRaycaster
     {
         /// <summary>Unity's are abstract; here a raycaster that does not override them sees nothing.</summary>
@@ -213,6 +252,21 @@ namespace UnityEngine.UI
     {
         public float flexibleWidth { get; set; } = -1f;
         public float flexibleHeight { get; set; } = -1f;
+    }
+
+    public partial class Text
+    {
+        TextGenerator m_CachedGenerator;
+        /// <summary>The last layout of this text; with no font metrics the best-fit size is the font size.</summary>
+        public TextGenerator cachedTextGenerator
+        {
+            get
+            {
+                m_CachedGenerator ??= new TextGenerator();
+                m_CachedGenerator.fontSizeUsedForBestFit = fontSize;
+                return m_CachedGenerator;
+            }
+        }
     }
 
     public abstract partial class Graphic

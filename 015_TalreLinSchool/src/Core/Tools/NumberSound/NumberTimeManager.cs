@@ -762,7 +762,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
             {
                 return -1;
             }
-            return lastSayed = NbrSoundMgr.PlayNumberSentence(sentence, NbrSoundMgr.Option.Clip, CallbackStartPlay);
+            return lastSayed = NbrSoundMgr.PlayNumberSentence(sentence, NbrSoundMgr.Option.TIME, CallbackStartPlay);
         }
     }
 

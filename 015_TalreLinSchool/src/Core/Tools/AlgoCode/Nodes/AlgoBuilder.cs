@@ -130,10 +130,18 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Nodes
 		/// </summary>
 		public AlgoNode Build()
 		{
-			using (var session = Profiler.BeginSession())
-			using (Profiler.BeginSample("build"))
+			Profiler.BeginSession();
+			try
 			{
-				expression.Accept(this);
+				using (Profiler.BeginSample("build"))
+				{
+					expression.Accept(this);
+				}
+			}
+			finally
+			{
+				// Ending the session (not only disposing it) lets the next Build begin one.
+				Profiler.EndSession();
 			}
 			return root;
 		}

@@ -22,7 +22,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard.Nodes
             DownRight
         }
 
-        [Inject] private DrawBoard drawBoard;
+        [Inject] private DrawBoard.DrawBoard drawBoard;
         private readonly Direction direction;
 
 

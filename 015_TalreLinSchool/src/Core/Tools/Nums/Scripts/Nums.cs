@@ -592,7 +592,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 		/// Cuts num at value: the lower copy keeps value units at the old position and the upper
 		/// copy takes the rest, value units higher.
 		/// </summary>
-		public static Nums[] Split(Nums num, int value, Zenject.IInstantiator instantiator)
+		public static Nums[] Split(Nums num, int value, global::Zenject.IInstantiator instantiator)
 		{
 			var parent = num.transform.parent;
 			Vector3 up = num.transform.position;

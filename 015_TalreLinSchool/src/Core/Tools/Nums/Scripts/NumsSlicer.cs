@@ -41,7 +41,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
         {
             // Starts only when no touchable object took the touch, so dragging a rod is never read
             // as a slice. Two or more fingers never start a slice.
-            if (m_TouchMgr.GetTouchCount() < 2 && !m_IsDraging && m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.UpDown && m_TouchMgr.CurrentTouchable == null)
+            if (m_TouchMgr.GetTouchCount() < 2 && !m_IsDraging && m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown && m_TouchMgr.CurrentTouchable == null)
             {
                 OnStartDrag();
             }
@@ -52,7 +52,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
                 // two halves just made, which lie under the same point.
                 m_LNumsJusteCreated.Clear();
                 
-				if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.UpDown)
+				if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
 				{
 					var intensity = 1f; // how often per unit to test collisions
 					var diff = m_TouchMgr.MousePosition() - m_LastPos;
@@ -74,7 +74,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
                 pos.z = 0;
                 m_CurrentParticle.transform.position = pos;
                 // The drag ends on release, on idle, or when a second finger arrives.
-                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.NegativeOneFrame || m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Nothing || m_TouchMgr.GetTouchCount() >= 2)
+                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp || m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.None || m_TouchMgr.GetTouchCount() >= 2)
                 {
                     OnEndDrag();
                 }

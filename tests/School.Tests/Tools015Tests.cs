@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using TalreLin.School.Core.Tools.AlgoCode.Nodes;
+using UnityEngine;
+using valrovia.Expressions;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    public class Tools015Tests : EngineTest
+    {
+        /// <summary>The block commands as the DrawBoard's library lists them (its Draw block aside).</summary>
+        static AlgoNodeBuilderLibrary Library() => new AlgoNodeBuilderLibrary
+        {
+            new IfNodeBuilder(), new RepeatNodeBuilder(), new DelayNodeBuilder(), new SequenceNodeBuilder(), new DebugLogNodeBuilder()
+        };
+
+        [Fact]
+        public void BlockCodeProgramIsParsedAndRun()
+        {
+            var context = new EvaluationContext();
+            context.InvokeFunction += (name, arguments, c) => name == "Even" && Convert.ToInt64(arguments[0].Evaluate(c)) % 2 == 0;
+            var program = new Expression("Sequence(DebugLog('a'), Repeat(2, DebugLog('r')), If(Even(2), DebugLog('even')), If(Even(3), DebugLog('odd')))");
+            var node = new AlgoInjectorBuilder(new DiContainer(), program, Library(), context).Build();
+
+            var logged = new List<string>();
+            Application.LogCallback onLog = (message, _, _) => logged.Add(message.Substring(message.IndexOf("-> ") + 3));
+            Application.logMessageReceived += onLog;
+            node.Execute().GetAwaiter().GetResult();
+            Application.logMessageReceived -= onLog;
+
+            Assert.IsType<SequenceNode>(node);
+            Assert.Equal(new[] { "a", "r", "r", "even" }, logged);
+        }
+
+        [Fact]
+        public void BlockWithWrongArgumentsIsRefused()
+        {
+            var program = new Expression("Repeat('twice', DebugLog('r'))");
+            Assert.Throws<ArgumentException>(() => new AlgoBuilder(program, Library()).Build());
+        }
+    }
+}
