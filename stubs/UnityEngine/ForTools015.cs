@@ -1,7 +1,7 @@
 // Stands in for the Unity engine types and members that 015's Core/Tools call and the engine stand-in lacks: TextMeshPro
 // (3D text), MeshRenderer, SortingGroup, AspectRatioFitter, CanvasScaler, Animation, MaterialPropertyBlock,
 // CircleCollider2D, the UI layout interfaces and InputField's click; material properties by name or id, render textures,
-// cameras' targets, texture pixels, line colours and widths, raycasts and collisions, the mouse button held.
+// cameras' targets, texture pixels, line colours and widths, raycasts and collisions.
 // Nothing is rendered and there is no physics world: what is set is kept, Blit/Render draw nothing, rays hit nothing.
 // Written for this project from its callers in 015_TalreLinSchool/src/Core/Tools.
 using System;
@@ -128,12 +128,6 @@ namespace UnityEngine
         }
     }
 
-    public static partial class Input
-    {
-        static readonly bool[] s_ButtonHeld = new bool[3];
-        public static bool GetMouseButton(int button) => s_ButtonHeld[button];
-    }
-
     public static partial class ColorUtility
     {
         /// <summary>"RRGGBB" for a rich-text colour tag.</summary>
@@ -180,7 +174,6 @@ namespace UnityEngine
     /// <summary>Editor scene-view drawing: the player draws nothing.</summary>
     public static partial class Gizmos
     {
-        public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
