@@ -12,3 +12,14 @@ namespace UnityEngine.Assertions
         }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>A layer mask is a bit field of layers; it passes to and from int as Unity's does.</summary>
+    public partial struct LayerMask
+    {
+        public int value { get; set; }
+        public static implicit operator int(LayerMask mask) => mask.value;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
+    }
+}
