@@ -95,7 +95,7 @@ namespace TalreLin.School.Core.Achievements.Components
 
     public class AchievementTimeBase : AchievementTextBase
     {
-        [Zenject.Inject] protected VALROVIA.Glocalization.LocaleManager locale;
+        [global::Zenject.Inject] protected VALROVIA.Glocalization.LocaleManager locale;
 
         /// <summary>
         /// Builds the 48 quarter-hour times of a 12-hour dial, from 0:00 up to 11:45.

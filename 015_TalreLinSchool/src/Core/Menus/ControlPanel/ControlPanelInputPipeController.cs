@@ -13,7 +13,7 @@ namespace TalreLin.School.Core.Menus.ControlPanel
     /// </summary>
     public class ControlPanelInputPipeController : MonoBehaviour, Interface.IControlPanelInputStyleController
     {
-        [Zenject.InjectOptional]
+        [global::Zenject.InjectOptional]
         private NumericalInputMultiplexer inputMultiplexer;
         [SerializeField]
         private NumericalInputType textInputType;
