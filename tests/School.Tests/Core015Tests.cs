@@ -76,5 +76,19 @@ namespace School.Tests
             Assert.Equal(3, SandboxUtility.GetStarsFromAchievements(0, 0, true, 0.75f, 1f));
             Assert.Equal(0, SandboxUtility.GetStarsFromAchievements(0, 0, false, 0.75f, 1f));
         }
+        [Fact]
+        public void ChaptersWithoutPedagogyGetTheDefaultRange()
+        {
+            var pedagogy = new TalreLin.School.Core.PedagogyManager().GetPedagogyForChapter(3);
+            Assert.Equal((0, 100), (pedagogy.min, pedagogy.max));
+        }
+
+        [Fact]
+        public void QuizMultiplicationStringGivesItsFactors()
+        {
+            float first = 0, second = 0;
+            TalreLin.School.Core.Utilities.EquationQuizUtility.DecodeStringMultiplication("3*4", false, ref first, ref second);
+            Assert.Equal((3f, 4f), (first, second));
+        }
     }
 }
