@@ -1,4 +1,3 @@
-using TalreLin.AccountServices.Datas;
 using TalreLin.School.Core.Curriculum;
 
 namespace TalreLin.School.Hub
