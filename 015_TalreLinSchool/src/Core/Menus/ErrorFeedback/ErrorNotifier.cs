@@ -88,7 +88,7 @@ namespace TalreLin.School.Core.Menus.ErrorFeedback
 		{
 			var rFrom = reveal ? 0 : 1;
 			var rTo = reveal ? 1 : 0;
-			var ease = reveal ? Ease.InOut : Ease.Out;
+			var ease = reveal ? Ease.QuadInOut : Ease.QuadOut;
 			// Each fade lasts half of transitionLength, so fade in plus fade out equals
 			// transitionLength, with waitLength between.
 			var error = new ActionInterpolate(ease, rFrom, rTo, transitionLength * 0.5f, null);

@@ -7,7 +7,7 @@ namespace TalreLin.School.Core.Activities.Quiz.Views
 	using DG.Tweening;
 	using UnityEngine;
 	using UnityEngine.UI;
-	using Utilities;
+	using TalreLin.School.Utilities;
 
 	/// <summary>
 	/// Shows one quiz question on a ribbon that pops in, pops out on a good answer and shakes on a

@@ -3,12 +3,12 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Zenject;
-using Localization = TalreLin.AccountServices.Localization.LegacyLocalizationManager;
 
 namespace TalreLin.School.Core.Activities.Quiz.Views
 {
     using TalreLin.Zenject.SceneContextHierarchy;
     using UnityEngine.UI.Extensions;
+    using Localization = TalreLin.AccountServices.Localization.LegacyLocalizationManager;
 
     /// <summary>
     /// Plays the end-of-quiz sequence and drives the star bar; bound as a single instance shared by
