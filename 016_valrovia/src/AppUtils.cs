@@ -125,7 +125,7 @@ public static class AppUtils
 	/// Counts how many whole _v fit in _value and subtracts them: value 7.5, v 2 returns 3 and
 	/// leaves 1.5. Non-positive values return 0 unchanged.
 	/// </summary>
-	public static int NbrV(ref float _value, float _v)
+	public static int NbrV(this ref float _value, float _v)
 	{
 		return NbrV_LL(ref _value, _v, Mathf.FloorToInt);
 

@@ -22,8 +22,8 @@ namespace DG.Tweening
         internal bool active = true, isPlaying = true, isComplete, startedUp;
         internal float elapsed;
         internal Sequence parent;
-        internal TweenCallback onComplete, onUpdate;
-        public TweenCallback onKill;
+        internal TweenCallback onUpdate;
+        public TweenCallback onComplete, onKill;
 
         internal virtual float LoopDuration => duration;
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : delay + LoopDuration * loops;

@@ -13,6 +13,8 @@ namespace UnityEngine
     public enum KeyCode { None = 0, Return = 13, Space = 32, Escape = 27, H = 104, K = 107, L = 108, M = 109, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightControl = 305, LeftControl = 306,
         N = 110,
         T = 116,
+        B = 98,
+        G = 103,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>

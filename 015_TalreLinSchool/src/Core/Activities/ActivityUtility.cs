@@ -13,8 +13,6 @@ using VALROVIA.Core;
 
 namespace TalreLin.School.Core.Activities
 {
-    public interface IConfig {}
-
     public static class ActivityUtility
     {
         private static Type[] gameConfigBaseTypes;

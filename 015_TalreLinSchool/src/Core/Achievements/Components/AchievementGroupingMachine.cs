@@ -95,7 +95,7 @@ namespace TalreLin.School.Core.Achievements.Components
             // overlap the audio.
             if (!NbrSoundMgr.IsStillPlayingSentence(lastSentenceId))
             {
-                lastSentenceId = NbrSoundMgr.PlayNumberSentence(list, NbrSoundMgr.Option.PlayNests);
+                lastSentenceId = NbrSoundMgr.PlayNumberSentence(list, NbrSoundMgr.Option.BASE);
             }
         }
 

@@ -27,7 +27,7 @@ namespace TalreLin.School.Core.Achievements.Components
                 Target.isAddition ? "PLUS" : "MINUS",
                 Target.value2.ToString(),
             };
-            numberSoundLastSentenceId = NbrSoundMgr.PlayNumberSentence(list, NbrSoundMgr.Option.PlayNests);
+            numberSoundLastSentenceId = NbrSoundMgr.PlayNumberSentence(list, NbrSoundMgr.Option.BASE);
         }
     }
 }

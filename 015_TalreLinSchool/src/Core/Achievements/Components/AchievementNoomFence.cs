@@ -62,7 +62,7 @@ namespace TalreLin.School.Core.Achievements.Components
             {
                 numberSoundLastSentenceId = NbrSoundMgr.PlayNumberSentence(
                     new Expression(expression).ToSoundSentence().ToList(),
-                    NbrSoundMgr.Option.PlayNests
+                    NbrSoundMgr.Option.BASE
                 );
             }
         }

@@ -108,7 +108,7 @@ namespace TalreLin.School.Core.Achievements.Components
 			}
 			Expression expressionParsed = new Expression(expression);
 			List<string> soundSentence = expressionParsed.ToSoundSentence().ToList();
-			numberSoundLastSentenceId = NbrSoundMgr.PlayNumberSentence(soundSentence, NbrSoundMgr.Option.Dynamic);
+			numberSoundLastSentenceId = NbrSoundMgr.PlayNumberSentence(soundSentence, NbrSoundMgr.Option.BASE);
 		}
 
 		/// <summary>

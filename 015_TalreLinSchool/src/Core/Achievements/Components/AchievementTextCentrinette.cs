@@ -73,7 +73,7 @@ namespace TalreLin.School.Core.Achievements.Components
             {
                 return;
             }
-            numberSoundLastSentenceId = NbrSoundMgr.PlayNumberSentence(tab, NbrSoundMgr.Option.Dynamic);
+            numberSoundLastSentenceId = NbrSoundMgr.PlayNumberSentence(tab, NbrSoundMgr.Option.BASE);
         }
     }
 }

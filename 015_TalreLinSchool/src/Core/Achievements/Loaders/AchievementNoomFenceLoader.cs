@@ -45,7 +45,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
                 var noomFence = achievement.AddComponent<AchievementNoomFence>();
                 achievement.name = resource;
                 //In order to show audio type thumbnails
-                achievement.ThumbnailType = string.Equals(match.Groups["type"].Value, "audio", StringComparison.OrdinalIgnoreCase) ? AchievementThumbnailType.AUDIO : AchievementThumbnailType.TEXT;
+                achievement.ThumbnailType = string.Equals(match.Groups["type"].Value, "audio", StringComparison.OrdinalIgnoreCase) ? AchievementThumbnailType.Audio : AchievementThumbnailType.Text;
 
                 string expressionString = match.Groups["expression"].Value;
 

@@ -43,7 +43,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
             {
                 ach.name = resource;
                 //In order to show audio type thumbnails
-                ach.ThumbnailType = string.Equals(match.Groups["type"].Value, "audio", StringComparison.OrdinalIgnoreCase) ? AchievementThumbnailType.AUDIO : AchievementThumbnailType.TEXT;
+                ach.ThumbnailType = string.Equals(match.Groups["type"].Value, "audio", StringComparison.OrdinalIgnoreCase) ? AchievementThumbnailType.Audio : AchievementThumbnailType.Text;
 
                 var placeValueAchiever = ach.AddComponent<AchievementPlaceValue>();
                 string expressionString = match.Groups["expression"].Value;
@@ -67,7 +67,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
                     placeValueAchiever.Target = new PlaceValueNumber(EquationQuizUtility.SolveEquation(expressionString));
                 }
                 // The goal uses decomposed equivalence mode.
-                placeValueAchiever.EquivalenceMode = AchievementEquivalenceMode.DECOMPOSED;
+                placeValueAchiever.EquivalenceMode = AchievementEquivalenceMode.Equatable;
                 placeValueAchiever.Expression = expressionString;
                 if (match.Groups["displaytype"].Success)
                 {

@@ -46,17 +46,17 @@ namespace TalreLin.School.Core.Achievements.Loaders
             {
                 ach.name = resource;
                 //In order to show audio type thumbnails
-                ach.ThumbnailType = string.Equals(match.Groups["type"].Value, "audio", StringComparison.OrdinalIgnoreCase) ? AchievementThumbnailType.AUDIO : AchievementThumbnailType.TEXT;
+                ach.ThumbnailType = string.Equals(match.Groups["type"].Value, "audio", StringComparison.OrdinalIgnoreCase) ? AchievementThumbnailType.Audio : AchievementThumbnailType.Text;
 
                 var sushiAchiever = ach.AddComponent<AchievementSushi>();
                 sushiAchiever.Expression = match.Groups["expression"].Value;
-                // The checks follow the same order as the regex alternatives, and SINGLENUMBER is
+                // The checks follow the same order as the regex alternatives, and SingleNumber is
                 // the fallback when no named group succeeded.
-                sushiAchiever.SushiExpressionType = match.Groups["threefactormultiplication"].Success ? SushiExpressionType.THREEFACTORMULTIPLICATION :
-                    match.Groups["simplemultiplication"].Success ? SushiExpressionType.SIMPLEMULTIPLICATION :
-                    match.Groups["simpledivision"].Success ? SushiExpressionType.SIMPLEDIVISION :
-                    match.Groups["simplemultiplicationaddition"].Success ? SushiExpressionType.SIMPLEMULTIPLICATIONADDITION :
-                    SushiExpressionType.SINGLENUMBER;
+                sushiAchiever.SushiExpressionType = match.Groups["threefactormultiplication"].Success ? SushiExpressionType.ThreeFactorMultiplication :
+                    match.Groups["simplemultiplication"].Success ? SushiExpressionType.SimpleMultiplication :
+                    match.Groups["simpledivision"].Success ? SushiExpressionType.SimpleDivision :
+                    match.Groups["simplemultiplicationaddition"].Success ? SushiExpressionType.SimpleMultiplicationAddition :
+                    SushiExpressionType.SingleNumber;
                 if (match.Groups["displaytype"].Success)
                 {
                     sushiAchiever.DisplayType = (DisplayTypeEnum)Enum.Parse(typeof(DisplayTypeEnum), match.Groups["displaytype"].Value, true);

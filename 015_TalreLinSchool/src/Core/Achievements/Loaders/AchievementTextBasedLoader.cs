@@ -60,7 +60,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
 				formula = resource.Substring (resource.IndexOf ('_') + 1);
                 AchievementTextBase formulaTextBase = null;
 				achievement.name = resource;
-				achievement.ThumbnailType = AchievementThumbnailType.TEXT;
+				achievement.ThumbnailType = AchievementThumbnailType.Text;
 
 				switch (type) {
 				    case FormulaAchieverType.NOOM:
@@ -78,19 +78,19 @@ namespace TalreLin.School.Core.Achievements.Loaders
 					    break;
 				    case FormulaAchieverType.SQUARE100AUDIO:
 					    formulaTextBase = achievement.AddComponent<AchievementTextCentrinette> ();
-					    achievement.ThumbnailType = AchievementThumbnailType.AUDIO;
+					    achievement.ThumbnailType = AchievementThumbnailType.Audio;
 					    break;
 			        case FormulaAchieverType.TIMEAUDIO:
 			            formulaTextBase = achievement.AddComponent<AchievementAudioTime>();
-			            achievement.ThumbnailType = AchievementThumbnailType.AUDIO;
+			            achievement.ThumbnailType = AchievementThumbnailType.Audio;
 			            break;
                     case FormulaAchieverType.TIMETEXT:
                         formulaTextBase = achievement.AddComponent<AchievementTextTime>();
-                        achievement.ThumbnailType = AchievementThumbnailType.TEXT;
+                        achievement.ThumbnailType = AchievementThumbnailType.Text;
                         break;
                     case FormulaAchieverType.TIMEDIGIT:
                         formulaTextBase = achievement.AddComponent<AchievementTextTimeDigit>();
-                        achievement.ThumbnailType = AchievementThumbnailType.TEXT;
+                        achievement.ThumbnailType = AchievementThumbnailType.Text;
                         break;
                 }
 

@@ -118,9 +118,9 @@ namespace TalreLin.School.Core.Progression.Generator
 			var confKey = activityInfo.FullyQualifiedName();
 			var csv = configLoader.LoadConfig(confKey, false);
 			csv = AppUtils.CleanCSVFile(csv);
-			var confType = ActivityUtility.GetConfigType(activityInfo.Name);
+			var confType = Activities.ActivityUtility.GetConfigType(activityInfo.Name);
 			return (P) GenerateConfig(activityInfo,
-				ActivityUtility.CSVToConfig(confType, csv).Cast<C>().ToList());
+				Activities.ActivityUtility.CSVToConfig(confType, csv).Cast<C>().ToList());
 		}
 
 		protected abstract P GenerateConfig(IActivityInfo activityInfo, List<C> configs);

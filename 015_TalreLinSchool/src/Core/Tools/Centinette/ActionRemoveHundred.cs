@@ -34,8 +34,8 @@ namespace TalreLin.School.Core.Tools.Centinette
 
             // Move and scale share the 0.75 s duration so the piece reaches the box at full box
             // scale on the same frame.
-            m_ActionMove = new ActionInterpolateVec3(Math.Ease.LINEAR, VPosOfNumBox, m_BoxListHundred.m_InBoxPosition, 0.75f);
-			m_ActionScale = new ActionInterpolateVec3(Math.Ease.LINEAR, m_BoxListHundred.m_InListScale, m_BoxListHundred.m_InBoxScale, 0.75f);
+            m_ActionMove = new ActionInterpolateVec3(Math.Ease.Linear, VPosOfNumBox, m_BoxListHundred.m_InBoxPosition, 0.75f);
+			m_ActionScale = new ActionInterpolateVec3(Math.Ease.Linear, m_BoxListHundred.m_InListScale, m_BoxListHundred.m_InBoxScale, 0.75f);
 
 			m_ActionMove.StartAction();
 			m_ActionScale.StartAction();

@@ -72,8 +72,8 @@ namespace TalreLin.School.Core.Tools.Centinette
 				// The anchor is used once to place the piece at the top middle of the pipe, then
 				// removed.
 				RendererAnchor RA = instantiator.InstantiateComponent<RendererAnchor>(m_CurrentInput.gameObject);
-				RA.m_AnchorH = RendererAnchor.AnchorTypeH.MAX;
-				RA.m_AnchorW = RendererAnchor.AnchorTypeW.MID;
+				RA.m_AnchorH = RendererAnchor.AnchorTypeH.UP;
+				RA.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
 				RA.m_Auto = true;
 				RA.m_AtRunTime = true;
 				RA.m_Decal = new Vector3(0, 0, 0.5f);
@@ -226,7 +226,7 @@ namespace TalreLin.School.Core.Tools.Centinette
 				GoNum.GetComponent<Renderer>().GetMat().mainTexture = m_TagIcoBk.GetElement(m_UnitName);
 			}
 
-			m_NBx.Add();
+			m_NBx.Add(1);
 			// The slot stays hidden until the growing piece is done, so the unit does not show
 			// twice.
 			m_NBx.GetCurrentBox().GetSlot(V).SetActive(false);
@@ -246,7 +246,7 @@ namespace TalreLin.School.Core.Tools.Centinette
 				GoNum.transform.position = NextVPos;
 				GoNum.transform.localScale = Vector3.zero;
 
-				ActInt = new ActionInterpolate(Math.Ease.SINE_IN, 0, 1, time);
+				ActInt = new ActionInterpolate(Math.Ease.SineIn, 0, 1, time);
 				ActInt.m_UpdateValue += () =>
 				{
 					GoNum.transform.localScale = Vector3.one * ActInt.GetValue();
@@ -451,7 +451,7 @@ namespace TalreLin.School.Core.Tools.Centinette
 				Vector3 pos1 = GO1.transform.position;
 				Vector3 pos2 = GO2.transform.position;
 
-				ActionInterpolateVec3 ActIntV = new ActionInterpolateVec3(Math.Ease.SINE_OUT, pos1, pos2, 1.25f);
+				ActionInterpolateVec3 ActIntV = new ActionInterpolateVec3(Math.Ease.SineOut, pos1, pos2, 1.25f);
 				ActIntV.m_UpdateValue += () =>
 				{
 					GO2.transform.position = ActIntV.GetValue();
@@ -498,7 +498,7 @@ namespace TalreLin.School.Core.Tools.Centinette
 			GO.transform.localScale = Vector3.zero;
 			GO.transform.parent = this.transform;
 
-			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Math.Ease.SINE_IN, Vector3.zero, Vector3.one, 0.75f);
+			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Math.Ease.SineIn, Vector3.zero, Vector3.one, 0.75f);
 			ActInt.m_UpdateValue += () =>
 			{
 				GO.transform.localScale = ActInt.GetValue();
@@ -554,8 +554,8 @@ namespace TalreLin.School.Core.Tools.Centinette
 				{
 					RA = instantiator.InstantiateComponent<RendererAnchor>(_go);
 				}
-				RA.m_AnchorH = RendererAnchor.AnchorTypeH.MAX;
-				RA.m_AnchorW = RendererAnchor.AnchorTypeW.MID;
+				RA.m_AnchorH = RendererAnchor.AnchorTypeH.UP;
+				RA.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
 				RA.m_Decal.y = 4;
 				RA.m_Decal.x = -2;
 				RA.Compute();
@@ -596,8 +596,8 @@ namespace TalreLin.School.Core.Tools.Centinette
 				{
 					RA = instantiator.InstantiateComponent<RendererAnchor>(_go);
 				}
-				RA.m_AnchorH = RendererAnchor.AnchorTypeH.MAX;
-				RA.m_AnchorW = RendererAnchor.AnchorTypeW.MID;
+				RA.m_AnchorH = RendererAnchor.AnchorTypeH.UP;
+				RA.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
 				RA.m_Decal.y = 2;
 				RA.m_Decal.x = 0;
 				RA.Compute();

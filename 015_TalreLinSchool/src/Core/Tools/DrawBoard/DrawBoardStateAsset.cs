@@ -1,4 +1,3 @@
-using TalreLin.School.Activities.AlgoBot_Sandbox;
 
 using UnityEngine;
 

@@ -15,7 +15,7 @@ namespace TalreLin.School.Core.Valuables.Scripts
 		[SerializeField] protected RendererAnchor		m_RndAnch1;
 		[SerializeField] protected RendererAnchor		m_RndAnch2;
 		[SerializeField] protected GameObject			m_Root;
-		public                     RendererAnchor.AnchorTypeH m_HAnchor = RendererAnchor.AnchorTypeH.CENTER;
+		public                     RendererAnchor.AnchorTypeH m_HAnchor = RendererAnchor.AnchorTypeH.MIDDLE;
 		public bool                     m_Vertical;
 		public bool                     m_Decal = true;
 		public float                    m_DecalFactor = 1.0F;
@@ -50,8 +50,8 @@ namespace TalreLin.School.Core.Valuables.Scripts
             {
                 m_RndAnch1.m_AnchorH = RendererAnchor.AnchorTypeH.UP;
                 m_RndAnch2.m_AnchorH = RendererAnchor.AnchorTypeH.DOWN;
-                m_RndAnch1.m_AnchorW = RendererAnchor.AnchorTypeW.CENTER;
-                m_RndAnch2.m_AnchorW = RendererAnchor.AnchorTypeW.CENTER;
+                m_RndAnch1.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
+                m_RndAnch2.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
             }
             else
             {

@@ -218,7 +218,7 @@ namespace TalreLin.School.Core.Valuables.Scripts {
                 float interpolationSpeed = ValObjScale * (0.25f / (1 / Mathf.Sqrt(m_LSubObjects.Count + 1)));
                 interpolationSpeed = Mathf.Min(interpolationSpeed, 0.9f);
                 Vector3 diffPos = parentPos - childPos;
-                childPos += VALROVIA.Core.Math.Interpolation.Interpolate(Vector3.zero, Vector3.zero + diffPos, interpolationSpeed, ValObjScale);
+                childPos += VALROVIA.Core.Math.Interpolation.Interpolate(Vector3.zero, Vector3.zero + diffPos, interpolationSpeed, ValObjScale, VALROVIA.Core.Math.Ease.Linear);
                 // Depth is set by index rather than interpolated so the stacking order stays
                 // fixed.
                 childPos.z = 0.05f * (i + 1);

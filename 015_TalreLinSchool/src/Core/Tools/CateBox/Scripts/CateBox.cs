@@ -273,7 +273,7 @@ namespace TalreLin.School.Core.Tools.CateBox.Scripts
                 _go.transform.parent = m_ActSpot.transform;
                 _go.transform.localPosition = Vector3.zero;
             };
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SLastCubicInOut, Vector3.one, Vector3.zero, 0.35f);
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.CubicInOut, Vector3.one, Vector3.zero, 0.35f);
             ActIntScl.m_UpdateValue += delegate () {
                 _go.transform.localScale = ActIntScl.GetValue();
             };
@@ -301,7 +301,7 @@ namespace TalreLin.School.Core.Tools.CateBox.Scripts
                 _go.transform.parent = m_ActSpot.transform;
                 _go.transform.localPosition = Vector3.zero;
             };
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SLastCubicInOut, Vector3.one, Vector3.zero, 0.35f);
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.CubicInOut, Vector3.one, Vector3.zero, 0.35f);
             ActIntScl.m_UpdateValue += delegate () {
                 _go.transform.localScale = ActIntScl.GetValue();
             };
@@ -312,7 +312,7 @@ namespace TalreLin.School.Core.Tools.CateBox.Scripts
                 SoundMgr.PlaySoundOnCam("Sounds/puuu",0.5F);
             };
 
-            ActionInterpolateVec3 ActIntScl2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SLastQuadOut, Vector3.zero, Vector3.one, 0.35f);
+            ActionInterpolateVec3 ActIntScl2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, Vector3.zero, Vector3.one, 0.35f);
             ActIntScl2.m_UpdateValue += delegate () {
                 _go.transform.localScale = ActIntScl2.GetValue();
             };

@@ -185,7 +185,7 @@ namespace TalreLin.School.Core.Tools.CateBox.Scripts
                 m_Root.transform.localPosition = ActIntPos.GetValue();
             };
 
-            ActionInterpolate ActIntAlpha = new ActionInterpolate(VALROVIA.Core.Math.Ease.SFirstQuadOut, startAlpha, _endAlpha, speed);
+            ActionInterpolate ActIntAlpha = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadOut, startAlpha, _endAlpha, speed);
             ActIntAlpha.m_UpdateValue += delegate ()
             {
                 SetBackAlpha(ActIntAlpha.GetValue());

@@ -22,7 +22,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard.Nodes
             DownRight
         }
 
-        [Inject] private DrawBoard.DrawBoard drawBoard;
+        [Inject] private DrawBoard drawBoard;
         private readonly Direction direction;
 
 

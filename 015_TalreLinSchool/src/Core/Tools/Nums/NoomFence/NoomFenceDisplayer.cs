@@ -1,4 +1,3 @@
-using TalreLin.School.Activities.Time_Sandbox;
 using TalreLin.School.Core.Tools.NumBox;
 using UnityEngine;
 using UnityEngine.Events;

@@ -363,7 +363,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence.Scripts
             }
             else
             {
-                var representation = representationSwitch.IsOn ? NoomFenceDisplayerType.JETONS : NoomFenceDisplayerType.NUMBER;
+                var representation = representationSwitch.IsOn ? NoomFenceDisplayerType.DOTS : NoomFenceDisplayerType.NOOMS;
                 displayerManager.SetDisplayer(representation);
             }
 
@@ -630,7 +630,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence.Scripts
         {
             // Destroyed Unity objects compare equal to null, so they are dropped before iterating.
             fencesInScene.RemoveAll(x => x == null);
-            var representation = status ? NoomFenceDisplayerType.JETONS : NoomFenceDisplayerType.NUMBER;
+            var representation = status ? NoomFenceDisplayerType.DOTS : NoomFenceDisplayerType.NOOMS;
             //// change representations for existing Noomfences
             foreach (var fence in fencesInScene)
             {
