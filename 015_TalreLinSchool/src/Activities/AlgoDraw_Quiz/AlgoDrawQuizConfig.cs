@@ -1,4 +1,5 @@
 using System;
+using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Tools.DrawBoard;
 using UnityEngine;

@@ -4,7 +4,6 @@ using UnityEngine;
 using TalreLin.School.Core.Activities;
 
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Core.Tools.OppositeGame;
 
 
 namespace TalreLin.School.Activities.AlphaNumbersBlitz_Quiz

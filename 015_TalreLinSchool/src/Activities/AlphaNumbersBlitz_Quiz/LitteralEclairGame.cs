@@ -10,10 +10,8 @@ using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Tools.Centinette;
 using TalreLin.School.Core.Tools.Levier;
-using TalreLin.School.Core.Tools.OrderingMachine;
 using Humanizer;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.School.Core.Tools.ProgressBar;
 
 using TalreLin.School.Activities.CardBlitz_Quiz;
 using TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext;

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using TalreLin.School.Core.Activities.Sandbox;
 using Zenject;
 using VALROVIA;
-using TalreLin.School.Core.Core;
 
-using TalreLin.School.Core.Tools.Products.Scripts;
 using TalreLin.School.Core.Tools.Pipes;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.MoneyMachine;

@@ -3,19 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
-using TalreLin.School.Core.Core;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 
 using TalreLin.School.Core.Activities.Quiz;
 
-using TalreLin.School.Core.Tools.Glyph;
 using TalreLin.School.Core.Tools.Pipes;
-using TalreLin.School.Core.Activities.CurtainQuiz_Quiz;
 using TalreLin.School.Core.Activities;
 
 namespace TalreLin.School.Activities.BigNoomsAndFlames_Sandbox
 {
-    using TalreLin.School.Core.Tools.Products.Handles.Scripts;
     using TalreLin.School.Activities.LongAddition_Sandbox.Scripts.BasketScript;
     using System;
 

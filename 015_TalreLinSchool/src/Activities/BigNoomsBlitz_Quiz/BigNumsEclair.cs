@@ -79,7 +79,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 		protected override void StartInternal()
 		{
 			m_Deck.GenerateDefaultDeck();
-			m_Deck.AddOnClickCarton(m_CtCptSpot.SetVlb);
+			m_Deck.AddOnClickCarton<ValuableBase>(m_CtCptSpot.SetVlb);
 			m_Deck.AddOnValidate(Next);
 			m_Deck.AddOnCancel(ResetCompteur);
 
@@ -200,13 +200,13 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			if (m_Rep == "Box")
 				_vlb = m_VlbPrefabBox;
 
-			m_BoxLeft = auf.InstantiatePrefabForComponent<ValuableBase>(_vlb);
+			m_BoxLeft = instantiator.InstantiatePrefabForComponent<ValuableBase>(_vlb);
 			m_BoxLeft.SetValue(_val1);
 			m_BoxLeft.transform.SetParent(m_RALeft.transform);
 			m_BoxLeft.transform.localScale = Vector3.one;
 			m_BoxLeft.transform.localPosition = Vector3.zero;
 
-			m_BoxRight = auf.InstantiatePrefabForComponent<ValuableBase>(_vlb);
+			m_BoxRight = instantiator.InstantiatePrefabForComponent<ValuableBase>(_vlb);
 			m_BoxRight.SetValue(_val2);
 			m_BoxRight.transform.SetParent(m_RARight.transform);
 			m_BoxRight.transform.localScale = Vector3.one;
@@ -232,7 +232,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			int _V5 = 5;
 			int _VX = _val1 - 5;
 
-			ValuableBase _vlb = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+			ValuableBase _vlb = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
 			_vlb.SetValue(_V5);
 			_vlb.transform.SetParent(_root.transform);
 			_vlb.transform.localScale = Vector3.one;
@@ -242,7 +242,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 
 			if (_VX > 0)
 			{
-				ValuableBase _vlb1 = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+				ValuableBase _vlb1 = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
 				_vlb1.SetValue(_VX);
 				_vlb1.transform.SetParent(_root.transform);
 				_vlb1.transform.localScale = Vector3.one;
@@ -340,7 +340,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 		{
 			m_RootVlbQuiz.ClearAllChild();
 
-			m_VlbVerif = auf.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
+			m_VlbVerif = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
 			m_VlbVerif.transform.SetParent(m_RootVlbQuiz.transform);
 			m_VlbVerif.transform.localPosition = Vector3.zero;
 			// Starts at zero scale so it is invisible until animated.
@@ -570,7 +570,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 					ActionDelegate actDelFrag = new ActionDelegate();
 					actDelFrag.StartActionEvent += delegate ()
 					{
-						Nums[] _lNum = Nums.Split(NumUnitRight, 10 - ValueUnitLeft, auf);
+						Nums[] _lNum = Nums.Split(NumUnitRight, 10 - ValueUnitLeft, instantiator);
 						// The split happens inside the action so it runs when the animation
 						// reaches it; SecondPartUnitRight stays null until then, so the
 						// interpolation below must be queued after this delegate.
@@ -649,13 +649,13 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			//Débloquer le complément à dix
 			if (_LNumsL[_LNumsL.Count - 1].m_Value < 10 && _LNumsR[_LNumsR.Count - 1].m_Value < 10)
 			{
-				m_UnitRight = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefabBox);
+				m_UnitRight = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefabBox);
 				m_UnitRight.SetValue(_LNumsR[_LNumsR.Count - 1].m_Value);
 				m_UnitRight.transform.position = _LNumsR[_LNumsR.Count - 1].transform.position + new Vector3((_LNumsR.Count - 1) * 1.2f, 0.0f, 0.0f);
 
 				m_UnitRight.gameObject.SetActive(false);
 
-				m_UnitLeft = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefabBox);
+				m_UnitLeft = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefabBox);
 				m_UnitLeft.SetValue(_LNumsL[_LNumsL.Count - 1].m_Value);
 				m_UnitLeft.gameObject.SetActive(false);
 			}
@@ -758,7 +758,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 		{
 			ActionSerie _act = new ActionSerie();
 
-			PipeBox Pipe = auf.InstantiatePrefabForComponent<PipeBox>(m_PipePrefab);
+			PipeBox Pipe = instantiator.InstantiatePrefabForComponent<PipeBox>(m_PipePrefab);
 
 			// The larger unit is filled from the smaller one through the pipe; on a tie the left
 			// one is filled.
@@ -878,7 +878,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 					{
 						// Normal case, e.g. 47 - 3: the unit rod of 7 is split at 7 - 3 = 4 and
 						// the second part of 3 is flashed away.
-						Nums[] _lNum = Nums.Split(numListLeft[numListLeft.Count - 1], remainderLeft - remainderRight, auf);
+						Nums[] _lNum = Nums.Split(numListLeft[numListLeft.Count - 1], remainderLeft - remainderRight, instantiator);
 						disappearingUnits.Add(_lNum[1]);
 					};
 
@@ -893,7 +893,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 					// units, leaving 35.
 					_subSpecialUnits.StartActionEvent += delegate ()
 					{
-						Nums[] _lNum = Nums.Split(numListLeft[numListLeft.Count - 2], 10 + remainderLeft - remainderRight, auf);
+						Nums[] _lNum = Nums.Split(numListLeft[numListLeft.Count - 2], 10 + remainderLeft - remainderRight, instantiator);
 						disappearingUnits.Add(_lNum[1]);
 						disappearingUnits.Add(numListLeft[numListLeft.Count - 1]);
 					};

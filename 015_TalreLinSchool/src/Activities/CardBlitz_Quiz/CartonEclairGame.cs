@@ -115,7 +115,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 
             for (int i = 0; i < LValues.Count; ++i)
             {
-                ValuableBase Vlb = VlbF.InstantiatePrefabForComponent<ValuableBase>();
+                ValuableBase Vlb = instantiator.InstantiatePrefabForComponent<ValuableBase>(VlbF);
                 // RodStyle 0 stacks children vertically one unit apart, 1 packs them as a
                 // subgroup, 2 lays them out like dice faces; any other value keeps the prefab
                 // layout.
@@ -158,7 +158,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
                 // half an offset to the right.
                 if(i < LValues.Count - 1 && Vlb is ValuableNumbers)
                 {
-                    GameObject PlusA = m_PlusPrefab.InstantiatePrefab();
+                    GameObject PlusA = instantiator.InstantiatePrefab(m_PlusPrefab);
                     PlusA.transform.parent = m_Root.transform;
                     PlusA.transform.position = Vlb.transform.position + new Vector3(Offset * 0.5f, 0, 0);
                 }
@@ -293,11 +293,11 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 
         private void InsertActionsToAnimateChosenAnswerEnteringNumBox(ValuableBase _vlb, ActionSerie ActS)
         {
-			ValuableQuiz Vlb = m_NBoxPrefab.InstantiatePrefabForComponent<ValuableQuiz>();
+			ValuableQuiz Vlb = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_NBoxPrefab);
             Vlb.transform.localScale = new Vector3(0.85f, 0.85f, 1);
             Vlb.SetValue(_vlb.IntValue, 1000);
 
-            ValuableBase VlbChiffre = m_VlbBk.GetVlb("Chiffres").InstantiatePrefabForComponent<ValuableBase>();
+            ValuableBase VlbChiffre = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Chiffres"));
             VlbChiffre.SetValue(_vlb.IntValue, 1000);
             VlbChiffre.transform.position = _vlb.transform.position;
 
@@ -313,7 +313,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
             Vector3 Pos = m_CurrentAnswer.transform.position + new Vector3(0, 10, -3);
             PipeBox PpB = m_CurrentAnswer.gameObject.GetComponentRecu<PipeBox>();
 
-            ActionInterpolateVec3 ActIntM = new ActionInterpolateVec3((Ease) EaseType_t.linear, PosC, Pos, 0.5f);
+            ActionInterpolateVec3 ActIntM = new ActionInterpolateVec3(Ease.Linear, PosC, Pos, 0.5f);
             ActIntM.m_UpdateValue += () =>
 			{
                 VlbChiffre.transform.position = ActIntM.GetValue();
@@ -333,7 +333,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 			ActS.AddAction(ActIntM);
             ActS.AddAction(ActSetD);
 
-            ValuableQuiz VlbP = m_NBoxPipedPrefab.InstantiatePrefabForComponent<ValuableQuiz>();
+            ValuableQuiz VlbP = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_NBoxPipedPrefab);
             m_CurrentBoxP = VlbP;
             m_CurrentBoxP.transform.parent = m_RootAnswer.transform;
             m_CurrentBoxP.transform.localPosition = new Vector3(-8, -2.5f, -1);
@@ -396,7 +396,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
                 m_CurrentAnswer.transform.position = Pos2;
             });
 
-			ActionInterpolateVec3 ActSclBx = new ActionInterpolateVec3((Ease) EaseType_t.polynomialOut, Vector3.zero, new Vector3(0.85f, 0.85f, 1f), 0.5f);
+			ActionInterpolateVec3 ActSclBx = new ActionInterpolateVec3(Ease.QuadOut, Vector3.zero, new Vector3(0.85f, 0.85f, 1f), 0.5f);
 			ActSclBx.m_UpdateValue += () =>
 			{
                 m_CurrentBoxP.transform.localScale = ActSclBx.GetValue();
@@ -422,7 +422,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 				// Unparented so the world-space move is not affected by the group root, which is
 				// cleared just before filling.
 				Vlb.transform.parent = null;
-                ActionInterpolateVec3 ActIntMove = new ActionInterpolateVec3((Ease) EaseType_t.linear, Vlb.transform.position, m_CurrentBoxP.transform.position + new Vector3(0, 10, 0), 0.5f);
+                ActionInterpolateVec3 ActIntMove = new ActionInterpolateVec3(Ease.Linear, Vlb.transform.position, m_CurrentBoxP.transform.position + new Vector3(0, 10, 0), 0.5f);
                 ActIntMove.m_UpdateValue += () =>
                 {
                     Vlb.transform.position = ActIntMove.GetValue();
@@ -450,13 +450,13 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
         {
             ActionParallel ActP = new ActionParallel();
 
-            ActionInterpolateVec3 ActInt0 = new ActionInterpolateVec3((Ease) EaseType_t.linear, m_CurrentBoxP.transform.localPosition, new Vector3(-2.5f, -2, 0), 0.3f);
+            ActionInterpolateVec3 ActInt0 = new ActionInterpolateVec3(Ease.Linear, m_CurrentBoxP.transform.localPosition, new Vector3(-2.5f, -2, 0), 0.3f);
             ActInt0.m_UpdateValue += () =>
             {
                 m_CurrentBoxP.transform.localPosition = ActInt0.GetValue();
             };
 
-            ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3((Ease) EaseType_t.linear, m_CurrentAnswer.transform.localPosition, new Vector3(2.5f, -2, 0), 0.3f);
+            ActionInterpolateVec3 ActInt1 = new ActionInterpolateVec3(Ease.Linear, m_CurrentAnswer.transform.localPosition, new Vector3(2.5f, -2, 0), 0.3f);
             ActInt1.m_UpdateValue += () =>
             {
                 m_CurrentAnswer.transform.localPosition = ActInt1.GetValue();
@@ -471,7 +471,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
             // at the same size when compared.
             if (SClA.sqrMagnitude < SClB.sqrMagnitude)
             {
-                ActionInterpolateVec3 ActIntScale = new ActionInterpolateVec3((Ease) EaseType_t.linear, SClB, SClA, 0.2f);
+                ActionInterpolateVec3 ActIntScale = new ActionInterpolateVec3(Ease.Linear, SClB, SClA, 0.2f);
                 ActIntScale.m_UpdateValue += () =>
                 {
                     m_CurrentBoxP.transform.localScale = ActIntScale.GetValue();
@@ -562,7 +562,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
                 ValuableBase Vlb = m_LVlb[e];
                 int Idx = e;
                 int Val = Vlb.IntValue;
-				ValuableBase VlbNums = m_VlbBk.GetVlb("Nums").InstantiatePrefabForComponent<ValuableBase>();
+				ValuableBase VlbNums = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Nums"));
 				VlbNums.SetValue(Val, 1000);
                 VlbNums.gameObject.DestroyAll<BoxCollider>();
                 VlbNums.transform.parent = m_Root.transform;
@@ -571,13 +571,13 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 
 
 
-                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3((Ease) EaseType_t.polynomialIn, Vector3.one, Vector3.zero, 0.3f);
+                ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.QuadIn, Vector3.one, Vector3.zero, 0.3f);
                 ActInt.m_UpdateValue += () =>
                 {
                     Vlb.transform.localScale = ActInt.GetValue();
                 };
 
-                ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3((Ease) EaseType_t.polynomialOut, Vector3.zero, Vector3.one, 0.5f);
+                ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(Ease.QuadOut, Vector3.zero, Vector3.one, 0.5f);
                 ActInt2.m_UpdateValue += () =>
                 {
                     VlbNums.transform.localScale = ActInt2.GetValue();
@@ -610,7 +610,7 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 		{
 			ActionSerie ActS = new ActionSerie();
 
-			ValuableBase VlbN = m_VlbBk.GetVlb("NumsRod").InstantiatePrefabForComponent<ValuableBase>();
+			ValuableBase VlbN = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("NumsRod"));
 			VlbN.SetValue(_value, 1000);
             float VlbZoom = 3f;
             VlbN.transform.localScale *= VlbZoom;        
@@ -625,13 +625,13 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 			Vector3 PosGo = VlbN.transform.localPosition;
 			Vector3 Farther = PosGo - new Vector3(0, 4, 0);
 
-			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3((Ease) EaseType_t.linear, PosGo, Farther, 0.5f);
+			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.Linear, PosGo, Farther, 0.5f);
 			ActInt.m_UpdateValue += () =>
 			{
 				VlbN.transform.localPosition = ActInt.GetValue();
 			};
 
-			ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3((Ease) EaseType_t.linear, Farther, PosGo, 0.3f);
+			ActionInterpolateVec3 ActInt2 = new ActionInterpolateVec3(Ease.Linear, Farther, PosGo, 0.3f);
 			ActInt2.m_UpdateValue += () =>
 			{
 				VlbN.transform.localPosition = ActInt2.GetValue();

@@ -5,8 +5,6 @@ using UnityEngine;
 using Zenject;
 using TalreLin.AccountServices.TeacherAccess;
 using TMPro;
-using TalreLin.School.Views.Animations.ResponseAnimations;
-using TalreLin.CharacterView;
 using TalreLin.School.Utilities;
 
 namespace TalreLin.School.Activities.CardBlitz_Quiz

@@ -3,8 +3,6 @@ using TalreLin.NumericalInput.InputType;
 using TalreLin.NumericalInput.Interfaces;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Core.Bar_ControllerProgression;
-using TalreLin.School.Core.Errors;
 using TalreLin.School.Core.Menus.ErrorFeedback;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using System.Collections;

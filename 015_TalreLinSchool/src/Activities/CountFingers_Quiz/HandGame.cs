@@ -1,17 +1,12 @@
 using TalreLin.School.Core;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Core.Bar_ControllerProgression;
-using TalreLin.School.Core.Errors;
 using TalreLin.School.Core.Menus.ErrorFeedback;
-using TalreLin.School.Core.Menus.MenuSelection.Menus;
 using TalreLin.School.Core.Tools;
 using TalreLin.School.Core.Tools.Card.Scripts;
 using TalreLin.School.Core.Tools.Hand;
-using NumberSoundManager.VALROVIA.Core.Sound;
 using System.Collections.Generic;
 using UnityEngine;
-using VALROVIA.Core.Sound;
 
 namespace TalreLin.School.Activities.CountFingers_Quiz
 {
@@ -122,7 +117,7 @@ namespace TalreLin.School.Activities.CountFingers_Quiz
                     LRslt.Add(m_HandRight.Value.ToString());
                 }
                 // Reads the sum aloud as left value, then PLUS, then right value.
-                ActSerMain.AddAction(() => { NbrSoundMgr.PlayNumberSentence(LRslt, NbrSoundMgr.Option.LEARN); });
+                ActSerMain.AddAction(() => { NbrSoundMgr.PlayNumberSentence(LRslt, NbrSoundMgr.Option.BASE); });
 
                 ActSerMain.AddAction(ActZoomHand(true));
             }

@@ -1,4 +1,3 @@
-using TalreLin.School.Common;
 using UnityEngine;
 
 namespace TalreLin.School.Activities.CountingShape2_Quiz

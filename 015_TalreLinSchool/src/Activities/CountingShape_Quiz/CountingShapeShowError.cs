@@ -32,7 +32,7 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
             m_CountingShapeGame = _CountingShapeGame;
 			for(int i=0 ;i<5 ; ++i){				
 				m_ABoite[i] = _ReslutionObject.transform.Find("NumBoxSgl"+i).gameObject;	
-				m_ABoite[i].gameObject.DestroyAll<BoxCollider>(skipRoot: true);
+				m_ABoite[i].gameObject.DestroyAll<BoxCollider>(true);
 			}			
 			HideAllBoite();		
 			m_ActionMgr.Start();			

@@ -16,6 +16,11 @@ namespace TalreLin.AccountServices.Utilities
             return value;
         }
 
+        public static T GetOrCreateSafe<T>(this IFullDataStorage storage, string key) where T : new()
+        {
+            return storage.TryGetSafe(key, out T value) ? value : new T();
+        }
+
         public static bool TryGetSafe<T>(this IFullDataStorage storage, string key, out T value, Action<string, Exception> onFailure = null)
         {
             value = default;

@@ -34,9 +34,9 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
         /// </summary>
         protected override void StartInternal()
         {
-            m_CardMgr = new CardMgr(m_PrefabDraw, m_BgCardColor, m_CardBG, m_CardBGWrong, m_NbTry, auf);
+            m_CardMgr = new CardMgr(m_PrefabDraw, m_BgCardColor, m_CardBG, m_CardBGWrong, m_NbTry, instantiator);
             m_LayoutMgr = new LayoutMgr();
-            mDecorumManager = new DecorumManager(m_DecoContainer, m_LayoutMgr, m_CollectionBG, colorBundle, valuableBank, auf, m_PrefabValuableContainer);
+            mDecorumManager = new DecorumManager(m_DecoContainer, m_LayoutMgr, m_CollectionBG, colorBundle, valuableBank, instantiator, m_PrefabValuableContainer);
             m_DeckMgr = new DeckMgr(m_CardMgr, m_LayoutMgr, mDecorumManager);
             m_DeckMgr.EndDrawDeckEvent += LevelCompletedConditional;
             base.StartInternal();

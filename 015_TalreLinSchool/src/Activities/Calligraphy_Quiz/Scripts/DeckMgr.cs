@@ -47,7 +47,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 tmp.EndDrawCardEvent += OneSuccess;
                 tmp.EndDrawCardEvent += (Image Img) =>
                 {
-                    NbrSoundMgr.PlayNumber(_il.m_NumberTarget, NbrSoundMgr.Option.Once);
+                    NbrSoundMgr.PlayNumber(_il.m_NumberTarget, NbrSoundMgr.Option.BASE);
                 };
 
                 tmp.EndFailCardEvent += OneFail;

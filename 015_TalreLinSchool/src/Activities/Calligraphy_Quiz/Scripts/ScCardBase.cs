@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using TalreLin.School.Utilities;
-using TalreLin.View;
 
 
 namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts

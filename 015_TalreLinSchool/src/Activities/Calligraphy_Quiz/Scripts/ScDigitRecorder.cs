@@ -104,7 +104,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                     }
                 }
 
-                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.TouchPressed)
+                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown)
                 {
                     unsavedLLP.Add(new List<Vector2>());
                     unsavedLLP.Last().Add(pos);
@@ -114,7 +114,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 
                 // On the press frame this block runs too, but the new point equals pos, so no
                 // duplicate is added.
-                if (touchMgr.CurrentState != MultiTouchMgr.TouchState.InputIdle)
+                if (touchMgr.CurrentState != MultiTouchMgr.TouchState.None)
                 {
                     if (unsavedLLP.Count > 0)
                     {
@@ -144,7 +144,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                     ResetTimer(false);
                 }
 
-                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.TouchReleased)
+                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp)
                 {
                     if (unsavedLLP.Count > 0)
                     {

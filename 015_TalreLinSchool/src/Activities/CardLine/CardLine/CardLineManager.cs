@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Zenject;
 using UnityEngine;
 using TalreLin.School.Activities.CardLine.Card.Model;
-using TalreLin.School.Activities.CardLine.Card.View.Card;
 
 namespace TalreLin.School.Activities.CardLine.CardLine {
     public class CardLineManager : MonoBehaviour {

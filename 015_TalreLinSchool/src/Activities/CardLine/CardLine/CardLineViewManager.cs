@@ -237,7 +237,7 @@ namespace TalreLin.School.Activities.CardLine.CardLine
             // chosen card's data.
             cardViewManager.PopulateCardView(chosen, chosenView);
             gameDeck.ShowBack = false;
-            gameDeck.ShowVerification = chosen.verificationMode >= CardVerificationMode.Reveal;
+            gameDeck.ShowVerification = chosen.verificationMode >= CardVerificationMode.OnSuccess;
         }
 
         /// <summary>

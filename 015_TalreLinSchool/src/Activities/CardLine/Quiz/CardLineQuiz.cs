@@ -6,7 +6,6 @@ using UnityEngine;
 using Zenject;
 using TalreLin.School.Activities.CardLine.View.Timer;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
-using TalreLin.School.Activities.CardLine.Card.Effect.Heart;
 
 namespace TalreLin.School.Activities.CardLine.Quiz {
     /// <summary>

@@ -7,10 +7,6 @@ using TalreLin.School.Activities.CardLine.Quiz;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
-using TalreLin.School.Activities.CardLine.Card.Effect.Texts;
-using TalreLin.School.Activities.CardLine.Card.Effect.Particles;
-using TalreLin.School.Activities.CardLine.Card.Effect.Earth;
-using TalreLin.School.Activities.CardLine.Card.Effect.Ceremony.Helper;
 
 namespace TalreLin.School.Activities.CardLine.Settings {
     [CreateAssetMenu(fileName = "CardLineSettings", menuName = "We Want To Create/CardLine/Settings")]

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using TalreLin.Core;
 using TalreLin.Entities;
 using TalreLin.Entities.Attributes;
 using TalreLin.School.Activities.CountingJump_MiniGame.Entities;

@@ -2,7 +2,6 @@ using TalreLin.Entities;
 using TalreLin.Entities.Attributes;
 using TalreLin.School.Activities.CountingJump_MiniGame.Entities;
 using TalreLin.School.Activities.CountingJump_MiniGame.Systems.api;
-using TalreLin.School.Activities.CountingJump_MiniGame.Views.Components;
 using TalreLin.School.Utilities;
 using System;
 using System.Collections;

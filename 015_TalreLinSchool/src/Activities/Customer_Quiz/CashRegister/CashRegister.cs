@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TalreLin.School.Activities.Quiz.Sounds;
 using TalreLin.School.Core.Activities;
-using TalreLin.School.Core.Sounds;
 using UnityEngine;
 
 namespace TalreLin.School.Activities.Customer_Quiz.CashRegister

@@ -1,5 +1,4 @@
 using System.Collections;
-using TalreLin.School.Core.Audios;
 using UnityEngine;
 using VALROVIA.Core.Math;
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.School.Core.Audios;
-using TalreLin.School.Core.Audios.FadeOperators;
 using UnityEngine;
 using UnityEngine.UI;
 

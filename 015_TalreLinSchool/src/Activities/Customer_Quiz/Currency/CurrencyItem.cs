@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using TalreLin.School.Core.Layouts;
-using TalreLin.School.Utilities.Extensions;
 using UnityEngine;
 using UnityEngine.Serialization;
-using UnityEngine.UIElements;
 using Collider = UnityEngine.Collider;
 using Renderer = UnityEngine.Renderer;
 

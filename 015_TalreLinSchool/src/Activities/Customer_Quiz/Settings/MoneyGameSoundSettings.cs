@@ -1,5 +1,3 @@
-using TalreLin.School.Core.Sounds;
-using TalreLin.School.Games.Settings;
 using TalreLin.School.Utilities;
 using UnityEngine;
 

@@ -200,8 +200,8 @@ namespace TalreLin.School.Activities.CardLine.Card.View
 
         public void SuccessAnimation()
         {
-            // Verification text appears only for Reveal and the modes above it in the enum.
-            ShowVerification = verificationMode >= CardVerificationMode.Reveal;
+            // Verification text appears only for OnSuccess and the modes above it in the enum.
+            ShowVerification = verificationMode >= CardVerificationMode.OnSuccess;
             SoundMgr.PlaySoundOnCam(settings.audioSuccess, 0.4f);
             rightParticles.Play();
         }
@@ -294,7 +294,7 @@ namespace TalreLin.School.Activities.CardLine.Card.View
                 {
                     setContentCallback(chosenIndex);
                     ShowBack = false;
-                    ShowVerification = verificationMode >= CardVerificationMode.Reveal;
+                    ShowVerification = verificationMode >= CardVerificationMode.OnSuccess;
                 }
 
                 Refresh();

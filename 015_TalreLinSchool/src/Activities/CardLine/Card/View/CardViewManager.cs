@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using TalreLin.School.Activities.CardLine.Card.Model;
 using Zenject;
 
 namespace TalreLin.School.Activities.CardLine.Card.View
@@ -53,7 +54,7 @@ namespace TalreLin.School.Activities.CardLine.Card.View
             view.CustomThumbnailPrefab = card.customThumbnailPrefab;
             view.VerificationMode = card.verificationMode;
 
-            if (card.verificationMode > CardVerificationMode.None)
+            if (card.verificationMode > CardVerificationMode.Never)
             {
                 view.ShowVerification = card.verificationMode == CardVerificationMode.Always;
                 string contentVerification = null;

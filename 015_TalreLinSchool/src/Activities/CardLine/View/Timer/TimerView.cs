@@ -84,7 +84,7 @@ namespace TalreLin.School.Activities.CardLine.View.Timer
             fill.fillAmount = 1f;
             text.text = (timerDuration).ToString();
             this.duration = duration;
-            yield return StartCoroutine(AnimationUtils.Scale(transform, 0.5f, 1.5f, duration * 0.5f, VALROVIA.Core.Math.Ease.CIRCLIN_OUT, VALROVIA.Core.Math.Ease.CIRCLIN_OUT, VALROVIA.Core.Math.Ease.CIRCLIN_OUT));
+            yield return StartCoroutine(AnimationUtils.Scale(transform, 0.5f, 1.5f, duration * 0.5f, VALROVIA.Core.Math.Ease.CircOut, VALROVIA.Core.Math.Ease.CircOut, VALROVIA.Core.Math.Ease.CircOut));
             // The second half starts from the current scale, so the bounce continues from where
             // the first half ended.
             yield return StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, 1f, duration * 0.5f, VALROVIA.Core.Math.Ease.BounceOut, VALROVIA.Core.Math.Ease.BounceOut, VALROVIA.Core.Math.Ease.BounceOut));
@@ -92,7 +92,7 @@ namespace TalreLin.School.Activities.CardLine.View.Timer
 
         public IEnumerator DestroyAnimation(float duration, bool destroy)
         {
-            yield return StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, 0.2f, duration * 0.2f, VALROVIA.Core.Math.Ease.CIRCLIN_IN, VALROVIA.Core.Math.Ease.CIRCLIN_IN, VALROVIA.Core.Math.Ease.CIRCLIN_IN));
+            yield return StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, 0.2f, duration * 0.2f, VALROVIA.Core.Math.Ease.CircIn, VALROVIA.Core.Math.Ease.CircIn, VALROVIA.Core.Math.Ease.CircIn));
             // Destroy takes effect at the end of the frame, so the lines after it still run.
             if (destroy)
                 Destroy(gameObject);

@@ -11,7 +11,7 @@ using TalreLin.Entities.Attributes;
 using Object = UnityEngine.Object;
 
 namespace TalreLin.School.Activities.CardLine.Game.Level.View {
-    public class LevelViewer : View {
+    public class LevelViewer : valrovia.ViewSystem.View {
         public Action ButtonBackClick;
 
         [ReadOnlyInInspector]
