@@ -1,7 +1,7 @@
 // Stands in for the Unity engine members that the 015 activities A to Cu call and the engine stand-in lacks: particle
-// start size/lifetime and live count, Canvas sorting layer, the UI GraphicRaycaster, GridLayoutGroup's constraint and start
+// start size and lifetime, Canvas sorting layer, the UI GraphicRaycaster, GridLayoutGroup's constraint and start
 // corner, frustum planes of a camera (Plane, GeometryUtility) and key reads by key name.
-// Written for this project from its callers. Nothing is simulated: a particle system emits nothing, so it counts no particles.
+// Written for this project from its callers. Nothing is simulated or drawn.
 using System;
 using UnityEngine.EventSystems;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public float startSize { get; set; } = 1f;
         public float startLifetime { get; set; } = 5f;
-        public int particleCount => 0;
     }
 
     public sealed partial class Canvas
