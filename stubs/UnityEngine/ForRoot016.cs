@@ -15,6 +15,13 @@ namespace UnityEngine
         T = 116,
         B = 98,
         G = 103,
+        Backspace = 8,
+        Alpha0 = 48,
+        C = 99,
+        O = 111,
+        P = 112,
+        Keypad0 = 256,
+        Keypad9 = 265,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
