@@ -18,6 +18,8 @@ namespace UnityEngine
         P = 112,
         Keypad0 = 256,
         Keypad9 = 265,
+        N = 110,
+        T = 116,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
