@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TalreLin.School.Activities.AlgoBot_Sandbox;
+using TalreLin.School.Activities.Calligraphy_Quiz.Scripts;
+using TalreLin.School.Activities.CardLine.Card.Bundles;
+using TalreLin.School.Activities.CardLine.Card.Model;
+using TalreLin.School.Activities.CardLine.Quiz;
+using TalreLin.School.Activities.Catego_Sandbox;
+using TalreLin.School.Activities.ChapterCode_Quiz;
+using TalreLin.School.Activities.CountingJump_MiniGame;
+using TalreLin.School.Activities.Customer_Quiz;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using VALROVIA.Glocalization;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    /// <summary>015 Activities A to Cu: the parts of the activities that run without their scenes.</summary>
+    public class ActivitiesATests : EngineTest
+    {
+        public ActivitiesATests() : base(RepoPath("024_VALROVIAGlocalization/Resources")) { }
+
+        /// <summary>Parses a config table the way ActivityController.ConfigFromString does.</summary>
+        static List<C> Configs<C>(string csv) where C : IConfig, new() => AppUtils.CSVToConfig<C>(AppUtils.CleanCSVFile(csv));
+
+        [Fact]
+        public void ActivityConfigsAreReadFromTheirCsvRows()
+        {
+            Assert.Equal(3, Configs<AlgoBotSandboxConfig>("CurrentPageIndex;MaxPageIndex\n1;3")[0].MaxPageIndex);
+            var cardLine = Configs<CardLineQuizConfig>("CardType;CardCount;MinValue;MaxValue;Timer;Round;VerificationModeOverride\nnumber;5;\"0,5\";20;30;true;OnSuccess\nmoney;3;1;9;0;false;AsIs");
+            Assert.Equal(2, cardLine.Count);
+            Assert.Equal(0.5f, cardLine[0].MinValue);
+            Assert.Equal(CardVerificationModeOverride.OnSuccess, cardLine[0].VerificationModeOverride);
+            Assert.True(cardLine[0].Round && !cardLine[1].Round);
+            Assert.True(Configs<CategoSandboxConfig>("Shape;Union\ntrue;true")[0].Union);
+            Assert.Equal(1234, Configs<ChapterCodeQuizConfig>("Chapter;Code\nA;1234")[0].Code);
+            Assert.Equal(12, Configs<CountingJumpQuizConfig>("ValueMax;NbPlatform\n20;12")[0].NbPlatform);
+            var customer = Configs<CustomerQuizConfig>("ItemCount;MinPrice;MaxPrice\n2;1;9")[0];
+            Assert.Equal("Normal", customer.ModeAdd);
+            Assert.Equal(9f, customer.MaxPrice);
+            Assert.Throws<FormatException>(() => Configs<CalligraphyQuizConfig>("Number;Layout\n3"));
+        }
+
+        [Fact]
+        public void CardLineDealsANumberDeckAndChecksTheLineOrder()
+        {
+            var glocalization = (GlocalizationScriptableInstaller)Resources.Load("Glocalization/GlocalizationScriptableInstaller");
+            var installers = new MonoInstaller[] { new GameObject("cards").AddComponent<CardManagerInstaller>(), new GameObject("bundles").AddComponent<CustomCardBundlesInstaller>() };
+            var cards = SceneContext.Create(SceneManager.GetActiveScene(), c => { c.ScriptableObjectInstallers = new[] { glocalization }; c.Installers = installers; })
+                .Container.Resolve<CardManager>();
+
+            Assert.Throws<InvalidOperationException>(() => cards.GetRandomDeck(3));
+            cards.SetCardBundle(cards.LoadCardBundle("number_1_20"));
+            var deck = cards.GetRandomDeck(5);
+            Assert.Equal(5, deck.Select(c => c.value).Distinct().Count());
+            Assert.All(deck, c => Assert.InRange(c.value, 1f, 20f));
+            Assert.True(cards.IsDeckOrdered(deck.OrderBy(c => c.value).ToList()));
+            Assert.False(cards.IsDeckOrdered(deck.OrderByDescending(c => c.value).ToList()));
+
+            // Times tables 2 to 3: eleven cards each, whether shown as product or result.
+            Assert.Equal(22, cards.LoadCardBundle("multiplication_2_3").Cards.Count);
+            Assert.Throws<ArgumentException>(() => cards.LoadCardBundle("planets"));
+        }
+
+        [Fact]
+        public void CardsInDifferentUnitsAreOrderedOnOneScale()
+        {
+            var units = ScriptableObject.CreateInstance<TalreLin.UnitSystem.UnitSystem>();
+            Serialized(units, "units", new List<TalreLin.UnitSystem.UnitSystem.Unit> { new() { name = "cm", factor = 1 }, new() { name = "m", factor = 100 } });
+            var bundle = Serialized(ScriptableObject.CreateInstance<CardBundle>(), "unitSystem", units);
+            var metre = new Card { value = 1, unit = "m" };
+            Assert.True(bundle.IsDeckOrdered(new[] { new Card { value = 90, unit = "cm" }, metre, new Card { value = 120, unit = "cm" } }));
+            Assert.False(bundle.IsDeckOrdered(new[] { new Card { value = 120, unit = "cm" }, metre }));
+        }
+
+        [Fact]
+        public void CalligraphyLevelCardsAreLaidOutInsideTheAreaWithoutOverlap()
+        {
+            var config = Configs<CalligraphyQuizConfig>("Number;Layout;Tips;LineType;Size\n7;1;x;Full|Dot;Medium")[0];
+            var level = new InfoLevel(config, new[] { '|' });
+            // The missing size is Medium, and of two equal sizes the first is raised so that the cards differ.
+            Assert.Equal(new[] { SizeType.Big, SizeType.Medium }, level.m_LCardSize);
+
+            var layout = new LayoutMgr();
+            layout.SetLayout(level);
+            var cards = layout.GetPlacement();
+            Assert.Equal(2, cards.Count);
+            Assert.All(cards, r => Assert.True(r.xMin >= 0 && r.yMin >= 0 && r.xMax <= 1 && r.yMax <= 1, r.ToString()));
+            for (int i = 0; i < cards.Count; i++)
+                for (int j = i + 1; j < cards.Count; j++)
+                    Assert.False(cards[i].Overlaps(cards[j]));
+
+            // A drawing is centred on the origin with its larger side scaled to the given size before recognition.
+            var strokes = new List<List<Vector2>> { new() { new Vector2(10, 10), new Vector2(10, 30) }, new() { new Vector2(20, 20) } };
+            PointCloudOp.ResizeAndCenter(ref strokes, 2f);
+            Assert.Equal(2f, strokes[0][1].y - strokes[0][0].y, 3);
+            Assert.Equal(0f, strokes.SelectMany(s => s).Aggregate(Vector2.zero, (a, p) => a + p).magnitude, 3);
+        }
+    }
+}
