@@ -6,7 +6,7 @@ using System;
 
 namespace TalreLin.School.Utilities
 {
-    public class AnimationUtils
+    public static class AnimationUtils
     {
         /* Lerps a float value between two for a duration and optionally applying an ease 
          * pros: The value is sent to the callback, making it simpler to use for things like animation or sound crossfades.
@@ -661,7 +661,7 @@ namespace TalreLin.School.Utilities
         /*  Moves a transform from a specified scale to another during a duration
 		 *  with defined ease for x, y and z.
 		 */
-        public static IEnumerator Scale(Transform transform, float from, float to, float duration, Ease ease = Ease.Linear, Ease ease1 = Ease.Linear, Ease ease2 = Ease.Linear)
+        public static IEnumerator Scale(this Transform transform, float from, float to, float duration, Ease ease = Ease.Linear, Ease ease1 = Ease.Linear, Ease ease2 = Ease.Linear)
         {
 
             if (!transform)

@@ -1,7 +1,4 @@
-using TalreLin.School.Activities.SoundBlitz_Quiz.SingleGridController;
 using TalreLin.School.Core.Activities;
-using TalreLin.School.Core.Authoring.Narrative;
-using TalreLin.School.Core.Content;
 using TalreLin.School.Core.Utilities;
 
 namespace TalreLin.School.Activities.DiceBlitz_Quiz

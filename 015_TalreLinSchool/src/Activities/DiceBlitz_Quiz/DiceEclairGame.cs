@@ -144,7 +144,7 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 			// and 3, and 4 gives a single 4 with no second block.
 			int val5 = _val1 > 5 ? 5 : _val1;
 			int valX = _val1 > 5 ? _val1 - 5 : 0;
-			var quby = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+			var quby = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
 			quby.SetValue(val5);
 			quby.transform.SetParent(_root.transform);
 			quby.transform.localScale = Vector3.one;
@@ -155,7 +155,7 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 			// previous round is never animated.
 			if (valX > 0)
 			{
-				quby = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+				quby = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
 				quby.SetValue(valX);
 				quby.transform.SetParent(_root.transform);
 				quby.transform.localScale = Vector3.one;
@@ -221,7 +221,7 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
         void NewVlbQuiz()
         {
 	        m_RootVlbQuiz.ClearAllChild();
-	        m_VlbVerif = auf.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
+	        m_VlbVerif = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
 	        m_VlbVerif.transform.SetParent(m_RootVlbQuiz.transform);
 	        m_VlbVerif.transform.localPosition = Vector3.zero;
 	        m_VlbVerif.transform.localScale = Vector3.zero;
@@ -333,7 +333,7 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 	        // check animation starts.
 	        m_CrtCpt.gameObject.SetActive(false);
             
-	        ActionInterpolate ActInt2 = new ActionInterpolate(Ease.OutFront, 0f, 1f, 0.35f);
+	        ActionInterpolate ActInt2 = new ActionInterpolate(Ease.BackOut, 0f, 1f, 0.35f);
 	        ActInt2.m_UpdateValue += () =>
 	        {
 		        m_VlbVerif.transform.localScale = Vector3.one * ActInt2.GetValue();

@@ -4,13 +4,10 @@ using UnityEngine;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Menus.ErrorFeedback;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
-using TalreLin.School.Core.Tools.TimerStar;
-using TalreLin.School.Core.Valuables.Interactors;
 using TalreLin.School.Core.Valuables.Scripts;
 
 using VALROVIA.Dice;
 
-using Camera = VALROVIA.Core.Camera;
 using TMPro;
 
 namespace TalreLin.School.Activities.Dice_Sandbox

@@ -102,7 +102,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
             // right, the counter is shown as half of a doubled box; otherwise the counter's amount
             // is subtracted from the left value and that many slots are hidden.
             m_CrtCpt.m_OnValueChange += (_val) => {
-                NumBox.NumBox _numBox = m_VlbA as NumBox.NumBox;
+                NumBox _numBox = m_VlbA as NumBox;
                 if (m_ValL == m_ValR * 2)
                 {
                     SetDblValue(_numBox, _val, true);
@@ -194,13 +194,13 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
                 UnityEngine.GameObject.Destroy(m_BoxRight.gameObject);
 
             ValuableBase _prefab = m_VlbPrefab;
-            m_BoxLeft = auf.InstantiatePrefabForComponent<ValuableBase>(_prefab);
+            m_BoxLeft = instantiator.InstantiatePrefabForComponent<ValuableBase>(_prefab);
             m_BoxLeft.SetValue(_val1, 1000);
             m_BoxLeft.transform.SetParent(m_RALeft.transform);
             m_BoxLeft.transform.localScale = Vector3.one;
             m_BoxLeft.transform.localPosition = Vector3.zero;
 
-            m_BoxRight = auf.InstantiatePrefabForComponent<ValuableBase>(_prefab);
+            m_BoxRight = instantiator.InstantiatePrefabForComponent<ValuableBase>(_prefab);
             m_BoxRight.SetValue(_val2, 1000);
             m_BoxRight.transform.SetParent(m_RARight.transform);
             m_BoxRight.transform.localScale = Vector3.one;
@@ -230,14 +230,14 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
             int v5 = 5, vX = _val1 - 5;
             ValuableBase _prefab = m_VlbPrefab;
 
-            _v5 = auf.InstantiatePrefabForComponent<ValuableBase>(_prefab);
+            _v5 = instantiator.InstantiatePrefabForComponent<ValuableBase>(_prefab);
             _v5.SetValue(v5, 1000);
             _v5.transform.SetParent(_root.transform);
             _v5.transform.localScale = Vector3.one;
             _v5.transform.localPosition = Vector3.zero;
             if (vX > 0)
             {
-                _vX = auf.InstantiatePrefabForComponent<ValuableBase>(_prefab);
+                _vX = instantiator.InstantiatePrefabForComponent<ValuableBase>(_prefab);
                 _vX.SetValue(vX, 1000);
                 _vX.transform.SetParent(_root.transform);
                 _vX.transform.localScale = Vector3.one;
@@ -317,7 +317,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
         private void NewVlbQuiz()
         {
             m_RootVlbQuiz.ClearAllChild();
-            m_VlbVerif = auf.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
+            m_VlbVerif = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
             m_VlbVerif.transform.SetParent(m_RootVlbQuiz.transform);
             m_VlbVerif.transform.localPosition = Vector3.zero;
             // Created at zero scale so it does not show until something scales it up.
@@ -459,7 +459,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
                 _actS.AddAction(new ActionWait(0.5f));
             }
 
-            NumBox.NumBox _numBox = m_BoxLeft as NumBox.NumBox;
+            NumBox _numBox = m_BoxLeft as NumBox;
             // Same split as the live counter: when left equals twice right, the left box blinks
             // between its half and full view; otherwise it blinks between showing the left minus
             // the right and the full left value.
@@ -474,7 +474,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
             return _actS;
         }
 
-        private ActionBase ActFxDblBox(NumBox.NumBox _box)
+        private ActionBase ActFxDblBox(NumBox _box)
         {
             ActionSerie _actS = new ActionSerie();
             List<Box> _lBox = _box.m_lBox;
@@ -500,7 +500,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
             return _actS;
         }
 
-        private ActionBase ActFxDblBox2(NumBox.NumBox _box)
+        private ActionBase ActFxDblBox2(NumBox _box)
         {
             ActionSerie _actS = new ActionSerie();
             List<Box> _lBox = _box.m_lBox;
@@ -526,7 +526,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
         /// every other slot (0, 2, 4...) is left lit, so the lit slots total the value. Every
         /// sub-box is assumed to have 10 slots.
         /// </summary>
-        private void SetDblValue(NumBox.NumBox _box, int _value, bool _half)
+        private void SetDblValue(NumBox _box, int _value, bool _half)
         {
             if (_half)
             {
@@ -558,7 +558,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
         /// sub-boxes in order. Inside one sub-box the hiding walks the even slots first, then the
         /// odd ones: with 10 slots and 3 hidden, slots 0, 2 and 4 go off.
         /// </summary>
-        private void SetDblValue2(NumBox.NumBox _box, int _value, int _hide)
+        private void SetDblValue2(NumBox _box, int _value, int _hide)
         {
             _box.SetValue(_value, -1);
             List<Box> _lBox = _box.m_lBox;

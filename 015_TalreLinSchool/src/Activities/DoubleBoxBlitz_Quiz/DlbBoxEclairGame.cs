@@ -9,7 +9,6 @@ using TalreLin.School.Core.Tools.NumBox;
 using TalreLin.School.Core.Tools.Card.Scripts;
 
 using TalreLin.School.Core.Menus.ErrorFeedback;
-using TalreLin.School.Core.Menus.SoundMgr;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 
 using TalreLin.School.Core.Valuables.Scripts;
@@ -132,7 +131,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz_Quiz
             m_CdDeck.gameObject.SetActive(false);
             m_CdDeck.SetActive(false);
 
-            ValuableBase valableN = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Chiffres"));
+            ValuableBase valableN = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Chiffres"));
             valableN.SetValue(_vlb.IntValue, 1000);
             m_NBxAnswer.SetAnswer(valableN);
 
@@ -216,7 +215,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz_Quiz
         {
             ActionSerie actS = new ActionSerie();
 
-            ValuableBase VlbN = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("NumsRod"));
+            ValuableBase VlbN = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("NumsRod"));
             VlbN.SetValue(_value, 1000);
             float fScale = 3;
             VlbN.transform.localScale *= fScale;

@@ -11,7 +11,6 @@ using TalreLin.School.Core.Tools.Model;
 
 using TalreLin.School.Core.Menus.ErrorFeedback;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
-using TalreLin.School.Core.Menus.SoundMgr;
 
 using TalreLin.School.Core.Valuables.Scripts;
 
@@ -154,7 +153,7 @@ namespace TalreLin.School.Activities.EquationBond_Quiz
 
         private void CardClicked(CardVlb _cd)
         {
-            ValuableBase vlbN = auf.InstantiatePrefabForComponent<ValuableBase>(_cd.GetVlb());
+            ValuableBase vlbN = instantiator.InstantiatePrefabForComponent<ValuableBase>(_cd.GetVlb());
             // The clicked card is copied into a new instance; the slot gets that copy, not the
             // card from the deck.
             vlbN.SetValue(_cd.IntValue, 1000);

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TALRETRA.Math.Equation;
 using DG.Tweening;
-using Ralvania.Glocalization;
-using NumberRecognitionBoxAPI;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.NumBox;
 using TalreLin.School.Core.Tools.Nums.Scripts;
@@ -14,7 +12,6 @@ using TalreLin.School.Core.Utilities;
 using TalreLin.NumericalInput.InputType;
 using TalreLin.NumericalInput;
 using TalreLin.School.Core.Tools.Card.Scripts;
-using TalreLin.School.Core.Activities.UI;
 using TalreLin.School.Core.Tools.Pipes;
 using Zenject;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
@@ -198,7 +195,7 @@ namespace TalreLin.School.Activities.Equation_Quiz
             if (m_CurrentQuiz.VlbAnswer != null) return;
 
             m_CdK.SetActive(false);
-            var valuable = auf.InstantiatePrefabForComponent<ValuableBase>(_cd.GetVlb());
+            var valuable = instantiator.InstantiatePrefabForComponent<ValuableBase>(_cd.GetVlb());
             valuable.SetValue(_cd.IntValue);
             var container = CreateAnswer(valuable, _cd.IntValue);
             m_CurrentQuiz.SetAnswer(container);
@@ -210,16 +207,16 @@ namespace TalreLin.School.Activities.Equation_Quiz
         private async void OpenInputAndRequest() {
             if (m_CurrentQuiz.VlbAnswer != null) return;
             var response = await inputMultiplexer.RequestInput<uint>();
-            if (response.hasCanceled) return;
-            var uinput = response.value;
-           var valuable = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlBk.GetElement(currentInputRepList[0]).GetComponent<ValuableBase>());
+            if (response.Item1) return;
+            var uinput = response.Item2;
+           var valuable = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlBk.GetElement(currentInputRepList[0]).GetComponent<ValuableBase>());
             var container = CreateAnswer(valuable, (int) uinput);
             m_CurrentQuiz.SetAnswer(container);
         }
 
         private ValuableContainer CreateAnswer(ValuableBase valuableBase, int value)
         {
-            var container = auf.InstantiatePrefabForComponent<ValuableContainer>(m_VlbCtn);
+            var container = instantiator.InstantiatePrefabForComponent<ValuableContainer>(m_VlbCtn);
             container.SetValuable(valuableBase);
             container.gameObject.ApplyAll<Touchable>(t => t.enabled = false);
             // Value is applied through the container; the 1000 argument is passed as given.
@@ -257,7 +254,7 @@ namespace TalreLin.School.Activities.Equation_Quiz
 
         ValuableOperatorBase CreateOperation_LLL(GameObject _Go1, GameObject _Go2, ValuableOperatorBase _vlb, GameObject _GoWhichFillsTheSlot = null, bool isRight = false)
         {
-            ValuableOperatorBase temp = auf.InstantiatePrefabForComponent<ValuableOperatorBase>(_vlb);
+            ValuableOperatorBase temp = instantiator.InstantiatePrefabForComponent<ValuableOperatorBase>(_vlb);
             temp.m_Vertical = true;
             temp.m_Decal = false;
             if (_GoWhichFillsTheSlot != null)
@@ -393,7 +390,7 @@ namespace TalreLin.School.Activities.Equation_Quiz
             ConfigOperator(op, ope);
             if(equAndMin)
             {
-                op.m_HAnchor = RendererAnchor.AnchorTypeH.LEFT;
+                op.m_HAnchor = RendererAnchor.AnchorTypeH.MIDDLE;
                 op.m_ForceDecalL = new Vector3(-1,0,0);
             }
 
@@ -548,7 +545,7 @@ namespace TalreLin.School.Activities.Equation_Quiz
                 case EquationQuizConfig.InputType.Keyboard:
                     // Keyboard and deck both show the solution with the first input
                     // representation.
-                    var valuable = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlBk.GetElement(currentInputRepList[0]).GetComponent<ValuableBase>());
+                    var valuable = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlBk.GetElement(currentInputRepList[0]).GetComponent<ValuableBase>());
                     solutionValueable = CreateAnswer(valuable, correctAnswer);
                     break;
                 case EquationQuizConfig.InputType.Pipe:
@@ -568,7 +565,7 @@ namespace TalreLin.School.Activities.Equation_Quiz
         {
             GameObject go = null;
          
-                ValuableBase temp = auf.InstantiatePrefabForComponent<ValuableBase>(_rep);
+                ValuableBase temp = instantiator.InstantiatePrefabForComponent<ValuableBase>(_rep);
                 temp.SetValue(_Value);
                 go = temp.gameObject;
 

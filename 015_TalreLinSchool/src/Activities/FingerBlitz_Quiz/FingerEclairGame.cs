@@ -1,12 +1,10 @@
 using TalreLin.School.Activities.CardBlitz_Quiz;
-using TalreLin.School.Activities.Gradus.Ralvania_quiz;
 using TalreLin.School.Activities.MoneyBlitz_Quiz;
 using TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext;
 using TalreLin.School.Activities.Square100Blitz_Quiz.Scripts;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Menus.ErrorFeedback;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
-using TalreLin.School.Core.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using TalreLin.School.Appearance;
 using TalreLin.School.Core.Activities;
 
 namespace TalreLin.School.Activities.FractionShapeGhost_Quiz

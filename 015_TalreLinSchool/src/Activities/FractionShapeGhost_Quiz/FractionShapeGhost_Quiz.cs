@@ -1,5 +1,4 @@
 using TalreLin.School.Activities.FractionShape_Sandbox.InputTools;
-using TalreLin.School.Appearance;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using VALROVIA.FractionTool.Circle;

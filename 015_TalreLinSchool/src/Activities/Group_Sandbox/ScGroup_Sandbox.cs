@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Tools.Pipes;
 using TalreLin.School.Core.Utilities;
@@ -53,7 +54,7 @@ namespace TalreLin.School.Activities.Group_Sandbox
                     // just the generic name stays in the list.
                     if (pipeVlb.GetComponent<PipeVlb>() != null)
                     {
-                        var pipe = pipeVlb.InstantiatePrefabForComponent<PipeVlb>();
+                        var pipe = instantiator.InstantiatePrefabForComponent<PipeVlb>(pipeVlb);
                         
                         if(repName == "CoinsGeneric")
                             pipe.m_OutPutPrefab = m_VlbBk.GetElement("CoinsDragable");

@@ -3,16 +3,12 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox
     using System.Collections;
     using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers;
     using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View;
-    using TalreLin.School.Core.Activities.ActivityConfigs;
+    using TalreLin.School.Core.Activities;
     using TalreLin.School.Core.Activities.Sandbox;
-    using TalreLin.School.Core.Managers.NumberMachine;
     using TalreLin.School.Core.Menus.ControlPanel;
-    using TalreLin.School.Core.Tools.Beads2D.ViewController;
     using TalreLin.School.Core.Tools.EntitySystem;
-    using TalreLin.School.Core.Tools.EntitySystem.Entity;
     using TalreLin.School.Core.Tools.EntitySystem.EntityType;
     using TalreLin.School.Core.Tools.EntitySystem.Manager;
-    using TalreLin.School.Core.Tools.EntitySystem.Tray;
     using TalreLin.School.Core.Tools.EntitySystem.ViewController;
     using TalreLin.School.Core.Tools.PlaceValueCube.Entity;
     using TalreLin.School.Core.Tools.PlaceValueCube.Utilities;
@@ -22,7 +18,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox
     using UniRx;
     using UnityEngine;
     using UnityEngine.Events;
-    using Zenject;
+    using global::Zenject;
 
     /// <summary>
     /// Sandbox controller that sets up the control panel, platform scaling and which pipes are

@@ -5,19 +5,13 @@ using UnityEngine.Events;
 //Zenject
 using Zenject;
 
-using TalreLin.School.RnD;
 using TalreLin.School.Core.Tools.Pipes;
 using TalreLin.School.Core.Tools.Capsule;
-using TalreLin.School.Core.Tools.Nums.Scripts.Generators;
 using TalreLin.School.Core.Tools.NumBox;
-using TalreLin.School.Core.Auf;
-using TalreLin.School.Core.Sandbox;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Valuables.Scripts;
 
-using DataBaseJsonMegaSandbox;
 using TalreLin.School.Core.Configs;
-using TalreLin.School.Core.Davinci.Scripts;
 
 namespace TalreLin.School.Activities.Mega_Sandbox
 {
@@ -141,7 +135,7 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 			if (config.Coins)
 			{
 				//// instantiate the pipe
-				PipeVlb pipe = auf.InstantiatePrefabForComponent<PipeVlb>(m_PipeBk.GetElement("CoinsGeneric"));
+				PipeVlb pipe = instantiator.InstantiatePrefabForComponent<PipeVlb>(m_PipeBk.GetElement("CoinsGeneric"));
 				pipe.m_OutPutPrefab = m_VlbBk.GetElement("CoinsDragable");
 				m_MPipeDivers.AddPipe(pipe);
 			}
@@ -149,7 +143,7 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 			if (config.CoinsSimple)
 			{
 				//// instantiate the pipe
-				PipeVlb pipe = auf.InstantiatePrefabForComponent<PipeVlb>(m_PipeBk.GetElement("CoinsGeneric"));
+				PipeVlb pipe = instantiator.InstantiatePrefabForComponent<PipeVlb>(m_PipeBk.GetElement("CoinsGeneric"));
 				pipe.m_OutPutPrefab = m_VlbBk.GetElement("CoinsSimpleDragable");
 				m_MPipeDivers.AddPipe(pipe);
 			}

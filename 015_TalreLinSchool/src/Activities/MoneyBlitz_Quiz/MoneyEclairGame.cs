@@ -3,7 +3,6 @@ using TalreLin.School.Core.Valuables.Scripts;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
-using TalreLin.Core.Sound;
 using VALROVIA.Glocalization;
 
 namespace TalreLin.School.Activities.MoneyBlitz_Quiz
@@ -166,7 +165,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
         {
             List<GameObject> m_ListBn = new List<GameObject>();
             List<GameObject> m_ListCoins = new List<GameObject>();
-            ValuableCoins m_arrangedValuableCoins = container.InstantiatePrefabForComponent<ValuableCoins>(m_MoneyPrefab);
+            ValuableCoins m_arrangedValuableCoins = instantiator.InstantiatePrefabForComponent<ValuableCoins>(m_MoneyPrefab);
             m_arrangedValuableCoins.SetValue(_Value, 1000);
 
             List<ValuableCoins> m_CoinsGroup = new List<ValuableCoins>();
@@ -206,7 +205,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
             int coinsCount = _Value % 10;
             for (int i = 0; i < bnCount; i++)
             {
-                var l_tmp = container.InstantiatePrefabForComponent<ValuableBase>(m_MoneyPrefab);
+                var l_tmp = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_MoneyPrefab);
                 l_tmp.SetValue(10, 1000);
 
                 m_ListBn.Add((l_tmp).gameObject);
@@ -214,7 +213,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
             }
             for (int i = 0; i < coinsCount; i++)
             {
-                var l_tmp = container.InstantiatePrefabForComponent<ValuableBase>(m_MoneyPrefab);
+                var l_tmp = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_MoneyPrefab);
                 l_tmp.SetValue(1, 1000);
 
                 m_ListCoins.Add((l_tmp).gameObject);
@@ -316,7 +315,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
                 {
                     GameObject l_Go = m_NewVlb[i].gameObject;
                     Vector3 l_Target = l_Pos[i];
-                    ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.PolyOut, l_Go.transform.localPosition, l_Target, 0.5f);
+                    ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, l_Go.transform.localPosition, l_Target, 0.5f);
                     // The closure captures the per-iteration l_Go and ActInt, so each card moves
                     // with its own interpolation.
                     ActInt.m_UpdateValue += () =>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TalreLin.Core.Sound;
 
 namespace TalreLin.School.Activities.MoneyBlitz_Quiz
 {
@@ -47,7 +46,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
                 m_GPRight.transform.localScale = Vector3.one * ActInt.GetValue();
             };
 
-            ActionInterpolate ActInt3 = new ActionInterpolate(VALROVIA.Core.Math.Ease.PolyOut, 3, 0, 0.3f);
+            ActionInterpolate ActInt3 = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadOut, 3, 0, 0.3f);
             ActInt3.m_UpdateValue += () =>
             {
                 m_GPLeft.transform.localScale = Vector3.one * ActInt3.GetValue();

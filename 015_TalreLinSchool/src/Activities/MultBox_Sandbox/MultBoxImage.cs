@@ -1,4 +1,3 @@
-using TalreLin.School.Core.Valuables.Scripts.BoardSections;
 using UnityEngine;
 using TalreLin.School.Core.Valuables.Scripts;
 using Zenject;

@@ -4,7 +4,6 @@ using TalreLin.AccountServices;
 using System.Linq;
 using DG.Tweening;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.School.Core.Timer;
 using TalreLin.School.Core.Tools.Poubelle;
 using Zenject;
 

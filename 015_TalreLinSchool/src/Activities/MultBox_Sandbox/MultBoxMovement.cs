@@ -7,7 +7,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 	using TalreLin.School.Core.Tools.Nums.Scripts;
 	using TalreLin.School.Core.Tools.MoneyMachine;
 	using TalreLin.School.Core.Tools.Pipes;
-	using Zenject;
+	using global::Zenject;
 
 	/// <summary>
 	/// Piece inside the multiplication machine: follows drags between areas, makes one brother per

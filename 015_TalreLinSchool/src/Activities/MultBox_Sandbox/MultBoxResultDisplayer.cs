@@ -39,7 +39,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
         private void RepositionDisplay()
         {
             var collection = new List<GameObject> { cache.gameObject };
-            var bounds = m_Root.BoundsRender(true, collection);
+            var bounds = m_Root.BoundsRender(true, r => !collection.Contains(r.gameObject));
             var center = bounds.center - m_Root.transform.position;
             center.z = 0;
             center.x -= 0.4f;

@@ -103,7 +103,7 @@ namespace TalreLin.School.Activities.FractionShape_Sandbox.InputTools
                 {
                     CirclePartFraction instance = factory.InstantiatePrefab(circlePartPrefab.gameObject).GetComponent<CirclePartFraction>();
 
-                    instance.SetFractionAndCircle(numerator: 1, denominator: _circle.Denominator);
+                    instance.SetFractionAndCircle(_numerator: 1, _denominator: _circle.Denominator, _refreshCircle: false);
                     instance.transform.SetParent(parent);
 
                     instance.CirclePart.SetDiameter(_circle.Diameter);

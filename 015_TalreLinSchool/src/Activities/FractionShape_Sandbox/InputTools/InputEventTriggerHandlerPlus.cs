@@ -9,7 +9,7 @@ namespace TalreLin.School.Activities.FractionShape_Sandbox.InputTools
     /// Hides the listed objects and components while no input tool is selected and shows them again
     /// once one is.
     /// </summary>
-    public class InputEventTriggerHandlerPlus : InputEventTriggerHandler
+    public class InputEventTriggerHandlerPlus : InputEventTriggerHandlerMono
     {
         [SerializeField]
         private List<GameObject> gameObjectsToDisbale = null;

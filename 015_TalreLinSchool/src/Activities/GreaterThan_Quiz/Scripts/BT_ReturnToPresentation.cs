@@ -1,6 +1,4 @@
 using TalreLin.Analytics;
-using TalreLin.AreaSelector;
-using TalreLin.School.Core.Data;
 using TalreLin.School.Demo;
 using TalreLin.Treatments;
 using TalreLin.Zenject.SceneContextHierarchy;

@@ -1,8 +1,6 @@
 using TalreLin.Analytics;
-using TalreLin.AreaSelector;
 using TalreLin.School.Core.Activities.Quiz.Views;
 using TalreLin.School.Core.Configs;
-using TalreLin.School.Core.Data;
 using TalreLin.School.Demo;
 using TalreLin.Treatments;
 using TalreLin.Zenject.SceneContextHierarchy;

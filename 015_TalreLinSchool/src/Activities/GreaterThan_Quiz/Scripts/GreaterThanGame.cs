@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TalreLin.School.Core.Tools.SignGLE;
 using TalreLin.School.Core.Utilities;
-using TalreLin.School.Core.Utilities.VFX_Scaffolding.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 

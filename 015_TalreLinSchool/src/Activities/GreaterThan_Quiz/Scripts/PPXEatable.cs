@@ -1,7 +1,6 @@
 using System;
 using TalreLin.School.Core.Tools.SignGLE;
 using TalreLin.School.Core.Utilities;
-using TalreLin.School.Core.Utilities.VFX_Scaffolding.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -46,7 +45,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
         {
             ActionSerie ActCollide = new ActionSerie();
             
-            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.T11_Cubic_EaseInOut, transform.localScale, Vector3.zero, 0.4f);
+            ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.CubicInOut, transform.localScale, Vector3.zero, 0.4f);
             ActInt.m_UpdateValue += delegate() { this.transform.localScale = ActInt.GetValue(); };
             
             ActionDelegate ActDestroy = new ActionDelegate();

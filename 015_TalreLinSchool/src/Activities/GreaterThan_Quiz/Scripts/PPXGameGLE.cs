@@ -7,9 +7,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 	using System;
 	using System.Linq;
 	using TalreLin.School.Core.Valuables.Scripts;
-	using TalreLin.School.Core.ActivityCommon;
-	using Zenject;
-	using TalreLin.Math;
+	using global::Zenject;
 	using VALROVIA.Core.Math;
 	using TalreLin.School.Core.Menus.ErrorFeedback;
 
@@ -175,12 +173,12 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 		private void AddNewCards()
 		{
 			// Both cards start hidden. Compute fills them later in ComputeConfig.
-			GameObject cdLeft =  auf.InstantiatePrefab (m_CardPrefab);
+			GameObject cdLeft =  instantiator.InstantiatePrefab (m_CardPrefab);
 			cdLeft.transform.parent = m_CdLRoot.transform;
 			cdLeft.transform.localPosition = Vector3.zero;
 			cdLeft.transform.localScale = Vector3.one;
 			m_CardLeft = cdLeft.GetComponent<CardVlb> ();
-			GameObject cdRight =  auf.InstantiatePrefab (m_CardPrefab);
+			GameObject cdRight =  instantiator.InstantiatePrefab (m_CardPrefab);
 			cdRight.transform.parent = m_CdRRoot.transform;
 			cdRight.transform.localPosition = Vector3.zero;
 			cdRight.transform.localScale = Vector3.one;

@@ -3,7 +3,6 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 	using TalreLin.School.Core.Activities;
 	using UnityEngine;
 	using System;
-	using TalreLin.Math;
 	using VALROVIA.Core.Math;
 	using TalreLin.School.Core.Menus.ErrorFeedback;
 

@@ -82,7 +82,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
             // When the touch finishes, the raw points and the drag counter are reset and both
             // trails stop emitting. Segments already found in m_LLine are kept, so a second stroke
             // can complete the sign.
-            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.eFINISH)
+            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.None)
             {
                 m_LPos.Clear();
                 m_CountDragPoints = 0;
@@ -90,8 +90,8 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
                 m_TR2.emitting = false;
             }
 
-            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.eSTAY
-                || m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.eSTART)
+            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Drag
+                || m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown)
             {
                 m_TimeStamp2 = Time.time;
                 m_LPos.Add(m_TouchMgr.MousePosition());
@@ -108,7 +108,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
                 }
             }
 
-            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.eENDED)
+            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp)
             {
                 List<Vector3> lLimited = PrepareLPnt(m_LPos);
 
@@ -211,8 +211,8 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
                 }
 
             }
-            if (m_TouchMgr.CurrentState != MultiTouchMgr.TouchState.eSTAY
-                 && m_TouchMgr.CurrentState != MultiTouchMgr.TouchState.eSTART
+            if (m_TouchMgr.CurrentState != MultiTouchMgr.TouchState.Drag
+                 && m_TouchMgr.CurrentState != MultiTouchMgr.TouchState.ClickDown
                  && m_LLine.Count == 1)
             {
                 if (Time.time - m_TimeStamp2 > 2f)

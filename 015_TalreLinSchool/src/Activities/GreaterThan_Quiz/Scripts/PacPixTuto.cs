@@ -54,8 +54,8 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
             {
                 if (m_HideOnTouch)
                 {
-                    if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.eSTART ||
-                        m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.eSTAY)
+                    if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown ||
+                        m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
                     {
                         m_TimeStamp = Time.time;
 

@@ -53,7 +53,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
             var scaler = _gL.AddComponent<ScaleTexture>();
             scaler.m_Auto = false;
             scaler.Compute();
-            instantiator.InstantiateComponent<TalreLin.School.Activities.GreaterThan_Quiz.Scripts.Touchable>(_gL);
+            instantiator.InstantiateComponent<Touchable>(_gL);
             // The primitive's MeshCollider is removed and replaced by a trigger BoxCollider, which
             // ActiveCollider later toggles.
             GameObjectExtension.DestroyAll<MeshCollider>(_gL, true);

@@ -32,5 +32,20 @@ namespace TalreLin.School.Activities.LongAddition_Sandbox.Scripts
 
             return false;
         }
+
+        /// <summary>
+        /// Orders states by the result of their operation, so 2+6 compares equal to 3+5.
+        /// </summary>
+        public int CompareTo(LongAdditionState other)
+        {
+            if (other == null)
+            {
+                return 1;
+            }
+
+            return Result.CompareTo(other.Result);
+        }
+
+        int Result => isAddition ? value1 + value2 : value1 - value2;
     }
 }

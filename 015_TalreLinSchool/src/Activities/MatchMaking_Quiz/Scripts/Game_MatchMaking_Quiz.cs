@@ -246,7 +246,7 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
         /// </summary>
         private GameObject CreateCardMatchMaking(MatchMakingCard bundle, bool isTextCard, bool useTags = false) {
             GameObject Element = m_VlbBk.GetElement("MatchMaking");
-            GameObject Inst = auf.InstantiatePrefab(m_CardMatchMakingPrefab);
+            GameObject Inst = instantiator.InstantiatePrefab(m_CardMatchMakingPrefab);
             CardMatchMaking Cd = Inst.GetComponent<CardMatchMaking>();
             Cd.m_ObjToCreate = Element;
             Cd.Compute(bundle, isTextCard, useTags);
@@ -259,7 +259,7 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
         /// </summary>
         private GameObject CreateCardMatchMaking(MatchMakingCard.Tag tag) {
             GameObject Element = m_VlbBk.GetElement("MatchMaking");
-            GameObject Inst = auf.InstantiatePrefab(m_CardMatchMakingPrefab);
+            GameObject Inst = instantiator.InstantiatePrefab(m_CardMatchMakingPrefab);
             CardMatchMaking Cd = Inst.GetComponent<CardMatchMaking>();
             Cd.m_ObjToCreate = Element;
             Cd.Compute(tag);
@@ -293,7 +293,7 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
         }
 
         private CardVlb CreateCard_LL(GameObject _valuable, int _value, int _maxValue) {
-            GameObject Inst = auf.InstantiatePrefab(m_CardPrefab);
+            GameObject Inst = instantiator.InstantiatePrefab(m_CardPrefab);
             CardVlb Cd = Inst.GetComponent<CardVlb>();
             Cd.m_ObjToCreate = _valuable;
             Cd.Compute(_value, _maxValue);

@@ -32,5 +32,13 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts
 
         public string translationKey;
         public List<Tag> tags;
+
+        /// <summary>
+        /// Cards compare by value only, like their tags.
+        /// </summary>
+        public bool Equals(MatchMakingCard other)
+        {
+            return other != null && other.value == value;
+        }
     }
 }

@@ -1,6 +1,5 @@
 namespace TalreLin.School.Activities.MultGrid_Sandbox.Script
 {
-    using TalreLin.School.Core.Update.Scripts;
     using UnityEngine;
     using UnityEngine.EventSystems;
 

@@ -1,7 +1,5 @@
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Entity;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View;
-using TalreLin.School.Core.DataStructures.Scripts;
-using TalreLin.School.Core.Tools.Scripts.Modifies_Animation;
 using DG.Tweening;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Entity;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View;
-using TalreLin.School.Core.Tools.Scripts.Modifies_Animation;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 

@@ -77,7 +77,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
             // dragging a platform or block never counts as a swipe.
             if (touchMgr.GetTouchCount() < 2
                 && !isDragging
-                && touchMgr.CurrentState == MultiTouchMgr.TouchState.Touching
+                && touchMgr.CurrentState == MultiTouchMgr.TouchState.Drag
                 && touchMgr.CurrentTouchable == null)
             {
                 OnStartDrag();
@@ -85,7 +85,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
 
             if (isDragging)
             {
-                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.Touching)
+                if (touchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
                 {
                     TrySlicingInIncrementalSteps();
                 }
@@ -132,8 +132,8 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
 
         void CheckDragEnded()
         {
-            if (touchMgr.CurrentState == MultiTouchMgr.TouchState.EndTouching
-                || touchMgr.CurrentState == MultiTouchMgr.TouchState.NoTouch
+            if (touchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp
+                || touchMgr.CurrentState == MultiTouchMgr.TouchState.None
                 || touchMgr.GetTouchCount() >= 2)
             {
                 OnEndDrag();

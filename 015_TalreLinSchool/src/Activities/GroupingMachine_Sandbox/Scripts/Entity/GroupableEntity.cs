@@ -1,6 +1,5 @@
 using System;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers;
-using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Interaction;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using TalreLin.School.Core.Tools.PlaceValueCube.Entity;

@@ -8,7 +8,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View
     using System.Collections.Generic;
     using System.Linq;
     using UnityEngine;
-    using Zenject;
+    using global::Zenject;
 
     /// <summary>
     /// One platform in a chain of attached platforms; the chain root's model holds the group, and

@@ -109,7 +109,7 @@ namespace TalreLin.School.Activities.LongAddition_Sandbox.Scripts.BasketScript
             // are ignored.
             int maxPnt = 300;
 
-            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Began && nbPnt < maxPnt)
+            if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown && nbPnt < maxPnt)
             {
                 m_WritingHasStarted = true;
                 m_LLPnt.Add(new List<Vector2>());
@@ -149,7 +149,7 @@ namespace TalreLin.School.Activities.LongAddition_Sandbox.Scripts.BasketScript
                 }
             }
 
-            if (m_WritingHasStarted && m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Ended)
+            if (m_WritingHasStarted && m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp)
             {
                 // A single tap with only one point clears the box under it instead of being
                 // recognised.
