@@ -1,4 +1,3 @@
-using TalreLin.School.Utilities.Rendering;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
@@ -15,7 +14,7 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
 
         [SerializeField] private CarpetWall m_Wall = null;
         [SerializeField] private Grue m_Grue = null;
-        [Zenject.Inject] private ValueableBk m_VlbBK = null;
+        [global::Zenject.Inject] private ValueableBk m_VlbBK = null;
         public ValuableBase m_VlbPrfeabWall = null;
         [SerializeField] private CardDeck m_CDeck = null;
         [SerializeField] private Camera m_Cam = null;

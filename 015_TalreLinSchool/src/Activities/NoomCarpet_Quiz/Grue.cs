@@ -1,4 +1,3 @@
-using TalreLin.School.Utilities.Rendering;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +7,7 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
 {
     public class Grue : MonoBehaviour
     {
-        [Zenject.Inject] private Zenject.IInstantiator instantiator = null;
+        [global::Zenject.Inject] private global::Zenject.IInstantiator instantiator = null;
 
 
 

@@ -1,4 +1,3 @@
-using TalreLin.School.Utilities.Rendering;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Activities;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using TalreLin.School.Core.Activities.Sandbox;
 using DG.Tweening;
 using TalreLin.School.Core.Tools.BitmapDrawing.Config;
-using TalreLin.School.Core.Tools.BitmapDrawing.Scripts.Tools;
 using TalreLin.School.Core.Tools.BitmapDrawing.Scripts.UI;
 using TalreLin.School.Core.Tools.Model;
 using TalreLin.School.Core.Tools.Nums.Scripts;

@@ -12,7 +12,6 @@ using TalreLin.School.Core.Utilities;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using VALROVIA.Core.Math;
-using static TalreLin.School.Core.Utilities.GameObjectExtension;
 
 namespace TalreLin.School.Activities.NoomsBlitz_Quiz
 {

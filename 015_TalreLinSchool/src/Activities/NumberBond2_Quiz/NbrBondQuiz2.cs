@@ -1,6 +1,5 @@
 using TalreLin.School.Activities.NumberBond_Quiz.Scripts;
 using TalreLin.School.Activities.NumberBond_Sandbox.Scripts;
-using TalreLin.School.Core.Activities.ActivityController;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Menus.ErrorFeedback;
 using TalreLin.School.Core.Tools.Nums.Scripts;

@@ -1,5 +1,4 @@
 using TalreLin.School.Activities.NumberBond_Sandbox.Scripts;
-using TalreLin.School.Core.Activities.ActivityController;
 
 namespace TalreLin.School.Activities.NumberBond2_Quiz {
     /// <summary>

@@ -4,7 +4,6 @@ using VALROVIA.UIUtils;
 using TalreLin.School.Activities.NumberBond2_Sandbox.Scripts;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.School.Core.Activities.Art;
 using Zenject;
 using TalreLin.NumericalInput;
 

@@ -24,7 +24,7 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
         
 #endregion
 
-        [SerializeField] InputType.NumericalInputType inputType;
+        [SerializeField] TalreLin.NumericalInput.InputType.NumericalInputType inputType;
         [SerializeField] private string m_DefaultVal="";
 
         [SerializeField] private GameObject m_FeedBack;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TalreLin.School.Activities.NumberBond2_Sandbox.Scripts;
-using TalreLin.School.Activities.NumberBond3_Sandbox.Menus;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Menus.ControlPanel;
 using TalreLin.School.Core.Menus.ErrorFeedback;

@@ -96,7 +96,7 @@ namespace TalreLin.School.Activities.NumberBond4_Quiz
             if (currentInput.Visible)
                 return;
 
-            var response = await inputMultiplexer.RequestInput<uint>((InputType.NumericalInputType) null);
+            var response = await inputMultiplexer.RequestInput<uint>((TalreLin.NumericalInput.InputType.NumericalInputType) null);
             bool cancel = response.Item1;
             uint val = response.Item2;
 

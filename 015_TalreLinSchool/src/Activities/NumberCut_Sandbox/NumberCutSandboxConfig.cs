@@ -1,4 +1,3 @@
-using Ralvania.Activities;
 using TalreLin.School.Core.Activities;
 
 namespace TalreLin.School.Activities.NumberCut_Sandbox

@@ -1,4 +1,3 @@
-using Ralvania.Activities;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,13 +8,10 @@ using TalreLin.School.Activities.NumberBond_Sandbox.Scripts;
 using TalreLin.School.Utilities;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.School.Core.Slate;
 using TalreLin.School.Core;
 using TalreLin.School.Core.Activities.Sandbox;
-using ControlTool = TalreLin.School.Core.Tools.ControlTool;
 using Zenject;
 using UniRx;
-using TalreLin.School.Activities.NumberBond_Core;
 
 namespace TalreLin.School.Activities.NumberCut_Sandbox
 {

@@ -6,10 +6,8 @@ using UnityEngine;
 using TalreLin.School.Core.Tools.NbrLineC;
 using Zenject;
 using VALROVIA.Core;
-using VALROVIA.Core.Actions;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Activities.NumberLineD_Quiz;
-using TalreLin.School.Core.Activities.Quiz.Actions;
 
 namespace TalreLin.School.Activities.NumberLineC_Quiz
 {

@@ -1,5 +1,4 @@
 using TalreLin.School.Core.Activities;
-using TalreLin.School.Persistence.Serialization;
 using Zenject;
 
 namespace TalreLin.School.Activities.NumberLineD_Sandbox

@@ -1,7 +1,5 @@
-using TalreLin.School.Commands.Utils;
 using TalreLin.School.Core.Tools.NbrLine;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.School.Persistence.Utils;
 using System.Linq;
 using UnityEngine;
 using VALROVIA.Core.Math;

@@ -1,4 +1,3 @@
-using TalreLin.School.Commands.Utils;
 using TalreLin.School.Core.TagIcons;
 using TalreLin.School.Core.Tools.NbrLine;
 using TalreLin.School.Core.Valuables.Scripts;

@@ -5,7 +5,6 @@ using System.Linq;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Curriculum;
-using TalreLin.School.Core.Modules;
 using TalreLin.School.Core.Tools.NumBox;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Menus.ErrorFeedback;
@@ -19,7 +18,7 @@ using VALROVIA.Core.Math;
 namespace TalreLin.School.Activities.OperationBlitz_Quiz
 {
 	using UnityEngine;
-	using Zenject;
+	using global::Zenject;
 	using GameObject = UnityEngine.GameObject;
 
 	public class OperationEclairGame : ActivityQuizController<OperationBlitzQuizConfig>

@@ -1,5 +1,4 @@
 using TalreLin.School.Core.Activities.Sandbox;
-using TalreLin.School.Core.Services.Reporters;
 using TalreLin.School.Core.Utilities;
 using TalreLin.School.Activities.Osmose_Sandbox.Entities;
 using TalreLin.School.Activities.Osmose_Sandbox.View;

@@ -1,17 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RotaryHeart.Lib.SerializableDictionary;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Tools.Model;
 using TalreLin.School.Core.Valuables.Scripts;
 using VALROVIA.Core.Math;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using TalreLin.School.Core.Tools.Soustracteur;
-using TalreLin.Core;
 using TalreLin.School.Core.Tools.Additionneur;
-using TalreLin.School.Core.Module.Concept;
-using TalreLin.School.Core.Module.Concept.Storage;
-using TalreLin.School.Core.Module;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Tools.Nums;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TalreLin.School.Activities.NoomModel_Sandbox.Scripts;
+using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Tools.Model;
 using TalreLin.School.Core.Tools.Nums.Scripts;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TalreLin.Math;
 using UnityEngine;
 
 namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts {

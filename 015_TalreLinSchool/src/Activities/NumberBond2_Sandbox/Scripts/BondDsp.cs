@@ -1,6 +1,5 @@
 using UnityEngine;
 using VALROVIA.Core.Math;
-using VALROVIA.Tools.Output;
 
 namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using VALROVIA.Core;
 using VALROVIA.Core.Math;
-using VALROVIA.Helpers;
 using Object = UnityEngine.Object;
 
 namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts

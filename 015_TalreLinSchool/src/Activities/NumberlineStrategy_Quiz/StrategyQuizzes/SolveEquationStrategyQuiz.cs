@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using VALROVIA.NumberLine;
 using VALROVIA.NumberLine.Strategy;
-using VALROVIA.NumberLine.ViewportFollower;
 using valrovia.ViewSystem;
 
 namespace TalreLin.School.Activities.NumberlineStrategy_Quiz.StrategyQuizzes

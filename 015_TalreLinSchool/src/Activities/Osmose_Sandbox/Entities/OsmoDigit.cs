@@ -1,10 +1,8 @@
 using UnityEngine;
 using VALROVIA.Core.Math;
 using System;
-using VALROVIA.School.Core.EventTrigger;
 using System.Collections;
 using TalreLin.School.Core.Layouts;
-using TalreLin.School.Core.Types;
 using TalreLin.Entities.Attributes;
 using Zenject;
 

@@ -9,8 +9,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
     using UnityEngine;
     using UnityEngine.UI;
     using VALROVIA.Core.Math;
-    using VALROVIA.Transitions;
-    using Zenject;
+    using global::Zenject;
     using Math = System.Math;
 
     [RequireComponent(typeof(Snake))]

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using TalreLin.School.Activities.Osmose_Sandbox.Entities;
 using Zenject;
-using Ralvania.Game.Player;
 using VALROVIA.Core.Math;
 namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
 {

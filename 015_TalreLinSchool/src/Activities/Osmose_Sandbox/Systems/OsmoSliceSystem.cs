@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using TalreLin.School.Activities.Osmose_Sandbox.Entities;
-using Ralvania.Game.Player;
 using Zenject;
 using VALROVIA.Core.Math;
 using TalreLin.School.Core.Utilities;

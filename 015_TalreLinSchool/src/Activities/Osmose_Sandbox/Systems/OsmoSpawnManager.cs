@@ -1,4 +1,3 @@
-using Ralvania.Game.Player;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

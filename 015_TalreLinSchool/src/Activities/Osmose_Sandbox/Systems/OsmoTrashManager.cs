@@ -1,8 +1,6 @@
 using TalreLin.Entities;
 using TalreLin.Entities.Attributes;
 using UnityEngine;
-using TalreLin.Entities.Core;
-using TalreLin.Entities.Event;
 using TalreLin.School.Activities.Osmose_Sandbox.Entities;
 using TalreLin.School.Core.Tools.Poubelle;
 using UnityEngine.UI;
