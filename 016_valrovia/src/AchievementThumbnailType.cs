@@ -6,4 +6,5 @@ public enum AchievementThumbnailType
     Text,
     Image,
     Audio,
+    CUSTOM,
 }

@@ -7,14 +7,14 @@ using System.Text;
 public static class AppUtils
 {
     
-    public static int GetOccurence_LL<T>(T _sz,List<T> _Lsz)
+    public static int GetOccurence_LL<T>(this T _sz,List<T> _Lsz)
     {
         int res = 0;
         for (int i = 0; i < _Lsz.Count; i++)
             if (_Lsz[i].Equals(_sz)) res++;
         return res;
     }
-    public static T GetElt<T>(List<T> _lT,bool _remove=false)
+    public static T GetElt<T>(this List<T> _lT,bool _remove=false)
 	{
 		// Picks a uniformly random element; Random.Range with int bounds excludes the upper bound,
 		// so every index is reachable.
@@ -35,12 +35,12 @@ public static class AppUtils
         return _input.Split(_char, _szOpt).ToList();
     }
 
-    public static List<T> Split<T>(string _input,Func<string,T> _func, params char[] _char)
+    public static List<T> Split<T>(this string _input,Func<string,T> _func, params char[] _char)
     {
 	    return Split(_input, StringSplitOptions.RemoveEmptyEntries, _func, _char);
         
     }
-    public static List<T> Split<T>(string _input , StringSplitOptions _szOpt,Func<string,T> _func,params char[] _char)
+    public static List<T> Split<T>(this string _input , StringSplitOptions _szOpt,Func<string,T> _func,params char[] _char)
     {
         List<T> res = new List<T>();
         var items = _input.Split(_char, _szOpt);
@@ -54,7 +54,7 @@ public static class AppUtils
     /// Empties the given list while building the shuffled copy, so callers must pass a list they no
     /// longer need.
     /// </summary>
-    public static List<T> RandomList<T>(List<T> _list)
+    public static List<T> RandomList<T>(this List<T> _list)
     {
         List<T> res = new List<T>();
         while (_list.Count > 0)

@@ -2,7 +2,7 @@ using System;
 
 namespace TalreLin.School.Utilities
 {
-    public class EnumUtilility
+    public static class EnumUtilility
     {
         /// <summary>
         /// Enum.Parse is case-sensitive here and also accepts numeric strings; null, empty or
@@ -27,7 +27,7 @@ namespace TalreLin.School.Utilities
         /// <summary>
         /// Falls back to defaultValue for any text that fails to parse.
         /// </summary>
-        public static T Parse<T>(string text, T defaultValue = default(T)) where T : struct
+        public static T Parse<T>(this string text, T defaultValue = default(T)) where T : struct
         {
             T value;
             if (!TryParse(text, out value))

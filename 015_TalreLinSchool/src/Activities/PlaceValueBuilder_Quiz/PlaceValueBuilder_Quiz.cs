@@ -10,7 +10,6 @@ using TalreLin.NumericalInput;
 using UnityEngine;
 using VALROVIA.Achievements;
 using TalreLin.NumericalInput.Inputs;
-using TalreLin.Views.Spinners.Spinners;
 using Zenject;
 
 namespace TalreLin.School.Activities.PlaceValueBuilder_Quiz
@@ -42,7 +41,7 @@ namespace TalreLin.School.Activities.PlaceValueBuilder_Quiz
             achievement.ThumbnailType = AchievementThumbnailType.CUSTOM;
             achievement.DontUnload = true;
             var component = achievement.AddComponent<AchievementPlaceValue>();
-            component.EquivalenceMode = AchievementEquivalenceMode.EQUIVALENT_TO;
+            component.EquivalenceMode = AchievementEquivalenceMode.Equatable;
             component.Expression = question.QuizValue;
             var verticalInputDecimal = inputMultiplexer.GetInput<decimal>() as NumericalTextInputDecimal;
             // Decimal mode stores the value as an integer count of thousandths, e.g. 2.345 becomes

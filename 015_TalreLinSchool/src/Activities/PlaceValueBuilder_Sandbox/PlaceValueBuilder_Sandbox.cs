@@ -1,6 +1,5 @@
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Menus.ControlPanel;
-using TalreLin.School.Core.Services.Reporters;
 using JetBrains.Annotations;
 using UnityEngine;
 using Zenject;

@@ -1,8 +1,6 @@
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Sandbox;
-using TalreLin.School.Core.Services.Reporters;
 using TalreLin.School.Core.Tools.PlaceValue;
-using TalreLin.School.Core.Tools.PlaceValue.Model;
 using JetBrains.Annotations;
 using UnityEngine;
 

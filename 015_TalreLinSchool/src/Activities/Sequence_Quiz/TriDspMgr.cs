@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TalreLin.School.UI.Utils;
 using UnityEngine;
 using VALROVIA.Core.Math;
 using Zenject;

@@ -1,5 +1,4 @@
 using TalreLin.School.Core.Configs;
-using TalreLin.Core;
 using Zenject;
 using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine.SceneManagement;

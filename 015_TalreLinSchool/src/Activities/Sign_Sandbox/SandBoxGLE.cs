@@ -65,14 +65,14 @@ namespace TalreLin.School.Activities.Sign_Sandbox
             base.StartInternal();
             //placer les panneaux
             Initzone();
-            m_ControlPanel.GetComponent<Core.Menus.ControlPanel.ControlPanelCreateController>().OnCreateValuableTool += RegisterValuableTool;
+            controlPanelManager.GetComponent<Core.Menus.ControlPanel.ControlPanelCreateController>().OnCreateValuableTool += RegisterValuableTool;
         }
 
         private void OnDestroy()
         {
-            if (m_ControlPanel)
+            if (controlPanelManager)
             {
-                m_ControlPanel.GetComponent<Core.Menus.ControlPanel.ControlPanelCreateController>().OnCreateValuableTool -= RegisterValuableTool;
+                controlPanelManager.GetComponent<Core.Menus.ControlPanel.ControlPanelCreateController>().OnCreateValuableTool -= RegisterValuableTool;
             }
         }
 
@@ -517,7 +517,7 @@ namespace TalreLin.School.Activities.Sign_Sandbox
         }
         private void ConfiurePipe_LL(ref MultiPipeBase _mPipe, PipeVlb _pipePrefab)
         {
-            var newPipe = m_PrefabManager.InstantiatePrefabForComponent<PipeVlb>(_pipePrefab);
+            var newPipe = instantiator.InstantiatePrefabForComponent<PipeVlb>(_pipePrefab);
             _mPipe.AddPipe(newPipe);
         }
         public void AddPipeListener(UnityAction<ValuableBase> _FuncL,UnityAction<ValuableBase> _FuncR)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TalreLin.Core;
 
 using TalreLin.School.Activities.Square100Blitz_Quiz.Scripts;
 using Zenject;
@@ -7,13 +6,9 @@ using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using UnityEngine.Events;
 using TalreLin.School.Core.Valuables.Scripts;
-using TalreLin.School.Core.Menus.SucccessVerification;
 using System;
 using TalreLin.School.Core.Activities;
-using TalreLin.School.Activities.Common;
 using TalreLin.School.Core.Tools.NumBox;
-using TalreLin.School.Core.Valuables.Submachines;
-using TalreLin.School.Core.Common.LabelDices;
 using VALROVIA.Core.Math;
 using TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext;
 using TalreLin.School.Core.Menus.ErrorFeedback;
@@ -200,13 +195,13 @@ namespace TalreLin.School.Activities.SingleBoxBlitz_Quiz
         /// </summary>
         void ComputeDices(int _val1, int _val2)
         {
-            m_BoxLeft = auf.InstantiatePrefabForComponent(m_VlbPrefab);
+            m_BoxLeft = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
             m_BoxLeft.SetValue(_val1);
             m_BoxLeft.transform.SetParent(m_RALeft.transform);
             m_BoxLeft.transform.localScale = Vector3.one;
             m_BoxLeft.transform.localPosition = Vector3.zero;
 
-            m_BoxRight = auf.InstantiatePrefabForComponent(m_VlbPrefab);
+            m_BoxRight = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
             m_BoxRight.SetValue(_val2);
             m_BoxRight.transform.SetParent(m_RARight.transform);
             m_BoxRight.transform.localScale = Vector3.one;
@@ -245,7 +240,7 @@ namespace TalreLin.School.Activities.SingleBoxBlitz_Quiz
             int valX = _val1 - 5;
 
 
-            var v5 = auf.InstantiatePrefabForComponent(m_VlbPrefab);
+            var v5 = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
             v5.SetValue(val5);
             v5.transform.SetParent(_root.transform);
             v5.transform.localScale = Vector3.one;
@@ -254,7 +249,7 @@ namespace TalreLin.School.Activities.SingleBoxBlitz_Quiz
 
             if (valX > 0)
             {
-                var vX = auf.InstantiatePrefabForComponent(m_VlbPrefab);
+                var vX = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
                 vX.SetValue(valX);
                 vX.transform.SetParent(_root.transform);
                 vX.transform.localScale = Vector3.one;
@@ -340,7 +335,7 @@ namespace TalreLin.School.Activities.SingleBoxBlitz_Quiz
         {
             m_RootVlbQuiz.ClearAllChild();
 
-            m_VlbVerif = auf.InstantiatePrefabForComponent(m_VlbQuizPrefab);
+            m_VlbVerif = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
             m_VlbVerif.transform.SetParent(m_RootVlbQuiz.transform);
             m_VlbVerif.transform.localPosition = Vector3.zero;
             m_VlbVerif.transform.localScale = Vector3.zero;

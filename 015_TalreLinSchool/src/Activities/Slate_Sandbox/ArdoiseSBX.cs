@@ -1,15 +1,8 @@
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.MathExpressionRenderer;
-using TalreLin.School.Modules.Modal;
-using TalreLin.Signals;
 using TalreLin.Slate;
-using TalreLin.UI;
-using TalreLin.View;
 using TMPro;
 using UnityEngine;
 using TalreLin.School.Core.Activities.Sandbox;
-using TalreLin.School.Core.Entities;
-using TalreLin.School.Core.Constants;
 using TalreLin.School.Core;
 using UnityEngine.Serialization;
 

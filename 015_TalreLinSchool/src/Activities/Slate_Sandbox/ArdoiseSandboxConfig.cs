@@ -1,8 +1,6 @@
 using TalreLin.School.Core.Activities;
 using System.Dynamic;
 using System.Linq.Expressions;
-using TalreLin.School.Core.Entities;
-using TalreLin.School.Modules.CocoCloud.Core;
 
 namespace TalreLin.School.Activities.Slate_Sandbox
 {

@@ -73,19 +73,19 @@ namespace TalreLin.School.Activities.SoundBlitzThousand_Quiz
             }
         }
 
-        private IEnumerator SayNumber(int value, NbrSoundMgr.Option option = NbrSoundMgr.Option.NBR_SND_SEQ_STD_NOTATION)
+        private IEnumerator SayNumber(int value, NbrSoundMgr.Option option = NbrSoundMgr.Option.BASE)
         {
             robot.State = Robot.RobotState.Talk;
             // The option parameter is not passed on; the standard notation is always used.
-            int sound = NbrSoundMgr.PlayNumber(value, NbrSoundMgr.Option.NBR_SND_SEQ_STD_NOTATION);
+            int sound = NbrSoundMgr.PlayNumber(value, NbrSoundMgr.Option.BASE);
             yield return new WaitWhile(() => NbrSoundMgr.IsStillPlayingSentence(sound));
             robot.State = Robot.RobotState.Idle;
         }
 
-        private IEnumerator SayEquation(List<string> equation, NbrSoundMgr.Option option = NbrSoundMgr.Option.NBR_SND_SEQ_STD_NOTATION)
+        private IEnumerator SayEquation(List<string> equation, NbrSoundMgr.Option option = NbrSoundMgr.Option.BASE)
         {
             robot.State = Robot.RobotState.Talk;
-            int sound = NbrSoundMgr.PlayNumberSentence(equation, NbrSoundMgr.Option.NBR_SND_SEQ_STD_NOTATION);
+            int sound = NbrSoundMgr.PlayNumberSentence(equation, NbrSoundMgr.Option.BASE);
             yield return new WaitWhile(() => NbrSoundMgr.IsStillPlayingSentence(sound));
             robot.State = Robot.RobotState.Idle;
         }
@@ -112,11 +112,11 @@ namespace TalreLin.School.Activities.SoundBlitzThousand_Quiz
                 // 7".
                 equation.Add("EQUAL");
                 equation.Add(currentValue.ToString());
-                yield return SayEquation(equation,NbrSoundMgr.Option.SCALAR_EQ_SND_SEQ_SCALAR_SAID);
+                yield return SayEquation(equation,NbrSoundMgr.Option.BASE);
             }
             else
             {
-                yield return SayNumber(currentValue, NbrSoundMgr.Option.SCALAR_EQ_SND_SEQ_SCALAR_SAID);
+                yield return SayNumber(currentValue, NbrSoundMgr.Option.BASE);
             }
 
             endFeedbackPlayer.Play();

@@ -24,7 +24,7 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
         /// <summary>
         /// La sélection de l'ampleur de la voix de l'enfant
         /// </summary>
-        private NbrSoundMgr.Option m_Option = NbrSoundMgr.Option.Nothing;
+        private NbrSoundMgr.Option m_Option = NbrSoundMgr.Option.BASE;
 
         private float m_StartTime = 0;
 
@@ -80,7 +80,7 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
         /// <summary>
         /// La sélection de l'ampleur de la voix de l'enfant
         /// </summary>
-        private NbrSoundMgr.Option m_Option = NbrSoundMgr.Option.Nothing;
+        private NbrSoundMgr.Option m_Option = NbrSoundMgr.Option.BASE;
 
         public SoundEclair_ActionSayNumber(SoundEclairGame _Game, int Num, NbrSoundMgr.Option _Option, GameObject _FaceTalk)
         {

@@ -13,7 +13,6 @@ using VALROVIA.Core.Math;
 using TalreLin.School.Core.Tools.Centinette;
 using TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext;
 using valrovia.Expressions;
-using static TalreLin.School.Activities.SoundBlitz_Quiz.SoundEclairLevelsProgression;
 using System;
 using TalreLin.School.Core.Menus.ErrorFeedback;
 
@@ -402,11 +401,11 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
         {
             if (m_SayEquation)
             {
-                return new SoundEclair_ActionSayEquation(this, m_LWordToSay, null, NbrSoundMgr.Option.Nothing, m_FaceTalk);
+                return new SoundEclair_ActionSayEquation(this, m_LWordToSay, null, NbrSoundMgr.Option.BASE, m_FaceTalk);
             }
             else
             {
-                return new SoundEclair_ActionSayNumber(this, m_CurrentValue, NbrSoundMgr.Option.Nothing, m_FaceTalk);
+                return new SoundEclair_ActionSayNumber(this, m_CurrentValue, NbrSoundMgr.Option.BASE, m_FaceTalk);
             }
         }
 
@@ -460,13 +459,13 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
                 m_LWordToSay.Add("EQUAL");
                 m_LWordToSay.Add(m_CurrentValue.ToString());
 
-                tActionSerie.AddAction(new SoundEclair_ActionSayEquation(this, m_LWordToSay, SetVerificationValue, NbrSoundMgr.Option.Nothing, m_FaceTalk));
+                tActionSerie.AddAction(new SoundEclair_ActionSayEquation(this, m_LWordToSay, SetVerificationValue, NbrSoundMgr.Option.BASE, m_FaceTalk));
                 tActionSerie.AddAction(tActionDisplayCartons);
             }
             else
             {
                 tActionSerie.AddAction(tActionDisplayCartons);
-                tActionSerie.AddAction(new SoundEclair_ActionSayNumber(this, m_CurrentValue, NbrSoundMgr.Option.Nothing, m_FaceTalk));
+                tActionSerie.AddAction(new SoundEclair_ActionSayNumber(this, m_CurrentValue, NbrSoundMgr.Option.BASE, m_FaceTalk));
 
             }
             // The verification box always ends on the full result. In equation mode it also
@@ -478,12 +477,12 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
             tActionSerie.AddAction(new ActionWait(0.5f));
             tActionSerie.AddAction(tActionDisplayCartons2);
 
-            NbrSoundMgr.Option tOption = NbrSoundMgr.Option.Nothing;
+            NbrSoundMgr.Option tOption = NbrSoundMgr.Option.BASE;
 
             // The answer is spoken with the Good option only when it matches.
             if (m_CurrentValue == m_Valuable_Answer.IntValue)
             {
-                tOption = NbrSoundMgr.Option.Good;
+                tOption = NbrSoundMgr.Option.WIN;
             }
 
             tActionSerie.AddAction(new SoundEclair_ActionSayNumber(this, m_Valuable_Answer.IntValue, tOption, m_FaceTalk));

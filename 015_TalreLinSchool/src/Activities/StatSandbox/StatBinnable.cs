@@ -229,7 +229,7 @@ namespace TalreLin.School.Activities.StatSandbox
 				}
 				else
 				{
-					if (touchMgr.CurrentState == MultiTouchMgr.TouchState.Swipe)
+					if (touchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
 					{
 						pressed = false;
 						thisRT.localScale = Vector3.one;

@@ -71,7 +71,7 @@ namespace TalreLin.School.Activities.StatSandbox {
 				                addNewRT = gridRT.Find("AddNew") as RectTransform;
 				              if (!addNewRT) {
 					               var addNewGo = new GameObject("AddNew");
-					                addNewRT = addNewGo.AddRectransform(gridRT, RectTransformAnchorPosition.Center, RectTransformPivotPosition.Middle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+					                addNewRT = addNewGo.AddRectransform(gridRT, RectTransformAnchorPosition.MiddleMiddle, RectTransformPivotPosition.MiddleMiddle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 					                var image = addNewGo.AddComponent<Image>();
 					                image.sprite = newButtonUp;
 					                image.preserveAspect = true;
@@ -104,7 +104,7 @@ namespace TalreLin.School.Activities.StatSandbox {
 
 			for (int snapshotIndex = 0; snapshotIndex < data.SnapshotCount; ++snapshotIndex) {
 				var go = new GameObject("SnapShot" + snapshotIndex);
-				var rt = go.AddRectransform(gridRT, RectTransformAnchorPosition.Center, RectTransformPivotPosition.Middle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+				var rt = go.AddRectransform(gridRT, RectTransformAnchorPosition.MiddleMiddle, RectTransformPivotPosition.MiddleMiddle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 
 				Image image = go.AddComponent<Image>();
 				image.sprite = savedButtonUp;
@@ -139,12 +139,12 @@ namespace TalreLin.School.Activities.StatSandbox {
 				int labelIdx = 1;
 				foreach (var slot in snapshot.Slots) {
 					var labelGo = new GameObject("Label" + labelIdx);
-					var crt = labelGo.AddRectransform(rt, RectTransformAnchorPosition.TopLeft, RectTransformPivotPosition.Middle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+					var crt = labelGo.AddRectransform(rt, RectTransformAnchorPosition.TopLeft, RectTransformPivotPosition.MiddleMiddle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 
 					labelGo.AddComponent<RawImage>().texture = slot.label.GetColoredCopy(looks.GetEdgeColor(slot.label.idxColor));
 
 					var overLabelGo = new GameObject("Label" + labelIdx);
-					var crtr = overLabelGo.AddRectransform(crt, RectTransformAnchorPosition.Center, RectTransformPivotPosition.Middle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+					var crtr = overLabelGo.AddRectransform(crt, RectTransformAnchorPosition.MiddleMiddle, RectTransformPivotPosition.MiddleMiddle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 
 					overLabelGo.AddComponent<Image>().sprite = overLabel;
 					crtr.offsetMax = Vector2.one * 4;
@@ -157,7 +157,7 @@ namespace TalreLin.School.Activities.StatSandbox {
 				// maxSlotsPerSnapshot.
 				if (snapshot.Slots.Count() < maxSlotsPerSnapshot) {
 					var labelMoreGo = new GameObject("LabelMore");
-					var crtr = labelMoreGo.AddRectransform(rt, RectTransformAnchorPosition.TopLeft, RectTransformPivotPosition.Middle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+					var crtr = labelMoreGo.AddRectransform(rt, RectTransformAnchorPosition.TopLeft, RectTransformPivotPosition.MiddleMiddle, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 
 					Image img = labelMoreGo.AddComponent<Image>();
 					img.preserveAspect = true;

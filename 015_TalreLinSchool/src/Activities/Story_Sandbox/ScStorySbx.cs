@@ -1,4 +1,5 @@
 using TalreLin.NumericalInput;
+using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Tools.Pipes;
 using TalreLin.School.Core.Valuables.Scripts;
@@ -31,7 +32,7 @@ namespace TalreLin.School.Activities.Story_Sandbox
             for (int i = 0; i < valuables.Count; i++)
             {
                 string val = valuables[i];
-                var p = auf.InstantiatePrefabForComponent<PipeVlb>(stdPipe);
+                var p = instantiator.InstantiatePrefabForComponent<PipeVlb>(stdPipe);
                 var go = m_VlbBk.GetElement(val);
                 p.m_OutPutPrefab = go;
                 m_MultiPipe.AddPipe(p);

@@ -1,10 +1,7 @@
 using TalreLin.AccountServices;
-using TalreLin.MathHub;
 using TalreLin.NumericalInput;
-using TalreLin.NumericalInput.Activities.InputTextButton;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Utils;
 using UnityEngine;
 using VALROVIA.MultWario.SuperPolice;
 

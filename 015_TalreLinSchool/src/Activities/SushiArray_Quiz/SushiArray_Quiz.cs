@@ -5,7 +5,6 @@ namespace TalreLin.School.Activities.SushiArray_Quiz
     using TalreLin.School.Core.Activities.Sandbox;
     using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
     using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.DragCreator;
-    using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ExpressionHolders;
     using TalreLin.School.Core.Utilities;
     using System;
     using System.Collections.Generic;
@@ -17,7 +16,7 @@ namespace TalreLin.School.Activities.SushiArray_Quiz
     using TalreLin.School.Core.Activities.Quiz.Views;
     using TalreLin.AccountServices.Localization;
     using TalreLin.NumericalInput;
-    using Zenject;
+    using global::Zenject;
 
     public class SushiArrayQuizKeyboardController : MonoBehaviour
     {
@@ -60,7 +59,7 @@ namespace TalreLin.School.Activities.SushiArray_Quiz
             {
                 // The old receiver is hidden and unselected before the new one is stored, so at
                 // most one receiver is ever selected.
-                inputMultiplexer.Hide<uint>(null);
+                inputMultiplexer.Hide<uint>();
                 currentKeyboardable.UnSelect();
             }
 
@@ -174,7 +173,7 @@ namespace TalreLin.School.Activities.SushiArray_Quiz
             // tool is shown whatever Manipulative says.
             if (sushiConfigs.Length < 1) // dragging
             {
-                if (this.questionMode == AnswerMode.SushiDrag)
+                if (this.questionMode == AnswerMode.Manipulative)
                 {
                     dragToolCreator.SetActive(true);
                 }

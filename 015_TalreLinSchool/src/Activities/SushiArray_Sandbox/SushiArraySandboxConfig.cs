@@ -1,6 +1,5 @@
 using TalreLin.AccountServices;
 using TalreLin.School.Activities;
-using TalreLin.School.Activities.Sandbox;
 using TalreLin.School.Core.Achievements.Components;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Sandbox;

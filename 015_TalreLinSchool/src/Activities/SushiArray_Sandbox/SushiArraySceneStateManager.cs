@@ -4,7 +4,6 @@ using UnityEngine;
 using Zenject;
 using VALROVIA.Core;
 using System;
-using TalreLin.School.Activities.Sandbox;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;

@@ -3,7 +3,6 @@ using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.DragCreator;
 using UnityEngine;
 using Zenject;
-using TalreLin.School.Common.UI;
 using UnityEngine.UI;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
 using VALROVIA.Achievements;

@@ -8,7 +8,6 @@ using TalreLin.NumericalInput;
 using TalreLin.School.Activities.CardBlitz_Quiz;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Core.Menus.ResultFlow.ModeEndMenus;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;
@@ -16,7 +15,6 @@ using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.DragCreator;
 using TalreLin.School.Utilities;
 using UnityEngine;
 using Zenject;
-using TalreLin.Glocalization;
 using UnityEngine.UI;
 
 namespace TalreLin.School.Activities.SushiBlitz_Quiz

@@ -1,6 +1,5 @@
 using TalreLin.NumericalInput;
 using TalreLin.NumericalInput.Interfaces;
-using TalreLin.School.Core.Activities.Comparing;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Activities.Quiz.Views;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
@@ -13,14 +12,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TalreLin.School.Core.Tools.Pipes;
-using TalreLin.School.Core.Academic.Humanizers;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using TalreLin.School.Core.Tools.Poubelle;
 using TalreLin.School.Core.Tools.SushiMultiPedestal;
 using TalreLin.School.Core.Tools.SushiSlasher;
 using Zenject;
 using UnityEngine;
-using TalreLin.AccountServices.Events.Analytics;
 using TalreLin.AccountServices.Localization;
 
 namespace TalreLin.School.Activities.Sushi_Quiz
@@ -154,7 +151,7 @@ namespace TalreLin.School.Activities.Sushi_Quiz
         public void ResetArenaContent()
         {
             dirArena.gameObject.ClearAllChild();
-            EquationQuizUtility.GetSushiFromEquations(progressionController.CurrentConfig.ArenaContent, auf, sushiPrefab).ForEach(x =>
+            EquationQuizUtility.GetSushiFromEquations(progressionController.CurrentConfig.ArenaContent, instantiator, sushiPrefab).ForEach(x =>
             {
                 x.transform.position = new Vector3(UnityEngine.Random.Range(-2f, 2f), UnityEngine.Random.Range(-2f, 0f), 0);
                 OnSushiCreated(x);
@@ -291,7 +288,7 @@ namespace TalreLin.School.Activities.Sushi_Quiz
             sushiDragCreatorVertical.gameObject.SetActive(_conf.DragCreatorVertical);
             sushiDragCreatorHorizontal.gameObject.SetActive(_conf.DragCreatorHorizontal);
 
-            EquationQuizUtility.GetSushiFromEquations(_conf.ArenaContent, auf, sushiPrefab).ForEach(x =>
+            EquationQuizUtility.GetSushiFromEquations(_conf.ArenaContent, instantiator, sushiPrefab).ForEach(x =>
             {
                 x.transform.position = new Vector3(UnityEngine.Random.Range(-2f, 2f), UnityEngine.Random.Range(-2f, 0f), 0);
                 OnSushiCreated(x);
@@ -418,7 +415,7 @@ namespace TalreLin.School.Activities.Sushi_Quiz
         /// </summary>
         private async void OpenInputAndRequest()
         {
-            var (isHidden, tmpInput) = await inputMultiplexer.RequestInput(initialValue: (uint) firstParam);
+            var (isHidden, tmpInput) = await inputMultiplexer.RequestInput(correctValue: (uint) firstParam);
 
             if (isHidden)
             {
@@ -474,11 +471,11 @@ namespace TalreLin.School.Activities.Sushi_Quiz
             // Any '/' in the text selects division decoding.
             if (_Equation.Contains('/'))
             {
-                firstResult = EquationQuizUtility.DecodeStringDivision(_Equation, true, out secondResult);
+                EquationQuizUtility.DecodeStringDivision(_Equation, true, ref firstResult, ref secondResult);
             }
             else
             {
-                firstResult = EquationQuizUtility.DecodeStringMultiplication(_Equation, forceEquation, out secondResult);
+                EquationQuizUtility.DecodeStringMultiplication(_Equation, forceEquation, ref firstResult, ref secondResult);
             }
 
             firstParam = Mathf.RoundToInt(firstResult);

@@ -1,9 +1,7 @@
-using TalreLin.School.Core.Academic.Humanizers;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;
 using UnityEngine;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.AccountServices.Events.Analytics;
 
 namespace TalreLin.School.Activities.Sushi_Quiz
 {

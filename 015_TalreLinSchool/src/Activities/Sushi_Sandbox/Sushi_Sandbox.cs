@@ -212,7 +212,7 @@ namespace TalreLin.School.Activities.Sushi_Sandbox
             rotator.SetActive(config.MachineRotator);
 
             // The CentiBox panel item is hidden whenever it exists; a null result is tolerated.
-            var centiBoxControlItem = aug.GetControlPanelItem<ControlPanelItemView>("CentiBox");
+            var centiBoxControlItem = controlPanelManager.GetControlPanelItem<ControlPanelItemView>("CentiBox");
             if (centiBoxControlItem != null)
             {
                 centiBoxControlItem.gameObject.SetActive(false);

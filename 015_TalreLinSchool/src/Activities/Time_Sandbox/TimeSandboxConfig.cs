@@ -1,8 +1,6 @@
 using TalreLin.School.Core.Tools.NumberSound;
 using System;
 using TalreLin.School.Core.Activities;
-using TalreLin.School.Core.Parsing.Goodies;
-using TalreLin.School.Core.Parsing.Tools;
 
 namespace TalreLin.School.Activities.Time_Sandbox
 {

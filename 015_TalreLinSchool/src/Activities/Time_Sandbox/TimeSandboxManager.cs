@@ -9,11 +9,8 @@ using Zenject;
 
 using VALROVIA;
 using VALROVIA.Core;
-using VALROVIA.Core.Additions;
-using VALROVIA.Core.Interactions.Controls;
 using VALROVIA.Glocalization;
 
-using Event = VALROVIA.Core.Event;
 
 namespace TalreLin.School.Activities.Time_Sandbox
 {

@@ -98,7 +98,7 @@ namespace TalreLin.School.Activities.VendingMoney2_Sandbox
 
             for (int i = 0; i < _lVal.Count; i++)
             {
-                var pipe = auf.InstantiatePrefabForComponent<PipeVlb>(_pipePrefab);
+                var pipe = instantiator.InstantiatePrefabForComponent<PipeVlb>(_pipePrefab);
                 pipe.SetForceValue(_lVal[i]);
                 pipe.m_OutPutPrefab = _VlbPrefab;
                 _mPipe.AddPipe(pipe);

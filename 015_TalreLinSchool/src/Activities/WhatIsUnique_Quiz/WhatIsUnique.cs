@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Tools.PersoShape;
-using TalreLin.School.Core.Database;
 using TalreLin.School.Core.Tools;
 
 namespace TalreLin.School.Activities.WhatIsUnique_Quiz
@@ -45,7 +45,7 @@ namespace TalreLin.School.Activities.WhatIsUnique_Quiz
                 GameObject go = m_PSC.Create(l[i], false).gameObject;
                 m_LPerso.Add(go);
                 go.transform.parent = m_RootPerso.transform;
-                Touchable t = auf.InstantiateComponent<Touchable>(go);
+                Touchable t = instantiator.InstantiateComponent<Touchable>(go);
 
                 // Every character except index 0 gets the wrong-answer handler.
                 if (i != 0)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Globalization;
-using TalreLin.School.UI.Utils;
 using Zenject;
 
 namespace TalreLin.School.Activities.Rounding_Quiz.Scripts

@@ -73,7 +73,7 @@ namespace TalreLin.School.Activities.Rounding_Quiz.Scripts
         /// Set the selected composant.
         /// </summary>
         /// <param name="_select">true, if the component have to be selected</param>
-        public void Select(bool _select)
+        public void Select(bool _select = true)
         {
             if (selectionCoroutine != null)
             {

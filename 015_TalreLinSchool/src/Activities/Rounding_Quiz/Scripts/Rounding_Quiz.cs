@@ -5,7 +5,6 @@ using TalreLin.NumericalInput;
 using TalreLin.NumericalInput.Interfaces;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Core.Assets;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using Humanizer;
 using System;

@@ -4,12 +4,10 @@ using TalreLin.School.Activities.SliceNumbers_Quiz.Layout;
 using TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem;
 using TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Core.Constants;
 using UnityEngine;
 using Zenject;
 using System.Linq;
 using TalreLin.School.Utilities;
-using TalreLin.Spinners;
 using TalreLin.UnitSystem;
 
 namespace TalreLin.School.Activities.SliceNumbers_Quiz.Quiz
@@ -86,7 +84,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.Quiz
 
 			SetRodWaveDataValues(sliceConfig, rodWaveData);
 
-			RodWave rodWave = container.InstantiatePrefabForComponent<RodWave>(rodWavePrefab);
+			RodWave rodWave = instantiator.InstantiatePrefabForComponent<RodWave>(rodWavePrefab);
 			rodWave.SetRodWaveData(rodWaveData);
 			rodWave.SetLayoutSystem(layoutSystem);
 			rodWave.transform.SetParent(waveContainer);
@@ -215,7 +213,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.Quiz
 						rod.max = config.MaxGradation * availableScale[scaleIndexValue];
 					}
 
-					rodWaveData.layout = UnityEngine.Random.Range(0f, 1f) < 0.5f ? RodWaveData.Layout.Scattered : RodWaveData.Layout.VerticalScattered;
+					rodWaveData.layout = UnityEngine.Random.Range(0f, 1f) < 0.5f ? RodWaveData.Layout.HorizontalScattered : RodWaveData.Layout.VerticalScattered;
 					break;
 			}
 

@@ -5,7 +5,6 @@ using TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem;
 using TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
-using TalreLin.School.Core.Constants;
 using UnityEngine;
 
 namespace TalreLin.School.Activities.SliceNumbers_Quiz.Quiz

@@ -1,4 +1,3 @@
-using TalreLin.School.Core.Extensions;
 using TalreLin.School.Core.Tools.Fraction;
 using System;
 using System.Globalization;

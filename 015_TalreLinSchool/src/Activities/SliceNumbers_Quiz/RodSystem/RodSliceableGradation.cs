@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using VALROVIA.Core.Extensions;
 using Zenject;
 
 namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem

@@ -19,7 +19,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
         /// </summary>
         void Update()
         {
-            if (touchMgr.CurrentState != MultiTouchMgr.TouchState.TouchUp)
+            if (touchMgr.CurrentState != MultiTouchMgr.TouchState.ClickUp)
             {
                 if (trailRenderer && trailRenderer.gameObject.activeInHierarchy)
                 {

@@ -131,7 +131,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
 
         private void GenerateSlices()
         {
-            if(touchMgr.CurrentState == MultiTouchMgr.TouchState.Holded)
+            if(touchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
             {
                 Vector3 pos = touchMgr.MousePosition();
 

@@ -3,7 +3,6 @@ using Zenject;
 
 namespace TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext
 {
-    using WAction;
 
     /// <summary>
     /// Waits at least _DelayMin seconds, then shows the button and ends when a touch is released.
@@ -38,7 +37,7 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext
                     m_IsVisible = true;
                 }
                 // Any release on the screen ends the action, not only a release on the button.
-                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Release)
+                if (m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp)
                 {
                     m_Button.SetActive(false);
                     return false;

@@ -202,7 +202,7 @@ namespace TalreLin.School.Activities.Square100Blitz_Quiz.Scripts
         /// <summary>
         /// Injected by Zenject; SplitCarton uses it to create the cards.
         /// </summary>
-        [Zenject.Inject]
-        Zenject.IInstantiator instantiator;
+        [global::Zenject.Inject]
+        global::Zenject.IInstantiator instantiator;
     }
 }

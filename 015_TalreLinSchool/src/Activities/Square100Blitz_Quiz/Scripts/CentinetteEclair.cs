@@ -5,7 +5,6 @@ using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext;
 using TalreLin.School.Core.Tools.Centinette;
 using UnityEngine;
-using VALROVIA.Core.Animations;
 using VALROVIA.Core.Math;
 
 namespace TalreLin.School.Activities.Square100Blitz_Quiz.Scripts

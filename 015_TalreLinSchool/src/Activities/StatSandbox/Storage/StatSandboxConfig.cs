@@ -1,9 +1,5 @@
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Sandbox;
-using TalreLin.School.Core.Activities.Tools;
-using TalreLin.School.Core.Activities.Unit;
-using TalreLin.School.Core.Ads;
-using TalreLin.School.Core.Commands;
 using TalreLin.School.Diagnostics;
 
 namespace TalreLin.School.Activities.StatSandbox.Storage

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using TalreLin.School.Activities.StatSandbox.State;
 using TalreLin.AccountServices.Utilities;
 using Zenject;
 

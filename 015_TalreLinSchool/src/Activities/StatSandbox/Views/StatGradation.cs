@@ -42,9 +42,9 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
 					Del.Conditional(thisRT.GetChild(j).gameObject);
 				}
 				var unitsGO = new GameObject("Units");
-				bars = unitsGO.AddRectransform(thisRT, RectTransformAnchorPosition.Center, RectTransformPivotPosition.Right, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+				bars = unitsGO.AddRectransform(thisRT, RectTransformAnchorPosition.MiddleMiddle, RectTransformPivotPosition.MiddleRight, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 				var labelsGO = new GameObject("Labels");
-				labels = labelsGO.AddRectransform(thisRT, RectTransformAnchorPosition.Center, RectTransformPivotPosition.Right, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+				labels = labelsGO.AddRectransform(thisRT, RectTransformAnchorPosition.MiddleMiddle, RectTransformPivotPosition.MiddleRight, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 
 				bars.offsetMin = bars.offsetMax = labels.offsetMax = labels.offsetMin = Vector2.zero;
 			} else {
@@ -58,7 +58,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
 			}
 			for (int i = bars.childCount; i <= amount; ++i) {
 				var go = new GameObject("Grad" + i);
-				var rt = go.AddRectransform(bars, RectTransformAnchorPosition.Center, RectTransformPivotPosition.Right, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+				var rt = go.AddRectransform(bars, RectTransformAnchorPosition.MiddleMiddle, RectTransformPivotPosition.MiddleRight, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 
 				var image = go.AddComponent<Image>();
 				// Only the first bar uses the base sprite.
@@ -72,7 +72,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
 			}
 			for (int i = labels.childCount; i < labelAmount; ++i) {
 				var go = new GameObject("Grad" + i);
-				var rt = go.AddRectransform(labels, RectTransformAnchorPosition.BottomRight, RectTransformPivotPosition.Right, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
+				var rt = go.AddRectransform(labels, RectTransformAnchorPosition.BottomRight, RectTransformPivotPosition.MiddleRight, new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0));
 
 				var text = go.AddComponent<Text>();
 				text.font = fontToUse;
@@ -194,7 +194,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
 	/// objects until then.
 	/// </summary>
 	static class Del {
-		public static void Conditional(GameObject go) {
+		public static void Conditional(this GameObject go) {
 			GameObject.Destroy(go);
 		}
 	}

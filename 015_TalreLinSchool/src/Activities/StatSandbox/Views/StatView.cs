@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.School.Activities.StatSandbox.Analytics;
 using TalreLin.School.Activities.StatSandbox.PhotoshopFilter;
 using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.StatSandbox.Views.GraphTable;
@@ -207,7 +206,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
             }
 
             var thisSlot = new GameObject(objName);
-            RectTransform thisRT = thisSlot.AddRectransform(parent, anchor, RectTransformPivotPosition.Center);
+            RectTransform thisRT = thisSlot.AddRectransform(parent, anchor, RectTransformPivotPosition.MiddleMiddle);
 
             var image = thisSlot.AddComponent<Image>();
             image.type = Image.Type.Simple;

@@ -33,7 +33,7 @@ namespace TalreLin.School.Activities.SushiArray_Sandbox.Achievements
 
             Achievement achievement = UnityEngine.ScriptableObject.CreateInstance<Achievement>();
             achievement.name = achievementResource;
-            achievement.ThumbnailType = AchievementThumbnailType.Icon;
+            achievement.ThumbnailType = AchievementThumbnailType.Image;
 
             string expression = expressionMatch.Groups["expression"].Value;
             AchievementSushiArray arrayComponent = null;

@@ -4,7 +4,7 @@ using System.Globalization;
 using UnityEngine;
 
 namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
-	public class DateTimeUtil {
+	public static class DateTimeUtil {
 		public enum DayMask {
 			AbsoluteDate,
 			EveryYear,
@@ -55,7 +55,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 		/// If the Start is greater than the end it will match the next day.
 		/// In several words : night supported!
 		/// </summary>
-		public static bool TimeBetween(System.DateTime datetime, TimeSpan start, TimeSpan end) {
+		public static bool TimeBetween(this System.DateTime datetime, TimeSpan start, TimeSpan end) {
 
 			// convert datetime to a TimeSpan
 			TimeSpan now = datetime.TimeOfDay;
@@ -147,7 +147,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 			return angleFraction;
 		}
 
-		public static float GetHourAngle(System.DateTime dt, bool continuous = true) {
+		public static float GetHourAngle(this System.DateTime dt, bool continuous = true) {
 			// A 12-hour dial: 15h30 gives 90 + 15 = 105 degrees.
 			float angle = dt.Hour % 12 * 360f / 12;
 			if (continuous) {
@@ -163,11 +163,11 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 			return angleFraction;
 		}
 
-		public static float GetMinuteAngle(System.DateTime dt, bool continuous = true) {
+		public static float GetMinuteAngle(this System.DateTime dt, bool continuous = true) {
 			return dt.Minute * 360f / 60 + (continuous ? dt.Second * 360f / 60 / 60 : 0f);
 		}
 
-		public static float GetSecondAngle(System.DateTime dt) {
+		public static float GetSecondAngle(this System.DateTime dt) {
 
 			// Rounded to a whole degree; each second is 6 degrees.
 			return Mathf.Round(dt.Second * 360f / 60);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using VALROVIA;
-using VALROVIA.Core.Additions.Collections;
 using VALROVIA.Core.Math;
 
 /// <summary>

@@ -110,7 +110,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
                 GameObject newBarGO = new GameObject("Part"+i);
                 // Each bar's children are built in a fixed order: Units (0), Count (1), Label (2).
                 // FillBar, RefreshUnits and RefreshBars read them by these indices.
-                RectTransform barRT = newBarGO.AddRectransform(thisRT, RectTransformAnchorPosition.VStretchLeft, RectTransformPivotPosition.Bottom);
+                RectTransform barRT = newBarGO.AddRectransform(thisRT, RectTransformAnchorPosition.StretchLeftCorners, RectTransformPivotPosition.BottomMiddle);
                 instantiator.InstantiateComponent<StatBinnable>(newBarGO);
 
                 // construct bar unit container
@@ -120,7 +120,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
 
                 // construct bar number
                 GameObject numberGO = new GameObject("Count");
-                RectTransform numberRt = numberGO.AddRectransform(barRT, RectTransformAnchorPosition.S, RectTransformPivotPosition.Bottom);
+                RectTransform numberRt = numberGO.AddRectransform(barRT, RectTransformAnchorPosition.BottomMiddle, RectTransformPivotPosition.BottomMiddle);
                 Text number = numberGO.AddComponent<Text>();
                 number.font = font;
                 number.alignment = TextAnchor.LowerCenter;
@@ -129,20 +129,20 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
 
                 // construct label image
                 GameObject labelImageGO = new GameObject("Label");
-                RectTransform labelImageRT = labelImageGO.AddRectransform(barRT, RectTransformAnchorPosition.HStretchBottom, RectTransformPivotPosition.Top);
+                RectTransform labelImageRT = labelImageGO.AddRectransform(barRT, RectTransformAnchorPosition.StretchBottomCorners, RectTransformPivotPosition.TopMiddle);
                 labelImageGO.AddComponent<Image>().sprite = labelSprite;
                 labelImageGO.AddComponent<ImagePhotoshop>();
 
                 // construct label buttons
-                RectTransform labelButtonChangeIconRT = ConstructButton(labelImageRT, RectTransformAnchorPosition.S, ButtonType.Label, i);
-                ConstructButton(labelImageRT, RectTransformAnchorPosition.E, ButtonType.MinusUnit, i);
-                ConstructButton(labelImageRT, RectTransformAnchorPosition.SW, ButtonType.PlusUnit, i);
+                RectTransform labelButtonChangeIconRT = ConstructButton(labelImageRT, RectTransformAnchorPosition.BottomMiddle, ButtonType.Label, i);
+                ConstructButton(labelImageRT, RectTransformAnchorPosition.MiddleRight, ButtonType.MinusUnit, i);
+                ConstructButton(labelImageRT, RectTransformAnchorPosition.BottomLeft, ButtonType.PlusUnit, i);
 
                 // construct label content
                 GameObject customLabel2 = new GameObject("CustomLabel");
                 // This becomes child 0 of the change-icon button, which is where RefreshLabel
                 // looks for it.
-                RectTransform customLabelRT = customLabel2.AddRectransform(labelButtonChangeIconRT, RectTransformAnchorPosition.Stretch, RectTransformPivotPosition.Center);
+                RectTransform customLabelRT = customLabel2.AddRectransform(labelButtonChangeIconRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.MiddleMiddle);
                 customLabel2.AddComponent<RawImage>();
             }
 
@@ -155,7 +155,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
             }
             else
             {
-                ConstructButton(thisRT, RectTransformAnchorPosition.E, ButtonType.PlusCatego, 0);
+                ConstructButton(thisRT, RectTransformAnchorPosition.MiddleRight, ButtonType.PlusCatego, 0);
             }
         }
 

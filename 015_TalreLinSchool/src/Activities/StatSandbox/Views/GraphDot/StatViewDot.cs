@@ -88,13 +88,13 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphDot
 				}
 				//// Create three children
 				//Segments
-				segmentsRT = new GameObject("Segments").AddRectransform(thisRT, RectTransformAnchorPosition.FullStrech, RectTransformPivotPosition.BottomLeft, Vector2.zero,
+				segmentsRT = new GameObject("Segments").AddRectransform(thisRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.BottomLeft, Vector2.zero,
 				                                                     Vector2.zero, Vector2.zero);
 				//Dots
-				dotsRT = new GameObject("Dots").AddRectransform(thisRT, RectTransformAnchorPosition.FullStrech, RectTransformPivotPosition.BottomLeft, Vector2.zero,
+				dotsRT = new GameObject("Dots").AddRectransform(thisRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.BottomLeft, Vector2.zero,
 				                                                Vector2.zero, Vector2.zero);
 				//Labels
-				labelsRT = new GameObject("Labels").AddRectransform(thisRT, RectTransformAnchorPosition.FullStrech, RectTransformPivotPosition.BottomLeft, Vector2.zero,
+				labelsRT = new GameObject("Labels").AddRectransform(thisRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.BottomLeft, Vector2.zero,
 				                                                    Vector2.zero, Vector2.zero);
 				// Zero offsets on full-stretch anchors make each container fill this view exactly.
 				labelsRT.offsetMin = dotsRT.offsetMin = segmentsRT.offsetMin = dotsRT.offsetMax = segmentsRT.offsetMax = labelsRT.offsetMax = Vector2.zero;
@@ -141,7 +141,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphDot
 				//// Construct the dot
 				//Build children
 				GameObject dotGO = new GameObject("Dot"+i);
-				RectTransform dotRT = dotGO.AddRectransform(dotsRT, RectTransformAnchorPosition.LeftStretch, RectTransformPivotPosition.MiddleCenter, Vector2.zero,
+				RectTransform dotRT = dotGO.AddRectransform(dotsRT, RectTransformAnchorPosition.StretchLeftCorners, RectTransformPivotPosition.MiddleMiddle, Vector2.zero,
 				                                            Vector2.zero, Vector2.zero);
 				// Created through the instantiator rather than AddComponent, so the component
 				// receives its injected dependencies.
@@ -150,7 +150,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphDot
 				dotImage.type = Image.Type.Simple;
 				dotImage.sprite = dotSprite;
 				GameObject countGO = new GameObject("Count");
-				countGO.AddRectransform(dotRT, RectTransformAnchorPosition.TopStretch, RectTransformPivotPosition.BottomCenter, Vector2.zero,
+				countGO.AddRectransform(dotRT, RectTransformAnchorPosition.StretchTopCorners, RectTransformPivotPosition.BottomMiddle, Vector2.zero,
 				                        Vector2.zero, Vector2.zero);
 				Text countText = countGO.AddComponent<Text>();
 				countText.font = font;
@@ -161,19 +161,19 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphDot
 				countText.horizontalOverflow = HorizontalWrapMode.Overflow;
 				//Build custom label
 				GameObject labelGO = new GameObject("Label"+i);
-				RectTransform labelRT = labelGO.AddRectransform(labelsRT, RectTransformAnchorPosition.BottomLeft, RectTransformPivotPosition.TopCenter, Vector2.zero,
+				RectTransform labelRT = labelGO.AddRectransform(labelsRT, RectTransformAnchorPosition.BottomLeft, RectTransformPivotPosition.TopMiddle, Vector2.zero,
 				                                                Vector2.zero, Vector2.zero);
 				instantiator.InstantiateComponent<StatBinnable>(labelGO);
 				labelGO.AddComponent<Image>().sprite = labelSprite;
 				labelGO.AddComponent<ImagePhotoshop>();
 				//// Construct Label
-				RectTransform labelButtonRT = ConstructButton(labelRT, RectTransformAnchorPosition.TopStretch, ButtonType.Label, i);
+				RectTransform labelButtonRT = ConstructButton(labelRT, RectTransformAnchorPosition.StretchTopCorners, ButtonType.Label, i);
 				// Label children must stay in this order: label button, minus, plus. RefreshLabel
 				// reads them by index 0, 1 and 2.
 				ConstructButton(labelRT, RectTransformAnchorPosition.BottomLeft, ButtonType.MinusUnit, i);
 				ConstructButton(labelRT, RectTransformAnchorPosition.BottomRight, ButtonType.PlusUnit, i);
 				GameObject customLabelGO = new GameObject("CustomLabel");
-				customLabelGO.AddRectransform(labelButtonRT, RectTransformAnchorPosition.FullStrech, RectTransformPivotPosition.MiddleCenter,
+				customLabelGO.AddRectransform(labelButtonRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.MiddleMiddle,
 				                              Vector2.zero, Vector2.zero, Vector2.zero);
 				customLabelGO.AddComponent<RawImage>();
 			
@@ -205,7 +205,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphDot
 			for(; i2 < (data.CurrentSnapshotSlotCount-1); ++i2)
 			{
 				GameObject segmentGO = new GameObject("Segment"+i2);
-				segmentGO.AddRectransform(segmentsRT, RectTransformAnchorPosition.LeftStretch, RectTransformPivotPosition.MiddleLeft, Vector2.zero, Vector2.zero, Vector2.zero);
+				segmentGO.AddRectransform(segmentsRT, RectTransformAnchorPosition.StretchLeftCorners, RectTransformPivotPosition.MiddleLeft, Vector2.zero, Vector2.zero, Vector2.zero);
 				Image segmentImage = segmentGO.AddComponent<Image>();
 				segmentImage.type = Image.Type.Simple;
 				segmentImage.sprite = segmentSprite;

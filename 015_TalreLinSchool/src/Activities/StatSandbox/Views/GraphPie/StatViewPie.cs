@@ -63,11 +63,11 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 				for (int _i = thisRT.childCount - 1; _i >= 0; _i--) Del.Conditional(thisRT.GetChild(_i).gameObject);
 
 				partsParentRT = new GameObject("PieParts").AddRectransform(
-					thisRT, RectTransformAnchorPosition.FULL, RectTransformPivotPosition.CENTER, Vector2.zero, Vector2.zero, Vector2.zero);
+					thisRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.MiddleMiddle, Vector2.zero, Vector2.zero, Vector2.zero);
 				digitsParentRT = new GameObject("Counts").AddRectransform(
-					thisRT, RectTransformAnchorPosition.FULL, RectTransformPivotPosition.CENTER, Vector2.zero, Vector2.zero, Vector2.zero);
+					thisRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.MiddleMiddle, Vector2.zero, Vector2.zero, Vector2.zero);
 				labelsParentRT = new GameObject("Labels").AddRectransform(
-					thisRT, RectTransformAnchorPosition.FULL, RectTransformPivotPosition.BOTTOM, Vector2.zero, Vector2.zero, Vector2.zero);
+					thisRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.BottomMiddle, Vector2.zero, Vector2.zero, Vector2.zero);
 
 				labelsParentRT.offsetMax = labelsParentRT.offsetMin = digitsParentRT.offsetMax =
 				digitsParentRT.offsetMin = partsParentRT.offsetMin = partsParentRT.offsetMax = Vector2.zero;
@@ -107,8 +107,8 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 			for (; i < data.CurrentSnapshotSlotCount; i++)
 			{
 				GameObject partGO = new GameObject("Part" + i);
-				partGO.AddRectransform(partsParentRT, RectTransformAnchorPosition.FULL,
-					RectTransformPivotPosition.CENTER, Vector2.zero, Vector2.zero, Vector2.zero);
+				partGO.AddRectransform(partsParentRT, RectTransformAnchorPosition.StretchFourCorners,
+					RectTransformPivotPosition.MiddleMiddle, Vector2.zero, Vector2.zero, Vector2.zero);
 				instantiator.InstantiateComponent<StatBinnable>(partGO).blinking = false;
 				Image partImage = partGO.AddComponent<Image>();
 				partImage.sprite = circleSprite;
@@ -116,8 +116,8 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 				partImage.fillClockwise = true;
 
 				GameObject countGO = new GameObject("Count" + i);
-				countGO.AddRectransform(digitsParentRT, RectTransformAnchorPosition.FULL_BOTTOM,
-					RectTransformPivotPosition.CENTER, Vector2.zero, Vector2.zero, Vector2.zero);
+				countGO.AddRectransform(digitsParentRT, RectTransformAnchorPosition.StretchBottomCorners,
+					RectTransformPivotPosition.MiddleMiddle, Vector2.zero, Vector2.zero, Vector2.zero);
 				instantiator.InstantiateComponent<StatBinnable>(countGO);
 				Text countText = countGO.AddComponent<Text>();
 				countText.font = font;
@@ -127,19 +127,19 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 				countText.color = Color.white;
 
 				GameObject labelGO = new GameObject("Label" + i);
-				RectTransform labelRT = labelGO.AddRectransform(labelsParentRT, RectTransformAnchorPosition.FULL_BOTTOM,
-					RectTransformPivotPosition.TOP, Vector2.zero, Vector2.zero, Vector2.zero);
+				RectTransform labelRT = labelGO.AddRectransform(labelsParentRT, RectTransformAnchorPosition.StretchBottomCorners,
+					RectTransformPivotPosition.TopMiddle, Vector2.zero, Vector2.zero, Vector2.zero);
 				instantiator.InstantiateComponent<StatBinnable>(labelGO);
 				labelGO.AddComponent<Image>().sprite = labelSprite;
 				labelGO.AddComponent<ImagePhotoshop>();
 
-				RectTransform buttonLabelTextRT = ConstructButton(labelRT, RectTransformAnchorPosition.TOP, ButtonType.Label, i);
-				ConstructButton(labelRT, RectTransformAnchorPosition.LEFT, ButtonType.MinusUnit, i);
-				ConstructButton(labelRT, RectTransformAnchorPosition.RIGHT, ButtonType.PlusUnit, i);
+				RectTransform buttonLabelTextRT = ConstructButton(labelRT, RectTransformAnchorPosition.TopMiddle, ButtonType.Label, i);
+				ConstructButton(labelRT, RectTransformAnchorPosition.MiddleLeft, ButtonType.MinusUnit, i);
+				ConstructButton(labelRT, RectTransformAnchorPosition.MiddleRight, ButtonType.PlusUnit, i);
 
 				GameObject customLabelGO = new GameObject("CustomLabel");
-				customLabelGO.AddRectransform(buttonLabelTextRT, RectTransformAnchorPosition.FULL,
-					RectTransformPivotPosition.CENTER, Vector2.zero, Vector2.zero, Vector2.zero);
+				customLabelGO.AddRectransform(buttonLabelTextRT, RectTransformAnchorPosition.StretchFourCorners,
+					RectTransformPivotPosition.MiddleMiddle, Vector2.zero, Vector2.zero, Vector2.zero);
 				customLabelGO.AddComponent<RawImage>();
 			}
 			if (addBtn)
@@ -148,7 +148,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 			}
 			else
 			{
-				addBtn = ConstructButton(labelsParentRT, RectTransformAnchorPosition.FULL_BOTTOM, ButtonType.PlusCatego, 0);
+				addBtn = ConstructButton(labelsParentRT, RectTransformAnchorPosition.StretchBottomCorners, ButtonType.PlusCatego, 0);
 			}
 			// Six is the slot limit: the add button is hidden once every colour is used.
 			addBtn.gameObject.SetActive(data.CurrentSnapshotSlotCount < 6);

@@ -174,8 +174,8 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                 var thisLine = new GameObject("Part" + j);
 
                 RectTransform thisRT2 = thisLine.AddRectransform(thisRT,
-                        RectTransformAnchorPosition.Middle,
-                        RectTransformPivotPosition.Center);
+                        RectTransformAnchorPosition.MiddleMiddle,
+                        RectTransformPivotPosition.MiddleMiddle);
 
                 instantiator.InstantiateComponent<StatBinnable>(thisLine);
 
@@ -191,8 +191,8 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                 var thisBar = new GameObject("Bar");
 
                 thisBar.AddRectransform(thisRT2,
-                        RectTransformAnchorPosition.Stretch,
-                        RectTransformPivotPosition.Center);
+                        RectTransformAnchorPosition.StretchFourCorners,
+                        RectTransformPivotPosition.MiddleMiddle);
 
                 if (barEdgeSprite) {
                     var thisImage = thisBar.AddComponent<Image>();
@@ -203,24 +203,24 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                 // The creation order fixes the child indices that RefreshLine reads. Minus and
                 // plus go to 1 and 2, which RefreshLine lays out as separators, then label 3,
                 // counter 4. Bar is index 0.
-                ConstructButton(thisRT2, RectTransformAnchorPosition.Left, ButtonType.MinusUnit, j);
-                ConstructButton(thisRT2, RectTransformAnchorPosition.Right, ButtonType.PlusUnit, j);
+                ConstructButton(thisRT2, RectTransformAnchorPosition.MiddleLeft, ButtonType.MinusUnit, j);
+                ConstructButton(thisRT2, RectTransformAnchorPosition.MiddleRight, ButtonType.PlusUnit, j);
 
-                RectTransform labelRT = ConstructButton(thisRT2, RectTransformAnchorPosition.Left, ButtonType.Label, j);
+                RectTransform labelRT = ConstructButton(thisRT2, RectTransformAnchorPosition.MiddleLeft, ButtonType.Label, j);
 
                 var customLabel = new GameObject("CustomLabel");
 
                 customLabel.AddRectransform(labelRT,
-                        RectTransformAnchorPosition.Stretch,
-                        RectTransformPivotPosition.Center);
+                        RectTransformAnchorPosition.StretchFourCorners,
+                        RectTransformPivotPosition.MiddleMiddle);
 
                 customLabel.AddComponent<RawImage>();
 
                 var counter = new GameObject("Count");
 
                 counter.AddRectransform(thisRT2,
-                        RectTransformAnchorPosition.Right,
-                        RectTransformPivotPosition.Center);
+                        RectTransformAnchorPosition.MiddleRight,
+                        RectTransformPivotPosition.MiddleMiddle);
 
 
                 Text text = counter.AddComponent<Text>();
@@ -234,7 +234,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                 button.gameObject.SetActive(true);
             }
             else {
-                ConstructButton(thisRT, RectTransformAnchorPosition.Middle, ButtonType.PlusCatego);
+                ConstructButton(thisRT, RectTransformAnchorPosition.MiddleMiddle, ButtonType.PlusCatego);
             }
         }
 
@@ -263,8 +263,8 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                     var thisUnit = new GameObject("Unit" + j);
 
                     thisUnit.AddRectransform(barRT,
-                            RectTransformAnchorPosition.Stretch,
-                            RectTransformPivotPosition.Bottom);
+                            RectTransformAnchorPosition.StretchFourCorners,
+                            RectTransformPivotPosition.BottomMiddle);
 
                     var thisImage = thisUnit.AddComponent<Image>();
                     thisImage.sprite = barUnitSprite;
@@ -333,8 +333,8 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                     var thisChild = new GameObject("UnitMerged");
 
                     RectTransform thisRT = thisChild.AddRectransform(barRT,
-                            RectTransformAnchorPosition.Stretch,
-                            RectTransformPivotPosition.Bottom);
+                            RectTransformAnchorPosition.StretchFourCorners,
+                            RectTransformPivotPosition.BottomMiddle);
 
                     thisRT.offsetMin = new Vector2(barInPadding + (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + height);
                     thisRT.offsetMax = -thisRT.offsetMin;

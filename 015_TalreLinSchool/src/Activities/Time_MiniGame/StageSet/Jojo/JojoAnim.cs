@@ -75,7 +75,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.StageSet.Jojo
 
 			// This mask skips the day rules and passes true to the interval test; other masks pass
 			// false.
-			if (m_DayMask == DateTimeUtil.DayMask.DayException_NO)
+			if (m_DayMask == DateTimeUtil.DayMask.AbsoluteDate)
 				return (DateTimeUtil.TimeIsInInterval (_T, m_TimeStart, m_TimeEnd, true));
 			else
 				return (DateTimeUtil.DayIsInList (_T, m_LDayException_YES) || DateTimeUtil.DayIsAcceptable (_T, m_DayMask)) && DateTimeUtil.TimeIsInInterval (_T, m_TimeStart, m_TimeEnd, false);    

@@ -40,7 +40,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.StageSet.Misc
         public void Start()
         {
             plane = GameObject.Find("Vehicule-Avion");
-            lights = plane.transform.FindInChildren("AvionLights", TransformExtension.SearchType.Children_Names).gameObject;
+            lights = plane.transform.FindInChildren("AvionLights", TransformExtension.SearchType.BreadthFirst).gameObject;
         }
 
         public void Update()

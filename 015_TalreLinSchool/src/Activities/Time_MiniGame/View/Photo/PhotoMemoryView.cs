@@ -180,16 +180,16 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
 			notCapturedTransform.gameObject.SetActive(true);
 
 			// Grows from half size to capturedScale over half a second.
-			yield return StartCoroutine(AnimationUtils.Scale(capturedTransform, 0.5f, capturedScale, 0.5f, Ease.VertexAnimationInOutCubic, Ease.VertexAnimationInOutCubic, Ease.VertexAnimationInOutCubic));
+			yield return StartCoroutine(AnimationUtils.Scale(capturedTransform, 0.5f, capturedScale, 0.5f, Ease.CubicInOut, Ease.CubicInOut, Ease.CubicInOut));
 
 			starParticles.Play();
-			StartCoroutine(AnimationUtils.Fade(capturedStarCanvasGroup, 0.0f, 1.0f, 0.1f, Ease.Linear, dontDie:false));
+			StartCoroutine(AnimationUtils.Fade(capturedStarCanvasGroup, 0.0f, 1.0f, 0.1f, Ease.Linear, deactivateOnInvisible:true));
 			// Two scale coroutines on the star run at once; each writes its scale every frame.
-			StartCoroutine(AnimationUtils.Scale(capturedStar, 0.0f, 3.0f, 0.5f, Ease.SymmetricalBounce, Ease.SymmetricalBounce, Ease.SymmetricalBounce));
+			StartCoroutine(AnimationUtils.Scale(capturedStar, 0.0f, 3.0f, 0.5f, Ease.BounceInOut, Ease.BounceInOut, Ease.BounceInOut));
 			StartCoroutine(AnimationUtils.Scale(capturedStar, 3.0f, 1.0f, 0.5f, Ease.BounceOut, Ease.BounceOut, Ease.BounceOut));
 
 			yield return new WaitForSeconds(2.0f);
-			StartCoroutine(AnimationUtils.Move(capturedTransform, capturedTransform.position, originalPosition, 0.5f, Ease.SymmetricalBounce, Ease.SymmetricalBounce, true));
+			StartCoroutine(AnimationUtils.Move(capturedTransform, capturedTransform.position, originalPosition, 0.5f, Ease.BounceInOut, Ease.BounceInOut, true));
 
 			yield return new WaitForSeconds(0.2f);
 			StartCoroutine(AnimationUtils.Scale(capturedTransform, capturedScale, 1.0f, 0.5f, Ease.BounceOut, Ease.BounceOut, Ease.Linear));
