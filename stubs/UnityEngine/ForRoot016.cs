@@ -25,6 +25,7 @@ namespace UnityEngine
         R = 114,
         S = 115,
         W = 119,
+        V = 118,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
