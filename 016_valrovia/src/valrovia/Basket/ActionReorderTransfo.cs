@@ -45,7 +45,7 @@ namespace VALROVIA.Basket
 
 				ActionMoveGameObject		Action;
 
-				Action = new ActionMoveGameObject( Item.gameObject, Ease.CompEaseOut, Target, 0.5f, null );
+				Action = new ActionMoveGameObject( Item.gameObject, Ease.SineOut, Target, 0.5f, null );
 				m_ActionMgr.Add( Action );
 			}
 		}

@@ -83,11 +83,11 @@ namespace VALROVIA.Basket
             
             Vector3 vPos;
             float deltaX = m_EndingPos.x - m_StartingPos.x;
-            vPos.x = m_StartingPos.x + Interpolation.Interpolate(0, 0 + deltaX, deltaTime, m_Duration, Ease.F_LINEAR);
+            vPos.x = m_StartingPos.x + Interpolation.Interpolate(0, 0 + deltaX, deltaTime, m_Duration, Ease.Linear);
             
             float deltaY = m_EndingPos.y - m_StartingPos.y;
             // Y eases in while X stays linear, which curves the path.
-            vPos.y = m_StartingPos.y + Interpolation.Interpolate(0, 0 + deltaY, deltaTime, m_Duration, Ease.F_EASE_IN);
+            vPos.y = m_StartingPos.y + Interpolation.Interpolate(0, 0 + deltaY, deltaTime, m_Duration, Ease.SineIn);
             // Fixed depth keeps the bubble in front of the basket.
             vPos.z = -15f;
             m_GOBubble.transform.position = vPos;

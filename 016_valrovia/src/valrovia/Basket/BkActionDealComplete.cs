@@ -42,7 +42,7 @@ namespace VALROVIA.Basket
 					caseScaleVector.x = 0;
 					caseScaleVector.y = 0;
 					
-					var moveToTarget = new ActionMoveGameObject(currentCaseTransform.gameObject, Ease.F_EASE_IN, moveDestination, 0.35f);
+					var moveToTarget = new ActionMoveGameObject(currentCaseTransform.gameObject, Ease.SineIn, moveDestination, 0.35f);
                     moveToTarget.m_AffectLocalPosition = true;
                     pixelizeAction.AddAction(moveToTarget);
 

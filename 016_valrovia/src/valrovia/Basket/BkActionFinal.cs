@@ -24,7 +24,7 @@ namespace VALROVIA.Basket
                 // Cards spread 2 units apart around the basket centre, raised 3 units, each
                 // slightly deeper than the last.
                 Vector3 vEndPos = _Bask.transform.position + new Vector3(2f * (-ncol + _Bask.GetNbCollumn() * 0.5f), vActualPos.y + 3f, -2f + ncol * 0.1f);
-                ActionMoveGameObject aMo = new ActionMoveGameObject(_Bask.m_LTemporaryCard[ncol], Ease.F_EASE_OUT, vEndPos, 0.5f);
+                ActionMoveGameObject aMo = new ActionMoveGameObject(_Bask.m_LTemporaryCard[ncol], Ease.SineOut, vEndPos, 0.5f);
                 // Each card value weighted by its column's base-10 place makes up the displayed
                 // total.
                 Total += Mathf.RoundToInt((_Bask.m_LTemporaryCard[ncol].GetComponent<BkCard>().m_Value * BkTrayMgr.ColumnBase10(ncol)));
@@ -42,9 +42,9 @@ namespace VALROVIA.Basket
             ActionParallel aP2 = new ActionParallel();
             for (int ncol = 0; ncol < _Bask.GetNbCollumn(); ncol++)
             {
-                ActionMoveGameObject aMo = new ActionMoveGameObject(_Bask.m_LTemporaryCard[ncol], Ease.F_EASE_OUT, _Bask.m_FinalCardDisparition, 0.5f);
+                ActionMoveGameObject aMo = new ActionMoveGameObject(_Bask.m_LTemporaryCard[ncol], Ease.SineOut, _Bask.m_FinalCardDisparition, 0.5f);
                 aP2.AddAction(aMo);
-                ActionScaleGameObject aScale = new ActionScaleGameObject(_Bask.m_LTemporaryCard[ncol], Ease.F_EASE_OUT, new Vector3(0.1f, 0.1f, 1f), 0.5f);
+                ActionScaleGameObject aScale = new ActionScaleGameObject(_Bask.m_LTemporaryCard[ncol], Ease.SineOut, new Vector3(0.1f, 0.1f, 1f), 0.5f);
                 aP2.AddAction(aScale);
             }
 

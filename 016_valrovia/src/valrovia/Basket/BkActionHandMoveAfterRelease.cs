@@ -108,9 +108,9 @@ namespace VALROVIA.Basket
 			float		IncreaseScale = 1.0f - m_StartScale;
 			float scale = Interpolation.Interpolate(m_StartScale,
 				                                    m_StartScale + IncreaseScale,
-				                                    time: t,
+				                                    elapsed: t,
 				                                    duration: Duration,
-				                                    ease: Ease.CompStep);
+				                                    easing: Ease.CubicInOut);
 			m_Item.m_GO.transform.localScale = new Vector3(scale, scale, 1.0f);
 
 			// This maps the angle into (-180,180] so that the rotation back to 0 takes the shorter
@@ -120,18 +120,18 @@ namespace VALROVIA.Basket
 			float		DeltaAngle = - m_AngleStart;
 			float angle = Interpolation.Interpolate(m_AngleStart,
 				                                    m_AngleStart + DeltaAngle,
-				                                    time: t,
+				                                    elapsed: t,
 				                                    duration: Duration,
-				                                    ease: Ease.CompEaseOut);
+				                                    easing: Ease.SineOut);
 			m_Item.m_GO.transform.eulerAngles = new Vector3( 0.0f, 0.0f, angle );
 
 			
 			float progress = t / Duration;
 			float loc_progress = Interpolation.Interpolate(0.0f,
 				                                    1.0f,
-				                                    time: progress,
+				                                    elapsed: progress,
 				                                    duration: Duration,
-				                                    ease: Ease.CompEaseOut);
+				                                    easing: Ease.SineOut);
 			Vector3 pos;
 			pos.x = m_PosStart.x * (1.0f - loc_progress) + m_PosEnd.x * loc_progress;
 			pos.y = m_PosStart.y * (1.0f - loc_progress) + m_PosEnd.y * loc_progress;

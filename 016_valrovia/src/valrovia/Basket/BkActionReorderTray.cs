@@ -44,7 +44,7 @@ namespace VALROVIA.Basket
 				// For Noom models, the column's item size is set first and then halved over 0.1 s,
 				// alongside the move.
 				item.gameObject.transform.localScale = m_type.GetItemSize(m_column);
-				ActionScaleGameObject	scaleAction = new ActionScaleGameObject(item.gameObject, Ease.CompEaseOut, item.gameObject.transform.localScale * 0.5f, 0.1f, null);
+				ActionScaleGameObject	scaleAction = new ActionScaleGameObject(item.gameObject, Ease.SineOut, item.gameObject.transform.localScale * 0.5f, 0.1f, null);
 				m_ActionMgr.Add(scaleAction);
 			}
 			else
@@ -53,7 +53,7 @@ namespace VALROVIA.Basket
 			target.z = max.z - 1;
 			// The z is derived from x and y here, which overrides the max.z - 1 set just above.
 			target = BkHandFunc.SetZFromXY(target);
-			ActionMoveGameObject		Action = new ActionMoveGameObject(item.gameObject, Ease.CompEaseOut, target, 0.5f, null);
+			ActionMoveGameObject		Action = new ActionMoveGameObject(item.gameObject, Ease.SineOut, target, 0.5f, null);
 			m_ActionMgr.Add(Action);
 		}
 

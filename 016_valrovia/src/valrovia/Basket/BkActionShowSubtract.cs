@@ -25,7 +25,7 @@ namespace VALROVIA.Basket
 					// The item jumps to the start point now, in the constructor, before the action
 					// starts. Its current position is saved as the target.
 					basket.m_ACaisseSubstract[i].transform.localPosition = basket.m_SubstractionBullStartingPos;
-					ActionMoveGameObject actionMove = new ActionMoveGameObject(basket.m_ACaisseSubstract[i], Ease.CompQuadratic, tmpPos, duration, null);
+					ActionMoveGameObject actionMove = new ActionMoveGameObject(basket.m_ACaisseSubstract[i], Ease.QuadIn, tmpPos, duration, null);
 					actionMove.m_AffectLocalPosition = true;
 					action.AddAction(actionMove);
 				}
@@ -39,7 +39,7 @@ namespace VALROVIA.Basket
 					{
 						Vector3 tmpPos = cardItem.transform.localPosition;
 						cardItem.transform.localPosition = basket.m_SubstractionBullStartingPos;
-						ActionMoveGameObject actionMove = new ActionMoveGameObject(cardItem, Ease.CompQuadratic, tmpPos, duration, null);
+						ActionMoveGameObject actionMove = new ActionMoveGameObject(cardItem, Ease.QuadIn, tmpPos, duration, null);
 						actionMove.m_AffectLocalPosition = true;
 						action.AddAction(actionMove);
 					}

@@ -138,10 +138,10 @@ namespace VALROVIA.Basket
 			// The end scale is three times the holder's inner radius.
 			EndScale = m_Transfo.m_RadiusInt * 3;
 
-			m_ActionX = new ActionInterpolate(Ease.CompEaseIn, StartPos.x, EndPos.x, m_Duration, null);
-			m_ActionY = new ActionInterpolate(Ease.CompEaseInOut, StartPos.y, EndPos.y, m_Duration, null);
-			m_ActionZ = new ActionInterpolate(Ease.CompCubic, StartPos.z, EndPos.z, m_Duration, null);
-			m_ActionS = new ActionInterpolate(Ease.CompCubic, StartScale, EndScale, m_Duration, null);
+			m_ActionX = new ActionInterpolate(Ease.SineIn, StartPos.x, EndPos.x, m_Duration, null);
+			m_ActionY = new ActionInterpolate(Ease.SineInOut, StartPos.y, EndPos.y, m_Duration, null);
+			m_ActionZ = new ActionInterpolate(Ease.CubicIn, StartPos.z, EndPos.z, m_Duration, null);
+			m_ActionS = new ActionInterpolate(Ease.CubicIn, StartScale, EndScale, m_Duration, null);
 			m_ActionX.StartAction();
 			m_ActionY.StartAction();
 			m_ActionZ.StartAction();
@@ -160,10 +160,10 @@ namespace VALROVIA.Basket
 			StartScale = GOTheOne.transform.localScale.x;
 			EndScale = m_Tray.m_GO.transform.localScale.x * 0.9f;
 
-			m_ActionX = new ActionInterpolate(Ease.CompEaseInOut, StartPos.x, EndPos.x, m_Duration, null);
-			m_ActionY = new ActionInterpolate(Ease.CompEaseIn, StartPos.y, EndPos.y, m_Duration, null);
-			m_ActionZ = new ActionInterpolate(Ease.CompEaseIn, StartPos.z, EndPos.z, m_Duration, null);
-			m_ActionS = new ActionInterpolate(Ease.CompCubic, StartScale, EndScale, m_Duration, null);
+			m_ActionX = new ActionInterpolate(Ease.SineInOut, StartPos.x, EndPos.x, m_Duration, null);
+			m_ActionY = new ActionInterpolate(Ease.SineIn, StartPos.y, EndPos.y, m_Duration, null);
+			m_ActionZ = new ActionInterpolate(Ease.SineIn, StartPos.z, EndPos.z, m_Duration, null);
+			m_ActionS = new ActionInterpolate(Ease.CubicIn, StartScale, EndScale, m_Duration, null);
 			m_ActionX.StartAction();
 			m_ActionY.StartAction();
 			m_ActionZ.StartAction();

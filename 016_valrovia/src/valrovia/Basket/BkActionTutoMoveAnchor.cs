@@ -47,7 +47,7 @@ namespace VALROVIA.Basket
 
 		private void ComputeAction()
 		{
-			m_ActIntV = new ActionInterpolateVec3(Ease.CompLinear, m_StartPos, m_EndPos, m_Duration, null);
+			m_ActIntV = new ActionInterpolateVec3(Ease.Linear, m_StartPos, m_EndPos, m_Duration, null);
 			m_ActIntV.m_UpdateValue += delegate
 			{
 				m_Hand.GetComponent<GUIAnchor>().m_ViewportPosition = m_ActIntV.GetValue();

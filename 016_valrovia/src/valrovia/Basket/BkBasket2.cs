@@ -401,7 +401,7 @@ namespace VALROVIA.Basket
         {
             // Computed once per frame before the loop. Every non-guided chest in the loop then
             // sees the same answer, even if one of them is filled during the loop.
-            if (m_Option.m_VisuMode == BkOption.VisuMode.ShowElt && m_Option.m_GuideMode != BkOption.GuideMode.Guided)
+            if (m_Option.m_VisuMode == BkOption.VisuMode.ShowElt && m_Option.m_GuideMode != BkOption.GuideMode.FullyGuided)
             {   // We must compute once before the "for" loop below, because GiveGoodLetter can be called
                 m_NotGuidedMode_AllChestHaveToBeClosed = ComputeAllChestHaveToBeClosed();
             }
@@ -445,7 +445,7 @@ namespace VALROVIA.Basket
 
         private bool ChestHasToBeClosed(BkTrayChest trayChest)
         {
-            if (m_Option.m_GuideMode == BkOption.GuideMode.Guided)
+            if (m_Option.m_GuideMode == BkOption.GuideMode.FullyGuided)
             {
                 return trayChest.ComputeIsFull();
             }
@@ -533,7 +533,7 @@ namespace VALROVIA.Basket
                 return;
             }
 
-            if (GetGuideMode() != BkOption.GuideMode.Guided)
+            if (GetGuideMode() != BkOption.GuideMode.FullyGuided)
             {
                 return;
             }
@@ -1787,7 +1787,7 @@ namespace VALROVIA.Basket
             // Spoken solutions are given only when all columns are written, nothing is touched and
             // no action is running. Hovering over a tray then speaks its column.
             if(m_AllIsDone && 
-               m_TouchMgr.CurrentState == MultiTouchMgr.eMOUSE_STATE.NONE && 
+               m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.None && 
                m_ActionMgr.GetNbAction() == 0)
             {
                 Vector2 vPosTouch = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);

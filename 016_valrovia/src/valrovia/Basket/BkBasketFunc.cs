@@ -385,9 +385,9 @@ namespace VALROVIA.Basket
         public static List<BkTrayBase> ComputeAllWritingEnable(BkBasket2 _Bask)
         {
             bool _AllWritingEnable = false;
-            if (_Bask.GetVisuMode() == BkOption.VisuMode.ShowInt)
+            if (_Bask.GetVisuMode() == BkOption.VisuMode.ShowCard)
             {
-                if (_Bask.GetGuideMode() != BkOption.GuideMode.Guided)
+                if (_Bask.GetGuideMode() != BkOption.GuideMode.FullyGuided)
                 {
                     _AllWritingEnable = true;
                 }

@@ -137,7 +137,7 @@ namespace VALROVIA.Basket {
 
 						BkTrayBase _tray = FindTray_ReturnNull (CurrentPnt);
 
-						if (_tray == null || (_tray.m_AnswerState == BkTrayBase.AnswerState.None || _tray.m_AnswerState == BkTrayBase.AnswerState.WaitForReco)) {
+						if (_tray == null || (_tray.m_AnswerState == BkTrayBase.AnswerState.NoAnswerHere || _tray.m_AnswerState == BkTrayBase.AnswerState.WaitForReco)) {
 							m_LLPnt [m_CurrentList].Add (CurrentPnt);
 						}
 

@@ -49,7 +49,7 @@ namespace VALROVIA.Basket
                 Transform sub = go.transform.GetChild(i);
                 for(int j = 0; j < sub.childCount; ++j)
                 {
-                    UnityEngine.Object.DestroyObject( sub.GetChild(j).gameObject );
+                    UnityEngine.Object.Destroy( sub.GetChild(j).gameObject );
                 }
             }            
         }

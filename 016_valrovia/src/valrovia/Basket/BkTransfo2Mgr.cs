@@ -122,21 +122,21 @@ namespace VALROVIA.Basket
                 {
                     m_LTransformer[i].SetOnOff(true);
                 }
-                else if (BkBasket2.Inst.GetGuideMode() != BkGuide.Mode.NONE && !m_LTransformer[i].ContainsSomething() && m_LTransformer[i].IsClosedAndNotMoving())
+                else if (BkBasket2.Inst.GetGuideMode() != BkOption.GuideMode.NotGuided && !m_LTransformer[i].ContainsSomething() && m_LTransformer[i].IsClosedAndNotMoving())
                 {
                     m_LTransformer[i].SetOnOff(true);
                 }
             }
             // In subtraction the loan check sets every chute each frame, and that overrides the
             // opening rule above.
-            if (!BkBasket2.Inst.CurrentIsAddition() && BkBasket2.Inst.GetGuideMode() == BkGuide.Mode.NONE)
+            if (!BkBasket2.Inst.CurrentIsAddition() && BkBasket2.Inst.GetGuideMode() == BkOption.GuideMode.NotGuided)
             {
                 for (int i = 0; i < m_LTransformer.Count; i++)
                 {
                     m_LTransformer[i].SetOnOff(MustOpenTransfoInSubstraction(_Hand, i));
                 }
             }
-            if (BkBasket2.Inst.CurrentIsAddition() && BkBasket2.Inst.GetGuideMode() == BkGuide.Mode.NONE)
+            if (BkBasket2.Inst.CurrentIsAddition() && BkBasket2.Inst.GetGuideMode() == BkOption.GuideMode.NotGuided)
             {
                 for (int i = 0; i < m_LTransformer.Count; i++)
                 {
@@ -185,7 +185,7 @@ namespace VALROVIA.Basket
                     {
                         // Dropping into the chute above only works in addition or in guide mode;
                         // the chute below needs only that it be open and the hand hold something.
-                        if (BkBasket2.Inst.CurrentIsAddition() || BkBasket2.Inst.GetGuideMode() != BkGuide.Mode.NONE)
+                        if (BkBasket2.Inst.CurrentIsAddition() || BkBasket2.Inst.GetGuideMode() != BkOption.GuideMode.NotGuided)
                         {
                             if (_Hand.m_LItem.Count > 0)
                             {

@@ -289,7 +289,7 @@ namespace VALROVIA.Basket
 		public virtual void SetVisuMode(BkOption.VisuMode _ST)
 		{
 			m_VisuMode = _ST;
-			if(m_VisuMode == BkOption.VisuMode.ShowItem)
+			if(m_VisuMode == BkOption.VisuMode.ShowElt)
 			{
 				m_TrayItemMgr.ShowLItem(true);
 				BkLevel.Inst.m_Hand.ShowLItem(true);

@@ -275,7 +275,7 @@ namespace VALROVIA.Basket
 
 				if ( Test )
 				{
-					if ( ( GetChest( col ).m_State == BkTrayChest.State.Closed ) )
+					if ( ( GetChest( col ).m_State == BkTrayChest.State.NotReady ) )
 					{
 						// Start the delay only on the first frame the column becomes eligible.
 						if ( !m_LChestMustBeOpen[col] )
@@ -300,7 +300,7 @@ namespace VALROVIA.Basket
 				BkTrayChest	Chest = GetChest( i );
 
 				if ( m_LChestMustBeOpen[i]
-					&& Chest.m_State == BkTrayChest.State.Closed
+					&& Chest.m_State == BkTrayChest.State.NotReady
 					&& Time.time > m_LTimeOfOpening[i]  + m_DelayOpening )
 				{
 					int		Nb = CountNbInColumn( i );
