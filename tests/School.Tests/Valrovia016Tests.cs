@@ -4,11 +4,13 @@ using System.Globalization;
 using System.Linq;
 using TALRETRA.Math.Equation;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using valrovia.Expressions;
 using VALROVIA.Achievements;
 using VALROVIA.Core;
 using VALROVIA.Diagnostics;
 using VALROVIA.GeometryBoard;
+using VALROVIA.InputEventSystem;
 using VALROVIA.NumberLine;
 using VALROVIA.WebCache;
 using Xunit;
@@ -169,6 +171,58 @@ namespace School.Tests
             cache.Register(new List<string> { "book.txt" });
             Assert.Equal(ResourceStatus.Cached, cache.GetResourceStatus("book.txt"));
             Assert.Equal("page", System.Text.Encoding.UTF8.GetString(cache.GetResource("book.txt").Bytes));
+        }
+
+        class Picker : IInputEventController
+        {
+            public readonly List<string> Calls = new List<string>();
+            public event Action<IInputEventController, PointerEventData, object[]> onBeginDrag, onDrag, onEndDrag, onPointerDown, onPointerUp, onClicked;
+            public event Action<IInputEventController, PointerEventData, object[], InputEventType> onEvent;
+            public object[] SelectObjects(GameObject root) => new object[] { root.name };
+            public void Select(bool value) => Calls.Add("select " + value);
+            void Raise(InputEventType type, object[] args) { Calls.Add(type + " " + args[0]); onEvent?.Invoke(this, null, args, type); }
+            public void BeginDrag(PointerEventData data, params object[] args) => Raise(InputEventType.BEGIN_DRAG, args);
+            public void Drag(PointerEventData data, params object[] args) => Raise(InputEventType.DRAG, args);
+            public void EndDrag(PointerEventData data, params object[] args) => Raise(InputEventType.END_DRAG, args);
+            public void PointerDown(PointerEventData data, params object[] args) => Raise(InputEventType.POINTER_DOWN, args);
+            public void PointerUp(PointerEventData data, params object[] args) => Raise(InputEventType.POINTER_UP, args);
+            public void Clicked(PointerEventData data, params object[] args) => Raise(InputEventType.CLICKED, args);
+        }
+
+        class Listener : IInputEventSystemListener
+        {
+            public readonly List<InputEventType> Received = new List<InputEventType>();
+            public void Register(IInputEventSystem manager) { }
+            public void Unregister(IInputEventSystem manager) { }
+            public void ReceiveEvent(IInputEventController handler, PointerEventData data, object[] args, InputEventType type) => Received.Add(type);
+        }
+
+        [Fact]
+        public void PointerEventsGoToTheSelectedControllersAndTheListeners()
+        {
+            var installer = new GameObject("installer").AddComponent<InputEventSystemInstaller>();
+            var container = new DiContainer();
+            container.Inject(installer);
+            installer.InstallBindings();
+            var system = container.Resolve<IInputEventSystem>();
+            var trigger = new GameObject("shape").AddComponent<InputEventTriggerHandlerMono>();
+            Serialized(trigger, "root", trigger.gameObject);
+            trigger.Register(system);
+            var picker = new Picker();
+            var listener = new Listener();
+            system.AddInputEventListener(listener);
+            system.SelectInputHandler(picker);
+
+            var data = new PointerEventData(null);
+            trigger.OnPointerDown(data);
+            trigger.OnBeginDrag(data);
+            // A press that became a drag is no click.
+            trigger.OnPointerClick(data);
+            system.UnselectInputHandler(picker);
+            trigger.OnPointerDown(data);
+
+            Assert.Equal(new[] { "select True", "POINTER_DOWN shape", "BEGIN_DRAG shape", "select False" }, picker.Calls);
+            Assert.Equal(new[] { InputEventType.POINTER_DOWN, InputEventType.BEGIN_DRAG }, listener.Received);
         }
     }
 }
