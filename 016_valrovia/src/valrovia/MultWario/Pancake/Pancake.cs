@@ -106,7 +106,6 @@ namespace VALROVIA.MultWario.Pancake
 		{
 			StartTurn(PancakeGameModes.Challenge, _tableNum);
 			refillNumber = tableNumber;
-			StartCoroutine(CreatePancakesCorou(Enumerable.Repeat(tableNumber, _maxMultiplier + 2).ToList(), false));
 			StartCoroutine(ChallengeCorou(_multiplier, _maxMultiplier, time, queueCount));
 		}
 
@@ -146,6 +145,9 @@ namespace VALROVIA.MultWario.Pancake
 			{
 				if (currentCustomer == null)
 				{
+					// The kitchen is topped up for each customer: enough pancakes for the largest order, and two more.
+					int missing = _maxMultiplier + 2 - pancakes.Count;
+					if (missing > 0) StartCoroutine(CreatePancakesCorou(Enumerable.Repeat(tableNumber, missing).ToList(), false));
 					CreateCustomer(p_Boss != null ? p_Boss : p_Customer, queueCount, Random.Range(_multiplier, _maxMultiplier + 1), true, false);
 				}
 				yield return null;
