@@ -1,9 +1,11 @@
 using System.IO;
+using System.Linq;
 using TalreLin.AccountServices.AppVersion;
 using TalreLin.AccountServices.AppVersion.Releases;
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Storage;
 using TalreLin.AccountServices.TeacherAccess;
+using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.StandIn;
 using VALROVIA.Persistence;
@@ -88,28 +90,54 @@ namespace School.Tests
             Assert.Equal(new System.Version(9, 0), manager.MinimalVersion.Value);
         }
     }
-    /// <summary>The account stack as the shipped AccountServicesScriptableInstaller asset binds it (offline mode).</summary>
+    /// <summary>The account stack as the host installs it in the project context (offline mode, shipped assets and prefabs).</summary>
     public class AccountServicesTests : EngineTest
     {
-        readonly DiContainer container;
+        protected readonly DiContainer container;
+        readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+
+        /// <summary>What the project context holds before the account services (015 AppInstaller, the ProjectContext prefab).</summary>
+        class HostInstaller : Installer<HostInstaller>
+        {
+            public override void InstallBindings()
+            {
+                Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
+                DataStorageManagerInstaller.Install(Container, new DataStorageManager.Settings());
+                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
+            }
+        }
 
         public AccountServicesTests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
         {
-            var installer = (AccountServicesScriptableInstaller)Resources.Load("AccountServices/AccountServicesScriptableInstaller");
-            var uap = new GameObject("UAP").AddComponent<UAP_AccessibilityManager>();
-            // As AppInstaller does before it installs the account services.
-            SceneContext.ExtraBindingsEarlyInstallMethod = c =>
+            Application.logMessageReceived += OnLog;
+            ProjectContext.Setup = p =>
             {
-                c.BindInstance(uap);
-                DataStorageManagerInstaller.Install(c, new DataStorageManager.Settings());
+                p.NormalInstallers = new InstallerBase[] { new HostInstaller() };
+                var dialogs = Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), p.transform);
+                p.Installers = new[] { dialogs.GetComponent<MonoInstaller>() };
+                p.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "AccountServicesScriptableInstaller" }
+                    .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
             };
-            container = SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), c => c.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { (ScriptableObjectInstaller)Resources.Load("AccountServices/SceneContextHierarchyScriptableInstaller"), installer }).Container;
+            container = ProjectContext.Instance.Container;
             Player.Frame();
         }
 
-        [Fact]
-        public void InstallerBindsStorageLoginSessionAndProfiles()
+        void OnLog(string message, string stack, LogType type)
         {
+            if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+        }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            ProjectContext.Setup = null;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void ProjectKernelStartsStorageLoginSessionAndProfiles()
+        {
+            Assert.Empty(errors);
             Assert.NotNull(container.Resolve<IFullDataStorage>());
             Assert.NotNull(container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
             Assert.NotNull(container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>());

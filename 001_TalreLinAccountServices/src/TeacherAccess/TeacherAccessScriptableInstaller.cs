@@ -27,8 +27,7 @@ namespace TalreLin.AccountServices.TeacherAccess
             Container.Bind<TeacherMode>().AsSingle();
             Container.BindInterfacesAndSelfTo<TeacherModeViewController>().AsSingle();
             Container.BindInterfacesTo<TeacherModeEditorInitializer>().AsSingle();
-            if (teacherCodeViewPrefab != null)
-                Container.Bind<TeacherCodeView>().FromComponentInNewPrefab(teacherCodeViewPrefab).AsSingle();
+            Container.Bind<TeacherCodeView>().FromComponentInNewPrefab(teacherCodeViewPrefab).AsSingle();
         }
     }
 }

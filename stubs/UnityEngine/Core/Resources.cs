@@ -1,7 +1,8 @@
 // Stands in for Unity's Resources and the plain assets it hands out (TextAsset, Sprite, Texture/Texture2D, AudioClip, Font).
 // Assets are read from the folders given to UnityEngine.StandIn.Player.Boot: "<path>.txt/.json/.csv/.properties/.bytes/.xml"
 // gives a TextAsset, "<path>.asset.json" a ScriptableObject (its serialized fields as JSON, optional "$type"),
-// "<path>.prefab.json" a GameObject prefab ({"name", "components":[{"type","fields"}], "children":[...]}),
+// "<path>.prefab.json" a GameObject prefab ({"name", "components":[{"type","fields"}], "children":[...]}; a field written
+// "#Child/Path" links to that object of the same prefab, "#" to its root: the GameObject, or its component of the field's type),
 // and an image/audio/font file a blank placeholder of that type. Null when absent.
 // Written for this project from its callers (the project's sources and the UniTask/UniRx runtime sources).
 using System;
@@ -182,11 +183,28 @@ namespace UnityEngine
         internal static GameObject LoadPrefab(JObject json, string name)
         {
             s_LoadingAsset++;
-            try { return Build(json, name, null); }
+            try
+            {
+                var links = new List<(Component comp, string field, string path)>();
+                var root = Build(json, name, null, links);
+                foreach (var (comp, field, path) in links) Link(root, comp, field, path);
+                return root;
+            }
             finally { s_LoadingAsset--; }
         }
 
-        static GameObject Build(JObject json, string name, Transform parent)
+        /// <summary>Sets a field to an object inside the same prefab (once the whole prefab is built).</summary>
+        static void Link(GameObject root, Component comp, string field, string path)
+        {
+            System.Reflection.FieldInfo info = null;
+            for (var t = comp.GetType(); info == null && t != null; t = t.BaseType)
+                info = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            var target = root.transform.Find(path);
+            if (info == null || target == null) { Debug.LogError($"Prefab {root.name}: cannot link {comp.GetType().Name}.{field} to '#{path}'"); return; }
+            info.SetValue(comp, info.FieldType == typeof(GameObject) ? target.gameObject : (object)target.GetComponent(info.FieldType));
+        }
+
+        static GameObject Build(JObject json, string name, Transform parent, List<(Component, string, string)> links)
         {
             var go = new GameObject((string)json["name"] ?? name);
             if (json["active"] != null) go.m_ActiveSelf = (bool)json["active"];
@@ -198,10 +216,18 @@ namespace UnityEngine
                 var t = TypeFinder.Find((string)c["type"]);
                 if (t == null) { Debug.LogError($"Prefab {name}: component type '{c["type"]}' not found"); continue; }
                 var comp = go.GetComponent(t) is Transform tr && t.IsAssignableFrom(tr.GetType()) ? tr : go.AddComponent(t);
-                if (comp != null && c["fields"] is JObject fields) JsonUtility.FromJsonOverwrite(fields.ToString(), comp);
+                if (comp != null && c["fields"] is JObject fields)
+                {
+                    foreach (var link in fields.Properties().Where(p => p.Value.Type == JTokenType.String && ((string)p.Value).StartsWith("#")).ToList())
+                    {
+                        links.Add((comp, link.Name, ((string)link.Value).Substring(1)));
+                        link.Remove();
+                    }
+                    JsonUtility.FromJsonOverwrite(fields.ToString(), comp);
+                }
                 if (comp is Behaviour b && c["enabled"] != null) b.m_Enabled = (bool)c["enabled"];
             }
-            foreach (JObject child in (json["children"] as JArray) ?? new JArray()) Build(child, null, go.m_Transform);
+            foreach (JObject child in (json["children"] as JArray) ?? new JArray()) Build(child, null, go.m_Transform, links);
             return go;
         }
     }

@@ -23,8 +23,6 @@ namespace TalreLin.AccountServices.Profiles.Synchronization
         protected override void InstallProfileManager()
         {
             var manager = new ProfileManager(capacity);
-            Container.Bind<IStateable<ProfileManagerState>>().FromInstance(manager);
-            Container.Bind<System.IObservable<ProfileManagerState>>().FromInstance(manager);
             Container.Bind<IProfileService>().FromInstance(new ProfileServiceStub(0f));
             Container.BindIFactory<IProfile, ISynchronizer<IProfile>>().To<ProfileSynchronizerStub>().AsSingle();
             Container.BindInterfacesAndSelfTo<ProfileSynchronizerManager>().AsSingle();
