@@ -1,5 +1,17 @@
 using System.IO;
 using System.Linq;
+using Cysharp.Threading.Tasks;
+using TalreLin.AccountServices.Backend;
+using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.Login.Utilities;
+using LoginDialogs = TalreLin.AccountServices.Login.Utilities.LoginAccessControllerExtensions;
+using TalreLin.AccountServices.UserDialog;
+using TalreLin.AccountServices.UserDialog.Choice;
+using UnityEngine.UI;
+using VALROVIA.Backend.UserBackend;
+using VALROVIA.Backend.UserBackend.Testing;
+using VALROVIA.LoginAccess;
 using TalreLin.AccountServices.AppVersion;
 using TalreLin.AccountServices.AppVersion.Releases;
 using TalreLin.AccountServices.Installers;
@@ -142,6 +154,56 @@ namespace School.Tests
             Assert.NotNull(container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
             Assert.NotNull(container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>());
             Assert.NotNull(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>());
+        }
+
+        /// <summary>Logs in through the multiplexer as a student of the offline stub backend (the ping goes to the local server).</summary>
+        UniTask<IUserInfo> LoginAsStudent(LocalServer.Server server)
+        {
+            container.Resolve<ConnectionChecker.Settings>().endpoint = server.BaseUri.ToString();
+            container.Resolve<IUserTypeManager>().UserType = UserType.Student;
+            return container.Resolve<LoginAccessControllerMultiplexer>().LoginWithUserDialog(container.Resolve<IUserDialogManager>());
+        }
+
+        /// <summary>Answers the choice dialog that shows this message, once it is open, as the user would.</summary>
+        static void Answer(string message, string button)
+        {
+            UserChoiceDialog Open() => Object.FindObjectsOfType<UserChoiceDialog>().FirstOrDefault(d => d.transform.Find("Message").GetComponent<Text>().text == message);
+            for (var frame = 0; Open() == null; frame++) { Assert.True(frame < 5000); Player.Frame(); System.Threading.Thread.Sleep(1); }
+            Open().transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        }
+
+        [Fact]
+        public void StudentLogsInAndOutWithTheProgressDialogs()
+        {
+            using var server = LocalServer.Server.Start();
+            var login = container.Resolve<LoginAccessControllerMultiplexer>();
+
+            Assert.Equal("student", SyncFrames.Run(LoginAsStudent(server)).Id);
+            Assert.True(login.LoggedIn);
+            SyncFrames.Run(login.LogoutWithUserCancellation(container.Resolve<IUserDialogManager>()));
+            Assert.False(login.LoggedIn);
+        }
+
+        [Fact]
+        public void FailedLoginShowsTheErrorUntilTheUserAnswers()
+        {
+            using var server = LocalServer.Server.Start();
+            container.Resolve<AuthenticatorStub>().CanAuthenticate = false;
+            var login = LoginAsStudent(server);
+
+            Answer(LoginDialogs.SomethingWrong_Message, "Ok");
+            Assert.Throws<LoginAccessException>(() => SyncFrames.Run(login));
+        }
+
+        [Fact]
+        public void LoginIsCancelledFromItsProgressDialog()
+        {
+            using var server = LocalServer.Server.Start();
+            var login = LoginAsStudent(server);
+
+            Answer(LoginDialogs.LoggingInMessage, "Ok");
+            Assert.Throws<System.OperationCanceledException>(() => SyncFrames.Run(login));
+            Assert.False(container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn);
         }
     }
 }
