@@ -1,5 +1,4 @@
 using TalreLin.School.Core.Tools.Nums.Scripts;
-using TalreLin.School.Core.Tools.Sheet.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 

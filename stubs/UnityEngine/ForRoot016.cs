@@ -10,7 +10,7 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     // NOTE for the merge: services' ForServices.cs declares KeyCode { None, Escape } too; keep this one (it holds both).
-    public enum KeyCode { None = 0, Return = 13, Space = 32, Escape = 27, H = 104, K = 107, L = 108, M = 109, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightControl = 305, LeftControl = 306 }
+    public enum KeyCode { None = 0, Return = 13, Space = 32, Escape = 27, G = 103, H = 104, K = 107, L = 108, M = 109, Q = 113, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightControl = 305, LeftControl = 306 }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
     public partial struct Touch

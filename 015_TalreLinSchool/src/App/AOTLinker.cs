@@ -29,6 +29,8 @@ using VALROVIA.Persistence;
 using Ralvania.Profiles.Synchronization;
 using Ralvania.CloudStorage.SasProvider;
 using Ralvania.CloudStorage.Stubs;
+using ProfileSessionManager = TalreLin.School.Profiles.ProfileSessionManager;
+using ProfileSynchronizerManager = Ralvania.Profiles.Synchronization.ProfileSynchronizerManager;
 
 namespace TalreLin.School.App
 {

@@ -144,7 +144,7 @@ namespace TalreLin.School.Books
             }
 
             var status = m_resourceHandler.GetResourceStatus(url);
-            if (status != ResourceStatus.Available)
+            if (status != ResourceStatus.Cached)
             {
                 if (this.OnResultResource != null && _withErrorEvents)
                     this.OnResultResource(_key, status, null, _userData);
@@ -168,7 +168,7 @@ namespace TalreLin.School.Books
             // raised.
             Sprite sprite = LoadByteImage.LoadToNewSprite(resource.Bytes);
             if (_onResultResourceEvent && this.OnResultResource != null)
-                this.OnResultResource(_key, ResourceStatus.Available, sprite, _userData);
+                this.OnResultResource(_key, ResourceStatus.Cached, sprite, _userData);
             // The sprite is yielded last so a caller driving this enumerator can read it from
             // Current.
             yield return sprite;
@@ -218,7 +218,7 @@ namespace TalreLin.School.Books
         {
             public ResourceStatus GetResourceStatus(string _url)
             {
-                return ResourceStatus.Available;
+                return ResourceStatus.Cached;
             }
 
             class Resource : IResource

@@ -110,7 +110,7 @@ namespace TalreLin.School.Books
             // as userData.
             int pageNumber = (int)userData;
 
-            if (status == ResourceStatus.Available)
+            if (status == ResourceStatus.Cached)
                 spriteCache[pageNumber] = page as Sprite;
             else
                 spriteCache[pageNumber] = m_pageNotFound;

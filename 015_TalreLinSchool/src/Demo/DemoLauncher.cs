@@ -37,7 +37,7 @@ namespace TalreLin.School.Demo
           async token =>
           {
             var profileContextLoader = await profileContextManager
-              .LoadSceneAsync("DemoProfileContext");
+              .LoadSceneAsync("DemoProfileContext", LoadSceneMode.Single);
             await profileContextLoader
               .LoadSceneAsync("ScDemo", LoadSceneMode.Single, LoadSceneRelationship.Child);
           }

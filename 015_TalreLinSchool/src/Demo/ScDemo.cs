@@ -1,5 +1,5 @@
 using System.Text;
-using TalreLin.AccountServices.TeacherAccess.TeacherWeb;
+using static TalreLin.AccountServices.TeacherAccess.TeacherWeb;
 using TalreLin.AccountServices.Localization;
 using TalreLin.School.Core.Configs;
 using TalreLin.Treatments;
@@ -170,7 +170,7 @@ namespace TalreLin.School.Demo
       // Leaving the demo marks it completed, which turns demo mode off through OnDemoModeChanged.
       DemoManager.UserHasCompletedDemo = true;
 
-      sceneContextLoader.LoadSceneAsync("MainMenu");
+      sceneContextLoader.LoadSceneAsync("MainMenu", LoadSceneMode.Single);
     }
     private void FinishDemo()
     {

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
-using VALROVIA.Accessibility.Unity.Numbers;
 using VALROVIA.Persistence;
 using UniRx;
 using Ralvania.Synchronization;
@@ -18,7 +17,6 @@ using TalreLin.School.Core.Progression;
 using TalreLin.School.Stickers.Packs;
 using Profile = TalreLin.AccountServices.Profiles.Storage.ProfileStorageUtility;
 using Ralvania.CloudStorage;
-using Ralvania.Synchronization.Survivor;
 
 namespace TalreLin.School.Profiles
 {

@@ -5,7 +5,6 @@ using TalreLin.AccountServices.AppVersion;
 using TalreLin.AccountServices.AppVersion.UpdateNotifier;
 using TalreLin.AccountServices.Login;
 using TalreLin.Analytics.AmplitudeWeb;
-using TalreLin.Debugging;
 using TalreLin.School.Activities.CardLine.Game;
 using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.App.Installers;

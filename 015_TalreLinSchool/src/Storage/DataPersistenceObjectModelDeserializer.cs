@@ -9,6 +9,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using TalreLin.School.Core.Progression;
+using TalreLin.School.Stickers;
 using VALROVIA.Core;
 using VALROVIA.Persistence;
 using static VALROVIA.Persistence.FileBaseDataStorage;

@@ -12,7 +12,7 @@ namespace TalreLin.School.Utilities
             return GetArrayLength(bitArray.Length, 32);
         }
 
-        public static int GetArrayLength(int n, int div)
+        public static int GetArrayLength(this int n, int div)
         {
             if (n <= 0)
                 return 0;

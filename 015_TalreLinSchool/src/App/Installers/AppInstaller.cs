@@ -32,7 +32,6 @@ using System.IO;
 using Consolation;
 using TalreLin.AccountServices.Localization;
 using TalreLin.AccountServices.Storage;
-using TalreLin.School.Core.Localization;
 using TalreLin.Zenject.SceneContextHierarchy;
 using TalreLin.Transitions;
 using Ralvania.Profiles;

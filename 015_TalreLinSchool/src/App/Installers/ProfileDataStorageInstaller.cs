@@ -21,7 +21,7 @@ namespace TalreLin.School.App.Installers
             // removed profile's file is found.
             var filePath = ProfileStorageUtility.ProfileStoragePath(profile, product.Name);
             
-            IObjectFileStorer storage = new ObjectFileStorer(serializer, filePath, verboseError: false);
+            IObjectFileStorer storage = new ObjectFileStorer(serializer, filePath, false);
             FileBaseStorageWithId fileStorage = new FileBaseStorageWithId(storage, profile.Id);
             ConsistencyCheckCallback onFirstCheck = null;
             // The first consistency check forces the profile model into a consistent state, then

@@ -20,6 +20,7 @@ using TalreLin.School.App.Installers;
 using TalreLin.Transitions;
 using UnityEngine.SceneManagement;
 using Zenject;
+using gw.unium;
 using Component = UnityEngine.Component;
 
 namespace TalreLin.School.Products.Menu

@@ -1,6 +1,5 @@
 using Zenject;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 namespace TalreLin.School.Utilities.Touchables
 {

@@ -134,7 +134,7 @@ namespace TalreLin.School.Utilities.Touchables
            if (!m_IsMoving && m_TchMgr.GetTouchCount() == 2)
             {
                 
-                if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.eTOUCH_BEGIN || m_TchMgr.CurrentState == MultiTouchMgr.TouchState.eTOUCH_MOVE)
+                if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown || m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
                 {
                     if (TestCurrentTouchable())
                     {

@@ -42,7 +42,7 @@ namespace TalreLin.School.Utilities.Touchables
             // Needs exactly m_NbrFinger touches; any other count below ends the scroll.
             if (!m_IsMoving && m_TchMgr.GetTouchCount() == m_NbrFinger)
             {
-                if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.eTOUCH_BEGIN || m_TchMgr.CurrentState == MultiTouchMgr.TouchState.eTOUCH_MOVE)
+                if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown || m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
                 {
                     if (TestCurrentTouchable())
                     {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using TalreLin.School.Stickers.Views.Movable;
-using TalreLin.School.Stickers.Controllers.Zenject;
 
 namespace TalreLin.School.Stickers.Views.Entities
 {
@@ -41,7 +40,7 @@ namespace TalreLin.School.Stickers.Views.Entities
 
         void Update()
         {
-            if(touchMgr.CurrentState != MultiTouchMgr.TouchState.Disabled)
+            if(touchMgr.CurrentState != MultiTouchMgr.TouchState.None)
             {
                 // ScreenToWorldPoint here gets z = 0, so under a perspective camera the point lies
                 // on the near plane.

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using VALROVIA.Core.Math.Zones;
 using Ease = VALROVIA.Core.Math.Ease;
 using Random = UnityEngine.Random;
 

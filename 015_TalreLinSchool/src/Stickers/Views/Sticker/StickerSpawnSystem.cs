@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 using Zenject;
 using TalreLin.School.Stickers.Views.Desktop;

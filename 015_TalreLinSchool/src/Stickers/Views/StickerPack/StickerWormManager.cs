@@ -33,7 +33,7 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 		{
 			if (following)
 			{
-				if (touchMgr.CurrentState != MultiTouchMgr.TouchState.NoFinger)
+				if (touchMgr.CurrentState != MultiTouchMgr.TouchState.None)
 				{
 					Vector3 pointerPosition = Input.touchCount > 0 ? new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y) : Input.mousePosition;
 					position = Camera.main.ScreenToWorldPoint(pointerPosition);
