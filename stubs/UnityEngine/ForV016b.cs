@@ -44,10 +44,4 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Shader shader { get; set; }
     }
-
-    public sealed partial class Sprite
-    {
-        /// <summary>The sprite's box in world units around its (centred) pivot.</summary>
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width, rect.height, 0) / pixelsPerUnit);
-    }
 }
