@@ -14,15 +14,18 @@ namespace School.Tests
         public void HostBootsTheProjectContextAndTheFirstScene()
         {
             var logs = new List<string>();
-            Application.LogCallback onLog = (message, _, _) => logs.Add(message);
+            var errors = new List<string>();
+            Application.LogCallback onLog = (message, _, type) => (type == LogType.Error || type == LogType.Exception ? errors : logs).Add(message);
             Application.logMessageReceived += onLog;
             var app = App.Start(DataPath);
             Assert.Equal(5, Player.RunFrames(5));
             Application.logMessageReceived -= onLog;
 
+            Assert.Empty(errors);
             Assert.Contains(logs, line => line.StartsWith("Host: project context ready"));
             Assert.Same(app.Context.Container, ProjectContext.Instance.Container);
             Assert.Equal("en", app.Context.Container.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI.CultureName);
+            Assert.NotNull(app.Context.Container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
             Assert.Equal(App.FirstScene, SceneManager.GetActiveScene().name);
         }
     }
