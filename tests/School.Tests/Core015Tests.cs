@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using TalreLin.School.Core;
 using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Progression;
+using TalreLin.School.Core.Tools.NumberSound;
 using TalreLin.School.Core.Tools.PlaceValueCube.Model;
 using VALROVIA.Persistence;
 using Xunit;
@@ -89,6 +94,57 @@ namespace School.Tests
             float first = 0, second = 0;
             TalreLin.School.Core.Utilities.EquationQuizUtility.DecodeStringMultiplication("3*4", false, ref first, ref second);
             Assert.Equal((3f, 4f), (first, second));
+        }
+    
+
+        class Questions : IConfigurable<ActivityQuizConfig>
+        {
+            public readonly List<ActivityQuizConfig> shown = new List<ActivityQuizConfig>();
+            public void Configure(ActivityQuizConfig config) => shown.Add(config);
+        }
+
+        [Fact]
+        public void QuizStepsThroughItsConfigsAndKeepsErrorsPerQuestion()
+        {
+            var questions = new Questions();
+            var first = new ActivityQuizConfig { Step = 2 };
+            var second = new ActivityQuizConfig { Step = 3 };
+            var quiz = new ActivityQuizProgressionController<ActivityQuizConfig>(questions);
+            quiz.SetConfigs(new List<ActivityQuizConfig> { first, second });
+            quiz.ComputeStep();
+            quiz.IncreaseCurrentStepErrorCount(2);
+            quiz.NextStep();
+            quiz.NextStep();
+            Assert.Equal((1, 0, 2), (quiz.CurrentIndex, quiz.CurrentStep, quiz.GetCurrentQuestionStepIndex()));
+            Assert.Equal(new[] { first, first, second }, questions.shown);
+            quiz.IncreaseCurrentStepErrorCount(1);
+            // Steps carry over the end of the last config only up to "full".
+            quiz.AddStep(5);
+            Assert.True(quiz.IsFull());
+            Assert.Equal(1f, quiz.GetProgression());
+
+            var saved = quiz.GetConfig();
+            Assert.Equal(new List<int> { 2, 0, 1, 0, 0 }, saved.errors);
+            Assert.Equal(2, saved.GetAmountOfStepsWithError());
+            saved.stars = 1;
+            Assert.Equal(100, saved.ProgressionPercent);
+
+            var resumed = new ActivityQuizProgressionController<ActivityQuizConfig>(questions);
+            resumed.SetConfigs(new List<ActivityQuizConfig> { first, second });
+            resumed.Configure(new ActivityQuizProgression { index = 0, step = 1, errors = saved.errors });
+            resumed.PreviousStep();
+            Assert.Equal(2, resumed.GetCurrentStepErrorCount());
+        }
+
+        [Theory]
+        [InlineData("en-US", 15, 50, "ten minutes to four")]
+        [InlineData("fr-FR", 15, 15, "quinze heures et quinze minutes")]
+        [InlineData("nb-NO", 15, 30, "klokka er halv fire")]
+        [InlineData("fi-FI", 15, 10, "kello on kymmenen minuuttia yli kolme")]
+        public void ClockTimeIsSaidInWords(string culture, int hour, int minute, string words)
+        {
+            var sentence = new NumberTimeManager().GetTime(new DateTime(2020, 1, 1, hour, minute, 0), CultureInfo.GetCultureInfo(culture));
+            Assert.Equal(words, string.Join(" ", sentence));
         }
     }
 }

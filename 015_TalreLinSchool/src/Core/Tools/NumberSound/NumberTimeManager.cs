@@ -611,9 +611,9 @@ namespace TalreLin.School.Core.Tools.NumberSound
 
             // Hours
             int startHourPart = sentence.Count;
-            // Receives the minute after GetMinutePart_EN may have rewritten it (e.g. 50 becomes
-            // 10).
-            sentence.AddRange(GetHourPart_EN(ref hour, minute, isDigit, isApprox, out hourIdx));
+            // Takes the clock's minute, not the one GetMinutePart_EN rewrote (e.g. 50 to 10), so
+            // past the half hour the coming hour is named.
+            sentence.AddRange(GetHourPart_EN(ref hour, time.Minute, isDigit, isApprox, out hourIdx));
             if (hourIdx != -1)
             {
                 hourIdx = hourIdx + startHourPart;
