@@ -1,6 +1,8 @@
 // Stands in for the Unity engine members that part 015's Core activity base, quiz views and feedback players call and
-// the engine stand-in lacks (IMGUI box and text area, a particle system's live particle count, named texture offsets).
-// Written for this project from its callers in 015 (ActivityController.2, FeedbackPlayer, _Quarantine, Soustracter).
+// the engine stand-in lacks (IMGUI box and text area, a particle system's particles as
+// a script reads, emits and writes them, named texture offsets, a ray test on bounds).
+// Written for this project from its callers in 015 (ActivityController.2, FeedbackPlayer, _Quarantine, Soustracter,
+// PlaceValueUtilsTestParticles).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,10 +13,77 @@ namespace UnityEngine
         public static string TextArea(Rect position, string text) => text;
     }
 
+    /// <summary>
+    /// Particles are kept as scripts emit and set them; the stand-in simulates none (they neither move nor
+    /// age), so only particles that a script emitted are alive.
+    /// </summary>
     public sealed partial class ParticleSystem
     {
-        /// <summary>The stand-in simulates no particles, so none are alive.</summary>
-        public int particleCount => 0;
+        readonly List<Particle> m_Particles = new List<Particle>();
+        int m_MaxParticles = 1000;
+
+        public int particleCount => m_Particles.Count;
+
+        public partial struct Particle
+        {
+            public Vector3 position { get; set; }
+            public float startLifetime { get; set; }
+        }
+
+        public partial struct EmitParams
+        {
+            public float startLifetime { get; set; }
+        }
+
+        public partial struct MainModule
+        {
+            public float startLifetime { get => system.startLifetime; set => system.startLifetime = value; }
+            public int maxParticles { get => system.m_MaxParticles; set => system.m_MaxParticles = value; }
+        }
+
+        /// <summary>Adds count particles, no more than maxParticles in all.</summary>
+        public void Emit(EmitParams emitParams, int count)
+        {
+            for (int i = 0; i < count && m_Particles.Count < m_MaxParticles; i++)
+                m_Particles.Add(new Particle { startLifetime = emitParams.startLifetime });
+        }
+
+        /// <summary>Copies the live particles into the array (as many as fit) and returns how many were copied.</summary>
+        public int GetParticles(Particle[] particles)
+        {
+            int count = Mathf.Min(particles.Length, m_Particles.Count);
+            m_Particles.CopyTo(0, particles, 0, count);
+            return count;
+        }
+
+        /// <summary>The first size particles of the array become the live ones.</summary>
+        public void SetParticles(Particle[] particles, int size)
+        {
+            m_Particles.Clear();
+            for (int i = 0; i < size && i < particles.Length; i++) m_Particles.Add(particles[i]);
+        }
+    }
+
+    public partial struct Bounds
+    {
+        /// <summary>Whether the ray (forward from its origin) passes through the box (slab test).</summary>
+        public bool IntersectRay(Ray ray)
+        {
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float origin = ray.origin[axis], direction = ray.direction[axis];
+                if (Mathf.Abs(direction) < 1e-8f)
+                {
+                    if (origin < min[axis] || origin > max[axis]) return false;
+                    continue;
+                }
+                float t1 = (min[axis] - origin) / direction, t2 = (max[axis] - origin) / direction;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            return near <= far && far >= 0f;
+        }
     }
 
     public partial class Material

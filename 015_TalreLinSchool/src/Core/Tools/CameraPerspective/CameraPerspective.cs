@@ -10,6 +10,13 @@ namespace TalreLin.CameraPerspective.Scripts
     public class CameraPerspective : MonoBehaviour
     {
         public Vector2 lensShift;
+
+        /// <summary>The camera's ray through a screen point, bent by the lens shift per unit of depth.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Ray ray = GetComponent<Camera>().ScreenPointToRay(position);
+            return new Ray(ray.origin, ray.direction + transform.rotation * (Vector3)lensShift);
+        }
     }
 
     /// <summary>
