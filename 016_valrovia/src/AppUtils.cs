@@ -7,7 +7,7 @@ using System.Text;
 public static class AppUtils
 {
     
-    public static int GetOccurence_LL<T>(T _sz,List<T> _Lsz)
+    public static int GetOccurence_LL<T>(this T _sz,List<T> _Lsz)
     {
         int res = 0;
         for (int i = 0; i < _Lsz.Count; i++)
@@ -40,7 +40,7 @@ public static class AppUtils
 	    return Split(_input, StringSplitOptions.RemoveEmptyEntries, _func, _char);
         
     }
-    public static List<T> Split<T>(string _input , StringSplitOptions _szOpt,Func<string,T> _func,params char[] _char)
+    public static List<T> Split<T>(this string _input , StringSplitOptions _szOpt,Func<string,T> _func,params char[] _char)
     {
         List<T> res = new List<T>();
         var items = _input.Split(_char, _szOpt);
@@ -54,7 +54,7 @@ public static class AppUtils
     /// Empties the given list while building the shuffled copy, so callers must pass a list they no
     /// longer need.
     /// </summary>
-    public static List<T> RandomList<T>(List<T> _list)
+    public static List<T> RandomList<T>(this List<T> _list)
     {
         List<T> res = new List<T>();
         while (_list.Count > 0)

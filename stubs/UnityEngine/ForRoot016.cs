@@ -22,6 +22,11 @@ namespace UnityEngine
         P = 112,
         Keypad0 = 256,
         Keypad9 = 265,
+        R = 114,
+        S = 115,
+        W = 119,
+        V = 118,
+        Q = 113,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
