@@ -14,19 +14,17 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Particles are kept as scripts emit and set them; the stand-in simulates none (they neither move nor
-    /// age), so only particles that a script emitted are alive.
+    /// Particles are kept as scripts emit and set them (the live array is ForActD's); the stand-in simulates
+    /// none (they neither move nor age), so only particles that a script emitted or set are alive.
     /// </summary>
     public sealed partial class ParticleSystem
     {
-        readonly List<Particle> m_Particles = new List<Particle>();
         int m_MaxParticles = 1000;
 
-        public int particleCount => m_Particles.Count;
+        public int particleCount => m_Particles.Length;
 
         public partial struct Particle
         {
-            public Vector3 position { get; set; }
             public float startLifetime { get; set; }
         }
 
@@ -44,23 +42,10 @@ namespace UnityEngine
         /// <summary>Adds count particles, no more than maxParticles in all.</summary>
         public void Emit(EmitParams emitParams, int count)
         {
-            for (int i = 0; i < count && m_Particles.Count < m_MaxParticles; i++)
-                m_Particles.Add(new Particle { startLifetime = emitParams.startLifetime });
-        }
-
-        /// <summary>Copies the live particles into the array (as many as fit) and returns how many were copied.</summary>
-        public int GetParticles(Particle[] particles)
-        {
-            int count = Mathf.Min(particles.Length, m_Particles.Count);
-            m_Particles.CopyTo(0, particles, 0, count);
-            return count;
-        }
-
-        /// <summary>The first size particles of the array become the live ones.</summary>
-        public void SetParticles(Particle[] particles, int size)
-        {
-            m_Particles.Clear();
-            for (int i = 0; i < size && i < particles.Length; i++) m_Particles.Add(particles[i]);
+            var particles = new List<Particle>(m_Particles);
+            for (int i = 0; i < count && particles.Count < m_MaxParticles; i++)
+                particles.Add(new Particle { startLifetime = emitParams.startLifetime });
+            m_Particles = particles.ToArray();
         }
     }
 
