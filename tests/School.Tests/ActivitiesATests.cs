@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalreLin.School.Activities.AlgoBot_Sandbox;
+using TalreLin.School.Activities.AlgoDraw_Quiz;
 using TalreLin.School.Activities.Calligraphy_Quiz.Scripts;
 using TalreLin.School.Activities.CardLine.Card.Bundles;
 using TalreLin.School.Activities.CardLine.Card.Model;
@@ -42,6 +43,10 @@ namespace School.Tests
             Assert.Equal("Normal", customer.ModeAdd);
             Assert.Equal(9f, customer.MaxPrice);
             Assert.Throws<FormatException>(() => Configs<CalligraphyQuizConfig>("Number;Layout\n3"));
+            // The drawing quiz locks its tools; its target board must be a shipped asset.
+            var algoDraw = Configs<AlgoDrawQuizConfig>("DrawBoard;Code\nBoards/Missing;Sequence()")[0];
+            Assert.False(algoDraw.ControlTool);
+            Assert.Throws<ArgumentException>(() => algoDraw.Initialize());
         }
 
         [Fact]
