@@ -14,7 +14,7 @@ public static class AppUtils
             if (_Lsz[i].Equals(_sz)) res++;
         return res;
     }
-    public static T GetElt<T>(List<T> _lT,bool _remove=false)
+    public static T GetElt<T>(this List<T> _lT,bool _remove=false)
 	{
 		// Picks a uniformly random element; Random.Range with int bounds excludes the upper bound,
 		// so every index is reachable.
@@ -26,7 +26,7 @@ public static class AppUtils
 		return res;
 	}
 
-    public static List<string> SplitText(string _input, params char[] _char)
+    public static List<string> SplitText(this string _input, params char[] _char)
     {
         return SplitText(_input, StringSplitOptions.RemoveEmptyEntries, _char);
     }
@@ -35,7 +35,7 @@ public static class AppUtils
         return _input.Split(_char, _szOpt).ToList();
     }
 
-    public static List<T> Split<T>(string _input,Func<string,T> _func, params char[] _char)
+    public static List<T> Split<T>(this string _input,Func<string,T> _func, params char[] _char)
     {
 	    return Split(_input, StringSplitOptions.RemoveEmptyEntries, _func, _char);
         

@@ -13,6 +13,20 @@ namespace UnityEngine
     public enum KeyCode { None = 0, Return = 13, Space = 32, Escape = 27, H = 104, K = 107, L = 108, M = 109, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightControl = 305, LeftControl = 306,
         N = 110,
         T = 116,
+        A = 97,
+        Backspace = 8,
+        Alpha0 = 48,
+        Alpha1 = 49,
+        Alpha2 = 50,
+        Alpha3 = 51,
+        Alpha4 = 52,
+        Alpha5 = 53,
+        Alpha6 = 54,
+        Alpha7 = 55,
+        Alpha8 = 56,
+        Alpha9 = 57,
+        RightShift = 303,
+        LeftShift = 304,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>

@@ -176,8 +176,8 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
 
 				// Effet Pop
 				RendererAnchor RA = instantiator.InstantiateComponent<RendererAnchor>( NewBr.gameObject );
-				RA.m_AnchorH = RendererAnchor.AnchorTypeH.BOTTOM;
-				RA.m_AnchorW = RendererAnchor.AnchorTypeW.CENTER;
+				RA.m_AnchorH = RendererAnchor.AnchorTypeH.DOWN;
+				RA.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
 				// Anchored at the bottom so the brick grows upward from the row's base while its y
 				// scale eases from 0 to 1.
 				RA.m_Decal = new Vector3( 0, -0.5F, 0 );

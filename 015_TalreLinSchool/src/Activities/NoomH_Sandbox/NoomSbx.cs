@@ -86,10 +86,10 @@ namespace TalreLin.School.Activities.NoomH_Sandbox
 		{
 			base.UpdateInternal();
 
-			// A one-finger drag or pinch on empty space highlights the line under the pointer; the
-			// grid is reset once when that stops.
+			// A one-finger drag on empty space highlights the line under the pointer (MultiTouchMgr has
+			// no pinch state); the grid is reset once when that stops.
 			if (m_TchMgr.CurrentTouchable == null && m_TchMgr.GetTouchCount() < 2 &&
-				(m_TchMgr.CurrentState == MultiTouchMgr.TouchState.DRAG || m_TchMgr.CurrentState == MultiTouchMgr.TouchState.PINCH))
+				m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Drag)
 			{
 				Vector3 mouseWorld = m_TchMgr.MouseWorld();
 				ComputeDrag_LL((int)mouseWorld.y);

@@ -120,7 +120,7 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox
 
             if (m_UseEquation)
             {
-                TextMesh equation = m_EqtDsl.InstantiatePrefabForComponent<TextMesh>();
+                TextMesh equation = instantiator.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
                 // The "?" placeholder is shown as "...", which OnRight later replaces with the
                 // answered number.
                 equation.text = eqt.Replace("?", "...");

@@ -56,7 +56,7 @@ namespace TalreLin.School.Activities.NoomModelIntro2_Quiz
         private void AddEqtDsp(ModelBase _model)
         {
             string l_str = _model.ToString();
-            var l_txt = auf.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
+            var l_txt = instantiator.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
             l_txt.text = l_str.Replace("?", EquationQuizUtility.UnknownVariableLiteral);
             l_txt.transform.parent = _model.transform;
             l_txt.transform.position = _model.GetMdlPos() + new Vector3(0f, -0.15f, 0);
@@ -85,8 +85,8 @@ namespace TalreLin.School.Activities.NoomModelIntro2_Quiz
             int l_Int1 = int.Parse(l_val);
             int l_Int2 = int.Parse(l_val2);
 
-            ModelNums l_npi1 = NumsFactory.CreateNums(auf, l_Int1) as ModelNums;
-            ModelNums l_npi2 = NumsFactory.CreateNums(auf, l_Int2) as ModelNums;
+            ModelNums l_npi1 = NumsFactory.CreateNums(instantiator, l_Int1) as ModelNums;
+            ModelNums l_npi2 = NumsFactory.CreateNums(instantiator, l_Int2) as ModelNums;
 
             // Limits dragging to m_BornBox when the piece is draggable and a box is set.
             if (l_npi1.m_Tch != null && l_npi1.m_Tch is Dragable && m_BornBox != null)
@@ -209,9 +209,9 @@ namespace TalreLin.School.Activities.NoomModelIntro2_Quiz
                 m_BTOk.gameObject.SetActive(false);
                 m_CurrentSlot = m_MdlMgr.ValidModel();
 
-                RendererAnchor l_anchor = auf.InstantiateComponent<RendererAnchor>(l_mdlBase.gameObject);
-                l_anchor.m_AnchorH = RendererAnchor.AnchorTypeH.CENTER;
-                l_anchor.m_AnchorW = RendererAnchor.AnchorTypeW.CENTER;
+                RendererAnchor l_anchor = instantiator.InstantiateComponent<RendererAnchor>(l_mdlBase.gameObject);
+                l_anchor.m_AnchorH = RendererAnchor.AnchorTypeH.MIDDLE;
+                l_anchor.m_AnchorW = RendererAnchor.AnchorTypeW.MIDDLE;
                 
                 Vector3 l_SlotPos = l_anchor.CalculPos();
                 // Y is rounded to a whole unit so the model lands on the grid.
@@ -299,7 +299,7 @@ namespace TalreLin.School.Activities.NoomModelIntro2_Quiz
         /// </summary>
         private Nums PlopAnswer_LL(int _value, Vector3 _pos, string _prefab = "Prefab/Nums")
         {
-	        Nums l_Nsp = NumsFactory.CreateNums(auf, _value);
+	        Nums l_Nsp = NumsFactory.CreateNums(instantiator, _value);
 		        
 	        l_Nsp.transform.position = _pos;
 	        if (l_Nsp.m_Tch != null && l_Nsp.m_Tch is Dragable && m_BornBox != null)

@@ -179,12 +179,12 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             {
                 Destroy(m_BoxRight.gameObject);
             }
-            m_BoxLeft = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+            m_BoxLeft = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
             m_BoxLeft.SetValue(_val1, 1000);
             m_BoxLeft.transform.SetParent(m_RALeft.transform);
             m_BoxLeft.transform.localScale = Vector3.one;
             m_BoxLeft.transform.localPosition = Vector3.zero;
-            m_BoxRight = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+            m_BoxRight = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
             m_BoxRight.SetValue(_val2, 1000);
             m_BoxRight.transform.SetParent(m_RARight.transform);
             m_BoxRight.transform.localScale = Vector3.one;
@@ -214,7 +214,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             _root.ClearAllChild();
             int _v1 = 5;
             int _v2 = _val1 - 5;
-            ValuableBase _v = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+            ValuableBase _v = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
             _v.SetValue(_v1, 1000);
             _v.transform.SetParent(_root.transform);
             _v.transform.localScale = Vector3.one;
@@ -222,7 +222,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             _v5 = _v;
             if (_v2 > 0)
             {
-                ValuableBase _v5d = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+                ValuableBase _v5d = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
                 _v5d.SetValue(_v2, 1000);
                 _v5d.transform.SetParent(_root.transform);
                 _v5d.transform.localScale = Vector3.one;
@@ -291,7 +291,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
         private void NewVlbQuiz()
         {
             m_RootVlbQuiz.ClearAllChild();
-            m_VlbVerif = auf.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
+            m_VlbVerif = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
             m_VlbVerif.transform.SetParent(m_RootVlbQuiz.transform);
             m_VlbVerif.transform.localPosition = Vector3.zero;
             m_VlbVerif.transform.localScale = Vector3.zero;
@@ -361,18 +361,19 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
                         m_NextStep = 1;
                     }
                 });
-                act.AddAction(new ActionDelegate()
+                var actEnd = new ActionDelegate()
                 {
                     StartActionEvent = () =>
                     {
                         m_AnimEnd.Play();
-                    },
-                    DoActionEvent = () =>
+                    }
+                };
+                actEnd.DoActionEvent += () =>
                     {
                         // Holds the sequence until the end animation finishes.
                         return !m_AnimEnd.HasFinished();
-                    }
-                });
+                    };
+                act.AddAction(actEnd);
             }
             else
             {
@@ -519,13 +520,11 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
                 }
             };
 
-            ActionDelegate Act3 = new ActionDelegate()
-            {
-                DoActionEvent = () =>
+            ActionDelegate Act3 = new ActionDelegate();
+            Act3.DoActionEvent += () =>
                 {
                     return PB.IsFilling;
-                }
-            };
+                };
 
 
             act.AddAction(ActInt1);

@@ -251,7 +251,7 @@ namespace TalreLin.School.Activities.NumberBond2_Quiz {
                 m_BdTool.Reset();
                 Destroy(m_BdTool.gameObject);
             }
-            m_BdTool = m_BdToolPrefab.InstantiatePrefabForComponent<BondTools>();
+            m_BdTool = instantiator.InstantiatePrefabForComponent<BondTools>(m_BdToolPrefab);
             m_BdTool.m_PlusScl = 0;
             m_BdTool.m_NumbersAreIncolor = false;
 
@@ -353,7 +353,7 @@ namespace TalreLin.School.Activities.NumberBond2_Quiz {
 
         private Nums Duplicate(Nums _n, int _value) {
             // The copy is made without colliders so it cannot be dragged or used as a target.
-            Nums clone = m_NumsPrefab.InstantiatePrefabForComponent<Nums>();
+            Nums clone = instantiator.InstantiatePrefabForComponent<Nums>(m_NumsPrefab);
             clone.gameObject.DestroyAll<BoxCollider>(true);
             clone.SetValue(_value, 1000);
             // The copy is placed in the source's parent space, then moved under m_RootVerif with

@@ -614,10 +614,10 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             ActionParallel ActParaPlopEtPos = new ActionParallel();
 
             var ActIntPos = new ActionInterpolateVec3(Ease.QuadOut, startPos, endPos, duration);
-            ActIntPos.m_UpdateValue = () => GO.transform.localPosition = ActIntPos.GetValue();
+            ActIntPos.m_UpdateValue += () => GO.transform.localPosition = ActIntPos.GetValue();
 
             var ActIntScl = new ActionInterpolateVec3(Ease.BackOut, Vector3.zero, Vector3.one, duration);
-            ActIntScl.m_UpdateValue = () => GO.transform.localScale = ActIntScl.GetValue();
+            ActIntScl.m_UpdateValue += () => GO.transform.localScale = ActIntScl.GetValue();
 
             ActSrePlopEtPos.AddAction(() => SoundMgr.PlaySoundOnCam("Sounds/chtonk2", 0.4f));
 
@@ -630,7 +630,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
 
         ActionBase AnimVerif_LL(int _val, Vector3 _startPos, Vector3 _endPos, float duration)
         {
-            var num = auf.InstantiatePrefabForComponent<ValuableBase>(m_NumVerif);
+            var num = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_NumVerif);
             m_LastValuableCreated = num;
             num.SetValue(_val);
             return AnimMove_LL(num.gameObject, _startPos, _endPos, duration);
@@ -672,7 +672,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             GOGhost.transform.localScale = Vector3.zero;
 
             var ActIntScl = new ActionInterpolateVec3(Ease.BackOut, Vector3.zero, Vector3.one, 1f);
-            ActIntScl.m_UpdateValue = () => GOGhost.transform.localScale = ActIntScl.GetValue();
+            ActIntScl.m_UpdateValue += () => GOGhost.transform.localScale = ActIntScl.GetValue();
 
             return ActIntScl;
         }
@@ -744,7 +744,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
 
             var ActIntPlus = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
             m_EqtPlus.text = "+";
-            ActIntPlus.m_UpdateValue = () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
+            ActIntPlus.m_UpdateValue += () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
             ActSreEqt.AddAction(ActIntPlus);
 
             m_RightDsp.Bond.SetValue(m_RightVal.ToString());
@@ -762,7 +762,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
                 ActSreEqt.AddAction(ActEqt_LL(m_RightDsp.Bond, m_EqtR, duration));
 
             var ActIntEqual = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
-            ActIntEqual.m_UpdateValue = () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
+            ActIntEqual.m_UpdateValue += () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
             ActSreEqt.AddAction(ActIntEqual);
 
             m_MainDsp.Bond.SetValue(m_MainVal.ToString());
@@ -802,14 +802,14 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
 
             var ActIntPlus = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
             m_EqtPlus.GetComponent<TextMesh>().text = "-";
-            ActIntPlus.m_UpdateValue = () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
+            ActIntPlus.m_UpdateValue += () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
             ActSreEqt.AddAction(ActIntPlus);
 
             keyboardWithKnown.Bond.SetValue((UnknownIsLeftMember()? m_RightVal : m_LeftVal).ToString());
             ActSreEqt.AddAction(ActEqt_LL(keyboardWithKnown.Bond, m_EqtR, duration));
 
             var ActIntEqual = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
-            ActIntEqual.m_UpdateValue = () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
+            ActIntEqual.m_UpdateValue += () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
             ActSreEqt.AddAction(ActIntEqual);
 
             keyboardWithUnknown.Bond.SetValue("…");
@@ -870,13 +870,13 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
 
                 var ActIntPlus = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
                 m_EqtPlus.GetComponent<TextMesh>().text = "-";
-                ActIntPlus.m_UpdateValue = () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
+                ActIntPlus.m_UpdateValue += () => m_EqtPlus.transform.localScale = Vector3.one * ActIntPlus.GetValue();
                 ActSreEqt.AddAction(ActIntPlus);
 
                 ActSreEqt.AddAction(ActEqt_LL(keyboardWithKnown.Bond, m_EqtR, duration));
 
                 var ActIntEqual = new ActionInterpolate(Ease.BackOut, 0, 1, duration);
-                ActIntEqual.m_UpdateValue = () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
+                ActIntEqual.m_UpdateValue += () => m_EqtEqual.transform.localScale = Vector3.one * ActIntEqual.GetValue();
                 ActSreEqt.AddAction(ActIntEqual);
             }
 
@@ -895,7 +895,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
 
             // The copy is created hidden and only shown when this step starts, as the whole
             // sequence is built before any of it plays.
-            var Txm = auf.InstantiatePrefabForComponent<TextMesh>(textMeshPrefab);
+            var Txm = instantiator.InstantiatePrefabForComponent<TextMesh>(textMeshPrefab);
             Txm.text = _source.TextValue;
             Txm.transform.parent = m_CreatedObjects.transform;
             Txm.transform.position = _source.transform.position;
@@ -909,7 +909,7 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
             ActSreProj.AddAction(ActDel);
 
             var ActInt = new ActionInterpolateVec3(Ease.QuadOut, _startPos, _endPos, duration);
-            ActInt.m_UpdateValue = () => Txm.transform.position = ActInt.GetValue();
+            ActInt.m_UpdateValue += () => Txm.transform.position = ActInt.GetValue();
             ActSreProj.AddAction(ActInt);
 
             var ActDelDest = new ActionDelegate();

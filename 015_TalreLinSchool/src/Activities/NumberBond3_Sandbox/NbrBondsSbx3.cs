@@ -131,7 +131,7 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
             m_MdlMgr.LockModel(m_CurrentModel); //On bloque le nouveau Model
             m_CurrentModel.transform.position = Vector3.zero; //on lui affecte une position
 
-            m_CurrentModel.gameObject.InstantiateComponent<RendererAnchor>().Compute();
+            instantiator.InstantiateComponent<RendererAnchor>(m_CurrentModel.gameObject).Compute();
             //on Effectue les differentes action pour le nouveau Model
 
             m_Trash.RegisterGO(m_CurrentModel.gameObject); //on enregistre l'object dans la poubelle
@@ -143,7 +143,7 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
             for (int i = 0; i < lVbl.Count; i++)
             {
                 var mTch =
-                    m_MdlTchPrefab.InstantiatePrefabForComponent<ModelTouch>(); //on instantie les modelTouch
+                    instantiator.InstantiatePrefabForComponent<ModelTouch>(m_MdlTchPrefab); //on instantie les modelTouch
 
                 mTch.Init(lVbl[i]); //on les initialise
 

@@ -298,7 +298,7 @@ namespace TalreLin.School.Activities.NumberBond4_Quiz
 
             for (int i = 0; i < _lVal.Count; i++)
             {
-                ValuableBase vlb = auf.InstantiatePrefabForComponent<ValuableBase>(_prefab);
+                ValuableBase vlb = instantiator.InstantiatePrefabForComponent<ValuableBase>(_prefab);
                 vlb.transform.SetParent(_root.transform);
                 vlb.transform.localPosition = Vector3.zero;
                 vlb.m_PrePack = true;

@@ -359,7 +359,7 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
 
             // The old instance was destroyed above, so the handlers below are added once to fresh
             // spots.
-            m_BdTool = auf.InstantiatePrefabForComponent<BondTools>(m_BdToolPrefab);
+            m_BdTool = instantiator.InstantiatePrefabForComponent<BondTools>(m_BdToolPrefab);
 
             m_BdTool.m_UpdateNums = false;
             m_BdTool.m_PlusScl = 0;
@@ -524,7 +524,7 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
         /// </summary>
         private Nums Duplicate(Nums _n, int _value)
         {
-            Nums noom = auf.InstantiatePrefabForComponent<Nums>(m_NumsPrefab);
+            Nums noom = instantiator.InstantiatePrefabForComponent<Nums>(m_NumsPrefab);
             noom.gameObject.DestroyAll<BoxCollider>();
             noom.SetValue(_value, 1000.0f);
             noom.transform.parent = _n.transform.parent;

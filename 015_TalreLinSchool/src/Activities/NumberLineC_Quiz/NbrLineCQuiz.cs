@@ -94,7 +94,7 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
                 if (UnityEngine.Random.Range(0, 11) >= noStar)
                 {
                     m_LCard[i].ShowStar(false);
-                    GameObject star = auf.InstantiatePrefab(m_StarPrefab);
+                    GameObject star = instantiator.InstantiatePrefab(m_StarPrefab);
                     star.transform.parent = m_NbrLine.transform;
                     star.transform.localScale = Vector3.one * .4f;
                     // Line-local y equals the spot value, so a star for spot 7 sits at (2, 7, 0)
@@ -110,7 +110,7 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
 
         CardNbrLine CreateCard(GameObject _objToCreate, int _value)
         {
-            CardNbrLine cd = auf.InstantiatePrefabForComponent<CardNbrLine>(m_CdLinePrefab);
+            CardNbrLine cd = instantiator.InstantiatePrefabForComponent<CardNbrLine>(m_CdLinePrefab);
             cd.m_ObjToCreate = _objToCreate;
             cd.SetValue(_value);
             cd.transform.position = Vector3.zero;
@@ -135,7 +135,7 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
 
             if (!m_CurrentCard)
             {
-                if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Catch && m_TchMgr.CurrentTouchable != null && m_TchMgr.CurrentTouchable.GetRoot().gameObject.GetComponentRecu<CardNbrLine>() != null)
+                if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown && m_TchMgr.CurrentTouchable != null && m_TchMgr.CurrentTouchable.GetRoot().gameObject.GetComponentRecu<CardNbrLine>() != null)
                 {
                     m_CurrentCard = m_TchMgr.CurrentTouchable.GetRoot().gameObject.GetComponent<CardNbrLine>();
                 }
@@ -203,7 +203,7 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
                 m_LCard.Clean();
                 _card.gameObject.DestroyAll<BoxCollider>();
 
-                GameObject star = auf.InstantiatePrefab(m_StarPrefab);
+                GameObject star = instantiator.InstantiatePrefab(m_StarPrefab);
                 Vector3 camPos = Camera.main.transform.position;
                 camPos.z += 2f;
 
@@ -257,10 +257,10 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
                 _cd.transform.parent = null;
             }
 
-            ActionInterpolateVec3 ActIntP = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SmoothStep, StartPos, StopPos, .35f);
+            ActionInterpolateVec3 ActIntP = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SineInOut, StartPos, StopPos, .35f);
             ActIntP.m_UpdateValue += () => { if (_cd != null) { _cd.transform.position = ActIntP.GetValue(); } };
 
-            ActionInterpolateVec3 ActIntS = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.Flash, _cd.transform.localScale, Vector3.one, .35f);
+            ActionInterpolateVec3 ActIntS = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.ExpoOut, _cd.transform.localScale, Vector3.one, .35f);
             ActIntS.m_UpdateValue += () => { if (_cd != null) { _cd.transform.localScale = ActIntS.GetValue(); } };
 
             ActionParallel ActP = new ActionParallel();
@@ -296,11 +296,11 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
             targetPos.x += 2f;
 
             // Position.
-            ActionInterpolateVec3 ActIntV = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SmoothStep, cardPos, targetPos, .35f);
+            ActionInterpolateVec3 ActIntV = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SineInOut, cardPos, targetPos, .35f);
             ActIntV.m_UpdateValue += () => _card.transform.position = ActIntV.GetValue();
 
             // Scale.
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SmoothStep, _card.transform.localScale, Vector3.one * 0.25f, .35f);
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.SineInOut, _card.transform.localScale, Vector3.one * 0.25f, .35f);
             ActIntScl.m_UpdateValue += () => _card.transform.localScale = ActIntScl.GetValue();
 
             ActionParallel parallel = new ActionParallel();

@@ -260,7 +260,7 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 
 			if (m_CurrentCard == null)
 			{
-				if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.TouchBegan)
+				if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown)
 				{
 					// The presence check searches the root recursively but the fetch reads only
 					// the root, so m_CurrentCard can end up null when the card component sits on a

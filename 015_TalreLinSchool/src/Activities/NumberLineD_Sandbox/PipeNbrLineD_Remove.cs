@@ -107,7 +107,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
       int StartValue = m_NbrLine.IntValue;
       act_Init.StartActionEvent += () => {
         if(m_OnStartFilling != null){m_OnStartFilling();}
-        if(m_EvtStartFilling != null){m_EvtStartFilling();}
+        if(m_EvtStartFilling != null){m_EvtStartFilling.Invoke();}
       };
       act.AddAction(act_Init);
       for(int i = 0; i < m_CurrentValue; i++){
@@ -166,7 +166,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
         m_CurrentValuablesAggregate = null;
         Hide(true);
         if(m_OnEndFilling != null){m_OnEndFilling();}
-        if(m_EvtEndFilling != null){m_EvtEndFilling();}
+        if(m_EvtEndFilling != null){m_EvtEndFilling.Invoke();}
       };
       act.AddAction(act_S);
       return act;
@@ -177,7 +177,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
       var act_Init = new ActionDelegate();
       act_Init.StartActionEvent += () => {
         if(m_OnStartFilling != null){m_OnStartFilling();}
-        if(m_EvtStartFilling != null){m_EvtStartFilling();}
+        if(m_EvtStartFilling != null){m_EvtStartFilling.Invoke();}
       };
       act.AddAction(act_Init);
       for(int i = 0; i < m_CurrentValue; i++){
@@ -213,7 +213,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
         m_CurrentV      = null;
         Hide(true);
         if(m_OnEndFilling != null){m_OnEndFilling();}
-        if(m_EvtEndFilling != null){m_EvtEndFilling();}
+        if(m_EvtEndFilling != null){m_EvtEndFilling.Invoke();}
       };
       act.AddAction(act_Stop);
       return act;
@@ -225,7 +225,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
       var act_Init = new ActionDelegate();
       act_Init.StartActionEvent += () => {
         if(m_OnStartFilling != null){m_OnStartFilling();}
-        if(m_EvtStartFilling != null){m_EvtStartFilling();}
+        if(m_EvtStartFilling != null){m_EvtStartFilling.Invoke();}
       };
       act.AddAction(act_Init);
       act_Init.StartActionEvent += () => {
@@ -272,7 +272,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
 
         Hide(true);
         if(m_OnEndFilling != null){m_OnEndFilling();}
-        if(m_EvtEndFilling != null){m_EvtEndFilling();}
+        if(m_EvtEndFilling != null){m_EvtEndFilling.Invoke();}
       };
       act.AddAction(act_Stop);
       return act;

@@ -177,14 +177,14 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
 
       var act = new ActionSerie();
       act.AddAction(()=>{
-        m_RootVlb.m_AnchorH = RendererAnchor.AnchorTypeH.Center;
-        m_RootVlb.m_AnchorW = RendererAnchor.AnchorTypeW.Left;
+        m_RootVlb.m_AnchorH = RendererAnchor.AnchorTypeH.MIDDLE;
+        m_RootVlb.m_AnchorW = RendererAnchor.AnchorTypeW.LEFT;
         m_RootVlb.Compute();
 
         m_NbrLine.m_IsFilling = true;
 
         if(m_OnStartFilling != null){m_OnStartFilling();}
-        if(m_EvtStartFilling != null){m_EvtStartFilling();}
+        if(m_EvtStartFilling != null){m_EvtStartFilling.Invoke();}
       });
       var ActIntScl = new ActionInterpolateVec3(Ease.BackIn, m_CurrentV.transform.localScale, Vector3.one, 0.35f,null);
       ActIntScl.m_UpdateValue += () =>{
@@ -264,7 +264,7 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
         m_CurrentV = null;
         m_CurrentValuablesAggregate = null;
         if(m_OnEndFilling != null){m_OnEndFilling();}
-        if(m_EvtEndFilling != null){m_EvtEndFilling();}
+        if(m_EvtEndFilling != null){m_EvtEndFilling.Invoke();}
       });
 
       m_ActMgr.Add( act );

@@ -208,19 +208,19 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox
       // Any other token type leaves the value unchanged.
       switch (_operatorToken.Type)
       {
-        case TokenType.Plus:
+        case ExpressionBinaryOperationType.ADD:
           result += addValue;
           break;
 
-        case TokenType.Minus:
+        case ExpressionBinaryOperationType.SUB:
           result -= addValue;
           break;
 
-        case TokenType.Times:
+        case ExpressionBinaryOperationType.MUL:
           result *= addValue;
           break;
 
-        case TokenType.Division:
+        case ExpressionBinaryOperationType.DIV:
           result /= addValue;
           break;
       }

@@ -306,7 +306,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 		{
 
 			var mod = m_VlbBk.GetVlb(_rep);
-			ValuableBase res = auf.InstantiatePrefabForComponent<ValuableBase>(mod);
+			ValuableBase res = instantiator.InstantiatePrefabForComponent<ValuableBase>(mod);
 			res.transform.SetParent(_root);
 			res.SetValue(_val, 1000);
 			res.transform.localPosition = Vector3.zero;
@@ -528,7 +528,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 					int rest2 = m_ValSmall % 10;
 					if (rest1 > rest2)
 					{
-						m_lvlToHighlite.Add(Nums.Split(NumsRod3_lastChild.GetComponent<Nums>(), rest1 - rest2, auf).Last().gameObject);
+						m_lvlToHighlite.Add(Nums.Split(NumsRod3_lastChild.GetComponent<Nums>(), rest1 - rest2, instantiator).Last().gameObject);
 					}
 					else
 					{
@@ -547,7 +547,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 						if (rest1 < rest2)
 						{
 							rest2 = rest2 - rest1;
-							m_lvlToHighlite.Add(Nums.Split(tfr_NumsRod3.GetChild(nbrChild).GetComponent<Nums>(), 10 - rest2, auf).Last().gameObject);
+							m_lvlToHighlite.Add(Nums.Split(tfr_NumsRod3.GetChild(nbrChild).GetComponent<Nums>(), 10 - rest2, instantiator).Last().gameObject);
 						}
 					}
 
@@ -667,7 +667,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 			Vector3 ansPos = GetPosOfMovingNumber();
 			ansPos.z = -5;
 			Chiffre.transform.position = ansPos;
-			var ActInt = new ActionInterpolateVec3(Ease._power2Out, Chiffre.transform.position, GO.transform.position + (Vector3)offset, 0.75f);
+			var ActInt = new ActionInterpolateVec3(Ease.QuadOut, Chiffre.transform.position, GO.transform.position + (Vector3)offset, 0.75f);
 			ActInt.m_UpdateValue += delegate ()
 			{
 				Chiffre.transform.position = ActInt.GetValue();
@@ -679,7 +679,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 		{
 			ActionSerie serie = new ActionSerie();
 
-			ValuableBase Chiffre = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Chiffres"));
+			ValuableBase Chiffre = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Chiffres"));
 			Chiffre.SetValue(m_ValSmall, 1000);
 			serie.AddAction(ChiffreGoToObject(m_VlbQ.gameObject, Chiffre.transform.gameObject, new Vector2()));
 
@@ -729,13 +729,13 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 			ValuableQuiz vlb = m_VlbQ as ValuableQuiz;
 			PipeBox P = vlb.gameObject.GetComponentRecu<PipeBox>();
 
-			ValuableBase Chiffre = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Chiffres"));
+			ValuableBase Chiffre = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("Chiffres"));
 			Chiffre.SetValue(m_ValSmall, 1000);
 
 			Vector3 ansPos = GetPosOfMovingNumber();
 			ansPos.z = -5;
 			Chiffre.transform.position = ansPos;
-			var deplacement = new ActionInterpolateVec3(Ease._power2Out, Chiffre.transform.position, P.transform.position + new Vector3(0, 1f), 0.75f);
+			var deplacement = new ActionInterpolateVec3(Ease.QuadOut, Chiffre.transform.position, P.transform.position + new Vector3(0, 1f), 0.75f);
 			deplacement.m_UpdateValue += delegate ()
 			{
 				Chiffre.transform.position = deplacement.GetValue();
@@ -826,7 +826,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 
 			ActionParallel PARA = new ActionParallel();
 
-			ValuableBase NumsRod = auf.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("NumsRod3"));
+			ValuableBase NumsRod = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbBk.GetVlb("NumsRod3"));
 			NumsRod.SetValue(m_ValSmall, 1000);
 
 			// The incoming rod is raised by the unit count of the large operand, so its pieces

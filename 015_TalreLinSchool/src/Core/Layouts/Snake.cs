@@ -6,7 +6,7 @@ namespace TalreLin.School.Core.Layouts
 
     using UnityEngine;
 
-    using Utilities;
+    using TalreLin.School.Utilities;
     using VALROVIA.Core.Math;
 
     /// <summary>

@@ -57,7 +57,7 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox.bracket
 			bracketView.SetColor(bracketColor);
 			valueView.color = bracketColor;
 
-			if (snapOrientation == SnapOrientation.TOP)
+			if (snapOrientation == SnapOrientation.UP)
 			{
 				// TOP snapping flips the sprite vertically so the bracket opens downward.
 				bracketView.transform.localScale = new Vector3(1f, -1f, 1f);

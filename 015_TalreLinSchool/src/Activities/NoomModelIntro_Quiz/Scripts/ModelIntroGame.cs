@@ -52,7 +52,7 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
     /// </summary>
     void AddEqtDsp(ModelBase _model) {
       string s = _model.ToString();
-      TextMesh asd = this.auf.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
+      TextMesh asd = this.instantiator.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
       asd.text = s.ToString();
       asd.transform.parent = _model.transform;
       asd.transform.position = _model.GetMdlPos() + new Vector3(0, -0.15f, 0);
@@ -82,8 +82,8 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
       int valueX = int.Parse(stringValueX);
       int valueY = int.Parse(stringValueY);
 
-      ModelNums M = NumsFactory.CreateNums(auf, valueX, "NumsModel") as ModelNums;
-      ModelNums N = NumsFactory.CreateNums(auf, valueY, "NumsModel") as ModelNums;
+      ModelNums M = NumsFactory.CreateNums(instantiator, valueX, "NumsModel") as ModelNums;
+      ModelNums N = NumsFactory.CreateNums(instantiator, valueY, "NumsModel") as ModelNums;
 
       // Only draggable blocks get the bounding box, and only when one is set in the scene.
       if (M.m_Tch != null && M.m_Tch is Dragable && m_BornBox != null)
@@ -157,8 +157,8 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
       ModelBase m = m_MdlMgr.m_CurrentModel;
 
       // Anchors on the model's bottom-right corner to work out where it slides to.
-      var renderAnchor = auf.InstantiateComponent<RendererAnchor>(m.gameObject);
-      renderAnchor.m_AnchorH = RendererAnchor.AnchorTypeH.BOTTOM;
+      var renderAnchor = instantiator.InstantiateComponent<RendererAnchor>(m.gameObject);
+      renderAnchor.m_AnchorH = RendererAnchor.AnchorTypeH.DOWN;
       renderAnchor.m_AnchorW = RendererAnchor.AnchorTypeW.RIGHT;
       Vector3 totalpos = renderAnchor.CalculPos();
       // Rounds y to a whole unit so the model lines up on the unit grid.
@@ -211,7 +211,7 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
     /// </summary>
     private Nums PlopAnswer_LL(int _value, Vector3 _pos, string _prefab = "Prefab/Nums")
     {
-      Nums n = NumsFactory.CreateNums(auf, _value, "NumsModel");
+      Nums n = NumsFactory.CreateNums(instantiator, _value, "NumsModel");
       n.transform.position = _pos;
       if (n.m_Tch != null && n.m_Tch is Dragable && m_BornBox != null)
       {

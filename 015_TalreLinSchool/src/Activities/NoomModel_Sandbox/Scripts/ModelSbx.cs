@@ -82,7 +82,7 @@ namespace TalreLin.School.Activities.NoomModel_Sandbox.Scripts
 			if (m_DisplayEqt)
 			{
 				string eqtStr = _model.ToString();
-				TextMesh eqtDsl = auf.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
+				TextMesh eqtDsl = instantiator.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
 				eqtDsl.text = eqtStr.ToString();
 				eqtDsl.transform.parent = _model.transform;
 				eqtDsl.transform.position = _model.GetMdlPos() + new Vector3(0, -.15f, 0);

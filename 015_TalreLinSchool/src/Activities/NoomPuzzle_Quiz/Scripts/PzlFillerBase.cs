@@ -101,7 +101,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
                         }
 
                         //Validation
-                        if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Ended)
+                        if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.ClickUp)
                         {
                             if (m_NearestPzlP != null && m_CurrentVlb != null)
                             {

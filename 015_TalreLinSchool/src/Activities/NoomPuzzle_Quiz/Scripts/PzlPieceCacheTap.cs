@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UIElements;
 using VALROVIA.Core.Math;
 
 namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts

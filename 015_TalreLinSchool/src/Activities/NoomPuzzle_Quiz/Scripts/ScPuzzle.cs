@@ -234,7 +234,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
 
         public PuzzleBase CreatePzl(bool hosgardMode)
         {
-            PuzzleBase puzzleBase = new PzlBuilderBase(auf)
+            PuzzleBase puzzleBase = new PzlBuilderBase(instantiator)
             {
                 m_PzlPiecePrefab = this.m_PzlPiecePrefab,
                 m_PzlPCachePrefab = hosgardMode ? m_PzlCachePrefabHosgard : m_PzlPCachePrefab,
@@ -264,7 +264,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
 
             while (valuablesRemainedSum <= minPuzzlePieceValue)
             {
-                ValuableBase vlbTmp = this.auf.InstantiatePrefabForComponent<ValuableBase>(this.m_VlbPrefab);
+                ValuableBase vlbTmp = this.instantiator.InstantiatePrefabForComponent<ValuableBase>(this.m_VlbPrefab);
 
                 // A positive ForceValue fixes every block's value; otherwise values run from
                 // MaxValue + 2 to MaxValue + 4, since Random.Range's int upper bound is exclusive.
@@ -313,7 +313,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
             _go.transform.position = posStart;
             _go.transform.localScale = Vector3.zero;
 
-            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.BackOut, posStart, posEnd);
+            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(Ease.BackOut, posStart, posEnd, 1.5f);
             ActIntPos.m_UpdateValue += () =>
             {
                 // The null check keeps the tween from touching a block destroyed mid-animation.

@@ -107,7 +107,7 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script
         {
             for (int i = 0; i < m_LBlock.Count; i++)
             {
-                if(m_LBlock[i].m_State == NTBlock.State.Idle)
+                if(m_LBlock[i].m_State == NTBlock.State.Alive)
                 {
                     int targetX = m_LBlock[i].GetTargetI() + di;
                     int targetY = m_LBlock[i].GetTargetJ() + dj;
@@ -128,7 +128,7 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script
         {
             for (int i = 0; i < m_LBlock.Count; i++)
             {//Efface sa trace sur la grille
-                if (m_LBlock[i].m_State == NTBlock.State.Idle)
+                if (m_LBlock[i].m_State == NTBlock.State.Alive)
                 {
                     int posX, posY;
                     posX = m_LBlock[i].GetTargetI();
@@ -138,7 +138,7 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script
             }
             for (int i = 0; i < m_LBlock.Count; i++)
             {
-                if (m_LBlock[i].m_State == NTBlock.State.Idle)
+                if (m_LBlock[i].m_State == NTBlock.State.Alive)
                 {
                     m_LBlock[i].SetDeltaTarget(di, dj);
                     int newPosX, newPosY;
@@ -178,7 +178,7 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script
         {
             for(int j = m_LBlock.Count -1; j >= 0; j--)
             {
-                if(m_LBlock[j].m_State == NTBlock.State.Idle)
+                if(m_LBlock[j].m_State == NTBlock.State.Alive)
                 {
                     if(m_LBlock[j].GetTargetI() == i)
                     {
@@ -218,7 +218,7 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script
             ClearGrid();
             for (int i = 0; i < m_LBlock.Count; i++)
             {
-                if(m_LBlock[i].m_State == NTBlock.State.Idle)
+                if(m_LBlock[i].m_State == NTBlock.State.Alive)
                 {
                     m_LBlock[i].ResetTarget();
                     int posX, posY;

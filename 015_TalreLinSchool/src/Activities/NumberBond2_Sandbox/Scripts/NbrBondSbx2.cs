@@ -187,7 +187,7 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 				for (int i = 0; i < LRep.Count; i++) 
 				{
 					string rep = LRep[i];
-					PipeVlb PipeTmp = auf.InstantiatePrefabForComponent<PipeVlb>(PipeTmpPrefabPipe);
+					PipeVlb PipeTmp = instantiator.InstantiatePrefabForComponent<PipeVlb>(PipeTmpPrefabPipe);
 					PipeTmp.ForceMultipleCreation = true;
 
 					rep = PipeSpecialCases(PipeTmp, rep);
@@ -203,7 +203,7 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 			// decompose tens.
 			for (int i = 0; i < mp.Count; i++)
 			{
-				PipeVlb[] LPipe = mp[i].gameObject.GetComponentsRecu<PipeVlb>();
+				List<PipeVlb> LPipe = mp[i].gameObject.GetComponentsRecu<PipeVlb>();
 				foreach (PipeVlb pipe in LPipe)
 				{
 					if (pipe.m_OutPutPrefab.name == "NumsEat")

@@ -246,11 +246,11 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
 
             if (numbersPrefab == "Line")
             {
-                m_BdTool = auf.InstantiatePrefabForComponent<BondToolBase>(m_BondToolLine);
+                m_BdTool = instantiator.InstantiatePrefabForComponent<BondToolBase>(m_BondToolLine);
             }
             else
             {
-                m_BdTool = auf.InstantiatePrefabForComponent<BondToolBase>(m_BondToolNums);
+                m_BdTool = instantiator.InstantiatePrefabForComponent<BondToolBase>(m_BondToolNums);
             }
             
             if (m_BdTool is BondTools)
@@ -501,7 +501,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
                 int val2 = m_BdTool.ValueRight;
             
                 Destroy(m_BdTool.gameObject);
-                m_BdTool = auf.InstantiatePrefabForComponent<BondToolBase>(m_BondToolNums);
+                m_BdTool = instantiator.InstantiatePrefabForComponent<BondToolBase>(m_BondToolNums);
                 if(m_BdTool is BondTools)
                     ((BondTools)m_BdTool).m_NumsPrefab = "NumsModelBond";
             

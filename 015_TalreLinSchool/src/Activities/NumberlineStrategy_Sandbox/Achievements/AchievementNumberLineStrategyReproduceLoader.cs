@@ -34,14 +34,14 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements
 
       // using ResourceName instead of the computed
       achievement.name = resource;
-      achievement.ThumbnailType = AchievementThumbnailType.JPG;
+      achievement.ThumbnailType = AchievementThumbnailType.Image;
 
       string exp = m.Groups["expression"].Value;
 
       ExpressionAnalyser analyser = new ExpressionAnalyser();
       analyser.ProcessExpression(exp);
       // Only sums and differences can be reproduced, so * and / are rejected before parsing.
-      if ((analyser.CountTokenOccurence(valrovia.Expressions.TokenType.Times) > 0) || (analyser.CountTokenOccurence(valrovia.Expressions.TokenType.Division) > 0))
+      if ((analyser.CountTokenOccurence(valrovia.Expressions.ExpressionBinaryOperationType.MUL) > 0) || (analyser.CountTokenOccurence(valrovia.Expressions.ExpressionBinaryOperationType.DIV) > 0))
       {
         throw new ArgumentException(resource + " is invalid, REPRODUCE : Invalid syntax for " + exp + ", Multiply and Divide operator not allowed. (i.e : REPRODUCE_5+10-45.2+12)");
       }

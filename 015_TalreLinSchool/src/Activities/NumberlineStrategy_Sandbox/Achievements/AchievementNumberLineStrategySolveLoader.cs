@@ -33,7 +33,7 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements
         throw new FormatException(resource + " is invalid, correct syntax : NumberLineStrategy_reproduce_X NumberLineStrategy_solve_X+Y NumberLineStrategy_make_X*Y");
       Achievement instance = ScriptableObject.CreateInstance<Achievement>();
       instance.name = resource;
-      instance.ThumbnailType = AchievementThumbnailType.NumberLineStrategy;
+      instance.ThumbnailType = AchievementThumbnailType.Image;
       string str = match.Groups["expression"].Value;
       ExpressionAnalyser expressionAnalyser = new ExpressionAnalyser();
       expressionAnalyser.ProcessExpression(str);

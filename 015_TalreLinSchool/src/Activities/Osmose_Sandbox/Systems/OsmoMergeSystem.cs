@@ -193,14 +193,14 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 			OsmoNumber guest 	= merge.guest;
 
 			// Get digit range for addition
-			int intMinDigit 	= host.Value.GetMinDigit();
-			int guestMinDigit 	= guest.Value.GetMinDigit();
+			int intMinDigit 	= NumberUtility.GetMinDigit(host.Value);
+			int guestMinDigit 	= NumberUtility.GetMinDigit(guest.Value);
 			// The lowest place comes from either operand, so decimals in only one number are still
 			// added.
 			int minDigit 		= Mathf.Min(intMinDigit, guestMinDigit);
 			// The top place is taken from the sum so a final carry gets its own column, e.g. 95 +
 			// 7 = 102 needs place 2.
-			int maxDigit 		= NumberUtility.AddFloatsSafely(host.Value, guest.Value).GetMaxDigit();
+			int maxDigit 		= NumberUtility.GetMaxDigit(NumberUtility.AddFloatsSafely(host.Value, guest.Value));
 
 			host.Digits.ForEach(d => {
 				d.Draggable.enabled = false;
@@ -211,10 +211,10 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 			});
 
 			// move guest below host
-			Vector3 pos 		= host.GetPosition();
+			Vector3 pos 		= host.GetPosition(0);
 			pos.y 				-= 1.2f;
 
-			guest.TranslateTo(pos, 0.5f, 0, Ease.BackOutShort);
+			guest.TranslateTo(pos, 0.5f, 0, Ease.BackOut);
 
 			// wait then handle the rest
 			yield return new WaitForSeconds(0.65f);
@@ -252,12 +252,12 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 					// lift carry up
 					pos 				= digit1.transform.position;
 					pos.y 				+= 1.2f;
-					yield return StartCoroutine(AnimationUtils.Move(carryDigit.transform, carryDigit.transform.position, pos, 0.3f));
-					StartCoroutine(AnimationUtils.Move(carryDigit.transform, carryDigit.transform.position, digit1.transform.position, 0.5f));
+					yield return StartCoroutine(AnimationUtils.Move(carryDigit.transform, carryDigit.transform.position, pos, 0.3f, Ease.Linear));
+					StartCoroutine(AnimationUtils.Move(carryDigit.transform, carryDigit.transform.position, digit1.transform.position, 0.5f, Ease.Linear));
 				}
 
 				if(digit2) {
-					StartCoroutine(AnimationUtils.Move(digit2.transform, digit2.transform.position, digit1.transform.position, 0.5f));
+					StartCoroutine(AnimationUtils.Move(digit2.transform, digit2.transform.position, digit1.transform.position, 0.5f, Ease.Linear));
 				}
 
 				yield return new WaitForSeconds(0.1f);
@@ -306,7 +306,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 			host.UpdateValueFromAtoms();
 
 			host.Digits.ForEach(d => {
-				d.Atoms.ForceElementPositions();
+				d.Atoms.ForceElementPositions(d.Atoms.SegmentDistance);
 			});
 
 			// Host stays locked while it is still the host of another running merge.

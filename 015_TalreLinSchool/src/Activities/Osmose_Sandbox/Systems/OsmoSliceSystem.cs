@@ -99,7 +99,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
 
       // Points are recorded only while a touch is in the Began state; any other state clears the
       // path, so every swipe starts fresh.
-      if (multiTouchManager.CurrentState == MultiTouchMgr.TouchState.Began)
+      if (multiTouchManager.CurrentState == MultiTouchMgr.TouchState.ClickDown)
       {
         var pos = multiTouchManager.MousePosition();
         sliceRecordTimer -= Time.deltaTime;
@@ -180,7 +180,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
 
     private void UpdateSliceTrailRenderer()
     {
-      if (multiTouchManager.CurrentState != MultiTouchMgr.TouchState.Stationary)
+      if (multiTouchManager.CurrentState != MultiTouchMgr.TouchState.Stationnary)
       {
         if (trail && trail.gameObject.activeInHierarchy)
         {

@@ -374,7 +374,7 @@ namespace TalreLin.School.Core.Tools.Pipes {
 			// where the old one left.
 			NextPipe.transform.localPosition = end;
 
-			var ActIntR = new ActionInterpolate(VALROVIA.Core.Math.Ease.Quad, 0, 360, .7f);
+			var ActIntR = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadInOut, 0, 360, .7f);
 			ActIntR.m_UpdateValue += delegate
 			{
 				m_Roue.transform.localRotation = Quaternion.Euler(0, 0, ActIntR.GetValue());
@@ -393,7 +393,7 @@ namespace TalreLin.School.Core.Tools.Pipes {
 				CurrentPipe.gameObject.SetActive(false);
 			};
 
-			var ActInt2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.InverseLinear, end, start, .35f);
+			var ActInt2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.Linear, end, start, .35f);
 			ActInt2.m_UpdateValue += delegate {
 				NextPipe.transform.localPosition = ActInt2.GetValue();
 			};
