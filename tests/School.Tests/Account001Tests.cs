@@ -1,9 +1,23 @@
 using System.IO;
+using System.Linq;
+using Cysharp.Threading.Tasks;
+using TalreLin.AccountServices.Backend;
+using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.Login.Utilities;
+using LoginDialogs = TalreLin.AccountServices.Login.Utilities.LoginAccessControllerExtensions;
+using TalreLin.AccountServices.UserDialog;
+using TalreLin.AccountServices.UserDialog.Choice;
+using UnityEngine.UI;
+using VALROVIA.Backend.UserBackend;
+using VALROVIA.Backend.UserBackend.Testing;
+using VALROVIA.LoginAccess;
 using TalreLin.AccountServices.AppVersion;
 using TalreLin.AccountServices.AppVersion.Releases;
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Storage;
 using TalreLin.AccountServices.TeacherAccess;
+using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.StandIn;
 using VALROVIA.Persistence;
@@ -88,32 +102,108 @@ namespace School.Tests
             Assert.Equal(new System.Version(9, 0), manager.MinimalVersion.Value);
         }
     }
-    /// <summary>The account stack as the shipped AccountServicesScriptableInstaller asset binds it (offline mode).</summary>
+    /// <summary>The account stack as the host installs it in the project context (offline mode, shipped assets and prefabs).</summary>
     public class AccountServicesTests : EngineTest
     {
-        readonly DiContainer container;
+        protected readonly DiContainer container;
+        readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+
+        /// <summary>What the project context holds before the account services (015 AppInstaller, the ProjectContext prefab).</summary>
+        class HostInstaller : Installer<HostInstaller>
+        {
+            public override void InstallBindings()
+            {
+                Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
+                DataStorageManagerInstaller.Install(Container, new DataStorageManager.Settings());
+                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
+            }
+        }
 
         public AccountServicesTests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
         {
-            var installer = (AccountServicesScriptableInstaller)Resources.Load("AccountServices/AccountServicesScriptableInstaller");
-            var uap = new GameObject("UAP").AddComponent<UAP_AccessibilityManager>();
-            // As AppInstaller does before it installs the account services.
-            SceneContext.ExtraBindingsEarlyInstallMethod = c =>
+            Application.logMessageReceived += OnLog;
+            ProjectContext.Setup = p =>
             {
-                c.BindInstance(uap);
-                DataStorageManagerInstaller.Install(c, new DataStorageManager.Settings());
+                p.NormalInstallers = new InstallerBase[] { new HostInstaller() };
+                var dialogs = Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), p.transform);
+                p.Installers = new[] { dialogs.GetComponent<MonoInstaller>() };
+                p.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "AccountServicesScriptableInstaller" }
+                    .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
             };
-            container = SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), c => c.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { (ScriptableObjectInstaller)Resources.Load("AccountServices/SceneContextHierarchyScriptableInstaller"), installer }).Container;
+            container = ProjectContext.Instance.Container;
             Player.Frame();
         }
 
-        [Fact]
-        public void InstallerBindsStorageLoginSessionAndProfiles()
+        void OnLog(string message, string stack, LogType type)
         {
+            if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+        }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            ProjectContext.Setup = null;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void ProjectKernelStartsStorageLoginSessionAndProfiles()
+        {
+            Assert.Empty(errors);
             Assert.NotNull(container.Resolve<IFullDataStorage>());
             Assert.NotNull(container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
             Assert.NotNull(container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>());
             Assert.NotNull(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>());
+        }
+
+        /// <summary>Logs in through the multiplexer as a student of the offline stub backend (the ping goes to the local server).</summary>
+        UniTask<IUserInfo> LoginAsStudent(LocalServer.Server server)
+        {
+            container.Resolve<ConnectionChecker.Settings>().endpoint = server.BaseUri.ToString();
+            container.Resolve<IUserTypeManager>().UserType = UserType.Student;
+            return container.Resolve<LoginAccessControllerMultiplexer>().LoginWithUserDialog(container.Resolve<IUserDialogManager>());
+        }
+
+        /// <summary>Answers the choice dialog that shows this message, once it is open, as the user would.</summary>
+        static void Answer(string message, string button)
+        {
+            UserChoiceDialog Open() => Object.FindObjectsOfType<UserChoiceDialog>().FirstOrDefault(d => d.transform.Find("Message").GetComponent<Text>().text == message);
+            for (var frame = 0; Open() == null; frame++) { Assert.True(frame < 5000); Player.Frame(); System.Threading.Thread.Sleep(1); }
+            Open().transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        }
+
+        [Fact]
+        public void StudentLogsInAndOutWithTheProgressDialogs()
+        {
+            using var server = LocalServer.Server.Start();
+            var login = container.Resolve<LoginAccessControllerMultiplexer>();
+
+            Assert.Equal("student", SyncFrames.Run(LoginAsStudent(server)).Id);
+            Assert.True(login.LoggedIn);
+            SyncFrames.Run(login.LogoutWithUserCancellation(container.Resolve<IUserDialogManager>()));
+            Assert.False(login.LoggedIn);
+        }
+
+        [Fact]
+        public void FailedLoginShowsTheErrorUntilTheUserAnswers()
+        {
+            using var server = LocalServer.Server.Start();
+            container.Resolve<AuthenticatorStub>().CanAuthenticate = false;
+            var login = LoginAsStudent(server);
+
+            Answer(LoginDialogs.SomethingWrong_Message, "Ok");
+            Assert.Throws<LoginAccessException>(() => SyncFrames.Run(login));
+        }
+
+        [Fact]
+        public void LoginIsCancelledFromItsProgressDialog()
+        {
+            using var server = LocalServer.Server.Start();
+            var login = LoginAsStudent(server);
+
+            Answer(LoginDialogs.LoggingInMessage, "Ok");
+            Assert.Throws<System.OperationCanceledException>(() => SyncFrames.Run(login));
+            Assert.False(container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn);
         }
     }
 }
