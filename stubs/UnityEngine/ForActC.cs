@@ -8,15 +8,9 @@ namespace UnityEngine
     {
         public float radius { get; set; } = 0.5f;
     }
-}
 
-namespace UnityEngine
-{
     public partial class Material
     {
-        public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader { get; set; }
         /// <summary>No shader declares properties here: a material has the properties that were set on it.</summary>
         public bool HasProperty(string name) => m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Vectors.ContainsKey(name)
             || m_Textures.ContainsKey(name) || (name == "_MainTex" && mainTexture != null);
