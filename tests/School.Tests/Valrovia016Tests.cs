@@ -5,6 +5,7 @@ using System.Linq;
 using TALRETRA.Math.Equation;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using valrovia.Expressions;
 using VALROVIA.Achievements;
 using VALROVIA.Core;
@@ -223,6 +224,73 @@ namespace School.Tests
 
             Assert.Equal(new[] { "select True", "POINTER_DOWN shape", "BEGIN_DRAG shape", "select False" }, picker.Calls);
             Assert.Equal(new[] { InputEventType.POINTER_DOWN, InputEventType.BEGIN_DRAG }, listener.Received);
+        }
+
+        /// <summary>A scene object built inactive, its serialized fields set, then woken.</summary>
+        static T Woken<T>(string name, Transform parent, params (string field, object value)[] fields) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            go.transform.SetParent(parent, false);
+            var component = go.AddComponent<T>();
+            foreach (var (field, value) in fields) Serialized(component, field, value);
+            go.SetActive(true);
+            return component;
+        }
+
+        static T Part<T>(GameObject owner) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+            go.transform.SetParent(owner.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        [Fact]
+        public void GeometryBoardRestoresASavedLayout()
+        {
+            var canvas = new GameObject("canvas").transform;
+            var peg = Woken<GeometryBoardPoint>("peg", canvas, ("imgPoint", new GameObject("dot").AddComponent<Image>()));
+            peg.gameObject.AddComponent<Animator>();
+            var cell = Woken<GeometryBoardCenterPoint>("cell", canvas, ("imgPoint", new GameObject("dot").AddComponent<Image>()));
+            var board = Woken<GeometryBoardSquare>("board", canvas, ("pointPrefab", peg), ("centerPointPrefab", cell),
+                ("pointParent", new GameObject("pegs", typeof(RectTransform)).transform), ("grid", new GameObject("grid")));
+            var container = new DiContainer();
+            var mainGo = new GameObject("main");
+            mainGo.SetActive(false);
+            Woken<GeometryBoardUI>("ui", mainGo.transform, ("btnDelete", Part<Button>(mainGo)), ("btnFill", Part<Button>(mainGo)),
+                ("toggleShowGrid", Part<Toggle>(mainGo)));
+            mainGo.AddComponent<GeometryBoardEffect>();
+            var main = mainGo.AddComponent<GeometryBoardMain>();
+            Serialized(main, "myBoards", new GeometryBoardBase[] { board });
+            Serialized(main, "geoPointDefaultParent", canvas);
+            var settings = new GeometryBoardMain.Settings();
+            container.BindInstance(settings);
+            container.Inject(main);
+            mainGo.SetActive(true);
+            UnityEngine.StandIn.Player.RunFrames(2);
+            // The first clear, of an empty board, has ended: the board takes input.
+            Assert.Null(main.clearBoardCoroutine);
+
+            var sticker = new GameObject("sticker", typeof(RectTransform), typeof(BoxCollider2D), typeof(AudioSource));
+            sticker.SetActive(false);
+            var stickerPoint = sticker.AddComponent<StickerPoint>();
+            Serialized(stickerPoint, "sticker", Part<Image>(sticker));
+            Serialized(stickerPoint, "selectedBorder", Part<CanvasGroup>(sticker));
+            Serialized(stickerPoint, "textCoordinate", Part<Text>(sticker));
+            Serialized(stickerPoint, "fxExplose", Part<ParticleSystem>(sticker));
+            // The sticker prefab wakes on a built board, as in the scene.
+            sticker.SetActive(true);
+            settings.stickerPoint = stickerPoint;
+
+            var data = new GeometryBoardData { boardType = BoardyTypes.Square, boardSize0 = 5, boardSize1 = 5, startCoordinate = new GeoCoordinate(-1, -1) };
+            data.stickerDatas.Add(new StickerData { coordinate = new GeoCoordinate(1, 2) });
+            main.SetGeoBoardData(data);
+            UnityEngine.StandIn.Player.RunFrames(30);
+
+            // The board shows coordinates -1..3, and the sticker sits on the peg (1, 2).
+            Assert.True(main.CheckDataEqual(data));
+            Assert.Equal((-1, 3), (board.startCoordX, board.startCoordX + board.coordRange - 1));
+            Assert.False(main.CheckDataCoordEqual(new List<List<GeoCoordinate>> { new List<GeoCoordinate> { new GeoCoordinate(0, 0) } }.GetBoardDataFromCoordinates()));
         }
     }
 }

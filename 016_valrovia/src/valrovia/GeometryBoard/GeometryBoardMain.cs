@@ -150,6 +150,9 @@ namespace VALROVIA.GeometryBoard
 		/// </summary>
 		IEnumerator ClearBoardCorou()
 		{
+			// Yields first, so an empty board does not end the clear inside StartCoroutine, before
+			// ClearBoard stores the coroutine (which would then stay set and block all input).
+			yield return null;
 			var eList = FindElastics();
 			foreach (var e in eList)
 			{
