@@ -1,6 +1,6 @@
 // Stands in for the Unity engine members that 016's Basket, GeometryBoard and Pancake files call and the other stand-in
 // files lack: 2D collider bounds, Rigidbody2D's constraints and detection mode (no physics: values are kept, forces do
-// nothing), the transform of a 2D ray hit and its truth value, ParticleSystemRenderer, materials made from a shader found by name, sprite bounds.
+// nothing), the transform of a 2D ray hit and its truth value, ParticleSystemRenderer and materials made from a shader found by name.
 // Written for this project from its callers.
 namespace UnityEngine
 {
