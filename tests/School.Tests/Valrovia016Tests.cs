@@ -162,6 +162,22 @@ namespace School.Tests
         }
 
         [Fact]
+        public void ProfilerPutsReportedSamplesOnTheServer()
+        {
+            using var server = LocalServer.Server.Start();
+            var bodies = new List<string>();
+            server.Map("PUT", "/profiles", request => { lock (bodies) bodies.Add(request.Text); return LocalServer.Response.Text("\"ok\""); });
+            Profiler.BeginSession(new ProfilingOnlineReporter(server.BaseUri + "profiles"));
+            Profiler.BeginSample("load").SetReport();
+            Profiler.EndSample();
+            // Ending the session cancels the requests still pending: they are given time first.
+            for (var i = 0; i < 400 && bodies.Count == 0; i++) { UnityEngine.StandIn.Player.Frame(); System.Threading.Thread.Sleep(5); }
+            Profiler.EndSession();
+
+            lock (bodies) Assert.Equal("load", (string)Newtonsoft.Json.Linq.JObject.Parse(bodies[0])["name"]);
+        }
+
+        [Fact]
         public void LocalResourcesCacheReturnsOnlyRegisteredFiles()
         {
             var dir = System.IO.Directory.CreateTempSubdirectory().FullName;
