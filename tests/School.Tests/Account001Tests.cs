@@ -205,5 +205,33 @@ namespace School.Tests
             Assert.Throws<System.OperationCanceledException>(() => SyncFrames.Run(login));
             Assert.False(container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn);
         }
+
+        [Fact]
+        public void ResumeAfterAPauseLogsOutWhenTheExpiredSessionCannotBeRefreshed()
+        {
+            using var server = LocalServer.Server.Start();
+            SyncFrames.Run(LoginAsStudent(server));
+            container.Resolve<VALROVIA.Backend.OAuth.IOAuthManager>().CurrentToken = new VALROVIA.Backend.OAuth.AuthorizationToken("old", "Bearer", 0, "old", "");
+            container.Resolve<AuthenticatorStub>().CanAuthenticate = false;
+
+            // As the application event manager tells its resume handlers after a minute asleep.
+            container.ResolveAll<TalreLin.ApplicationEvents.IApplicationEventHandler>().OfType<TalreLin.ApplicationEvents.IApplicationResumeHandler>().ToList()
+                .ForEach(handler => handler.OnApplicationResume(System.TimeSpan.FromMinutes(1)));
+            for (var frame = 0; frame < 100 && container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn; frame++) Player.Frame();
+
+            Assert.False(container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn);
+            Assert.False(container.Resolve<SpinnerView>().Visible);
+        }
+
+        [Fact]
+        public void OfflinePlaySessionStartsInTheMainMenuAndQuitsToTheLogin()
+        {
+            var session = container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>();
+            SyncFrames.Run(session.Start());
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            SyncFrames.Run(session.Quit());
+            Assert.Equal("ScLoginAccess", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Empty(errors);
+        }
     }
 }
