@@ -1,4 +1,5 @@
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using TalreLin.AccountServices.Backend;
@@ -131,6 +132,9 @@ namespace School.Tests
                     .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
             };
             container = ProjectContext.Instance.Container;
+            // Each scene the account services list gets their installers in its scene context when it loads.
+            foreach (var scene in container.Resolve<IEnumerable<AccountServicesScriptableInstaller.SceneInstaller>>())
+                SceneContext.RegisterScene(scene.sceneField.SceneName, context => context.ScriptableObjectInstallers = scene.installers);
             Player.Frame();
         }
 
@@ -143,6 +147,7 @@ namespace School.Tests
         {
             Application.logMessageReceived -= OnLog;
             ProjectContext.Setup = null;
+            SceneContext.UnregisterScene("MainMenu");
             base.Dispose();
         }
 
@@ -232,6 +237,16 @@ namespace School.Tests
             SyncFrames.Run(session.Quit());
             Assert.Equal("ScLoginAccess", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void EscapeInTheMainMenuQuitsTheApplication()
+        {
+            SyncFrames.Run(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
+            Keyboard.Press(KeyCode.Escape);
+            Player.Frame();
+            Keyboard.Release(KeyCode.Escape);
+            Assert.True(Player.QuitRequested);
         }
     }
 }

@@ -1,0 +1,23 @@
+// Stand-in additions for part 001 (account services, second round), written for this project from its callers: the frame
+// driver's keyboard, so that a driver (host or test) can press a key that the code reads with Input.GetKeyDown/GetKey/GetKeyUp.
+namespace UnityEngine
+{
+    public static partial class Input
+    {
+        internal static void SetKey(KeyCode key, bool pressed)
+        {
+            if (pressed) { s_Held.Add(key); s_Down.Add(key); s_Up.Remove(key); }
+            else { s_Held.Remove(key); s_Down.Remove(key); s_Up.Add(key); }
+        }
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    /// <summary>The driver's keyboard: a key is down (and held) from Press until Release, then up.</summary>
+    public static class Keyboard
+    {
+        public static void Press(KeyCode key) => Input.SetKey(key, true);
+        public static void Release(KeyCode key) => Input.SetKey(key, false);
+    }
+}
