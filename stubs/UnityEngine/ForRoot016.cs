@@ -26,6 +26,7 @@ namespace UnityEngine
         S = 115,
         W = 119,
         V = 118,
+        Q = 113,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>
