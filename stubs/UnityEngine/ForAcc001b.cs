@@ -21,3 +21,23 @@ namespace UnityEngine.StandIn
         public static void Release(KeyCode key) => Input.SetKey(key, false);
     }
 }
+
+namespace UnityEngine.UI
+{
+    public partial class Text
+    {
+        /// <summary>Best fit with the stand-in's glyph metrics (fontSize*0.6 wide, fontSize high, lines only at line breaks):
+        /// the largest size from resizeTextMaxSize down to resizeTextMinSize at which the text fits its rect.</summary>
+        internal int BestFitSize()
+        {
+            if (!resizeTextForBestFit) return fontSize;
+            var lines = text.Split('\n');
+            int longest = 0;
+            foreach (var line in lines) longest = Mathf.Max(longest, line.TrimEnd('\r').Length);
+            var rect = rectTransform.rect;
+            for (var size = resizeTextMaxSize; size > resizeTextMinSize; size--)
+                if (longest * size * 0.6f <= rect.width && lines.Length * size <= rect.height) return size;
+            return resizeTextMinSize;
+        }
+    }
+}

@@ -250,13 +250,13 @@ namespace UnityEngine.UI
     public partial class Text
     {
         TextGenerator m_CachedGenerator;
-        /// <summary>The last layout of this text; with no font metrics the best-fit size is the font size.</summary>
+        /// <summary>The last layout of this text, with its best-fit size (ForAcc001b).</summary>
         public TextGenerator cachedTextGenerator
         {
             get
             {
                 m_CachedGenerator ??= new TextGenerator();
-                m_CachedGenerator.fontSizeUsedForBestFit = fontSize;
+                m_CachedGenerator.fontSizeUsedForBestFit = BestFitSize();
                 return m_CachedGenerator;
             }
         }

@@ -102,6 +102,22 @@ namespace School.Tests
             Assert.True(manager.IsOutdated);
             Assert.Equal(new System.Version(9, 0), manager.MinimalVersion.Value);
         }
+
+        [Fact]
+        public void CoordinatedLabelsAllTakeTheSmallestBestFitSize()
+        {
+            var texts = new[] { "Yes", "Perhaps not" }.Select(words =>
+            {
+                var text = new GameObject(words, typeof(RectTransform)).AddComponent<Text>();
+                text.text = words;
+                text.resizeTextForBestFit = true;
+                text.rectTransform.sizeDelta = new Vector2(120, 40);
+                return text;
+            }).ToArray();
+            Serialized(new GameObject("Scaler").AddComponent<TalreLin.AccountServices.Login.Views.Components.UITextCoordinatedScaler>(), "textsToCoordinate", texts);
+            Player.RunFrames(3);
+            Assert.All(texts, text => Assert.Equal(18, text.cachedTextGenerator.fontSizeUsedForBestFit));
+        }
     }
     /// <summary>The account stack as the host installs it in the project context (offline mode, shipped assets and prefabs).</summary>
     public class AccountServicesTests : EngineTest
