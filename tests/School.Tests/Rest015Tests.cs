@@ -8,11 +8,13 @@ using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Profiles.Storage;
 using TalreLin.AccountServices.Storage;
 using TalreLin.School.App.Installers;
+using TalreLin.School.Localization.Bridge;
 using TalreLin.School.Products;
 using TalreLin.School.Profiles;
 using TalreLin.School.Storage;
 using TalreLin.Transitions;
 using UnityEngine;
+using VALROVIA.Glocalization;
 using VALROVIA.Persistence;
 using Xunit;
 using Zenject;
@@ -26,7 +28,7 @@ namespace School.Tests
         readonly DiContainer container = new DiContainer();
         readonly MemoryDataStorage storage = new MemoryDataStorage();
 
-        public Rest015Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"))
+        public Rest015Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
         {
             container.Bind<IProductInfo>().FromInstance(product);
             container.Bind<IFullDataStorage>().FromInstance(storage);
@@ -112,6 +114,25 @@ namespace School.Tests
             Assert.True(File.Exists(file));
             state.SetState(null);
             Assert.False(File.Exists(file));
+        }
+
+        [Fact]
+        public void TheShippedProductsLocalizationModuleFollowsTheUiLocale()
+        {
+            var product = Resources.Load<Product>("School/Product");
+            var glocalization = (ScriptableObjectInstaller)Resources.Load("Glocalization/GlocalizationScriptableInstaller");
+            var context = SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), c => c.ScriptableObjectInstallers = new[] { glocalization }).Container;
+            context.BindInstance(product);
+            context.BindInterfacesAndSelfTo<ProductLocalizationLoader>().AsSingle();
+            Glocale en = product.LocaleSettings.Locales[0], fr = product.LocaleSettings.Locales[1];
+            LocalizationModule enModule = product.ProductLocalizationModules[0].localizationModule, frModule = product.ProductLocalizationModules[1].localizationModule;
+
+            var loader = context.Resolve<ProductLocalizationLoader>();
+            loader.OnLocaleSet(en, en);
+            Assert.Contains(enModule, en.LocalizationModules);
+            loader.OnLocaleSet(en, fr);
+            Assert.DoesNotContain(enModule, en.LocalizationModules);
+            Assert.Contains(frModule, fr.LocalizationModules);
         }
     }
 }
