@@ -38,7 +38,7 @@ namespace UnityEngine
                 p.Readable = true;
                 p.Writable = true;
                 if (member.IsDefined(typeof(SerializeReference))) p.TypeNameHandling = p.ItemTypeNameHandling = TypeNameHandling.Auto;
-                else if (IsList(p.PropertyType)) p.ValueProvider = new EmptyListProvider(p.ValueProvider, p.PropertyType);
+                if (IsList(p.PropertyType)) p.ValueProvider = new EmptyListProvider(p.ValueProvider, p.PropertyType);
                 return p;
             }
 
