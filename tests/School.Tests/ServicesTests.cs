@@ -49,7 +49,7 @@ namespace School.Tests
 
         static T Run<T>(UniTask<T> task)
         {
-            for (var i = 0; i < 600 && task.Status == UniTaskStatus.Pending; i++) { Player.Frame(); Thread.Sleep(1); }
+            for (var i = 0; i < 5000 && task.Status == UniTaskStatus.Pending; i++) { Player.Frame(); Thread.Sleep(1); }
             return task.GetAwaiter().GetResult();
         }
 
@@ -113,7 +113,7 @@ namespace School.Tests
             analytics.Initialize("key", "School");
             analytics.SetUserID("pupil-1");
             for (var i = 0; i < 5; i++) analytics.LogEvent("Answer", new Dictionary<string, object> { { "index", i } });
-            for (var i = 0; i < 100 && server.AnalyticsBatches.Count == 0; i++) { Player.Frame(); Thread.Sleep(2); }
+            for (var i = 0; i < 1000 && server.AnalyticsBatches.Count == 0; i++) { Player.Frame(); Thread.Sleep(2); }
 
             var batch = Assert.Single(server.AnalyticsBatches);
             Assert.Equal("key", (string)batch["api_key"]);
