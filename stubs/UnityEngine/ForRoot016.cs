@@ -27,6 +27,18 @@ namespace UnityEngine
         W = 119,
         V = 118,
         Q = 113,
+        A = 97,
+        Alpha1 = 49,
+        Alpha2 = 50,
+        Alpha3 = 51,
+        Alpha4 = 52,
+        Alpha5 = 53,
+        Alpha6 = 54,
+        Alpha7 = 55,
+        Alpha8 = 56,
+        Alpha9 = 57,
+        RightShift = 303,
+        LeftShift = 304,
     }
 
     /// <summary>One finger on the screen. TouchCreator writes these private fields by reflection, so keep their names.</summary>

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using TalreLin.AccountServices.Backend;
@@ -101,6 +102,22 @@ namespace School.Tests
             Assert.True(manager.IsOutdated);
             Assert.Equal(new System.Version(9, 0), manager.MinimalVersion.Value);
         }
+
+        [Fact]
+        public void CoordinatedLabelsAllTakeTheSmallestBestFitSize()
+        {
+            var texts = new[] { "Yes", "Perhaps not" }.Select(words =>
+            {
+                var text = new GameObject(words, typeof(RectTransform)).AddComponent<Text>();
+                text.text = words;
+                text.resizeTextForBestFit = true;
+                text.rectTransform.sizeDelta = new Vector2(120, 40);
+                return text;
+            }).ToArray();
+            Serialized(new GameObject("Scaler").AddComponent<TalreLin.AccountServices.Login.Views.Components.UITextCoordinatedScaler>(), "textsToCoordinate", texts);
+            Player.RunFrames(3);
+            Assert.All(texts, text => Assert.Equal(18, text.cachedTextGenerator.fontSizeUsedForBestFit));
+        }
     }
     /// <summary>The account stack as the host installs it in the project context (offline mode, shipped assets and prefabs).</summary>
     public class AccountServicesTests : EngineTest
@@ -131,6 +148,9 @@ namespace School.Tests
                     .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
             };
             container = ProjectContext.Instance.Container;
+            // Each scene the account services list gets their installers in its scene context when it loads.
+            foreach (var scene in container.Resolve<IEnumerable<AccountServicesScriptableInstaller.SceneInstaller>>())
+                SceneContext.RegisterScene(scene.sceneField.SceneName, context => context.ScriptableObjectInstallers = scene.installers);
             Player.Frame();
         }
 
@@ -143,6 +163,7 @@ namespace School.Tests
         {
             Application.logMessageReceived -= OnLog;
             ProjectContext.Setup = null;
+            SceneContext.UnregisterScene("MainMenu");
             base.Dispose();
         }
 
@@ -204,6 +225,44 @@ namespace School.Tests
             Answer(LoginDialogs.LoggingInMessage, "Ok");
             Assert.Throws<System.OperationCanceledException>(() => SyncFrames.Run(login));
             Assert.False(container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn);
+        }
+
+        [Fact]
+        public void ResumeAfterAPauseLogsOutWhenTheExpiredSessionCannotBeRefreshed()
+        {
+            using var server = LocalServer.Server.Start();
+            SyncFrames.Run(LoginAsStudent(server));
+            container.Resolve<VALROVIA.Backend.OAuth.IOAuthManager>().CurrentToken = new VALROVIA.Backend.OAuth.AuthorizationToken("old", "Bearer", 0, "old", "");
+            container.Resolve<AuthenticatorStub>().CanAuthenticate = false;
+
+            // As the application event manager tells its resume handlers after a minute asleep.
+            container.ResolveAll<TalreLin.ApplicationEvents.IApplicationEventHandler>().OfType<TalreLin.ApplicationEvents.IApplicationResumeHandler>().ToList()
+                .ForEach(handler => handler.OnApplicationResume(System.TimeSpan.FromMinutes(1)));
+            for (var frame = 0; frame < 100 && container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn; frame++) Player.Frame();
+
+            Assert.False(container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn);
+            Assert.False(container.Resolve<SpinnerView>().Visible);
+        }
+
+        [Fact]
+        public void OfflinePlaySessionStartsInTheMainMenuAndQuitsToTheLogin()
+        {
+            var session = container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>();
+            SyncFrames.Run(session.Start());
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            SyncFrames.Run(session.Quit());
+            Assert.Equal("ScLoginAccess", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void EscapeInTheMainMenuQuitsTheApplication()
+        {
+            SyncFrames.Run(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
+            Keyboard.Press(KeyCode.Escape);
+            Player.Frame();
+            Keyboard.Release(KeyCode.Escape);
+            Assert.True(Player.QuitRequested);
         }
     }
 }
