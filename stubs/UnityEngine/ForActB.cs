@@ -1,7 +1,7 @@
 // Additions to the stand-in engine for 015's activities D to M (dice and box blitz quizzes, fraction shapes, symmetry
 // drawing, greater-than, grouping machine, mult box), written for this project from their callers. Nothing is rendered
-// and there is no physics world: trails, colliders and textures keep what is set on them; a 2D collider answers whether a
-// world point lies inside its box or circle.
+// and there is no physics world: trails, colliders, particles, texts, layout groups and textures keep what is set on them; a 2D collider
+// answers whether a world point lies inside its box or circle; "Fire1" is the left mouse button.
 using System.Globalization;
 
 namespace UnityEngine
@@ -67,5 +67,51 @@ namespace UnityEngine
     public partial class CircleCollider2D
     {
         internal override bool ContainsLocal(Vector2 p) => (p - offset).magnitude <= radius;
+    }
+
+    public partial struct Rect
+    {
+        public void Set(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
+    }
+
+    public sealed partial class ParticleSystem
+    {
+        bool m_PlayOnAwake = true;
+
+        public partial struct MainModule
+        {
+            public bool playOnAwake { get => system.m_PlayOnAwake; set => system.m_PlayOnAwake = value; }
+        }
+    }
+
+    public static partial class Input
+    {
+        public static bool GetButton(string buttonName) => buttonName == "Fire1" && GetMouseButton(0);
+        public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && GetMouseButtonUp(0);
+    }
+
+    public sealed partial class Texture2D
+    {
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
+    }
+}
+
+namespace TMPro
+{
+    public partial class TextMeshPro
+    {
+        /// <summary>Left, top, right and bottom margins of the text box.</summary>
+        public UnityEngine.Vector4 margin { get; set; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract partial class HorizontalOrVerticalLayoutGroup
+    {
+        public bool childControlWidth { get; set; } = true;
+        public bool childControlHeight { get; set; } = true;
+        public bool childForceExpandWidth { get; set; } = true;
+        public bool childForceExpandHeight { get; set; } = true;
     }
 }

@@ -357,7 +357,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Quiz
             var achievement = new VALROVIA.Achievements.Achievement
             {
                 name = "QuizGroupingSandboxAchievement_" + QuestionIndex,
-                ThumbnailType = AchievementThumbnailType.Label,
+                ThumbnailType = AchievementThumbnailType.Text,
                 DontUnload = true
             };
             

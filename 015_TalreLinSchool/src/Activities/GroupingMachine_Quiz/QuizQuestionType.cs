@@ -5,6 +5,6 @@ namespace TalreLin.School.Activities.GroupingMachine_Quiz
     /// </summary>
     public enum QuizQuestionType
     {
-        HowMuchQuantity, HowMuchExpression, Make
+        HowMuchQuantity, HowMuchExpression, Make, EquivalentExpression
     }
 }

@@ -31,7 +31,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox {
                 }
                 // Si la barre est dans une case
                 // => Pas d'evitement, elle doit saturer la case
-                if (tMovement.m_CurrentArea == MultBoxMachine.Area.OnBox && tMovement.GetValue() == 1) {
+                if (tMovement.m_CurrentArea == MultBoxMachine.Area.OnCenter && tMovement.GetValue() == 1) {
                     continue;
                 }
 

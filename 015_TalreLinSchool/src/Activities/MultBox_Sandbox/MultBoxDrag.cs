@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TalreLin.School.Core.Valuables.Scripts;
 
 namespace TalreLin.School.Activities.MultBox_Sandbox
 {
@@ -33,21 +34,21 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
                 m_CurrentMove = FindClosest(_Pos, 0.9f);
                 m_LastClicTime = Time.time;
 
-                if (m_CurrentMove != null) { m_CurrentMove.DragStart(); }
+                if (m_CurrentMove != null) { m_CurrentMove.DragStart(m_CurrentMove.GetComponent<ValuableBase>()); }
             }
             else if (Input.GetButton("Fire1") && m_CurrentMove != null) {
-                m_CurrentMove.Drag(_Pos);    
+                m_CurrentMove.Drag(_Pos, m_CurrentMove.GetComponent<ValuableBase>());    
             }
                      
             if (Input.GetButtonUp("Fire1") && m_CurrentMove != null)
             {
-                m_CurrentMove.Drag(_Pos);
+                m_CurrentMove.Drag(_Pos, m_CurrentMove.GetComponent<ValuableBase>());
 
                 // A release within half a second of the press counts as a tap: the piece is
                 // touched and split if it can be.
                 if (Time.time < m_LastClicTime + 0.5f)
                 {
-                    m_CurrentMove.DoTouchDown();
+                    m_CurrentMove.DoTouchDown(m_CurrentMove.GetComponent<ValuableBase>());
 
                     MultBoxExploseValuable _Explode = m_CurrentMove.gameObject.GetComponentRecu<MultBoxExploseValuable>();
                     if (_Explode != null)
@@ -57,7 +58,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
                 }
 
                 // DragEnd runs on every release, tap or not.
-                m_CurrentMove.DragEnd();
+                m_CurrentMove.DragEnd(m_CurrentMove.GetComponent<ValuableBase>());
             }
         }
 

@@ -82,7 +82,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 			// OnCreation, after the object exists.
 			if (m_CurrentArea == MultBoxMachine.Area.Unknown)
 			{
-				m_AreaStart = m_Machine.FindArea(transform.position, safe: false);
+				m_AreaStart = m_Machine.FindArea(transform.position, _CanBeOutside: false);
 				m_LastArea = m_CurrentArea = m_AreaStart;
 			}
 
@@ -435,7 +435,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 
 			// The area is read again from the real position because m_CurrentArea can be out of
 			// date when the drag starts.
-			m_AreaStart = m_Machine.FindArea(transform.position, safe: false);
+			m_AreaStart = m_Machine.FindArea(transform.position, _CanBeOutside: false);
 
 			if (m_CurrentArea != m_AreaStart)
 			{
@@ -478,7 +478,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 			P.z = transform.position.z;
 			transform.position = P;
 
-			m_CurrentArea = m_Machine.FindArea(P, safe: true);
+			m_CurrentArea = m_Machine.FindArea(P, _CanBeOutside: true);
 
 			DoTheDrag(_vlb);
 
@@ -511,7 +511,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 			if (area == MultBoxMachine.Area.OnRight && m_LastArea == MultBoxMachine.Area.OnCenter)
 			{
 				m_Stack.SetArea(MultBoxMachine.Area.OnRight);
-				m_Stack.FreeStack(newSpawn: true);
+				m_Stack.FreeStack(_DoDragEnd: true);
 
 				m_Brotherhood.SetArea(MultBoxMachine.Area.OnRight);
 				m_Brotherhood.FreeStackLBrother(MultBoxMachine.Area.OnRight, true);

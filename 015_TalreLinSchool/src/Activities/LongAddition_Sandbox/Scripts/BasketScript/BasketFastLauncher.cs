@@ -86,11 +86,11 @@ namespace TalreLin.School.Activities.LongAddition_Sandbox.Scripts.BasketScript
             {
                 if (m_IsAddition)
                 {
-                    numberSoundLastSentenceId = BkBasketFunc.SayCompleteAddition(m_FirstNumber, m_SecondNumber);
+                    numberSoundLastSentenceId = BkBasketFunc.SayCompleteAddition(m_FirstNumber, m_SecondNumber, true, NbrSoundMgr.Option.BASE);
                 }
                 else
                 {
-                    numberSoundLastSentenceId = BkBasketFunc.SayCompleteSubtraction(m_FirstNumber, m_SecondNumber);
+                    numberSoundLastSentenceId = BkBasketFunc.SayCompleteSubtraction(m_FirstNumber, m_SecondNumber, true, NbrSoundMgr.Option.BASE);
                 }
             }
 			return true;
