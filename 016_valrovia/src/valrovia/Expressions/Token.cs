@@ -177,9 +177,10 @@ namespace valrovia.Expressions
             return TokenType.EMPTY;
         }
 
+        /// <summary>The token's text: StrategyStringParser writes tokens back into expressions with it.</summary>
         public override string ToString()
         {
-            return Text + " (" + Type + ")";
+            return Text;
         }
     }
 }

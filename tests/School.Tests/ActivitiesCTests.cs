@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TalreLin.School.Activities.NumberlineStrategy_Quiz;
+using TalreLin.School.Activities.NumberlineStrategy_Sandbox;
+using TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements;
+using TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements.State;
+using UnityEngine;
+using VALROVIA.Achievements;
+using VALROVIA.NumberLine;
+using VALROVIA.NumberLine.Strategy;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    /// <summary>015 Activities NoomCarpet to Osmose: the parts of the activities that run without their scenes.</summary>
+    public class ActivitiesCTests : EngineTest
+    {
+        /// <summary>Parses a config table the way ActivityController.ConfigFromString does.</summary>
+        static List<C> Configs<C>(string csv) where C : IConfig, new() => AppUtils.CSVToConfig<C>(AppUtils.CleanCSVFile(csv));
+
+        static string Path(StrategyData strategy) => string.Join(",", strategy.Points.Select(p => p.FullValue));
+
+        [Fact]
+        public void ActivityConfigsAreReadFromTheirCsvRows()
+        {
+            var strategy = Configs<NumberlineStrategyQuizConfig>("QuizSolveType;LockedPoints;ValueMax\nsolve;2|x|5;\"0,5\"")[0];
+            Assert.Equal(NumberlineStrategySolveType.Solve, strategy.OuizSolveType);
+            Assert.Equal(0.5f, strategy.ValueMax);
+            Assert.Equal(1, strategy.Back);
+            // Locked points that are not numbers are skipped.
+            Assert.Equal(new[] { 2.0, 5.0 }, NumberLineStrategyQuizUtils.GenerateDefaultStrategy(strategy).Select(p => p.FullValue));
+        }
+
+        [Fact]
+        public void NumberLineStrategyAchievementsAreLoadedByTheInstalledLoaders()
+        {
+            // As 015 AppInstaller installs the achievement loaders.
+            var container = new DiContainer();
+            Installer<IEnumerable<Type>, AchievementLoaderInstaller>.Install(container,
+                new List<Type> { typeof(AchievementNumberLineStrategySolveLoader), typeof(AchievementNumberLineStrategyReproduceLoader) });
+            var loaders = container.ResolveAll<IAchievementLoader>();
+            Achievement Load(string resource) => (Achievement)loaders.Single(l => l.Supports(resource)).Load(resource);
+
+            Assert.Equal("12,7", Path(Load("NumberLineStrategy_reproduce_12-5").GetComponent<AchievementNumberLineStrategyReproduce>().Target.strategy));
+            var solve = Load("NumberLineStrategy_solve_12-5").GetComponent<AchievementNumberLineStrategySolve>().Target;
+            Assert.Equal(7.0, solve.correctAnswerPoint.FullValue);
+            // A difference is also solved by its complement, without subtracting, and from 0.
+            Assert.Equal(new[] { "12,7", "12,5", "7,12", "5,12", "0,12,7" }, solve.strategies.Select(Path));
+
+            Assert.Throws<ArgumentException>(() => Load("NumberLineStrategy_reproduce_5*2"));
+            Assert.Throws<ArgumentException>(() => Load("NumberLineStrategy_solve_1+2+3"));
+        }
+
+        [Fact]
+        public void ProductsAndQuotientsBecomeRepeatedJumps()
+        {
+            Assert.Equal(new[] { "0,2,4,6", "6,4,2,0", "0,3,6", "6,3,0" }, "3*2".ParseStrategyData().Select(Path));
+            Assert.Equal(new[] { "0,3,6", "6,3,0", "0,2,4,6", "6,4,2,0", "3" }, "6:2".ParseStrategyData().Select(Path));
+            Assert.Equal(6.0, "3*2".GetCurrentNumberLinePoint().FullValue);
+            Assert.Throws<ArgumentException>(() => "2*3+1".ParseStrategyData());
+        }
+
+        [Fact]
+        public void QuizEquationWritesEachJumpAndCanHideTheResult()
+        {
+            var generator = new GameObject("equation").AddComponent<StrategyEquationQuizGenerator>();
+            var strategy = new StrategyData(new[] { 3.0, 8.0, 6.0 }.Select(NumberLineUtils.CreateNumberLinePointFromValue).ToList());
+            Assert.Equal("3 + 5 - 2 = 6", generator.GenerateEquation(strategy));
+            generator.hideLastPointValue = true;
+            Assert.Equal("3 + 5 - 2 = ?", generator.GenerateEquation(strategy));
+        }
+    }
+}
