@@ -82,10 +82,9 @@ namespace UnityEngine
 
     public partial class PolygonCollider2D
     {
-        /// <summary>Whether the world point lies inside the polygon (points in local space, even-odd rule).</summary>
-        public bool OverlapPoint(Vector2 point)
+        /// <summary>Point in local space inside the polygon (even-odd rule).</summary>
+        internal override bool ContainsLocal(Vector2 p)
         {
-            Vector2 p = transform.InverseTransformPoint(point);
             bool inside = false;
             for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
             {

@@ -77,7 +77,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Utilities
             return count;
         }
         
-        public static System.Int32 GetPow10(System.Int32 i)
+        public static System.Int32 GetPow10(this System.Int32 i)
         {
             // The cast to UInt32 makes negative inputs miss every case and fall through to −1.
             switch((System.UInt32) i) {
