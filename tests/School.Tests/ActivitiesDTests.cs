@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using TalreLin.School.Activities.Rounding_Quiz.Scripts;
+using TalreLin.School.Activities.Sequence_Quiz;
+using TalreLin.School.Activities.SliceNumbers_Quiz.Quiz;
+using TalreLin.School.Activities.SoundBlitz_Quiz;
+using TalreLin.School.Activities.Square100_2_Sandbox;
+using TalreLin.School.Activities.SushiArray_Sandbox.Achievements;
+using TalreLin.School.Activities.Time_MiniGame.DateTime;
+using TalreLin.School.Activities.Time_MiniGame.PhotoMemory;
+using TalreLin.School.Activities.WhatIsUnique_Quiz;
+using UnityEngine;
+using VALROVIA.Achievements;
+using Xunit;
+
+namespace School.Tests
+{
+    /// <summary>015 Activities Pancake to WordProblem: the parts of the activities that run without their scenes.</summary>
+    public class ActivitiesDTests : EngineTest
+    {
+        /// <summary>Parses a config table the way ActivityController.ConfigFromString does.</summary>
+        static List<C> Configs<C>(string csv) where C : IConfig, new() => AppUtils.CSVToConfig<C>(AppUtils.CleanCSVFile(csv));
+
+        [Fact]
+        public void ActivityConfigsAreReadFromTheirCsvRows()
+        {
+            var rounding = Configs<RoundingQuizConfig>("Expression;RoundTo;IntermediateOperation\n47+38;10;true")[0];
+            Assert.Equal("47+38", rounding.Expression);
+            Assert.True(rounding.IntermediateOperation);
+            var sequence = Configs<SequenceQuizConfig>("RangeMin;RangeMax;Sequence;Tri\n1;20;2,4,6;false\n5;9;;true");
+            Assert.Equal(2, sequence.Count);
+            Assert.Equal("2,4,6", sequence[0].Sequence);
+            Assert.True(sequence[1].Tri);
+            var slice = Configs<SliceNumbersQuizConfig>("MinTarget;MaxTarget;GradationType;ValueExpression;targetUnit\n1;9;Extremes;3:4;cm")[0];
+            Assert.Equal("cm", slice.targetUnit);
+            Assert.Equal(0.75f, slice.GetValueFromExpression());
+            Assert.Equal(300, Configs<Square200SandboxConfig>("Pipe;MaxValue;StartSmart\ntrue;300;true")[0].MaxValue);
+            Assert.True(Configs<WhatIsUniqueQuizConfig>("NbrMin;NbrMax;Color;Shape\n3;6;true;false")[0].Color);
+            Assert.Throws<FormatException>(() => Configs<RoundingQuizConfig>("RoundTo\nten"));
+        }
+
+        [Fact]
+        public void SliceRodGradationFollowsItsType()
+        {
+            var config = new SliceNumbersQuizConfig { GradationType = "EachThree" };
+            Assert.Equal(new[] { 0, 3, 6, 9, 10 }, config.GetGradation(0, 10));
+            config.GradationType = "Extremes";
+            Assert.Equal(new[] { 2, 8 }, config.GetGradation(2, 8));
+            config.GradationType = "Spiral";
+            Assert.Empty(config.GetGradation(0, 10));
+        }
+
+        [Fact]
+        public void SoundBlitzSaysAnEquationWordByWordAndComputesIt()
+        {
+            var words = SoundEclair_EquationUtil.TransformEquationToWords("3+4");
+            Assert.Equal(new[] { "3", "PLUS", "4" }, words);
+            Assert.Equal(new[] { "42" }, SoundEclair_EquationUtil.TransformEquationToWords("42"));
+            words.AddRange(new[] { "EQUAL", "7" });
+            Assert.Equal("3+4=7", SoundEclair_EquationUtil.TransformWordsToEquation(words, 5));
+            Assert.Equal(7, SoundEclair_EquationUtil.ComputeEquationResult("3+4"));
+            Assert.Equal(5, SoundEclair_EquationUtil.ComputeEquationResult("9-4"));
+            Assert.Equal("DIVIDED", SoundEclair_EquationUtil.GetOperatorName(":"));
+        }
+
+        [Fact]
+        public void ClockTimeRangesMayRunOverMidnight()
+        {
+            var night = (start: new TimeSpan(22, 0, 0), end: new TimeSpan(6, 0, 0));
+            Assert.True(new System.DateTime(2024, 3, 1, 23, 30, 0).TimeBetween(night.start, night.end));
+            Assert.True(new System.DateTime(2024, 3, 2, 2, 0, 0).TimeBetween(night.start, night.end));
+            Assert.False(new System.DateTime(2024, 3, 2, 12, 0, 0).TimeBetween(night.start, night.end));
+            Assert.Equal(90f, new System.DateTime(2024, 3, 2, 3, 0, 0).GetHourAngle(false));
+        }
+
+        [Fact]
+        public void APhotoMemoryHappensInItsAcceptedSpansButNotInExcludedOnes()
+        {
+            var morning = new DateTimeSpan { startTime = new Vector3(8, -1, -1), endTime = new Vector3(11, -1, -1) };
+            var weekend = new DateTimeSpan { constraint = DateTimeUtil.DayMask.OnlyWeekEnd, startTime = new Vector3(0, 0, 0), endTime = new Vector3(23, 59, 59) };
+            var memory = new PhotoMemory { acceptedIntervals = new List<DateTimeSpan> { morning }, excludedIntervals = new List<DateTimeSpan> { weekend } };
+
+            Assert.True(memory.DateTimeAccepted(new System.DateTime(2024, 3, 4, 9, 30, 0)));   // Monday morning
+            Assert.False(memory.DateTimeAccepted(new System.DateTime(2024, 3, 4, 15, 0, 0)));  // Monday afternoon
+            Assert.False(memory.DateTimeAccepted(new System.DateTime(2024, 3, 2, 9, 30, 0)));  // Saturday morning
+        }
+
+        [Fact]
+        public void SushiArrayAchievementsAreLoadedFromTheirNames()
+        {
+            var loader = new AchievementSushiArrayLoader();
+            Assert.True(loader.Supports("sushiarray_text_3*4"));
+            var solve = (Achievement)loader.Load("SUSHIARRAY_TEXT_3*4+2");
+            Assert.Equal("3*4+2", ((AchievementSushiArray)solve.GetComponent(typeof(AchievementArraySolveOperation))).Expression);
+            var division = (Achievement)loader.Load("SUSHIARRAY_AUDIO_12/3");
+            Assert.NotNull(division.GetComponent(typeof(AchievementArraySolveDivision)));
+            Assert.Throws<FormatException>(() => loader.Load("SUSHIARRAY_TEXT_3*"));
+        }
+    }
+}
