@@ -7,5 +7,9 @@ namespace TalreLin.AccountServices.Installers
     /// </summary>
     public class LoginAccessFlowController : StandaloneScriptableInstaller<IScreenFlowController>
     {
+        public override void InstallBindings()
+        {
+            Container.BindInterfacesTo<TeacherStudentLoginFlowController>().AsSingle();
+        }
     }
 }
