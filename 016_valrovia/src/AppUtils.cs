@@ -26,7 +26,7 @@ public static class AppUtils
 		return res;
 	}
 
-    public static List<string> SplitText(string _input, params char[] _char)
+    public static List<string> SplitText(this string _input, params char[] _char)
     {
         return SplitText(_input, StringSplitOptions.RemoveEmptyEntries, _char);
     }
