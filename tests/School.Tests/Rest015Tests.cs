@@ -169,5 +169,18 @@ namespace School.Tests
             Assert.Equal(2, loaded.GetStickerInstanceCount(star));
             Assert.Contains(loaded.StickerInstances, i => i.DesktopIndex == 2);
         }
+
+        [Fact]
+        public void TeacherLoginReadoptsTheProfileFilesLeftInTheProductFolder()
+        {
+            OfflineProfiles();
+            container.BindInterfacesAndSelfTo<ProfileStorageRetriever>().AsSingle();
+            var folder = ProductFilesDataStorage.GetProductStorageFolderPath(product);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "profile_7.json"), "{}");
+
+            container.Resolve<ProfileStorageRetriever>().RetrieveLostProfiles().GetAwaiter().GetResult();
+            Assert.NotNull(container.Resolve<ISyncProfileManager>().Get("7"));
+        }
     }
 }
