@@ -60,8 +60,8 @@ namespace TalreLin.School.Activities.Pancake_Quiz
             this.errorNotifier.DisplayError();
             WrongAnswer();
             
-            // force makes a zero-value step count, so a loss still advances progression.
-            this.progressionController.AddStep(0, force: true);
+            // A zero-value step still recomputes the step at once (_immediate), so a loss reaches progression.
+            this.progressionController.AddStep(0, _immediate: true);
         }
 
         /// <summary>
