@@ -160,7 +160,7 @@ namespace TalreLin.School.Activities.NumberBond4_Quiz
             TmpAnim.StartActionEvent += () => { m_AnimEnd.Play(); };
 
             ActionDelegate TmpStp = new ActionDelegate();
-            TmpStp.StartActionEvent += () => { progressionController.AddStep(); };
+            TmpStp.StartActionEvent += () => { progressionController.AddStep(m_NextStep); };
 
             tmpAct.AddAction(new ActionWait(2.5f));
             tmpAct.AddAction(TmpAnim);
