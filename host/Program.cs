@@ -61,6 +61,9 @@ namespace School.Host
             // Unity creates the project context (the ProjectContext prefab and its installers) before the first scene.
             ProjectContext.Setup = ProjectInstallers.Install;
             var context = ProjectContext.Instance;
+            // The scenes the account services list get their installers in their scene context when they load.
+            foreach (var scene in context.Container.Resolve<System.Collections.Generic.IEnumerable<TalreLin.AccountServices.Installers.AccountServicesScriptableInstaller.SceneInstaller>>())
+                SceneContext.RegisterScene(scene.sceneField.SceneName, c => c.ScriptableObjectInstallers = scene.installers);
             Debug.Log($"Host: project context ready ({System.Linq.Enumerable.Count(context.Installers) + System.Linq.Enumerable.Count(context.ScriptableObjectInstallers)} installers)");
             SceneManager.LoadScene(firstScene);
             return new App { Context = context };
