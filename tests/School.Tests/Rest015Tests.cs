@@ -50,6 +50,18 @@ namespace School.Tests
         }
 
         [Fact]
+        public void ProfilesAlreadySavedGetTheirSessionWhenTheSessionManagerIsMade()
+        {
+            ((TalreLin.AccountServices.Installers.StandaloneScriptableInstaller)Resources.Load("AccountServices/OfflineProfileManagerScriptableInstaller")).Install(container);
+            container.BindInstance(new ProfileSessionCommandManager.Session.Settings());
+            container.Bind<ITransitioner>().FromInstance(ScriptableObject.CreateInstance<ScriptableSceneTransitioner>());
+            container.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
+
+            var session = Assert.Single(container.Resolve<ProfileSessionCommandManager>().Sessions);
+            Assert.IsType<ProfileSessionCommandManager.Session>(session);
+        }
+
+        [Fact]
         public void AppSaveFileIsWipedWhenTheMajorVersionRisesAndKeptOtherwise()
         {
             container.Bind<DataStorageInitializer>().AsTransient();

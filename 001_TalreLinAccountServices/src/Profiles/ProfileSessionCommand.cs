@@ -25,11 +25,13 @@ namespace TalreLin.AccountServices.Profiles
             IFactory<IProfile, IProfileSession> factory) : base(profileManager)
         {
             this.factory = factory;
+            // The base made the sessions of the profiles already there before the factory was set.
+            foreach (var profile in new System.Collections.Generic.List<IProfile>(map.Keys)) map[profile] = factory.Create(profile);
         }
 
         protected override IProfileSession CreateProfileContext(IProfile profile)
         {
-            return factory.Create(profile);
+            return factory?.Create(profile);
         }
 
         /// <summary>
