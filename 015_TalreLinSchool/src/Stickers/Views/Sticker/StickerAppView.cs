@@ -167,7 +167,7 @@ namespace TalreLin.School.Stickers.Views.Sticker {
             }
             launchButton.gameObject.SetActive(true);
             StartCoroutine(AnimationUtils.Scale(launchButton.transform, 0.2f, 1f, openDuration * 1.2f, 
-                                                VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut));
+                                                VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut));
             yield return col;
             launchButton.interactable = true;
         }
@@ -183,7 +183,7 @@ namespace TalreLin.School.Stickers.Views.Sticker {
             ms.SetNativeScale(scaleTemp);
 
             yield return StartCoroutine(AnimationUtils.Scale(launchButton.transform, 1f, 0f, openDuration * 0.5f,
-                                                             VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut));
+                                                             VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut));
             launchButton.gameObject.SetActive(false);
         }
 
@@ -202,9 +202,9 @@ namespace TalreLin.School.Stickers.Views.Sticker {
             c.sortingLayerName = "UI";
             c.sortingOrder = 1;
             StartCoroutine(AnimationUtils.Scale(launchButton.transform, 1f, 0f, openDuration * 0.5f,
-                                                             VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut));
+                                                             VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut));
             yield return StartCoroutine(AnimationUtils.Scale(transform, transform.localScale.x, 10f, launchDuration,
-                                                             VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut));
+                                                             VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut));
         }
     }
 }

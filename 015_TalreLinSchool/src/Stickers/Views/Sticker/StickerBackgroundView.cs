@@ -172,7 +172,7 @@ namespace TalreLin.School.Stickers.Views.Sticker {
             // The thumbnail grows to 1.2 over two seconds, starting from its current scale so an
             // interrupted close continues smoothly.
             yield return StartCoroutine(AnimationUtils.Scale(thumbnail.transform, thumbnail.transform.localScale.x, 1.2f, 2.0f,
-                                                             VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut));
+                                                             VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut));
         }
 
         private IEnumerator CloseAnimation() {
@@ -190,7 +190,7 @@ namespace TalreLin.School.Stickers.Views.Sticker {
             }
             // Shrinks the thumbnail back to 1 from wherever the open animation had reached.
             yield return StartCoroutine(AnimationUtils.Scale(thumbnail.transform, thumbnail.transform.localScale.x, 1f, 2.0f, 
-                                                             VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut, VALROVIA.Core.Math.Ease.InOut));
+                                                             VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut, VALROVIA.Core.Math.Ease.QuadInOut));
         }
     }
 }

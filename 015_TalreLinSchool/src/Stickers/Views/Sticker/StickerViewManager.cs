@@ -672,7 +672,7 @@ namespace TalreLin.School.Stickers.Views.Sticker
 
                     foreach (var t in stickerReward.StickerTags)
                     {
-                        var sticker2 = StickerManager.GetRandomSticker(tag: t, exceptions: stickers);
+                        var sticker2 = StickerManager.GetRandomSticker(tag: t, exclusions: stickers);
                         if (sticker2 != null)
                         {
                             var view = CreateStickerInstanceView(sticker2);

@@ -6,6 +6,8 @@ using Zenject;
 using System.Linq;
 namespace TalreLin.School.Stickers.Views.StickerPack
 {
+	using Sticker = TalreLin.School.Stickers.Sticker;
+
 	/// <summary>
 	/// Plays a short glimpse animation when sticker packs become available to recollect, then flies
 	/// the pack toward the highest-priority registered target and shrinks it away.
