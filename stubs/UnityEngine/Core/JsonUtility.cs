@@ -64,6 +64,9 @@ namespace UnityEngine
                 var c = base.CreateObjectContract(objectType);
                 if (c.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
                     c.DefaultCreator = () => { try { return Activator.CreateInstance(objectType, true); } catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType); } };
+                // Nested objects get Unity's callbacks (ISerializationCallbackReceiver), not .NET's [OnSerializing]/[OnDeserialized].
+                c.OnSerializingCallbacks.Clear(); c.OnSerializedCallbacks.Clear(); c.OnDeserializingCallbacks.Clear(); c.OnDeserializedCallbacks.Clear();
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType)) { c.OnSerializingCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize()); c.OnDeserializedCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize()); }
                 return c;
             }
         }
