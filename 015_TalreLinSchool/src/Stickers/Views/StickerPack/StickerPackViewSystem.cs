@@ -12,6 +12,8 @@ using TalreLin.School.Utilities;
 using VALROVIA.Core.Math;
 namespace TalreLin.School.Stickers.Views.StickerPack
 {
+	using Sticker = TalreLin.School.Stickers.Sticker;
+
 	/// <summary>
 	/// Runs the pack opening sequence: queued packs arrive one at a time, wait for a good slice,
 	/// burst into stickers, and those stickers then move onto the desktop.
@@ -315,7 +317,7 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 				newSticker.SetInteractable(false);
 			}
 
-			stickerViewManager.SaveStickerInstances(forceSave: true);
+			stickerViewManager.SaveStickerInstances(updateSpatialInfo: true);
 			
 			yield return null;
 
@@ -365,7 +367,7 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 				movableScaler.enabled = true;
 
 				// Update movableScaler scale to the current one
-				movableScaler.SetOriginalScaleInternal();
+				movableScaler.SetOriginalScaleInternal(sticker.transform.localScale.x, false);
 			}
 
 			if (stickerPackToDesktopEndAudio) SoundMgr.PlaySoundOnCam(stickerPackToDesktopEndAudio, 0.4f, false);
