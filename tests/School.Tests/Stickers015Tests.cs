@@ -81,5 +81,37 @@ namespace School.Tests
             Assert.Same(reloaded.MultiDesktop.GetDesktop(1), kept.Element.Parent);
             Assert.Equal(new Vector3(3f, 2f, 0f), kept.transform.localPosition);
         }
+
+        static Element Piece(string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform), typeof(Movable));
+            return go.AddComponent<Element>();
+        }
+
+        [Fact]
+        public void AStickerDroppedOnAnAlbumGoesIntoItAndAnAlbumThatKeepsItsStickersKeepsIt()
+        {
+            var desktops = new GameObject("Desktops").AddComponent<MultiDesktop>();
+            var page = new GameObject("Page").AddComponent<Container>();
+            desktops.Add(page, false);
+            var album = Piece("Album");
+            var inside = album.gameObject.AddComponent<Container>();
+            ((RectTransform)album.transform).sizeDelta = new Vector2(4f, 4f);
+            page.Add(album);
+            var star = Piece("Star");
+            page.Add(star);
+            var rolledIn = 0;
+            inside.onElementRollIn += (c, e, p) => rolledIn++;
+
+            star.Movable.Move(star.Movable, album.transform.position);
+            star.Movable.MoveEnd(star.Movable, album.transform.position);
+            Assert.Equal(1, rolledIn);
+            Assert.Same(inside, star.Parent);
+            Assert.Equal(0, inside.GetRootContainerIndex());
+
+            inside.SetPreventElementRemove(true);
+            star.Movable.MoveEnd(star.Movable, new Vector3(50f, 50f, 0f));
+            Assert.Same(inside, star.Parent);
+        }
     }
 }
