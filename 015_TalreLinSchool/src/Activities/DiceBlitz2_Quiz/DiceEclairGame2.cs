@@ -224,14 +224,14 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 			_root.ClearAllChild ();
 			int val5 = _val1 > 5 ? 5 : _val1;
 			int valsup = _val1 > 5 ? _val1 - 5 : 0;
-			var v = InstantiatePrefabForComponent<ValuableBase> (m_VlbPrefab);
+			var v = instantiator.InstantiatePrefabForComponent<ValuableBase> (m_VlbPrefab);
 			v.SetValue (val5);
 			v.transform.SetParent (_root.transform);
 			v.transform.localScale = Vector3.one;
 			v.transform.localPosition = Vector3.zero;
 			_v5 = v;
 			if (valsup > 0) {
-				var v1 = InstantiatePrefabForComponent<ValuableBase> (m_VlbPrefab);
+				var v1 = instantiator.InstantiatePrefabForComponent<ValuableBase> (m_VlbPrefab);
 				v1.SetValue (valsup);
 				v1.transform.SetParent (_root.transform);
 				v1.transform.localScale = Vector3.one;
@@ -288,7 +288,7 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 		void NewVlbQuiz ()
 		{
 			m_RootVlbQuiz.ClearAllChild ();
-			m_VlbVerif = InstantiatePrefabForComponent<ValuableQuiz> (m_VlbQuizPrefab);
+			m_VlbVerif = instantiator.InstantiatePrefabForComponent<ValuableQuiz> (m_VlbQuizPrefab);
 			m_VlbVerif.transform.SetParent (m_RootVlbQuiz.transform);
 			m_VlbVerif.transform.localPosition = Vector3.zero;
 			m_VlbVerif.transform.localScale = Vector3.zero;

@@ -244,7 +244,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
 
             l.AddAction(m_CtnMgr.Open_LL());
             l.AddAction(ActionStarBarSetVisible(false));
-            l.AddAction(m_CtnMgr.Close_LL(time: m_TimeDsp));
+            l.AddAction(m_CtnMgr.Close_LL(m_TimeDsp));
 
 
 

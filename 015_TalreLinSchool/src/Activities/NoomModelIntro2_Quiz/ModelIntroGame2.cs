@@ -349,8 +349,8 @@ namespace TalreLin.School.Activities.NoomModelIntro2_Quiz
         {
             SoundMgr.PlaySoundOnCam("Sounds/ting3");
             m_BTNext.gameObject.SetActive(false);
-			// Only correct rounds reach Next, so the step is always recorded as a success.
-			progressionController.AddStep(m_NextStep, wasSuccessful:true);
+			// Only correct rounds reach Next; the step is counted at once.
+			progressionController.AddStep(m_NextStep, true);
         }
 
         private void OnLaserDestroy(Nums _vlb)

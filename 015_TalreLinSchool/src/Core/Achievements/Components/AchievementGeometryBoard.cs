@@ -50,26 +50,26 @@ namespace TalreLin.School.Core.Achievements.Components
 
         private string GetXCoord(int x)
         {
-            if (Target.data.mapMode == MapMode.Normal)
+            if (Target.data.mapMode == MapMode.Pivot)
             {
                 return x.ToString();
             }
             else
             {
-                // In non-Normal mode the column is shown as a letter.
+                // In Center mode the column is shown as a letter.
                 return GeometryBoardTools.IntToAlphabet(x, true);
             }
         }
 
         private string GetYCoord(int y)
         {
-            if (Target.data.mapMode == MapMode.Normal)
+            if (Target.data.mapMode == MapMode.Pivot)
             {
                 return y.ToString();
             }
             else
             {
-                // In non-Normal mode rows are shown one-based, e.g. y=0 reads as 1.
+                // In Center mode rows are shown one-based, e.g. y=0 reads as 1.
                 return (y+1).ToString();
             }
         }

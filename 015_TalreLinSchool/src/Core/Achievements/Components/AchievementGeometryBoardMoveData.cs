@@ -41,7 +41,7 @@ namespace TalreLin.School.Core.Achievements.Components
 
         private string GetXCoord(int x)
         {
-            if (Target.mapMode == MapMode.Normal)
+            if (Target.mapMode == MapMode.Pivot)
             {
                 return x.ToString();
             }
@@ -53,7 +53,7 @@ namespace TalreLin.School.Core.Achievements.Components
 
         private string GetYCoord(int y)
         {
-            if (Target.mapMode == MapMode.Normal)
+            if (Target.mapMode == MapMode.Pivot)
             {
                 return y.ToString();
             }

@@ -53,7 +53,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
                 // The goal checks only where items are placed, not anything else on the board.
                 state.checkCoordinateOnly = true;
 
-                achievement.ThumbnailType = AchievementThumbnailType.None;
+                achievement.ThumbnailType = AchievementThumbnailType.CUSTOM;
                 achievement.name = achievementResource;
                 switch (match.Groups["objectType"].Value.ToLower())
                 {
@@ -71,7 +71,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
                             // Every point overwrites mapMode, so the mode comes from the last
                             // coordinate parsed.
                             var itemCoordinate = GetCurrentCoord(valueX, valueY, out state.data.mapMode);
-                            if (state.data.mapMode == MapMode.Alphabet)
+                            if (state.data.mapMode == MapMode.Center)
                             {
                                 throw new FormatException(achievementResource + " is not correct \n elastic doesn't support alphabet coordinate!");
                             }
@@ -110,7 +110,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
 
         GeoCoordinate GetCurrentCoord(string strX, string strY, out MapMode mapMode)
         {
-            mapMode = MapMode.MapNode;
+            mapMode = MapMode.Pivot;
             int x = 0;
             // y must be an integer; a failure throws FormatException from int.Parse.
             int y = int.Parse(strY);
@@ -124,7 +124,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
             // gives 9; y is made zero-based too, e.g. c,5 gives 2,4, clamped to 0..9.
             x = strX.ToCharArray()[0] % 32 - 1;
             y--;
-            mapMode = MapMode.Alphabet;
+            mapMode = MapMode.Center;
             return new GeoCoordinate(Mathf.Clamp(x, 0, 9), Mathf.Clamp(y, 0, 9));
         }
     }

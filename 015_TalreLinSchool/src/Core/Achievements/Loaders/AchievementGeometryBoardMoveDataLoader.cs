@@ -42,7 +42,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
                 var geometryBoardMoveDataComponent = achievement.AddComponent<AchievementGeometryBoardMoveData>();
                 var state = new GeometryBoardMoveDataState();
 
-                achievement.ThumbnailType = AchievementThumbnailType.None;
+                achievement.ThumbnailType = AchievementThumbnailType.CUSTOM;
                 achievement.name = achievementResource;
 
                 var strX = match.Groups["x"].Value;
@@ -74,7 +74,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
 
         GeoCoordinate GetCurrentCoord(string strX, string strY, out MapMode mapMode)
         {
-            mapMode = MapMode.MapNode;
+            mapMode = MapMode.Pivot;
             int x = 0;
             int y = int.Parse(strY);
             if (int.TryParse(strX,out x))
@@ -84,7 +84,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
 
             x = strX.ToCharArray()[0] % 32 - 1;
             y--;
-            mapMode = MapMode.Alphabet;
+            mapMode = MapMode.Center;
             // Same rules as the coordinate loader: letters a to j give 0..9, y becomes zero-based,
             // clamped to 0..9.
             return new GeoCoordinate(Mathf.Clamp(x, 0, 9), Mathf.Clamp(y, 0, 9));

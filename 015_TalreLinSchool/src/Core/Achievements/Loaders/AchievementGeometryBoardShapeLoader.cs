@@ -46,7 +46,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
                 var geometryBoardComponent = achievement.AddComponent<AchievementGeometryBoardShape>();
                 var state = new GeometryBoardShapeState();
 
-                achievement.ThumbnailType = AchievementThumbnailType.None;
+                achievement.ThumbnailType = AchievementThumbnailType.CUSTOM;
                 achievement.name = achievementResource;
                 var shapeCaptures = match.Groups["shape"].Captures;
                 var shapeCountCaptures = match.Groups["count"].Captures;
@@ -54,11 +54,11 @@ namespace TalreLin.School.Core.Achievements.Loaders
                 {
                     //parse the shape type string (a custom parse must be added if any difference)
                     var shapeType = (GeometryTypes)Enum.Parse(typeof(GeometryTypes), shapeCaptures[i].Value, true);
-                    //add quadrilateral with two bitflags Convex and Concave : unlike square or rectangle, quadrilateral doesn't have a geometry type corresponding in their name
+                    //quadrilateral maps to QuadrilateralNoRectangle : unlike square or rectangle, quadrilateral doesn't have a geometry type corresponding in their name
                     if (shapeType == GeometryTypes.Quadrilateral)
                     {
-                        // The plain word quadrilateral accepts either a concave or a convex one.
-                        shapeType = GeometryTypes.QuadrilateralConcave | GeometryTypes.QuadrilateralConvex;
+                        // The plain word quadrilateral means one that is neither a square nor a rectangle.
+                        shapeType = GeometryTypes.QuadrilateralNoRectangle;
                     }
                     //fill the mission target with shape + count
                     var parsedShapeCount = int.Parse(shapeCountCaptures[i].Value);
