@@ -1,6 +1,10 @@
 // Tests of 015's app-level jobs (demo mode, products, save files, stickers, books, expressions): one per job, through
 // the classes as their installers bind them.
+using System;
 using TalreLin.Analytics;
+using TalreLin.School.Activities.Customer_Quiz;
+using TalreLin.School.Core.Configs;
+using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Demo;
 using TalreLin.School.Products;
 using TalreLin.School.Utilities;
@@ -60,6 +64,47 @@ namespace School.Tests
             Assert.Equal("(3+4)*x", expression.Humanize());
             Assert.Equal("(three + four) * ?", expression.Humanize(DisplayTypeEnum.Words, new CultureInfo("en"), ExpressionDisplayTypeOptions.ReplaceVariablesByQuestionMarks));
             Assert.Equal("3+4*5", new Expression("3+4*5").Humanize());
+        }
+    }
+    /// <summary>The product the app runs as, bound by ProductInstaller from the shipped School product.</summary>
+    public class App015ProductTests : EngineTest
+    {
+        public App015ProductTests() : base(RepoPath("015_TalreLinSchool/Resources")) { }
+
+        static DiContainer ProductContainer()
+        {
+            var container = new DiContainer();
+            container.BindInstance(UnityEngine.Resources.Load<Product>("School/Product"));
+            ProductInstaller.Install(container);
+            return container;
+        }
+
+        [Fact]
+        public void ActivityConfigs_AreReadFromTheProductBeforeTheCommonResources()
+        {
+            var container = ProductContainer();
+            container.BindInterfacesAndSelfTo<ConfigManager>().AsSingle();
+            var configs = container.Resolve<ConfigManager>();
+            configs.Initialize();
+
+            Assert.True(configs.IsPresent("Customer_Quiz_1") && configs.IsPresent("CountingJump_MiniGame_1"));
+            Assert.Equal(9f, AppUtils.CSVToConfig<CustomerQuizConfig>(AppUtils.CleanCSVFile(configs.LoadConfig("Customer_Quiz_1")))[0].MaxPrice);
+            Assert.StartsWith("ValueMax;NbPlatform", configs.LoadConfig("CountingJump_MiniGame_1"));
+            Assert.Throws<InvalidOperationException>(() => configs.LoadConfig("Missing_Quiz_1"));
+            Assert.Throws<ProductResourceNotFoundException>(() => container.Resolve<IProductResourceLoader>().LoadProduct<TextAsset>("Missing"));
+        }
+
+        [Fact]
+        public void SessionCodes_NameTheCurriculumsSessionsAndFindThemBack()
+        {
+            var container = ProductContainer();
+            container.BindInterfacesAndSelfTo<SessionCodeManager>().AsSingle();
+            var codes = container.Resolve<SessionCodeManager>();
+
+            var session = codes.GetSessionFromCode(121);
+            Assert.Equal("Adding", session.Name);
+            Assert.Equal("1.2.1", codes.GetCodeFromSessionInfo(session));
+            Assert.Null(codes.GetSessionFromCode(123));
         }
     }
 }

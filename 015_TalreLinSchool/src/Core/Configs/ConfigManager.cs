@@ -73,11 +73,11 @@ namespace TalreLin.School.Core.Configs
         {
             var configFile = Path.Combine("GamesConfigs", name);
             
-            TextAsset configAsset = productResourceLoader.LoadProduct<TextAsset>(configFile, false);
+            TextAsset configAsset = productResourceLoader.LoadProduct<TextAsset>(configFile, true);
             
             if (configAsset == null)
             {
-                configAsset = productResourceLoader.LoadCommon<TextAsset>(configFile, false);
+                configAsset = productResourceLoader.LoadCommon<TextAsset>(configFile, true);
             }
 
             if (!configAsset)
