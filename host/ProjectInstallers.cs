@@ -13,22 +13,23 @@ namespace School.Host
     {
         public static void Install(ProjectContext context)
         {
-            // What the project context holds under the account services until 015's AppInstaller comes into the build.
-            context.NormalInstallers = new InstallerBase[] { new PrefabInstaller() };
+            // The product the app runs as: the product menu binds it in the static container before the project context.
+            StaticContext.Container.BindInstance(Resources.Load<TalreLin.School.Products.Product>("School/Product"));
+            context.NormalInstallers = new InstallerBase[] { new TalreLin.School.Products.ProductInstaller(), new PrefabInstaller() };
             var dialogs = Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), context.transform);
-            context.Installers = new[] { dialogs.GetComponent<MonoInstaller>() };
-            // The account services install localization, storage, login, profiles and play sessions from these assets.
-            context.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "AccountServicesScriptableInstaller" }
-                .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name)).ToArray();
+            // AppInstaller installs the account services (storage, login, profiles, play sessions, localization) itself.
+            var app = Object.Instantiate(Resources.Load<GameObject>("School/AppInstaller"), context.transform);
+            context.Installers = new[] { dialogs.GetComponent<MonoInstaller>(), app.GetComponent<MonoInstaller>() };
         }
 
-        /// <summary>The accessibility manager and spinner on the ProjectContext prefab; the storage manager AppInstaller installs first.</summary>
+        /// <summary>The accessibility manager, screen orientation and transition settings and spinner on the ProjectContext prefab.</summary>
         class PrefabInstaller : Installer<PrefabInstaller>
         {
             public override void InstallBindings()
             {
                 Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
-                DataStorageManagerInstaller.Install(Container, new DataStorageManager.Settings());
+                Container.BindInstance(Resources.Load<VALROVIA.ScreenOrientationManagement.ScreenOrientationSettings>("School/ScreenOrientationSettings"));
+                Container.BindInstance(new TalreLin.Transitions.SceneTransitioner.Settings());
                 Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
             }
         }

@@ -23,6 +23,7 @@ namespace School.Tests
 
             Assert.Empty(errors);
             Assert.Contains(logs, line => line.StartsWith("Host: project context ready"));
+            Assert.Contains("===> Start Application", logs);
             Assert.Same(app.Context.Container, ProjectContext.Instance.Container);
             Assert.Equal("en", app.Context.Container.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI.CultureName);
             Assert.NotNull(app.Context.Container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
