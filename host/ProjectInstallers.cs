@@ -29,7 +29,7 @@ namespace School.Host
             {
                 Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
                 Container.BindInstance(Resources.Load<VALROVIA.ScreenOrientationManagement.ScreenOrientationSettings>("School/ScreenOrientationSettings"));
-                Container.BindInstance(new TalreLin.Transitions.SceneTransitioner.Settings());
+                Container.BindInstance(new TalreLin.Transitions.SceneTransitioner.Settings { resourcePath = "AccountServices/SceneTransition" });
                 Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
             }
         }
