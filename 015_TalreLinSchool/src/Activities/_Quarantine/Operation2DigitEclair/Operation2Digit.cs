@@ -1,11 +1,10 @@
 using TalreLin.School.Activities.CardBlitz_Quiz;
-using TalreLin.School.Activities.EdustarViews.Globule_Quiz;
-using TalreLin.School.Activities.Montessus4_Quiz;
 using TalreLin.School.Activities.MoneyBlitz_Quiz;
 using TalreLin.School.Activities.Square100Blitz_Quiz.Scripts;
 using TalreLin.School.Activities.SoundBlitz_Quiz;
 using TalreLin.School.Activities.SoundBlitz_Quiz.WaitNext;
 using TalreLin.School.Core;
+using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using TalreLin.School.Core.Valuables.Scripts;
@@ -13,7 +12,6 @@ using VALROVIA.Core.Math;
 using UnityEngine;
 using UnityEngine.Events;
 using TalreLin.School.Core.Tools.NumBox;
-using TalreLin.School.Core.Valuables.Scripts.Smitten_Scripts;
 
 namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
 {
@@ -162,7 +160,7 @@ namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
                 GameObject.Destroy(_VlbVerif.gameObject);
                 _VlbVerif = null;
             }
-            _VlbVerif = auf.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
+            _VlbVerif = instantiator.InstantiatePrefabForComponent<ValuableQuiz>(m_VlbQuizPrefab);
             _VlbVerif.transform.localPosition = _Pos;
         }
 
@@ -219,7 +217,7 @@ namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
             ActD.StartActionEvent += () => m_Deck.gameObject.SetActive(false);
             Act.AddAction(ActD);
             Act.AddAction(m_CtnMgr.Open_LL(false));
-            Act.AddAction(ActionStarBarSetVisible());
+            Act.AddAction(ActionStarBarSetVisible(true));
             Act.AddAction(new ActionWait(1));
             ActD = new ActionDelegate();
             ActD.StartActionEvent += () => { };
@@ -348,7 +346,7 @@ namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
             ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.QuadOut, Unit.transform.position, Pipe.transform.position, 1f);
             ActInt.m_UpdateValue += () => { Unit.transform.position = ActInt.GetValue(); };
             ActionDelegate ActD = new ActionDelegate();
-            ActD.StartActionEvent += () => { Pipe.SetVlb(Unit, true); };
+            ActD.StartActionEvent += () => { Pipe.SetVlb(Unit); };
             ActD.DoActionEvent += () => { return Pipe.IsFilling; };
             ActD.EndActionEvent += () => { GameObject.Destroy(Pipe.gameObject); };
 
@@ -422,7 +420,7 @@ namespace TalreLin.School.Activities._Quarantine.Operation2DigitEclair
             ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(Ease.QuadOut, From, To, 1f);
             ActInt.m_UpdateValue += () => { OtherBox.transform.position = ActInt.GetValue(); };
             ActionDelegate ActD = new ActionDelegate();
-            ActD.StartActionEvent += () => { Pipe.SetVlb(OtherBox, true); };
+            ActD.StartActionEvent += () => { Pipe.SetVlb(OtherBox); };
             // Waits until the pipe stops filling.
             ActD.DoActionEvent += () => { return Pipe.IsFilling; };
             Act.AddAction(ActInt);
