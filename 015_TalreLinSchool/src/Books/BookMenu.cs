@@ -98,17 +98,17 @@ namespace TalreLin.School.Books
             IViewInstantiator instantiator = new SimpleViewInstantiator();
             instantiator.Init(
                 instantiator: this.instantiator,
-                viewContainer: bookListContainer,
-                scrollRect: bookListScrollRect,
-                fetchedDevelopment: null
+                container: bookListContainer,
+                parentScroll: bookListScrollRect,
+                title: null
             );
             
             screenBuilder = new ActivityScreenBuilder(
-                activityManager: this.activityManager,
-                instantiator: instantiator,
-                settings: settings,
-                backgroundColorSource: StatusInfo.FromPath.AllBookInDefaultConfigList,
-                inListScroll: () =>
+                activityViewManager: this.activityManager,
+                viewInstantiator: instantiator,
+                presets: settings,
+                screenType: StatusInfo.FromPath.AllBookInDefaultConfigList,
+                onExit: () =>
                 {
                     status.AllBookInDefaultConfigListScroll = bookListScrollRect.verticalNormalizedPosition;
                 }
@@ -392,8 +392,8 @@ namespace TalreLin.School.Books
         public void ConstructBookList()
         {
             screenBuilder.Create(
-                activityInfoSource: bookInfoFetcher.GetAllBookName().Select((book) => new ActivityInfo(
-                    name: BookHelper.GetBookName(book), configurationName: "All",
+                activities: bookInfoFetcher.GetAllBookName().Select((book) => new ActivityInfo(
+                    name: BookHelper.GetBookName(book), configuration: "All",
                     advancementType: ActivityAdvancementType.Basic,
                     toolType: ActivityToolType.Book, trackingMode: ActivityTrackingMode.Disabled,
                     null

@@ -16,7 +16,6 @@ using TalreLin.School.Utilities;
 using TalreLin.Zenject.SceneContextHierarchy;
 
 using TalreLin.Analytics;
-using TalreLin.AccountServices.Datas;
 using TalreLin.AccountServices.Localization;
 
 namespace TalreLin.School.Hub
@@ -228,7 +227,7 @@ namespace TalreLin.School.Hub
             {
                 if (activityView)
                 {
-                    StartCoroutine(AnimationUtils.Shake(activityView));
+                    StartCoroutine(AnimationUtils.Shake(activityView, 0.8f, .15f));
                 }
             }
         }
@@ -237,7 +236,7 @@ namespace TalreLin.School.Hub
         /// Refuses to start while another activity is open. The status is updated and saved before
         /// the scene load, so the progress is kept even if loading fails.
         /// </summary>
-        public void LaunchActivity(IActivityInfo activityInfo, StatusInfo.FromPath from, Transform activityView)
+        public void LaunchActivity(IActivityInfo activityInfo, StatusInfo.FromPath from, Transform activityView = null)
         {
             if (status.Status.InActivity)
             {

@@ -39,11 +39,11 @@ namespace TalreLin.School.Hub
             avatar.SetParent(sceneryLinker.AvatarRoot);
             avatarLinker.SetAvatarPosition(new Vector2(-10, 10), false);
             
-            // On the partial view the avatar moves toward the last opened chapter; on any other
+            // On the main screen (the partial view of the progression line) the avatar moves toward the last opened chapter; on any other
             // screen it snaps back to the fixed resting position.
             m_navigator.ScreenChanged += ( newScreen)=>
             {
-                if(newScreen == ScreenType.PartialView)
+                if(newScreen == ScreenType.Main)
                 {
                     avatarLinker.MoveAvatarToward(sceneryLinker.GetElement(m_status.LastOpenedChapterID));    
                 }

@@ -49,7 +49,7 @@ namespace TalreLin.School.Hub
             return result;
         }
         
-        public static string GetTheme(string themeKey)
+        public static string GetTheme(this string themeKey)
         {
             return LegacyLocalizationManager.Get("Gym.Theme." + themeKey);
         }

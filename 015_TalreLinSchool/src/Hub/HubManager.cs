@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using TalreLin.Core;
 using TalreLin.School.Books;
 using TalreLin.School.Core;
 using TalreLin.School.Core.Curriculum;
@@ -9,15 +8,12 @@ using TalreLin.School.Core.Progression;
 using TalreLin.School.Hub.Customizable;
 using TalreLin.School.Hub.Digipad;
 using TalreLin.School.Hub.Navigation;
-using TalreLin.School.Hub.Navigation.Progression;
 using TalreLin.School.Hub.ScreenCreation;
 using TalreLin.School.Products;
 using TalreLin.School.Stickers;
 using TalreLin.School.Stickers.Packs;
 using TalreLin.School.Stickers.Views.StickerPack;
-using TalreLin.School.Stickers.Views.Vertical;
 using TalreLin.AccountServices.TeacherAccess;
-using TalreLin.View.Extension;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
@@ -105,7 +101,7 @@ namespace TalreLin.School.Hub
             hubManagerInfo.m_SceneHubHasBeenStarted = true;
 
             var sceneryPrefab = instantiator.InstantiatePrefab(hubConfig.progressionLine);
-            var sceneryTransform = sceneryPrefab.AddRectransform(localizedBackgroundContainer, RectTransformAnchorPosition.Center, RectTransformPivotPosition.Center);
+            var sceneryTransform = sceneryPrefab.AddRectransform(localizedBackgroundContainer, RectTransformAnchorPosition.MiddleMiddle, RectTransformPivotPosition.MiddleMiddle);
             // Zeroing both offsets makes the scenery fill the localized background container
             // exactly instead of keeping the prefab's own size.
             sceneryTransform.offsetMax = sceneryTransform.offsetMin = Vector2.zero;
@@ -114,7 +110,7 @@ namespace TalreLin.School.Hub
             
             var sessionTitleBarGo = instantiator.InstantiatePrefab(hubConfig.sessionTitleBar);
             var sessionTitleBarTransform =
-                sessionTitleBarGo.AddRectransform(localizedSessionTitleBarContainer, RectTransformAnchorPosition.Top, RectTransformPivotPosition.Center);
+                sessionTitleBarGo.AddRectransform(localizedSessionTitleBarContainer, RectTransformAnchorPosition.TopMiddle, RectTransformPivotPosition.MiddleMiddle);
             sessionTitleBarTransform.name = "SessionTitleBar";
             var sessionTitleBarLinker = sessionTitleBarTransform.GetComponent<ITitleBar>();
 

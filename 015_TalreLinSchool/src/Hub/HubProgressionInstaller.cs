@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenject;
-using TalreLin.School.Hub.Navigation.Progression;
 using TalreLin.School.Hub.ScreenCreation;
 
 namespace TalreLin.School.Hub

@@ -77,11 +77,11 @@ namespace TalreLin.School.Reports
                     activity.ConfigurationName, 
                     session.Name,
                     appVersionManager.CurrentVersion.Value.Major,
-                    success: true,
-                    timeInSeconds: Mathf.CeilToInt(state.time), 
-                    timeOfDay: System.DateTime.Now,
+                    started: true,
+                    timeSpent: Mathf.CeilToInt(state.time), 
+                    reportedAt: System.DateTime.Now,
                     stars: state.stars,
-                    appVersionString: BuildEnv.instance.GetBuildVersion(),
+                    version: BuildEnv.instance.GetBuildVersion(),
                     errorsPerStep: null) ;
                 
                 // Only quiz and sandbox states add per-step errors or achievements. Other states

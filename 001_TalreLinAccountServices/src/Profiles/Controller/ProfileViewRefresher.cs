@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using TalreLin.AccountServices.Profiles.Views;
 using Ralvania.Profiles;
 using Zenject;
@@ -15,6 +16,7 @@ namespace TalreLin.AccountServices.Profiles.Controller
         private readonly IProfileManager profileManager;
         private readonly ProfileListItemView view;
         private readonly ProfileAvatarBundle avatarBundle;
+        private readonly List<IProfileView> views = new List<IProfileView>();
 
         public ProfileViewRefresher(IProfile profile, IProfileManager profileManager, ProfileListItemView view, ProfileAvatarBundle avatarBundle)
         {
@@ -39,7 +41,18 @@ namespace TalreLin.AccountServices.Profiles.Controller
         private void Refresh()
         {
             view.Profile = profile.ToViewData(avatarBundle, view.Interactable);
+            foreach (var added in views)
+                added.Profile = profile.ToViewData(avatarBundle);
         }
+
+        /// <summary>Shows the profile on one more view, and on each refresh until it is removed.</summary>
+        public void Add(IProfileView added)
+        {
+            views.Add(added);
+            added.Profile = profile.ToViewData(avatarBundle);
+        }
+
+        public void Remove(IProfileView removed) => views.Remove(removed);
 
         public void Dispose()
         {

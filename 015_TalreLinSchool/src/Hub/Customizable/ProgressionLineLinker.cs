@@ -4,7 +4,6 @@ using System.Linq;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Localization.Bridge;
-using TalreLin.School.Localization.Bridge.CoreBridge;
 using TalreLin.School.Hub.Navigation;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Localization.Bridge;
-using TalreLin.School.Localization.Bridge.CoreBridge;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -359,7 +359,7 @@ namespace TalreLin.School.Hub.Digipad
                     // from the started sessions screen.
                     var validateFromScreen = navigator.CurrentScreen;
                     navigator.ChangeScreen(ScreenType.SessionBasic,
-                        callback: () =>
+                        Load: () =>
                         {
                             // Runs after the screen change, so the digipad is reset and progress
                             // is saved only once the new screen is up.
@@ -369,8 +369,8 @@ namespace TalreLin.School.Hub.Digipad
 
                             m_sessionHubManager.ConstructSession(session,
                                 validateFromScreen == ScreenType.StartedSessions ?
-                                StatusInfo.FromPath.StartedSession :
-                                StatusInfo.FromPath.Classic);
+                                StatusInfo.FromPath.StartedSessionList :
+                                StatusInfo.FromPath.Main);
                             m_sessionHubManager.CheckIntermediateAccess(status.Status, session);
 
                             status.LastOpenedChapterID = session.Theme.Chapter.Index;

@@ -1,5 +1,4 @@
 using TalreLin.School.Core.Curriculum;
-using TalreLin.School.Hub.Localization;
 
 namespace TalreLin.School.Hub.ScreenCreation
 {

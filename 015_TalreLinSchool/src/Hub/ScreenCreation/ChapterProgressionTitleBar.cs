@@ -1,7 +1,6 @@
 using System.Linq;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
-using TalreLin.School.Hub.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -24,7 +24,7 @@ namespace TalreLin.School.Hub.ScreenCreation
         /// <summary>
         /// Call before use; it sets the container, scroll and title bar.
         /// </summary>
-        void Init(IInstantiator instantiator, RectTransform container, ScrollRect parentScroll, Customizable.ITitleBar title);
+        void Init(IInstantiator instantiator, RectTransform container, ScrollRect parentScroll, Customizable.ITitleBar title = null);
 
         /// <summary>
         /// titleBarInside defaults to false.

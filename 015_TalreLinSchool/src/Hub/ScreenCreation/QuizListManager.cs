@@ -2,16 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using TalreLin.School.Hub.Customizable;
 using TalreLin.School.Hub.Navigation;
-using TalreLin.School.Hub.Utilities;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
-using TalreLin.School.Hub.Init;
-using Ralvania.CloudStorage.Client;
-using Ralvania.Profiles.Api;
-using UnityEngine.Extensions;
 using Zenject;
 namespace TalreLin.School.Hub.ScreenCreation
 {
@@ -64,7 +59,7 @@ namespace TalreLin.School.Hub.ScreenCreation
                 {
                     // The list is rebuilt after every navigation to this screen, so it reflects
                     // current progress.
-                    navigator.ChangeScreen(ScreenType.AllUsedQuizzesInLD, callback: (() => { ConstructQuizList(); }), asBackScreen: false);
+                    navigator.ChangeScreen(ScreenType.AllUsedQuizzesInLD, Load: (() => { ConstructQuizList(); }));
                 });
                 quizListTrigger.triggers.Add(pointerClick);
             }

@@ -1,10 +1,8 @@
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
-using TalreLin.School.Hub.Custom;
 using TalreLin.School.Hub.Navigation;
 using TalreLin.School.Products;
-using TalreLin.School.Shell.LearningApp;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -82,8 +80,7 @@ namespace TalreLin.School.Hub.ScreenCreation
                 {
                     // The default list is built only after navigating, through the screen change
                     // callback.
-                    navigator.ChangeScreen(ScreenType.DefaultSandboxes, callback: ConstructDefaultSandboxList,
-                        asBackScreen: false);
+                    navigator.ChangeScreen(ScreenType.DefaultSandboxes, Load: ConstructDefaultSandboxList);
                 });
                 sandboxListTrigger.triggers.Add(pointerClick);
             }

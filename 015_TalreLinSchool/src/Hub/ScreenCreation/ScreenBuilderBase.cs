@@ -1,14 +1,9 @@
 using System;
-using Ralvania.Profiles.Api;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
-using TalreLin.School.Core.Rules;
-using TalreLin.School.Core.Toolbox;
 using TalreLin.School.Hub.Customizable;
 using TalreLin.School.Hub.Navigation;
-using TalreLin.School.Hub.Utilities;
 using UnityEngine;
-using UnityEngine.ContentResources;
 using UnityEngine.UI;
 
 namespace  TalreLin.School.Hub.ScreenCreation

@@ -4,7 +4,6 @@ using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Hub.Customizable;
-using TalreLin.School.Hub.Localization;
 using TalreLin.School.Hub.Navigation;
 using TalreLin.School.Utilities;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Linq;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Hub.Customizable;
-using TalreLin.School.Hub.Localization;
 using TalreLin.School.Hub.Navigation;
 using TalreLin.School.Hub.ScreenCreation;
 using TalreLin.School.Utilities;
@@ -96,7 +95,7 @@ namespace TalreLin.School.Hub.ScreenCreation
 
             this.OnMagnifierRequested += _OnMagnifierRequested;
 
-            GameObject sessionListHeader = instantiator.InstantiatePrefab(_sessionListHeader)
+            RectTransform sessionListHeader = instantiator.InstantiatePrefab(_sessionListHeader)
                 .AddRectransform(startedSessionListContainer);
             ITitleBar sessionListHeaderTitle = sessionListHeader.GetComponent<ITitleBar>();
             sessionListHeaderTitle.Init(config.startedAtLevelSprites);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalreLin.AccountServices;
+using TeacherAccess = TalreLin.AccountServices.TeacherAccess;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Utilities;

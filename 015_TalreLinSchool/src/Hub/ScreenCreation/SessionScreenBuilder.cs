@@ -15,7 +15,7 @@ namespace TalreLin.School.Hub.ScreenCreation
             IViewInstantiator viewInstantiator,
             HubPresset presets,
             StatusInfo.FromPath screenType,
-            System.Action OnExit) : base(activityViewManager, viewInstantiator, presets, screenType, OnExit)
+            System.Action OnExit = null) : base(activityViewManager, viewInstantiator, presets, screenType, OnExit)
         {
         }
 

@@ -70,8 +70,8 @@ namespace TalreLin.School.Hub.ScreenCreation
         {
             var card =
                 instantiator.InstantiatePrefab(prefab)
-                    .AddRectransform(container, RectTransformAnchorPosition.Fill,
-                        RectTransformPivotPosition.Center);
+                    .AddRectransform(container, RectTransformAnchorPosition.StretchFourCorners,
+                        RectTransformPivotPosition.MiddleMiddle);
 
             var trigger = card.GetComponent<EventTrigger>();
 

@@ -25,7 +25,7 @@ namespace TalreLin.School.Hub.ScreenCreation
             HubPresset presets,
             StatusInfo.FromPath screenType,
             Action OnExit,
-            bool collapsable,
+            bool collapsable = false,
             Action<string> OnToggle = null,
             Func<string, bool> GetToggleState = null) : base(
             activityViewManager, viewInstantiator, presets, screenType, OnExit)

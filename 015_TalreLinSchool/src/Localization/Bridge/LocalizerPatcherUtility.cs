@@ -14,7 +14,7 @@ namespace TalreLin.School.Localization.Bridge
         /// The object is kept inactive while the Localizer is set up, so Localizer's activation
         /// callbacks do not run until its field list has been replaced and filled.
         /// </summary>
-        public static Localizer InstantiateLocalizer(this IInstantiator instantiator, GameObject gameObject, IEnumerable<(Component component, string propertyName, string key)> localizedFields)
+        public static Localizer InstantiateLocalizer(this IInstantiator instantiator, GameObject gameObject, params (Component component, string propertyName, string key)[] localizedFields)
         {
             gameObject.SetActive(false);
 
