@@ -16,6 +16,7 @@ namespace TalreLin.School.Products
         [SerializeField] private string resourcesDirectory;
         [SerializeField] private int year;
         [SerializeField] private ProductEnvironmentSettings environmentSettings = new ProductEnvironmentSettings();
+        [SerializeField] private TeacherModeSettings teacherModeSettings = new TeacherModeSettings();
         [SerializeField] private LocaleSettings localeSettings;
         [SerializeField] private List<ProductLocalizationModule> productLocalizationModules = new List<ProductLocalizationModule>();
 
@@ -23,6 +24,7 @@ namespace TalreLin.School.Products
         public string ResourcesDirectory => resourcesDirectory;
         public int Year => year;
         public ProductEnvironmentSettings EnvironmentSettings => environmentSettings;
+        public TeacherModeSettings TeacherModeSettings => teacherModeSettings;
         public LocaleSettings LocaleSettings => localeSettings;
         public List<ProductLocalizationModule> ProductLocalizationModules => productLocalizationModules;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TalreLin.AccountServices.Localization;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
-using TalreLin.TextToSpeech;
 using UnityEngine;
 using UnityEngine.UI;
 using valrovia.ViewSystem;

@@ -1,7 +1,6 @@
 using TalreLin.AccountServices.Localization;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
-using TalreLin.TextToSpeech;
 using UnityEngine;
 using UnityEngine.UI;
 using valrovia.ViewSystem;
