@@ -1,0 +1,18 @@
+using TalreLin.AccountServices.Login.Controllers;
+using UnityEngine;
+
+namespace TalreLin.AccountServices.Installers
+{
+    /// <summary>
+    /// Start-scene installer of the teacher-only login modes: the flow skips the user type
+    /// selection and offers the teacher login alone.
+    /// </summary>
+    [CreateAssetMenu(menuName = "TalreLin/Account Services/Create TeacherLoginAccessFlowController", fileName = "TeacherLoginAccessFlowController")]
+    public class TeacherLoginAccessFlowController : LoginAccessFlowController
+    {
+        public override void InstallBindings()
+        {
+            Container.BindInterfacesTo<ScreenTeacherFlowController>().AsSingle();
+        }
+    }
+}
