@@ -14,10 +14,10 @@ namespace TalreLin.School.Core.Achievements.Loaders
 	public class AchievementMultBoxLoader : IAchievementLoader, IPrioritizable
 	{
         /// <summary>
-        /// A negative priority orders this loader relative to other loaders that claim the same
-        /// prefix.
+        /// Above the catch-all AchievementResourceLoader (-1), which would otherwise take multbox
+        /// codes first.
         /// </summary>
-        public int Priority { get { return -2; } }
+        public int Priority { get { return 2; } }
 
 		/// <summary>
 		/// Each slot matches exactly one character, a digit, "+", "," or "x", so multi-digit values

@@ -72,7 +72,7 @@ namespace TalreLin.School.Core.Activities.Sandbox
                 .Split(new[] {'\r', '\n'}, System.StringSplitOptions.RemoveEmptyEntries)
                 .ToList();
             
-            var productDefinedTextAsset = resourceLoader.LoadProduct<TextAsset>("LD/LDSandboxesShownInListLabScreen", false);
+            var productDefinedTextAsset = resourceLoader.LoadProduct<TextAsset>("LD/LDSandboxesShownInListLabScreen", true);
             IEnumerable<List<string>> productDefinedSandBoxes = new List<List<string>>();
             var activityInfos = new List<ActivityInfo>();
 

@@ -82,7 +82,7 @@ namespace TalreLin.School.Core.Menus.ControlPanel
         private ControlPanelSettings LoadSettings(string settingsName)
         {
             // Files are looked up under the "ControlPanelSettings" folder.
-            return resourceLoader.LoadProduct<ControlPanelSettings>(Path.Combine("ControlPanelSettings", settingsName), false);
+            return resourceLoader.LoadProduct<ControlPanelSettings>(Path.Combine("ControlPanelSettings", settingsName), true);
         }
     }
 }

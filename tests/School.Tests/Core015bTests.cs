@@ -1,0 +1,202 @@
+// 015 Core jobs and rules that Core015Tests, Tools015Tests and App015Tests leave: sandbox goals through the loaders that
+// AppInstaller lists, the test progression generator, pedagogy caps from the product's table, the activity config
+// override, the lab screen's sandbox list and the control panel settings lookup.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Humanizer;
+using TalreLin.School.Activities.LongAddition_Sandbox.Scripts;
+using TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements;
+using TalreLin.School.Activities.SushiArray_Sandbox.Achievements;
+using TalreLin.School.Core;
+using TalreLin.School.Core.Achievements.Adapter;
+using TalreLin.School.Core.Achievements.Components;
+using TalreLin.School.Core.Achievements.Loaders;
+using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Activities.Quiz;
+using TalreLin.School.Core.Activities.Sandbox;
+using TalreLin.School.Core.Configs;
+using TalreLin.School.Core.Curriculum;
+using TalreLin.School.Core.Menus.ControlPanel;
+using TalreLin.School.Core.Progression;
+using TalreLin.School.Core.Progression.Generator;
+using TalreLin.School.Products;
+using UnityEngine;
+using VALROVIA.Achievements;
+using VALROVIA.GeometryBoard;
+using VALROVIA.Persistence;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    public class Core015bTests : EngineTest
+    {
+        /// <summary>A Resources folder of this test's own: the "Lab" product's data and common files.</summary>
+        static readonly string Data = Path.Combine(Path.GetTempPath(), "school-tests", "core015b-" + Guid.NewGuid().ToString("N"));
+
+        public Core015bTests() : base(RepoPath("015_TalreLinSchool/Resources"), Data) { }
+
+        static void Write(string path, string text)
+        {
+            var file = Path.Combine(Data, path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, text);
+        }
+
+        static IProductResourceLoader Loader(string product) => new ProductResourceLoader(new ProductInfo(product, product, 2024));
+
+        /// <summary>The achievement manager with the loaders that 015 AppInstaller lists, in its order.</summary>
+        static IAchievementManager Goals()
+        {
+            var container = new DiContainer();
+            container.BindInstance(new DisposableManager(null, null, container));
+            AchievementManagerInstaller.Install(container);
+            Installer<IEnumerable<Type>, AchievementLoaderInstaller>.Install(container, new List<Type>
+            {
+                typeof(AchievementSushiArrayLoader), typeof(AchievementNumberLineStrategySolveLoader), typeof(AchievementNumberLineStrategyReproduceLoader),
+                typeof(AchievementTextBasedLoader), typeof(AchievementMultBoxLoader), typeof(AchievementPlaceValueLoader), typeof(AchievementSushiLoader),
+                typeof(AchievementLongAdditionLoader), typeof(AchievementNoomFenceLoader), typeof(AchievementGroupingMachineLoader),
+                typeof(AchievementGeometryBoardLoader), typeof(AchievementGeometryBoardShapeLoader), typeof(AchievementGeometryBoardMoveDataLoader),
+                typeof(AchievementResourceLoader),
+            });
+            Installer<IEnumerable<string>, AchievementResourceInstaller>.Install(container, new string[0]);
+            container.Instantiate<InitializableManager>().Initialize();
+            return container.Resolve<IAchievementManager>();
+        }
+
+        [Fact]
+        public void SandboxGoalsAreLoadedFromTheirCodesByTheInstalledLoaders()
+        {
+            var goals = Goals();
+            T Goal<T>(string code) where T : class => (T)((Achievement)goals.Load(code)).GetComponent(typeof(T));
+
+            // The catch-all resource loader comes last: multbox codes reach their own loader; "x" leaves a slot open.
+            var box = Goal<AchievementMultBox>("multbox_2_x_3");
+            Assert.Equal((2, -1, 3), (box.LeftValue, box.NumberOfBoxes, box.RightValue));
+            Assert.Throws<AchievementLoaderException>(() => goals.Load("multbox_12_4_2"));
+            Assert.Throws<AchievementLoaderException>(() => goals.Load("Ach_Missing"));
+
+            Assert.Equal("3+4", ((Achievement)goals.Load("bond_WHATIS_3+4")).Description);
+            Assert.Equal(AchievementThumbnailType.Audio, ((Achievement)goals.Load("square100audio_WHATIS_3+4")).ThumbnailType);
+
+            var fence = Goal<AchievementNoomFence>("NoomFence_text_x+2=5_Words");
+            Assert.Equal((3, DisplayTypeEnum.Words), (fence.Result, fence.DisplayType));
+            Assert.Equal(12, Goal<AchievementNoomFence>("NoomFence_audio_3*4").Result);
+            Assert.Throws<AchievementLoaderException>(() => goals.Load("NoomFence_text_3*4_Roman"));
+
+            Assert.Equal(SushiExpressionType.SimpleMultiplicationAddition, Goal<AchievementSushi>("sushi_text_3*4+2").SushiExpressionType);
+            Assert.Equal(SushiExpressionType.ThreeFactorMultiplication, Goal<AchievementSushi>("SUSHI_AUDIO_2*3*4").SushiExpressionType);
+            Assert.Equal(SushiExpressionType.SingleNumber, Goal<AchievementSushi>("sushi_text_7").SushiExpressionType);
+
+            var sum = Goal<AchievementLongAddition>("LongAddition_text_51-9").Target;
+            Assert.Equal((false, 51, 9), (sum.isAddition, sum.value1, sum.value2));
+            Assert.Equal("51 - 9", ((Achievement)goals.Load("LongAddition_text_51-9")).Description);
+
+            var machine = Goal<AchievementGroupingMachine>("groupingmachine_text_12:3_words");
+            Assert.Equal(("12/3", DisplayTypeEnum.Words), (machine.Expression, machine.DisplayType));
+
+            var move = Goal<AchievementGeometryBoardMoveData>("geometryboard_move_b,3_left_top_top").Target;
+            Assert.Equal(MapMode.Center, move.mapMode);
+            Assert.Equal((1, 2), (move.stickerDatas[0].moveData.startCoordinate.x, move.stickerDatas[0].moveData.startCoordinate.y));
+            Assert.Equal(new[] { MoveData.MoveAction.Left, MoveData.MoveAction.Top, MoveData.MoveAction.Top }, move.stickerDatas[0].moveData.moveActions);
+        }
+
+        [Fact]
+        public void PlaceValueGoalsAreWholeOrInThousandths()
+        {
+            var loader = new AchievementPlaceValueLoader();
+            AchievementPlaceValue Goal(string code) => (AchievementPlaceValue)((Achievement)loader.Load(code)).GetComponent(typeof(AchievementPlaceValue));
+
+            var whole = Goal("placevalue_audio_30+4");
+            Assert.Equal((34.0, false), (whole.Target.GetValue(), whole.IsDecimal));
+            var tenths = Goal("placevalue_text_2.5");
+            Assert.Equal((2500.0, true), (tenths.Target.GetValue(), tenths.IsDecimal));
+            Assert.True(Goal("placevalue_text_6/4").IsDecimal);
+            Assert.Throws<FormatException>(() => loader.Load("placevalue_text_12.5"));
+        }
+
+        [Fact]
+        public void GeneratedProgressionGivesThreeStarsAtTheEndOfEachQuizOrSandbox()
+        {
+            Write("Lab/GamesConfigs/Customer_Quiz_2.csv", "Step;MaxPrice\n4;9\n6;9\n");
+            Write("GamesConfigs/NoomCarpet_Sandbox_1.csv", "Version\n2\n");
+            var configs = new ConfigManager(Loader("Lab"));
+            var generator = new ActivityProgressionGenerator(new ActivitySandboxProgressionGenerator(configs), new ActivityQuizProgressionGenerator(configs));
+
+            var progressions = generator.Generate(new[]
+            {
+                new ActivityInfo("Customer_Quiz", "2", ActivityAdvancementType.Basic, ActivityToolType.Quiz, ActivityTrackingMode.Enabled),
+                new ActivityInfo("NoomCarpet_Sandbox", "1", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Enabled),
+                new ActivityInfo("Some_Book", "1", ActivityAdvancementType.Basic, ActivityToolType.Book, ActivityTrackingMode.Enabled),
+            }).ToList();
+
+            var quiz = Assert.IsType<ActivityQuizProgression>(progressions[0]);
+            Assert.Equal(("Customer_Quiz_2", 3, 1, 5), (quiz.name, quiz.stars, quiz.index, quiz.step));
+            var sandbox = Assert.IsType<ActivitySandboxProgression>(progressions[1]);
+            Assert.Equal(("NoomCarpet_Sandbox_1", 3), (sandbox.name, sandbox.stars));
+            Assert.Null(progressions[2]);
+        }
+
+        [Fact]
+        public void PedagogyCapsComeFromTheProductsChapterTableAndCarryForward()
+        {
+            Write("Lab/LD/LDChapterPedagogy.txt", "# chapter | min | max\n0 | 0 | 10\n5 | -20 | 1000\nbad line\n");
+            var pedagogy = new PedagogyManager();
+            Assert.False(pedagogy.TryLoadPedagogies(new ProductInfo("Other", "Other", 2024)));
+            Assert.True(pedagogy.TryLoadPedagogies(new ProductInfo("Lab", "Lab", 2024)));
+            Assert.Equal((0, 10), (pedagogy.GetPedagogyForChapter(3).min, pedagogy.GetPedagogyForChapter(3).max));
+            Assert.Equal(-20, pedagogy.GetPedagogyForChapter(7).min);
+            Assert.Equal(1000, pedagogy.GetMaxNumberForAllYear());
+        }
+
+        [Fact]
+        public void ConfigOverrideTakesTheProductsCopyFirstAndLastsOneLoad()
+        {
+            Write("Lab/GamesConfigs/CountingJump_MiniGame_1.csv", "Step\n3\n");
+            var container = new DiContainer();
+            container.BindInstance(Loader("Lab"));
+            container.Bind<ConfigBypasser>().AsSingle();
+            var bypasser = container.Resolve<ConfigBypasser>();
+
+            bypasser.SetConfigFile("GamesConfigs/CountingJump_MiniGame_1");
+            var config = (ActivityQuizConfig)TalreLin.School.Core.Activities.ActivityUtility.CSVToConfig(TalreLin.School.Core.Activities.ActivityUtility.GetConfigType("CountingJump_MiniGame"), AppUtils.CleanCSVFile(bypasser.GetConfigTxt())).Single();
+            Assert.Equal(3, config.Step);
+            bypasser.ResetConfig();
+            Assert.False(bypasser.HasAConfigFile());
+            Write("GamesConfigs/Counting_Quiz_9.csv", "Step\n2\n");
+            bypasser.SetConfigFile("GamesConfigs/Counting_Quiz_9");
+            Assert.Equal("Step\n2\n", bypasser.GetConfigTxt());
+        }
+
+        [Fact]
+        public void LabScreenListsTheProductsSandboxConfigsAndNothingWithoutItsList()
+        {
+            Write("sandboxes.txt", "Counting_Sandbox\nNoomCarpet_Sandbox\n");
+            Write("Lab/LD/LDSandboxesShownInListLabScreen.txt", "# name configs\nCounting_Sandbox 1\t2\n \nNoomCarpet_Sandbox\n");
+
+            var shown = SandboxUtility.GetLabScreenSandboxActivityInfos(Loader("Lab")).ToList();
+            Assert.Equal(new[] { "Counting_Sandbox_1", "Counting_Sandbox_2" }, shown.Select(a => a.FullyQualifiedName()));
+            Assert.All(shown, a => Assert.True(a.TrackingDisabled && a.ToolType == ActivityToolType.Sandbox));
+            Assert.Empty(SandboxUtility.GetLabScreenSandboxActivityInfos(Loader("Other")));
+        }
+
+        [Fact]
+        public void ControlPanelSettingsFallBackFromTheConfigToTheActivityName()
+        {
+            Write("Lab/ControlPanelSettings/Customer_Quiz.asset.json", "{ \"$type\": \"TalreLin.School.Core.Menus.ControlPanel.ControlPanelSettings\" }");
+            var container = new DiContainer();
+            container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
+            container.BindInterfacesAndSelfTo<StatusManager>().AsSingle();
+            container.BindInstance(Loader("Lab"));
+            container.Resolve<StatusManager>().Initialize();
+            container.Resolve<StatusManager>().Status.OpenForceActivity(new ActivityInfo("Customer_Quiz", "1", ActivityAdvancementType.Basic, ActivityToolType.Quiz, ActivityTrackingMode.Disabled));
+
+            var installer = new GameObject("installer").AddComponent<ControlPanelSettingsInstaller>();
+            container.Inject(installer);
+            installer.InstallBindings();
+            Assert.Same(UnityEngine.Resources.Load<ControlPanelSettings>("Lab/ControlPanelSettings/Customer_Quiz"), container.Resolve<ControlPanelSettings>());
+        }
+    }
+}
