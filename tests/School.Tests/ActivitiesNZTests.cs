@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
+using TalreLin.School.Activities.StatSandbox.Storage;
+using TalreLin.School.Activities.WhatIsUnique_Quiz;
+using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Tools.PersoShape;
+using UnityEngine;
+using VALROVIA.Persistence;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    /// <summary>015 Activities N to Z and _Quarantine: config columns of every folder and the rules left untested by ActivitiesC/D.</summary>
+    public class ActivitiesNZTests : EngineTest
+    {
+        static readonly Type[] Columns = { typeof(bool), typeof(int), typeof(uint), typeof(float), typeof(double), typeof(string) };
+
+        static string Different(Type type, object value) =>
+            type == typeof(bool) ? (!(bool)value).ToString()
+            : type == typeof(string) ? value as string == "ab" ? "cd" : "ab"
+            : type.IsEnum ? Enum.GetNames(type).First(n => !n.Equals(value.ToString())) : Convert.ToInt32(value) == 7 ? "8" : "7";
+
+        [Fact]
+        public void EveryActivityConfigReadsItsOwnColumnsFromACsvRow()
+        {
+            var types = typeof(ActivityConfig).Assembly.GetTypes().Where(t => typeof(ActivityConfig).IsAssignableFrom(t) && !t.IsAbstract
+                && t.Namespace?.Split('.') is { Length: > 3 } ns && ns[2] == "Activities" && ns[3][0] >= 'N').ToList();
+            Assert.True(types.Count >= 50, types.Count.ToString());
+            var wrong = new List<string>();
+            foreach (var type in types)
+            {
+                var config = Activator.CreateInstance(type);
+                var members = type.GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                    .Where(m => m is PropertyInfo { CanWrite: true, SetMethod: { IsPublic: true } } p && (Columns.Contains(p.PropertyType) || p.PropertyType.IsEnum)
+                        || m is FieldInfo { IsInitOnly: false } f && (Columns.Contains(f.FieldType) || f.FieldType.IsEnum)).ToList();
+                object Get(object o, MemberInfo m) => m is PropertyInfo p ? p.GetValue(o) : ((FieldInfo)m).GetValue(o);
+                Type TypeOf(MemberInfo m) => m is PropertyInfo p ? p.PropertyType : ((FieldInfo)m).FieldType;
+                var values = members.Select(m => Different(TypeOf(m), Get(config, m))).ToList();
+                var csv = string.Join(";", members.Select(m => m.Name)) + "\n" + string.Join(";", values);
+                var read = ActivityUtility.CSVToConfig(type, AppUtils.CleanCSVFile(csv)).Single();
+                for (int i = 0; i < members.Count; i++)
+                    if (!string.Equals(Get(read, members[i])?.ToString(), values[i], StringComparison.OrdinalIgnoreCase))
+                        wrong.Add($"{type.Name}.{members[i].Name}: {Get(read, members[i])} for {values[i]}");
+            }
+            Assert.Empty(wrong);
+        }
+
+        [Fact]
+        public void StatSnapshotsCountWithinBoundsAndAreKeptInTheProfileStorage()
+        {
+            FileBaseDataStorage Storage() => new(new ObjectFileStorer(new JsonSerializor(), Path.Combine(DataPath, "profile.json")));
+            StatSaveMgr Manager(IFullDataStorage storage)
+            {
+                var container = new DiContainer();
+                container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(storage);
+                return container.InstantiateComponent<StatSaveMgr>(new GameObject("stats"));
+            }
+
+            var storage = Storage();
+            var stats = Manager(storage);
+            stats.AddSnapshot(0);
+            stats.AddSlot(new StatLabel(), 2990);
+            stats.AddSlot(new StatLabel(), 3);
+            stats.IncrementSlot(0, 20);
+            stats.DecrementSlot(1, 5);
+            stats.AddSlot(new StatLabel(), 1000);
+            Assert.Equal((3000, 0, 4000), (stats.GetData(0), stats.GetData(1), stats.Sum));
+            Assert.Equal(0.25f, stats.GetPercentOf(2));
+            stats.RenumberColors();
+            Assert.Equal(2, stats.GetLabel(2).idxColor);
+            stats.AddSnapshot(1);
+            Assert.True(stats.IsSumNull);
+            stats.DeleteSave(1);
+            Assert.Equal(4000, stats.Sum);
+            storage.Save();
+
+            var loaded = Storage();
+            loaded.Load();
+            var again = Manager(loaded);
+            again.Load();
+            Assert.Equal(stats.State, again.State);
+            Assert.Equal(3, again.CurrentSnapshotSlotCount);
+            again.DeleteSave(0);
+            Assert.Null(again.State.Current);
+            Assert.Throws<ArgumentOutOfRangeException>(() => again.DeleteSave(0));
+        }
+
+        [Fact]
+        public void TheOddCharacterDiffersFromTheOthersInTheChosenTraitOnly()
+        {
+            var quiz = new GameObject("quiz").AddComponent<WhatIsUnique>();
+            quiz.m_LColor = new List<Color> { Color.red, Color.blue };
+            var compute = typeof(WhatIsUnique).GetMethod("ComputeLConfig2", BindingFlags.NonPublic | BindingFlags.Instance);
+            List<PersoShapeConfig> Characters(WhatIsUniqueQuizConfig config) => (List<PersoShapeConfig>)compute.Invoke(quiz, new object[] { config });
+
+            for (int round = 0; round < 5; round++)
+            {
+                // Only the shape may differ, and all other traits are the same for everyone.
+                var shapes = Characters(new WhatIsUniqueQuizConfig { NbrMin = 3, NbrMax = 6, Shape = true, AllSame = true });
+                Assert.InRange(shapes.Count, 3, 5);
+                Assert.Single(shapes.Skip(1).Select(c => c.Name).Distinct());
+                Assert.NotEqual(shapes[0].Name, shapes[1].Name);
+                Assert.Single(shapes.Select(c => (c.Mode, c.Col, c.Bras)).Distinct());
+
+                // Arms without inversion: the others have them and the odd one lacks them.
+                var arms = Characters(new WhatIsUniqueQuizConfig { NbrMin = 4, NbrMax = 4, Bras = true });
+                Assert.Equal(4, arms.Count);
+                Assert.False(arms[0].Bras);
+                Assert.All(arms.Skip(1), c => Assert.True(c.Bras));
+            }
+        }
+
+        [Fact]
+        public void ASliceReportsEachStepForOneFrameAndItsRightPoint()
+        {
+            var rod = new GameObject("rod").AddComponent<Sliceable>();
+            var slice = new Slice(rod, new Vector3(4, 0, 0), Vector3.zero);
+            slice.Begin(true);
+            Assert.True(slice.JustBegun && slice.GoodSlice);
+            slice.Update();
+            slice.CutSlice(0.1f);
+            Assert.Equal((true, false, true), (slice.Begun, slice.JustBegun, slice.JustCut));
+            slice.Update();
+            slice.End();
+            Assert.Equal((false, true), (slice.JustCut, slice.JustEnded));
+            Assert.Equal(new Vector3(0.5f, 0, 0), slice.GetMiddlePoint());
+            // The right point is the one on the far side of the middle point in the rod's space.
+            Assert.Equal(new Vector3(4, 0, 0), slice.GetRightPoint());
+            rod.transform.localScale = new Vector3(-1, 1, 1);
+            Assert.Equal(Vector3.zero, slice.GetRightPoint());
+        }
+    }
+}
