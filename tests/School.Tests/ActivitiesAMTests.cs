@@ -10,7 +10,12 @@ using TalreLin.School.Activities.BigNoomsBlitz_Quiz;
 using TalreLin.School.Activities.CardBlitz_Quiz;
 using TalreLin.School.Activities.CountFingers_Quiz;
 using TalreLin.School.Activities.CountingShape2_Quiz;
+using TalreLin.School.Activities.CountingJump_MiniGame.Entities;
+using TalreLin.School.Activities.CountingJump_MiniGame.Installer;
+using TalreLin.School.Activities.CountingJump_MiniGame.Systems;
 using TalreLin.School.Activities.CountingShape_Quiz;
+using TalreLin.School.Activities.Customer_Quiz;
+using TalreLin.School.Activities.Customer_Quiz.Settings;
 using TalreLin.School.Activities.DiceBlitz2_Quiz;
 using TalreLin.School.Activities.DiceBlitz_Quiz;
 using TalreLin.School.Activities.DoubleBoxBlitz2_Quiz;
@@ -131,6 +136,46 @@ namespace School.Tests
             fingers.SetValue(20);
             UnityEngine.StandIn.Player.Frame();
             Assert.Equal(2, root.transform.childCount);
+        }
+
+        [Fact]
+        public void CountingJumpScoreKeepsTheBestNumberAPlayerLandedOn()
+        {
+            var installer = new GameObject("entities").AddComponent<EntitySystemInstaller>();
+            var container = SceneContext.Create(SceneManager.GetActiveScene(), c => c.Installers = new MonoInstaller[] { installer }).Container;
+            var scores = container.InstantiateComponent<ScoreSystem>(new GameObject("scores"));
+            scores.Start();
+            var go = new GameObject("player");
+            var (player, score) = (go.AddComponent<Player>(), go.AddComponent<Score>());
+            container.InjectGameObject(go);
+
+            // Mid-jump (numberOver behind number) nothing is scored; a lower landing keeps the best.
+            foreach (var (number, over) in new[] { (5, 5), (3, 3), (8, 6) })
+            {
+                (player.number, player.numberOver) = (number, over);
+                scores.Update();
+            }
+            Assert.Equal((5, 0), (score.Value, score.ValuePrevious));
+            player.numberOver = 8;
+            scores.Update();
+            Assert.Equal((8, 5), (score.Value, score.ValuePrevious));
+        }
+
+        [Fact]
+        public void CustomerItemsTakeTheRoundsPricesAndTheItemOfTheirPriceRange()
+        {
+            Item Prefab(string name) => new GameObject(name).AddComponent<Item>();
+            var items = Serialized(ScriptableObject.CreateInstance<ItemSettings>(), "itemSettings", new List<ItemSetting>
+                { new() { itemPrefab = Prefab("apple"), minPrice = 1, maxPrice = 5 }, new() { itemPrefab = Prefab("book"), minPrice = 6, maxPrice = 20 } });
+            var euro = ScriptableObject.CreateInstance<TalreLin.School.Activities.Customer_Quiz.Currency.Currency>();
+            euro.unit = "EUR";
+            var container = new DiContainer();
+
+            var bought = items.GetItems(new CustomerQuizConfig { ItemCount = 2, Price1 = 12, Price2 = 3 }, euro, container);
+            Assert.Equal(new[] { (12f, "book(Clone)", "EUR"), (3f, "apple(Clone)", "EUR") }, bought.Select(i => (i.price, i.name, i.unit)));
+            // Drawn prices: "Only5" makes every item after the first cost five.
+            var round = new CustomerQuizConfig { ItemCount = 3, MinPrice = 2, MaxPrice = 2, ModeAdd = "Only5" };
+            Assert.Equal(new[] { 2f, 5f, 5f }, items.GetItems(round, euro, container).Select(i => i.price));
         }
 
         [Fact]
