@@ -32,7 +32,7 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
             m_CountingShapeGame = _CountingShapeGame;
 			for(int i=0 ;i<5 ; ++i){				
 				m_ABoite[i] = _ReslutionObject.transform.Find("NumBoxSgl"+i).gameObject;	
-				m_ABoite[i].gameObject.DestroyAll<BoxCollider>(true);
+				foreach (Transform child in m_ABoite[i].transform) child.gameObject.DestroyAll<BoxCollider>(true); // the box keeps its own collider (skipRoot)
 			}			
 			HideAllBoite();		
 			m_ActionMgr.Start();			
