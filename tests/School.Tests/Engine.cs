@@ -16,6 +16,7 @@ namespace School.Tests
             Player.Reset();
             // A project context set up by an earlier test (the host's, an area's installers) is not this test's.
             Zenject.ProjectContext.Setup = null;
+            Zenject.StaticContext.Clear();
             // UniRx keeps its dispatcher and "quitting" flag in statics, which outlive Player.Reset: each test starts afresh.
             foreach (var name in new[] { "isQuitting", "initialized" })
                 typeof(UniRx.MainThreadDispatcher).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
