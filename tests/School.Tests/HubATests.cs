@@ -88,7 +88,7 @@ namespace School.Tests
             Assert.False(navigation.Animating);
         }
 
-        /// <summary>A full-size activity card: a clickable configurator with three stars.</summary>
+        /// <summary>A full-size activity card: a clickable configurator with a star slot and three stars.</summary>
         static GameObject CardPrefab()
         {
             var card = new GameObject("QuizCard", typeof(RectTransform), typeof(EventTrigger));
@@ -96,7 +96,7 @@ namespace School.Tests
             foreach (var field in new[] { "description", "name", "overlay" })
                 Serialized(configurator, field, Rect(field, card.transform).gameObject.AddComponent<Text>());
             Serialized(configurator, "icon", Rect("Icon", card.transform).gameObject.AddComponent<Image>());
-            Serialized(configurator, "starSlots", new List<GameObject>());
+            Serialized(configurator, "starSlots", new List<GameObject> { Rect("Slot", card.transform).gameObject });
             Serialized(configurator, "stars", Enumerable.Range(0, 3).Select(i => Rect("Star" + i, card.transform).gameObject).ToList());
             return card;
         }
@@ -140,9 +140,11 @@ namespace School.Tests
             var list = Rect("Basic");
             view.Init(container, list, new GameObject("Scroll").AddComponent<ScrollRect>());
             var builder = new SessionScreenBuilder(container.Resolve<ActivityViewManager>(), view, container.Resolve<HubPresset>(), StatusInfo.FromPath.Main);
-            builder.Create(session.Activities.Where(a => a.AdvancementType == ActivityAdvancementType.Basic));
+            builder.Create(session.Activities);
 
-            Assert.Equal(new[] { quiz.ToString(), session.Activities[1].ToString() }, list.Cast<Transform>().Select(card => card.name));
+            // Stars (and their slots) show on trackable quizzes and sandboxes, never on games.
+            Assert.Equal(session.Activities.Select(a => a.ToString()), list.Cast<Transform>().Select(card => card.name));
+            Assert.Equal(new[] { true, true, false }, list.Cast<Transform>().Select(card => card.Find("Slot").gameObject.activeSelf));
             Assert.Equal("Gym.Activity.Customer_Quiz.1", list.GetChild(0).Find("description").GetComponent<Text>().text);
             Assert.Equal(2, list.GetChild(0).GetComponent<CardConfigurator>().Stars);
             Assert.Equal(0, list.GetChild(1).GetComponent<CardConfigurator>().Stars);
