@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using TalreLin.School.Activities.Rounding_Quiz.Scripts;
 using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
 using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
@@ -113,6 +114,24 @@ namespace School.Tests
                 Assert.False(arms[0].Bras);
                 Assert.All(arms.Skip(1), c => Assert.True(c.Bras));
             }
+        }
+
+        [Fact]
+        public void RoundingSolvesWithRoundedOperandsAndAcceptsABandAroundARoundNumber()
+        {
+            var quiz = new GameObject("quiz").AddComponent<Rounding_Quiz>();
+            object Call(string method, params object[] args) => typeof(Rounding_Quiz).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(quiz, args);
+            typeof(Rounding_Quiz).GetField("currentRoundTo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(quiz, 10f);
+
+            Assert.Equal("34+27=60", Call("GetEquation", new RoundingQuizConfig { Expression = "34+27" }));
+            Assert.Equal("25-14=20", Call("GetEquation", new RoundingQuizConfig { Expression = "25-14" }));
+            var exact = (Func<float, float, bool>)Call("GetVerificationMtehod", new RoundingQuizConfig { Expression = "347" });
+            Assert.True(exact(350, 347));
+            Assert.False(exact(340, 347));
+            // A number that is already round accepts every answer that rounds to it.
+            var band = (Func<float, float, bool>)Call("GetVerificationMtehod", new RoundingQuizConfig { Expression = "300" });
+            Assert.True(band(295, 300) && band(304, 300));
+            Assert.False(band(305, 300));
         }
 
         [Fact]
