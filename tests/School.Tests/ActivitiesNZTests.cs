@@ -6,6 +6,7 @@ using System.Reflection;
 using TalreLin.School.Activities.Rounding_Quiz.Scripts;
 using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
 using TalreLin.School.Activities.StatSandbox.Storage;
+using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Tools.PersoShape;
@@ -13,6 +14,7 @@ using UnityEngine;
 using VALROVIA.Persistence;
 using Xunit;
 using Zenject;
+using Date = System.DateTime;
 
 namespace School.Tests
 {
@@ -132,6 +134,22 @@ namespace School.Tests
             var band = (Func<float, float, bool>)Call("GetVerificationMtehod", new RoundingQuizConfig { Expression = "300" });
             Assert.True(band(295, 300) && band(304, 300));
             Assert.False(band(305, 300));
+        }
+
+        [Fact]
+        public void DraggingAClockHandMovesTheDateTheShortWayRoundItsDial()
+        {
+            var monday = new Date(2024, 3, 4, 11, 30, 0);
+            Assert.Equal(new Date(2024, 3, 4, 12, 30, 0), DateTimeUtil.ChangeDateTimeFromAngleHour(monday, 15));
+            Assert.Equal(new Date(2024, 3, 4, 10, 30, 0), DateTimeUtil.ChangeDateTimeFromAngleHour(monday, 315));
+            Assert.Equal(new Date(2024, 3, 4, 11, 20, 0), DateTimeUtil.ChangeDateTimeFromAngleMinute(monday, 120));
+            Assert.Equal(new Date(2024, 3, 4, 23, 5, 0), DateTimeUtil.ChangeDateTimeFromAngleMinute(new Date(2024, 3, 4, 22, 55, 0), 30));
+            // The week dial steps one day at a time, either way; a farther day is ignored.
+            Assert.Equal(5, DateTimeUtil.ChangeDateTimeFromAngleDayOfWeek(monday, 60).Day);
+            Assert.Equal(3, DateTimeUtil.ChangeDateTimeFromAngleDayOfWeek(monday, 340).Day);
+            Assert.Equal(4, DateTimeUtil.ChangeDateTimeFromAngleDayOfWeek(monday, 160).Day);
+            // The month dial keeps the day within the new month.
+            Assert.Equal(new Date(2024, 4, 30), DateTimeUtil.ChangeDateTimeFromAngleMonth(new Date(2024, 3, 31), 95));
         }
 
         [Fact]
