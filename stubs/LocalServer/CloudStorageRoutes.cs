@@ -1,7 +1,7 @@
 // Stand-in for the cloud storage servers that part 037's HTTP clients call, written for this project from those
 // clients (CloudStorageFrontEndProxyServiceBase, SasProviderService, BlobStorageService): the storage front-end
 // proxy (v1, JSON), the SAS provider (v2, hands out access links) and the blob store those links point at.
-// Blobs are kept in memory, one store per bearer token.
+// Blobs are kept in memory, one store per bearer token (per profile for the profile tokens of the backend).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,13 +58,19 @@ namespace LocalServer
             return Convert.ToBase64String(md5.ComputeHash(data));
         }
 
-        static Response Owned(Request r, Func<string, Response> handle)
+        /// <summary>The store of the bearer token; a profile token handed out by the backend opens that profile's store.</summary>
+        Response Owned(Request r, Func<string, Response> handle)
         {
             var authorization = r.Header("authorization");
-            return authorization != null && authorization.StartsWith("bearer ", StringComparison.OrdinalIgnoreCase)
-                ? handle(authorization.Substring(7))
-                : Response.Text("{\"error\":\"unauthorized\"}", 401);
+            if (authorization == null || !authorization.StartsWith("bearer ", StringComparison.OrdinalIgnoreCase))
+                return Response.Text("{\"error\":\"unauthorized\"}", 401);
+            var token = authorization.Substring(7);
+            return handle(Backend.ExternalTokens.TryGetValue(token, out var profile) ? "profile:" + profile : token);
         }
+
+        /// <summary>The paths in a profile's store (what its devices have pushed).</summary>
+        public IEnumerable<string> ProfileBlobs(string profile) =>
+            blobs.Keys.Where(key => key.StartsWith("profile:" + profile + "|")).Select(key => key.Substring(key.IndexOf('|') + 1)).ToList();
 
         Response Linked(Request r, string permissions, Func<string, char, Response> handle)
         {

@@ -1,0 +1,132 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using Ralvania.Browser;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Synchronization;
+using Ralvania.Synchronization;
+using TalreLin.AccountServices.Installers;
+using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.Profiles;
+using TalreLin.AccountServices.Storage;
+using TalreLin.Views.Spinners;
+using UnityEngine;
+using UnityEngine.StandIn;
+using VALROVIA.LoginAccess;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    /// <summary>The account stack of the online mode (the shipped online assets) against the local servers.</summary>
+    public class Online001Tests : EngineTest
+    {
+        readonly LocalServer.Server server = LocalServer.Server.Start();
+        readonly SignInBrowser browser = new SignInBrowser();
+        readonly DiContainer container;
+
+        class HostInstaller : Installer<HostInstaller>
+        {
+            public override void InstallBindings()
+            {
+                Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
+                DataStorageManagerInstaller.Install(Container, new DataStorageManager.Settings());
+                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
+            }
+        }
+
+        public Online001Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), RepoPath("027_TalreLinAnalytics/Resources"))
+        {
+            BrowserUtils.PlatformBrowser = browser;
+            server.Backend.Clients["school"] = "local";
+            server.Backend.AddUser("s1", "Ada");
+            PointAtServer(Resources.Load<BackendScriptableInstaller>("AccountServices/OnlineBackendScriptableInstaller"));
+            PointAtServer(Resources.Load<ProfileOnlineManagerInstaller>("AccountServices/ProfileOnlineManagerInstaller"));
+            ProjectContext.Setup = p =>
+            {
+                p.NormalInstallers = new InstallerBase[] { new HostInstaller() };
+                var dialogs = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), p.transform);
+                p.Installers = new[] { dialogs.GetComponent<MonoInstaller>() };
+                p.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "OnlineAccountServicesScriptableInstaller" }
+                    .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
+            };
+            container = ProjectContext.Instance.Container;
+            Player.Frame();
+        }
+
+        public override void Dispose()
+        {
+            BrowserUtils.PlatformBrowser = new DefaultBrowser();
+            ProjectContext.Setup = null;
+            try { server.Dispose(); } catch (ObjectDisposedException) { }
+            base.Dispose();
+        }
+
+        /// <summary>The shipped settings name 127.0.0.1:8765; this test's server listens on another port of this machine.</summary>
+        void PointAtServer(object settings)
+        {
+            foreach (var field in settings.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                var value = field.GetValue(settings);
+                if (value is string text) field.SetValue(settings, text.Replace("http://127.0.0.1:8765/", server.BaseUri.ToString()));
+                else if (value != null && field.FieldType.IsClass && field.FieldType.IsDefined(typeof(SerializableAttribute), false) && !(value is UnityEngine.Object)) PointAtServer(value);
+            }
+        }
+
+        IProfile LoginAsStudent()
+        {
+            container.Resolve<IUserTypeManager>().UserType = UserType.Student;
+            browser.Login = "s1";
+            SyncFrames.Run(container.Resolve<LoginAccessControllerMultiplexer>().Login());
+            return container.Resolve<ISyncProfileManager>().Current;
+        }
+
+        [Fact]
+        public void StudentLoginSynchronizesTheProfileWithTheBackendAndTheCloud()
+        {
+            var profile = LoginAsStudent();
+
+            Assert.Equal("s1", profile.Id);
+            Assert.Equal("Ada", profile.Nickname);
+            Assert.Equal(SynchronizationState.Synchronized, container.Resolve<ISynchronizerManager<IProfile>>().GetState(profile));
+            Assert.Contains("com.talrelin.school/metadata", server.ProfileBlobs("s1"));
+        }
+
+        [Fact]
+        public void ResumeSynchronizesTheProfileAgain()
+        {
+            container.Resolve<TalreLin.AccountServices.Profiles.Synchronization.Triggers.SynchronizeOnResumeTrigger.Settings>().intervalThreshold = 0;
+            var synchronizer = container.Resolve<ISynchronizerManager<IProfile>>().Get(LoginAsStudent());
+            SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
+            var requests = server.Log.Count;
+
+            Player.Pause(true);
+            Player.RunFrames(2);
+            Player.Pause(false);
+            SyncFrames.Run(UniTask.WaitUntil(() => server.Log.Count > requests && !synchronizer.IsSynchronizing));
+
+            Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("GET /v1/storage/meta/"));
+        }
+
+        [Fact]
+        public void LocalProfilesGetTheStubSynchronizer()
+        {
+            var profile = new Profile("local1", "Local");
+            profile.AddGroup(new VALROVIA.Backend.UserBackend.GroupInfo { Id = "local" });
+
+            Assert.IsType<ProfileSynchronizerStub>(container.Resolve<ISynchronizerManager<IProfile>>().GetOrCreate(profile));
+        }
+
+        [Fact]
+        public void LogoutIsRefusedWhileTheProfileCannotBeSynchronized()
+        {
+            var profile = LoginAsStudent();
+            server.Dispose();
+
+            Assert.Throws<LoginAccessException>(() => SyncFrames.Run(container.Resolve<LoginAccessControllerMultiplexer>().Logout()));
+            Assert.Contains(profile, container.Resolve<ISyncProfileManager>());
+        }
+    }
+}
