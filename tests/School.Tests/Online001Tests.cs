@@ -13,7 +13,9 @@ using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Storage;
 using TalreLin.Views.Spinners;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using VALROVIA.LoginAccess;
 using Xunit;
 using Zenject;
@@ -60,6 +62,7 @@ namespace School.Tests
         {
             BrowserUtils.PlatformBrowser = new DefaultBrowser();
             ProjectContext.Setup = null;
+            SceneContext.UnregisterScene("ScLoginAccess");
             try { server.Dispose(); } catch (ObjectDisposedException) { }
             base.Dispose();
         }
@@ -127,6 +130,30 @@ namespace School.Tests
 
             Assert.Throws<LoginAccessException>(() => SyncFrames.Run(container.Resolve<LoginAccessControllerMultiplexer>().Logout()));
             Assert.Contains(profile, container.Resolve<ISyncProfileManager>());
+        }
+
+        [Fact]
+        public void TeacherFlowOffersTheLoginAndStartsTheTeacherSession()
+        {
+            server.Backend.AddUser("t1", "Mr T", teacher: true);
+            container.Resolve<IUserTypeManager>().UserType = UserType.Teacher;
+            browser.Login = "t1";
+            // The teacher login screen of the start scene.
+            var view = new GameObject("LoginAccessTeacherMenu").AddComponent<TalreLin.AccountServices.Login.Views.LoginAccessTeacherMenuView>();
+            Button NewButton(string name) { var button = new GameObject(name).AddComponent<Button>(); button.transform.SetParent(view.transform); button.interactable = false; return button; }
+            var login = NewButton("Login");
+            Serialized(Serialized(view, "loginButton", login), "cancelButton", NewButton("Cancel"));
+            UnityEngine.Object.DontDestroyOnLoad(view.gameObject);
+            SceneContext.ExtraBindingsInstallMethod = scene => scene.BindInstance(view);
+            SceneContext.RegisterScene("ScLoginAccess", scene => scene.ScriptableObjectInstallers = new[] { Resources.Load<ScriptableObjectInstaller>("AccountServices/TeacherLoginAccessFlowController") });
+            SceneManager.LoadScene("ScLoginAccess");
+
+            // No session yet: the flow offers the login button.
+            SyncFrames.Run(UniTask.WaitUntil(() => login.interactable));
+            login.onClick.Invoke();
+            SyncFrames.Run(UniTask.WaitUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+
+            Assert.True(container.Resolve<TalreLin.AccountServices.TeacherAccess.TeacherMode>().Active);
         }
     }
 }
