@@ -5,6 +5,7 @@ using Cysharp.Threading.Tasks;
 using Ralvania.Browser;
 using Ralvania.Profiles;
 using Ralvania.Profiles.Synchronization;
+using Ralvania.Profiles.Synchronization.State;
 using Ralvania.Synchronization;
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Login;
@@ -111,6 +112,25 @@ namespace School.Tests
             SyncFrames.Run(UniTask.WaitUntil(() => server.Log.Count > requests && !synchronizer.IsSynchronizing));
 
             Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("GET /v1/storage/meta/"));
+        }
+
+        static ProfileStateManagerStub StateOf(ISynchronizer<IProfile> synchronizer) =>
+            (ProfileStateManagerStub)((CompositeSynchronizer<IProfile>)synchronizer).Synchronizers.OfType<ProfileStateCloudSynchronizer>().Single().StateManager;
+
+        [Fact]
+        public void AStateSavedByAnotherDeviceIsRestoredAtTheNextSync()
+        {
+            var profile = LoginAsStudent();
+            // The other device writes the profile's state blob through its own profile cloud storage.
+            var cloud = container.Resolve<IFactory<IProfile, ICloudStorageServiceWithRefreshableToken>>().Create(profile);
+            SyncFrames.Run(cloud.RefreshToken(default));
+            var saved = new Ralvania.CloudStorage.Models.CreateRequest { File = System.Text.Encoding.UTF8.GetBytes("progress"), Metadata = new ProfileProgression(0.5f, 4, 1).Metadata };
+            SyncFrames.Run(cloud.Create(saved, "com.talrelin.school/state"));
+
+            SyncFrames.Run(container.Resolve<ISyncProfileManager>().Synchronize(profile));
+
+            Assert.Equal("progress", StateOf(container.Resolve<ISynchronizerManager<IProfile>>().Get(profile)).ResourceData);
+            Assert.Equal(4, profile.Get<ProfileProgression>().dataGeneration);
         }
 
         [Fact]

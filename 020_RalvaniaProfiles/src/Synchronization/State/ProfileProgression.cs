@@ -14,7 +14,7 @@ namespace Ralvania.Profiles.Synchronization.State
     [Serializable]
     public class ProfileProgression : IProfileMetadata, IEquatable<IProfileMetadata>, IEquatable<ProfileProgression>
     {
-        public const string Progression = nameof(Progression);
+        public const string Progression = "progression";
         /// <summary>
         /// These keys are written to remote metadata and read back by the getters below. Renaming
         /// one stops earlier metadata from being read.
