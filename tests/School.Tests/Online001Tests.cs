@@ -165,7 +165,9 @@ namespace School.Tests
             Serialized(Serialized(view, "loginButton", login), "cancelButton", NewButton("Cancel"));
             UnityEngine.Object.DontDestroyOnLoad(view.gameObject);
             SceneContext.ExtraBindingsInstallMethod = scene => scene.BindInstance(view);
-            SceneContext.RegisterScene("ScLoginAccess", scene => scene.ScriptableObjectInstallers = new[] { Resources.Load<ScriptableObjectInstaller>("AccountServices/TeacherLoginAccessFlowController") });
+            // The teacher login mode's start-scene installer, as the account services install it in the start scene.
+            var mode = Resources.Load<LoginAccessMode>("AccountServices/Teacher");
+            SceneContext.RegisterScene(mode.DefaultStartScene.SceneName, scene => scene.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { mode.DefaultStartSceneController });
             SceneManager.LoadScene("ScLoginAccess");
 
             // No session yet: the flow offers the login button.
