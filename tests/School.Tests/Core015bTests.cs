@@ -21,6 +21,7 @@ using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Menus.ControlPanel;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Core.Progression.Generator;
+using TalreLin.School.Hub;
 using TalreLin.School.Products;
 using UnityEngine;
 using VALROVIA.Achievements;
@@ -101,6 +102,24 @@ namespace School.Tests
             Assert.Equal(MapMode.Center, move.mapMode);
             Assert.Equal((1, 2), (move.stickerDatas[0].moveData.startCoordinate.x, move.stickerDatas[0].moveData.startCoordinate.y));
             Assert.Equal(new[] { MoveData.MoveAction.Left, MoveData.MoveAction.Top, MoveData.MoveAction.Top }, move.stickerDatas[0].moveData.moveActions);
+        }
+
+        [Theory]
+        [InlineData(true, false, "1.03", 103)]
+        [InlineData(false, true, "2.1", 21)]
+        public void SessionCodesWithoutThemesCountSessionsAcrossTheChapterOrThemesFromTheStart(bool chapterAndSession, bool fromBeginning, string code, int typed)
+        {
+            var hub = ScriptableObject.CreateInstance<HubConfig>();
+            (hub.displayChapterAndSessionOnly, hub.displayLevelNamesFromBeginning) = (chapterAndSession, fromBeginning);
+            var container = new DiContainer();
+            container.Bind<ICurriculum>().FromInstance(UnityEngine.Resources.Load<ScriptableCurriculum>("School/Curriculum"));
+            container.BindInstance(hub);
+            container.Bind<SessionCodeManager>().AsSingle();
+            var codes = container.Resolve<SessionCodeManager>();
+
+            var adding = codes.GetSessionFromCode(typed);
+            Assert.Equal("Adding", adding.Name);
+            Assert.Equal(code, codes.GetCodeFromSessionInfo(adding));
         }
 
         [Fact]

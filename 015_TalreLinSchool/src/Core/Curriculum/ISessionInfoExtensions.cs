@@ -157,7 +157,7 @@ namespace TalreLin.School.Core.Curriculum
             if (config.displayChapterAndSessionOnly)
             {
                 string chapterIndex = ((IIndexedCurriculumNode)sessionInfo.Theme.Chapter).GetHumanIndex().ToString();
-                string humanIndex = sessionInfo.GetHumanIndex().ToString();
+                string humanIndex = (sessionInfo.GetIndexInChapter() + 1).ToString();
                 return chapterIndex + '.' + humanIndex;
             }
 
