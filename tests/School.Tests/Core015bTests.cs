@@ -15,6 +15,7 @@ using TalreLin.School.Core.Achievements.Components;
 using TalreLin.School.Core.Achievements.Loaders;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
+using TalreLin.School.Core.Activities.Quiz.Views;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Configs;
 using TalreLin.School.Core.Curriculum;
@@ -23,6 +24,7 @@ using TalreLin.School.Core.Progression;
 using TalreLin.School.Core.Progression.Generator;
 using TalreLin.School.Hub;
 using TalreLin.School.Products;
+using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
 using VALROVIA.Achievements;
 using VALROVIA.GeometryBoard;
@@ -199,6 +201,35 @@ namespace School.Tests
             Assert.Equal(new[] { "Counting_Sandbox_1", "Counting_Sandbox_2" }, shown.Select(a => a.FullyQualifiedName()));
             Assert.All(shown, a => Assert.True(a.TrackingDisabled && a.ToolType == ActivityToolType.Sandbox));
             Assert.Empty(SandboxUtility.GetLabScreenSandboxActivityInfos(Loader("Other")));
+        }
+
+        [Fact]
+        public void EveryQuizSubContainerGetsItsOwnViewControllerWithTheInstallersSettings()
+        {
+            GameObject Inactive(string name) { var go = new GameObject(name); go.SetActive(false); return go; }
+            var installer = Serialized(Inactive("QuizView").AddComponent<ActivityQuizViewInstaller>(), "settings", new ActivityQuizViewController.Settings());
+            var container = new DiContainer();
+            container.BindInstance(Inactive("StarBar").AddComponent<ActivityQuizStarBarView>());
+            container.BindInstance(Inactive("Home").AddComponent<SceneContextMonoLoader>());
+            container.Inject(installer);
+            installer.InstallBindings();
+
+            var view = container.CreateSubContainer().Resolve<ActivityQuizViewController>();
+            Assert.NotSame(view, container.CreateSubContainer().Resolve<ActivityQuizViewController>());
+        }
+
+        [Fact]
+        public void TheAppsProjectContextHoldsThePedagogySettingsThatEveryActivityInjects()
+        {
+            var app = School.Host.App.Start(DataPath);
+            Assert.Equal(20, ProjectContext.Instance.Container.Resolve<PedagogyManager.Settings>().pipeStartInputToolThreshold);
+            app.Stop();
+        }
+
+        public override void Dispose()
+        {
+            StaticContext.Clear();
+            base.Dispose();
         }
 
         [Fact]

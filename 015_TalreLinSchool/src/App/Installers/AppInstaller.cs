@@ -188,6 +188,7 @@ namespace TalreLin.School.App.Installers
             Container.Bind<ConfigBypasser>().AsSingle();
             Container.Bind<DemoManager>().AsSingle();
             Container.Bind<PedagogyManager>().AsSingle();
+            Container.Bind<PedagogyManager.Settings>().AsSingle();
 
             Container.BindInterfacesAndSelfTo<ProductLocalizationLoader>().AsSingle();
             Container.BindInterfacesTo<ThreadLocaleHandler>().AsSingle();
