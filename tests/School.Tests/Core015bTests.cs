@@ -22,6 +22,8 @@ using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Menus.ControlPanel;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Core.Progression.Generator;
+using TalreLin.School.Core.Tools.PlaceValueCube.Entity;
+using TalreLin.School.Core.Tools.PlaceValueCube.Installers;
 using TalreLin.School.Hub;
 using TalreLin.School.Products;
 using TalreLin.Zenject.SceneContextHierarchy;
@@ -216,6 +218,39 @@ namespace School.Tests
 
             var view = container.CreateSubContainer().Resolve<ActivityQuizViewController>();
             Assert.NotSame(view, container.CreateSubContainer().Resolve<ActivityQuizViewController>());
+        }
+
+        [Fact]
+        public void PlaceValueToolsTakeTheNegativeSettingsForADecimalSandboxAndThePositiveOnesOutsideActivities()
+        {
+            const string settings = "{ \"$type\": \"TalreLin.School.Core.Tools.PlaceValueCube.Installers.PlaceValueSettings\", \"spawnSettings\": { \"max\": 1000 }, \"poolSettings\": { \"pools\": [ { \"place\": 2 } ] }, \"cubeSettings\": { \"settings\": [] } }";
+            Write("PV/Positive.asset.json", settings);
+            Write("PV/Negative.asset.json", settings);
+            Write("Lab/GamesConfigs/_ConfigList.txt", "PlaceValueBuilder_Sandbox_3\n");
+            Write("Lab/GamesConfigs/PlaceValueBuilder_Sandbox_3.csv", "DecimalMode\ntrue\n");
+            DiContainer Scene(bool inActivity)
+            {
+                var container = new DiContainer();
+                container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
+                container.BindInterfacesAndSelfTo<StatusManager>().AsSingle();
+                container.BindInterfacesAndSelfTo<ConfigManager>().AsSingle();
+                container.BindInstance(Loader("Lab"));
+                container.Resolve<StatusManager>().Initialize();
+                container.Resolve<ConfigManager>().Initialize();
+                if (inActivity)
+                    container.Resolve<StatusManager>().Status.OpenForceActivity(new ActivityInfo("PlaceValueBuilder_Sandbox", "3", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Disabled));
+                var installer = new GameObject("installer").AddComponent<PlaceValueSettingsInstaller>();
+                Serialized(installer, "positiveSettings", UnityEngine.Resources.Load<PlaceValueSettings>("PV/Positive"));
+                Serialized(installer, "negativeSettings", UnityEngine.Resources.Load<PlaceValueSettings>("PV/Negative"));
+                container.Inject(installer);
+                installer.InstallBindings();
+                return container;
+            }
+
+            var decimals = Scene(true);
+            Assert.Equal(PlaceValueMode.Negative, decimals.Resolve<PlaceValueMode>());
+            Assert.Equal(10, decimals.Resolve<PlaceValueEntityPoolManager.Settings>().GetPoolSetting(2).poolSize);
+            Assert.Equal(PlaceValueMode.Positive, Scene(false).Resolve<PlaceValueMode>());
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Installers
                 return PlaceValueMode.Positive;
             }
 
-            var fullyQualifiedName = statusManager.Status.CurrentActivity.FullyQualifiedName();
+            var fullyQualifiedName = statusManager.Status.CurrentActivity?.FullyQualifiedName();
             if (statusManager.Status.InActivity && configBank.IsPresent(fullyQualifiedName))
             {
                 string csvConfig;
