@@ -26,6 +26,10 @@ using TalreLin.School.Core.Tools.PlaceValueCube.Entity;
 using TalreLin.School.Core.Tools.PlaceValueCube.Installers;
 using TalreLin.School.Hub;
 using TalreLin.School.Products;
+using TalreLin.AccountServices.Storage;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Session;
+using Ralvania.Profiles.Synchronization;
 using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
 using VALROVIA.Achievements;
@@ -141,25 +145,40 @@ namespace School.Tests
         }
 
         [Fact]
-        public void GeneratedProgressionGivesThreeStarsAtTheEndOfEachQuizOrSandbox()
+        public void ProgressionGeneratorWritesThreeStarsAtTheEndOfTheChosenQuizzesAndSandboxes()
         {
             Write("Lab/GamesConfigs/Customer_Quiz_2.csv", "Step;MaxPrice\n4;9\n6;9\n");
             Write("GamesConfigs/NoomCarpet_Sandbox_1.csv", "Version\n2\n");
-            var configs = new ConfigManager(Loader("Lab"));
-            var generator = new ActivityProgressionGenerator(new ActivitySandboxProgressionGenerator(configs), new ActivityQuizProgressionGenerator(configs));
+            var container = new DiContainer();
+            container.Bind<ICurriculum>().FromInstance(UnityEngine.Resources.Load<ScriptableCurriculum>("School/Curriculum"));
+            container.BindInstance(new DataStorageManager(new DataStorageManager.Settings(), null));
+            container.Bind<IProfileSession>().FromInstance(new ProfileSessionManagerStub.Session(new Profile("1", "Ann")));
+            container.Bind<ISyncProfileManager>().FromInstance(new SyncProfileManager(new ProfileManager(), null, null));
+            container.BindInstance(new ConfigManager(Loader("Lab")));
+            container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
+            container.BindInterfacesAndSelfTo<StatusManager>().AsSingle();
+            container.BindInterfacesAndSelfTo<ProgressionStatusManager>().AsSingle();
+            foreach (var initializable in container.ResolveAll<IInitializable>())
+                initializable.Initialize();
+            var generator = container.InstantiateComponentOnNewGameObject<ProgressionGenerator>();
+            UnityEngine.StandIn.Player.RunFrames(1);
 
-            var progressions = generator.Generate(new[]
+            List<ActivityProgression> written = null;
+            generator.onGenerationEnd += (_, progressions, _) => written = progressions;
+            generator.GenerateAdditiveProgression(new List<IActivityInfo>
             {
                 new ActivityInfo("Customer_Quiz", "2", ActivityAdvancementType.Basic, ActivityToolType.Quiz, ActivityTrackingMode.Enabled),
                 new ActivityInfo("NoomCarpet_Sandbox", "1", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Enabled),
-                new ActivityInfo("Some_Book", "1", ActivityAdvancementType.Basic, ActivityToolType.Book, ActivityTrackingMode.Enabled),
-            }).ToList();
+            });
+            UnityEngine.StandIn.Player.RunFrames(3);
 
-            var quiz = Assert.IsType<ActivityQuizProgression>(progressions[0]);
-            Assert.Equal(("Customer_Quiz_2", 3, 1, 5), (quiz.name, quiz.stars, quiz.index, quiz.step));
-            var sandbox = Assert.IsType<ActivitySandboxProgression>(progressions[1]);
-            Assert.Equal(("NoomCarpet_Sandbox_1", 3), (sandbox.name, sandbox.stars));
-            Assert.Null(progressions[2]);
+            var quiz = Assert.IsType<ActivityQuizProgression>(written[0]);
+            Assert.Equal((3, 1, 5), (quiz.stars, quiz.index, quiz.step));
+            Assert.IsType<ActivitySandboxProgression>(written[1]);
+            var status = container.Resolve<StatusManager>();
+            Assert.Equal((3, 3), (status.GetActivityStars("Customer_Quiz_2"), status.GetActivityStars("NoomCarpet_Sandbox_1")));
+            Assert.Equal("Counting", status.Status.LaunchedSession.Name);
+            Assert.True(container.Resolve<ProgressionStatusManager>().HasProgression("NoomCarpet_Sandbox_1"));
         }
 
         [Fact]
