@@ -1,6 +1,7 @@
 // 015 Core jobs and rules that Core015Tests, Tools015Tests and App015Tests leave: sandbox goals through the loaders that
-// AppInstaller lists, the test progression generator, pedagogy caps from the product's table, the activity config
-// override, the lab screen's sandbox list and the control panel settings lookup.
+// AppInstaller lists, the test progression generator, session codes without themes, pedagogy caps from the product's
+// table, the activity config override, the lab screen's sandbox list, and what Core's installers bind (control panel,
+// quiz view and place value settings, the pedagogy settings every activity injects).
 using System;
 using System.Collections.Generic;
 using System.IO;
