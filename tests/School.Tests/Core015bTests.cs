@@ -1,6 +1,7 @@
 // 015 Core jobs and rules that Core015Tests, Tools015Tests and App015Tests leave: sandbox goals through the loaders that
-// AppInstaller lists, the test progression generator, pedagogy caps from the product's table, the activity config
-// override, the lab screen's sandbox list and the control panel settings lookup.
+// AppInstaller lists, the test progression generator, session codes without themes, pedagogy caps from the product's
+// table, the activity config override, the lab screen's sandbox list, and what Core's installers bind (control panel,
+// quiz view and place value settings, the pedagogy settings every activity injects).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,13 +16,22 @@ using TalreLin.School.Core.Achievements.Components;
 using TalreLin.School.Core.Achievements.Loaders;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz;
+using TalreLin.School.Core.Activities.Quiz.Views;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Configs;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Menus.ControlPanel;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Core.Progression.Generator;
+using TalreLin.School.Core.Tools.PlaceValueCube.Entity;
+using TalreLin.School.Core.Tools.PlaceValueCube.Installers;
+using TalreLin.School.Hub;
 using TalreLin.School.Products;
+using TalreLin.AccountServices.Storage;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Session;
+using Ralvania.Profiles.Synchronization;
+using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
 using VALROVIA.Achievements;
 using VALROVIA.GeometryBoard;
@@ -103,6 +113,24 @@ namespace School.Tests
             Assert.Equal(new[] { MoveData.MoveAction.Left, MoveData.MoveAction.Top, MoveData.MoveAction.Top }, move.stickerDatas[0].moveData.moveActions);
         }
 
+        [Theory]
+        [InlineData(true, false, "1.03", 103)]
+        [InlineData(false, true, "2.1", 21)]
+        public void SessionCodesWithoutThemesCountSessionsAcrossTheChapterOrThemesFromTheStart(bool chapterAndSession, bool fromBeginning, string code, int typed)
+        {
+            var hub = ScriptableObject.CreateInstance<HubConfig>();
+            (hub.displayChapterAndSessionOnly, hub.displayLevelNamesFromBeginning) = (chapterAndSession, fromBeginning);
+            var container = new DiContainer();
+            container.Bind<ICurriculum>().FromInstance(UnityEngine.Resources.Load<ScriptableCurriculum>("School/Curriculum"));
+            container.BindInstance(hub);
+            container.Bind<SessionCodeManager>().AsSingle();
+            var codes = container.Resolve<SessionCodeManager>();
+
+            var adding = codes.GetSessionFromCode(typed);
+            Assert.Equal("Adding", adding.Name);
+            Assert.Equal(code, codes.GetCodeFromSessionInfo(adding));
+        }
+
         [Fact]
         public void PlaceValueGoalsAreWholeOrInThousandths()
         {
@@ -118,25 +146,40 @@ namespace School.Tests
         }
 
         [Fact]
-        public void GeneratedProgressionGivesThreeStarsAtTheEndOfEachQuizOrSandbox()
+        public void ProgressionGeneratorWritesThreeStarsAtTheEndOfTheChosenQuizzesAndSandboxes()
         {
             Write("Lab/GamesConfigs/Customer_Quiz_2.csv", "Step;MaxPrice\n4;9\n6;9\n");
             Write("GamesConfigs/NoomCarpet_Sandbox_1.csv", "Version\n2\n");
-            var configs = new ConfigManager(Loader("Lab"));
-            var generator = new ActivityProgressionGenerator(new ActivitySandboxProgressionGenerator(configs), new ActivityQuizProgressionGenerator(configs));
+            var container = new DiContainer();
+            container.Bind<ICurriculum>().FromInstance(UnityEngine.Resources.Load<ScriptableCurriculum>("School/Curriculum"));
+            container.BindInstance(new DataStorageManager(new DataStorageManager.Settings(), null));
+            container.Bind<IProfileSession>().FromInstance(new ProfileSessionManagerStub.Session(new Profile("1", "Ann")));
+            container.Bind<ISyncProfileManager>().FromInstance(new SyncProfileManager(new ProfileManager(), null, null));
+            container.BindInstance(new ConfigManager(Loader("Lab")));
+            container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
+            container.BindInterfacesAndSelfTo<StatusManager>().AsSingle();
+            container.BindInterfacesAndSelfTo<ProgressionStatusManager>().AsSingle();
+            foreach (var initializable in container.ResolveAll<IInitializable>())
+                initializable.Initialize();
+            var generator = container.InstantiateComponentOnNewGameObject<ProgressionGenerator>();
+            UnityEngine.StandIn.Player.RunFrames(1);
 
-            var progressions = generator.Generate(new[]
+            List<ActivityProgression> written = null;
+            generator.onGenerationEnd += (_, progressions, _) => written = progressions;
+            generator.GenerateAdditiveProgression(new List<IActivityInfo>
             {
                 new ActivityInfo("Customer_Quiz", "2", ActivityAdvancementType.Basic, ActivityToolType.Quiz, ActivityTrackingMode.Enabled),
                 new ActivityInfo("NoomCarpet_Sandbox", "1", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Enabled),
-                new ActivityInfo("Some_Book", "1", ActivityAdvancementType.Basic, ActivityToolType.Book, ActivityTrackingMode.Enabled),
-            }).ToList();
+            });
+            UnityEngine.StandIn.Player.RunFrames(3);
 
-            var quiz = Assert.IsType<ActivityQuizProgression>(progressions[0]);
-            Assert.Equal(("Customer_Quiz_2", 3, 1, 5), (quiz.name, quiz.stars, quiz.index, quiz.step));
-            var sandbox = Assert.IsType<ActivitySandboxProgression>(progressions[1]);
-            Assert.Equal(("NoomCarpet_Sandbox_1", 3), (sandbox.name, sandbox.stars));
-            Assert.Null(progressions[2]);
+            var quiz = Assert.IsType<ActivityQuizProgression>(written[0]);
+            Assert.Equal((3, 1, 5), (quiz.stars, quiz.index, quiz.step));
+            Assert.IsType<ActivitySandboxProgression>(written[1]);
+            var status = container.Resolve<StatusManager>();
+            Assert.Equal((3, 3), (status.GetActivityStars("Customer_Quiz_2"), status.GetActivityStars("NoomCarpet_Sandbox_1")));
+            Assert.Equal("Counting", status.Status.LaunchedSession.Name);
+            Assert.True(container.Resolve<ProgressionStatusManager>().HasProgression("NoomCarpet_Sandbox_1"));
         }
 
         [Fact]
@@ -180,6 +223,68 @@ namespace School.Tests
             Assert.Equal(new[] { "Counting_Sandbox_1", "Counting_Sandbox_2" }, shown.Select(a => a.FullyQualifiedName()));
             Assert.All(shown, a => Assert.True(a.TrackingDisabled && a.ToolType == ActivityToolType.Sandbox));
             Assert.Empty(SandboxUtility.GetLabScreenSandboxActivityInfos(Loader("Other")));
+        }
+
+        [Fact]
+        public void EveryQuizSubContainerGetsItsOwnViewControllerWithTheInstallersSettings()
+        {
+            GameObject Inactive(string name) { var go = new GameObject(name); go.SetActive(false); return go; }
+            var installer = Serialized(Inactive("QuizView").AddComponent<ActivityQuizViewInstaller>(), "settings", new ActivityQuizViewController.Settings());
+            var container = new DiContainer();
+            container.BindInstance(Inactive("StarBar").AddComponent<ActivityQuizStarBarView>());
+            container.BindInstance(Inactive("Home").AddComponent<SceneContextMonoLoader>());
+            container.Inject(installer);
+            installer.InstallBindings();
+
+            var view = container.CreateSubContainer().Resolve<ActivityQuizViewController>();
+            Assert.NotSame(view, container.CreateSubContainer().Resolve<ActivityQuizViewController>());
+        }
+
+        [Fact]
+        public void PlaceValueToolsTakeTheNegativeSettingsForADecimalSandboxAndThePositiveOnesOutsideActivities()
+        {
+            const string settings = "{ \"$type\": \"TalreLin.School.Core.Tools.PlaceValueCube.Installers.PlaceValueSettings\", \"spawnSettings\": { \"max\": 1000 }, \"poolSettings\": { \"pools\": [ { \"place\": 2 } ] }, \"cubeSettings\": { \"settings\": [] } }";
+            Write("PV/Positive.asset.json", settings);
+            Write("PV/Negative.asset.json", settings);
+            Write("Lab/GamesConfigs/_ConfigList.txt", "PlaceValueBuilder_Sandbox_3\n");
+            Write("Lab/GamesConfigs/PlaceValueBuilder_Sandbox_3.csv", "DecimalMode\ntrue\n");
+            DiContainer Scene(bool inActivity)
+            {
+                var container = new DiContainer();
+                container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
+                container.BindInterfacesAndSelfTo<StatusManager>().AsSingle();
+                container.BindInterfacesAndSelfTo<ConfigManager>().AsSingle();
+                container.BindInstance(Loader("Lab"));
+                container.Resolve<StatusManager>().Initialize();
+                container.Resolve<ConfigManager>().Initialize();
+                if (inActivity)
+                    container.Resolve<StatusManager>().Status.OpenForceActivity(new ActivityInfo("PlaceValueBuilder_Sandbox", "3", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Disabled));
+                var installer = new GameObject("installer").AddComponent<PlaceValueSettingsInstaller>();
+                Serialized(installer, "positiveSettings", UnityEngine.Resources.Load<PlaceValueSettings>("PV/Positive"));
+                Serialized(installer, "negativeSettings", UnityEngine.Resources.Load<PlaceValueSettings>("PV/Negative"));
+                container.Inject(installer);
+                installer.InstallBindings();
+                return container;
+            }
+
+            var decimals = Scene(true);
+            Assert.Equal(PlaceValueMode.Negative, decimals.Resolve<PlaceValueMode>());
+            Assert.Equal(10, decimals.Resolve<PlaceValueEntityPoolManager.Settings>().GetPoolSetting(2).poolSize);
+            Assert.Equal(PlaceValueMode.Positive, Scene(false).Resolve<PlaceValueMode>());
+        }
+
+        [Fact]
+        public void TheAppsProjectContextHoldsThePedagogySettingsThatEveryActivityInjects()
+        {
+            var app = School.Host.App.Start(DataPath);
+            Assert.Equal(20, ProjectContext.Instance.Container.Resolve<PedagogyManager.Settings>().pipeStartInputToolThreshold);
+            app.Stop();
+        }
+
+        public override void Dispose()
+        {
+            StaticContext.Clear();
+            base.Dispose();
         }
 
         [Fact]
