@@ -5,8 +5,10 @@ using System.IO;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using Ralvania.Profiles;
+using Ralvania.Profiles.Session;
 using Ralvania.Profiles.Synchronization;
 using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
 using TalreLin.AccountServices.Profiles.Storage;
 using TalreLin.School.Books;
 using TalreLin.School.Commands;
@@ -16,6 +18,7 @@ using TalreLin.School.Reports;
 using TalreLin.School.Stickers;
 using TalreLin.School.Stickers.Packs;
 using TalreLin.School.Storage;
+using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
 using UnityEngine.StandIn;
 using VALROVIA.Backend.UserBackend;
@@ -48,6 +51,8 @@ namespace School.Tests
         public override void Dispose()
         {
             StaticContext.Clear();
+            SceneContext.UnregisterScene("ProfileContext");
+            SceneContext.UnregisterScene("ScHubProgression");
             base.Dispose();
         }
 
@@ -65,19 +70,25 @@ namespace School.Tests
             }
         }
 
-        /// <summary>The profile context of Ann (selected in the profile manager) as the profile scene builds it.</summary>
+        /// <summary>
+        /// Ann's profile context, loaded as her play session's start command loads it: the profile scene, whose context holds
+        /// its settings and ProfileContextMonoInstaller (disk storage). (The hub scene that the command loads next as its
+        /// child would destroy the profile scene's context: SceneContextLoader cleans the context it loads a child from.)
+        /// </summary>
         DiContainer ProfileContext()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(ann);
-            var installer = new GameObject("ProfileContext").AddComponent<ProfileContextMonoInstaller>();
-            Serialized(installer, "storageMode", ProfileContextInstaller.StorageMode.Disk);
-            var context = SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), c =>
+            SceneContext.RegisterScene("ProfileContext", context =>
             {
-                c.NormalInstallers = new InstallerBase[] { new SceneSettings(this) };
-                c.Installers = new MonoInstaller[] { installer };
-            }).Container;
-            Player.Frame();
-            return context;
+                var installer = new GameObject("Installer").AddComponent<ProfileContextMonoInstaller>();
+                installer.transform.SetParent(context.transform);
+                Serialized(installer, "storageMode", ProfileContextInstaller.StorageMode.Disk);
+                context.NormalInstallers = new InstallerBase[] { new SceneSettings(this) };
+                context.Installers = new MonoInstaller[] { installer };
+            });
+            SceneContext.RegisterScene("ScHubProgression", _ => { });
+            return SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
+                UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
         }
 
         string ProfileFile => ProfileStorageUtility.ProfileStoragePath(ann, "School");
@@ -94,6 +105,45 @@ namespace School.Tests
             var storage = ProfileContext().ResolveId<IFullDataStorage>("Profile");
             Assert.False(storage.HasKey(StickerPackManager.StorageKey));
             Assert.Equal("3", storage.GetString(ActivityReportManager.queueCapacityReachedStorageKey));
+        }
+
+        [Fact]
+        public void ReportsPublishedOfflineAreKeptInTheProfileAndSentOnceTheUserLogsIn()
+        {
+            var profile = ProfileContext();
+            var storage = profile.ResolveId<IFullDataStorage>("Profile");
+            profile.Resolve<ActivityReportManager>().Publish(new ActivityReport("1", "Addition", "Addition_1", "Adding", 2, true, 30, System.DateTime.UtcNow, 3, "1.0"));
+            Assert.Contains("Addition_1", storage.GetString(ActivityReportManager.queueStorageKey));
+
+            using var server = LocalServer.Server.Start();
+            app.Resolve<TalreLin.AccountServices.Backend.ConnectionChecker.Settings>().endpoint = server.BaseUri.ToString();
+            app.Resolve<IUserTypeManager>().UserType = UserType.Student;
+            SyncFrames.Run(app.Resolve<LoginAccessControllerMultiplexer>().Login());
+            Player.RunFrames(5);
+            Assert.Equal("Addition_1", Assert.Single(app.Resolve<BackendStub>().Reports).activityConfigurationName);
+            Assert.Equal("[]", storage.GetString(ActivityReportManager.queueStorageKey));
+        }
+
+        [Fact]
+        public void ResetProgressionWipesStarsProgressAndStickersAndRaisesTheStatusVersion()
+        {
+            var profile = ProfileContext();
+            var status = profile.Resolve<StatusManager>();
+            status.SetActivityStars("1.1.Sushi_Quiz", 3);
+            var version = status.Status.version;
+            profile.Resolve<ProgressionStatusManager>().SetProgression(new TalreLin.School.Core.Activities.ActivityProgression { name = "Sushi_Quiz", stars = 3 });
+            profile.Resolve<StickerInstanceManager>().CreateStickerInstance(star);
+
+            // Ann plays (as her session's start command leaves it) when she asks for the reset.
+            typeof(ProfileSession).GetProperty("PlaySession").SetValue(profile.Resolve<IProfileSession>(), new ProfilePlaySession(ann));
+
+            SyncFrames.Run(profile.Resolve<TalreLin.AccountServices.Commands.IResetProgressionCommand>().Execute());
+            Assert.Equal(0, status.GetActivityStars("1.1.Sushi_Quiz"));
+            Assert.Equal(version + 1, status.Status.version);
+            Assert.False(profile.Resolve<ProgressionStatusManager>().HasProgression("Sushi_Quiz"));
+            var saved = new FileBaseDataStorage(new ObjectFileStorer(new TalreLin.School.Storage.JsonUtilitySerializer(), ProfileFile));
+            saved.Load();
+            Assert.Empty(saved.Get<StickerInstanceManagerState>(StickerInstanceManager.StorageKey).Instances);
         }
     }
 }
