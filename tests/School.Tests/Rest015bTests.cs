@@ -35,13 +35,15 @@ namespace School.Tests
     {
         readonly DiContainer app;
         readonly IProfile ann = new Profile("1", "Ann");
-        readonly Sticker star = ScriptableObject.CreateInstance<Sticker>(), moon = ScriptableObject.CreateInstance<Sticker>();
+        readonly Sticker star, moon;
 
         public Rest015bTests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
         {
             ProjectContext.Setup = School.Host.ProjectInstallers.Install;
             app = ProjectContext.Instance.Container;
             Player.Frame();
+            star = ScriptableObject.CreateInstance<Sticker>();
+            moon = ScriptableObject.CreateInstance<Sticker>();
             star.name = "Star";
             moon.name = "Moon";
             star.Tags = new List<string> { "sky" };
@@ -87,9 +89,12 @@ namespace School.Tests
                 context.Installers = new MonoInstaller[] { installer };
             });
             SceneContext.RegisterScene("ScHubProgression", _ => { });
-            return SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
-                UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
+            return LoadProfileScene();
         }
+
+        DiContainer LoadProfileScene() =>
+            SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
+                UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
 
         string ProfileFile => ProfileStorageUtility.ProfileStoragePath(ann, "School");
 
@@ -144,6 +149,20 @@ namespace School.Tests
             var saved = new FileBaseDataStorage(new ObjectFileStorer(new TalreLin.School.Storage.JsonUtilitySerializer(), ProfileFile));
             saved.Load();
             Assert.Empty(saved.Get<StickerInstanceManagerState>(StickerInstanceManager.StorageKey).Instances);
+        }
+
+        [Fact]
+        public void StarsUnlockStickerPacksFilledByTagWithoutOwnedStickersAndTheirCollectionIsKept()
+        {
+            var packs = ProfileContext().Resolve<StickerPackManager>();
+            var first = Assert.Single(packs.ObtainStickerPacksToRecollect(2, new[] { star }));
+            Assert.Equal("First", first.name);
+            Assert.Equal(new[] { moon }, first.StickersPopulated);
+            first.SetRecollected(true);
+
+            var reloaded = LoadProfileScene().Resolve<StickerPackManager>();
+            Assert.True(reloaded.GetStickerPack("First").GetRecollected());
+            Assert.Equal(new[] { "Later" }, reloaded.ObtainStickerPacksToRecollect(9).Select(pack => pack.name));
         }
     }
 }
