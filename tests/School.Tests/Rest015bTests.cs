@@ -39,6 +39,7 @@ namespace School.Tests
 
         public Rest015bTests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
         {
+            StaticContext.Clear();
             ProjectContext.Setup = School.Host.ProjectInstallers.Install;
             app = ProjectContext.Instance.Container;
             Player.Frame();
@@ -163,6 +164,22 @@ namespace School.Tests
             var reloaded = LoadProfileScene().Resolve<StickerPackManager>();
             Assert.True(reloaded.GetStickerPack("First").GetRecollected());
             Assert.Equal(new[] { "Later" }, reloaded.ObtainStickerPacksToRecollect(9).Select(pack => pack.name));
+        }
+
+        [Fact]
+        public void TeacherLoginTakesBackTheProfilesWhoseFilesWereLeftAndTurnsTeacherModeOn()
+        {
+            var folder = TalreLin.School.Products.ProductFilesDataStorage.GetProductStorageFolderPath(app.Resolve<TalreLin.School.Products.IProductInfo>());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "profile_7.json"), "{}");
+            app.Resolve<IUserTypeManager>().UserType = UserType.Teacher;
+            app.Resolve<AuthenticatorStub>().UserId = "teacher";
+
+            var teacher = app.Resolve<TeacherLoginAccessController>();
+            Assert.IsType<TalreLin.School.LoginAccess.SchoolTeacherLoginAccessController>(teacher);
+            Assert.Equal("teacher", SyncFrames.Run(teacher.Login()).Id);
+            Assert.NotNull(app.Resolve<ISyncProfileManager>().Get("7"));
+            Assert.True(app.Resolve<TalreLin.AccountServices.TeacherAccess.TeacherMode>().Active);
         }
     }
 }
