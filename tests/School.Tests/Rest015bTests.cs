@@ -181,5 +181,26 @@ namespace School.Tests
             Assert.NotNull(app.Resolve<ISyncProfileManager>().Get("7"));
             Assert.True(app.Resolve<TalreLin.AccountServices.TeacherAccess.TeacherMode>().Active);
         }
+
+        [Fact]
+        public void BooksAreListedFromTheContentHostThenFromTheAppStorageAndMapEveryPage()
+        {
+            using var server = LocalServer.Server.Start();
+            BookInfoFetcher.root = server.BaseUri.ToString();
+            server.Map("GET", $"/{TalreLin.Analytics.AppInfoUtility.GetVersionMajor()}/School/Gym/BookInfoBundle.json", _ => LocalServer.Response.Text(
+                "{\"books\":[{\"bookName\":\"Story1\",\"pageFormat\":\"Story1_{0}\",\"pathFormat\":\"story1/{0}.jpg\",\"firstPageIndex\":3,\"lastPageIndex\":4}]}"));
+            var storage = app.ResolveId<IFullDataStorage>("App");
+            BookInfoFetcher Fetcher() => new BookInfoFetcher("School", storage, app.Resolve<LocaleManager>());
+            var fetcher = Fetcher();
+            fetcher.Initialize();
+            var manifest = Manifest.CreateFromBookInfoFetcher(fetcher);
+            Assert.Equal("story1/4.jpg", manifest["Story1_4"]);
+            Assert.Equal(new[] { BookName.Story1 }, fetcher.GetAllBookName());
+
+            var cached = Fetcher();
+            cached.Initialize();
+            Assert.Equal(2, Assert.Single(cached.GetAllBookInfo()).PageCount);
+            Assert.Single(server.Log);
+        }
     }
 }

@@ -27,7 +27,8 @@ namespace TalreLin.School.Books
 
         public const string storageKey = "BookLocation.BookBundle";
 
-        public const string root = "https://content.example/";
+        /// <summary>The content host (a setting: the host or a test points it at a local server before books are fetched).</summary>
+        public static string root = "https://content.example/";
 
         private const int defaultTimeout = 5000;
 
