@@ -114,6 +114,18 @@ namespace School.Tests
         }
 
         [Fact]
+        public void AMistypedStatusResetsTheWholeProfile()
+        {
+            var file = new FileBaseDataStorage(new ObjectFileStorer(new TalreLin.School.Storage.JsonUtilitySerializer(), ProfileFile));
+            file.Set(StatusManager.storageKey, new StringWrapper("not a status"));
+            file.SetString(ActivityReportManager.queueCapacityReachedStorageKey, "3");
+            file.Save();
+
+            var storage = ProfileContext().ResolveId<IFullDataStorage>("Profile");
+            Assert.False(storage.HasKey(ActivityReportManager.queueCapacityReachedStorageKey));
+        }
+
+        [Fact]
         public void ReportsPublishedOfflineAreKeptInTheProfileAndSentOnceTheUserLogsIn()
         {
             var profile = ProfileContext();
@@ -187,20 +199,26 @@ namespace School.Tests
         {
             using var server = LocalServer.Server.Start();
             BookInfoFetcher.root = server.BaseUri.ToString();
-            server.Map("GET", $"/{TalreLin.Analytics.AppInfoUtility.GetVersionMajor()}/School/Gym/BookInfoBundle.json", _ => LocalServer.Response.Text(
-                "{\"books\":[{\"bookName\":\"Story1\",\"pageFormat\":\"Story1_{0}\",\"pathFormat\":\"story1/{0}.jpg\",\"firstPageIndex\":3,\"lastPageIndex\":4}]}"));
+            foreach (var (folder, book) in new[] { ("", "Story1"), ("fr/", "Story2") })
+                server.Map("GET", $"/{TalreLin.Analytics.AppInfoUtility.GetVersionMajor()}/School/Gym/{folder}BookInfoBundle.json", _ => LocalServer.Response.Text(
+                    "{\"books\":[{\"bookName\":\"" + book + "\",\"pageFormat\":\"" + book + "_{0}\",\"pathFormat\":\"story/{0}.jpg\",\"firstPageIndex\":3,\"lastPageIndex\":4}]}"));
             var storage = app.ResolveId<IFullDataStorage>("App");
             BookInfoFetcher Fetcher() => new BookInfoFetcher("School", storage, app.Resolve<LocaleManager>());
             var fetcher = Fetcher();
             fetcher.Initialize();
             var manifest = Manifest.CreateFromBookInfoFetcher(fetcher);
-            Assert.Equal("story1/4.jpg", manifest["Story1_4"]);
+            Assert.Equal("story/4.jpg", manifest["Story1_4"]);
             Assert.Equal(new[] { BookName.Story1 }, fetcher.GetAllBookName());
 
             var cached = Fetcher();
             cached.Initialize();
             Assert.Equal(2, Assert.Single(cached.GetAllBookInfo()).PageCount);
             Assert.Single(server.Log);
+
+            app.Resolve<LocaleManager>().SetLocaleUI("fr");
+            var french = Fetcher();
+            french.Initialize(forceRefresh: true);
+            Assert.Equal(new[] { BookName.Story2 }, french.GetAllBookName());
         }
     }
 }
