@@ -1,10 +1,15 @@
-// Tests of 015 Hub session guidelines (session goals, banana code, sandbox questions) and Core's achievement adapter:
+// Tests of 015 Hub session guidelines (session goals, banana code, sandbox questions), escape in the hub, and Core's achievement adapter:
 // one per job, through the classes as their installers bind them, over the shipped School product and a profile in memory.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Session;
+using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.StatusMenu.Views;
 using TalreLin.AccountServices.Localization;
 using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.School.App.Installers;
@@ -12,6 +17,9 @@ using TalreLin.School.Core.Achievements.Adapter;
 using TalreLin.School.Core.Activities.Sandbox;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Core.Progression;
+using TalreLin.School.Hub.Digipad;
+using TalreLin.School.Hub.Escape;
+using TalreLin.School.Hub.Navigation;
 using TalreLin.School.Hub.SessionGuidelines.BananaCode.Scripts;
 using TalreLin.School.Hub.SessionGuidelines.Goals.Scripts;
 using TalreLin.School.Hub.SessionGuidelines.Sandbox.Scripts;
@@ -217,6 +225,52 @@ namespace School.Tests
             Assert.Equal(new[] { "Count to ten", "Say the sum" }, progression.Achievements.Keys.OrderBy(k => k));
             manager.Achieve(said);
             Assert.True(progression.Achievements["Say the sum"].accomplished);
+        }
+
+        [Fact]
+        public void Escape_ClosesTheTopmostLayerFirstThenAsksTheTeacherToLogOutAndLetsAStudentQuitOnce()
+        {
+            var hub = new GameObject("Hub");
+            var dialog = Child<LoginAccessSimpleDialogView>(hub.transform, "Logout");
+            var settings = Child<SettingMenuView>(hub.transform, "Settings");
+            var menu = Child<LoginAccessStatusMenuView>(hub.transform, "Menu");
+            var digicode = Child<DigicodeManager>(hub.transform, "Digipad");
+            Serialized(digicode, "digipadAnimator", Child<Animator>(digicode, "Animator"));
+            var profiles = new ProfileManager();
+            var sessions = new ProfileSessionManagerStub(profiles);
+            var users = new UserTypeManager(null, null, UserType.Teacher);
+            var scene = profile.CreateSubContainer();
+            foreach (var instance in new object[] { dialog, settings, menu, digicode, Child<NavigationManager>(hub.transform, "Navigation"), users })
+                scene.Bind(instance.GetType()).FromInstance(instance);
+            scene.Bind<IProfileSessionManager>().FromInstance(sessions);
+            var installer = ScriptableObject.CreateInstance<HubEscapeControllerInstaller>();
+            scene.Inject(installer);
+            installer.InstallBindings();
+            var ticks = scene.Instantiate<TickableManager>();
+            void Escape() { Keyboard.Press(KeyCode.Escape); ticks.Update(); Keyboard.Release(KeyCode.Escape); }
+
+            // Every layer is open on the main screen: dialog, settings, digipad, menu.
+            digicode.GetComponentInChildren<Animator>().SetBool("Displayed", true);
+            Escape();
+            Assert.False(dialog.Visible);
+            Assert.True(settings.Visible && menu.Visible);
+            Escape();
+            Escape();
+            Assert.False(settings.Visible || digicode.DigipadVisible);
+            Escape();
+            Assert.False(menu.Visible);
+            Escape();
+            Assert.True(dialog.Visible);
+
+            // A student quits the profile's session at once, and only once.
+            var ann = new Profile("1", "Ann");
+            profiles.Add(ann);
+            SyncFrames.Run(sessions.Start(ann));
+            users.UserType = UserType.Student;
+            dialog.SetVisible(false);
+            Escape();
+            Assert.Null(sessions.GetCurrent());
+            Escape();
         }
     }
 }
