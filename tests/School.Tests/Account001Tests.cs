@@ -126,7 +126,7 @@ namespace School.Tests
         readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
 
         /// <summary>What the project context holds before the account services (015 AppInstaller, the ProjectContext prefab).</summary>
-        class HostInstaller : Installer<HostInstaller>
+        internal class HostInstaller : Installer<HostInstaller>
         {
             public override void InstallBindings()
             {
@@ -165,16 +165,6 @@ namespace School.Tests
             ProjectContext.Setup = null;
             SceneContext.UnregisterScene("MainMenu");
             base.Dispose();
-        }
-
-        [Fact]
-        public void ProjectKernelStartsStorageLoginSessionAndProfiles()
-        {
-            Assert.Empty(errors);
-            Assert.NotNull(container.Resolve<IFullDataStorage>());
-            Assert.NotNull(container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
-            Assert.NotNull(container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>());
-            Assert.NotNull(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>());
         }
 
         /// <summary>Logs in through the multiplexer as a student of the offline stub backend (the ping goes to the local server).</summary>

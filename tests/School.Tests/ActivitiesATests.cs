@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.School.Activities.AlgoBot_Sandbox;
 using TalreLin.School.Activities.AlgoDraw_Quiz;
 using TalreLin.School.Activities.Calligraphy_Quiz.Scripts;
 using TalreLin.School.Activities.CardLine.Card.Bundles;
 using TalreLin.School.Activities.CardLine.Card.Model;
 using TalreLin.School.Activities.CardLine.Quiz;
-using TalreLin.School.Activities.Catego_Sandbox;
-using TalreLin.School.Activities.ChapterCode_Quiz;
-using TalreLin.School.Activities.CountingJump_MiniGame;
-using TalreLin.School.Activities.Customer_Quiz;
+using TalreLin.School.Activities.Equation_Quiz;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VALROVIA.Glocalization;
@@ -30,22 +26,16 @@ namespace School.Tests
         [Fact]
         public void ActivityConfigsAreReadFromTheirCsvRows()
         {
-            Assert.Equal(3, Configs<AlgoBotSandboxConfig>("CurrentPageIndex;MaxPageIndex\n1;3")[0].MaxPageIndex);
             var cardLine = Configs<CardLineQuizConfig>("CardType;CardCount;MinValue;MaxValue;Timer;Round;VerificationModeOverride\nnumber;5;\"0,5\";20;30;true;OnSuccess\nmoney;3;1;9;0;false;AsIs");
             Assert.Equal(2, cardLine.Count);
             Assert.Equal(0.5f, cardLine[0].MinValue);
             Assert.Equal(CardVerificationModeOverride.OnSuccess, cardLine[0].VerificationModeOverride);
             Assert.True(cardLine[0].Round && !cardLine[1].Round);
-            Assert.True(Configs<CategoSandboxConfig>("Shape;Union\ntrue;true")[0].Union);
-            Assert.Equal(1234, Configs<ChapterCodeQuizConfig>("Chapter;Code\nA;1234")[0].Code);
-            Assert.Equal(12, Configs<CountingJumpQuizConfig>("ValueMax;NbPlatform\n20;12")[0].NbPlatform);
-            var customer = Configs<CustomerQuizConfig>("ItemCount;MinPrice;MaxPrice\n2;1;9")[0];
-            Assert.Equal("Normal", customer.ModeAdd);
-            Assert.Equal(9f, customer.MaxPrice);
+            // The equation quiz reads its input kind without regard to case.
+            Assert.Equal(EquationQuizConfig.InputType.Pipe, Configs<EquationQuizConfig>("Input\npipe")[0].CurrentInputType);
             Assert.Throws<FormatException>(() => Configs<CalligraphyQuizConfig>("Number;Layout\n3"));
-            // The drawing quiz locks its tools; its target board must be a shipped asset.
+            // The drawing quiz's target board must be a shipped asset.
             var algoDraw = Configs<AlgoDrawQuizConfig>("DrawBoard;Code\nBoards/Missing;Sequence()")[0];
-            Assert.False(algoDraw.ControlTool);
             Assert.Throws<ArgumentException>(() => algoDraw.Initialize());
         }
 

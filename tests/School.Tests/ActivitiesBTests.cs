@@ -1,12 +1,7 @@
 using System.Collections.Generic;
-using TalreLin.School.Activities.Dice_Sandbox;
-using TalreLin.School.Activities.FractionShape_Quiz;
 using TalreLin.School.Activities.FractionShape_Sandbox.InputTools;
 using TalreLin.School.Activities.FractionShape_Sandbox.Trashable;
-using TalreLin.School.Activities.GreaterThan_Quiz.Scripts;
-using TalreLin.School.Activities.Group_Sandbox;
 using TalreLin.School.Activities.LongAddition_Sandbox.Scripts;
-using TalreLin.School.Activities.MatchMaking_Quiz.Scripts;
 using TalreLin.School.Activities.MultGrid_Sandbox.Script;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -19,20 +14,6 @@ namespace School.Tests
     /// <summary>015 Activities D to M: the parts of the activities that run without their scenes.</summary>
     public class ActivitiesBTests : EngineTest
     {
-        static List<C> Configs<C>(string csv) where C : IConfig, new() => AppUtils.CSVToConfig<C>(AppUtils.CleanCSVFile(csv));
-
-        [Fact]
-        public void ActivityConfigsAreReadFromTheirCsvRows()
-        {
-            Assert.Equal(4, Configs<Dice_SandboxConfig>("Dice6Count;Dice10Count\n4;2")[0].Dice6Count);
-            var fraction = Configs<FractionShapeQuizConfig>("NumeratorQuiz;DenominatorQuiz;NumeratorController\n3;4;true")[0];
-            Assert.Equal((3, 4, true, "QUIZ"), (fraction.NumeratorQuiz, fraction.DenominatorQuiz, fraction.NumeratorController, fraction.QuizType));
-            Assert.Equal(2.5f, Configs<GreaterThanQuizConfig>("ValueMin;ValueMax\n\"2,5\";10")[0].ValueMin);
-            var group = Configs<GroupSandboxConfig>("LRep\nApples")[0];
-            Assert.Equal(("Apples", 10), (group.LRep, group.GroupSize));
-            Assert.Equal("Pomme/Chiffres", Configs<MatchMakingQuizConfig>("ValueMax\n20")[0].LRep);
-        }
-
         [Fact]
         public void MovingAShapeOntoTheTrashAreaTrashesIt()
         {

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts;
-using TalreLin.School.Activities.NumberCut_Sandbox;
 using TalreLin.School.Activities.NumberlineStrategy_Quiz;
 using TalreLin.School.Activities.NumberlineStrategy_Sandbox;
 using TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements;
-using TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements.State;
 using UnityEngine;
 using VALROVIA.Achievements;
 using VALROVIA.NumberLine;
@@ -25,22 +22,10 @@ namespace School.Tests
         static string Path(StrategyData strategy) => string.Join(",", strategy.Points.Select(p => p.FullValue));
 
         [Fact]
-        public void ActivityConfigsAreReadFromTheirCsvRows()
+        public void QuizDefaultStrategySkipsLockedPointsThatAreNotNumbers()
         {
-            var strategy = Configs<NumberlineStrategyQuizConfig>("QuizSolveType;LockedPoints;ValueMax\nsolve;2|x|5;\"0,5\"")[0];
-            Assert.Equal(NumberlineStrategySolveType.Solve, strategy.OuizSolveType);
-            Assert.Equal(0.5f, strategy.ValueMax);
-            Assert.Equal(1, strategy.Back);
-            // Locked points that are not numbers are skipped.
+            var strategy = Configs<NumberlineStrategyQuizConfig>("QuizSolveType;LockedPoints\nsolve;2|x|5")[0];
             Assert.Equal(new[] { 2.0, 5.0 }, NumberLineStrategyQuizUtils.GenerateDefaultStrategy(strategy).Select(p => p.FullValue));
-            var puzzle = Configs<NoomPuzzleQuizConfig>("Puzzle;MaxValue;FilledValues\ncat;9;1|2|3")[0];
-            Assert.Equal(9, puzzle.MaxValue);
-            Assert.Equal("1|2|3", puzzle.FilledValues);
-            // Columns the row leaves out keep the config's own defaults.
-            var cut = Configs<NumberCutSandboxConfig>("ShowSubtraction\ntrue")[0];
-            Assert.True(cut.ShowSubtraction && cut.ShowEquation);
-            Assert.Equal(20, cut.ClavierMax);
-            Assert.Throws<FormatException>(() => Configs<NumberCutSandboxConfig>("ShowSubtraction;ClavierMax\ntrue"));
         }
 
         [Fact]

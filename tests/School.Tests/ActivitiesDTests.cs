@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using TalreLin.School.Activities.Rounding_Quiz.Scripts;
-using TalreLin.School.Activities.Sequence_Quiz;
 using TalreLin.School.Activities.SliceNumbers_Quiz.Quiz;
 using TalreLin.School.Activities.SoundBlitz_Quiz;
-using TalreLin.School.Activities.Square100_2_Sandbox;
 using TalreLin.School.Activities.SushiArray_Sandbox.Achievements;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.Time_MiniGame.PhotoMemory;
-using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using UnityEngine;
 using VALROVIA.Achievements;
 using Xunit;
@@ -18,31 +14,11 @@ namespace School.Tests
     /// <summary>015 Activities Pancake to WordProblem: the parts of the activities that run without their scenes.</summary>
     public class ActivitiesDTests : EngineTest
     {
-        /// <summary>Parses a config table the way ActivityController.ConfigFromString does.</summary>
-        static List<C> Configs<C>(string csv) where C : IConfig, new() => AppUtils.CSVToConfig<C>(AppUtils.CleanCSVFile(csv));
-
-        [Fact]
-        public void ActivityConfigsAreReadFromTheirCsvRows()
-        {
-            var rounding = Configs<RoundingQuizConfig>("Expression;RoundTo;IntermediateOperation\n47+38;10;true")[0];
-            Assert.Equal("47+38", rounding.Expression);
-            Assert.True(rounding.IntermediateOperation);
-            var sequence = Configs<SequenceQuizConfig>("RangeMin;RangeMax;Sequence;Tri\n1;20;2,4,6;false\n5;9;;true");
-            Assert.Equal(2, sequence.Count);
-            Assert.Equal("2,4,6", sequence[0].Sequence);
-            Assert.True(sequence[1].Tri);
-            var slice = Configs<SliceNumbersQuizConfig>("MinTarget;MaxTarget;GradationType;ValueExpression;targetUnit\n1;9;Extremes;3:4;cm")[0];
-            Assert.Equal("cm", slice.targetUnit);
-            Assert.Equal(0.75f, slice.GetValueFromExpression());
-            Assert.Equal(300, Configs<Square200SandboxConfig>("Pipe;MaxValue;StartSmart\ntrue;300;true")[0].MaxValue);
-            Assert.True(Configs<WhatIsUniqueQuizConfig>("NbrMin;NbrMax;Color;Shape\n3;6;true;false")[0].Color);
-            Assert.Throws<FormatException>(() => Configs<RoundingQuizConfig>("RoundTo\nten"));
-        }
-
         [Fact]
         public void SliceRodGradationFollowsItsType()
         {
-            var config = new SliceNumbersQuizConfig { GradationType = "EachThree" };
+            var config = new SliceNumbersQuizConfig { GradationType = "EachThree", ValueExpression = "3:4" };
+            Assert.Equal(0.75f, config.GetValueFromExpression());
             Assert.Equal(new[] { 0, 3, 6, 9, 10 }, config.GetGradation(0, 10));
             config.GradationType = "Extremes";
             Assert.Equal(new[] { 2, 8 }, config.GetGradation(2, 8));

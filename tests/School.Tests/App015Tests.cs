@@ -1,23 +1,19 @@
 // Tests of 015's app-level jobs (demo mode, products, save files, stickers, books, expressions): one per job, through
 // the classes as their installers bind them.
 using System;
-using System.Linq;
 using TalreLin.Analytics;
 using TalreLin.School.Activities.Customer_Quiz;
 using TalreLin.School.Core.Configs;
 using TalreLin.School.Core.Curriculum;
 using TalreLin.School.Demo;
-using TalreLin.School.Localization.Bridge;
 using TalreLin.School.Products;
 using TalreLin.School.Utilities;
 using TalreLin.Treatments;
-using TalreLin.Views.Spinners;
 using System.Globalization;
 using Humanizer;
 using UniRx;
 using UnityEngine;
 using valrovia.Expressions;
-using VALROVIA.ScreenOrientationManagement;
 using Xunit;
 using Zenject;
 
@@ -110,49 +106,6 @@ namespace School.Tests
             Assert.Equal("Adding", session.Name);
             Assert.Equal("1.2.1", codes.GetCodeFromSessionInfo(session));
             Assert.Null(codes.GetSessionFromCode(123));
-        }
-
-        /// <summary>The accessibility manager, spinner, screen orientation and transition settings that sit on the ProjectContext prefab.</summary>
-        class PrefabInstaller : Installer<PrefabInstaller>
-        {
-            public override void InstallBindings()
-            {
-                Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
-                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
-                Container.BindInstance(UnityEngine.Resources.Load<ScreenOrientationSettings>("School/ScreenOrientationSettings"));
-                Container.BindInstance(new TalreLin.Transitions.SceneTransitioner.Settings { resourcePath = "AccountServices/SceneTransition" });
-            }
-        }
-
-        [Fact]
-        public void AppInstaller_InTheProjectContext_BindsTheAppsServices()
-        {
-            // The product menu binds the chosen product in the static container; the ProjectContext prefab holds AppInstaller.
-            StaticContext.Clear();
-            StaticContext.Container.BindInstance(UnityEngine.Resources.Load<Product>("School/Product"));
-            ProjectContext.Setup = context =>
-            {
-                context.NormalInstallers = new InstallerBase[] { new PrefabInstaller(), new ProductInstaller() };
-                context.Installers = new[] { "AccountServices/UserDialogSystem", "School/AppInstaller" }
-                    .Select(path => UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<GameObject>(path), context.transform).GetComponent<MonoInstaller>()).ToArray();
-            };
-            var errors = new System.Collections.Generic.List<string>();
-            Application.LogCallback onLog = (message, _, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message); };
-            Application.logMessageReceived += onLog;
-            var container = ProjectContext.Instance.Container;
-            UnityEngine.StandIn.Player.RunFrames(2);
-            Application.logMessageReceived -= onLog;
-
-            foreach (var type in new[] { typeof(ConfigManager), typeof(ConfigBypasser), typeof(SessionCodeManager), typeof(TalreLin.School.Core.PedagogyManager), typeof(DemoManager), typeof(ProductLocalizationLoader) })
-                Assert.NotNull(container.Resolve(type));
-            Assert.True(container.Resolve<ConfigManager>().IsPresent("Customer_Quiz_1"));
-            Assert.Empty(errors);
-        }
-
-        public override void Dispose()
-        {
-            StaticContext.Clear();
-            base.Dispose();
         }
     }
 }

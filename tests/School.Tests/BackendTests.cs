@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
 using Cysharp.Threading.Tasks;
 using LocalServer;
 using Ralvania.Browser;
@@ -69,21 +68,9 @@ namespace School.Tests
             return oAuth;
         }
 
-        /// <summary>Runs frames until the task ends, as the player would while the code awaits.</summary>
-        protected static T Run<T>(UniTask<T> task)
-        {
-            var running = task.AsTask();
-            var until = DateTime.UtcNow.AddSeconds(10);
-            while (!running.IsCompleted && DateTime.UtcNow < until)
-            {
-                Player.Frame();
-                Thread.Sleep(2);
-            }
-            Assert.True(running.IsCompleted, "timed out");
-            return running.GetAwaiter().GetResult();
-        }
+        protected static T Run<T>(UniTask<T> task) => SyncFrames.Run(task);
 
-        protected static void Run(UniTask task) => Run(task.ContinueWith(() => true));
+        protected static void Run(UniTask task) => SyncFrames.Run(task);
     }
 
     /// <summary>The user's browser: it opens the sign-in page as the given user and the app gets the redirect.</summary>

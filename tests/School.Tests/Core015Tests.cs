@@ -82,13 +82,6 @@ namespace School.Tests
             Assert.Equal(0, SandboxUtility.GetStarsFromAchievements(0, 0, false, 0.75f, 1f));
         }
         [Fact]
-        public void ChaptersWithoutPedagogyGetTheDefaultRange()
-        {
-            var pedagogy = new TalreLin.School.Core.PedagogyManager().GetPedagogyForChapter(3);
-            Assert.Equal((0, 100), (pedagogy.min, pedagogy.max));
-        }
-
-        [Fact]
         public void QuizMultiplicationStringGivesItsFactors()
         {
             float first = 0, second = 0;

@@ -1,13 +1,12 @@
 // 015 Core jobs and rules that Core015Tests, Tools015Tests and App015Tests leave: sandbox goals through the loaders that
 // AppInstaller lists, the test progression generator, session codes without themes, pedagogy caps from the product's
 // table, the activity config override, the lab screen's sandbox list, and what Core's installers bind (control panel,
-// quiz view and place value settings, the pedagogy settings every activity injects).
+// quiz view and place value settings).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Humanizer;
-using TalreLin.School.Activities.LongAddition_Sandbox.Scripts;
 using TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements;
 using TalreLin.School.Activities.SushiArray_Sandbox.Achievements;
 using TalreLin.School.Core;
@@ -188,6 +187,7 @@ namespace School.Tests
             Write("Lab/LD/LDChapterPedagogy.txt", "# chapter | min | max\n0 | 0 | 10\n5 | -20 | 1000\nbad line\n");
             var pedagogy = new PedagogyManager();
             Assert.False(pedagogy.TryLoadPedagogies(new ProductInfo("Other", "Other", 2024)));
+            Assert.Equal((0, 100), (pedagogy.GetPedagogyForChapter(3).min, pedagogy.GetPedagogyForChapter(3).max));
             Assert.True(pedagogy.TryLoadPedagogies(new ProductInfo("Lab", "Lab", 2024)));
             Assert.Equal((0, 10), (pedagogy.GetPedagogyForChapter(3).min, pedagogy.GetPedagogyForChapter(3).max));
             Assert.Equal(-20, pedagogy.GetPedagogyForChapter(7).min);
@@ -271,20 +271,6 @@ namespace School.Tests
             Assert.Equal(PlaceValueMode.Negative, decimals.Resolve<PlaceValueMode>());
             Assert.Equal(10, decimals.Resolve<PlaceValueEntityPoolManager.Settings>().GetPoolSetting(2).poolSize);
             Assert.Equal(PlaceValueMode.Positive, Scene(false).Resolve<PlaceValueMode>());
-        }
-
-        [Fact]
-        public void TheAppsProjectContextHoldsThePedagogySettingsThatEveryActivityInjects()
-        {
-            var app = School.Host.App.Start(DataPath);
-            Assert.Equal(20, ProjectContext.Instance.Container.Resolve<PedagogyManager.Settings>().pipeStartInputToolThreshold);
-            app.Stop();
-        }
-
-        public override void Dispose()
-        {
-            StaticContext.Clear();
-            base.Dispose();
         }
 
         [Fact]

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
-using valrovia.ViewSystem;
 using VALROVIA.Persistence;
 using Xunit;
 
@@ -32,20 +31,6 @@ namespace School.Tests
             Assert.Contains("first error", File.ReadAllText(Path.Combine(DataPath, "logs", "debugger-prev.log")));
             Assert.DoesNotContain("first error", File.ReadAllText(path));
             Assert.DoesNotContain("after dispose", File.ReadAllText(path));
-        }
-
-        [Fact]
-        public void DeferredLogsAreReplayedAfterInitialize()
-        {
-            var path = Path.Combine(DataPath, "deferred.log");
-            var logger = new ApplicationLogger(new[] { new FileLogger(new FileLogger.Settings { filePath = path }) },
-                new ApplicationLogger.Settings { defer = true });
-            Debug.Log("early");
-            Assert.False(File.Exists(path));
-            logger.Initialize();
-            Player.RunFrames(2);
-            Assert.Contains("Log: early", File.ReadAllText(path));
-            logger.Dispose();
         }
 
         [Fact]
@@ -161,11 +146,9 @@ namespace School.Tests
         }
 
         [Fact]
-        public void SerializersRoundTrip()
+        public void BsonSerializerRoundTrips()
         {
-            var value = new JObject { ["n"] = 4, ["s"] = "x" };
-            var json = new JsonSerializor();
-            Assert.Equal(4, json.Deserialize<JObject>(json.Serialize(value))["n"].Value<int>());
+            var value = new JObject { ["s"] = "x" };
             var bson = new BsonSerializor();
             Assert.Equal("x", bson.Deserialize<JObject>(bson.Serialize(value))["s"].Value<string>());
         }

@@ -1,5 +1,10 @@
 using System.Collections.Generic;
 using School.Host;
+using TalreLin.School.Core;
+using TalreLin.School.Core.Configs;
+using TalreLin.School.Core.Curriculum;
+using TalreLin.School.Demo;
+using TalreLin.School.Localization.Bridge;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -28,6 +33,11 @@ namespace School.Tests
             Assert.Equal("en", app.Context.Container.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI.CultureName);
             Assert.NotNull(app.Context.Container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
             Assert.Equal(App.FirstScene, SceneManager.GetActiveScene().name);
+            // AppInstaller's services, and the pedagogy settings that every activity injects.
+            foreach (var type in new[] { typeof(ConfigManager), typeof(ConfigBypasser), typeof(SessionCodeManager), typeof(PedagogyManager), typeof(DemoManager), typeof(ProductLocalizationLoader) })
+                app.Context.Container.Resolve(type);
+            Assert.True(app.Context.Container.Resolve<ConfigManager>().IsPresent("Customer_Quiz_1"));
+            Assert.Equal(20, app.Context.Container.Resolve<PedagogyManager.Settings>().pipeStartInputToolThreshold);
         }
     }
 }

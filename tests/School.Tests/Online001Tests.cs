@@ -12,7 +12,6 @@ using TalreLin.AccountServices.Login;
 using TalreLin.AccountServices.Login.Controllers;
 using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Storage;
-using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -30,16 +29,6 @@ namespace School.Tests
         readonly SignInBrowser browser = new SignInBrowser();
         readonly DiContainer container;
 
-        class HostInstaller : Installer<HostInstaller>
-        {
-            public override void InstallBindings()
-            {
-                Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
-                DataStorageManagerInstaller.Install(Container, new DataStorageManager.Settings());
-                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
-            }
-        }
-
         public Online001Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), RepoPath("027_TalreLinAnalytics/Resources"))
         {
             BrowserUtils.PlatformBrowser = browser;
@@ -49,7 +38,7 @@ namespace School.Tests
             PointAtServer(Resources.Load<ProfileOnlineManagerInstaller>("AccountServices/ProfileOnlineManagerInstaller"));
             ProjectContext.Setup = p =>
             {
-                p.NormalInstallers = new InstallerBase[] { new HostInstaller() };
+                p.NormalInstallers = new InstallerBase[] { new AccountServicesTests.HostInstaller() };
                 var dialogs = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), p.transform);
                 p.Installers = new[] { dialogs.GetComponent<MonoInstaller>() };
                 p.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "OnlineAccountServicesScriptableInstaller" }

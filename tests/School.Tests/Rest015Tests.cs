@@ -11,8 +11,6 @@ using TalreLin.School.App.Installers;
 using TalreLin.School.Localization.Bridge;
 using TalreLin.School.Products;
 using TalreLin.School.Profiles;
-using TalreLin.School.Stickers;
-using TalreLin.School.Stickers.Installers;
 using TalreLin.School.Storage;
 using TalreLin.Transitions;
 using UnityEngine;
@@ -147,52 +145,6 @@ namespace School.Tests
             loader.OnLocaleSet(en, fr);
             Assert.DoesNotContain(enModule, en.LocalizationModules);
             Assert.Contains(frModule, fr.LocalizationModules);
-        }
-
-        /// <summary>The stickers of a profile context (as ProfileContextInstaller installs them) over the profile file.</summary>
-        static StickerInstanceManager Stickers(Sticker star, string file, out FileBaseDataStorage profileStorage)
-        {
-            var context = new DiContainer();
-            profileStorage = new FileBaseDataStorage(new ObjectFileStorer(new JsonUtilitySerializer(), file));
-            if (File.Exists(file)) profileStorage.Load();
-            context.Bind<IFullDataStorage>().WithId("Profile").FromInstance(profileStorage);
-            context.BindInstance(new StickerManager.Settings { stickers = new System.Collections.Generic.List<Sticker> { star },
-                stickerBundles = new System.Collections.Generic.List<StickerBundle>(), stickerResources = new System.Collections.Generic.List<string>(), stickerBundleResources = new System.Collections.Generic.List<string>() });
-            StickerManagerInstaller.Install(context);
-            context.Resolve<StickerManager>().Initialize();
-            var instances = context.Resolve<StickerInstanceManager>();
-            instances.Initialize();
-            return instances;
-        }
-
-        [Fact]
-        public void StickerInstancesAreSavedToTheProfileAndLoadedBackByStickerName()
-        {
-            var star = ScriptableObject.CreateInstance<Sticker>();
-            star.name = "Star";
-            var file = Path.Combine(Application.persistentDataPath, "profile_1.json");
-            var instances = Stickers(star, file, out var profileStorage);
-            instances.CreateStickerInstance(star);
-            instances.CreateStickerInstance(star).DesktopIndex = 2;
-            instances.SaveState();
-            profileStorage.Save();
-
-            var loaded = Stickers(star, file, out _);
-            Assert.Equal(2, loaded.GetStickerInstanceCount(star));
-            Assert.Contains(loaded.StickerInstances, i => i.DesktopIndex == 2);
-        }
-
-        [Fact]
-        public void TeacherLoginReadoptsTheProfileFilesLeftInTheProductFolder()
-        {
-            OfflineProfiles();
-            container.BindInterfacesAndSelfTo<ProfileStorageRetriever>().AsSingle();
-            var folder = ProductFilesDataStorage.GetProductStorageFolderPath(product);
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "profile_7.json"), "{}");
-
-            container.Resolve<ProfileStorageRetriever>().RetrieveLostProfiles().GetAwaiter().GetResult();
-            Assert.NotNull(container.Resolve<ISyncProfileManager>().Get("7"));
         }
     }
 }

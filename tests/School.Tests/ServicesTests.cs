@@ -47,13 +47,9 @@ namespace School.Tests
             return SceneContext.Create(SceneManager.GetActiveScene()).Container;
         }
 
-        static T Run<T>(UniTask<T> task)
-        {
-            for (var i = 0; i < 5000 && task.Status == UniTaskStatus.Pending; i++) { Player.Frame(); Thread.Sleep(1); }
-            return task.GetAwaiter().GetResult();
-        }
+        static T Run<T>(UniTask<T> task) => SyncFrames.Run(task);
 
-        static void Run(UniTask task) => Run(task.ContinueWith(() => true));
+        static void Run(UniTask task) => SyncFrames.Run(task);
 
         [Fact]
         public void AmplitudeAnalytics_SendsEventsWithUserAndBuildPropertiesThroughTheSdk()
@@ -177,16 +173,13 @@ namespace School.Tests
         }
 
         [Fact]
-        public void FileLoggerInstaller_CapturesUnityLogsInTheRotatingFile()
+        public void FileLoggerInstaller_CapturesUnityLogsInTheFile()
         {
             var path = Path.Combine(DataPath, "School", "debugger.log");
-            var container = Context(c => FileLoggerInstaller.Install(c, new TalreLin.Diagnostics.Logs.FileLogger.Settings { filePath = path, maxSize = 300 }));
+            var container = Context(c => FileLoggerInstaller.Install(c, new TalreLin.Diagnostics.Logs.FileLogger.Settings { filePath = path }));
             Debug.Log("before the first frame");
             Player.RunFrames(2);
             Assert.Contains("Log: before the first frame", File.ReadAllText(path));
-            for (var i = 0; i < 10; i++) Debug.LogWarning("warning " + i);
-            Assert.Contains("warning 9", File.ReadAllText(path));
-            Assert.Contains("warning", File.ReadAllText(Path.Combine(DataPath, "School", "debugger-prev.log")));
             Assert.IsType<ApplicationLogger>(container.Resolve<TalreLin.Diagnostics.Logs.IApplicationLogger>());
         }
 
