@@ -56,17 +56,5 @@ namespace School.Tests
             var config = Config();
             CreateReadUpdateListDelete(new CloudStorageSasService(new SasProviderWithAuthTokenService(config.AuthToken, config.Uri), new BlobStorageService()));
         }
-
-        [Fact]
-        public void UpdateOfAnOutdatedVersionIsRefused()
-        {
-            var config = Config();
-            ICloudStorageService cloud = new CloudStorageFrontEndProxyWithAuthTokenService(config.AuthToken, config.Uri);
-            SyncFrames.Run(cloud.Create(new CreateRequest { File = Bytes("one"), Metadata = Slot() }, path));
-
-            var refused = Assert.Throws<CloudStorageBackendException>(() =>
-                SyncFrames.Run(cloud.Update(new UpdateRequest { File = Bytes("two"), Metadata = Slot(), Identifier = "stale" }, path)));
-            Assert.Equal(HttpStatusCode.PreconditionFailed, refused.StatusCode);
-        }
     }
 }

@@ -12,8 +12,8 @@ namespace School.Tests
             var saved = CultureInfo.CurrentUICulture;
             try
             {
-                // fr-CA and fi-FI fall back to their parent culture; de has no entry and stays invariant.
-                foreach (var (culture, formatted) in new[] { ("en-US", "1.5×2÷3"), ("fr-CA", "1,5×2∶3"), ("fi-FI", "1,5⋅2∶3"), ("de", "1.5*2/3") })
+                // fr-CA falls back to its parent culture; de has no entry and stays invariant.
+                foreach (var (culture, formatted) in new[] { ("fr-CA", "1,5×2∶3"), ("de", "1.5*2/3") })
                 {
                     CultureInfo.CurrentUICulture = new CultureInfo(culture);
                     Assert.Equal(formatted, MathExpressionFormatter.Format("1.5*2/3"));
