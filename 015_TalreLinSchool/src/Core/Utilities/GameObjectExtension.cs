@@ -16,8 +16,8 @@ public static class GameObjectExtension
             UnityEngine.Object.Destroy(child.gameObject);
     }
 
-    /// <summary>Destroys the T components of the object, and of its children when _recu is set.</summary>
-    public static void DestroyAll<T>(this GameObject _go, bool _recu = false) where T : Component
+    /// <summary>Destroys the T components of the object and of its children, or of the object alone when _recu is false.</summary>
+    public static void DestroyAll<T>(this GameObject _go, bool _recu = true) where T : Component
     {
         foreach (T component in _recu ? _go.GetComponentsInChildren<T>(true) : _go.GetComponents<T>())
             UnityEngine.Object.Destroy(component);
