@@ -196,9 +196,9 @@ namespace TalreLin.Zenject.SceneContextHierarchy
         }
 
         /// <summary>
-        /// With a null or destroyed context this does nothing. Single mode first unloads, one at a
-        /// time, every scene that context loaded, and then destroys the context's GameObject in
-        /// every mode.
+        /// With a null or destroyed context this does nothing. Single mode unloads, one at a time,
+        /// every scene that context loaded; the context itself stays, as the parent of what loads
+        /// next.
         /// </summary>
         private async UniTask CleanContext(LoadSceneMode mode, SceneContext containerContext)
         {
@@ -227,8 +227,6 @@ namespace TalreLin.Zenject.SceneContextHierarchy
                     // appended to the registry's active-scene order.
                     sceneOrder.Add(containerContext.gameObject.scene);
                 }
-
-                GameObject.Destroy(containerContext.gameObject);
             }
         }
     }

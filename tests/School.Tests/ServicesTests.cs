@@ -267,7 +267,7 @@ namespace School.Tests
                 var activity = Run(hub.LoadSceneAsync("ScActivity", LoadSceneMode.Single, LoadSceneRelationship.Sibling));
                 Assert.Equal(hub.Context.Container.ParentContainers, activity.Context.Container.ParentContainers);
 
-                Run(activity.LoadSceneAsyncWithEscape("ScMenu", new LoadSceneParameters(LoadSceneMode.Single), LoadSceneRelationship.Child));
+                Run(activity.LoadSceneAsyncWithEscape("ScMenu", new LoadSceneParameters(LoadSceneMode.Single), LoadSceneRelationship.Sibling));
                 Assert.False(activity.IsLoaded("ScActivity"));
                 Assert.Equal("ScActivity", (string)escape.SceneToLoad);
                 Run(escape.LoadAsync());
