@@ -8,6 +8,7 @@ using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
 using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
+using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Tools.PersoShape;
 using UnityEngine;
 using VALROVIA.Persistence;
@@ -17,9 +18,41 @@ using Date = System.DateTime;
 
 namespace School.Tests
 {
-    /// <summary>015 Activities N to Z and _Quarantine: the rules left untested by ActivitiesC/D.</summary>
+    /// <summary>015 Activities: every activity's config columns; N to Z and _Quarantine: the rules left untested by ActivitiesC/D.</summary>
     public class ActivitiesNZTests : EngineTest
     {
+        static readonly Type[] Columns = { typeof(bool), typeof(int), typeof(uint), typeof(float), typeof(double), typeof(string) };
+
+        static string Different(Type type, object value) =>
+            type == typeof(bool) ? (!(bool)value).ToString()
+            : type == typeof(string) ? value as string == "ab" ? "cd" : "ab"
+            : type.IsEnum ? Enum.GetNames(type).First(n => !n.Equals(value.ToString())) : Convert.ToInt32(value) == 7 ? "8" : "7";
+
+        [Fact]
+        public void EveryActivityConfigReadsItsOwnColumnsFromACsvRow()
+        {
+            var types = typeof(ActivityConfig).Assembly.GetTypes().Where(t => typeof(ActivityConfig).IsAssignableFrom(t) && !t.IsAbstract
+                && t.Namespace?.Split('.') is { Length: > 3 } ns && ns[2] == "Activities").ToList();
+            Assert.True(types.Count >= 100, types.Count.ToString());
+            var wrong = new List<string>();
+            foreach (var type in types)
+            {
+                var config = Activator.CreateInstance(type);
+                var members = type.GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                    .Where(m => m is PropertyInfo { CanWrite: true, SetMethod: { IsPublic: true } } p && (Columns.Contains(p.PropertyType) || p.PropertyType.IsEnum)
+                        || m is FieldInfo { IsInitOnly: false } f && (Columns.Contains(f.FieldType) || f.FieldType.IsEnum)).ToList();
+                object Get(object o, MemberInfo m) => m is PropertyInfo p ? p.GetValue(o) : ((FieldInfo)m).GetValue(o);
+                Type TypeOf(MemberInfo m) => m is PropertyInfo p ? p.PropertyType : ((FieldInfo)m).FieldType;
+                var values = members.Select(m => Different(TypeOf(m), Get(config, m))).ToList();
+                var csv = string.Join(";", members.Select(m => m.Name)) + "\n" + string.Join(";", values);
+                var read = ActivityUtility.CSVToConfig(type, AppUtils.CleanCSVFile(csv)).Single();
+                for (int i = 0; i < members.Count; i++)
+                    if (!string.Equals(Get(read, members[i])?.ToString(), values[i], StringComparison.OrdinalIgnoreCase))
+                        wrong.Add($"{type.Name}.{members[i].Name}: {Get(read, members[i])} for {values[i]}");
+            }
+            Assert.Empty(wrong);
+        }
+
         [Fact]
         public void StatSnapshotsCountWithinBoundsAndAreKeptInTheProfileStorage()
         {

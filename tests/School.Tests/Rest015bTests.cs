@@ -75,8 +75,7 @@ namespace School.Tests
 
         /// <summary>
         /// Ann's profile context, loaded as her play session's start command loads it: the profile scene, whose context holds
-        /// its settings and ProfileContextMonoInstaller (disk storage). (The hub scene that the command loads next as its
-        /// child would destroy the profile scene's context: SceneContextLoader cleans the context it loads a child from.)
+        /// its settings and ProfileContextMonoInstaller (disk storage).
         /// </summary>
         DiContainer ProfileContext()
         {
