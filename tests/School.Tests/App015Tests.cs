@@ -1,4 +1,4 @@
-// Tests of 015's app-level jobs (demo mode, products, save files, stickers, books, expressions): one per job, through
+// Tests of 015's app-level jobs (demo mode, product configs, session codes, expressions): one per job, through
 // the classes as their installers bind them.
 using System;
 using TalreLin.Analytics;

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace School.Tests
 {
-    /// <summary>Boots the stand-in engine and runs UniTasks on its frames.</summary>
+    /// <summary>Runs UniTasks on the stand-in engine's frames until they end.</summary>
     static class SyncFrames
     {
         public static T Run<T>(UniTask<T> task)

@@ -123,8 +123,7 @@ namespace School.Tests
         {
             var score = new Score { Value = 3 };
             var container = new DiContainer();
-            // The kernel's DisposableManager, given ready-made: the stand-in container cannot yet build it
-            // around AchievementManager, which injects it into a field (a cycle Zenject allows).
+            // The DisposableManager that a Zenject context binds (this plain container has none).
             container.BindInstance(new DisposableManager(null, null, container));
             container.Bind<IStateable<int>>().FromInstance(score);
             AchievementManagerInstaller.Install(container);

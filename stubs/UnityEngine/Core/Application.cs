@@ -64,11 +64,7 @@ namespace UnityEngine
         public static string identifier { get; internal set; } = "com.standin.player";
         public static string productName { get; internal set; } = "Player";
         public static string companyName { get; internal set; } = "StandIn";
-        public static string unityVersion => "2020.3.0f1";
-        public static string buildGUID => "";
-        public static string cloudProjectId => "";
         public static bool genuine => true;
-        public static bool genuineCheckAvailable => false;
         public static ApplicationInstallMode installMode => ApplicationInstallMode.Store;
         public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -77,7 +73,6 @@ namespace UnityEngine
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode) { Player.ExitCode = exitCode; Player.QuitRequested = true; }
         public static void Unload() => Quit();
-        public static bool CanStreamedLevelBeLoaded(string levelName) => true;
 
         internal static void RaiseQuitting() => quitting?.Invoke();
         internal static bool AskWantsToQuit() { if (wantsToQuit == null) return true; foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return false; return true; }
