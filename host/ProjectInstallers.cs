@@ -22,7 +22,7 @@ namespace School.Host
             context.Installers = new[] { dialogs.GetComponent<MonoInstaller>(), app.GetComponent<MonoInstaller>() };
         }
 
-        /// <summary>The accessibility manager, screen orientation and transition settings and spinner on the ProjectContext prefab.</summary>
+        /// <summary>The accessibility manager, screen orientation and transition settings, spinner and resource bundles on the ProjectContext prefab.</summary>
         class PrefabInstaller : Installer<PrefabInstaller>
         {
             public override void InstallBindings()
@@ -31,6 +31,9 @@ namespace School.Host
                 Container.BindInstance(Resources.Load<VALROVIA.ScreenOrientationManagement.ScreenOrientationSettings>("School/ScreenOrientationSettings"));
                 Container.BindInstance(new TalreLin.Transitions.SceneTransitioner.Settings { resourcePath = "AccountServices/SceneTransition" });
                 Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
+                // The resource bundles that the valuable and pipe banks load by alias (empty: an alias is its Resources path).
+                foreach (var id in new[] { "Valuables", "Pipes" })
+                    Container.Bind<TalreLin.School.Utilities.ResourceAsset.ResourceBundle>().WithId(id).FromInstance(ScriptableObject.CreateInstance<TalreLin.School.Utilities.ResourceAsset.ResourceBundle>());
             }
         }
     }

@@ -34,7 +34,7 @@ namespace School.Tests
             Assert.NotNull(app.Context.Container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
             Assert.Equal(App.FirstScene, SceneManager.GetActiveScene().name);
             // AppInstaller's services, and the pedagogy settings that every activity injects.
-            foreach (var type in new[] { typeof(ConfigManager), typeof(ConfigBypasser), typeof(SessionCodeManager), typeof(PedagogyManager), typeof(DemoManager), typeof(ProductLocalizationLoader) })
+            foreach (var type in new[] { typeof(ConfigManager), typeof(ConfigBypasser), typeof(SessionCodeManager), typeof(PedagogyManager), typeof(DemoManager), typeof(ProductLocalizationLoader), typeof(TalreLin.School.Core.Valuables.Scripts.ValueableBk), typeof(TalreLin.School.Core.Tools.Pipes.PipeVlbBk) })
                 app.Context.Container.Resolve(type);
             Assert.True(app.Context.Container.Resolve<ConfigManager>().IsPresent("Customer_Quiz_1"));
             Assert.Equal(20, app.Context.Container.Resolve<PedagogyManager.Settings>().pipeStartInputToolThreshold);
