@@ -39,6 +39,9 @@ namespace Ralvania.Profiles.Synchronization.State
 
         public void SetState(ICommit state)
         {
+            // A null state (a synchronizer let go of its profile) clears the stored data, as the real state manager does.
+            if (state == null) { ResourceData = null; commit = null; return; }
+
             // The playing check comes before the one-shot exception, so a rejected call leaves
             // that exception pending.
             if (profile.IsPlaying()) throw new ProfileStateSynchronizationException(profile.Profile, $"{profile} is playing");

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Session;
+using Ralvania.Profiles.Synchronization;
+using Ralvania.Profiles.Synchronization.State;
+using Ralvania.Synchronization;
+using TalreLin.AccountServices.Installers;
+using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.Storage;
+using TalreLin.Views.Spinners;
+using UnityEngine;
+using UnityEngine.StandIn;
+using VALROVIA.LoginAccess;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    /// <summary>Logout, state commits and the teacher-only mode of the online account services (shipped online assets).</summary>
+    public class Online2Tests : EngineTest
+    {
+        readonly LocalServer.Server server = LocalServer.Server.Start();
+        readonly SignInBrowser browser = new SignInBrowser();
+        readonly DiContainer container;
+
+        public Online2Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), RepoPath("027_TalreLinAnalytics/Resources"))
+        {
+            Ralvania.Browser.BrowserUtils.PlatformBrowser = browser;
+            server.Backend.Clients["school"] = "local";
+            server.Backend.AddUser("s1", "Ada");
+            foreach (var name in new[] { "OnlineBackendScriptableInstaller", "ProfileOnlineManagerInstaller" })
+                PointAtServer(Resources.Load<ScriptableObject>("AccountServices/" + name));
+            ProjectContext.Setup = p =>
+            {
+                p.NormalInstallers = new InstallerBase[] { new HostInstaller() };
+                p.Installers = new[] { UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), p.transform).GetComponent<MonoInstaller>() };
+                p.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "OnlineAccountServicesScriptableInstaller" }
+                    .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
+            };
+            container = ProjectContext.Instance.Container;
+            Player.Frame();
+        }
+
+        class HostInstaller : Installer<HostInstaller>
+        {
+            public override void InstallBindings()
+            {
+                Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
+                DataStorageManagerInstaller.Install(Container, new DataStorageManager.Settings());
+                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
+            }
+        }
+
+        public override void Dispose()
+        {
+            Ralvania.Browser.BrowserUtils.PlatformBrowser = new Ralvania.Browser.DefaultBrowser();
+            ProjectContext.Setup = null;
+            foreach (var scene in new[] { "ProfileContext", "ScHubProgression" }) SceneContext.UnregisterScene(scene);
+            server.Dispose();
+            base.Dispose();
+        }
+
+        /// <summary>The shipped settings name 127.0.0.1:8765; this test's server listens on another port.</summary>
+        void PointAtServer(object settings)
+        {
+            foreach (var field in settings.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                var value = field.GetValue(settings);
+                if (value is string text) field.SetValue(settings, text.Replace("http://127.0.0.1:8765/", server.BaseUri.ToString()));
+                else if (value != null && field.FieldType.IsClass && field.FieldType.IsDefined(typeof(SerializableAttribute), false) && !(value is UnityEngine.Object)) PointAtServer(value);
+            }
+        }
+
+        IProfile LoginAsStudent()
+        {
+            container.Resolve<IUserTypeManager>().UserType = UserType.Student;
+            browser.Login = "s1";
+            SyncFrames.Run(container.Resolve<LoginAccessControllerMultiplexer>().Login());
+            return container.Resolve<ISyncProfileManager>().Current;
+        }
+
+        [Fact]
+        public void StudentLogoutSynchronizesAndRemovesTheProfile()
+        {
+            var profile = LoginAsStudent();
+            var login = container.Resolve<LoginAccessControllerMultiplexer>();
+
+            Assert.Equal("s1", SyncFrames.Run(login.Logout()).Id);
+
+            Assert.False(login.LoggedIn);
+            Assert.DoesNotContain(profile, container.Resolve<ISyncProfileManager>());
+            Assert.False(container.Resolve<ISynchronizerManager<IProfile>>().Contains(profile));
+        }
+
+        [Fact]
+        public void AStateCommittedWhilePlayingIsPushedAtOnce()
+        {
+            var profile = LoginAsStudent();
+            var synchronizer = container.Resolve<ISynchronizerManager<IProfile>>().Get(profile);
+            SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
+            // The student's session starts in the profile scene and its hub (empty here).
+            foreach (var scene in new[] { "ProfileContext", "ScHubProgression" }) SceneContext.RegisterScene(scene, _ => { });
+            SyncFrames.Run(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
+            var requests = server.Log.Count;
+
+            // The state manager reports a commit of the played session.
+            var state = ((CompositeSynchronizer<IProfile>)synchronizer).Synchronizers.OfType<ProfileStateCloudSynchronizer>().Single().StateManager;
+            state.UpdateState(new ProfileStateManagerStub.Commit(profile, System.Text.Encoding.UTF8.GetBytes("played"), new ProfileProgression(0.5f, 5, 1).Metadata));
+            Assert.True(synchronizer.IsSynchronizing);
+            SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
+
+            Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("POST /v1/storage/") && request.Contains("/state"));
+        }
+    }
+}
