@@ -59,7 +59,7 @@ namespace School.Tests
         {
             Ralvania.Browser.BrowserUtils.PlatformBrowser = new Ralvania.Browser.DefaultBrowser();
             ProjectContext.Setup = null;
-            foreach (var scene in new[] { "ProfileContext", "ScHubProgression" }) SceneContext.UnregisterScene(scene);
+            foreach (var scene in new[] { "ProfileContext", "ScHubProgression", "ScLoginAccess" }) SceneContext.UnregisterScene(scene);
             server.Dispose();
             base.Dispose();
         }
@@ -114,6 +114,24 @@ namespace School.Tests
             SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
 
             Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("POST /v1/storage/") && request.Contains("/state"));
+        }
+
+        [Fact]
+        public void TeacherOnlyModeSignsInAsATeacher()
+        {
+            // The teacher login screen of the start scene, and the teacher-only mode's start-scene installer.
+            var view = new GameObject("LoginAccessTeacherMenu").AddComponent<TalreLin.AccountServices.Login.Views.LoginAccessTeacherMenuView>();
+            foreach (var name in new[] { "loginButton", "cancelButton" }) Serialized(view, name, new GameObject(name).AddComponent<UnityEngine.UI.Button>());
+            UnityEngine.Object.DontDestroyOnLoad(view.gameObject);
+            SceneContext.ExtraBindingsInstallMethod = scene => scene.BindInstance(view);
+            var mode = Resources.Load<LoginAccessMode>("AccountServices/Teacher");
+            SceneContext.RegisterScene("ScLoginAccess", scene => scene.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { mode.DefaultStartSceneController });
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene("ScLoginAccess");
+            Player.RunFrames(2);
+
+            Assert.Equal(UserType.Teacher, container.Resolve<IUserTypeManager>().UserType);
+            Assert.Contains(container.Resolve<VALROVIA.Backend.OAuth.OAuthSettings>().additionalAuthorizationParameters, p => p.key == "user_type" && p.value == "teacher");
         }
     }
 }

@@ -1,3 +1,4 @@
+using TalreLin.AccountServices.Login;
 using TalreLin.AccountServices.Login.Controllers;
 using UnityEngine;
 
@@ -12,6 +13,8 @@ namespace TalreLin.AccountServices.Installers
     {
         public override void InstallBindings()
         {
+            // The selection this flow skips: whoever logs in here is a teacher (the user type manager keeps it and tells the OAuth sign-in).
+            Container.Resolve<IUserTypeManager>().UserType = UserType.Teacher;
             Container.BindInterfacesTo<ScreenTeacherFlowController>().AsSingle();
         }
     }
