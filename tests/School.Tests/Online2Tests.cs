@@ -133,5 +133,34 @@ namespace School.Tests
             Assert.Equal(UserType.Teacher, container.Resolve<IUserTypeManager>().UserType);
             Assert.Contains(container.Resolve<VALROVIA.Backend.OAuth.OAuthSettings>().additionalAuthorizationParameters, p => p.key == "user_type" && p.value == "teacher");
         }
+
+        [Fact]
+        public void TeacherLogoutSynchronizesAndRemovesTheClassProfiles()
+        {
+            server.Backend.AddUser("t1", "Mr T", teacher: true);
+            server.Backend.AddGroup("g1", "Class", "ABC", "t1").profiles.Add(server.Backend.Users["s1"]);
+            container.Resolve<IUserTypeManager>().UserType = UserType.Teacher;
+            browser.Login = "t1";
+            var login = container.Resolve<LoginAccessControllerMultiplexer>();
+            SyncFrames.Run(login.Login());
+            // The teacher imports a pupil of the class, as the profile import does.
+            var profiles = container.Resolve<ISyncProfileManager>();
+            SyncFrames.Run(profiles.SynchronizedAdd(new Profile { Id = "s1", Nickname = "Ada" }));
+            var requests = server.Log.Count;
+
+            SyncFrames.Run(login.Logout());
+
+            Assert.Empty(profiles);
+            Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("GET /v1/storage/meta/"));
+            Assert.False(container.Resolve<TalreLin.AccountServices.TeacherAccess.TeacherMode>().Active);
+            Assert.Equal("ScLoginAccess", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void LegacyLocalizationFallsBackForAKeyWithoutText()
+        {
+            Assert.True(TalreLin.AccountServices.Localization.LegacyLocalizationManager.IsReady);
+            Assert.Equal("plus", TalreLin.AccountServices.Localization.LegacyLocalizationManager.GetWithFallback("Missing.Plus", "plus"));
+        }
     }
 }

@@ -22,10 +22,9 @@ namespace TalreLin.AccountServices.Localization
 
         public static string GetWithFallback(string key, string fallback)
         {
-            // Before injection the fallback is returned; once ready, a missing key returns null,
-            // not the fallback.
+            // The fallback is returned before injection and, once ready, for a key with no text.
             if (!IsReady) return fallback;
-            return Get(key);
+            return Get(key) ?? fallback;
         }
 
         private static string Get(string key)
