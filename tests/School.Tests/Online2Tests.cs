@@ -162,5 +162,56 @@ namespace School.Tests
             Assert.True(TalreLin.AccountServices.Localization.LegacyLocalizationManager.IsReady);
             Assert.Equal("plus", TalreLin.AccountServices.Localization.LegacyLocalizationManager.GetWithFallback("Missing.Plus", "plus"));
         }
+
+        /// <summary>A scene object with a mode component, injected before its Awake as the scene context does.</summary>
+        GameObject ModeObject<T>(string flag) where T : Component
+        {
+            var item = new GameObject(typeof(T).Name);
+            item.SetActive(false);
+            container.Inject(Serialized(item.AddComponent<T>(), flag, true));
+            item.SetActive(true);
+            return item;
+        }
+
+        [Fact]
+        public void TheExplorationClaimTurnsExplorationModeOnAndHidesWhatItLocks()
+        {
+            server.Backend.Users["s1"].claims.Add(new LocalServer.BackendClaim { id = "c1", name = "exploration", type = "role" });
+            LoginAsStudent();
+
+            Assert.True(SyncFrames.Run(container.Resolve<TalreLin.AccountServices.ExplorationMode.IExplorationClaimController>().Refresh()));
+            var locked = ModeObject<TalreLin.AccountServices.ExplorationMode.ExplorationModeComponent>("shouldDisableWithExplorationMode");
+            Player.Frame();
+
+            Assert.True(container.Resolve<TalreLin.AccountServices.ExplorationMode.ExplorationMode>().Enabled);
+            Assert.False(locked.activeSelf);
+        }
+
+        [Fact]
+        public void TeacherModeHidesAndShowsItsObjectsWhenToggled()
+        {
+            var mode = container.Resolve<TalreLin.AccountServices.TeacherAccess.TeacherMode>();
+            var pupilsOnly = ModeObject<TalreLin.AccountServices.TeacherAccess.TeacherModeComponent>("shouldDisableWithTeacherMode");
+            Player.Frame();
+            Assert.True(pupilsOnly.activeSelf);
+
+            mode.Active = true;
+            Assert.False(pupilsOnly.activeSelf);
+            mode.Active = false;
+            Assert.True(pupilsOnly.activeSelf);
+        }
+
+        [Fact]
+        public void AnalyticsReportTheUserAndTheSelectedProfile()
+        {
+            var logs = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (message, stack, type) => logs.Add(message);
+            Application.logMessageReceived += onLog;
+            LoginAsStudent();
+            Application.logMessageReceived -= onLog;
+
+            Assert.Contains("User property: user_type = Student", logs);
+            Assert.Contains(logs, log => log.StartsWith("Analytics Event: Select Profile") && log.Contains("Ada"));
+        }
     }
 }
