@@ -213,5 +213,18 @@ namespace School.Tests
             Assert.Contains("User property: user_type = Student", logs);
             Assert.Contains(logs, log => log.StartsWith("Analytics Event: Select Profile") && log.Contains("Ada"));
         }
+
+        [Fact]
+        public void AppDataIsSavedWhenTheAppIsPaused()
+        {
+            container.Resolve<VALROVIA.Persistence.IFullDataStorage>().SetString("greeting", "hello");
+            var file = System.IO.Path.Combine(Application.persistentDataPath, "app.json");
+            Assert.False(System.IO.File.Exists(file) && System.IO.File.ReadAllText(file).Contains("hello"));
+
+            Player.Pause(true);
+            Player.Frame();
+
+            Assert.Contains("hello", System.IO.File.ReadAllText(file));
+        }
     }
 }
