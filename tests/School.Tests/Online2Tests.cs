@@ -10,6 +10,7 @@ using Ralvania.Synchronization;
 using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Login;
 using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Storage;
 using TalreLin.Views.Spinners;
 using UnityEngine;
@@ -225,6 +226,29 @@ namespace School.Tests
             Player.Frame();
 
             Assert.Contains("hello", System.IO.File.ReadAllText(file));
+        }
+    }
+}
+
+namespace School.Tests
+{
+    /// <summary>The account services as the app (015 AppInstaller, started by the host) binds them.</summary>
+    public class Online2AppTests : EngineTest
+    {
+        [Fact]
+        public void TheSelectedProfileSetsTheInterfaceLanguageAndAChosenLanguageIsKeptInTheProfile()
+        {
+            var container = School.Host.App.Start(DataPath).Context.Container;
+            Player.Frame();
+            var locales = container.Resolve<VALROVIA.Glocalization.LocaleManager>();
+            var profile = new Ralvania.Profiles.Profile("p1", "Ada");
+            profile.SetCultureName("fr");
+
+            container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>().AddAndSelect(profile);
+            Assert.Equal("fr", locales.CurrentLocaleUI.CultureName);
+
+            locales.SetLocaleUI("en");
+            Assert.Equal("en", profile.GetCultureName());
         }
     }
 }
