@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using Cysharp.Threading.Tasks;
 using Ralvania.Profiles;
-using Ralvania.Profiles.Session;
 using Ralvania.Profiles.Synchronization;
 using Ralvania.Profiles.Synchronization.State;
 using Ralvania.Synchronization;
@@ -15,13 +14,12 @@ using TalreLin.AccountServices.Storage;
 using TalreLin.Views.Spinners;
 using UnityEngine;
 using UnityEngine.StandIn;
-using VALROVIA.LoginAccess;
 using Xunit;
 using Zenject;
 
 namespace School.Tests
 {
-    /// <summary>Logout, state commits and the teacher-only mode of the online account services (shipped online assets).</summary>
+    /// <summary>The online account services (shipped online assets) against the local servers: logout, state commits, modes, storage, analytics.</summary>
     public class Online2Tests : EngineTest
     {
         readonly LocalServer.Server server = LocalServer.Server.Start();
