@@ -1,0 +1,252 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Synchronization;
+using Ralvania.Profiles.Synchronization.State;
+using Ralvania.Synchronization;
+using TalreLin.AccountServices.Installers;
+using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.Profiles;
+using TalreLin.AccountServices.Storage;
+using TalreLin.Views.Spinners;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    /// <summary>The online account services (shipped online assets) against the local servers: logout, state commits, modes, storage, analytics.</summary>
+    public class Online2Tests : EngineTest
+    {
+        readonly LocalServer.Server server = LocalServer.Server.Start();
+        readonly SignInBrowser browser = new SignInBrowser();
+        readonly DiContainer container;
+
+        public Online2Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), RepoPath("027_TalreLinAnalytics/Resources"))
+        {
+            Ralvania.Browser.BrowserUtils.PlatformBrowser = browser;
+            server.Backend.Clients["school"] = "local";
+            server.Backend.AddUser("s1", "Ada");
+            foreach (var name in new[] { "OnlineBackendScriptableInstaller", "ProfileOnlineManagerInstaller" })
+                PointAtServer(Resources.Load<ScriptableObject>("AccountServices/" + name));
+            ProjectContext.Setup = p =>
+            {
+                p.NormalInstallers = new InstallerBase[] { new HostInstaller() };
+                p.Installers = new[] { UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), p.transform).GetComponent<MonoInstaller>() };
+                p.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "OnlineAccountServicesScriptableInstaller" }
+                    .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
+            };
+            container = ProjectContext.Instance.Container;
+            Player.Frame();
+        }
+
+        class HostInstaller : Installer<HostInstaller>
+        {
+            public override void InstallBindings()
+            {
+                Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
+                DataStorageManagerInstaller.Install(Container, new DataStorageManager.Settings());
+                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
+            }
+        }
+
+        public override void Dispose()
+        {
+            Ralvania.Browser.BrowserUtils.PlatformBrowser = new Ralvania.Browser.DefaultBrowser();
+            ProjectContext.Setup = null;
+            foreach (var scene in new[] { "ProfileContext", "ScHubProgression", "ScLoginAccess" }) SceneContext.UnregisterScene(scene);
+            server.Dispose();
+            base.Dispose();
+        }
+
+        /// <summary>The shipped settings name 127.0.0.1:8765; this test's server listens on another port.</summary>
+        void PointAtServer(object settings)
+        {
+            foreach (var field in settings.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                var value = field.GetValue(settings);
+                if (value is string text) field.SetValue(settings, text.Replace("http://127.0.0.1:8765/", server.BaseUri.ToString()));
+                else if (value != null && field.FieldType.IsClass && field.FieldType.IsDefined(typeof(SerializableAttribute), false) && !(value is UnityEngine.Object)) PointAtServer(value);
+            }
+        }
+
+        IProfile LoginAsStudent()
+        {
+            container.Resolve<IUserTypeManager>().UserType = UserType.Student;
+            browser.Login = "s1";
+            SyncFrames.Run(container.Resolve<LoginAccessControllerMultiplexer>().Login());
+            return container.Resolve<ISyncProfileManager>().Current;
+        }
+
+        [Fact]
+        public void StudentLogoutSynchronizesAndRemovesTheProfile()
+        {
+            var profile = LoginAsStudent();
+            var login = container.Resolve<LoginAccessControllerMultiplexer>();
+
+            Assert.Equal("s1", SyncFrames.Run(login.Logout()).Id);
+
+            Assert.False(login.LoggedIn);
+            Assert.DoesNotContain(profile, container.Resolve<ISyncProfileManager>());
+            Assert.False(container.Resolve<ISynchronizerManager<IProfile>>().Contains(profile));
+        }
+
+        [Fact]
+        public void AStateCommittedWhilePlayingIsPushedAtOnce()
+        {
+            var profile = LoginAsStudent();
+            var synchronizer = container.Resolve<ISynchronizerManager<IProfile>>().Get(profile);
+            SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
+            // The student's session starts in the profile scene and its hub (empty here).
+            foreach (var scene in new[] { "ProfileContext", "ScHubProgression" }) SceneContext.RegisterScene(scene, _ => { });
+            SyncFrames.Run(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
+            var requests = server.Log.Count;
+
+            // The state manager reports a commit of the played session.
+            var state = ((CompositeSynchronizer<IProfile>)synchronizer).Synchronizers.OfType<ProfileStateCloudSynchronizer>().Single().StateManager;
+            state.UpdateState(new ProfileStateManagerStub.Commit(profile, System.Text.Encoding.UTF8.GetBytes("played"), new ProfileProgression(0.5f, 5, 1).Metadata));
+            Assert.True(synchronizer.IsSynchronizing);
+            SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
+
+            Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("POST /v1/storage/") && request.Contains("/state"));
+        }
+
+        [Fact]
+        public void TeacherOnlyModeSignsInAsATeacher()
+        {
+            // The teacher login screen of the start scene, and the teacher-only mode's start-scene installer.
+            var view = new GameObject("LoginAccessTeacherMenu").AddComponent<TalreLin.AccountServices.Login.Views.LoginAccessTeacherMenuView>();
+            foreach (var name in new[] { "loginButton", "cancelButton" }) Serialized(view, name, new GameObject(name).AddComponent<UnityEngine.UI.Button>());
+            UnityEngine.Object.DontDestroyOnLoad(view.gameObject);
+            SceneContext.ExtraBindingsInstallMethod = scene => scene.BindInstance(view);
+            var mode = Resources.Load<LoginAccessMode>("AccountServices/Teacher");
+            SceneContext.RegisterScene("ScLoginAccess", scene => scene.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { mode.DefaultStartSceneController });
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene("ScLoginAccess");
+            Player.RunFrames(2);
+
+            Assert.Equal(UserType.Teacher, container.Resolve<IUserTypeManager>().UserType);
+            Assert.Contains(container.Resolve<VALROVIA.Backend.OAuth.OAuthSettings>().additionalAuthorizationParameters, p => p.key == "user_type" && p.value == "teacher");
+        }
+
+        [Fact]
+        public void TeacherLogoutSynchronizesAndRemovesTheClassProfiles()
+        {
+            server.Backend.AddUser("t1", "Mr T", teacher: true);
+            server.Backend.AddGroup("g1", "Class", "ABC", "t1").profiles.Add(server.Backend.Users["s1"]);
+            container.Resolve<IUserTypeManager>().UserType = UserType.Teacher;
+            browser.Login = "t1";
+            var login = container.Resolve<LoginAccessControllerMultiplexer>();
+            SyncFrames.Run(login.Login());
+            // The teacher imports a pupil of the class, as the profile import does.
+            var profiles = container.Resolve<ISyncProfileManager>();
+            SyncFrames.Run(profiles.SynchronizedAdd(new Profile { Id = "s1", Nickname = "Ada" }));
+            var requests = server.Log.Count;
+
+            SyncFrames.Run(login.Logout());
+
+            Assert.Empty(profiles);
+            Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("GET /v1/storage/meta/"));
+            Assert.False(container.Resolve<TalreLin.AccountServices.TeacherAccess.TeacherMode>().Active);
+            Assert.Equal("ScLoginAccess", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void LegacyLocalizationFallsBackForAKeyWithoutText()
+        {
+            Assert.True(TalreLin.AccountServices.Localization.LegacyLocalizationManager.IsReady);
+            Assert.Equal("plus", TalreLin.AccountServices.Localization.LegacyLocalizationManager.GetWithFallback("Missing.Plus", "plus"));
+        }
+
+        /// <summary>A scene object with a mode component, injected before its Awake as the scene context does.</summary>
+        GameObject ModeObject<T>(string flag) where T : Component
+        {
+            var item = new GameObject(typeof(T).Name);
+            item.SetActive(false);
+            container.Inject(Serialized(item.AddComponent<T>(), flag, true));
+            item.SetActive(true);
+            return item;
+        }
+
+        [Fact]
+        public void TheExplorationClaimTurnsExplorationModeOnAndHidesWhatItLocks()
+        {
+            server.Backend.Users["s1"].claims.Add(new LocalServer.BackendClaim { id = "c1", name = "exploration", type = "role" });
+            LoginAsStudent();
+
+            Assert.True(SyncFrames.Run(container.Resolve<TalreLin.AccountServices.ExplorationMode.IExplorationClaimController>().Refresh()));
+            var locked = ModeObject<TalreLin.AccountServices.ExplorationMode.ExplorationModeComponent>("shouldDisableWithExplorationMode");
+            Player.Frame();
+
+            Assert.True(container.Resolve<TalreLin.AccountServices.ExplorationMode.ExplorationMode>().Enabled);
+            Assert.False(locked.activeSelf);
+        }
+
+        [Fact]
+        public void TeacherModeHidesAndShowsItsObjectsWhenToggled()
+        {
+            var mode = container.Resolve<TalreLin.AccountServices.TeacherAccess.TeacherMode>();
+            var pupilsOnly = ModeObject<TalreLin.AccountServices.TeacherAccess.TeacherModeComponent>("shouldDisableWithTeacherMode");
+            Player.Frame();
+            Assert.True(pupilsOnly.activeSelf);
+
+            mode.Active = true;
+            Assert.False(pupilsOnly.activeSelf);
+            mode.Active = false;
+            Assert.True(pupilsOnly.activeSelf);
+        }
+
+        [Fact]
+        public void AnalyticsReportTheUserAndTheSelectedProfile()
+        {
+            var logs = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (message, stack, type) => logs.Add(message);
+            Application.logMessageReceived += onLog;
+            LoginAsStudent();
+            Application.logMessageReceived -= onLog;
+
+            Assert.Contains("User property: user_type = Student", logs);
+            Assert.Contains(logs, log => log.StartsWith("Analytics Event: Select Profile") && log.Contains("Ada"));
+        }
+
+        [Fact]
+        public void AppDataIsSavedWhenTheAppIsPaused()
+        {
+            container.Resolve<VALROVIA.Persistence.IFullDataStorage>().SetString("greeting", "hello");
+            var file = System.IO.Path.Combine(Application.persistentDataPath, "app.json");
+            Assert.False(System.IO.File.Exists(file) && System.IO.File.ReadAllText(file).Contains("hello"));
+
+            Player.Pause(true);
+            Player.Frame();
+
+            Assert.Contains("hello", System.IO.File.ReadAllText(file));
+        }
+    }
+}
+
+namespace School.Tests
+{
+    /// <summary>The account services as the app (015 AppInstaller, started by the host) binds them.</summary>
+    public class Online2AppTests : EngineTest
+    {
+        [Fact]
+        public void TheSelectedProfileSetsTheInterfaceLanguageAndAChosenLanguageIsKeptInTheProfile()
+        {
+            var container = School.Host.App.Start(DataPath).Context.Container;
+            Player.Frame();
+            var locales = container.Resolve<VALROVIA.Glocalization.LocaleManager>();
+            var profile = new Ralvania.Profiles.Profile("p1", "Ada");
+            profile.SetCultureName("fr");
+
+            container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>().AddAndSelect(profile);
+            Assert.Equal("fr", locales.CurrentLocaleUI.CultureName);
+
+            locales.SetLocaleUI("en");
+            Assert.Equal("en", profile.GetCultureName());
+        }
+    }
+}
