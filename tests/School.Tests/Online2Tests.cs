@@ -22,7 +22,7 @@ namespace School.Tests
     /// <summary>The online account services (shipped online assets) against the local servers: logout, state commits, modes, storage, analytics.</summary>
     public class Online2Tests : EngineTest
     {
-        readonly LocalServer.Server server = LocalServer.Server.Start();
+        internal readonly LocalServer.Server server = LocalServer.Server.Start();
         readonly SignInBrowser browser = new SignInBrowser();
         readonly DiContainer container;
 
