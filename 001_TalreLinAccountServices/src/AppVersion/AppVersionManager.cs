@@ -32,7 +32,7 @@ namespace TalreLin.AccountServices.AppVersion
             this.storage = storage;
             this.releaseService = releaseService;
             currentVersion = new ReactiveProperty<Version>(Parse(Application.version));
-            minimalVersion = new ReactiveProperty<Version>(Parse(storage.Get<State>(storageKey)?.minimalVersion) ?? currentVersion.Value);
+            minimalVersion = new ReactiveProperty<Version>(Parse(storage.HasKey(storageKey) ? storage.Get<State>(storageKey)?.minimalVersion : null) ?? currentVersion.Value);
         }
 
         public IReadOnlyReactiveProperty<Version> CurrentVersion => currentVersion;
