@@ -1,0 +1,104 @@
+// 015 Reports job (issue 14): the developer tool publishing a generated progression as activity reports, in a profile
+// context (as the profile scene holds it) under the project context as the host installs it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Synchronization;
+using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Activities.Quiz;
+using TalreLin.School.Core.Activities.Sandbox;
+using TalreLin.School.Core.Curriculum;
+using TalreLin.School.Core.Progression.Generator;
+using TalreLin.School.Products;
+using TalreLin.School.Profiles;
+using TalreLin.School.Reports;
+using TalreLin.School.Stickers;
+using TalreLin.School.Stickers.Packs;
+using TalreLin.Zenject.SceneContextHierarchy;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace School.Tests
+{
+    public class Report015Tests : EngineTest
+    {
+        static readonly string Data = Path.Combine(Path.GetTempPath(), "school-tests", "report015-" + Guid.NewGuid().ToString("N"));
+        readonly DiContainer app;
+
+        public Report015Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), Data)
+        {
+            Directory.CreateDirectory(Path.Combine(Data, "GamesConfigs"));
+            File.WriteAllText(Path.Combine(Data, "GamesConfigs", "NoomCarpet_Sandbox_1.csv"), "Version\n2\n");
+            StaticContext.Clear();
+            ProjectContext.Setup = School.Host.ProjectInstallers.Install;
+            app = ProjectContext.Instance.Container;
+            Player.Frame();
+        }
+
+        public override void Dispose()
+        {
+            StaticContext.Clear();
+            SceneContext.UnregisterScene("ProfileContext");
+            base.Dispose();
+        }
+
+        class SceneSettings : Installer<SceneSettings>
+        {
+            public override void InstallBindings()
+            {
+                Container.BindInstance(new StickerManager.Settings());
+                Container.BindInstance(new StickerPackManager.Settings());
+                Container.BindInstance(new ActivityReportManager.Settings { isEnabled = true });
+            }
+        }
+
+        [Fact]
+        public void GeneratedProgressionIsPublishedAsOneReportPerActivityInDevBuildsOnly()
+        {
+            app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
+            SceneContext.RegisterScene("ProfileContext", context =>
+            {
+                var installer = new GameObject("Installer").AddComponent<ProfileContextMonoInstaller>();
+                installer.transform.SetParent(context.transform);
+                context.NormalInstallers = new InstallerBase[] { new SceneSettings() };
+                context.Installers = new MonoInstaller[] { installer };
+            });
+            var profile = SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
+                UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
+
+            var tool = new GameObject("Tool");
+            var generator = tool.AddComponent<ProgressionGenerator>();
+            var reporter = tool.AddComponent<ActivityReportGenerator>();
+            (reporter.progressionGenerator, reporter.toggle) = (generator, tool.AddComponent<UnityEngine.UI.Toggle>());
+            reporter.toggle.isOn = true;
+            profile.InjectGameObject(tool);
+            Player.Frame();
+            List<ActivityProgression> generated = null;
+            generator.onGenerationEnd += (_, progressions, _) => generated = progressions;
+            var counting = profile.Resolve<ICurriculum>().Chapters.First().Themes.First().Sessions.First();
+            var activities = new List<IActivityInfo> { counting.Activities[0],
+                new ActivityInfo("NoomCarpet_Sandbox", "1", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Enabled) { Session = counting } };
+            var reports = profile.Resolve<ActivityReportManager>();
+
+            // The product ships with isDev off: nothing is published.
+            generator.GenerateAdditiveProgression(activities);
+            Player.RunFrames(3);
+            Assert.NotNull(generated);
+            Assert.Empty(reports.GetState().reportsToSend);
+
+            app.Resolve<ProductEnvironmentSettings>().isDev = true;
+            generator.GenerateAdditiveProgression(activities);
+            Player.RunFrames(3);
+            var sent = reports.GetState().reportsToSend.ToList();
+            Assert.Equal(new[] { ("Customer_Quiz", "1", "Counting"), ("NoomCarpet_Sandbox", "1", "Counting") },
+                sent.Select(r => (r.activity, r.activityConfigurationName, r.sessionName)));
+            var quiz = Assert.IsType<ActivityQuizProgression>(generated[0]);
+            Assert.Equal(("1", 3, Mathf.CeilToInt(quiz.time), quiz.errors.ToArray()), (sent[0].profileId, sent[0].stars, sent[0].timeSpent, sent[0].errorsPerStep));
+            Assert.Equal(Assert.IsType<ActivitySandboxProgression>(generated[1]).ToReducedMap(), sent[1].achievements);
+        }
+    }
+}
