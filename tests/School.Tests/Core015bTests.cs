@@ -148,7 +148,7 @@ namespace School.Tests
         public void ProgressionGeneratorWritesThreeStarsAtTheEndOfTheChosenQuizzesAndSandboxes()
         {
             Write("Lab/GamesConfigs/Customer_Quiz_2.csv", "Step;MaxPrice\n4;9\n6;9\n");
-            Write("GamesConfigs/NoomCarpet_Sandbox_1.csv", "Version\n2\n");
+            Write("GamesConfigs/Dice_Sandbox_1.csv", "Dice6Count\n2\n");
             var container = new DiContainer();
             container.Bind<ICurriculum>().FromInstance(UnityEngine.Resources.Load<ScriptableCurriculum>("School/Curriculum"));
             container.BindInstance(new DataStorageManager(new DataStorageManager.Settings(), null));
@@ -168,7 +168,7 @@ namespace School.Tests
             generator.GenerateAdditiveProgression(new List<IActivityInfo>
             {
                 new ActivityInfo("Customer_Quiz", "2", ActivityAdvancementType.Basic, ActivityToolType.Quiz, ActivityTrackingMode.Enabled),
-                new ActivityInfo("NoomCarpet_Sandbox", "1", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Enabled),
+                new ActivityInfo("Dice_Sandbox", "1", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Enabled),
             });
             UnityEngine.StandIn.Player.RunFrames(3);
 
@@ -176,9 +176,9 @@ namespace School.Tests
             Assert.Equal((3, 1, 5), (quiz.stars, quiz.index, quiz.step));
             Assert.IsType<ActivitySandboxProgression>(written[1]);
             var status = container.Resolve<StatusManager>();
-            Assert.Equal((3, 3), (status.GetActivityStars("Customer_Quiz_2"), status.GetActivityStars("NoomCarpet_Sandbox_1")));
+            Assert.Equal((3, 3), (status.GetActivityStars("Customer_Quiz_2"), status.GetActivityStars("Dice_Sandbox_1")));
             Assert.Equal("Counting", status.Status.LaunchedSession.Name);
-            Assert.True(container.Resolve<ProgressionStatusManager>().HasProgression("NoomCarpet_Sandbox_1"));
+            Assert.True(container.Resolve<ProgressionStatusManager>().HasProgression("Dice_Sandbox_1"));
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace TalreLin.School.Core.Activities
 
             var cleanActivityName = activityName.Replace("Gym_", "").Replace("_Sandbox", "Sandbox").Replace("_Quiz", "Quiz").ToLower();
 
-            return GameConfigBaseTypes.FirstOrDefault(t => t.Name.ToLower().Contains(cleanActivityName));
+            return GameConfigBaseTypes.FirstOrDefault(t => t.Name.Replace("_", "").ToLower().Contains(cleanActivityName));
         }
 
         /// <summary>
