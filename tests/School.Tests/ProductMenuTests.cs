@@ -47,8 +47,7 @@ namespace School.Tests
             Serialized(Serialized(Serialized(menu, "productBundle", Serialized(ScriptableObject.CreateInstance<ProductBundle>(), "products", new List<Product> { school, other })), "productViewer", viewer), "demoSettings", new DemoManagerInstaller.Settings());
             Serialized(menu, "accountServices", new[] { "School/AccountServicesScriptableInstaller", "AccountServices/OnlineAccountServicesScriptableInstaller" }
                 .Select(Resources.Load<AccountServicesScriptableInstaller>).ToList());
-            // The shipped AccountServices/ScriptableSceneTransitioner names no prefab: the menu's covers with the shipped SceneTransition.
-            Serialized(menu, "transitioner", Serialized(ScriptableObject.CreateInstance<ScriptableSceneTransitioner>(), "settings", new SceneTransitioner.Settings { resourcePath = "AccountServices/SceneTransition" }));
+            Serialized(menu, "transitioner", Resources.Load<ScriptableSceneTransitioner>("AccountServices/ScriptableSceneTransitioner"));
             Serialized(menu, "userDialog", Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), scene.transform).GetComponent<UserDialogManager>());
             // Unium's HTTP server is no part of the menu's jobs: it stays inactive.
             Serialized(menu, "unium", Ui<gw.unium.UniumComponent>("Unium", prefabs));
