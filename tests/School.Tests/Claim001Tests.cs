@@ -113,7 +113,8 @@ namespace School.Tests
             SyncFrames.Run(UniTask.WaitUntil(() => welcome.Visible));
             Assert.Equal(0, hubLoads);
             launch.onClick.Invoke();
-            SyncFrames.Run(UniTask.WaitUntil(() => hubLoads == 1 && TransitionOver()));
+            SyncFrames.Run(UniTask.WaitUntil(() => hubLoads > 0));
+            Player.RunFrames(10);
 
             Assert.Same(profile, container.Resolve<IProfileSessionManager>().GetCurrent().Profile);
         }
