@@ -1,4 +1,5 @@
 using System;
+using TalreLin.AccountServices.Utilities;
 using UniRx;
 using VALROVIA.Persistence;
 using Zenject;
@@ -56,7 +57,7 @@ namespace TalreLin.AccountServices.AppVersion.UpdateNotifier
         {
             if (!versionManager.IsOutdated)
                 view.State = AppUpdateNotifierViewState.UpToDate;
-            else if (storage.Get<State>(storageKey)?.seenMinimalVersion == versionManager.MinimalVersion.Value.ToString())
+            else if (storage.GetSafe<State>(storageKey)?.seenMinimalVersion == versionManager.MinimalVersion.Value.ToString())
                 view.State = AppUpdateNotifierViewState.AvailableUpdateSeen;
             else
                 view.State = AppUpdateNotifierViewState.AvailableUpdate;
