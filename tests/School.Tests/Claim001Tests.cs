@@ -111,6 +111,7 @@ namespace School.Tests
 
             UnityEngine.SceneManagement.SceneManager.LoadScene("ScLoginAccess");
             SyncFrames.Run(UniTask.WaitUntil(() => welcome.Visible));
+            Player.RunFrames(5); // the screens' Start (which listens to the avatar) runs a frame after they show
             Assert.Equal(0, hubLoads);
             launch.onClick.Invoke();
             SyncFrames.Run(UniTask.WaitUntil(() => hubLoads > 0));
