@@ -102,7 +102,7 @@ namespace School.Tests
                 others.SetParent(context.transform);
                 var screens = new Component[] { Make<UserTypeSelectionMenuController>(others), Make<AvatarSelectionMenuController>(others), Make<JoinClassMenuController>(others), Make<UnconventionalOnboardingMenuController>(others) }.ToList();
                 var at = context.transform;
-                welcome = Make<WelcomeBackMenuView>(at, ("invisibleOnStart", true), ("profile", new ProfileViewData()), ("wrongUserButton", Make<Button>(at)), ("wrongUserButtonText", Make<Text>(at)), ("welcomeBackMessage", Make<Text>(at)));
+                welcome = Make<WelcomeBackMenuView>(at, ("invisibleOnStart", true), ("visible", false), ("profile", new ProfileViewData()), ("wrongUserButton", Make<Button>(at)), ("wrongUserButtonText", Make<Text>(at)), ("welcomeBackMessage", Make<Text>(at)));
                 launch = Make<Button>(at);
                 Set(welcome, ("profileAvatarView", Make<ProfileAvatarView>(at, ("image", Make<Image>(at)), ("launch", launch), ("profile", new ProfileViewData()))));
                 screens.Add(Make<WelcomeBackMenuController>(at, ("screen", welcome)));
@@ -110,6 +110,7 @@ namespace School.Tests
             });
 
             UnityEngine.SceneManagement.SceneManager.LoadScene("ScLoginAccess");
+            // Hidden until the flow's welcome-back screen plays and shows it.
             SyncFrames.Run(UniTask.WaitUntil(() => welcome.Visible));
             Player.RunFrames(5); // the screens' Start (which listens to the avatar) runs a frame after they show
             Assert.Equal(0, hubLoads);

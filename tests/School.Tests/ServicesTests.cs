@@ -109,7 +109,9 @@ namespace School.Tests
             analytics.Initialize("key", "School");
             analytics.SetUserID("pupil-1");
             for (var i = 0; i < 5; i++) analytics.LogEvent("Answer", new Dictionary<string, object> { { "index", i } });
-            for (var i = 0; i < 1000 && server.AnalyticsBatches.Count == 0; i++) { Player.Frame(); Thread.Sleep(2); }
+            // Until the server has the batch and the client, answered, has saved its emptied queue.
+            Func<int> saved = () => storage.Get<AmplitudeWebUnsentEventStorer.State>(AmplitudeWebUnsentEventStorer.StorageKey).unsentEvents.Count;
+            for (var i = 0; i < 1000 && (server.AnalyticsBatches.Count == 0 || saved() > 0); i++) { Player.Frame(); Thread.Sleep(2); }
 
             var batch = Assert.Single(server.AnalyticsBatches);
             Assert.Equal("key", (string)batch["api_key"]);
