@@ -45,4 +45,26 @@ namespace School.Tests
 
         public virtual void Dispose() => Player.Reset();
     }
+
+    /// <summary>Runs under the app's project context as the host installs it, with the parts' shipped resources.</summary>
+    public abstract class HostTest : EngineTest
+    {
+        protected readonly Zenject.DiContainer app;
+
+        protected HostTest(params string[] moreResourceFolders) : base(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(new[] { RepoPath("001_TalreLinAccountServices/Resources"),
+            RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources") }, moreResourceFolders)))
+        {
+            Zenject.ProjectContext.Setup = School.Host.ProjectInstallers.Install;
+            app = Zenject.ProjectContext.Instance.Container;
+            Player.Frame();
+        }
+
+        public override void Dispose()
+        {
+            Zenject.StaticContext.Clear();
+            Zenject.SceneContext.UnregisterScene("ProfileContext");
+            Zenject.SceneContext.UnregisterScene("ScHubProgression");
+            base.Dispose();
+        }
+    }
 }

@@ -24,26 +24,18 @@ using Zenject;
 
 namespace School.Tests
 {
-    public class Report015Tests : EngineTest
+    public class Report015Tests : HostTest
     {
         static readonly string Data = Path.Combine(Path.GetTempPath(), "school-tests", "report015-" + Guid.NewGuid().ToString("N"));
-        readonly DiContainer app;
 
-        public Report015Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), Data)
+        public Report015Tests() : base(Configs()) { }
+
+        /// <summary>A resource folder with a sandbox config that the shipped ones lack.</summary>
+        static string Configs()
         {
             Directory.CreateDirectory(Path.Combine(Data, "GamesConfigs"));
             File.WriteAllText(Path.Combine(Data, "GamesConfigs", "NoomCarpet_Sandbox_1.csv"), "Version\n2\n");
-            StaticContext.Clear();
-            ProjectContext.Setup = School.Host.ProjectInstallers.Install;
-            app = ProjectContext.Instance.Container;
-            Player.Frame();
-        }
-
-        public override void Dispose()
-        {
-            StaticContext.Clear();
-            SceneContext.UnregisterScene("ProfileContext");
-            base.Dispose();
+            return Data;
         }
 
         class SceneSettings : Installer<SceneSettings>

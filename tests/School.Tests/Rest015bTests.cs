@@ -31,32 +31,19 @@ using static VALROVIA.Persistence.FileBaseDataStorage;
 
 namespace School.Tests
 {
-    public class Rest015bTests : EngineTest
+    public class Rest015bTests : HostTest
     {
-        readonly DiContainer app;
         readonly IProfile ann = new Profile("1", "Ann");
         readonly Sticker star, moon;
 
-        public Rest015bTests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
+        public Rest015bTests()
         {
-            StaticContext.Clear();
-            ProjectContext.Setup = School.Host.ProjectInstallers.Install;
-            app = ProjectContext.Instance.Container;
-            Player.Frame();
             star = ScriptableObject.CreateInstance<Sticker>();
             moon = ScriptableObject.CreateInstance<Sticker>();
             star.name = "Star";
             moon.name = "Moon";
             star.Tags = new List<string> { "sky" };
             moon.Tags = new List<string> { "sky" };
-        }
-
-        public override void Dispose()
-        {
-            StaticContext.Clear();
-            SceneContext.UnregisterScene("ProfileContext");
-            SceneContext.UnregisterScene("ScHubProgression");
-            base.Dispose();
         }
 
         /// <summary>What the profile scene's context holds: its serialized settings and ProfileContextMonoInstaller (disk storage).</summary>

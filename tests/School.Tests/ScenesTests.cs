@@ -17,26 +17,8 @@ using Zenject;
 
 namespace School.Tests
 {
-    public class ScenesTests : EngineTest
+    public class ScenesTests : HostTest
     {
-        readonly DiContainer app;
-
-        public ScenesTests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("027_TalreLinAnalytics/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"))
-        {
-            StaticContext.Clear();
-            ProjectContext.Setup = School.Host.ProjectInstallers.Install;
-            app = ProjectContext.Instance.Container;
-            Player.Frame();
-        }
-
-        public override void Dispose()
-        {
-            StaticContext.Clear();
-            SceneContext.UnregisterScene("ProfileContext");
-            SceneContext.UnregisterScene("ScHubProgression");
-            base.Dispose();
-        }
-
         /// <summary>The profile scene's serialized settings (no stickers, packs or reports needed here).</summary>
         class SceneSettings : Installer<SceneSettings>
         {
