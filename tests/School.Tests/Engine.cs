@@ -59,6 +59,19 @@ namespace School.Tests
             Player.Frame();
         }
 
+        /// <summary>The profile scene as it holds its context: the scene's settings and ProfileContextMonoInstaller.</summary>
+        protected static void RegisterProfileScene(Func<Zenject.InstallerBase> settings, bool diskStorage)
+        {
+            Zenject.SceneContext.RegisterScene("ProfileContext", context =>
+            {
+                var installer = new UnityEngine.GameObject("Installer").AddComponent<TalreLin.School.Profiles.ProfileContextMonoInstaller>();
+                installer.transform.SetParent(context.transform);
+                if (diskStorage) Serialized(installer, "storageMode", TalreLin.School.Profiles.ProfileContextInstaller.StorageMode.Disk);
+                context.NormalInstallers = new[] { settings() };
+                context.Installers = new Zenject.MonoInstaller[] { installer };
+            });
+        }
+
         public override void Dispose()
         {
             Zenject.StaticContext.Clear();

@@ -52,13 +52,7 @@ namespace School.Tests
         public void GeneratedProgressionIsPublishedAsOneReportPerActivityInDevBuildsOnly()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
-            SceneContext.RegisterScene("ProfileContext", context =>
-            {
-                var installer = new GameObject("Installer").AddComponent<ProfileContextMonoInstaller>();
-                installer.transform.SetParent(context.transform);
-                context.NormalInstallers = new InstallerBase[] { new SceneSettings() };
-                context.Installers = new MonoInstaller[] { installer };
-            });
+            RegisterProfileScene(() => new SceneSettings(), diskStorage: false);
             var profile = SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
                 UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
 

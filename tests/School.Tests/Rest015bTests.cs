@@ -67,14 +67,7 @@ namespace School.Tests
         DiContainer ProfileContext()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(ann);
-            SceneContext.RegisterScene("ProfileContext", context =>
-            {
-                var installer = new GameObject("Installer").AddComponent<ProfileContextMonoInstaller>();
-                installer.transform.SetParent(context.transform);
-                Serialized(installer, "storageMode", ProfileContextInstaller.StorageMode.Disk);
-                context.NormalInstallers = new InstallerBase[] { new SceneSettings(this) };
-                context.Installers = new MonoInstaller[] { installer };
-            });
+            RegisterProfileScene(() => new SceneSettings(this), diskStorage: true);
             SceneContext.RegisterScene("ScHubProgression", _ => { });
             return LoadProfileScene();
         }

@@ -35,14 +35,7 @@ namespace School.Tests
         public void TheProfileContextStaysAliveUnderTheHubItsStartCommandLoads()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
-            SceneContext.RegisterScene("ProfileContext", context =>
-            {
-                var installer = new GameObject("Installer").AddComponent<ProfileContextMonoInstaller>();
-                installer.transform.SetParent(context.transform);
-                Serialized(installer, "storageMode", ProfileContextInstaller.StorageMode.Disk);
-                context.Installers = new MonoInstaller[] { installer };
-                context.NormalInstallers = new InstallerBase[] { new SceneSettings() };
-            });
+            RegisterProfileScene(() => new SceneSettings(), diskStorage: true);
             SceneContext.RegisterScene("ScHubProgression", _ => { });
             var command = ScriptableObject.CreateInstance<ProfileSessionStartCommand>();
             app.Inject(command);
