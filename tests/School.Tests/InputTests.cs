@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using Google.Protobuf;
 using TalreLin.NumberRecognitionBox;
 using TalreLin.NumberRecognitionBox.NumberRecognizer;
 using TalreLin.NumericalInput;
@@ -25,7 +23,7 @@ namespace School.Tests
         readonly DiContainer container = new DiContainer();
         readonly INumericalInputMultiplexer multiplexer;
 
-        public InputTests()
+        public InputTests() : base(RepoPath("023_TalreLinNumberRecognitionBox/Resources"))
         {
             var installer = new GameObject("installer").AddComponent<NumericalInputInstaller>();
             container.Inject(installer);
@@ -105,26 +103,24 @@ namespace School.Tests
         }
 
         [Fact]
-        public void HandwrittenDigitInTheTensBoxGivesTheNumber()
+        public void HandwrittenDigitsInTheBoxesGiveTheNumber()
         {
             var camera = new GameObject("camera").AddComponent<Camera>();
             camera.orthographicSize = Screen.height / 2f; // one world unit per screen pixel, origin at the centre
-
-            var model = ScriptableObject.CreateInstance<NNModel>();
-            model.modelData = VerticalStrokeIsOne();
 
             var go = Inactive("write input");
             var keys = go.AddComponent<NumericalInputKeyController>();
             var panel = Child<RectTransform>(go.transform, "panel");
             var content = Child<NumericalWriteInputContent>(panel, "content");
-            var boxes = new NumberRecognitionBox[2];
+            var boxes = new NumberRecognitionBox[3];
             for (var i = 0; i < boxes.Length; i++)
             {
                 var box = boxes[i] = Child<NumberRecognitionBox>(Child<RectTransform>(content.transform, "slot"), "box");
-                box.transform.localPosition = new Vector3(-150 * i, 0, 0); // box 0 holds the units, on the right
-                ((RectTransform)box.transform).sizeDelta = new Vector2(100, 100);
+                box.transform.localPosition = new Vector3(210 - 210 * i, 0, 0); // box 0 holds the units, on the right
+                ((RectTransform)box.transform).sizeDelta = new Vector2(190, 190);
                 var recognizer = box.gameObject.AddComponent<NumberRecognizerBarracuda>();
-                Serialized(recognizer, "nnModel", model);
+                // The shipped model, as the prefab's serialized reference loads it.
+                Serialized(recognizer, "nnModel", Resources.Load<NNModel>("NumberRecognitionBox/DigitModel"));
                 Serialized(box, "numberRecoginzer", recognizer);
                 Serialized(box, "screenShoter", box.gameObject.AddComponent<CanvasScreenShoter>());
                 Serialized(box, "colorBackground", box.gameObject.AddComponent<Image>());
@@ -133,10 +129,10 @@ namespace School.Tests
                 Serialized(box, "screenShotHideObjects", new GameObject[0]);
                 Serialized(box.gameObject.AddComponent<NumberRecognitionBoxDebugger>(), "recognitionBox", box);
                 var slate = Child<Slate>(box.transform);
-                ((RectTransform)slate.transform).sizeDelta = new Vector2(100, 100);
+                ((RectTransform)slate.transform).sizeDelta = new Vector2(190, 190);
                 Serialized(slate, "linePrefab", new GameObject("line").AddComponent<LineRenderer>());
                 Serialized(slate, "brushRoot", slate.transform);
-                slate.SetBrushWidth(8);
+                slate.SetBrushWidth(12);
                 Serialized(box, "slate", slate);
             }
             Serialized(content, "boxes", boxes);
@@ -148,68 +144,45 @@ namespace School.Tests
             Serialized(input, "content", content);
             Serialized(input, "KeyController", keys);
             Wake(go);
-            input.MaxValue = 99u;
+            input.MaxValue = 999u;
 
             var request = multiplexer.RequestInput<uint>();
             Player.RunFrames(60);
-            Assert.True(boxes[1].gameObject.activeInHierarchy);
+            Assert.True(boxes[2].gameObject.activeInHierarchy);
 
-            // A vertical stroke in the tens box (screen x 960 - 150).
-            var tens = boxes[1].GetComponentInChildren<Slate>();
-            var pointer = new PointerEventData(null) { position = new Vector2(810, 505) };
-            tens.OnPointerDown(pointer);
-            for (var y = 510; y <= 575; y += 5) { pointer.position = new Vector2(810, y); tens.OnDrag(pointer); }
-            tens.OnPointerUp(pointer);
-            Player.RunFrames(60);
+            // A touch with no stroke leaves nothing to read.
+            Draw(boxes[0], (0, 0));
+            Assert.Equal(-1, boxes[0].CurrentNumber);
+            Assert.Equal("", boxes[0].GetComponentInChildren<Text>().text);
 
-            Assert.Equal(1, boxes[1].CurrentNumber);
-            Assert.Equal(10u, input.Value);
+            Draw(boxes[2], (0, -60), (0, 60));
+            var ellipse = new (float, float)[25];
+            for (var i = 0; i < ellipse.Length; i++) ellipse[i] = (40 * Mathf.Sin(i * Mathf.PI / 12), 60 * Mathf.Cos(i * Mathf.PI / 12));
+            Draw(boxes[1], ellipse);
+            Draw(boxes[0], (-40, 60), (40, 60), (-10, -60));
+
+            Assert.Equal(new[] { 7, 0, 1 }, Array.ConvertAll(boxes, b => b.CurrentNumber));
+            Assert.Equal(107u, input.Value);
             keys.EnterKeyDown();
             Player.RunFrames(2);
-            Assert.Equal((false, 10u), request.GetAwaiter().GetResult());
+            Assert.Equal((false, 107u), request.GetAwaiter().GetResult());
         }
 
-        /// <summary>
-        /// An ONNX model over the 28x28 input: the score of 1 counts the lit pixels of the middle
-        /// columns, the others stay at zero, then softmax.
-        /// </summary>
-        static byte[] VerticalStrokeIsOne()
+        /// <summary>One stroke through the points (pixels from the box's centre), then the box's pause to read it.</summary>
+        static void Draw(NumberRecognitionBox box, params (float x, float y)[] points)
         {
-            var weights = new float[784 * 10];
-            for (var row = 0; row < 28; row++)
-                for (var col = 12; col <= 15; col++) weights[(row * 28 + col) * 10 + 1] = 1f;
-            var raw = new byte[weights.Length * 4];
-            Buffer.BlockCopy(weights, 0, raw, 0, raw.Length);
-
-            byte[] Shape(long n) => M(1, M(1, 1L, 2, M(1, M(1, 1L), 1, M(1, n))));
-            var graph = M(
-                1, M(1, "x", 1, "W", 1, "B", 2, "scores", 4, "Gemm"),
-                1, M(1, "scores", 2, "y", 4, "Softmax"),
-                2, "mnist",
-                5, M(1, 784L, 1, 10L, 2, 1L, 8, "W", 9, raw),
-                5, M(1, 10L, 2, 1L, 8, "B", 9, new byte[40]),
-                11, M(1, "x", 2, Shape(784)),
-                12, M(1, "y", 2, Shape(10)));
-            return M(1, 7L, 8, M(2, 13L), 7, graph);
-        }
-
-        /// <summary>Protobuf message from (field number, value) pairs: strings, varints, or bytes/sub-messages.</summary>
-        static byte[] M(params object[] fields)
-        {
-            var stream = new MemoryStream();
-            var output = new CodedOutputStream(stream);
-            for (var i = 0; i < fields.Length; i += 2)
-            {
-                var number = (int)fields[i];
-                switch (fields[i + 1])
+            var slate = box.GetComponentInChildren<Slate>();
+            var centre = new Vector2(960 + box.transform.localPosition.x, 540);
+            var pointer = new PointerEventData(null) { position = centre + new Vector2(points[0].x, points[0].y) };
+            slate.OnPointerDown(pointer);
+            for (var i = 1; i < points.Length; i++)
+                for (var t = 0.2f; t <= 1.01f; t += 0.2f)
                 {
-                    case long varint: output.WriteTag(number, WireFormat.WireType.Varint); output.WriteInt64(varint); break;
-                    case string text: output.WriteTag(number, WireFormat.WireType.LengthDelimited); output.WriteString(text); break;
-                    case byte[] bytes: output.WriteTag(number, WireFormat.WireType.LengthDelimited); output.WriteBytes(ByteString.CopyFrom(bytes)); break;
+                    pointer.position = centre + Vector2.Lerp(new Vector2(points[i - 1].x, points[i - 1].y), new Vector2(points[i].x, points[i].y), t);
+                    slate.OnDrag(pointer);
                 }
-            }
-            output.Flush();
-            return stream.ToArray();
+            slate.OnPointerUp(pointer);
+            Player.RunFrames(60);
         }
     }
 }

@@ -7,7 +7,8 @@ namespace TalreLin.ScreenShoter
     /// <summary>
     /// Captures the screen area of a canvas rectangle (this object's by default) into an opaque
     /// texture. The engine here renders nothing, so the capture draws what that area shows: the
-    /// enabled Images under the rectangle, then the line strokes (LineRenderers) in front of them.
+    /// enabled Images under the rectangle, then the line strokes (LineRenderers) in front of them; as in Unity, a line of
+    /// one point (a touch that did not move) shows nothing.
     /// </summary>
     public class CanvasScreenShoter : MonoBehaviour
     {
@@ -46,7 +47,7 @@ namespace TalreLin.ScreenShoter
 
             foreach (var line in FindObjectsOfType<LineRenderer>())
             {
-                if (!line.enabled || !line.gameObject.activeInHierarchy || line.positionCount == 0) continue;
+                if (!line.enabled || !line.gameObject.activeInHierarchy || line.positionCount < 2) continue;
                 var points = new List<Vector2>();
                 for (var i = 0; i < line.positionCount; i++)
                 {
