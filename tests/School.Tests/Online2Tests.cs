@@ -232,6 +232,33 @@ namespace School.Tests
         }
 
         [Fact]
+        public void AStudentsAvatarChoiceIsSynchronizedAndReachesTheServer()
+        {
+            var profile = LoginAsStudent();
+            var profiles = container.Resolve<ISyncProfileManager>();
+            SyncFrames.Run(UniTask.WaitUntil(() => !container.Resolve<ISynchronizerManager<IProfile>>().Get(profile).IsSynchronizing));
+
+            // As the avatar selection screen validates the choice.
+            profile.SetAvatar("owl");
+            SyncFrames.Run(profiles.SynchronizedUpdate(profile));
+
+            Assert.Equal(SynchronizationState.Synchronized, container.Resolve<ISynchronizerManager<IProfile>>().GetState(profile));
+            var cloud = container.Resolve<IFactory<IProfile, ICloudStorageServiceWithRefreshableToken>>().Create(profile);
+            SyncFrames.Run(cloud.RefreshToken(default));
+            Assert.Contains("owl", System.Text.Encoding.UTF8.GetString(SyncFrames.Run(cloud.Read("com.talrelin.school/metadata")).File));
+        }
+
+        [Fact]
+        public void AStudentCannotUpdateAnotherStudentsProfile()
+        {
+            server.Backend.AddUser("s2", "Bob");
+            LoginAsStudent();
+
+            Assert.ThrowsAny<Exception>(() => SyncFrames.Run(container.Resolve<UserBackend.Student.IStudentService>().UpdateStudent(new VALROVIA.Backend.UserBackend.UserStudentInfo("s2", "Mallory"))));
+            Assert.Equal("Bob", server.Backend.Users["s2"].username);
+        }
+
+        [Fact]
         public void ResumeSynchronizesTheProfileAgain()
         {
             container.Resolve<TalreLin.AccountServices.Profiles.Synchronization.Triggers.SynchronizeOnResumeTrigger.Settings>().intervalThreshold = 0;
