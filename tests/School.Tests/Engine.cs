@@ -60,7 +60,7 @@ namespace School.Tests
         }
 
         /// <summary>The profile scene as it holds its context: the scene's settings and ProfileContextMonoInstaller.</summary>
-        protected static void RegisterProfileScene(Func<Zenject.InstallerBase> settings, bool diskStorage)
+        protected internal static void RegisterProfileScene(Func<Zenject.InstallerBase> settings, bool diskStorage)
         {
             Zenject.SceneContext.RegisterScene("ProfileContext", context =>
             {

@@ -3,7 +3,6 @@ using System.Reflection;
 using System;
 using Cysharp.Threading.Tasks;
 using Ralvania.Browser;
-using Ralvania.Profiles.Synchronization.State;
 using Ralvania.Profiles.Synchronization;
 using Ralvania.Profiles;
 using Ralvania.Synchronization;
@@ -23,27 +22,27 @@ using Zenject;
 
 namespace School.Tests
 {
-    /// <summary>The online account services (shipped online assets) against the local servers: sync, logout, state commits, modes, storage, analytics.</summary>
+    /// <summary>The online account services (shipped online assets) in the School product, against the local servers: sync, logout, progress in the cloud state, modes, storage, analytics.</summary>
     public class Online2Tests : EngineTest
     {
-        internal readonly LocalServer.Server server = LocalServer.Server.Start();
+        internal readonly LocalServer.Server server;
         readonly SignInBrowser browser = new SignInBrowser();
         readonly DiContainer container;
 
-        public Online2Tests() : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), RepoPath("027_TalreLinAnalytics/Resources"))
+        public Online2Tests() : this(LocalServer.Server.Start()) { }
+
+        /// <summary>A device: its own fresh install (persistent data) on the given servers.</summary>
+        Online2Tests(LocalServer.Server server) : base(RepoPath("001_TalreLinAccountServices/Resources"), RepoPath("015_TalreLinSchool/Resources"), RepoPath("024_VALROVIAGlocalization/Resources"), RepoPath("027_TalreLinAnalytics/Resources"))
         {
+            this.server = server;
             Ralvania.Browser.BrowserUtils.PlatformBrowser = browser;
             server.Backend.Clients["school"] = "local";
             server.Backend.AddUser("s1", "Ada");
             foreach (var name in new[] { "OnlineBackendScriptableInstaller", "ProfileOnlineManagerInstaller" })
                 PointAtServer(Resources.Load<ScriptableObject>("AccountServices/" + name));
-            ProjectContext.Setup = p =>
-            {
-                p.NormalInstallers = new InstallerBase[] { new AccountServicesTests.HostInstaller() };
-                p.Installers = new[] { UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AccountServices/UserDialogSystem"), p.transform).GetComponent<MonoInstaller>() };
-                p.ScriptableObjectInstallers = new[] { "SceneContextHierarchyScriptableInstaller", "OnlineAccountServicesScriptableInstaller" }
-                    .Select(name => Resources.Load<ScriptableObjectInstaller>("AccountServices/" + name));
-            };
+            // The School product run with the online account services, as the product menu launches it.
+            StaticContext.Container.BindInstance(Resources.Load<AccountServicesScriptableInstaller>("AccountServices/OnlineAccountServicesScriptableInstaller"));
+            ProjectContext.Setup = School.Host.ProjectInstallers.Install;
             container = ProjectContext.Instance.Container;
             Player.Frame();
         }
@@ -89,24 +88,33 @@ namespace School.Tests
             Assert.False(container.Resolve<ISynchronizerManager<IProfile>>().Contains(profile));
         }
 
-        [Fact]
-        public void AStateCommittedWhilePlayingIsPushedAtOnce()
+        /// <summary>Signs in as the student and starts their play session: the profile scene as it holds its context, then the hub (empty here).</summary>
+        TalreLin.School.Core.Progression.StatusManager StartStudentSession()
         {
             var profile = LoginAsStudent();
-            var synchronizer = container.Resolve<ISynchronizerManager<IProfile>>().Get(profile);
-            SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
-            // The student's session starts in the profile scene and its hub (empty here).
-            foreach (var scene in new[] { "ProfileContext", "ScHubProgression" }) SceneContext.RegisterScene(scene, _ => { });
+            SyncFrames.Run(UniTask.WaitUntil(() => !container.Resolve<ISynchronizerManager<IProfile>>().Get(profile).IsSynchronizing));
+            HostTest.RegisterProfileScene(() => new ScenesTests.SceneSettings(), diskStorage: true);
+            SceneContext.RegisterScene("ScHubProgression", _ => { });
             SyncFrames.Run(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
+            return container.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext")
+                .Container.Resolve<TalreLin.School.Core.Progression.StatusManager>();
+        }
+
+        [Fact]
+        public void AStudentsStarsReachTheCloudStateAndASecondDeviceReadsThem()
+        {
+            var status = StartStudentSession();
+            var synchronizer = container.Resolve<ISynchronizerManager<IProfile>>().Get(container.Resolve<ISyncProfileManager>().Current);
             var requests = server.Log.Count;
 
-            // The state manager reports a commit of the played session.
-            var state = ((CompositeSynchronizer<IProfile>)synchronizer).Synchronizers.OfType<ProfileStateCloudSynchronizer>().Single().StateManager;
-            state.UpdateState(new ProfileStateManagerStub.Commit(profile, System.Text.Encoding.UTF8.GetBytes("played"), new ProfileProgression(0.5f, 5, 1).Metadata));
-            Assert.True(synchronizer.IsSynchronizing);
-            SyncFrames.Run(UniTask.WaitUntil(() => !synchronizer.IsSynchronizing));
+            // The activity's end gives its stars; the profile's storage is saved when the app pauses.
+            status.SetActivityStars("1.1.Sushi_Quiz", 3);
+            Player.Pause(true);
+            SyncFrames.Run(UniTask.WaitUntil(() => server.Log.Skip(requests).Any(r => r.StartsWith("POST /v1/storage/School/state")) && !synchronizer.IsSynchronizing));
+            Assert.Equal(SynchronizationState.Synchronized, synchronizer.State);
 
-            Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("POST /v1/storage/") && request.Contains("/state"));
+            using var device = new Online2Tests(server);
+            Assert.Equal(3, device.StartStudentSession().GetActivityStars("1.1.Sushi_Quiz"));
         }
 
         [Fact]
@@ -210,8 +218,9 @@ namespace School.Tests
         [Fact]
         public void AppDataIsSavedWhenTheAppIsPaused()
         {
-            container.Resolve<VALROVIA.Persistence.IFullDataStorage>().SetString("greeting", "hello");
-            var file = System.IO.Path.Combine(Application.persistentDataPath, "app.json");
+            // The School product's app storage (its own file per product).
+            container.ResolveId<VALROVIA.Persistence.IFullDataStorage>(TalreLin.School.App.Installers.DataStorageScopes.APP).SetString("greeting", "hello");
+            var file = System.IO.Path.Combine(Application.persistentDataPath, "School", "app.json");
             Assert.False(System.IO.File.Exists(file) && System.IO.File.ReadAllText(file).Contains("hello"));
 
             Player.Pause(true);
@@ -228,7 +237,7 @@ namespace School.Tests
             Assert.Equal("s1", profile.Id);
             Assert.Equal("Ada", profile.Nickname);
             Assert.Equal(SynchronizationState.Synchronized, container.Resolve<ISynchronizerManager<IProfile>>().GetState(profile));
-            Assert.Contains("com.talrelin.school/metadata", server.ProfileBlobs("s1"));
+            Assert.Contains("School/metadata", server.ProfileBlobs("s1"));
         }
 
         [Fact]
@@ -245,7 +254,7 @@ namespace School.Tests
             Assert.Equal(SynchronizationState.Synchronized, container.Resolve<ISynchronizerManager<IProfile>>().GetState(profile));
             var cloud = container.Resolve<IFactory<IProfile, ICloudStorageServiceWithRefreshableToken>>().Create(profile);
             SyncFrames.Run(cloud.RefreshToken(default));
-            Assert.Contains("owl", System.Text.Encoding.UTF8.GetString(SyncFrames.Run(cloud.Read("com.talrelin.school/metadata")).File));
+            Assert.Contains("owl", System.Text.Encoding.UTF8.GetString(SyncFrames.Run(cloud.Read("School/metadata")).File));
         }
 
         [Fact]
@@ -272,25 +281,6 @@ namespace School.Tests
             SyncFrames.Run(UniTask.WaitUntil(() => server.Log.Count > requests && !synchronizer.IsSynchronizing));
 
             Assert.Contains(server.Log.Skip(requests), request => request.StartsWith("GET /v1/storage/meta/"));
-        }
-
-        static ProfileStateManagerStub StateOf(ISynchronizer<IProfile> synchronizer) =>
-            (ProfileStateManagerStub)((CompositeSynchronizer<IProfile>)synchronizer).Synchronizers.OfType<ProfileStateCloudSynchronizer>().Single().StateManager;
-
-        [Fact]
-        public void AStateSavedByAnotherDeviceIsRestoredAtTheNextSync()
-        {
-            var profile = LoginAsStudent();
-            // The other device writes the profile's state blob through its own profile cloud storage.
-            var cloud = container.Resolve<IFactory<IProfile, ICloudStorageServiceWithRefreshableToken>>().Create(profile);
-            SyncFrames.Run(cloud.RefreshToken(default));
-            var saved = new Ralvania.CloudStorage.Models.CreateRequest { File = System.Text.Encoding.UTF8.GetBytes("progress"), Metadata = new ProfileProgression(0.5f, 4, 1).Metadata };
-            SyncFrames.Run(cloud.Create(saved, "com.talrelin.school/state"));
-
-            SyncFrames.Run(container.Resolve<ISyncProfileManager>().Synchronize(profile));
-
-            Assert.Equal("progress", StateOf(container.Resolve<ISynchronizerManager<IProfile>>().Get(profile)).ResourceData);
-            Assert.Equal(4, profile.Get<ProfileProgression>().dataGeneration);
         }
 
         [Fact]
