@@ -233,6 +233,8 @@ namespace School.Tests
         public void StudentLoginSynchronizesTheProfileWithTheBackendAndTheCloud()
         {
             var profile = LoginAsStudent();
+            // The login's own update of the new profile (its culture) is synchronized too.
+            SyncFrames.Run(UniTask.WaitUntil(() => !container.Resolve<ISynchronizerManager<IProfile>>().Get(profile).IsSynchronizing));
 
             Assert.Equal("s1", profile.Id);
             Assert.Equal("Ada", profile.Nickname);
