@@ -16,6 +16,24 @@ using TalreLin.School.Activities.MatchMaking_Quiz.Scripts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VALROVIA.GeometryBoard;
+using System.Reflection;
+using Ralvania.Profiles;
+using Ralvania.Profiles.Synchronization;
+using TalreLin.School.Activities.Customer_Quiz.CashRegister;
+using TalreLin.School.Activities.Customer_Quiz.Currency;
+using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Activities.Quiz.Views;
+using TalreLin.School.Core.Curriculum;
+using TalreLin.School.Core.Layouts;
+using TalreLin.School.Hub;
+using TalreLin.School.Activities._Quarantine.Template;
+using TalreLin.School.Hub.ScreenCreation;
+using TalreLin.School.Profiles;
+using TalreLin.School.Reports;
+using TalreLin.School.Stickers;
+using TalreLin.School.Stickers.Packs;
+using TalreLin.Zenject.SceneContextHierarchy;
+using TalreLin.School.Core.Progression;
 using Xunit;
 using Zenject;
 
@@ -138,6 +156,170 @@ namespace School.Tests
             var state = container.InstantiateComponent<GeometryBoardStateManager>(new GameObject("state")).GetState();
             Assert.True(state.Equals(new GeometryBoardState { data = new GeometryBoardData { boardSize0 = 9 }, checkCoordinateOnly = true }));
             Assert.False(state.Equals(new GeometryBoardState { data = new GeometryBoardData { boardType = BoardyTypes.Circle }, checkCoordinateOnly = true }));
+        }
+    }
+
+    /// <summary>015 activities played as the hub launches them, in the profile context under the project context as the host installs it.</summary>
+    public class ActivitiesFromHubTests : HostTest
+    {
+        public ActivitiesFromHubTests() : base(RepoPath("016_valrovia/Resources")) { }
+
+        class ProfileSettings : Installer<ProfileSettings>
+        {
+            public override void InstallBindings()
+            {
+                Container.BindInstance(new StickerManager.Settings { stickers = new List<Sticker>(), stickerBundles = new List<StickerBundle>(),
+                    stickerResources = new List<string>(), stickerBundleResources = new List<string>() });
+                Container.BindInstance(new StickerPackManager.Settings { stickerPacks = new TextAsset("name;threshold;stickers;tags;forced") });
+                Container.BindInstance(new ActivityReportManager.Settings());
+                // The profile scene's installer of the quiz views, that each activity scene resolves with its own star bar.
+                var views = new GameObject("Views").AddComponent<ActivityQuizViewInstaller>();
+                Container.Inject(views);
+                views.InstallBindings();
+            }
+        }
+
+        static Transform Child(Transform parent, string name, params Type[] components)
+        {
+            // Parented first, so that an object of a scene not yet installed wakes after its injection.
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            foreach (var component in components) go.AddComponent(component);
+            return go.transform;
+        }
+
+        /// <summary>What the scene or prefab holds for a behaviour: each serialized reference it leaves empty gets a blank
+        /// child (the art), a blank clip, or its serializable class (Unity never leaves those null).</summary>
+        static T Fill<T>(T target, Transform owner, int depth = 2)
+        {
+            for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var (t, current) = (field.FieldType, field.GetValue(target));
+                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || (current != null && !(current is UnityEngine.Object o && !o))) continue;
+                    object value = null;
+                    if (t == typeof(AudioClip)) value = Activator.CreateInstance(t, true);
+                    else if (t == typeof(GameObject)) value = Child(owner, field.Name).gameObject;
+                    else if (t == typeof(Transform)) value = Child(owner, field.Name);
+                    else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth > 0) value = Fill(Child(owner, field.Name, t).GetComponent(t), owner, depth - 1);
+                    else if (t.IsClass && t.IsSerializable && !t.IsGenericType && t.GetConstructor(Type.EmptyTypes) != null) value = Fill(Activator.CreateInstance(t), owner, depth - 1);
+                    if (value != null) field.SetValue(target, value);
+                }
+            return target;
+        }
+
+        static T Make<T>(Transform parent, string name, Action<T> set = null) where T : Component
+        {
+            var component = Child(parent, name, typeof(T)).GetComponent<T>();
+            set?.Invoke(component);
+            return Fill(component, component.transform);
+        }
+
+        [Fact]
+        public void CustomerQuizCountsAWrongTotalAndAWrongChangeThenPassesItsStep()
+        {
+            app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
+            RegisterProfileScene(() => new ProfileSettings(), diskStorage: false);
+            ActivityViewManager hub = null;
+            // The hub's manager stands outside the scene's objects: only the card's launch is played here.
+            var manager = new GameObject("Hub");
+            manager.SetActive(false);
+            UnityEngine.Object.DontDestroyOnLoad(manager);
+            SceneContext.RegisterScene("ScHubProgression", context =>
+            {
+                hub = Serialized(Child(context.transform, "Activities", typeof(ActivityViewManager)).GetComponent<ActivityViewManager>(), "sceneAlias", new TextAsset("ScCustomerQuiz:Customer_Quiz"));
+                SceneContext.ExtraBindingsInstallMethod = c => { c.BindInstance(ScriptableObject.CreateInstance<HubPresset>()); c.BindInstance(manager.AddComponent<HubManager>()); };
+            });
+            CustomerQuiz quiz = null;
+            var keys = new Dictionary<KeyCode, Touchable>();
+            SceneContext.RegisterScene("ScCustomerQuiz", context => quiz = CustomerScene(context, keys));
+            var start = ScriptableObject.CreateInstance<ProfileSessionStartCommand>();
+            app.Inject(start);
+            SyncFrames.Run(start.Execute());
+            UnityEngine.StandIn.Player.Frame();
+
+            // The quiz builds a RegionInfo from the UI locale, which needs a country: the shipped locales name a language only.
+            Serialized(app.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI, "cultureName", "en-GB");
+            var session = app.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container.Resolve<ICurriculum>().Chapters[0].Themes[0].Sessions[0];
+            hub.LaunchActivity(session.Activities[0], StatusInfo.FromPath.StartedSessionList);
+            Until(() => quiz && quiz.GetComponentInChildren<Customer>());
+            var register = UnityEngine.Object.FindObjectOfType<CashRegister>();
+            var total = (int)quiz.GetComponentInChildren<Customer>().ItemContainer.GetComponentsInChildren<Item>().Sum(item => item.price);
+            void Type(int amount)
+            {
+                foreach (var digit in amount.ToString()) keys[KeyCode.Keypad0 + (digit - '0')].m_TouchUp();
+                keys[KeyCode.Return].m_TouchUp();
+            }
+
+            // A wrong total is an error of the step; the right one has the customer pay 20.
+            Type(total + 1);
+            Assert.Equal(new[] { 1 }, quiz.GetState().errors);
+            Type(total);
+            var money = quiz.transform.Find("moneyDropClickZone").GetComponent<Touchable>();
+            Until(() => money.gameObject.activeSelf);
+            money.m_ClickedUp();
+            Until(() => register.drawerState == CashRegisterDrawerState.Open);
+            // No change given is a second error; the change taken from the drawer passes the step.
+            keys[KeyCode.Return].m_TouchUp();
+            Assert.Equal(new[] { 2 }, quiz.GetState().errors);
+            var change = 20f - total;
+            foreach (var coin in register.Items.OrderByDescending(c => c.Value).ToList().Where(c => c.Value <= change && (change -= c.Value) >= 0))
+                coin.Touchable.m_ClickedUpTch(coin.Touchable);
+            keys[KeyCode.Return].m_TouchUp();
+            var status = app.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container.Resolve<StatusManager>();
+            Until(() => status.GetActivityStars("Customer_Quiz_1") > 0);
+            Assert.Equal(1, status.GetActivityStars("Customer_Quiz_1"));
+        }
+
+        static void Until(Func<bool> done)
+        {
+            for (var frame = 0; frame < 3000 && !done(); frame++) UnityEngine.StandIn.Player.Frame();
+            Assert.True(done());
+        }
+
+        /// <summary>The customer quiz's scene: the shop (cash register, drawer, drop zones), its currency, items and customers.</summary>
+        static CustomerQuiz CustomerScene(SceneContext context, Dictionary<KeyCode, Touchable> keys)
+        {
+            var scene = context.transform;
+            Child(scene, "Main Camera", typeof(Camera)).tag = "MainCamera";
+            var prefabs = Child(null, "Prefabs");
+            prefabs.gameObject.SetActive(false);
+            var euro = ScriptableObject.CreateInstance<TalreLin.School.Activities.Customer_Quiz.Currency.Currency>();
+            euro.unit = "EUR";
+            euro.elements = new[] { 1f, 2f, 5f, 10f }.Select(value =>
+            {
+                var coin = Child(prefabs, "Coin" + value, typeof(BoxCollider), typeof(Touchable), typeof(CurrencyItem)).GetComponent<CurrencyItem>();
+                Serialized(Serialized(coin, "boxCollider", coin.GetComponent<BoxCollider>()), "touchable", coin.GetComponent<Touchable>());
+                return new CurrencyElement { value = value, prefab = coin };
+            }).ToList();
+            Item Goods(string name)
+            {
+                var item = Make<Item>(prefabs, name);
+                Child(item.transform, "Label");
+                return item;
+            }
+            var items = Serialized(ScriptableObject.CreateInstance<ItemSettings>(), "itemSettings", new List<ItemSetting>
+                { new() { itemPrefab = Goods("apple"), minPrice = 1, maxPrice = 5 }, new() { itemPrefab = Goods("book"), minPrice = 6, maxPrice = 20 } });
+
+            var register = Make<CashRegister>(scene, "CashRegister");
+            foreach (var key in Enumerable.Range(0, 10).Select(d => KeyCode.Keypad0 + d).Append(KeyCode.Return))
+                keys[key] = Make<KeyboardButton>(register.NumericPad.transform, key.ToString(), b => Serialized(b, "keyCode", key)).GetComponentInChildren<Touchable>(true);
+            foreach (var element in euro.elements) Child(register.Drawer.transform, "Box" + element.value, typeof(LinearDistributor), typeof(CashRegisterDrawerBox));
+
+            var quiz = Make<CustomerQuiz>(scene, "CustomerQuiz", q =>
+            {
+                Serialized(Serialized(q, "activityName", "Customer_Quiz"), "activityType", ActivityType.Quiz);
+                Serialized(Serialized(Serialized(q, "currency", euro), "euroCurrency", euro), "cashRegister", register);
+                Serialized(Serialized(q, "itemSettings", items), "soundSettings", Fill(ScriptableObject.CreateInstance<MoneyGameSoundSettings>(), null));
+                Serialized(q, "customerPrefabs", new[] { "Ann", "Bob" }.Select(name => Make<Customer>(prefabs, name)).ToList());
+                Serialized(q, "customerMoneyDropZone", Child(scene, "MoneyZone", typeof(LinearDistributor)));
+                Serialized(q, "customerChangeDropZone", Child(scene, "ChangeZone", typeof(BoxCollider), typeof(LinearDistributor)));
+                Serialized(Serialized(q, "cashRegisterInactivityDurationThreshold", 10f), "quizEndAnimationEnabled", false);
+                Serialized(q, "m_AppGB", Make<AppGameBase>(q.transform, "Game", g => Serialized(g, "m_Fond", Child(g.transform, "Back", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>())));
+            });
+            var (starBar, home) = (quiz.GetComponentInChildren<ActivityQuizStarBarView>(true), Make<SceneContextMonoLoader>(scene, "Home"));
+            SceneContext.ExtraBindingsInstallMethod = c => { c.BindInstance(starBar); c.BindInstance(home); };
+            return quiz;
         }
     }
 }
