@@ -164,6 +164,12 @@ namespace School.Tests
     {
         public ActivitiesFromHubTests() : base(RepoPath("016_valrovia/Resources")) { }
 
+        public override void Dispose()
+        {
+            SceneContext.UnregisterScene("ScCustomerQuiz");
+            base.Dispose();
+        }
+
         class ProfileSettings : Installer<ProfileSettings>
         {
             public override void InstallBindings()
@@ -263,8 +269,12 @@ namespace School.Tests
             keys[KeyCode.Return].m_TouchUp();
             Assert.Equal(new[] { 2 }, quiz.GetState().errors);
             var change = 20f - total;
-            foreach (var coin in register.Items.OrderByDescending(c => c.Value).ToList().Where(c => c.Value <= change && (change -= c.Value) >= 0))
-                coin.Touchable.m_ClickedUpTch(coin.Touchable);
+            foreach (var coin in register.Items.OrderByDescending(c => c.Value).ToList())
+                if (coin.Value <= change)
+                {
+                    change -= coin.Value;
+                    coin.Touchable.m_ClickedUpTch(coin.Touchable);
+                }
             keys[KeyCode.Return].m_TouchUp();
             var status = app.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container.Resolve<StatusManager>();
             Until(() => status.GetActivityStars("Customer_Quiz_1") > 0);
