@@ -30,7 +30,9 @@ namespace School.Host
                 Container.BindInstance(new GameObject("UAP").AddComponent<UAP_AccessibilityManager>());
                 Container.BindInstance(Resources.Load<VALROVIA.ScreenOrientationManagement.ScreenOrientationSettings>("School/ScreenOrientationSettings"));
                 Container.BindInstance(new TalreLin.Transitions.SceneTransitioner.Settings { resourcePath = "AccountServices/SceneTransition" });
-                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").AsSingle();
+                // Under the project context, as on the prefab: AppInstaller clears the container's default parent, and a loose
+                // object of the boot scene would be destroyed when the first scene loads.
+                Container.Bind<SpinnerView>().FromComponentInNewPrefabResource("AccountServices/SpinnerView").UnderTransform(_ => ProjectContext.Instance.transform).AsSingle();
                 // The resource bundles that the valuable and pipe banks load by alias (empty: an alias is its Resources path).
                 foreach (var id in new[] { "Valuables", "Pipes" })
                     Container.Bind<TalreLin.School.Utilities.ResourceAsset.ResourceBundle>().WithId(id).FromInstance(ScriptableObject.CreateInstance<TalreLin.School.Utilities.ResourceAsset.ResourceBundle>());

@@ -248,7 +248,8 @@ namespace UnityEngine.StandIn
 
         internal static void StartBehaviours()
         {
-            foreach (var mb in s_Behaviours.ToArray())
+            // In script execution order ([DefaultExecutionOrder]), then in creation order.
+            foreach (var mb in s_Behaviours.Where(b => !b.m_Started && b.m_EnabledCalled).OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToArray())
             {
                 if (mb.m_Started || !mb.m_EnabledCalled || !mb.IsAlive) continue;
                 mb.m_Started = true;

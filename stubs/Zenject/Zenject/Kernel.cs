@@ -124,7 +124,8 @@ namespace Zenject
         }
     }
 
-    /// <summary>Runs a context's managers: Initialize on Start, ticks every frame, disposal on destroy.</summary>
+    /// <summary>Runs a context's managers: Initialize on Start (before other behaviours start), ticks every frame, disposal on destroy.</summary>
+    [DefaultExecutionOrder(-9999)]
     public partial class MonoKernel : MonoBehaviour
     {
         [InjectLocal] TickableManager tickableManager = null;
