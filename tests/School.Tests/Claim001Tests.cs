@@ -87,7 +87,7 @@ namespace School.Tests
         {
             var profile = LoginAsStudent();
             profile.SetAvatar("owl");
-            profile.SetCultureName("en");
+            profile.SetCultureName("en-US");
             var hubLoads = 0;
             SceneContext.RegisterScene("ProfileContext", _ => { });
             SceneContext.RegisterScene("ScHubProgression", _ => hubLoads++);

@@ -30,7 +30,7 @@ namespace School.Tests
             Assert.Contains(logs, line => line.StartsWith("Host: project context ready"));
             Assert.Contains("===> Start Application", logs);
             Assert.Same(app.Context.Container, ProjectContext.Instance.Container);
-            Assert.Equal("en", app.Context.Container.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI.CultureName);
+            Assert.Equal("en-US", app.Context.Container.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI.CultureName);
             Assert.NotNull(app.Context.Container.Resolve<TalreLin.AccountServices.Login.LoginAccessControllerMultiplexer>());
             Assert.Equal(App.FirstScene, SceneManager.GetActiveScene().name);
             // AppInstaller's services, and the pedagogy settings that every activity injects.

@@ -36,24 +36,24 @@ namespace School.Tests
         public void LocaleAndUiLocaleAreSetCascadingToBaseLocalesAndAnUnavailableOneIsRefused()
         {
             var locales = Get<LocaleManager>();
-            Assert.Equal("en", locales.CurrentLocaleUI.CultureName);
+            Assert.Equal("en-US", locales.CurrentLocaleUI.CultureName);
 
-            locales.SetLocale("fr");
-            locales.SetLocaleUI("fr");
+            locales.SetLocale("fr-FR");
+            locales.SetLocaleUI("fr-FR");
 
-            Assert.Equal("fr", locales.CurrentLocale.CultureName);
-            Assert.True(Get<LocalizationManager>().IsLocaleLoaded(locales.GetLocale("en")));
+            Assert.Equal("fr-FR", locales.CurrentLocale.CultureName);
+            Assert.True(Get<LocalizationManager>().IsLocaleLoaded(locales.GetLocale("en-US")));
             var german = ScriptableObject.CreateInstance<Glocale>();
             Assert.Throws<ArgumentOutOfRangeException>(() => locales.SetLocaleUI(german));
             Assert.Throws<ArgumentOutOfRangeException>(() => locales.SetLocale("de"));
-            Assert.Equal("fr", locales.CurrentLocaleUI.CultureName);
+            Assert.Equal("fr-FR", locales.CurrentLocaleUI.CultureName);
         }
 
         [Fact]
         public void KeyIsTranslatedFromTheTextBundleFallingBackToTheBaseLocale()
         {
             var localization = Get<LocalizationManager>();
-            Get<LocaleManager>().SetLocaleUI("fr");
+            Get<LocaleManager>().SetLocaleUI("fr-FR");
 
             Assert.Equal("Bonjour", localization.Get<string>("hello"));
             Assert.Equal("Only in English", localization.Get<string>("only.en"));
@@ -68,7 +68,7 @@ namespace School.Tests
             var text = Localized<Text>(("text", "hello"), ("font", "font.text"));
             Assert.Equal(("Hello", "LatinSans"), (text.text, text.font.name));
 
-            Get<LocaleManager>().SetLocaleUI("fr");
+            Get<LocaleManager>().SetLocaleUI("fr-FR");
 
             Assert.Equal(("Bonjour", "LatinSerif"), (text.text, text.font.name));
         }
@@ -80,7 +80,7 @@ namespace School.Tests
             var text = Localized<TextMeshProUGUI>(("font", "font.text"));
             Assert.Equal("LatinSans", text.font.name);
 
-            Get<LocaleManager>().SetLocaleUI("fr");
+            Get<LocaleManager>().SetLocaleUI("fr-FR");
 
             Assert.Equal("LatinSerif", text.font.name);
         }
@@ -94,7 +94,7 @@ namespace School.Tests
             foreach (var locale in Get<LocaleManager>().AvailableLocales)
             {
                 var resource = font();
-                resource.name = locale.CultureName == "en" ? "LatinSans" : "LatinSerif";
+                resource.name = locale.CultureName == "en-US" ? "LatinSans" : "LatinSerif";
                 var localization = Serialized(Serialized(new TFont(), "key", "font.text"), "resource", resource);
                 var bundle = Serialized(ScriptableObject.CreateInstance<TBundle>(), "localizations", new List<TFont> { localization });
                 ((LocalizationTypeManager<T>)Get<ILocalizationTypeManager<T>>()).Add(bundle, locale);

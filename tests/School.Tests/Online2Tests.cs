@@ -325,13 +325,13 @@ namespace School.Tests
             Player.Frame();
             var locales = container.Resolve<VALROVIA.Glocalization.LocaleManager>();
             var profile = new Ralvania.Profiles.Profile("p1", "Ada");
-            profile.SetCultureName("fr");
+            profile.SetCultureName("fr-FR");
 
             container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>().AddAndSelect(profile);
-            Assert.Equal("fr", locales.CurrentLocaleUI.CultureName);
+            Assert.Equal("fr-FR", locales.CurrentLocaleUI.CultureName);
 
-            locales.SetLocaleUI("en");
-            Assert.Equal("en", profile.GetCultureName());
+            locales.SetLocaleUI("en-US");
+            Assert.Equal("en-US", profile.GetCultureName());
         }
     }
 }
