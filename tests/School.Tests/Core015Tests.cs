@@ -90,6 +90,14 @@ namespace School.Tests
         }
     
 
+        [Fact]
+        public void QuizDivisionEquationGivesTheSolvedXAndItsDivisor()
+        {
+            float first = 0, second = 0;
+            TalreLin.School.Core.Utilities.EquationQuizUtility.DecodeStringDivision("x/4=6", false, ref first, ref second);
+            Assert.Equal((24f, 4f), (first, second));
+        }
+
         class Questions : IConfigurable<ActivityQuizConfig>
         {
             public readonly List<ActivityQuizConfig> shown = new List<ActivityQuizConfig>();

@@ -169,7 +169,9 @@ namespace TalreLin.School.Core.Utilities
                     withDivision = true;
                 if (withDivision)
                 {
-                    List<MthTermeBase> brothers = term.Parent.GetBrother(term);
+                    // MthTermeGpDiv.GetBrother keeps to x's own side, so the fraction's children
+                    // are read directly to reach the number across the bar.
+                    List<MthTermeBase> brothers = term.Parent.LTerm.Where(t => t != term).ToList();
                     if (brothers.Count == 1 && brothers[0] is MthTermeNum)
                         secondParam = ((MthTermeNum)brothers[0]).NumValue;
                 }
