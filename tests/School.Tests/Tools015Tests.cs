@@ -17,6 +17,24 @@ namespace School.Tests
         };
 
         [Fact]
+        public void ErrorTintHoldsForItsLengthHoweverLongTheAppHasRun()
+        {
+            var item = new GameObject("ErrorNotifier");
+            item.SetActive(false);
+            var notifier = item.AddComponent<TalreLin.School.Core.Menus.ErrorFeedback.ErrorNotifier>();
+            var tint = item.AddComponent<UnityEngine.UI.Image>();
+            Serialized(Serialized(Serialized(Serialized(notifier, "root", item), "background", tint), "transitionLength", 0.2f), "waitLength", 1f);
+            item.SetActive(true);
+            UnityEngine.StandIn.Player.RunFrames(300);
+
+            TalreLin.School.Core.Menus.ErrorFeedback.ErrorNotifier.Notify();
+            UnityEngine.StandIn.Player.RunFrames(48);
+            Assert.Equal(1f, tint.color.a, 3);
+            UnityEngine.StandIn.Player.RunFrames(60);
+            Assert.Equal(0f, tint.color.a, 3);
+        }
+
+        [Fact]
         public void BlockCodeProgramIsParsedAndRun()
         {
             var context = new EvaluationContext();

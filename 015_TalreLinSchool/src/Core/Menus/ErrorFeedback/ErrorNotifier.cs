@@ -74,7 +74,7 @@ namespace TalreLin.School.Core.Menus.ErrorFeedback
 			var serie = new ActionSerie();
 			serie.AddAction(ActionSetNotifying(true));
 			serie.AddAction(ActionErrorDisplay(true));
-			serie.AddAction(new ActionWaitFor(duration));
+			serie.AddAction(new ActionWait(duration));
 			
 			serie.AddAction(ActionErrorDisplay(false));
 			serie.AddAction(ActionSetNotifying(false));
