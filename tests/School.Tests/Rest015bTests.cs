@@ -1,5 +1,5 @@
 // Tests of 015's profile context jobs (issue 14): consistency repair, reports, progression reset, sticker packs, teacher
-// login and books, through the app's project context as the host installs it and a profile context as its scene holds it.
+// login and books, clock words and the demo's account (issue 23), through the app's project context as the host installs it and a profile context as its scene holds it.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -12,6 +12,9 @@ using TalreLin.AccountServices.Login.Controllers;
 using TalreLin.AccountServices.Profiles.Storage;
 using TalreLin.School.Books;
 using TalreLin.School.Commands;
+using TalreLin.School.Core.Achievements.Loaders;
+using TalreLin.School.Core.Tools.NumberSound;
+using TalreLin.School.Demo;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Profiles;
 using TalreLin.School.Reports;
@@ -174,11 +177,44 @@ namespace School.Tests
         }
 
         [Fact]
+        public void ClockWordsAndTimeGoalsAreSaidInTheAppsLocale()
+        {
+            var locales = app.Resolve<LocaleManager>();
+            var clock = new NumberTimeManager();
+            Assert.Equal("fifteen minutes to ten", clock.GetTime(new System.DateTime(2000, 1, 1, 9, 45, 0), locales.CurrentLocaleUI.CultureInfo).Join(false));
+            Assert.Equal("Fifteen minutes to ten", ((VALROVIA.Achievements.Achievement)new AchievementTextBasedLoader().Load("timetext_WHATIS_9h45")).Description);
+            locales.SetLocaleUI("fr-FR");
+            Assert.Equal("huit heures et quarante minutes", clock.GetTime(new System.DateTime(2000, 1, 1, 8, 40, 0), locales.CurrentLocaleUI.CultureInfo).Join(false));
+        }
+
+        [Fact]
+        public void TheDemoReadsTreatmentsForTheAccountIdChosenInTheProductMenu()
+        {
+            // As the product menu binds its demo settings at launch, after "Set account" with "demo-7".
+            StaticContext.Container.BindInstance(new DemoManagerInstaller.Settings { useCustomAccountID = true, customAccountID = "demo-7" });
+            var treatments = app.Resolve<TalreLin.Treatments.TreatmentsManager>();
+            treatments.SetAccountID("demo-7");
+            treatments.ReportTreatment($"Teachers.Demo{TalreLin.Analytics.AppInfoUtility.GetVersionMajor()}.Register");
+            treatments.SetAccountID(null);
+            app.Resolve<IUserTypeManager>().UserType = UserType.Teacher;
+            app.Resolve<AuthenticatorStub>().UserId = "teacher";
+            // The scene's demo controller, injected before its Awake as the scene context does.
+            var item = new GameObject("DemoController");
+            item.SetActive(false);
+            app.Inject(item.AddComponent<DemoController>());
+            item.SetActive(true);
+            Player.Frame();
+
+            SyncFrames.Run(app.Resolve<TeacherLoginAccessController>().Login());
+            Assert.True(app.Resolve<DemoManager>().UserHasSubscribedDemo);
+        }
+
+        [Fact]
         public void BooksAreListedFromTheContentHostThenFromTheAppStorageAndMapEveryPage()
         {
             using var server = LocalServer.Server.Start();
             BookInfoFetcher.root = server.BaseUri.ToString();
-            foreach (var (folder, book) in new[] { ("", "Story1"), ("fr/", "Story2") })
+            foreach (var (folder, book) in new[] { ("", "Story1"), ("fr-FR/", "Story2") })
                 server.Map("GET", $"/{TalreLin.Analytics.AppInfoUtility.GetVersionMajor()}/School/Gym/{folder}BookInfoBundle.json", _ => LocalServer.Response.Text(
                     "{\"books\":[{\"bookName\":\"" + book + "\",\"pageFormat\":\"" + book + "_{0}\",\"pathFormat\":\"story/{0}.jpg\",\"firstPageIndex\":3,\"lastPageIndex\":4}]}"));
             var storage = app.ResolveId<IFullDataStorage>("App");
@@ -194,7 +230,7 @@ namespace School.Tests
             Assert.Equal(2, Assert.Single(cached.GetAllBookInfo()).PageCount);
             Assert.Single(server.Log);
 
-            app.Resolve<LocaleManager>().SetLocaleUI("fr");
+            app.Resolve<LocaleManager>().SetLocaleUI("fr-FR");
             var french = Fetcher();
             french.Initialize(forceRefresh: true);
             Assert.Equal(new[] { BookName.Story2 }, french.GetAllBookName());

@@ -17,6 +17,9 @@ namespace TalreLin.School.Demo
     private DemoManager demoManager;
     [Inject]
     private TreatmentsManager treatmentsManager;
+    // Bound by the product menu at launch.
+    [InjectOptional]
+    private DemoManagerInstaller.Settings settings;
 
     void Start()
     {
@@ -39,7 +42,7 @@ namespace TalreLin.School.Demo
       }
       else
       {
-        treatmentsManager.SetAccountID(currentUser.Id);
+        treatmentsManager.SetAccountID(settings != null && settings.useCustomAccountID ? settings.customAccountID : currentUser.Id);
 
         // Only a positive subscription result goes on to query completion; a false result leaves
         // the subscribed flag unchanged.
