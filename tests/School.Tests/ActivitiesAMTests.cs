@@ -244,8 +244,6 @@ namespace School.Tests
             SyncFrames.Run(start.Execute());
             UnityEngine.StandIn.Player.Frame();
 
-            // The quiz builds a RegionInfo from the UI locale, which needs a country: the shipped locales name a language only.
-            Serialized(app.Resolve<VALROVIA.Glocalization.LocaleManager>().CurrentLocaleUI, "cultureName", "en-GB");
             var session = app.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container.Resolve<ICurriculum>().Chapters[0].Themes[0].Sessions[0];
             hub.LaunchActivity(session.Activities[0], StatusInfo.FromPath.StartedSessionList);
             Until(() => quiz && quiz.GetComponentInChildren<Customer>());
