@@ -52,7 +52,15 @@ namespace Zenject
             {
                 if (wasActive) source.SetActive(true);
             }
-            return clone;
+            return InContextScene(clone);
+        }
+
+        /// <summary>A new object left without a parent belongs to the scene of this container's context, not to the active
+        /// scene: what the project context makes outlives the scenes that load after it.</summary>
+        GameObject InContextScene(GameObject go)
+        {
+            if (go.transform.parent == null && Context != null) UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(go, Context.gameObject.scene);
+            return go;
         }
 
         /// <summary>MonoBehaviours under the object, children before parents, leaving out nested GameObjectContexts.</summary>
@@ -177,7 +185,7 @@ namespace Zenject
         {
             var go = new GameObject(name);
             go.transform.SetParent(DefaultParent, false);
-            return go;
+            return InContextScene(go);
         }
 
         public T InstantiateComponentOnNewGameObject<T>() where T : Component => InstantiateComponentOnNewGameObject<T>(typeof(T).Name, null);
@@ -191,7 +199,7 @@ namespace Zenject
         {
             var go = new GameObject(info?.GameObjectName ?? type.Name);
             go.transform.SetParent(info?.ParentGetter?.Invoke(ctx) ?? DefaultParent, false);
-            return InstantiateComponent(type, go, args ?? info?.Arguments);
+            return InstantiateComponent(type, InContextScene(go), args ?? info?.Arguments);
         }
 
         internal object NewComponentOnNewPrefab(Type type, Object prefab, BindInfo info, InjectContext ctx)
