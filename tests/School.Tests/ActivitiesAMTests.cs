@@ -13,6 +13,9 @@ using TalreLin.School.Activities.GeometryBoard_Sandbox;
 using TalreLin.School.Activities.GeometryBoard_Sandbox.Achievement;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Models;
 using TalreLin.School.Activities.MatchMaking_Quiz.Scripts;
+using TalreLin.School.Core.Tools.Levier;
+using TalreLin.School.Core.Tools.MoneyMachine;
+using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VALROVIA.GeometryBoard;
@@ -138,6 +141,71 @@ namespace School.Tests
             var state = container.InstantiateComponent<GeometryBoardStateManager>(new GameObject("state")).GetState();
             Assert.True(state.Equals(new GeometryBoardState { data = new GeometryBoardData { boardSize0 = 9 }, checkCoordinateOnly = true }));
             Assert.False(state.Equals(new GeometryBoardState { data = new GeometryBoardData { boardType = BoardyTypes.Circle }, checkCoordinateOnly = true }));
+        }
+
+        /// <summary>An object of a scene, with the components it carries.</summary>
+        static GameObject Part(string name, Transform parent, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        [Fact]
+        public void BigMoneysMachineTakesDroppedCoinsAndPaysTheirTotalOutAsTheCoinsSplitIt()
+        {
+            var container = new DiContainer();
+            container.BindInterfacesAndSelfTo<MultiTouchMgr>().AsSingle();
+            // The scene's money: coins of 5, 2 and 1, each drawn on a quad of its texture, that the child drags.
+            var prefab = Part("Coins", null, typeof(BoxCollider), typeof(Touchable));
+            prefab.SetActive(false);
+            var money = prefab.AddComponent<ValuableCoins>();
+            money.m_Mat = new Material();
+            money.m_LTex = new[] { "5", "2", "1" }.Select(name => new Texture2D(1, 1) { name = name }).ToList();
+            money.m_Root = Part("Root", prefab.transform).transform;
+            Serialized(money, "m_LCoindsValue", new List<float> { 5, 2, 1 });
+            container.InjectGameObject(prefab);
+            prefab.SetActive(true);
+
+            // The machine as the scene holds it: its coin slot, counter, eyes, lever (wired to pay out), output and spawn spots.
+            var scene = Part("BigMachine", null);
+            scene.SetActive(false);
+            var machine = scene.AddComponent<BigMachine>();
+            var lever = Part("Levier", scene.transform, typeof(Touchable), typeof(MeshRenderer)).AddComponent<Levier>();
+            Serialized(Serialized(Serialized(lever, "m_RootLevier", Part("Stick", lever.transform)), "m_Levier", lever.GetComponent<Renderer>()), "m_Tch", lever.GetComponent<Touchable>());
+            lever.m_EvtTriggerOn = new UnityEngine.Events.UnityEvent();
+            lever.m_EvtTriggerOn.AddListener(machine.Compute);
+            var slot = Part("Slot", scene.transform, typeof(BoxCollider)).AddComponent<CoinsSpot>();
+            foreach (var (field, value) in new (string, object)[] { ("m_CoinsSpot", slot), ("m_Levier", lever), ("m_ScreenCol", scene.AddComponent<BoxCollider>()),
+                ("m_Compteur", Part("Counter", scene.transform).AddComponent<TextMesh>()), ("m_RndYeux", Part("Eyes", scene.transform, typeof(MeshRenderer)).GetComponent<Renderer>()),
+                ("m_OutputSpot", Part("Output", scene.transform)), ("m_SpwanPos", Part("Spawn", scene.transform)), ("m_CoinsPrefab", money) })
+                Serialized(machine, field, value);
+            container.InjectGameObject(scene);
+            scene.SetActive(true);
+            UnityEngine.StandIn.Player.Frame();
+
+            // The child drags each coin into the slot and lets it go there.
+            foreach (var value in new[] { 5, 2, 2 })
+            {
+                var coin = container.InstantiatePrefabForComponent<ValuableCoins>(money);
+                coin.SetValue(value);
+                var touch = coin.GetComponent<Touchable>();
+                touch.OnTouchDown();
+                touch.OnDrag();
+                // The physics engine (not in the stand-in) reports the coin's collider entering the slot's trigger.
+                slot.SendMessage("OnTriggerEnter", coin.GetComponent<Collider>());
+                touch.OnTouchUp();
+                UnityEngine.StandIn.Player.Frame();
+            }
+            Assert.Equal(9f, machine.Value);
+
+            var paid = new List<float>();
+            machine.m_OnEject += coin => paid.Add(coin.GetComponent<ValuableCoins>().Value);
+            lever.GetComponent<Touchable>().OnTouchDown();
+            UnityEngine.StandIn.Player.RunFrames(60);
+            Assert.Equal(new[] { 5f, 2f, 2f }, paid);
+            Assert.Equal(0f, machine.Value);
+            Assert.True(lever.IsActivated);
         }
     }
 }

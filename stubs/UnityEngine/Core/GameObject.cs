@@ -126,7 +126,20 @@ namespace UnityEngine
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => Engine.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.CompareTag(tag));
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.CompareTag(tag)).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
+        /// <summary>A primitive as Unity makes it: its mesh, a renderer and the collider of its shape.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer));
+            go.GetComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent(type switch
+            {
+                PrimitiveType.Sphere => typeof(SphereCollider),
+                PrimitiveType.Capsule or PrimitiveType.Cylinder => typeof(CapsuleCollider),
+                PrimitiveType.Cube => typeof(BoxCollider),
+                _ => typeof(MeshCollider),
+            });
+            return go;
+        }
     }
 
     public partial class Component : Object
