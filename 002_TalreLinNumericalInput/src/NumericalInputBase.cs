@@ -110,19 +110,16 @@ namespace TalreLin.NumericalInput
         }
 
         /// <summary>
-        /// Reports the value. A value that misses the target keeps the keypad open and is cleared
-        /// so the child can try again; otherwise the keypad closes (or clears) as set.
+        /// Reports the value as typed (the caller decides whether it is right, even against its
+        /// target); then the keypad closes (or clears) as set.
         /// </summary>
         public virtual void ValidateValue()
         {
-            var value = currentValue;
-            var onTarget = !HasTargetValue || value.CompareTo(TargetValue) == 0;
+            onValueValidated?.Invoke(currentValue);
 
-            onValueValidated?.Invoke(value);
-
-            if (closeOnValidate && onTarget)
+            if (closeOnValidate)
                 SetVisible(false);
-            else if (clearValueOnValidate || !onTarget)
+            else if (clearValueOnValidate)
                 ClearValue();
         }
 

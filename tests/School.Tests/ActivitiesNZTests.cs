@@ -3,14 +3,22 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using TalreLin.AccountServices.TeacherAccess;
+using TalreLin.NumericalInput;
+using TalreLin.NumericalInput.Inputs;
+using TalreLin.NumericalInput.Installer;
 using TalreLin.School.Activities.Rounding_Quiz.Scripts;
 using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
 using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Menus.SuccessfulFeedback;
+using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.PersoShape;
 using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
 using VALROVIA.Persistence;
 using Xunit;
 using Zenject;
@@ -137,6 +145,109 @@ namespace School.Tests
         }
 
         [Fact]
+        public void RoundingTakesEachBlankAsTypedAndReopensTheKeypadForTheNextOne()
+        {
+            var container = new DiContainer();
+            var installer = new GameObject("installer").AddComponent<NumericalInputInstaller>();
+            container.Inject(installer);
+            installer.InstallBindings();
+            var multiplexer = container.Resolve<NumericalInputMultiplexer>();
+            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var pad = new GameObject("keypad", typeof(RectTransform));
+            pad.SetActive(false);
+            var keys = pad.AddComponent<NumericalInputKeyController>();
+            var keypad = pad.AddComponent<NumericalTextInputUInt>();
+            Serialized(Serialized(keypad, "KeyController", keys), "screenText", new GameObject("screen").AddComponent<Text>());
+            keypad.MaxValue = 999u;
+            container.InjectGameObject(pad);
+            pad.SetActive(true);
+
+            // The end animation as the scene holds it: one animator, which the stand-in plays as already ended.
+            var end = new GameObject("end").AddComponent<FeedbackPlayer>();
+            var anims = new GameObject("anims");
+            new GameObject("anim").AddComponent<Animator>().transform.SetParent(anims.transform);
+            Serialized(end, "localizedSettings", new FeedbackPlayer.Settings { endAnimsPrefab = anims });
+            Serialized(end, "teacherMode", new TeacherMode(new MemoryDataStorage(), new TeacherMode.Settings()));
+            end.soundEnabled = false;
+            var ended = 0;
+            end.End += () => ended++;
+
+            var quizObject = new GameObject("quiz");
+            quizObject.SetActive(false);
+            var quiz = quizObject.AddComponent<Rounding_Quiz>();
+            void Set(string field, object value) => Serialized(quiz, field, value);
+            object Call(string method, params object[] args) => typeof(Rounding_Quiz).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(quiz, args);
+            Set("inputMultiplexer", multiplexer);
+            Set("endAnim", end);
+            Set("currentRoundTo", 10f);
+            Set("currentInput", keypad);
+            Player.Frame();
+
+            NumberViewFiller Blank()
+            {
+                var blank = new GameObject("blank");
+                var view = blank.AddComponent<NumberView>();
+                Serialized(view, "textView", blank.AddComponent<Text>());
+                var filler = blank.AddComponent<NumberViewFiller>();
+                foreach (var field in new[] { "selectedBackground0", "selectedBackground1", "background" })
+                    Serialized(filler, field, new GameObject(field).AddComponent<Image>());
+                Serialized(Serialized(filler, "numberView", view), "defaultText", new GameObject("dots").AddComponent<Text>());
+                return filler;
+            }
+            void Play(string expression, params NumberViewFiller[] blanks)
+            {
+                var sources = expression.Split('+').Select(float.Parse).ToArray();
+                Set("fillers", blanks.Select((b, i) => (b, i)).ToDictionary(p => p.b, p => sources[p.i]));
+                Set("fillersState", blanks.ToDictionary(b => b, b => false));
+                Set("currentVerifyFunc", Call("GetVerificationMtehod", new RoundingQuizConfig { Expression = expression }));
+                Call("SetCurrentFiller", blanks[0]);
+                Call("OpenInputAndRequest");
+            }
+            void Type(params int[] digits)
+            {
+                foreach (var digit in digits) keys.NumberKeyDown(digit);
+                keys.EnterKeyDown();
+                Player.RunFrames(3);
+            }
+
+            // 302 is 300 to the tens: the blank keeps what was typed and the quiz ends.
+            var alone = Blank();
+            Play("300", alone);
+            Type(3, 0, 2);
+            Assert.Equal(302f, alone.NumberView.Value);
+            Assert.Equal(1, ended);
+
+            // A sum with two blanks: after the first one the keypad opens again for the second.
+            var first = Blank();
+            var second = Blank();
+            Set("currentFiller", null);
+            Play("34+27", first, second);
+            Type(3, 0);
+            Assert.Equal(second, quiz.currentFiller);
+            Assert.True(keypad.Visible);
+            Assert.Equal(0, ended - 1);
+            Type(3, 0);
+            Assert.Equal((30f, 30f), (first.NumberView.Value, second.NumberView.Value));
+            Assert.Equal(2, ended);
+        }
+
+        [Fact]
+        public void StatSheetsAreWrittenToTheProfileOnLeavingAndReadBackOnReturn()
+        {
+            var container = new DiContainer();
+            container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
+            var stats = container.InstantiateComponent<StatSaveMgr>(new GameObject("stats"));
+            stats.AddSnapshot(0);
+            stats.AddSlot(new StatLabel(), 4);
+            UnityEngine.Object.Destroy(stats.gameObject);
+            Player.Frame();
+
+            var again = container.InstantiateComponent<StatSaveMgr>(new GameObject("stats"));
+            again.Load();
+            Assert.Equal((1, 4), (again.SnapshotCount, again.Sum));
+        }
+
+        [Fact]
         public void DraggingAClockHandMovesTheDateTheShortWayRoundItsDial()
         {
             var monday = new Date(2024, 3, 4, 11, 30, 0);
@@ -170,6 +281,24 @@ namespace School.Tests
             Assert.Equal(new Vector3(4, 0, 0), slice.GetRightPoint());
             rod.transform.localScale = new Vector3(-1, 1, 1);
             Assert.Equal(Vector3.zero, slice.GetRightPoint());
+        }
+    }
+
+    /// <summary>015 Activities under the app's project context as the host installs it.</summary>
+    public class ActivitiesHostTests : HostTest
+    {
+        [Fact]
+        public void AValuableAskedByItsAliasIsTheShippedPrefabAndShowsTheCardsValue()
+        {
+            // As NbrLineCQuiz deals a card: the valuable named in its config fills the card's container.
+            var valuables = app.Resolve<ValueableBk>();
+            Assert.IsType<ValuableNums>(valuables.GetVlb("Vlb_Nums"));
+            var card = app.InstantiateComponent<ValuableContainer>(new GameObject("card"));
+            card.m_BxCld = card.gameObject.AddComponent<BoxCollider>();
+            card.SetToCreatePrefab(valuables.GetElement("nums"));
+            card.SetValue(7);
+            Assert.Equal(7f, card.Vlb.Value);
+            Assert.IsType<ValuableNums>(card.Vlb);
         }
     }
 }

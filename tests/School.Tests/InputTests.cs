@@ -81,7 +81,7 @@ namespace School.Tests
         }
 
         [Fact]
-        public void WrongValueForTheTargetKeepsTheKeypadOpenAndCleared()
+        public void AValueOffTheTargetIsReportedAsTypedForTheCallerToJudge()
         {
             var go = Inactive("keypad");
             var keys = go.AddComponent<NumericalInputKeyController>();
@@ -91,15 +91,17 @@ namespace School.Tests
             keypad.MaxValue = 50u;
             Wake(go);
 
+            var typed = new System.Collections.Generic.List<uint>();
+            keypad.onValueChanged += typed.Add;
             var request = multiplexer.RequestInput(7u);
             keys.NumberKeyDown(9);
             keys.NumberKeyDown(9);
             keys.EnterKeyDown();
             Player.RunFrames(2);
-            // 99 is held to the maximum; the wrong answer comes back and the keypad waits for another.
+            // 99 is held to the maximum; the value is neither cleared nor changed after it is reported.
             Assert.Equal((false, 50u), request.GetAwaiter().GetResult());
-            Assert.True(keypad.Visible);
-            Assert.Equal("0", keypad.ScreenText.text);
+            Assert.Equal(50u, typed[typed.Count - 1]);
+            Assert.Equal("50", keypad.ScreenText.text);
         }
 
         [Fact]

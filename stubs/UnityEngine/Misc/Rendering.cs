@@ -93,8 +93,8 @@ namespace UnityEngine
         public void SetTrigger(string name) => m_Parameters[name] = true;
         public void ResetTrigger(string name) => m_Parameters.Remove(name);
         public void Play(string stateName) { }
-        /// <summary>No animations are played: every state has length 0.</summary>
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
+        /// <summary>No animations are played: every state has length 0 and reads as ended.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = 1f };
     }
 
     [Serializable]

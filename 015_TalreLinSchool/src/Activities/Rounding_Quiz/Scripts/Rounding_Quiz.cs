@@ -327,6 +327,8 @@ namespace TalreLin.School.Activities.Rounding_Quiz.Scripts
             }
 
             SetCurrentFiller(currentFiller);
+            // The keypad was hidden on the right answer: it is asked again for the next blank.
+            OpenInputAndRequest();
         }
         void SetCurrentFiller(NumberViewFiller _filler)
         {

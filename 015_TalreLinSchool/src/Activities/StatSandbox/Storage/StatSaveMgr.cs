@@ -158,8 +158,13 @@ namespace TalreLin.School.Activities.StatSandbox.Storage
                 throw new System.ArgumentOutOfRangeException(nameof(idxToDelete));
 
             state.RemoveSnapshotAt(idxToDelete);
-            // Deleting is persisted at once, while the other edits are stored only when Save is
-            // called.
+            // Deleting is persisted at once, while the other edits are stored on leaving.
+            Save();
+        }
+
+        //---------------------------------------------------
+        private void OnDestroy()
+        {
             Save();
         }
     }
