@@ -228,14 +228,49 @@ namespace School.Tests
     }
 
     /// <summary>015 activities played as the hub launches them, in the profile context under the project context as the host installs it.</summary>
-    public class ActivitiesFromHubTests : HostTest
+    /// <summary>Activities launched from a hub card: a play session started (profile and hub contexts), each activity's scene
+    /// built as it holds its objects.</summary>
+    public abstract class HubActivityTest : HostTest
     {
-        public ActivitiesFromHubTests() : base(RepoPath("016_valrovia/Resources")) { }
+        readonly List<string> scenes = new();
+
+        protected HubActivityTest() : base(RepoPath("016_valrovia/Resources")) { }
 
         public override void Dispose()
         {
-            SceneContext.UnregisterScene("ScCustomerQuiz");
+            scenes.ForEach(SceneContext.UnregisterScene);
             base.Dispose();
+        }
+
+        protected void RegisterScene(string name, Action<SceneContext> build)
+        {
+            scenes.Add(name);
+            SceneContext.RegisterScene(name, build);
+        }
+
+        protected T Profile<T>() => app.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container.Resolve<T>();
+
+        /// <summary>Starts a play session for a new profile and returns the hub's card launcher, that knows the activity scenes
+        /// by the aliases given ("ScScene:Activity" lines).</summary>
+        protected ActivityViewManager StartHub(string sceneAliases)
+        {
+            app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
+            RegisterProfileScene(() => new ProfileSettings(), diskStorage: false);
+            ActivityViewManager hub = null;
+            // The hub's manager stands outside the scene's objects: only the card's launch is played here.
+            var manager = new GameObject("Hub");
+            manager.SetActive(false);
+            UnityEngine.Object.DontDestroyOnLoad(manager);
+            SceneContext.RegisterScene("ScHubProgression", context =>
+            {
+                hub = Serialized(Child(context.transform, "Activities", typeof(ActivityViewManager)).GetComponent<ActivityViewManager>(), "sceneAlias", new TextAsset(sceneAliases));
+                SceneContext.ExtraBindingsInstallMethod = c => { c.BindInstance(ScriptableObject.CreateInstance<HubPresset>()); c.BindInstance(manager.AddComponent<HubManager>()); };
+            });
+            var start = ScriptableObject.CreateInstance<ProfileSessionStartCommand>();
+            app.Inject(start);
+            SyncFrames.Run(start.Execute());
+            UnityEngine.StandIn.Player.Frame();
+            return hub;
         }
 
         class ProfileSettings : Installer<ProfileSettings>
@@ -253,7 +288,7 @@ namespace School.Tests
             }
         }
 
-        static Transform Child(Transform parent, string name, params Type[] components)
+        protected static Transform Child(Transform parent, string name, params Type[] components)
         {
             // Parented first, so that an object of a scene not yet installed wakes after its injection.
             var go = new GameObject(name);
@@ -264,7 +299,7 @@ namespace School.Tests
 
         /// <summary>What the scene or prefab holds for a behaviour: each serialized reference it leaves empty gets a blank
         /// child (the art), a blank clip, or its serializable class (Unity never leaves those null).</summary>
-        static T Fill<T>(T target, Transform owner, int depth = 2)
+        protected static T Fill<T>(T target, Transform owner, int depth = 2)
         {
             for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -282,37 +317,31 @@ namespace School.Tests
             return target;
         }
 
-        static T Make<T>(Transform parent, string name, Action<T> set = null) where T : Component
+        protected static T Make<T>(Transform parent, string name, Action<T> set = null) where T : Component
         {
             var component = Child(parent, name, typeof(T)).GetComponent<T>();
             set?.Invoke(component);
             return Fill(component, component.transform);
         }
 
+        protected static void Until(Func<bool> done)
+        {
+            for (var frame = 0; frame < 3000 && !done(); frame++) UnityEngine.StandIn.Player.Frame();
+            Assert.True(done());
+        }
+    }
+
+    public class ActivitiesFromHubTests : HubActivityTest
+    {
         [Fact]
         public void CustomerQuizCountsAWrongTotalAndAWrongChangeThenPassesItsStep()
         {
-            app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
-            RegisterProfileScene(() => new ProfileSettings(), diskStorage: false);
-            ActivityViewManager hub = null;
-            // The hub's manager stands outside the scene's objects: only the card's launch is played here.
-            var manager = new GameObject("Hub");
-            manager.SetActive(false);
-            UnityEngine.Object.DontDestroyOnLoad(manager);
-            SceneContext.RegisterScene("ScHubProgression", context =>
-            {
-                hub = Serialized(Child(context.transform, "Activities", typeof(ActivityViewManager)).GetComponent<ActivityViewManager>(), "sceneAlias", new TextAsset("ScCustomerQuiz:Customer_Quiz"));
-                SceneContext.ExtraBindingsInstallMethod = c => { c.BindInstance(ScriptableObject.CreateInstance<HubPresset>()); c.BindInstance(manager.AddComponent<HubManager>()); };
-            });
             CustomerQuiz quiz = null;
             var keys = new Dictionary<KeyCode, Touchable>();
-            SceneContext.RegisterScene("ScCustomerQuiz", context => quiz = CustomerScene(context, keys));
-            var start = ScriptableObject.CreateInstance<ProfileSessionStartCommand>();
-            app.Inject(start);
-            SyncFrames.Run(start.Execute());
-            UnityEngine.StandIn.Player.Frame();
+            RegisterScene("ScCustomerQuiz", context => quiz = CustomerScene(context, keys));
+            var hub = StartHub("ScCustomerQuiz:Customer_Quiz");
 
-            var session = app.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container.Resolve<ICurriculum>().Chapters[0].Themes[0].Sessions[0];
+            var session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0];
             hub.LaunchActivity(session.Activities[0], StatusInfo.FromPath.StartedSessionList);
             Until(() => quiz && quiz.GetComponentInChildren<Customer>());
             var register = UnityEngine.Object.FindObjectOfType<CashRegister>();
@@ -342,15 +371,9 @@ namespace School.Tests
                     coin.Touchable.m_ClickedUpTch(coin.Touchable);
                 }
             keys[KeyCode.Return].m_TouchUp();
-            var status = app.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container.Resolve<StatusManager>();
+            var status = Profile<StatusManager>();
             Until(() => status.GetActivityStars("Customer_Quiz_1") > 0);
             Assert.Equal(1, status.GetActivityStars("Customer_Quiz_1"));
-        }
-
-        static void Until(Func<bool> done)
-        {
-            for (var frame = 0; frame < 3000 && !done(); frame++) UnityEngine.StandIn.Player.Frame();
-            Assert.True(done());
         }
 
         /// <summary>The customer quiz's scene: the shop (cash register, drawer, drop zones), its currency, items and customers.</summary>
