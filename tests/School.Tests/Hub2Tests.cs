@@ -33,21 +33,6 @@ namespace School.Tests
             return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
 
-        /// <summary>The digipad skin: ten buttons, each holding its key with a picture and a label.</summary>
-        static GameObject Skin()
-        {
-            var skin = Child<DigipadSkinner>("Skin");
-            skin.gameObject.AddComponent<DigipadLinker>();
-            for (uint digit = 0; digit < 10; digit++)
-            {
-                var key = Child<DigicodeKey>("Key", Child<EventTrigger>("Button", skin.transform).transform);
-                key.keyValue = digit;
-                key.gameObject.AddComponent<Image>();
-                Child<Text>("Label", key.transform);
-            }
-            return skin.gameObject;
-        }
-
         [Fact]
         public void Digipad_TurnsTeacherModeOnOnlyForTheAskedCodeAndRefusesAnUnknownSessionCode()
         {
@@ -66,9 +51,8 @@ namespace School.Tests
             LegacyLocalizationManagerInstaller.Install(hub);
             hub.Resolve<LegacyLocalizationManager>();
             hub.Instantiate<InitializableManager>().Initialize();
-            var bundle = ScriptableObject.CreateInstance<HubConfigAssetBundle>();
-            bundle.digipadSkinn = Skin();
-            Serialized(hub.Resolve<HubConfig>(), "assetBundle", bundle);
+            // The hub scene's HubConfigAssetBundleMonoInstaller loads the product's art bundle.
+            HubConfigAssetBundleInstaller.Install(hub, hub.Resolve<HubConfig>(), hub.Resolve<IProductResourceLoader>());
 
             // The digipad's animator (shown by the navigator), its state behaviour, and the scene's fields.
             var animator = Child<Animator>("Animator");
