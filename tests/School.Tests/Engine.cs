@@ -59,15 +59,18 @@ namespace School.Tests
             Player.Frame();
         }
 
-        /// <summary>The profile scene as it holds its context: the scene's settings and ProfileContextMonoInstaller.</summary>
-        protected static void RegisterProfileScene(Func<Zenject.InstallerBase> settings, bool diskStorage)
+        /// <summary>The profile scene as it holds its context: ProfileContextMonoInstaller, with the installers that the account services give the scene.</summary>
+        protected void RegisterProfileScene(bool diskStorage)
         {
+            var installers = System.Linq.Enumerable.ToList(System.Linq.Enumerable.SelectMany(System.Linq.Enumerable.Where(
+                app.Resolve<System.Collections.Generic.IEnumerable<TalreLin.AccountServices.Installers.AccountServicesScriptableInstaller.SceneInstaller>>(),
+                scene => scene.sceneField.SceneName == "ProfileContext"), scene => scene.installers));
             Zenject.SceneContext.RegisterScene("ProfileContext", context =>
             {
                 var installer = new UnityEngine.GameObject("Installer").AddComponent<TalreLin.School.Profiles.ProfileContextMonoInstaller>();
                 installer.transform.SetParent(context.transform);
                 if (diskStorage) Serialized(installer, "storageMode", TalreLin.School.Profiles.ProfileContextInstaller.StorageMode.Disk);
-                context.NormalInstallers = new[] { settings() };
+                context.ScriptableObjectInstallers = installers;
                 context.Installers = new Zenject.MonoInstaller[] { installer };
             });
         }

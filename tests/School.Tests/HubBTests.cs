@@ -51,6 +51,10 @@ namespace School.Tests
             MemoryDataStorageInstaller.Install(profile);
             profile.BindInterfacesAndSelfTo<StatusManager>().AsSingle();
             profile.Instantiate<InitializableManager>().Initialize();
+            // The profile scene's settings, as the School account services give them to its context.
+            var settings = Resources.Load<ScriptableObjectInstaller>("School/ProfileContextSettingsInstaller");
+            profile.Inject(settings);
+            settings.InstallBindings();
             status = profile.Resolve<StatusManager>().Status;
             var sessions = profile.Resolve<ICurriculum>().Sessions;
             (counting, adding) = ((SessionInfo)sessions[0], (SessionInfo)sessions[2]);
@@ -104,19 +108,6 @@ namespace School.Tests
         [Fact]
         public void BananaCode_ShowsTheLaunchedSessionsCodeAsDigitPictures()
         {
-            var bundle = ScriptableObject.CreateInstance<BananaCodeBundle>();
-            JsonUtility.FromJsonOverwrite("{\"digits\":[{\"code\":\"1\"},{\"code\":\"2\"},{\"code\":\"3\"}]}", bundle);
-            foreach (var digit in ((IEnumerable)typeof(BananaCodeBundle).GetField("digits", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bundle)).Cast<object>().Take(2))
-            {
-                var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-                sprite.name = (string)digit.GetType().GetField("code").GetValue(digit);
-                Serialized(digit, "sprite", sprite);
-            }
-            var digitPrefab = new GameObject("Digit").AddComponent<BananaDigitView>();
-            Serialized(digitPrefab, "image", Child<Image>(digitPrefab, "Image"));
-            Serialized(digitPrefab, "text", Child<Text>(digitPrefab, "Text"));
-            profile.BindInstance(new BananaCodeSettings { digitViewPrefab = digitPrefab, bundle = bundle });
-
             var hub = new GameObject("Hub");
             hub.SetActive(false);
             var view = Child<BananaCodeView>(hub.transform, "Code");
@@ -135,9 +126,8 @@ namespace School.Tests
             Assert.Equal(new[] { "1", "2", "1" }, shown.Select(d => d.Text));
             Assert.Equal(new[] { "1", "2", "1" }, shown.Select(d => d.Image.name));
             Assert.True(view.Visible);
-            // A digit of the bundle without its picture, and one that is not in it.
-            Assert.Throws<InvalidOperationException>(() => bundle.GetSpriteForCode("3"));
-            Assert.Throws<ArgumentException>(() => bundle.GetSpriteForCode("4"));
+            // A code that is not a digit of the bundle.
+            Assert.Throws<ArgumentException>(() => profile.Resolve<BananaCodeSettings>().getSprite("A"));
         }
 
         /// <summary>A sandbox activity of the "Adding" session with its questions, its scene installed by SandboxQuestionInstaller.</summary>
@@ -203,7 +193,6 @@ namespace School.Tests
             var scene = profile.CreateSubContainer();
             scene.BindInstance(new DisposableManager(null, null, scene));
             scene.BindInstance(Child<AchievementMenuView>(answers, "Menu"));
-            scene.BindInstance(new AchievementAdapterSettings());
             AchievementManagerInstaller.Install(scene);
             Installer<IEnumerable<Type>, AchievementLoaderInstaller>.Install(scene, new[] { typeof(NamedLoader) });
             var installer = new GameObject("Adapter").AddComponent<AchievementAdapterInstaller>();

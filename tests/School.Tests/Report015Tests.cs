@@ -38,21 +38,11 @@ namespace School.Tests
             return Data;
         }
 
-        class SceneSettings : Installer<SceneSettings>
-        {
-            public override void InstallBindings()
-            {
-                Container.BindInstance(new StickerManager.Settings());
-                Container.BindInstance(new StickerPackManager.Settings());
-                Container.BindInstance(new ActivityReportManager.Settings { isEnabled = true });
-            }
-        }
-
         [Fact]
         public void GeneratedProgressionIsPublishedAsOneReportPerActivityInDevBuildsOnly()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
-            RegisterProfileScene(() => new SceneSettings(), diskStorage: false);
+            RegisterProfileScene(diskStorage: false);
             var profile = SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
                 UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
 

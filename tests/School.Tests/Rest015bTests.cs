@@ -34,31 +34,6 @@ namespace School.Tests
     public class Rest015bTests : HostTest
     {
         readonly IProfile ann = new Profile("1", "Ann");
-        readonly Sticker star, moon;
-
-        public Rest015bTests()
-        {
-            star = ScriptableObject.CreateInstance<Sticker>();
-            moon = ScriptableObject.CreateInstance<Sticker>();
-            star.name = "Star";
-            moon.name = "Moon";
-            star.Tags = new List<string> { "sky" };
-            moon.Tags = new List<string> { "sky" };
-        }
-
-        /// <summary>What the profile scene's context holds: its serialized settings and ProfileContextMonoInstaller (disk storage).</summary>
-        class SceneSettings : Installer<SceneSettings>
-        {
-            readonly Rest015bTests test;
-            public SceneSettings(Rest015bTests test) => this.test = test;
-            public override void InstallBindings()
-            {
-                Container.BindInstance(new StickerManager.Settings { stickers = new List<Sticker> { test.star, test.moon }, stickerBundles = new List<StickerBundle>(),
-                    stickerResources = new List<string>(), stickerBundleResources = new List<string>() });
-                Container.BindInstance(new StickerPackManager.Settings { stickerPacks = new TextAsset("name;threshold;stickers;tags;forced\nFirst;2;;sky;\nLater;9;Moon;;") });
-                Container.BindInstance(new ActivityReportManager.Settings { isEnabled = true });
-            }
-        }
 
         /// <summary>
         /// Ann's profile context, loaded as her play session's start command loads it: the profile scene, whose context holds
@@ -67,7 +42,7 @@ namespace School.Tests
         DiContainer ProfileContext()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(ann);
-            RegisterProfileScene(() => new SceneSettings(this), diskStorage: true);
+            RegisterProfileScene(diskStorage: true);
             SceneContext.RegisterScene("ScHubProgression", _ => { });
             return LoadProfileScene();
         }
@@ -129,7 +104,7 @@ namespace School.Tests
             status.SetActivityStars("1.1.Sushi_Quiz", 3);
             var version = status.Status.version;
             profile.Resolve<ProgressionStatusManager>().SetProgression(new TalreLin.School.Core.Activities.ActivityProgression { name = "Sushi_Quiz", stars = 3 });
-            profile.Resolve<StickerInstanceManager>().CreateStickerInstance(star);
+            profile.Resolve<StickerInstanceManager>().CreateStickerInstance(profile.Resolve<StickerManager>().GetSticker("Star"));
 
             // Ann plays (as her session's start command leaves it) when she asks for the reset.
             typeof(ProfileSession).GetProperty("PlaySession").SetValue(profile.Resolve<IProfileSession>(), new ProfilePlaySession(ann));
@@ -146,15 +121,18 @@ namespace School.Tests
         [Fact]
         public void StarsUnlockStickerPacksFilledByTagWithoutOwnedStickersAndTheirCollectionIsKept()
         {
-            var packs = ProfileContext().Resolve<StickerPackManager>();
-            var first = Assert.Single(packs.ObtainStickerPacksToRecollect(2, new[] { star }));
+            // The shipped table: "First" from one completed activity, filled by tag; "Second" from three, holding the moon.
+            var profile = ProfileContext();
+            var packs = profile.Resolve<StickerPackManager>();
+            var stickers = profile.Resolve<StickerManager>();
+            var first = Assert.Single(packs.ObtainStickerPacksToRecollect(2, new[] { stickers.GetSticker("Star") }));
             Assert.Equal("First", first.name);
-            Assert.Equal(new[] { moon }, first.StickersPopulated);
+            Assert.Equal(new[] { stickers.GetSticker("Moon") }, first.StickersPopulated);
             first.SetRecollected(true);
 
             var reloaded = LoadProfileScene().Resolve<StickerPackManager>();
             Assert.True(reloaded.GetStickerPack("First").GetRecollected());
-            Assert.Equal(new[] { "Later" }, reloaded.ObtainStickerPacksToRecollect(9).Select(pack => pack.name));
+            Assert.Equal(new[] { "Second" }, reloaded.ObtainStickerPacksToRecollect(9).Select(pack => pack.name));
         }
 
         [Fact]

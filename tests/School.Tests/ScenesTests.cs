@@ -19,28 +19,21 @@ namespace School.Tests
 {
     public class ScenesTests : HostTest
     {
-        /// <summary>The profile scene's serialized settings (no stickers, packs or reports needed here).</summary>
-        class SceneSettings : Installer<SceneSettings>
-        {
-            public override void InstallBindings()
-            {
-                Container.BindInstance(new StickerManager.Settings { stickers = new List<Sticker>(), stickerBundles = new List<StickerBundle>(),
-                    stickerResources = new List<string>(), stickerBundleResources = new List<string>() });
-                Container.BindInstance(new StickerPackManager.Settings { stickerPacks = new TextAsset("name;threshold;stickers;tags;forced") });
-                Container.BindInstance(new ActivityReportManager.Settings());
-            }
-        }
-
         [Fact]
         public void TheProfileContextStaysAliveUnderTheHubItsStartCommandLoads()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
-            RegisterProfileScene(() => new SceneSettings(), diskStorage: true);
+            RegisterProfileScene(diskStorage: true);
             SceneContext.RegisterScene("ScHubProgression", _ => { });
             var command = ScriptableObject.CreateInstance<ProfileSessionStartCommand>();
             app.Inject(command);
+            var errors = new List<string>();
+            Application.LogCallback log = (message, _, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message); };
+            Application.logMessageReceived += log;
 
             SyncFrames.Run(command.Execute());
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
 
             var registry = app.Resolve<SceneContextRegistry>();
             var profile = registry.GetSceneContextForScene("ProfileContext");
