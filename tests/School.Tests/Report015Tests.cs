@@ -1,4 +1,4 @@
-// 015 Reports job (issue 14): the developer tool publishing a generated progression as activity reports, in a profile
+// 015 Reports jobs: the developer tool publishing a generated progression as activity reports, and reports sent once each, in a profile
 // context (as the profile scene holds it) under the project context as the host installs it.
 using System;
 using System.Collections.Generic;
@@ -14,11 +14,13 @@ using TalreLin.School.Core.Progression.Generator;
 using TalreLin.School.Products;
 using TalreLin.School.Profiles;
 using TalreLin.School.Reports;
-using TalreLin.School.Stickers;
-using TalreLin.School.Stickers.Packs;
+using TalreLin.AccountServices.Login;
+using TalreLin.AccountServices.Login.Controllers;
 using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
 using UnityEngine.StandIn;
+using VALROVIA.Backend.UserBackend;
+using VALROVIA.Backend.UserBackend.Testing;
 using Xunit;
 using Zenject;
 
@@ -38,13 +40,19 @@ namespace School.Tests
             return Data;
         }
 
-        [Fact]
-        public void GeneratedProgressionIsPublishedAsOneReportPerActivityInDevBuildsOnly()
+        /// <summary>Ann's profile context, as the profile scene holds it with the installers the account services give it.</summary>
+        DiContainer ProfileContext()
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
             RegisterProfileScene(diskStorage: false);
-            var profile = SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
+            return SyncFrames.Run(app.Resolve<SceneContextLoader>().LoadSceneAsync("ProfileContext",
                 UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
+        }
+
+        [Fact]
+        public void GeneratedProgressionIsPublishedAsOneReportPerActivityInDevBuildsOnly()
+        {
+            var profile = ProfileContext();
 
             var tool = new GameObject("Tool");
             var generator = tool.AddComponent<ProgressionGenerator>();
@@ -75,6 +83,25 @@ namespace School.Tests
             var quiz = Assert.IsType<ActivityQuizProgression>(generated[0]);
             Assert.Equal(("1", 3, Mathf.CeilToInt(quiz.time), quiz.errors.ToArray()), (sent[0].profileId, sent[0].stars, sent[0].timeSpent, sent[0].errorsPerStep));
             Assert.Equal(Assert.IsType<ActivitySandboxProgression>(generated[1]).ToReducedMap(), sent[1].achievements);
+        }
+
+        [Fact]
+        public void TwoReportsPublishedBackToBackReachTheServerOnceEach()
+        {
+            var reports = ProfileContext().Resolve<ActivityReportManager>();
+            using var server = LocalServer.Server.Start();
+            app.Resolve<TalreLin.AccountServices.Backend.ConnectionChecker.Settings>().endpoint = server.BaseUri.ToString();
+            app.Resolve<IUserTypeManager>().UserType = UserType.Student;
+            SyncFrames.Run(app.Resolve<LoginAccessControllerMultiplexer>().Login());
+            // Each send takes a few frames, so the second report is published while the first is on its way.
+            app.Resolve<NetworkStub>().Delay = 0.1f;
+
+            foreach (var name in new[] { "Addition_1", "Addition_2" })
+                reports.Publish(new ActivityReport("1", "Addition", name, "Adding", 2, true, 30, DateTime.UtcNow, 3, "1.0"));
+            Player.RunFrames(60);
+
+            Assert.Equal(new[] { "Addition_1", "Addition_2" }, app.Resolve<BackendStub>().Reports.Select(r => r.activityConfigurationName));
+            Assert.Empty(reports.GetState().reportsToSend);
         }
     }
 }

@@ -52,6 +52,8 @@ namespace TalreLin.School.Reports
 
         private CancellationTokenSource sendQueueCancellation;
 
+        private bool sending;
+
         private JsonSerializor serializer = new JsonSerializor();
 
         private int maximumReportsReachedCount = 0;
@@ -196,8 +198,11 @@ namespace TalreLin.School.Reports
             
             if (loginAccessController.LoggedInAndSessionValid())
             {
-                // Each call starts a new send and disposes the previous token source without
-                // cancelling it, so earlier sends keep running.
+                // A send already running sends the reports published meanwhile once it is done.
+                if (sending)
+                {
+                    return;
+                }
                 sendQueueCancellation?.Dispose();
                 sendQueueCancellation = new CancellationTokenSource();
                 SendQueueAsync(sendQueueCancellation.Token).Forget();
@@ -213,8 +218,9 @@ namespace TalreLin.School.Reports
         
         private async UniTask SendQueueAsync(CancellationToken cancellationToken)
         {
-            // Works on snapshots. Reports enqueued while sending are lost when the queue is
-            // replaced below.
+            sending = true;
+            // Works on a snapshot. Reports enqueued while sending stay in the queue and are sent
+            // next.
             var reportsToSendAgain = new List<ActivityReport>(reportsToSend);
             var actuallySentReports = new List<ActivityReport>(reportsToSend);
 
@@ -245,11 +251,18 @@ namespace TalreLin.School.Reports
 
             Debug.Log($"Send reports completed: {successfulRequests} successfully sent, {failedRequests} failed. {reportsToSendAgain.Count} will be sent again.");
             
-            // The new queue holds only the failures and has no capacity handler attached, so
-            // capacity hits after this are no longer counted.
-            this.reportsToSend = new CappedQueue<ActivityReport>(maximalQueueSize, reportsToSendAgain);
+            // The new queue holds the failures and the reports enqueued meanwhile, and has no
+            // capacity handler attached, so capacity hits after this are no longer counted.
+            var enqueuedMeanwhile = reportsToSend.Skip(actuallySentReports.Count).ToList();
+            this.reportsToSend = new CappedQueue<ActivityReport>(maximalQueueSize, reportsToSendAgain.Concat(enqueuedMeanwhile));
             PersistQueue(this.reportsToSend);
             PersistReachedCount(maximumReportsReachedCount);
+            sending = false;
+
+            if (enqueuedMeanwhile.Count > 0 && !cancellationToken.IsCancellationRequested)
+            {
+                SendQueue();
+            }
         }
 
         #region Queue persistance
