@@ -255,7 +255,8 @@ namespace School.Tests
         protected ActivityViewManager StartHub(string sceneAliases)
         {
             app.Resolve<ISyncProfileManager>().AddAndSelect(new Profile("1", "Ann"));
-            RegisterProfileScene(() => new ProfileSettings(), diskStorage: false);
+            // The profile scene's installer of the quiz views, that each activity scene resolves with its own star bar.
+            RegisterProfileScene(diskStorage: false, scene => scene.Installers = scene.Installers.Append(Child(scene.transform, "Views", typeof(ActivityQuizViewInstaller)).GetComponent<ActivityQuizViewInstaller>()).ToArray());
             ActivityViewManager hub = null;
             // The hub's manager stands outside the scene's objects: only the card's launch is played here.
             var manager = new GameObject("Hub");
@@ -271,21 +272,6 @@ namespace School.Tests
             SyncFrames.Run(start.Execute());
             UnityEngine.StandIn.Player.Frame();
             return hub;
-        }
-
-        class ProfileSettings : Installer<ProfileSettings>
-        {
-            public override void InstallBindings()
-            {
-                Container.BindInstance(new StickerManager.Settings { stickers = new List<Sticker>(), stickerBundles = new List<StickerBundle>(),
-                    stickerResources = new List<string>(), stickerBundleResources = new List<string>() });
-                Container.BindInstance(new StickerPackManager.Settings { stickerPacks = new TextAsset("name;threshold;stickers;tags;forced") });
-                Container.BindInstance(new ActivityReportManager.Settings());
-                // The profile scene's installer of the quiz views, that each activity scene resolves with its own star bar.
-                var views = new GameObject("Views").AddComponent<ActivityQuizViewInstaller>();
-                Container.Inject(views);
-                views.InstallBindings();
-            }
         }
 
         protected static Transform Child(Transform parent, string name, params Type[] components)

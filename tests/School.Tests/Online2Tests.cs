@@ -93,7 +93,7 @@ namespace School.Tests
         {
             var profile = LoginAsStudent();
             SyncFrames.Run(UniTask.WaitUntil(() => !container.Resolve<ISynchronizerManager<IProfile>>().Get(profile).IsSynchronizing));
-            HostTest.RegisterProfileScene(() => new ScenesTests.SceneSettings(), diskStorage: true);
+            HostTest.RegisterProfileScene(diskStorage: true);
             SceneContext.RegisterScene("ScHubProgression", _ => { });
             SyncFrames.Run(container.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
             return container.Resolve<SceneContextRegistry>().GetSceneContextForScene("ProfileContext")
