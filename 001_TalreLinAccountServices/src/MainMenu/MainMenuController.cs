@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Cysharp.Threading.Tasks;
+using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Profiles.Views;
 using JetBrains.Annotations;
 using Ralvania.Profiles;
@@ -29,6 +30,7 @@ namespace TalreLin.AccountServices.MainMenu
         [Inject] private ILoginAccessController loginAccess;
         [SerializeField] private float startVolume = .5f;
         [Inject] private ISyncProfileManager profileManager;
+        [Inject] private ProfileAvatarBundle profileAvatarBundle;
         [SerializeField] [InjectOptional] private Settings settings;
 
         [Header("Dependencies")] 
@@ -88,6 +90,7 @@ namespace TalreLin.AccountServices.MainMenu
             // The 200 ms wait is cancelled if this object is destroyed first, so SetVisible never
             // runs on a destroyed selector.
             await UniTask.Delay(200, cancellationToken: this.GetCancellationTokenOnDestroy()); // This is a workaround so that if the application just started, it prevent seeing the rotation on the selector, new items look fine. 
+            profileSelector.Populate(profileManager.Select(profile => profile.ToViewData(profileAvatarBundle)));
             profileSelector.SetVisible(profileSelector.Profiles.Any());
         }
 

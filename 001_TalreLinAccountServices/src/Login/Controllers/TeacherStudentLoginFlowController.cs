@@ -276,7 +276,11 @@ namespace TalreLin.AccountServices.Login.Controllers
                             // writes into this object.
                             if (!profile.GetGroups().Any())
                             {
+                                // A student with no class is on their first access: the join
+                                // screen joins by code, then the student goes on as a student.
+                                userTypeManager.UserType = UserType.StudentTokenFirstAccess;
                                 await PlayClassCodeInput(token);
+                                userTypeManager.UserType = UserType.Student;
                             }
 
                             if (string.IsNullOrEmpty(profile.GetAvatar()) || profile.GetAvatar() == "none")
@@ -287,6 +291,11 @@ namespace TalreLin.AccountServices.Login.Controllers
                             await StartStudentSession(token);
                             return; // EXIT
                         }
+                    // A parent starts the session as an already signed-in non-student does
+                    // (Play), with no class onboarding.
+                    case UserType.Parent:
+                        await StartTeacherSession(token);
+                        return; // EXIT
                     // The teacher types share one path; any other user type
                     // leaves the switch and the method returns without starting a session.
                     case UserType.Teacher:
