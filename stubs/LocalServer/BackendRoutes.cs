@@ -218,7 +218,7 @@ namespace LocalServer
         Response StudentFor(BackendUser user, string id, out BackendUser student)
         {
             if (!Backend.Users.TryGetValue(id, out student) || student.teacher) return Error("not_found", 404);
-            return user.teacher ? null : Error("forbidden", 403);
+            return user.teacher || user.id == id ? null : Error("forbidden", 403);
         }
     }
 }

@@ -176,7 +176,7 @@ namespace School.Tests
         }
 
         /// <summary>Answers the choice dialog that shows this message, once it is open, as the user would.</summary>
-        static void Answer(string message, string button)
+        internal static void Answer(string message, string button)
         {
             UserChoiceDialog Open() => Object.FindObjectsOfType<UserChoiceDialog>().FirstOrDefault(d => d.transform.Find("Message").GetComponent<Text>().text == message);
             for (var frame = 0; Open() == null; frame++) { Assert.True(frame < 5000); Player.Frame(); System.Threading.Thread.Sleep(1); }

@@ -11,7 +11,9 @@ using TalreLin.AccountServices.Installers;
 using TalreLin.AccountServices.Login.Views;
 using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Profiles.Views;
+using TalreLin.AccountServices.Utilities.InputCodeComponent.Scripts;
 using UnityEngine.UI;
+using valrovia.ViewSystem;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -39,9 +41,9 @@ namespace School.Tests
 
         static T Make<T>(Transform parent, params (string field, object value)[] fields) where T : Component
         {
-            var item = new GameObject(typeof(T).Name).AddComponent<T>();
-            item.transform.SetParent(parent);
-            return Set(item, fields);
+            var item = new GameObject(typeof(T).Name);
+            item.transform.SetParent(parent); // under the inactive scene context, so that it wakes once injected
+            return Set(item.AddComponent<T>(), fields);
         }
 
         /// <summary>Sets serialized fields as the scene would.</summary>
@@ -82,6 +84,130 @@ namespace School.Tests
             Assert.NotSame(played, sessions.GetCurrent().PlaySession);
         }
     
+        /// <summary>The login scene with the online flow controller and its five screens: those the test builds, the others inactive.</summary>
+        static void LoadLoginScene(Func<Transform, Component[]> screens)
+        {
+            SceneContext.RegisterScene("ScLoginAccess", context =>
+            {
+                context.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { Resources.Load<LoginAccessMode>("AccountServices/Online").DefaultStartSceneController };
+                var others = new GameObject("Others");
+                others.SetActive(false);
+                others.transform.SetParent(context.transform);
+                Make<Camera>(context.transform).tag = "MainCamera";
+                var built = screens(context.transform).ToList();
+                foreach (var type in new[] { typeof(UserTypeSelectionMenuController), typeof(WelcomeBackMenuController), typeof(AvatarSelectionMenuController), typeof(JoinClassMenuController), typeof(UnconventionalOnboardingMenuController) })
+                    if (!built.Any(screen => screen.GetType() == type)) built.Add(others.AddComponent(type));
+                SceneContext.ExtraBindingsInstallMethod = scene => built.ForEach(screen => scene.Bind(screen.GetType()).FromInstance(screen));
+            });
+            UnityEngine.SceneManagement.SceneManager.LoadScene("ScLoginAccess");
+            Player.Frame();
+        }
+
+        /// <summary>A screen's view: hidden until its controller plays it.</summary>
+        static T Hidden<T>(Transform at, params (string field, object value)[] fields) where T : View => Set(Make<T>(at, fields), ("invisibleOnStart", true), ("visible", false));
+
+        static UserTypeSelectionMenuView UserTypes(Transform at) => Hidden<UserTypeSelectionMenuView>(at, ("studentButton", Make<Button>(at)), ("teacherButton", Make<Button>(at)),
+            ("parentButton", Make<Button>(at)), ("spinner", Make<View>(at)), ("overlay", Make<View>(at)));
+
+        /// <summary>Taps a button of a screen once the flow shows it (its Start, which listens, runs a frame after).</summary>
+        static void Tap(View screen, string button)
+        {
+            SyncFrames.Run(UniTask.WaitUntil(() => screen.Visible));
+            Player.RunFrames(5);
+            ((Button)screen.GetType().GetField(button, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).onClick.Invoke();
+        }
+
+        static bool SceneIs(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name && TransitionOver();
+
+        [Fact]
+        public void ANewStudentJoinsTheirClassByCodeAndKeepsTheAvatarTheyPick()
+        {
+            online.server.Backend.AddGroup("g1", "Class A", "ABCDE", "t1");
+            ((SignInBrowser)Ralvania.Browser.BrowserUtils.PlatformBrowser).Login = "s1";
+            var hubLoads = 0;
+            SceneContext.RegisterScene("ProfileContext", _ => { });
+            SceneContext.RegisterScene("ScHubProgression", _ => hubLoads++);
+            UserTypeSelectionMenuView types = null;
+            JoinClassMenuView join = null;
+            AvatarSelectionMenuView avatarScreen = null;
+            InputField code = null;
+            Button validateCode = null, nextAvatar = null, validateAvatar = null;
+            Image avatar = null;
+            LoadLoginScene(at =>
+            {
+                types = UserTypes(at);
+                code = Make<InputField>(at);
+                validateCode = Make<Button>(at);
+                var item = Make<CodeInputItemView>(at, ("text", Make<Text>(at)), ("cursor", new GameObject("Cursor")));
+                join = Hidden<JoinClassMenuView>(at, ("codeInputView", Make<CodeInputView>(at, ("codeInputItemPrefab", item), ("codeItemContainer", new GameObject("Items").transform),
+                    ("focusArea", Make<Button>(at)), ("codeInput", code), ("validateButton", validateCode), ("spinner", Make<View>(at)))));
+                (nextAvatar, validateAvatar, avatar) = (Make<Button>(at), Make<Button>(at), Make<Image>(at));
+                var avatars = Make<ProfileAvatarEditorView>(at, ("next", nextAvatar), ("previous", Make<Button>(at)), ("avatar", avatar), ("profile", new ProfileViewData()));
+                avatarScreen = Hidden<AvatarSelectionMenuView>(at, ("profileEditorView", Make<ProfileEditorView>(at, ("profileName", Make<InputField>(at)), ("overlay", Make<Button>(at)),
+                    ("validate", validateAvatar), ("close", Make<Button>(at)), ("avatarEditor", avatars), ("spinner", Make<View>(at)), ("inline", new GameObject("Inline").transform), ("profile", new ProfileViewData()))));
+                return new Component[] { Make<UserTypeSelectionMenuController>(at, ("screen", types)), Make<JoinClassMenuController>(at, ("screen", join)), Make<AvatarSelectionMenuController>(at, ("screen", avatarScreen)) };
+            });
+
+            Tap(types, "studentButton");
+            SyncFrames.Run(UniTask.WaitUntil(() => join.Visible));
+            Player.RunFrames(5);
+            code.text = "zzzzz";
+            validateCode.onClick.Invoke();
+            AccountServicesTests.Answer($"{container.Resolve<VALROVIA.Glocalization.LocalizationManager>().Get<string>("TalreLin.ErrorMessage.InvalidClassCode")} : ZZZZZ", "Ok");
+            SyncFrames.Run(UniTask.WaitUntil(() => code.text == ""));
+            Assert.True(join.Visible);
+            code.text = "abcde";
+            validateCode.onClick.Invoke();
+            SyncFrames.Run(UniTask.WaitUntil(() => avatarScreen.Visible));
+            Player.RunFrames(5);
+            nextAvatar.onClick.Invoke();
+            var chosen = avatar.sprite.name;
+            validateAvatar.onClick.Invoke();
+            SyncFrames.Run(UniTask.WaitUntil(() => hubLoads > 0));
+
+            var profile = container.Resolve<IProfileSessionManager>().GetCurrent().Profile;
+            Assert.Contains(online.server.Backend.Users["s1"], online.server.Backend.Groups[0].profiles);
+            Assert.Equal("g1", Assert.Single(profile.GetGroups()).Id);
+            Assert.Equal(chosen, profile.GetAvatar());
+            Assert.Equal(UserType.Student, container.Resolve<IUserTypeManager>().UserType);
+        }
+
+        [Fact]
+        public void AParentWhoSignsInReachesTheMainMenu()
+        {
+            online.server.Backend.AddUser("p1", "Pat");
+            ((SignInBrowser)Ralvania.Browser.BrowserUtils.PlatformBrowser).Login = "p1";
+            UserTypeSelectionMenuView types = null;
+            LoadLoginScene(at => new Component[] { Make<UserTypeSelectionMenuController>(at, ("screen", types = UserTypes(at))) });
+
+            Tap(types, "parentButton");
+            SyncFrames.Run(UniTask.WaitUntil(() => SceneIs("MainMenu")));
+            Assert.True(container.Resolve<LoginAccessControllerMultiplexer>().LoggedIn);
+        }
+
+        [Fact]
+        public void ATeacherWithNoClassIsOnboardedUntilTheirFirstClassExists()
+        {
+            online.server.Backend.AddUser("t1", "Tom", teacher: true);
+            ((SignInBrowser)Ralvania.Browser.BrowserUtils.PlatformBrowser).Login = "t1";
+            UserTypeSelectionMenuView types = null;
+            UnconventionalOnboardingMenuView onboarding = null;
+            LoadLoginScene(at =>
+            {
+                onboarding = Hidden<UnconventionalOnboardingMenuView>(at, ("onboardingMessage", Make<Text>(at)), ("goToTalreLinAccountButton", Make<Button>(at)),
+                    ("spinner", Make<View>(at)), ("noomAnimator", Make<Animator>(at)), ("profile", new ProfileViewData { name = "Tom" }));
+                return new Component[] { Make<UserTypeSelectionMenuController>(at, ("screen", types = UserTypes(at))), Make<UnconventionalOnboardingMenuController>(at, ("screen", onboarding)) };
+            });
+
+            Tap(types, "teacherButton");
+            Tap(onboarding, "goToTalreLinAccountButton");
+            online.server.Backend.AddGroup("g1", "Class A", "ABCDE", "t1");
+            AccountServicesTests.Answer(container.Resolve<VALROVIA.Glocalization.LocalizationManager>().Get<string>("TalreLin.UnconventionalOnboardingMenu.WaitMessage"), "Ok");
+            SyncFrames.Run(UniTask.WaitUntil(() => SceneIs("MainMenu")));
+            Assert.Contains(Player.OpenedUrls, url => url.EndsWith("/classes"));
+            Assert.False(onboarding.Visible);
+        }
+
         [Fact]
         public void AStudentStillSignedInIsWelcomedBackAndStartsTheSessionFromTheAvatar()
         {
@@ -93,23 +219,14 @@ namespace School.Tests
             SceneContext.RegisterScene("ScHubProgression", _ => hubLoads++);
             Button launch = null;
             WelcomeBackMenuView welcome = null;
-            SceneContext.RegisterScene("ScLoginAccess", context =>
+            LoadLoginScene(at =>
             {
-                context.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { Resources.Load<LoginAccessMode>("AccountServices/Online").DefaultStartSceneController };
-                // The login scene's screens: this path shows only the welcome-back one, the others stay inactive.
-                var others = new GameObject("Others").transform;
-                others.gameObject.SetActive(false);
-                others.SetParent(context.transform);
-                var screens = new Component[] { Make<UserTypeSelectionMenuController>(others), Make<AvatarSelectionMenuController>(others), Make<JoinClassMenuController>(others), Make<UnconventionalOnboardingMenuController>(others) }.ToList();
-                var at = context.transform;
-                welcome = Make<WelcomeBackMenuView>(at, ("invisibleOnStart", true), ("visible", false), ("profile", new ProfileViewData()), ("wrongUserButton", Make<Button>(at)), ("wrongUserButtonText", Make<Text>(at)), ("welcomeBackMessage", Make<Text>(at)));
+                welcome = Hidden<WelcomeBackMenuView>(at, ("profile", new ProfileViewData()), ("wrongUserButton", Make<Button>(at)), ("wrongUserButtonText", Make<Text>(at)), ("welcomeBackMessage", Make<Text>(at)));
                 launch = Make<Button>(at);
                 Set(welcome, ("profileAvatarView", Make<ProfileAvatarView>(at, ("image", Make<Image>(at)), ("launch", launch), ("profile", new ProfileViewData()))));
-                screens.Add(Make<WelcomeBackMenuController>(at, ("screen", welcome)));
-                SceneContext.ExtraBindingsInstallMethod = scene => screens.ForEach(screen => scene.Bind(screen.GetType()).FromInstance(screen));
+                return new Component[] { Make<WelcomeBackMenuController>(at, ("screen", welcome)) };
             });
 
-            UnityEngine.SceneManagement.SceneManager.LoadScene("ScLoginAccess");
             // Hidden until the flow's welcome-back screen plays and shows it.
             SyncFrames.Run(UniTask.WaitUntil(() => welcome.Visible));
             Player.RunFrames(5); // the screens' Start (which listens to the avatar) runs a frame after they show
