@@ -39,7 +39,7 @@ namespace School.Tests
 
         static bool TransitionOver() => UnityEngine.Object.FindObjectOfType<TalreLin.Transitions.MonoTransitioner>() == null;
 
-        static T Make<T>(Transform parent, params (string field, object value)[] fields) where T : Component
+        internal static T Make<T>(Transform parent, params (string field, object value)[] fields) where T : Component
         {
             var item = new GameObject(typeof(T).Name);
             item.transform.SetParent(parent); // under the inactive scene context, so that it wakes once injected
@@ -47,7 +47,7 @@ namespace School.Tests
         }
 
         /// <summary>Sets serialized fields as the scene would.</summary>
-        static T Set<T>(T item, params (string field, object value)[] fields)
+        internal static T Set<T>(T item, params (string field, object value)[] fields)
         {
             foreach (var (field, value) in fields)
                 for (var type = item.GetType(); type != null; type = type.BaseType)

@@ -7,7 +7,10 @@ using Ralvania.Profiles.Session;
 using Ralvania.Profiles.Storage;
 using Ralvania.Profiles.Synchronization.State;
 using Ralvania.Synchronization;
+using TalreLin.AccountServices.MainMenu;
+using TalreLin.AccountServices.Profiles.Views;
 using UnityEngine;
+using UnityEngine.UI;
 using VALROVIA.Persistence;
 using Xunit;
 
@@ -94,6 +97,40 @@ namespace School.Tests
             var commit = new Commit(new byte[] { 1 }, new Dictionary<string, string>());
             stateManager.UpdateState(commit);
             Assert.Same(commit, seen.Single());
+        }
+    }
+
+    /// <summary>The profile screens on the host's offline School account services, their objects made as the scene holds them.</summary>
+    public class ProfileScreensTests : HostTest
+    {
+        [Fact]
+        public void TheMainMenuListsThePupilsAndStartsTheOneChosen()
+        {
+            var profiles = app.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>();
+            profiles.Add(new Profile("1", "Ann"));
+            profiles.Add(new Profile("2", "Ben"));
+            Zenject.SceneContext.RegisterScene("ProfileContext", _ => { });
+            Zenject.SceneContext.RegisterScene("ScHubProgression", _ => { });
+            ProfileSelectorView selector = null;
+            Button launch = null, next = null;
+            Zenject.SceneContext.RegisterScene("MainMenu", context =>
+            {
+                var at = context.transform;
+                Claim001Tests.Make<Camera>(at).tag = "MainCamera";
+                (launch, next) = (Claim001Tests.Make<Button>(at), Claim001Tests.Make<Button>(at));
+                selector = Claim001Tests.Make<ProfileSelectorView>(at, ("launch", launch), ("previous", Claim001Tests.Make<Button>(at)), ("next", next), ("profiles", new List<ProfileViewData>()),
+                    ("avatar", Claim001Tests.Make<ProfileAvatarView>(at, ("image", Claim001Tests.Make<Image>(at)), ("launch", Claim001Tests.Make<Button>(at)), ("profile", new ProfileViewData()))),
+                    ("name", Claim001Tests.Make<ProfileNameView>(at, ("text", Claim001Tests.Make<Text>(at)))));
+                Claim001Tests.Make<MainMenuController>(at, ("titleContainer", new GameObject("Title")), ("tutorArrow", new GameObject("Arrow")), ("profileSelector", selector),
+                    ("pedestal", Claim001Tests.Make<Image>(at)), ("customDecorContainer", at));
+            });
+
+            SyncFrames.Run(app.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
+            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => selector.Visible));
+            Assert.Equal(new[] { "Ann", "Ben" }, selector.Profiles.Select(p => p.name));
+            next.onClick.Invoke();
+            launch.onClick.Invoke();
+            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => app.Resolve<IProfileSessionManager>().GetCurrent()?.Profile.Id == "2"));
         }
     }
 }
