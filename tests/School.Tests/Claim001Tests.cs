@@ -103,8 +103,16 @@ namespace School.Tests
             Player.Frame();
         }
 
+        internal static T Get<T>(object item, string field) => (T)item.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
+
+        /// <summary>A profile editor as the scenes hold it: name field, avatar arrows, validate; hidden until shown.</summary>
+        internal static ProfileEditorView Editor(Transform at, bool randomizeAvatarOnOpen = false) => Hidden<ProfileEditorView>(at, ("profileName", Make<InputField>(at)),
+            ("overlay", Make<Button>(at)), ("validate", Make<Button>(at)), ("close", Make<Button>(at)), ("spinner", Make<View>(at)), ("inline", new GameObject("Inline").transform),
+            ("avatarEditor", Make<ProfileAvatarEditorView>(at, ("next", Make<Button>(at)), ("previous", Make<Button>(at)), ("avatar", Make<Image>(at)), ("profile", new ProfileViewData()))),
+            ("profile", new ProfileViewData()), ("randomizeAvatarOnOpen", randomizeAvatarOnOpen));
+
         /// <summary>A screen's view: hidden until its controller plays it.</summary>
-        static T Hidden<T>(Transform at, params (string field, object value)[] fields) where T : View => Set(Make<T>(at, fields), ("invisibleOnStart", true), ("visible", false));
+        internal static T Hidden<T>(Transform at, params (string field, object value)[] fields) where T : View => Set(Make<T>(at, fields), ("invisibleOnStart", true), ("visible", false));
 
         static UserTypeSelectionMenuView UserTypes(Transform at) => Hidden<UserTypeSelectionMenuView>(at, ("studentButton", Make<Button>(at)), ("teacherButton", Make<Button>(at)),
             ("parentButton", Make<Button>(at)), ("spinner", Make<View>(at)), ("overlay", Make<View>(at)));
@@ -114,7 +122,7 @@ namespace School.Tests
         {
             SyncFrames.Run(UniTask.WaitUntil(() => screen.Visible));
             Player.RunFrames(5);
-            ((Button)screen.GetType().GetField(button, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).onClick.Invoke();
+            Get<Button>(screen, button).onClick.Invoke();
         }
 
         static bool SceneIs(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name && TransitionOver();
@@ -131,8 +139,8 @@ namespace School.Tests
             JoinClassMenuView join = null;
             AvatarSelectionMenuView avatarScreen = null;
             InputField code = null;
-            Button validateCode = null, nextAvatar = null, validateAvatar = null;
-            Image avatar = null;
+            Button validateCode = null;
+            ProfileEditorView editor = null;
             LoadLoginScene(at =>
             {
                 types = UserTypes(at);
@@ -141,10 +149,7 @@ namespace School.Tests
                 var item = Make<CodeInputItemView>(at, ("text", Make<Text>(at)), ("cursor", new GameObject("Cursor")));
                 join = Hidden<JoinClassMenuView>(at, ("codeInputView", Make<CodeInputView>(at, ("codeInputItemPrefab", item), ("codeItemContainer", new GameObject("Items").transform),
                     ("focusArea", Make<Button>(at)), ("codeInput", code), ("validateButton", validateCode), ("spinner", Make<View>(at)))));
-                (nextAvatar, validateAvatar, avatar) = (Make<Button>(at), Make<Button>(at), Make<Image>(at));
-                var avatars = Make<ProfileAvatarEditorView>(at, ("next", nextAvatar), ("previous", Make<Button>(at)), ("avatar", avatar), ("profile", new ProfileViewData()));
-                avatarScreen = Hidden<AvatarSelectionMenuView>(at, ("profileEditorView", Make<ProfileEditorView>(at, ("profileName", Make<InputField>(at)), ("overlay", Make<Button>(at)),
-                    ("validate", validateAvatar), ("close", Make<Button>(at)), ("avatarEditor", avatars), ("spinner", Make<View>(at)), ("inline", new GameObject("Inline").transform), ("profile", new ProfileViewData()))));
+                avatarScreen = Hidden<AvatarSelectionMenuView>(at, ("profileEditorView", editor = Editor(at)));
                 return new Component[] { Make<UserTypeSelectionMenuController>(at, ("screen", types)), Make<JoinClassMenuController>(at, ("screen", join)), Make<AvatarSelectionMenuController>(at, ("screen", avatarScreen)) };
             });
 
@@ -160,9 +165,10 @@ namespace School.Tests
             validateCode.onClick.Invoke();
             SyncFrames.Run(UniTask.WaitUntil(() => avatarScreen.Visible));
             Player.RunFrames(5);
-            nextAvatar.onClick.Invoke();
-            var chosen = avatar.sprite.name;
-            validateAvatar.onClick.Invoke();
+            var avatars = Get<ProfileAvatarEditorView>(editor, "avatarEditor");
+            Get<Button>(avatars, "next").onClick.Invoke();
+            var chosen = Get<Image>(avatars, "avatar").sprite.name;
+            Get<Button>(editor, "validate").onClick.Invoke();
             SyncFrames.Run(UniTask.WaitUntil(() => hubLoads > 0));
 
             var profile = container.Resolve<IProfileSessionManager>().GetCurrent().Profile;

@@ -10,7 +10,9 @@ using Ralvania.Synchronization;
 using TalreLin.AccountServices.MainMenu;
 using TalreLin.AccountServices.Profiles.Views;
 using UnityEngine;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
+using valrovia.ViewSystem;
 using VALROVIA.Persistence;
 using Xunit;
 
@@ -103,14 +105,85 @@ namespace School.Tests
     /// <summary>The profile screens on the host's offline School account services, their objects made as the scene holds them.</summary>
     public class ProfileScreensTests : HostTest
     {
+        static T Make<T>(Transform at, params (string field, object value)[] fields) where T : Component => Claim001Tests.Make<T>(at, fields);
+        static T Get<T>(object item, string field) => Claim001Tests.Get<T>(item, field);
+
+        /// <summary>A profile row as its prefab holds it: name, avatar, and the edit, delete and synchronize actions.</summary>
+        static ProfileListItemView Row()
+        {
+            var assets = new GameObject("Assets"); // a prefab never wakes; its clones do
+            assets.SetActive(false);
+            var row = Make<ProfileListItemView>(assets.transform);
+            var actions = new GameObject("Actions", typeof(RectTransform));
+            actions.transform.SetParent(row.transform);
+            foreach (var action in new[] { "edit", "delete", "synchronize" })
+                Make<ProfileListItemActionView>(actions.transform, ("action", action), ("button", Make<Button>(row.transform)), ("icon", Make<Image>(row.transform)));
+            return Claim001Tests.Set(row, ("canvasGroup", Make<CanvasGroup>(row.transform)), ("profileName", Make<Text>(row.transform)), ("profileAvatar", Make<Image>(row.transform)),
+                ("actionContainer", actions.transform), ("profile", new ProfileViewData()));
+        }
+
+        static void Press(ProfileListItemView row, string action)
+        {
+            Player.RunFrames(2); // a new row hooks its actions in Start
+            Get<Button>(row.GetAction(action), "button").onClick.Invoke();
+        }
+
+        [Fact]
+        public void ALocalProfileIsCreatedRenamedAndDeletedFromTheManagementScreen()
+        {
+            var profiles = app.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>();
+            Button create = null;
+            ProfileListView list = null;
+            ProfileEditorView creator = null, editor = null;
+            Zenject.SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), context =>
+            {
+                var at = context.transform;
+                Make<Camera>(at).tag = "MainCamera";
+                var content = new GameObject("Content", typeof(RectTransform), typeof(GridLayoutGroup));
+                content.transform.SetParent(at);
+                var scroll = Make<ScrollRect>(at);
+                scroll.content = (RectTransform)content.transform;
+                list = Make<ProfileListView>(at, ("scrollRect", scroll), ("fadeEmptyMessage", Make<CanvasGroup>(at)), ("fadeContent", Make<CanvasGroup>(at)),
+                    ("settings", new ProfileListView.Settings { profileListItemPrefab = Row(), emptyMessageEnabled = true }));
+                (create, creator, editor) = (Make<Button>(at), Claim001Tests.Editor(at, randomizeAvatarOnOpen: true), Claim001Tests.Editor(at));
+                Make<TalreLin.AccountServices.Profiles.Controller.ProfileManagementController>(at, ("importController", Make<TalreLin.AccountServices.Profiles.Controller.ProfileImportController>(at,
+                    ("importLaunchButton", Make<Button>(at)))), ("backButton", Make<Button>(at)), ("createProfileButton", create), ("profileList", list), ("creatorView", creator), ("editorView", editor));
+            });
+            Player.RunFrames(2);
+
+            Assert.True(create.gameObject.activeSelf);
+            create.onClick.Invoke();
+            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => creator.Visible));
+            Player.Frame();
+            Assert.False(Get<Button>(creator, "validate").interactable); // a blank name
+            Get<InputField>(creator, "profileName").text = "  Cleo   Lee ";
+            Get<Button>(creator, "validate").onClick.Invoke();
+            var cleo = profiles.Single();
+            Assert.Equal("Cleo Lee", cleo.Nickname);
+            Assert.NotNull(app.Resolve<ProfileAvatarBundle>().GetAvatar(TalreLin.AccountServices.Profiles.ProfileExtensions.GetAvatar(cleo)));
+            var row = list.GetProfileItem(cleo.Id);
+
+            Press(row, "edit");
+            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => editor.Visible));
+            Get<InputField>(editor, "profileName").text = "Cleo";
+            Get<Button>(editor, "validate").onClick.Invoke();
+            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => row.Profile.name == "Cleo"));
+            Assert.Equal("Cleo", profiles.Single().Nickname);
+
+            Press(row, "delete");
+            AccountServicesTests.Answer(TalreLin.AccountServices.Localization.LegacyLocalizationManager.Get("TalreLin.Profiles.Delete.Warn.Message", "Cleo"), "Ok");
+            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => !profiles.Any() && !list.ContainsProfileItem(cleo.Id)));
+        }
+
         [Fact]
         public void TheMainMenuListsThePupilsAndStartsTheOneChosen()
         {
             var profiles = app.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>();
             profiles.Add(new Profile("1", "Ann"));
             profiles.Add(new Profile("2", "Ben"));
-            Zenject.SceneContext.RegisterScene("ProfileContext", _ => { });
-            Zenject.SceneContext.RegisterScene("ScHubProgression", _ => { });
+            RegisterProfileScene(() => new ScenesTests.SceneSettings(), diskStorage: false);
+            var hubLoads = 0;
+            Zenject.SceneContext.RegisterScene("ScHubProgression", _ => hubLoads++);
             ProfileSelectorView selector = null;
             Button launch = null, next = null;
             Zenject.SceneContext.RegisterScene("MainMenu", context =>
@@ -130,7 +203,8 @@ namespace School.Tests
             Assert.Equal(new[] { "Ann", "Ben" }, selector.Profiles.Select(p => p.name));
             next.onClick.Invoke();
             launch.onClick.Invoke();
-            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => app.Resolve<IProfileSessionManager>().GetCurrent()?.Profile.Id == "2"));
+            SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => hubLoads > 0));
+            Assert.Equal("2", app.Resolve<IProfileSessionManager>().GetCurrent().Profile.Id);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace School.Tests
     public class ScenesTests : HostTest
     {
         /// <summary>The profile scene's serialized settings (no stickers, packs or reports needed here).</summary>
-        class SceneSettings : Installer<SceneSettings>
+        internal class SceneSettings : Installer<SceneSettings>
         {
             public override void InstallBindings()
             {
