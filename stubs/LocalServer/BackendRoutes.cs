@@ -149,7 +149,7 @@ namespace LocalServer
 
             Map("PUT", "/api/v2/profiles/([^/]+)", r => Authorized(r, user =>
             {
-                var error = StudentFor(user, r.Match.Groups[1].Value, out var student);
+                var error = StudentFor(user, r.Match.Groups[1].Value, out var student, own: true);
                 if (error != null) return error;
                 student.username = (string)JObject.Parse(r.Text)["username"];
                 return Response.Json(student);
@@ -214,11 +214,11 @@ namespace LocalServer
             return handler(user);
         }
 
-        /// <summary>Students read and write profiles through their teacher; a student's own call is refused.</summary>
-        Response StudentFor(BackendUser user, string id, out BackendUser student)
+        /// <summary>Students read and write profiles through their teacher; a student may only update their own (own).</summary>
+        Response StudentFor(BackendUser user, string id, out BackendUser student, bool own = false)
         {
             if (!Backend.Users.TryGetValue(id, out student) || student.teacher) return Error("not_found", 404);
-            return user.teacher || user.id == id ? null : Error("forbidden", 403);
+            return user.teacher || own && user.id == id ? null : Error("forbidden", 403);
         }
     }
 }
