@@ -215,6 +215,40 @@ namespace School.Tests
         }
 
         [Fact]
+        public void ATeacherImportsAPupilOfTheirClass()
+        {
+            online.server.Backend.AddUser("t1", "Tom", teacher: true);
+            online.server.Backend.AddGroup("g1", "Class A", "ABCDE", "t1").profiles.Add(online.server.Backend.Users["s1"]);
+            container.Resolve<IUserTypeManager>().UserType = UserType.Teacher;
+            ((SignInBrowser)Ralvania.Browser.BrowserUtils.PlatformBrowser).Login = "t1";
+            SyncFrames.Run(container.Resolve<LoginAccessControllerMultiplexer>().Login());
+            Button launch = null;
+            ProfileListView rows = null;
+            SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), context =>
+            {
+                var at = context.transform;
+                var tab = Make<Toggle>(new GameObject("Assets").transform);
+                tab.transform.parent.gameObject.SetActive(false);
+                Make<Text>(tab.transform);
+                rows = ProfileScreensTests.List(at, null);
+                var tabs = Make<ToggleGroup>(at);
+                var list = Make<ProfileMultiList>(at, ("profileList", rows), ("toggleGroup", tabs), ("profiles", new System.Collections.Generic.List<ProfileViewData>()),
+                    ("settings", new ProfileMultiList.Settings { tabPrefab = tab, listSettings = new ProfileListView.Settings() }));
+                var view = Hidden<ProfileImportView>(at, ("profileList", list), ("importMultiple", Make<Button>(at)), ("waiting", Make<View>(at)), ("link", Make<Button>(at)),
+                    ("linkDisplay", Make<Text>(at)), ("viewSettings", new ProfileImportViewSettings { importSingleItemPrefab = ProfileScreensTests.Row("import") }));
+                Make<TalreLin.AccountServices.Profiles.Controller.ProfileImportController>(at, ("importLaunchButton", launch = Make<Button>(at)), ("importView", view));
+            });
+            Player.RunFrames(2);
+
+            launch.onClick.Invoke();
+            SyncFrames.Run(UniTask.WaitUntil(() => rows.ContainsProfileItem("s1")));
+            ProfileScreensTests.Press(rows.GetProfileItem("s1"), "import");
+            var profiles = container.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>();
+            SyncFrames.Run(UniTask.WaitUntil(() => profiles.Get("s1") != null));
+            Assert.Equal("Ada", profiles.Get("s1").Nickname);
+        }
+
+        [Fact]
         public void AStudentStillSignedInIsWelcomedBackAndStartsTheSessionFromTheAvatar()
         {
             var profile = LoginAsStudent();

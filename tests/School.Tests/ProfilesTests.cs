@@ -108,21 +108,32 @@ namespace School.Tests
         static T Make<T>(Transform at, params (string field, object value)[] fields) where T : Component => Claim001Tests.Make<T>(at, fields);
         static T Get<T>(object item, string field) => Claim001Tests.Get<T>(item, field);
 
-        /// <summary>A profile row as its prefab holds it: name, avatar, and the edit, delete and synchronize actions.</summary>
-        static ProfileListItemView Row()
+        /// <summary>A profile row as its prefab holds it: name, avatar and its actions.</summary>
+        internal static ProfileListItemView Row(params string[] actionNames)
         {
             var assets = new GameObject("Assets"); // a prefab never wakes; its clones do
             assets.SetActive(false);
             var row = Make<ProfileListItemView>(assets.transform);
             var actions = new GameObject("Actions", typeof(RectTransform));
             actions.transform.SetParent(row.transform);
-            foreach (var action in new[] { "edit", "delete", "synchronize" })
+            foreach (var action in actionNames)
                 Make<ProfileListItemActionView>(actions.transform, ("action", action), ("button", Make<Button>(row.transform)), ("icon", Make<Image>(row.transform)));
             return Claim001Tests.Set(row, ("canvasGroup", Make<CanvasGroup>(row.transform)), ("profileName", Make<Text>(row.transform)), ("profileAvatar", Make<Image>(row.transform)),
                 ("actionContainer", actions.transform), ("profile", new ProfileViewData()));
         }
 
-        static void Press(ProfileListItemView row, string action)
+        /// <summary>A scrolling list of profile rows.</summary>
+        internal static ProfileListView List(Transform at, ProfileListItemView row)
+        {
+            var content = new GameObject("Content", typeof(RectTransform), typeof(GridLayoutGroup));
+            content.transform.SetParent(at);
+            var scroll = Make<ScrollRect>(at);
+            scroll.content = (RectTransform)content.transform;
+            return Make<ProfileListView>(at, ("scrollRect", scroll), ("fadeEmptyMessage", Make<CanvasGroup>(at)), ("fadeContent", Make<CanvasGroup>(at)),
+                ("settings", new ProfileListView.Settings { profileListItemPrefab = row, emptyMessageEnabled = true }));
+        }
+
+        internal static void Press(ProfileListItemView row, string action)
         {
             Player.RunFrames(2); // a new row hooks its actions in Start
             Get<Button>(row.GetAction(action), "button").onClick.Invoke();
@@ -139,12 +150,7 @@ namespace School.Tests
             {
                 var at = context.transform;
                 Make<Camera>(at).tag = "MainCamera";
-                var content = new GameObject("Content", typeof(RectTransform), typeof(GridLayoutGroup));
-                content.transform.SetParent(at);
-                var scroll = Make<ScrollRect>(at);
-                scroll.content = (RectTransform)content.transform;
-                list = Make<ProfileListView>(at, ("scrollRect", scroll), ("fadeEmptyMessage", Make<CanvasGroup>(at)), ("fadeContent", Make<CanvasGroup>(at)),
-                    ("settings", new ProfileListView.Settings { profileListItemPrefab = Row(), emptyMessageEnabled = true }));
+                list = List(at, Row("edit", "delete", "synchronize"));
                 (create, creator, editor) = (Make<Button>(at), Claim001Tests.Editor(at, randomizeAvatarOnOpen: true), Claim001Tests.Editor(at));
                 Make<TalreLin.AccountServices.Profiles.Controller.ProfileManagementController>(at, ("importController", Make<TalreLin.AccountServices.Profiles.Controller.ProfileImportController>(at,
                     ("importLaunchButton", Make<Button>(at)))), ("backButton", Make<Button>(at)), ("createProfileButton", create), ("profileList", list), ("creatorView", creator), ("editorView", editor));
