@@ -13,6 +13,10 @@ using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
+using TalreLin.School.Core.Activities.Quiz.Views;
+using TalreLin.School.Core.Curriculum;
+using TalreLin.School.Core.Progression;
+using TalreLin.Zenject.SceneContextHierarchy;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.PersoShape;
@@ -53,7 +57,7 @@ namespace School.Tests
                 Type TypeOf(MemberInfo m) => m is PropertyInfo p ? p.PropertyType : ((FieldInfo)m).FieldType;
                 var values = members.Select(m => Different(TypeOf(m), Get(config, m))).ToList();
                 var csv = string.Join(";", members.Select(m => m.Name)) + "\n" + string.Join(";", values);
-                var read = ActivityUtility.CSVToConfig(type, AppUtils.CleanCSVFile(csv)).Single();
+                var read = TalreLin.School.Core.Activities.ActivityUtility.CSVToConfig(type, AppUtils.CleanCSVFile(csv)).Single();
                 for (int i = 0; i < members.Count; i++)
                     if (!string.Equals(Get(read, members[i])?.ToString(), values[i], StringComparison.OrdinalIgnoreCase))
                         wrong.Add($"{type.Name}.{members[i].Name}: {Get(read, members[i])} for {values[i]}");
@@ -299,6 +303,106 @@ namespace School.Tests
             card.SetValue(7);
             Assert.Equal(7f, card.Vlb.Value);
             Assert.IsType<ValuableNums>(card.Vlb);
+        }
+    }
+
+    /// <summary>015 activities N to Z launched from a hub card, each with a config row given as its scene's default.</summary>
+    public class ActivitiesNZFromHubTests : HubActivityTest
+    {
+        /// <summary>Launches the activity from a card of the first session; its scene is built by <paramref name="build"/>.</summary>
+        T Launch<T>(string scene, string name, ActivityToolType tool, Func<Transform, T> build) where T : Component
+        {
+            T activity = null;
+            RegisterScene(scene, context =>
+            {
+                Child(context.transform, "Main Camera", typeof(Camera)).tag = "MainCamera";
+                activity = build(context.transform);
+                var (starBar, home) = (activity.GetComponentInChildren<ActivityQuizStarBarView>(true), Make<SceneContextMonoLoader>(context.transform, "Home"));
+                // The star bar's three marks (at a quarter, half and three quarters).
+                if (starBar) Serialized(starBar, "m_MarkSpot", new[] { 1, 2, 3 }.Select(i => Child(starBar.transform, "Mark" + i).gameObject).ToList());
+                // The scene's error tint, bound by the scene for the quizzes.
+                var error = Make<TalreLin.School.Core.Menus.ErrorFeedback.ErrorNotifier>(context.transform, "Error");
+                SceneContext.ExtraBindingsInstallMethod = c => { if (starBar) c.BindInstance(starBar); c.BindInstance(home); c.BindInstance(error); };
+                context.Installers = new MonoInstaller[] { Child(context.transform, "Input", typeof(NumericalInputInstaller)).GetComponent<NumericalInputInstaller>() };
+            });
+            var hub = StartHub($"{scene}:{name}");
+            var session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0];
+            hub.LaunchActivity(new ActivityInfo(name, "1", ActivityAdvancementType.Basic, tool, ActivityTrackingMode.Enabled) { Session = session }, StatusInfo.FromPath.StartedSessionList);
+            Until(() => activity);
+            return activity;
+        }
+
+        /// <summary>The activity's controller as its scene holds it, its config row as the scene's default.</summary>
+        static T Activity<T>(Transform scene, string name, string config, Action<T> set, ActivityType type = ActivityType.Quiz) where T : Component => Make<T>(scene, name, a =>
+        {
+            Serialized(Serialized(Serialized(a, "activityName", name), "m_DefaultConfig", new TextAsset(config)), "activityType", type);
+            // The end popup's art and clip are the profile scene's; the result is the saved stars.
+            if (a is ActivityController) Serialized(a, "quizEndAnimationEnabled", false);
+            set(a);
+        });
+
+        /// <summary>The scene's keypad (whole numbers), registered with the scene's multiplexer.</summary>
+        static NumericalInputKeyController Keypad(Transform scene)
+        {
+            var keypad = Child(scene, "Keypad", typeof(RectTransform), typeof(NumericalInputKeyController), typeof(NumericalTextInputUInt)).GetComponent<NumericalTextInputUInt>();
+            Serialized(Serialized(keypad, "KeyController", keypad.GetComponent<NumericalInputKeyController>()), "screenText", Child(scene, "Screen", typeof(Text)).GetComponent<Text>());
+            Serialized(keypad, "maxValue", 999u);
+            return keypad.GetComponent<NumericalInputKeyController>();
+        }
+
+        static void Type(NumericalInputKeyController keys, int value)
+        {
+            foreach (var digit in value.ToString()) keys.NumberKeyDown(digit - '0');
+            keys.EnterKeyDown();
+            UnityEngine.StandIn.Player.RunFrames(3);
+        }
+
+        /// <summary>The end animation as the scene holds it: one animator.</summary>
+        static FeedbackPlayer EndAnimation(Transform owner)
+        {
+            var anims = Child(owner, "Anims");
+            Child(anims, "Anim", typeof(Animator));
+            return Make<FeedbackPlayer>(owner, "End", f => Serialized(Serialized(Serialized(f, "localizedSettings", new FeedbackPlayer.Settings { endAnimsPrefab = anims.gameObject }),
+                "animationStartSound", new List<AudioClip> { Activator.CreateInstance(typeof(AudioClip), true) as AudioClip }), "animationStartFx", new List<AudioClip> { Activator.CreateInstance(typeof(AudioClip), true) as AudioClip }));
+        }
+
+        [Fact]
+        public void RoundingTakes302For300AndFinishesATwoBlankSumCountingAWrongBlank()
+        {
+            NumericalInputKeyController keys = null;
+            var quiz = Launch("ScRounding", "Rounding_Quiz", ActivityToolType.Quiz, scene =>
+            {
+                keys = Keypad(scene);
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                var settings = ScriptableObject.CreateInstance<EquationViewSettings>();
+                foreach (var sign in new[] { "signPlusPrefab", "signMinusPrefab", "signMultiplicationPrefab", "signDivisionPrefab", "signEqualPrefab" })
+                    Serialized(settings, sign, Child(prefabs, sign).gameObject);
+                Serialized(Serialized(settings, "numberViewPrefab", Make<NumberView>(prefabs, "Number")), "numberViewFillerPrefab", Make<NumberViewFiller>(prefabs, "Blank"));
+                EquationViewTemplate Template(string side) => Serialized(ScriptableObject.CreateInstance<EquationViewTemplate>(), side, true);
+                return Activity<Rounding_Quiz>(scene, "Rounding_Quiz", "Expression;RoundTo\n300;10\n34+27;10", q =>
+                {
+                    Serialized(q, "equationViewBuilder", Make<EquationViewBuilder>(q.transform, "Equation", b => Serialized(b, "equationViewSettings", settings)));
+                    Serialized(Serialized(Serialized(q, "equationViewTemplateA", Template("fillerOnRight")), "equationViewTemplateB", Template("fillerOnLeft")), "equationViewTemplateC", Template("fillerOnLeft"));
+                    Serialized(q, "endAnim", EndAnimation(q.transform));
+                });
+            });
+            Until(() => quiz.currentFiller);
+
+            // 302 is 300 to the tens.
+            Type(keys, 302);
+            Until(() => quiz.GetComponentInChildren<EquationViewBuilder>().GetComponentsInChildren<NumberViewFiller>().Length == 2);
+            Until(() => quiz.currentFiller && keys.GetComponent<NumericalTextInputUInt>().Visible);
+            // 34 to the tens is 30, not 40: an error; then both blanks of the sum, one after the other.
+            Type(keys, 40);
+            Assert.Equal(new[] { 0, 1 }, quiz.GetState().errors);
+            // The keypad keeps the wrong value: the child clears it and types again.
+            keys.DeleteKeyDown();
+            Type(keys, 30);
+            Type(keys, 30);
+            var status = Profile<StatusManager>();
+            Until(() => status.GetActivityStars("Rounding_Quiz_Default") > 0);
+            Assert.Equal(2, status.GetActivityStars("Rounding_Quiz_Default"));
         }
     }
 }
