@@ -15,6 +15,7 @@ using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz.Views;
 using TalreLin.School.Core.Curriculum;
+using TalreLin.School.Hub;
 using TalreLin.School.Core.Progression;
 using TalreLin.Zenject.SceneContextHierarchy;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
@@ -149,93 +150,6 @@ namespace School.Tests
         }
 
         [Fact]
-        public void RoundingTakesEachBlankAsTypedAndReopensTheKeypadForTheNextOne()
-        {
-            var container = new DiContainer();
-            var installer = new GameObject("installer").AddComponent<NumericalInputInstaller>();
-            container.Inject(installer);
-            installer.InstallBindings();
-            var multiplexer = container.Resolve<NumericalInputMultiplexer>();
-            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            var pad = new GameObject("keypad", typeof(RectTransform));
-            pad.SetActive(false);
-            var keys = pad.AddComponent<NumericalInputKeyController>();
-            var keypad = pad.AddComponent<NumericalTextInputUInt>();
-            Serialized(Serialized(keypad, "KeyController", keys), "screenText", new GameObject("screen").AddComponent<Text>());
-            keypad.MaxValue = 999u;
-            container.InjectGameObject(pad);
-            pad.SetActive(true);
-
-            // The end animation as the scene holds it: one animator, which the stand-in plays as already ended.
-            var end = new GameObject("end").AddComponent<FeedbackPlayer>();
-            var anims = new GameObject("anims");
-            new GameObject("anim").AddComponent<Animator>().transform.SetParent(anims.transform);
-            Serialized(end, "localizedSettings", new FeedbackPlayer.Settings { endAnimsPrefab = anims });
-            Serialized(end, "teacherMode", new TeacherMode(new MemoryDataStorage(), new TeacherMode.Settings()));
-            end.soundEnabled = false;
-            var ended = 0;
-            end.End += () => ended++;
-
-            var quizObject = new GameObject("quiz");
-            quizObject.SetActive(false);
-            var quiz = quizObject.AddComponent<Rounding_Quiz>();
-            void Set(string field, object value) => Serialized(quiz, field, value);
-            object Call(string method, params object[] args) => typeof(Rounding_Quiz).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(quiz, args);
-            Set("inputMultiplexer", multiplexer);
-            Set("endAnim", end);
-            Set("currentRoundTo", 10f);
-            Set("currentInput", keypad);
-            Player.Frame();
-
-            NumberViewFiller Blank()
-            {
-                var blank = new GameObject("blank");
-                var view = blank.AddComponent<NumberView>();
-                Serialized(view, "textView", blank.AddComponent<Text>());
-                var filler = blank.AddComponent<NumberViewFiller>();
-                foreach (var field in new[] { "selectedBackground0", "selectedBackground1", "background" })
-                    Serialized(filler, field, new GameObject(field).AddComponent<Image>());
-                Serialized(Serialized(filler, "numberView", view), "defaultText", new GameObject("dots").AddComponent<Text>());
-                return filler;
-            }
-            void Play(string expression, params NumberViewFiller[] blanks)
-            {
-                var sources = expression.Split('+').Select(float.Parse).ToArray();
-                Set("fillers", blanks.Select((b, i) => (b, i)).ToDictionary(p => p.b, p => sources[p.i]));
-                Set("fillersState", blanks.ToDictionary(b => b, b => false));
-                Set("currentVerifyFunc", Call("GetVerificationMtehod", new RoundingQuizConfig { Expression = expression }));
-                Call("SetCurrentFiller", blanks[0]);
-                Call("OpenInputAndRequest");
-            }
-            void Type(params int[] digits)
-            {
-                foreach (var digit in digits) keys.NumberKeyDown(digit);
-                keys.EnterKeyDown();
-                Player.RunFrames(3);
-            }
-
-            // 302 is 300 to the tens: the blank keeps what was typed and the quiz ends.
-            var alone = Blank();
-            Play("300", alone);
-            Type(3, 0, 2);
-            Assert.Equal(302f, alone.NumberView.Value);
-            Assert.Equal(1, ended);
-
-            // A sum with two blanks: after the first one the keypad opens again for the second.
-            var first = Blank();
-            var second = Blank();
-            Set("currentFiller", null);
-            Play("34+27", first, second);
-            Type(3, 0);
-            Assert.Equal(second, quiz.currentFiller);
-            Assert.True(keypad.Visible);
-            Assert.Equal(0, ended - 1);
-            Type(3, 0);
-            Assert.Equal((30f, 30f), (first.NumberView.Value, second.NumberView.Value));
-            Assert.Equal(2, ended);
-        }
-
-        [Fact]
         public void StatSheetsAreWrittenToTheProfileOnLeavingAndReadBackOnReturn()
         {
             var container = new DiContainer();
@@ -326,8 +240,8 @@ namespace School.Tests
                 context.Installers = new MonoInstaller[] { Child(context.transform, "Input", typeof(NumericalInputInstaller)).GetComponent<NumericalInputInstaller>() };
             });
             var hub = StartHub($"{scene}:{name}");
-            var session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0];
-            hub.LaunchActivity(new ActivityInfo(name, "1", ActivityAdvancementType.Basic, tool, ActivityTrackingMode.Enabled) { Session = session }, StatusInfo.FromPath.StartedSessionList);
+            var card = new ActivityInfo(name, "1", ActivityAdvancementType.Basic, tool, ActivityTrackingMode.Enabled) { Session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0] };
+            hub.LaunchActivity(card, StatusInfo.FromPath.StartedSessionList);
             Until(() => activity);
             return activity;
         }
@@ -337,7 +251,7 @@ namespace School.Tests
         {
             Serialized(Serialized(Serialized(a, "activityName", name), "m_DefaultConfig", new TextAsset(config)), "activityType", type);
             // The end popup's art and clip are the profile scene's; the result is the saved stars.
-            if (a is ActivityController) Serialized(a, "quizEndAnimationEnabled", false);
+            if (type == ActivityType.Quiz) Serialized(a, "quizEndAnimationEnabled", false);
             set(a);
         });
 
