@@ -11,6 +11,8 @@ using TalreLin.School.Activities.DiceBlitz_Quiz;
 using TalreLin.School.Activities.FingerBlitz_Quiz;
 using TalreLin.School.Activities.GeometryBoard_Sandbox;
 using TalreLin.School.Activities.GeometryBoard_Sandbox.Achievement;
+using TalreLin.School.Core.Achievements.Adapter;
+using VALROVIA.Achievements;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Models;
 using TalreLin.School.Activities.MatchMaking_Quiz.Scripts;
 using TalreLin.School.Core.Tools.Levier;
@@ -419,6 +421,65 @@ namespace School.Tests
             var (starBar, home) = (quiz.GetComponentInChildren<ActivityQuizStarBarView>(true), Make<SceneContextMonoLoader>(scene, "Home"));
             SceneContext.ExtraBindingsInstallMethod = c => { c.BindInstance(starBar); c.BindInstance(home); };
             return quiz;
+        }
+    }
+
+    /// <summary>Sandboxes launched from a hub card, each with the config row its scene holds as default (the shipped curriculum has none for them).</summary>
+    public class SandboxesFromHubTests : HubActivityTest
+    {
+        /// <summary>Launches the sandbox from its card once the hub is up.</summary>
+        void Launch(string scene, string activity)
+        {
+            var hub = StartHub(scene + ":" + activity);
+            hub.LaunchActivity(new ActivityInfo(activity, "Default", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Disabled), StatusInfo.FromPath.Main);
+        }
+
+        /// <summary>The scene's sandbox controller with its default config row, and the scene's achievement installers.</summary>
+        static T Sandbox<T>(Transform scene, string activity, string config) where T : ActivityController
+        {
+            SceneContext.ExtraBindingsInstallMethod = c =>
+            {
+                AchievementManagerInstaller.Install(c);
+                c.Bind<AchievementSaver>().AsSingle();
+                c.BindInstance(new AchievementAdapterSettings());
+            };
+            return Make<T>(scene, activity, s => Serialized(Serialized(s, "activityName", activity), "m_DefaultConfig", new TextAsset(config)));
+        }
+
+        [Fact]
+        public void GeometryBoardReadsARightTriangleAndARectangleFromTheBandsOnItsPegs()
+        {
+            GeometryBoardMain board = null;
+            GeometryBoardMain.Settings bands = null;
+            (GeometryBoardStateManager layout, GeometryBoardShapeStateManager shapes) = (null, null);
+            RegisterScene("ScGeometryBoard", context =>
+            {
+                var scene = context.transform;
+                Child(scene, "Main Camera", typeof(Camera)).tag = "MainCamera";
+                board = Valrovia016Tests.GeoboardScene(scene);
+                var installer = Child(scene, "Installer", typeof(GeometryBoardGameInstaller)).GetComponent<GeometryBoardGameInstaller>();
+                Serialized(Serialized(installer, "geometryBoardMain", board), "geometryBoardSettings", bands = Valrovia016Tests.BandSettings());
+                context.Installers = new MonoInstaller[] { installer };
+                (layout, shapes) = (Make<GeometryBoardStateManager>(scene, "Layout"), Make<GeometryBoardShapeStateManager>(scene, "Shapes"));
+                Sandbox<GeometryBoard_Sandbox>(scene, "GeometryBoard_Sandbox", "Name;Eraser\nDefault;False");
+            });
+            Launch("ScGeometryBoard", "GeometryBoard_Sandbox");
+            Until(() => board && board.currentBoard && board.clearBoardCoroutine == null);
+            bands.elasticPrefab.gameObject.SetActive(true);
+            bands.elasticPoint.gameObject.SetActive(true);
+
+            GeometryBoardData.ElasticData Band(params (int x, int y)[] pegs) =>
+                new GeometryBoardData.ElasticData { color = Color.red, CoordList = pegs.Select(p => new GeoCoordinate(p.x, p.y)).ToList() };
+            var data = new GeometryBoardData { boardType = BoardyTypes.Square, boardSize0 = 6, boardSize1 = 6, startCoordinate = new GeoCoordinate(0, 0) };
+            data.elasticDatas.Add(Band((0, 0), (3, 0), (0, 3)));
+            data.elasticDatas.Add(Band((1, 1), (4, 1), (4, 2), (1, 2)));
+            layout.SetState(new GeometryBoardState { data = data });
+            UnityEngine.StandIn.Player.RunFrames(30);
+
+            var read = shapes.GetState().shapeTypeList;
+            Assert.Equal(2, read.Count);
+            Assert.True(read[0].HasFlag(GeometryTypes.TriangleRightAngle));
+            Assert.Equal(GeometryTypes.Rectangle, read[1]);
         }
     }
 }

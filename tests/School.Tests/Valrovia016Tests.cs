@@ -260,31 +260,61 @@ namespace School.Tests
             return go.AddComponent<T>();
         }
 
-        /// <summary>The geoboard as the sandbox's scene holds it: a square board of pegs, its UI and effect, on a canvas; woken, its first clear ended.</summary>
-        static GeometryBoardMain Geoboard(GeometryBoardMain.Settings settings)
+        /// <summary>The geoboard as the sandbox's scene holds it: a square board of pegs, its UI and effect, on a canvas, under the scene's root.</summary>
+        internal static GeometryBoardMain GeoboardScene(Transform scene)
         {
             var canvas = new GameObject("canvas").transform;
+            canvas.SetParent(scene, false);
             var peg = Woken<GeometryBoardPoint>("peg", canvas, ("imgPoint", new GameObject("dot").AddComponent<Image>()));
             peg.gameObject.AddComponent<Animator>();
             var cell = Woken<GeometryBoardCenterPoint>("cell", canvas, ("imgPoint", new GameObject("dot").AddComponent<Image>()));
             var board = Woken<GeometryBoardSquare>("board", canvas, ("pointPrefab", peg), ("centerPointPrefab", cell),
                 ("pointParent", new GameObject("pegs", typeof(RectTransform)).transform), ("grid", new GameObject("grid")));
-            var container = new DiContainer();
             var mainGo = new GameObject("main");
-            mainGo.SetActive(false);
+            mainGo.transform.SetParent(scene, false);
             Woken<GeometryBoardUI>("ui", mainGo.transform, ("btnDelete", Part<Button>(mainGo)), ("btnFill", Part<Button>(mainGo)),
                 ("toggleShowGrid", Part<Toggle>(mainGo)));
             mainGo.AddComponent<GeometryBoardEffect>();
             var main = mainGo.AddComponent<GeometryBoardMain>();
             Serialized(main, "myBoards", new GeometryBoardBase[] { board });
             Serialized(main, "geoPointDefaultParent", canvas);
+            return main;
+        }
+
+        /// <summary>The geoboard woken with the settings given, its first clear ended.</summary>
+        static GeometryBoardMain Geoboard(GeometryBoardMain.Settings settings)
+        {
+            var scene = new GameObject("scene");
+            scene.SetActive(false);
+            var main = GeoboardScene(scene.transform);
+            var container = new DiContainer();
             container.BindInstance(settings);
             container.Inject(main);
-            mainGo.SetActive(true);
+            scene.SetActive(true);
             UnityEngine.StandIn.Player.RunFrames(2);
             // The first clear, of an empty board, has ended: the board takes input.
             Assert.Null(main.clearBoardCoroutine);
             return main;
+        }
+
+        /// <summary>The band and band-point prefabs of the sandbox's settings: a line, its colliders, fill and reminder; a coloured point
+        /// (inactive: they wake on a built board, as in the scene).</summary>
+        internal static GeometryBoardMain.Settings BandSettings()
+        {
+            var band = new GameObject("elastic", typeof(RectTransform), typeof(Animator), typeof(AudioSource));
+            band.SetActive(false);
+            var fill = Part<MeshFilter>(band);
+            fill.gameObject.AddComponent<MeshRenderer>();
+            var elastic = band.AddComponent<GeometryBoardElastic>();
+            foreach (var (field, value) in new (string, object)[] { ("myLineRendrer", Part<VALROVIA.GeometryBoard.Extentions.UILineRenderer>(band)), ("colParent", Part<RectTransform>(band)),
+                ("myGeoMesh", fill), ("fxGeoMeshFlake", Part<ParticleSystem>(band)), ("remindPoint", Part<Image>(band).gameObject) })
+                Serialized(elastic, field, value);
+            var point = new GameObject("point", typeof(RectTransform), typeof(Image), typeof(BoxCollider2D), typeof(Animator), typeof(AudioSource));
+            point.SetActive(false);
+            var elasticPoint = point.AddComponent<ElasticPoint>();
+            foreach (var (field, value) in new (string, object)[] { ("textAngle", Part<Text>(point)), ("textCoordinate", Part<Text>(point)), ("fxExplose", Part<ParticleSystem>(point)) })
+                Serialized(elasticPoint, field, value);
+            return new GeometryBoardMain.Settings { elasticPrefab = elastic, elasticPoint = elasticPoint };
         }
 
         [Fact]
@@ -314,41 +344,6 @@ namespace School.Tests
             Assert.True(main.CheckDataEqual(data));
             Assert.Equal((-1, 3), (board.startCoordX, board.startCoordX + board.coordRange - 1));
             Assert.False(main.CheckDataCoordEqual(new List<List<GeoCoordinate>> { new List<GeoCoordinate> { new GeoCoordinate(0, 0) } }.GetBoardDataFromCoordinates()));
-        }
-
-        [Fact]
-        public void GeometryBoardReadsTheShapeOfEachBandFromItsPegs()
-        {
-            // The band and band-point prefabs of the sandbox's settings: a line, its colliders, fill and reminder; a coloured point.
-            var band = new GameObject("elastic", typeof(RectTransform), typeof(Animator), typeof(AudioSource));
-            band.SetActive(false);
-            var fill = Part<MeshFilter>(band);
-            fill.gameObject.AddComponent<MeshRenderer>();
-            var elastic = band.AddComponent<GeometryBoardElastic>();
-            foreach (var (field, value) in new (string, object)[] { ("myLineRendrer", Part<VALROVIA.GeometryBoard.Extentions.UILineRenderer>(band)), ("colParent", Part<RectTransform>(band)),
-                ("myGeoMesh", fill), ("fxGeoMeshFlake", Part<ParticleSystem>(band)), ("remindPoint", Part<Image>(band).gameObject) })
-                Serialized(elastic, field, value);
-            var point = new GameObject("point", typeof(RectTransform), typeof(Image), typeof(BoxCollider2D), typeof(Animator), typeof(AudioSource));
-            point.SetActive(false);
-            var elasticPoint = point.AddComponent<ElasticPoint>();
-            foreach (var (field, value) in new (string, object)[] { ("textAngle", Part<Text>(point)), ("textCoordinate", Part<Text>(point)), ("fxExplose", Part<ParticleSystem>(point)) })
-                Serialized(elasticPoint, field, value);
-            var main = Geoboard(new GeometryBoardMain.Settings { elasticPrefab = elastic, elasticPoint = elasticPoint });
-            band.SetActive(true);
-            point.SetActive(true);
-
-            GeometryBoardData.ElasticData Band(params (int x, int y)[] pegs) =>
-                new GeometryBoardData.ElasticData { color = Color.red, CoordList = pegs.Select(p => new GeoCoordinate(p.x, p.y)).ToList() };
-            var data = new GeometryBoardData { boardType = BoardyTypes.Square, boardSize0 = 6, boardSize1 = 6, startCoordinate = new GeoCoordinate(0, 0) };
-            data.elasticDatas.Add(Band((0, 0), (3, 0), (0, 3)));
-            data.elasticDatas.Add(Band((1, 1), (4, 1), (4, 2), (1, 2)));
-            main.SetGeoBoardData(data);
-            UnityEngine.StandIn.Player.RunFrames(30);
-
-            var shapes = main.GetGeoBoardDataFromBoard().elasticDatas.Select(e => e.geometryType).ToList();
-            Assert.Equal(2, shapes.Count);
-            Assert.True(shapes[0].HasFlag(GeometryTypes.TriangleRightAngle));
-            Assert.Equal(GeometryTypes.Rectangle, shapes[1]);
         }
     }
 }
