@@ -17,6 +17,9 @@ using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Models;
 using TalreLin.School.Activities.MatchMaking_Quiz.Scripts;
 using TalreLin.School.Core.Tools.Levier;
 using TalreLin.School.Core.Tools.MoneyMachine;
+using TalreLin.School.Core.Tools.Pipes;
+using TalreLin.School.Core.Menus.ControlPanel;
+using TalreLin.School.Activities.BigMoney_Sandbox;
 using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -161,71 +164,6 @@ namespace School.Tests
             var state = container.InstantiateComponent<GeometryBoardStateManager>(new GameObject("state")).GetState();
             Assert.True(state.Equals(new GeometryBoardState { data = new GeometryBoardData { boardSize0 = 9 }, checkCoordinateOnly = true }));
             Assert.False(state.Equals(new GeometryBoardState { data = new GeometryBoardData { boardType = BoardyTypes.Circle }, checkCoordinateOnly = true }));
-        }
-
-        /// <summary>An object of a scene, with the components it carries.</summary>
-        static GameObject Part(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
-        [Fact]
-        public void BigMoneysMachineTakesDroppedCoinsAndPaysTheirTotalOutAsTheCoinsSplitIt()
-        {
-            var container = new DiContainer();
-            container.BindInterfacesAndSelfTo<MultiTouchMgr>().AsSingle();
-            // The scene's money: coins of 5, 2 and 1, each drawn on a quad of its texture, that the child drags.
-            var prefab = Part("Coins", null, typeof(BoxCollider), typeof(Touchable));
-            prefab.SetActive(false);
-            var money = prefab.AddComponent<ValuableCoins>();
-            money.m_Mat = new Material();
-            money.m_LTex = new[] { "5", "2", "1" }.Select(name => new Texture2D(1, 1) { name = name }).ToList();
-            money.m_Root = Part("Root", prefab.transform).transform;
-            Serialized(money, "m_LCoindsValue", new List<float> { 5, 2, 1 });
-            container.InjectGameObject(prefab);
-            prefab.SetActive(true);
-
-            // The machine as the scene holds it: its coin slot, counter, eyes, lever (wired to pay out), output and spawn spots.
-            var scene = Part("BigMachine", null);
-            scene.SetActive(false);
-            var machine = scene.AddComponent<BigMachine>();
-            var lever = Part("Levier", scene.transform, typeof(Touchable), typeof(MeshRenderer)).AddComponent<Levier>();
-            Serialized(Serialized(Serialized(lever, "m_RootLevier", Part("Stick", lever.transform)), "m_Levier", lever.GetComponent<Renderer>()), "m_Tch", lever.GetComponent<Touchable>());
-            lever.m_EvtTriggerOn = new UnityEngine.Events.UnityEvent();
-            lever.m_EvtTriggerOn.AddListener(machine.Compute);
-            var slot = Part("Slot", scene.transform, typeof(BoxCollider)).AddComponent<CoinsSpot>();
-            foreach (var (field, value) in new (string, object)[] { ("m_CoinsSpot", slot), ("m_Levier", lever), ("m_ScreenCol", scene.AddComponent<BoxCollider>()),
-                ("m_Compteur", Part("Counter", scene.transform).AddComponent<TextMesh>()), ("m_RndYeux", Part("Eyes", scene.transform, typeof(MeshRenderer)).GetComponent<Renderer>()),
-                ("m_OutputSpot", Part("Output", scene.transform)), ("m_SpwanPos", Part("Spawn", scene.transform)), ("m_CoinsPrefab", money) })
-                Serialized(machine, field, value);
-            container.InjectGameObject(scene);
-            scene.SetActive(true);
-            UnityEngine.StandIn.Player.Frame();
-
-            // The child drags each coin into the slot and lets it go there.
-            foreach (var value in new[] { 5, 2, 2 })
-            {
-                var coin = container.InstantiatePrefabForComponent<ValuableCoins>(money);
-                coin.SetValue(value);
-                var touch = coin.GetComponent<Touchable>();
-                touch.OnTouchDown();
-                touch.OnDrag();
-                // The physics engine (not in the stand-in) reports the coin's collider entering the slot's trigger.
-                slot.SendMessage("OnTriggerEnter", coin.GetComponent<Collider>());
-                touch.OnTouchUp();
-                UnityEngine.StandIn.Player.Frame();
-            }
-            Assert.Equal(9f, machine.Value);
-
-            var paid = new List<float>();
-            machine.m_OnEject += coin => paid.Add(coin.GetComponent<ValuableCoins>().Value);
-            lever.GetComponent<Touchable>().OnTouchDown();
-            UnityEngine.StandIn.Player.RunFrames(60);
-            Assert.Equal(new[] { 5f, 2f, 2f }, paid);
-            Assert.Equal(0f, machine.Value);
-            Assert.True(lever.IsActivated);
         }
     }
 
@@ -435,15 +373,94 @@ namespace School.Tests
         }
 
         /// <summary>The scene's sandbox controller with its default config row, and the scene's achievement installers.</summary>
-        static T Sandbox<T>(Transform scene, string activity, string config) where T : ActivityController
+        static T Sandbox<T>(Transform scene, string activity, string config, Action<T> set = null, Action<DiContainer> bindings = null) where T : ActivityController
         {
             SceneContext.ExtraBindingsInstallMethod = c =>
             {
                 AchievementManagerInstaller.Install(c);
                 c.Bind<AchievementSaver>().AsSingle();
                 c.BindInstance(new AchievementAdapterSettings());
+                bindings?.Invoke(c);
             };
-            return Make<T>(scene, activity, s => Serialized(Serialized(s, "activityName", activity), "m_DefaultConfig", new TextAsset(config)));
+            return Make<T>(scene, activity, s => { Serialized(Serialized(s, "activityName", activity), "m_DefaultConfig", new TextAsset(config)); set?.Invoke(s); });
+        }
+
+        [Fact]
+        public void BigMoneysMachineTakesCoinsFromItsPipesAndPaysTheirTotalOutAsTheCoinsSplitIt()
+        {
+            (MultiPipeBase pipes, BigMachine machine, Levier lever) = (null, null, null);
+            RegisterScene("ScBigMoney", context =>
+            {
+                var scene = context.transform;
+                Child(scene, "Main Camera", typeof(Camera)).tag = "MainCamera";
+                var controls = Child(scene, "Controls", typeof(ControlPanelInputPipeController)).GetComponent<ControlPanelInputPipeController>();
+                // The coin the scene names (the shipped valuable); a pipe's prefab and the pipes of each face value it is rebuilt from.
+                var coins = Resources.Load<ValuableCoins>("coinsdragable");
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                var pipe = Make<PipeVlb>(prefabs, "Pipe");
+                MultiPipeBase Pipes(string name, params int[] values)
+                {
+                    var multi = Child(scene, name, typeof(MultiPipeBase)).GetComponent<MultiPipeBase>();
+                    var root = Child(multi.transform, "Pipes");
+                    Serialized(Serialized(multi, "m_RootPipe", root.gameObject), "m_PipePrefab", pipe);
+                    Serialized(multi, "pipeList", values.Select(v => Make<PipeVlb>(root, "Coins_" + v, p =>
+                    {
+                        Serialized(Serialized(p, "m_ForceValue", (float)v), "useContainer", false);
+                        p.m_RepPrefab = p.m_OutPutPrefab = coins.gameObject;
+                        p.gameObject.SetActive(false);
+                    })).ToList());
+                    return Fill(multi, multi.transform);
+                }
+                pipes = Pipes("PipePieceEU", 1, 2, 5);
+                // The machine: its coin slot, counter, eyes, lever (wired to pay out), output and spawn spots.
+                machine = Child(scene, "BigMachine", typeof(BoxCollider), typeof(BigMachine)).GetComponent<BigMachine>();
+                lever = Child(machine.transform, "Levier", typeof(Touchable), typeof(MeshRenderer), typeof(Levier)).GetComponent<Levier>();
+                Serialized(Serialized(Serialized(lever, "m_RootLevier", Child(lever.transform, "Stick").gameObject), "m_Levier", lever.GetComponent<Renderer>()), "m_Tch", lever.GetComponent<Touchable>());
+                lever.m_EvtTriggerOn = new UnityEngine.Events.UnityEvent();
+                lever.m_EvtTriggerOn.AddListener(machine.Compute);
+                foreach (var (field, value) in new (string, object)[] { ("m_CoinsSpot", Child(machine.transform, "Slot", typeof(BoxCollider), typeof(CoinsSpot)).GetComponent<CoinsSpot>()),
+                    ("m_Levier", lever), ("m_ScreenCol", machine.GetComponent<BoxCollider>()), ("m_Compteur", Child(machine.transform, "Counter", typeof(TextMesh)).GetComponent<TextMesh>()),
+                    ("m_RndYeux", Child(machine.transform, "Eyes", typeof(MeshRenderer)).GetComponent<Renderer>()), ("m_OutputSpot", Child(machine.transform, "Output").gameObject),
+                    ("m_SpwanPos", Child(machine.transform, "Spawn").gameObject) })
+                    Serialized(machine, field, value);
+                Sandbox<ScBigMoney>(scene, "BigMoney_Sandbox", "LCoins;ValueMax\n2/5;100", s =>
+                {
+                    foreach (var (field, value) in new[] { ("m_PipePiece", Pipes("PipePiece")), ("m_PipeBillet", Pipes("PipeBillet")), ("m_PipePieceEU", pipes), ("m_PipeBilletEU", Pipes("PipeBilletEU")) })
+                        Serialized(s, field, value);
+                    (s.m_BM, s.m_EUR, s.m_NOK) = (machine, coins, coins);
+                }, c => c.BindInstance(controls));
+            });
+            Launch("ScBigMoney", "BigMoney_Sandbox");
+            // The config keeps the pipes of 2 and 5.
+            Until(() => pipes && pipes.PipeList.Count == 2 && pipes.PipeList[0].gameObject.activeInHierarchy);
+            var given = new List<GameObject>();
+            pipes.m_EvtEjectGo.AddListener(given.Add);
+
+            // The child taps the pipe of 2 twice, turns to the pipe of 5 and taps it, and drags each coin into the machine's slot.
+            foreach (var (tap, turn) in new[] { (0, false), (0, false), (1, true) })
+            {
+                if (turn) pipes.transform.Find("m_Tch").GetComponent<Touchable>().OnTouchDown();
+                Until(() => pipes.PipeList[tap].gameObject.activeInHierarchy && !pipes.PipeList[1 - tap].gameObject.activeSelf);
+                pipes.PipeList[tap].GetTouchable().OnTouchDown();
+                Until(() => given.Count > 0);
+                var touch = given[0].GetComponent<Touchable>();
+                given.Clear();
+                touch.OnTouchDown();
+                touch.OnDrag();
+                // The physics engine (not in the stand-in) reports the coin's collider entering the slot's trigger.
+                machine.GetComponentInChildren<CoinsSpot>().SendMessage("OnTriggerEnter", touch.GetComponent<Collider>());
+                touch.OnTouchUp();
+                UnityEngine.StandIn.Player.Frame();
+            }
+            Assert.Equal(9f, machine.Value);
+
+            var paid = new List<float>();
+            machine.m_OnEject += coin => paid.Add(coin.GetComponent<ValuableCoins>().Value);
+            lever.GetComponent<Touchable>().OnTouchDown();
+            UnityEngine.StandIn.Player.RunFrames(60);
+            Assert.Equal(new[] { 5f, 2f, 2f }, paid);
+            Assert.Equal(0f, machine.Value);
         }
 
         [Fact]

@@ -1,9 +1,9 @@
-// Stands in for Unity's Resources and the plain assets it hands out (TextAsset, Sprite, Texture/Texture2D, AudioClip, Font).
+// Stands in for Unity's Resources and the plain assets it hands out (TextAsset, Sprite, Texture/Texture2D, AudioClip, Font, Material).
 // Assets are read from the folders given to UnityEngine.StandIn.Player.Boot: "<path>.txt/.json/.csv/.properties/.bytes/.xml"
 // gives a TextAsset, "<path>.asset.json" a ScriptableObject (its serialized fields as JSON, optional "$type"),
 // "<path>.prefab.json" a GameObject prefab ({"name", "components":[{"type","fields"}], "children":[...]}; a field written
 // "#Child/Path" links to that object of the same prefab, "#" to its root: the GameObject, or its component of the field's type),
-// and an image/audio/font file a blank placeholder of that type. Null when absent.
+// and an image/audio/font/material file a blank placeholder of that type. Null when absent.
 // Written for this project from its callers (the project's sources and the UniTask/UniRx runtime sources).
 using System;
 using System.Collections.Generic;
@@ -75,6 +75,7 @@ namespace UnityEngine
             { typeof(Texture), new[] { ".png", ".jpg", ".jpeg", ".psd", ".tga", ".texture" } },
             { typeof(AudioClip), new[] { ".wav", ".mp3", ".ogg", ".aiff" } },
             { typeof(Font), new[] { ".ttf", ".otf", ".fontsettings" } },
+            { typeof(Material), new[] { ".mat" } },
         };
 
         internal static void ClearCache() { lock (s_Cache) s_Cache.Clear(); }
