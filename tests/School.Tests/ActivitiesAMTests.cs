@@ -365,7 +365,6 @@ namespace School.Tests
             {
                 AchievementManagerInstaller.Install(c);
                 c.Bind<AchievementSaver>().AsSingle();
-                c.BindInstance(new AchievementAdapterSettings());
                 bindings?.Invoke(c);
             };
             return Make<T>(scene, activity, s => { Serialized(Serialized(s, "activityName", activity), "m_DefaultConfig", new TextAsset(config)); set?.Invoke(s); });
