@@ -304,7 +304,7 @@ namespace UnityEngine
     {
         static readonly bool[] s_ButtonHeld = new bool[3];
 
-        /// <summary>Whether the mouse button is held (no driver presses one, so false).</summary>
+        /// <summary>Whether the mouse button is held (between the driver mouse's Press and Release).</summary>
         public static bool GetMouseButton(int button) => s_ButtonHeld[button];
     }
 }

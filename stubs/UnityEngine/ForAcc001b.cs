@@ -1,5 +1,6 @@
 // Stand-in additions for part 001 (account services, second round), written for this project from its callers: the frame
-// driver's keyboard, so that a driver (host or test) can press a key that the code reads with Input.GetKeyDown/GetKey/GetKeyUp.
+// driver's keyboard, so that a driver (host or test) can press a key that the code reads with Input.GetKeyDown/GetKey/GetKeyUp;
+// and its mouse buttons, read with Input.GetMouseButtonDown/GetMouseButton/GetMouseButtonUp.
 namespace UnityEngine
 {
     public static partial class Input
@@ -9,6 +10,18 @@ namespace UnityEngine
             if (pressed) { s_Held.Add(key); s_Down.Add(key); s_Up.Remove(key); }
             else { s_Held.Remove(key); s_Down.Remove(key); s_Up.Add(key); }
         }
+
+        static readonly int[] s_ButtonFrame = new int[3];
+
+        /// <summary>A button pressed or released between frames is down (or up) during the next frame only.</summary>
+        internal static void SetMouseButton(int button, bool pressed)
+        {
+            s_ButtonHeld[button] = s_ButtonDown[button] = pressed;
+            s_ButtonUp[button] = !pressed;
+            s_ButtonFrame[button] = Time.frameCount + 1;
+        }
+
+        static bool ThisFrame(int button) => s_ButtonFrame[button] == Time.frameCount;
     }
 }
 
@@ -19,6 +32,14 @@ namespace UnityEngine.StandIn
     {
         public static void Press(KeyCode key) => Input.SetKey(key, true);
         public static void Release(KeyCode key) => Input.SetKey(key, false);
+    }
+
+    /// <summary>The driver's mouse: a button is held from Press until Release, down the frame after Press and up the frame
+    /// after Release; it points at Input.mousePosition.</summary>
+    public static class Mouse
+    {
+        public static void Press(int button = 0) => Input.SetMouseButton(button, true);
+        public static void Release(int button = 0) => Input.SetMouseButton(button, false);
     }
 }
 

@@ -71,8 +71,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
-        public static bool GetMouseButtonDown(int button) => s_ButtonDown[button];
-        public static bool GetMouseButtonUp(int button) => s_ButtonUp[button];
+        public static bool GetMouseButtonDown(int button) => s_ButtonDown[button] && ThisFrame(button);
+        public static bool GetMouseButtonUp(int button) => s_ButtonUp[button] && ThisFrame(button);
     }
 
     /// <summary>Immediate-mode GUI: draws nothing, and no control is ever clicked or edited.</summary>

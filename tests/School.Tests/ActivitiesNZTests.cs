@@ -10,6 +10,7 @@ using TalreLin.NumericalInput.Installer;
 using TalreLin.School.Activities.Rounding_Quiz.Scripts;
 using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
 using TalreLin.School.Activities.StatSandbox.Storage;
+using TalreLin.School.Activities.SushiBlitz_Quiz;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
@@ -21,6 +22,8 @@ using TalreLin.Zenject.SceneContextHierarchy;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.PersoShape;
+using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
+using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -255,12 +258,12 @@ namespace School.Tests
             set(a);
         });
 
-        /// <summary>The scene's keypad (whole numbers), registered with the scene's multiplexer.</summary>
+        /// <summary>The scene's keypad (whole numbers), registered with the scene's multiplexer, hidden until asked for.</summary>
         static NumericalInputKeyController Keypad(Transform scene)
         {
             var keypad = Child(scene, "Keypad", typeof(RectTransform), typeof(NumericalInputKeyController), typeof(NumericalTextInputUInt)).GetComponent<NumericalTextInputUInt>();
             Serialized(Serialized(keypad, "KeyController", keypad.GetComponent<NumericalInputKeyController>()), "screenText", Child(scene, "Screen", typeof(Text)).GetComponent<Text>());
-            Serialized(keypad, "maxValue", 999u);
+            Serialized(Serialized(keypad, "maxValue", 999u), "invisibleOnStart", true);
             return keypad.GetComponent<NumericalInputKeyController>();
         }
 
@@ -269,6 +272,15 @@ namespace School.Tests
             foreach (var digit in value.ToString()) keys.NumberKeyDown(digit - '0');
             keys.EnterKeyDown();
             UnityEngine.StandIn.Player.RunFrames(3);
+        }
+
+        /// <summary>A click of the mouse: pressed for one frame, then released.</summary>
+        static void Click()
+        {
+            Mouse.Press();
+            UnityEngine.StandIn.Player.Frame();
+            Mouse.Release();
+            UnityEngine.StandIn.Player.Frame();
         }
 
         /// <summary>The end animation as the scene holds it: one animator.</summary>
@@ -317,6 +329,44 @@ namespace School.Tests
             var status = Profile<StatusManager>();
             Until(() => status.GetActivityStars("Rounding_Quiz_Default") > 0);
             Assert.Equal(2, status.GetActivityStars("Rounding_Quiz_Default"));
+        }
+
+        [Fact]
+        public void SushiBlitzCountsAWrongTotalThenPassesItsStepsOnTheRightOnes()
+        {
+            NumericalInputKeyController keys = null;
+            var quiz = Launch("ScSushiBlitz", "SushiBlitz_Quiz", ActivityToolType.Quiz, scene =>
+            {
+                keys = Keypad(scene);
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                // The sushi's prefab: its grid and the one drawing that the grid may take.
+                var sushi = Make<Sushi>(prefabs, "Sushi");
+                var drawing = Make<SushiDisplayer>(sushi.transform, "Drawing");
+                Make<SushiDisplayerManager>(sushi.transform, "Displayers", m => Serialized(Serialized(Serialized(Serialized(m, "sushi", sushi),
+                    "displayers", new List<SushiDisplayer> { drawing }), "m_Displayer", drawing), "availablesTypes", new List<SushiDisplayerType> { drawing.DisplayerType }));
+                return Activity<SushiBlitz_Quiz>(scene, "SushiBlitz_Quiz", "Representation;Value;TimeDisplay\nMULT;2*3|1*4;0.5\nMULT;3*2;0.5",
+                    q => Serialized(Serialized(q, "sushiPrefab", sushi), "animEnd", EndAnimation(q.transform)));
+            });
+            var input = keys.GetComponent<NumericalTextInputUInt>();
+            // The grids show once the child clicks the counter away; the keypad opens when the curtain has closed on them.
+            void Answer(int total)
+            {
+                Until(() => { Click(); return input.Visible; });
+                // The keypad keeps a wrong total: the child clears it first.
+                while (input.Value > 0) keys.DeleteKeyDown();
+                Type(keys, total);
+            }
+
+            // 2*3 and 1*4 are 10: 9 is an error, and the same grids come again.
+            Answer(9);
+            Until(() => quiz.GetState().errors.Sum() == 1);
+            Answer(10);
+            Answer(6);
+            var status = Profile<StatusManager>();
+            Until(() => status.GetActivityStars("SushiBlitz_Quiz_Default") > 0);
+            Assert.Equal(new[] { 1, 0 }, quiz.GetState().errors);
+            Assert.Equal(2, status.GetActivityStars("SushiBlitz_Quiz_Default"));
         }
     }
 }
