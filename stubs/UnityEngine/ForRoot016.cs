@@ -109,10 +109,31 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
     }
 
-    /// <summary>No physics world: rays hit nothing.</summary>
+    /// <summary>No physics world is simulated: a ray meets the enabled colliders of active objects on the mask's layers by
+    /// their world boxes (Collider.bounds), the nearest that it enters in front of its origin.</summary>
     public static partial class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            foreach (var collider in Object.FindObjectsOfType<Collider>())
+            {
+                if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0) continue;
+                Bounds box = collider.bounds;
+                float entry = float.NegativeInfinity, exit = float.PositiveInfinity;
+                for (int axis = 0; axis < 3; axis++)
+                {
+                    float origin = ray.origin[axis], direction = ray.direction[axis];
+                    if (Mathf.Abs(direction) < 1e-8f) { if (origin < box.min[axis] || origin > box.max[axis]) exit = -1f; continue; }
+                    float t1 = (box.min[axis] - origin) / direction, t2 = (box.max[axis] - origin) / direction;
+                    entry = Mathf.Max(entry, Mathf.Min(t1, t2));
+                    exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+                }
+                if (entry >= 0f && entry <= exit && entry <= maxDistance && (hitInfo.collider == null || entry < hitInfo.distance))
+                    hitInfo = new RaycastHit { collider = collider, distance = entry, point = ray.origin + ray.direction * entry };
+            }
+            return hitInfo.collider != null;
+        }
     }
 
     public static partial class Physics2D

@@ -109,10 +109,10 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
     }
 
-    /// <summary>No physics world: rays hit nothing, and there are no contacts to ignore.</summary>
+    /// <summary>No physics world: rays meet colliders by their boxes (Raycast(Ray...)), and there are no contacts to ignore.</summary>
     public static partial class Physics
     {
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
     }
 

@@ -7,6 +7,8 @@ using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.NumericalInput;
 using TalreLin.NumericalInput.Inputs;
 using TalreLin.NumericalInput.Installer;
+using TalreLin.School.Activities.NumberLineC_Quiz;
+using TalreLin.School.Activities.NumberLineD_Quiz;
 using TalreLin.School.Activities.Rounding_Quiz.Scripts;
 using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
 using TalreLin.School.Activities.StatSandbox.Storage;
@@ -22,6 +24,7 @@ using TalreLin.Zenject.SceneContextHierarchy;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.PersoShape;
+using TalreLin.School.Core.Tools.NbrLineC;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
 using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;
 using UnityEngine;
@@ -367,6 +370,67 @@ namespace School.Tests
             Until(() => status.GetActivityStars("SushiBlitz_Quiz_Default") > 0);
             Assert.Equal(new[] { 1, 0 }, quiz.GetState().errors);
             Assert.Equal(2, status.GetActivityStars("SushiBlitz_Quiz_Default"));
+        }
+
+        [Fact]
+        public void NumberLineCardDroppedOffItsValueIsAnErrorAndOnItPassesTheStep()
+        {
+            NbrLineC line = null;
+            var quiz = Launch("ScNumberLineC", "NumberLineC_Quiz", ActivityToolType.Quiz, scene =>
+            {
+                scene.Find("Main Camera").position = new Vector3(0, 0, -10);
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                // The card's prefab: the collider that the child touches holds the valuable it shows.
+                var card = Child(prefabs, "Card", typeof(BoxCollider), typeof(Touchable), typeof(ValuableContainer), typeof(CardNbrLine)).GetComponent<CardNbrLine>();
+                (card.m_Tch, card.m_BxCol, card.m_VlbCtn) = (card.GetComponent<Touchable>(), card.GetComponent<BoxCollider>(), card.GetComponent<ValuableContainer>());
+                card.m_VlbCtn.m_BxCld = card.m_BxCol;
+                Fill(card.m_VlbCtn, card.transform);
+                Fill(card, card.transform);
+                LineRenderer Segment(Transform owner, string name)
+                {
+                    var segment = Child(owner, name, typeof(LineRenderer)).GetComponent<LineRenderer>();
+                    segment.positionCount = 2;
+                    return segment;
+                }
+                // The line, a hundred units high on the screen's left, and the cards' flat area on its right.
+                line = Make<NbrLineC>(scene, "Line", l =>
+                {
+                    l.transform.localPosition = new Vector3(-5, -5, 0);
+                    l.transform.localScale = Vector3.one * 0.1f;
+                    Serialized(l, "m_LineBody", Segment(l.transform, "Body"));
+                });
+                var area = Child(scene, "Area", typeof(BoxCollider)).GetComponent<BoxCollider>();
+                (area.transform.localPosition, area.size) = (new Vector3(4, 0, 0), new Vector3(4, 4, 0.1f));
+                return Activity<NbrLineCQuiz>(scene, "NumberLineC_Quiz", "RangeMin;RangeMax;NbrMin;NbrMax;LRep;Mode\n1;10;1;1;nums;2\n1;10;1;1;nums;2", q =>
+                    Serialized(Serialized(Serialized(Serialized(Serialized(Serialized(q, "m_NbrLine", line), "m_CdLinePrefab", card), "m_BxCol", area),
+                        "linkTargetTransform", Child(line.transform, "Link")), "linkLine", Segment(q.transform, "Link")), "m_StarPrefab", Child(prefabs, "Star", typeof(MeshRenderer)).gameObject));
+            });
+            CardNbrLine Card() => UnityEngine.Object.FindObjectsOfType<CardNbrLine>().SingleOrDefault(c => c.m_BxCol);
+            // The child takes the card and lets it go beside the line's value (its drag brings it there).
+            void Drop(int value)
+            {
+                var card = Card();
+                Input.mousePosition = Camera.main.WorldToScreenPoint(card.transform.position);
+                Mouse.Press();
+                UnityEngine.StandIn.Player.Frame();
+                card.transform.position = line.transform.TransformPoint(new Vector3(0, value, 0));
+                Input.mousePosition = Camera.main.WorldToScreenPoint(card.transform.position);
+                UnityEngine.StandIn.Player.Frame();
+                Mouse.Release();
+                UnityEngine.StandIn.Player.RunFrames(60);
+            }
+
+            Until(() => Card());
+            Drop(Card().IntValue == 10 ? 9 : 10);
+            Until(() => quiz.GetState().errors.Sum() == 1);
+            Drop(Card().IntValue);
+            Until(() => quiz.GetState().index == 1 && Card());
+            Drop(Card().IntValue);
+            var status = Profile<StatusManager>();
+            Until(() => status.GetActivityStars("NumberLineC_Quiz_Default") > 0);
+            Assert.Equal(new[] { 1, 0 }, quiz.GetState().errors);
+            Assert.Equal(2, status.GetActivityStars("NumberLineC_Quiz_Default"));
         }
     }
 }
