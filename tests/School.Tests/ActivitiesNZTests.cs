@@ -11,6 +11,7 @@ using TalreLin.School.Activities.NumberLineC_Quiz;
 using TalreLin.School.Activities.NumberLineD_Quiz;
 using TalreLin.School.Activities.Rounding_Quiz.Scripts;
 using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
+using TalreLin.School.Activities.StatSandbox;
 using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.SushiBlitz_Quiz;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
@@ -31,6 +32,11 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using VALROVIA.Persistence;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using VALROVIA.Achievements;
+using TalreLin.SceneFieldUtility;
+using TalreLin.School.Core.Achievements.Adapter;
 using Xunit;
 using Zenject;
 using Date = System.DateTime;
@@ -156,22 +162,6 @@ namespace School.Tests
         }
 
         [Fact]
-        public void StatSheetsAreWrittenToTheProfileOnLeavingAndReadBackOnReturn()
-        {
-            var container = new DiContainer();
-            container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
-            var stats = container.InstantiateComponent<StatSaveMgr>(new GameObject("stats"));
-            stats.AddSnapshot(0);
-            stats.AddSlot(new StatLabel(), 4);
-            UnityEngine.Object.Destroy(stats.gameObject);
-            Player.Frame();
-
-            var again = container.InstantiateComponent<StatSaveMgr>(new GameObject("stats"));
-            again.Load();
-            Assert.Equal((1, 4), (again.SnapshotCount, again.Sum));
-        }
-
-        [Fact]
         public void DraggingAClockHandMovesTheDateTheShortWayRoundItsDial()
         {
             var monday = new Date(2024, 3, 4, 11, 30, 0);
@@ -243,13 +233,19 @@ namespace School.Tests
                 // The scene's error tint, bound by the scene for the quizzes.
                 var error = Make<TalreLin.School.Core.Menus.ErrorFeedback.ErrorNotifier>(context.transform, "Error");
                 SceneContext.ExtraBindingsInstallMethod = c => { if (starBar) c.BindInstance(starBar); c.BindInstance(home); c.BindInstance(error); };
-                context.Installers = new MonoInstaller[] { Child(context.transform, "Input", typeof(NumericalInputInstaller)).GetComponent<NumericalInputInstaller>() };
+                context.Installers = context.Installers.Append(Child(context.transform, "Input", typeof(NumericalInputInstaller)).GetComponent<NumericalInputInstaller>()).ToArray();
             });
-            var hub = StartHub($"{scene}:{name}");
-            var card = new ActivityInfo(name, "1", ActivityAdvancementType.Basic, tool, ActivityTrackingMode.Enabled) { Session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0] };
-            hub.LaunchActivity(card, StatusInfo.FromPath.StartedSessionList);
+            StartHub($"{scene}:{name}");
+            LaunchAgain(name, tool);
             Until(() => activity);
             return activity;
+        }
+
+        /// <summary>The hub that is loaded launches the activity from its card in the first session.</summary>
+        void LaunchAgain(string name, ActivityToolType tool)
+        {
+            var card = new ActivityInfo(name, "1", ActivityAdvancementType.Basic, tool, ActivityTrackingMode.Enabled) { Session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0] };
+            UnityEngine.Object.FindObjectOfType<ActivityViewManager>().LaunchActivity(card, StatusInfo.FromPath.StartedSessionList);
         }
 
         /// <summary>The activity's controller as its scene holds it, its config row as the scene's default.</summary>
@@ -431,6 +427,58 @@ namespace School.Tests
             Until(() => status.GetActivityStars("NumberLineC_Quiz_Default") > 0);
             Assert.Equal(new[] { 1, 0 }, quiz.GetState().errors);
             Assert.Equal(2, status.GetActivityStars("NumberLineC_Quiz_Default"));
+        }
+
+        [Fact]
+        public void StatSheetsTheChildAddsAreThereAfterLeavingAndComingBack()
+        {
+            StatSaveViewMgr sheets = null;
+            var sandbox = Launch("ScStatSandbox", "StatSandbox", ActivityToolType.Sandbox, scene =>
+            {
+                // The scene's achievements (none for this sandbox), their menu two levels down the canvas with its toggle, and their adapters.
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                var settings = Serialized(new AchievementViewSettings(), "achievementViewPrefab", Make<AchievementView>(prefabs, "Achievement"));
+                var menu = Make<AchievementMenuView>(Child(Child(scene, "Canvas"), "Answers"), "Menu", m =>
+                {
+                    var toggle = Child(m.transform, "Toggle", typeof(Button));
+                    Serialized(Serialized(Serialized(m, "toggle", toggle.GetComponent<Button>()), "toggleText", Child(toggle, "Text", typeof(Text)).GetComponent<Text>()), "settings", settings);
+                });
+                var viewer = Make<AchievementViewer>(scene, "Viewer");
+                SceneContext.ExtraBindingsEarlyInstallMethod = c => { c.BindInstance(menu); c.BindInstance(viewer); };
+                var achievements = Make<AchievementManagerMonoInstaller>(scene, "Achievements", i => (i.Achievements, i.AchievementResources) = (new(), new()));
+                scene.GetComponent<SceneContext>().Installers = new MonoInstaller[] { achievements,
+                    Make<AchievementViewManagerMonoInstaller>(scene, "AchievementViews", i => Serialized(i, "settings", settings)), Make<AchievementAdapterInstaller>(scene, "Adapter") };
+                // The sheets' page: its grid, the data it saves, and the panels and views that a sheet opens.
+                var data = Make<StatSaveMgr>(scene, "Data");
+                var views = Make<StatViewSelector>(scene, "Views", v =>
+                {
+                    var scroll = v.gameObject.AddComponent<ScrollRect>();
+                    scroll.content = Child(v.transform, "Content", typeof(RectTransform)) as RectTransform;
+                    Child(scroll.content, "Bars", typeof(CanvasGroup));
+                    Serialized(v, "buttons", new[] { Child(v.transform, "BarsButton", typeof(Image), typeof(EventTrigger)).GetComponent<Image>() });
+                    Serialized(Serialized(v, "buttonOffSprites", new Sprite[1]), "buttonOnSprites", new Sprite[1]);
+                });
+                var panels = Make<StatPanelSelector>(scene, "Panels", p => Serialized(p, "selector", views));
+                sheets = Make<StatSaveViewMgr>(scene, "Sheets", m => Serialized(Serialized(Serialized(m, "data", data), "panelSelector", panels),
+                    "gridLayout", Child(m.transform, "Grid", typeof(RectTransform), typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>()));
+                return Activity<StatSbx>(scene, "StatSandbox", "ControlTool\nfalse", s => { }, ActivityType.Sandbox);
+            });
+            Until(() => sheets.transform.Find("Grid/AddNew"));
+            sheets.transform.Find("Grid/AddNew").GetComponent<Button>().onClick.Invoke();
+            UnityEngine.StandIn.Player.Frame();
+
+            // The child goes home to the hub and comes back.
+            var home = sandbox.transform.parent.Find("Home").GetComponent<SceneContextMonoLoader>();
+            Serialized(home, "settings", new SceneContextMonoLoader.Settings { sceneToLoad = new SceneField("ScHubProgression"), parameters = new LoadSceneParameters(LoadSceneMode.Single), relationship = LoadSceneRelationship.Sibling });
+            home.Load();
+            Until(() => !sandbox && UnityEngine.Object.FindObjectOfType<ActivityViewManager>());
+            // The hub's manager (not played here) closes the activity on its return.
+            Profile<StatusManager>().Status.CloseActivity();
+            var first = sheets;
+            LaunchAgain("StatSandbox", ActivityToolType.Sandbox);
+            Until(() => sheets != first && sheets && sheets.transform.Find("Grid/AddNew"));
+            Assert.Equal(new[] { "SnapShot0", "AddNew" }, sheets.transform.Find("Grid").Cast<Transform>().Select(t => t.name));
         }
     }
 }
