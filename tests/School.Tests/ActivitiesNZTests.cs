@@ -227,7 +227,10 @@ namespace School.Tests
             {
                 Child(context.transform, "Main Camera", typeof(Camera)).tag = "MainCamera";
                 activity = build(context.transform);
-                var (starBar, home) = (activity.GetComponentInChildren<ActivityQuizStarBarView>(true), Make<SceneContextMonoLoader>(context.transform, "Home"));
+                // The scene's home button goes back to the hub.
+                var home = Make<SceneContextMonoLoader>(context.transform, "Home", h => Serialized(h, "settings", new SceneContextMonoLoader.Settings
+                    { sceneToLoad = new SceneField("ScHubProgression"), parameters = new LoadSceneParameters(LoadSceneMode.Single), relationship = LoadSceneRelationship.Sibling }));
+                var starBar = activity.GetComponentInChildren<ActivityQuizStarBarView>(true);
                 // The star bar's three marks (at a quarter, half and three quarters).
                 if (starBar) Serialized(starBar, "m_MarkSpot", new[] { 1, 2, 3 }.Select(i => Child(starBar.transform, "Mark" + i).gameObject).ToList());
                 // The scene's error tint, bound by the scene for the quizzes.
@@ -469,9 +472,7 @@ namespace School.Tests
             UnityEngine.StandIn.Player.Frame();
 
             // The child goes home to the hub and comes back.
-            var home = sandbox.transform.parent.Find("Home").GetComponent<SceneContextMonoLoader>();
-            Serialized(home, "settings", new SceneContextMonoLoader.Settings { sceneToLoad = new SceneField("ScHubProgression"), parameters = new LoadSceneParameters(LoadSceneMode.Single), relationship = LoadSceneRelationship.Sibling });
-            home.Load();
+            sandbox.transform.parent.Find("Home").GetComponent<SceneContextMonoLoader>().Load();
             Until(() => !sandbox && UnityEngine.Object.FindObjectOfType<ActivityViewManager>());
             // The hub's manager (not played here) closes the activity on its return.
             Profile<StatusManager>().Status.CloseActivity();
