@@ -7,9 +7,13 @@ using TalreLin.AccountServices.TeacherAccess;
 using TalreLin.NumericalInput;
 using TalreLin.NumericalInput.Inputs;
 using TalreLin.NumericalInput.Installer;
+using TalreLin.School.Activities.NumberLineC_Quiz;
+using TalreLin.School.Activities.NumberLineD_Quiz;
 using TalreLin.School.Activities.Rounding_Quiz.Scripts;
 using TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem;
+using TalreLin.School.Activities.StatSandbox;
 using TalreLin.School.Activities.StatSandbox.Storage;
+using TalreLin.School.Activities.SushiBlitz_Quiz;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
@@ -21,10 +25,18 @@ using TalreLin.Zenject.SceneContextHierarchy;
 using TalreLin.School.Core.Menus.SuccessfulFeedback;
 using TalreLin.School.Core.Valuables.Scripts;
 using TalreLin.School.Core.Tools.PersoShape;
+using TalreLin.School.Core.Tools.NbrLineC;
+using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
+using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using VALROVIA.Persistence;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using VALROVIA.Achievements;
+using TalreLin.SceneFieldUtility;
+using TalreLin.School.Core.Achievements.Adapter;
 using Xunit;
 using Zenject;
 using Date = System.DateTime;
@@ -150,22 +162,6 @@ namespace School.Tests
         }
 
         [Fact]
-        public void StatSheetsAreWrittenToTheProfileOnLeavingAndReadBackOnReturn()
-        {
-            var container = new DiContainer();
-            container.Bind<IFullDataStorage>().WithId("Profile").FromInstance(new MemoryDataStorage());
-            var stats = container.InstantiateComponent<StatSaveMgr>(new GameObject("stats"));
-            stats.AddSnapshot(0);
-            stats.AddSlot(new StatLabel(), 4);
-            UnityEngine.Object.Destroy(stats.gameObject);
-            Player.Frame();
-
-            var again = container.InstantiateComponent<StatSaveMgr>(new GameObject("stats"));
-            again.Load();
-            Assert.Equal((1, 4), (again.SnapshotCount, again.Sum));
-        }
-
-        [Fact]
         public void DraggingAClockHandMovesTheDateTheShortWayRoundItsDial()
         {
             var monday = new Date(2024, 3, 4, 11, 30, 0);
@@ -231,19 +227,28 @@ namespace School.Tests
             {
                 Child(context.transform, "Main Camera", typeof(Camera)).tag = "MainCamera";
                 activity = build(context.transform);
-                var (starBar, home) = (activity.GetComponentInChildren<ActivityQuizStarBarView>(true), Make<SceneContextMonoLoader>(context.transform, "Home"));
+                // The scene's home button goes back to the hub.
+                var home = Make<SceneContextMonoLoader>(context.transform, "Home", h => Serialized(h, "settings", new SceneContextMonoLoader.Settings
+                    { sceneToLoad = new SceneField("ScHubProgression"), parameters = new LoadSceneParameters(LoadSceneMode.Single), relationship = LoadSceneRelationship.Sibling }));
+                var starBar = activity.GetComponentInChildren<ActivityQuizStarBarView>(true);
                 // The star bar's three marks (at a quarter, half and three quarters).
                 if (starBar) Serialized(starBar, "m_MarkSpot", new[] { 1, 2, 3 }.Select(i => Child(starBar.transform, "Mark" + i).gameObject).ToList());
                 // The scene's error tint, bound by the scene for the quizzes.
                 var error = Make<TalreLin.School.Core.Menus.ErrorFeedback.ErrorNotifier>(context.transform, "Error");
                 SceneContext.ExtraBindingsInstallMethod = c => { if (starBar) c.BindInstance(starBar); c.BindInstance(home); c.BindInstance(error); };
-                context.Installers = new MonoInstaller[] { Child(context.transform, "Input", typeof(NumericalInputInstaller)).GetComponent<NumericalInputInstaller>() };
+                context.Installers = context.Installers.Append(Child(context.transform, "Input", typeof(NumericalInputInstaller)).GetComponent<NumericalInputInstaller>()).ToArray();
             });
-            var hub = StartHub($"{scene}:{name}");
-            var card = new ActivityInfo(name, "1", ActivityAdvancementType.Basic, tool, ActivityTrackingMode.Enabled) { Session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0] };
-            hub.LaunchActivity(card, StatusInfo.FromPath.StartedSessionList);
+            StartHub($"{scene}:{name}");
+            LaunchAgain(name, tool);
             Until(() => activity);
             return activity;
+        }
+
+        /// <summary>The hub that is loaded launches the activity from its card in the first session.</summary>
+        void LaunchAgain(string name, ActivityToolType tool)
+        {
+            var card = new ActivityInfo(name, "1", ActivityAdvancementType.Basic, tool, ActivityTrackingMode.Enabled) { Session = Profile<ICurriculum>().Chapters[0].Themes[0].Sessions[0] };
+            UnityEngine.Object.FindObjectOfType<ActivityViewManager>().LaunchActivity(card, StatusInfo.FromPath.StartedSessionList);
         }
 
         /// <summary>The activity's controller as its scene holds it, its config row as the scene's default.</summary>
@@ -255,12 +260,12 @@ namespace School.Tests
             set(a);
         });
 
-        /// <summary>The scene's keypad (whole numbers), registered with the scene's multiplexer.</summary>
+        /// <summary>The scene's keypad (whole numbers), registered with the scene's multiplexer, hidden until asked for.</summary>
         static NumericalInputKeyController Keypad(Transform scene)
         {
             var keypad = Child(scene, "Keypad", typeof(RectTransform), typeof(NumericalInputKeyController), typeof(NumericalTextInputUInt)).GetComponent<NumericalTextInputUInt>();
             Serialized(Serialized(keypad, "KeyController", keypad.GetComponent<NumericalInputKeyController>()), "screenText", Child(scene, "Screen", typeof(Text)).GetComponent<Text>());
-            Serialized(keypad, "maxValue", 999u);
+            Serialized(Serialized(keypad, "maxValue", 999u), "invisibleOnStart", true);
             return keypad.GetComponent<NumericalInputKeyController>();
         }
 
@@ -269,6 +274,15 @@ namespace School.Tests
             foreach (var digit in value.ToString()) keys.NumberKeyDown(digit - '0');
             keys.EnterKeyDown();
             UnityEngine.StandIn.Player.RunFrames(3);
+        }
+
+        /// <summary>A click of the mouse: pressed for one frame, then released.</summary>
+        static void Click()
+        {
+            Mouse.Press();
+            UnityEngine.StandIn.Player.Frame();
+            Mouse.Release();
+            UnityEngine.StandIn.Player.Frame();
         }
 
         /// <summary>The end animation as the scene holds it: one animator.</summary>
@@ -317,6 +331,155 @@ namespace School.Tests
             var status = Profile<StatusManager>();
             Until(() => status.GetActivityStars("Rounding_Quiz_Default") > 0);
             Assert.Equal(2, status.GetActivityStars("Rounding_Quiz_Default"));
+        }
+
+        [Fact]
+        public void SushiBlitzCountsAWrongTotalThenPassesItsStepsOnTheRightOnes()
+        {
+            NumericalInputKeyController keys = null;
+            var quiz = Launch("ScSushiBlitz", "SushiBlitz_Quiz", ActivityToolType.Quiz, scene =>
+            {
+                keys = Keypad(scene);
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                // The sushi's prefab: its grid and the one drawing that the grid may take.
+                var sushi = Make<Sushi>(prefabs, "Sushi");
+                var drawing = Make<SushiDisplayer>(sushi.transform, "Drawing");
+                Make<SushiDisplayerManager>(sushi.transform, "Displayers", m => Serialized(Serialized(Serialized(Serialized(m, "sushi", sushi),
+                    "displayers", new List<SushiDisplayer> { drawing }), "m_Displayer", drawing), "availablesTypes", new List<SushiDisplayerType> { drawing.DisplayerType }));
+                return Activity<SushiBlitz_Quiz>(scene, "SushiBlitz_Quiz", "Representation;Value;TimeDisplay\nMULT;2*3|1*4;0.5\nMULT;3*2;0.5",
+                    q => Serialized(Serialized(q, "sushiPrefab", sushi), "animEnd", EndAnimation(q.transform)));
+            });
+            var input = keys.GetComponent<NumericalTextInputUInt>();
+            // The grids show once the child clicks the counter away; the keypad opens when the curtain has closed on them.
+            void Answer(int total)
+            {
+                Until(() => { Click(); return input.Visible; });
+                // The keypad keeps a wrong total: the child clears it first.
+                while (input.Value > 0) keys.DeleteKeyDown();
+                Type(keys, total);
+            }
+
+            // 2*3 and 1*4 are 10: 9 is an error, and the same grids come again.
+            Answer(9);
+            Until(() => quiz.GetState().errors.Sum() == 1);
+            Answer(10);
+            Answer(6);
+            var status = Profile<StatusManager>();
+            Until(() => status.GetActivityStars("SushiBlitz_Quiz_Default") > 0);
+            Assert.Equal(new[] { 1, 0 }, quiz.GetState().errors);
+            Assert.Equal(2, status.GetActivityStars("SushiBlitz_Quiz_Default"));
+        }
+
+        [Fact]
+        public void NumberLineCardDroppedOffItsValueIsAnErrorAndOnItPassesTheStep()
+        {
+            NbrLineC line = null;
+            var quiz = Launch("ScNumberLineC", "NumberLineC_Quiz", ActivityToolType.Quiz, scene =>
+            {
+                scene.Find("Main Camera").position = new Vector3(0, 0, -10);
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                // The card's prefab: the collider that the child touches holds the valuable it shows.
+                var card = Child(prefabs, "Card", typeof(BoxCollider), typeof(Touchable), typeof(ValuableContainer), typeof(CardNbrLine)).GetComponent<CardNbrLine>();
+                (card.m_Tch, card.m_BxCol, card.m_VlbCtn) = (card.GetComponent<Touchable>(), card.GetComponent<BoxCollider>(), card.GetComponent<ValuableContainer>());
+                card.m_VlbCtn.m_BxCld = card.m_BxCol;
+                Fill(card.m_VlbCtn, card.transform);
+                Fill(card, card.transform);
+                LineRenderer Segment(Transform owner, string name)
+                {
+                    var segment = Child(owner, name, typeof(LineRenderer)).GetComponent<LineRenderer>();
+                    segment.positionCount = 2;
+                    return segment;
+                }
+                // The line, a hundred units high on the screen's left, and the cards' flat area on its right.
+                line = Make<NbrLineC>(scene, "Line", l =>
+                {
+                    l.transform.localPosition = new Vector3(-5, -5, 0);
+                    l.transform.localScale = Vector3.one * 0.1f;
+                    Serialized(l, "m_LineBody", Segment(l.transform, "Body"));
+                });
+                var area = Child(scene, "Area", typeof(BoxCollider)).GetComponent<BoxCollider>();
+                (area.transform.localPosition, area.size) = (new Vector3(4, 0, 0), new Vector3(4, 4, 0.1f));
+                return Activity<NbrLineCQuiz>(scene, "NumberLineC_Quiz", "RangeMin;RangeMax;NbrMin;NbrMax;LRep;Mode\n1;10;1;1;nums;2\n1;10;1;1;nums;2", q =>
+                    Serialized(Serialized(Serialized(Serialized(Serialized(Serialized(q, "m_NbrLine", line), "m_CdLinePrefab", card), "m_BxCol", area),
+                        "linkTargetTransform", Child(line.transform, "Link")), "linkLine", Segment(q.transform, "Link")), "m_StarPrefab", Child(prefabs, "Star", typeof(MeshRenderer)).gameObject));
+            });
+            CardNbrLine Card() => UnityEngine.Object.FindObjectsOfType<CardNbrLine>().SingleOrDefault(c => c.m_BxCol);
+            // The child takes the card and lets it go beside the line's value (its drag brings it there).
+            void Drop(int value)
+            {
+                var card = Card();
+                Input.mousePosition = Camera.main.WorldToScreenPoint(card.transform.position);
+                Mouse.Press();
+                UnityEngine.StandIn.Player.Frame();
+                card.transform.position = line.transform.TransformPoint(new Vector3(0, value, 0));
+                Input.mousePosition = Camera.main.WorldToScreenPoint(card.transform.position);
+                UnityEngine.StandIn.Player.Frame();
+                Mouse.Release();
+                UnityEngine.StandIn.Player.RunFrames(60);
+            }
+
+            Until(() => Card());
+            Drop(Card().IntValue == 10 ? 9 : 10);
+            Until(() => quiz.GetState().errors.Sum() == 1);
+            Drop(Card().IntValue);
+            Until(() => quiz.GetState().index == 1 && Card());
+            Drop(Card().IntValue);
+            var status = Profile<StatusManager>();
+            Until(() => status.GetActivityStars("NumberLineC_Quiz_Default") > 0);
+            Assert.Equal(new[] { 1, 0 }, quiz.GetState().errors);
+            Assert.Equal(2, status.GetActivityStars("NumberLineC_Quiz_Default"));
+        }
+
+        [Fact]
+        public void StatSheetsTheChildAddsAreThereAfterLeavingAndComingBack()
+        {
+            StatSaveViewMgr sheets = null;
+            var sandbox = Launch("ScStatSandbox", "StatSandbox", ActivityToolType.Sandbox, scene =>
+            {
+                // The scene's achievements (none for this sandbox), their menu two levels down the canvas with its toggle, and their adapters.
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                var settings = Serialized(new AchievementViewSettings(), "achievementViewPrefab", Make<AchievementView>(prefabs, "Achievement"));
+                var menu = Make<AchievementMenuView>(Child(Child(scene, "Canvas"), "Answers"), "Menu", m =>
+                {
+                    var toggle = Child(m.transform, "Toggle", typeof(Button));
+                    Serialized(Serialized(Serialized(m, "toggle", toggle.GetComponent<Button>()), "toggleText", Child(toggle, "Text", typeof(Text)).GetComponent<Text>()), "settings", settings);
+                });
+                var viewer = Make<AchievementViewer>(scene, "Viewer");
+                SceneContext.ExtraBindingsEarlyInstallMethod = c => { c.BindInstance(menu); c.BindInstance(viewer); };
+                var achievements = Make<AchievementManagerMonoInstaller>(scene, "Achievements", i => (i.Achievements, i.AchievementResources) = (new(), new()));
+                scene.GetComponent<SceneContext>().Installers = new MonoInstaller[] { achievements,
+                    Make<AchievementViewManagerMonoInstaller>(scene, "AchievementViews", i => Serialized(i, "settings", settings)), Make<AchievementAdapterInstaller>(scene, "Adapter") };
+                // The sheets' page: its grid, the data it saves, and the panels and views that a sheet opens.
+                var data = Make<StatSaveMgr>(scene, "Data");
+                var views = Make<StatViewSelector>(scene, "Views", v =>
+                {
+                    var scroll = v.gameObject.AddComponent<ScrollRect>();
+                    scroll.content = Child(v.transform, "Content", typeof(RectTransform)) as RectTransform;
+                    Child(scroll.content, "Bars", typeof(CanvasGroup));
+                    Serialized(v, "buttons", new[] { Child(v.transform, "BarsButton", typeof(Image), typeof(EventTrigger)).GetComponent<Image>() });
+                    Serialized(Serialized(v, "buttonOffSprites", new Sprite[1]), "buttonOnSprites", new Sprite[1]);
+                });
+                var panels = Make<StatPanelSelector>(scene, "Panels", p => Serialized(p, "selector", views));
+                sheets = Make<StatSaveViewMgr>(scene, "Sheets", m => Serialized(Serialized(Serialized(m, "data", data), "panelSelector", panels),
+                    "gridLayout", Child(m.transform, "Grid", typeof(RectTransform), typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>()));
+                return Activity<StatSbx>(scene, "StatSandbox", "ControlTool\nfalse", s => { }, ActivityType.Sandbox);
+            });
+            Until(() => sheets.transform.Find("Grid/AddNew"));
+            sheets.transform.Find("Grid/AddNew").GetComponent<Button>().onClick.Invoke();
+            UnityEngine.StandIn.Player.Frame();
+
+            // The child goes home to the hub and comes back.
+            sandbox.transform.parent.Find("Home").GetComponent<SceneContextMonoLoader>().Load();
+            Until(() => !sandbox && UnityEngine.Object.FindObjectOfType<ActivityViewManager>());
+            // The hub's manager (not played here) closes the activity on its return.
+            Profile<StatusManager>().Status.CloseActivity();
+            var first = sheets;
+            LaunchAgain("StatSandbox", ActivityToolType.Sandbox);
+            Until(() => sheets != first && sheets && sheets.transform.Find("Grid/AddNew"));
+            Assert.Equal(new[] { "SnapShot0", "AddNew" }, sheets.transform.Find("Grid").Cast<Transform>().Select(t => t.name));
         }
     }
 }
