@@ -20,6 +20,10 @@ namespace School.Tests
             // UniRx keeps its dispatcher and "quitting" flag in statics, which outlive Player.Reset: each test starts afresh.
             foreach (var name in new[] { "isQuitting", "initialized" })
                 typeof(UniRx.MainThreadDispatcher).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            // UniTask's player-loop runners (statics too) still hold an earlier test's waits (Delay, WaitUntil...): they would
+            // end, and go on, under this test's app.
+            foreach (var runner in (Array)typeof(Cysharp.Threading.Tasks.PlayerLoopHelper).GetField("runners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) ?? Array.Empty<object>())
+                runner?.GetType().GetMethod("Clear").Invoke(runner, null);
         }
 
         /// <summary>A folder of the repository (for the data that ships with the parts).</summary>
