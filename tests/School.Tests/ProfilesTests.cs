@@ -187,7 +187,7 @@ namespace School.Tests
             var profiles = app.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>();
             profiles.Add(new Profile("1", "Ann"));
             profiles.Add(new Profile("2", "Ben"));
-            RegisterProfileScene(diskStorage: false);
+            RegisterProfileScene(diskStorage: true);
             var hubLoads = 0;
             Zenject.SceneContext.RegisterScene("ScHubProgression", _ => hubLoads++);
             ProfileSelectorView selector = null;
@@ -204,6 +204,9 @@ namespace School.Tests
                     ("pedestal", Claim001Tests.Make<Image>(at)), ("customDecorContainer", at));
             });
 
+            var errors = new List<string>();
+            Application.LogCallback log = (message, _, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message); };
+            Application.logMessageReceived += log;
             SyncFrames.Run(app.Resolve<TalreLin.AccountServices.UserSession.IUserPlaySessionManager>().Start());
             SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => selector.Visible));
             Assert.Equal(new[] { "Ann", "Ben" }, selector.Profiles.Select(p => p.name));
@@ -211,6 +214,19 @@ namespace School.Tests
             launch.onClick.Invoke();
             SyncFrames.Run(Cysharp.Threading.Tasks.UniTask.WaitUntil(() => hubLoads > 0));
             Assert.Equal("2", app.Resolve<IProfileSessionManager>().GetCurrent().Profile.Id);
+            var scene = app.Resolve<Zenject.SceneContextRegistry>().GetSceneContextForScene("ProfileContext").Container;
+            Assert.Equal("2", scene.Resolve<IProfile>().Id);
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
+
+            // A star earned in the hub is saved (when the app pauses) in Ben's profile storage, none in Ann's.
+            scene.Resolve<TalreLin.School.Core.Progression.StatusManager>().SetActivityStars("1.1.Sushi_Quiz", 3);
+            Player.Pause(true);
+            var saved = new FileBaseDataStorage(new ObjectFileStorer(new TalreLin.School.Storage.JsonUtilitySerializer(),
+                TalreLin.AccountServices.Profiles.Storage.ProfileStorageUtility.ProfileStoragePath(profiles.Get("2"), "School")));
+            saved.Load();
+            Assert.Equal(3, saved.Get<TalreLin.School.Core.Progression.StatusInfo>("Status").ActivityStarMap["1.1.Sushi_Quiz"]);
+            Assert.False(File.Exists(TalreLin.AccountServices.Profiles.Storage.ProfileStorageUtility.ProfileStoragePath(profiles.Get("1"), "School")));
         }
     }
 }

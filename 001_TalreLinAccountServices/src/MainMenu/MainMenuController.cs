@@ -63,8 +63,10 @@ namespace TalreLin.AccountServices.MainMenu
                 AudioSource.PlayClipAtPoint(start,Camera.main.transform.position, startVolume);
             }
             
+            // The launched profile is selected first: the profile scene plays the current profile.
+            profileManager.Current = profileManager.Get(profileId);
             profileSessionManager
-                .Start(profileManager.Get(profileId))
+                .Start(profileManager.Current)
                 .Forget();
         }
         
