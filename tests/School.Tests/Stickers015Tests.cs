@@ -189,16 +189,32 @@ namespace School.Tests
             Player.RunFrames(80);
             var arrived = arrivals.GetComponentInChildren<StickerPackView>();
             arrived.FinishArrival();
-            Player.Frame();
-            void Cut(float fromX, float toX)
+            // Tasks that earlier tests left failing are finalized now, and their errors logged before this test listens.
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+            // A swipe cuts the pack only once the routine lets it, as it starts looking for cuts.
+            Player.RunFrames(3);
+            Assert.True(arrived.Sliceable.InteractionEnabled);
+            var errors = new List<string>();
+            Application.LogCallback onLog = (message, _, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message); };
+            Application.logMessageReceived += onLog;
+            Slice Cut(float y, float fromX, float toX)
             {
-                slices.Slices.Add(new Slice(arrived.Sliceable, new Vector3(fromX, 0f, 0f), new Vector3(toX, 0f, 0f)));
+                var slice = new Slice(arrived.Sliceable, new Vector3(fromX, y, 0f), new Vector3(toX, y, 0f));
+                slices.Slices.Add(slice);
                 Player.RunFrames(600);
+                return slice;
             }
 
-            Cut(1f, 3f);
+            // A cut across the pack but off its middle is judged bad: animated, ended and cleaned away; the pack stays closed.
+            var missed = Cut(0.3f, -2f, 2f);
+            Assert.False(missed.GoodSlice);
+            Assert.True(missed.Ended);
+            Assert.DoesNotContain(missed, slices.Slices);
             Assert.False(first.GetRecollected());
-            Cut(-2f, 2f);
+            Cut(0f, -2f, 2f);
+            Application.logMessageReceived -= onLog;
+            Assert.Empty(errors);
             Assert.True(first.GetRecollected());
             Assert.True(finished);
             // Its stickers came out onto the desktop.

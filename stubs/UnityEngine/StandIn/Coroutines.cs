@@ -1,5 +1,6 @@
 // Part of the stand-in for the Unity engine (its coroutine scheduler and MonoBehaviour.Invoke), written for this project
-// from its callers: a coroutine runs at once up to its first yield, then resumes in the frame phase its yield asks for.
+// from its callers: a coroutine runs at once up to its first yield, then resumes in the frame phase its yield asks for;
+// one waiting on another coroutine goes on as soon as that one runs to its end, in the same frame, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,7 +36,7 @@ namespace UnityEngine.StandIn
         {
             while (!co.m_Done)
             {
-                if (co.m_Stack.Count == 0) { Finish(co); return; }
+                if (co.m_Stack.Count == 0) { Finish(co); GoOnAfter(co); return; }
                 var top = co.m_Stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
@@ -52,6 +53,12 @@ namespace UnityEngine.StandIn
         }
 
         static void Finish(Coroutine co) { co.m_Done = true; s_Running.Remove(co); }
+
+        static void GoOnAfter(Coroutine ended)
+        {
+            foreach (var co in s_Running.Where(c => c.m_Waiting == (object)ended).ToArray())
+                if (!co.m_Done && co.m_Owner.IsAlive) Step(co);
+        }
 
         static bool Ready(Coroutine co, CoroutinePhase phase)
         {
