@@ -12,6 +12,9 @@ namespace School.Tests
         protected EngineTest(params string[] resourceFolders)
         {
             DataPath = Path.Combine(Path.GetTempPath(), "school-tests", Guid.NewGuid().ToString("N"));
+            // Tasks that earlier tests left failing are finalized now: their unobserved errors go with the earlier test's frames.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Player.Boot(DataPath, resourceFolders);
             Player.Reset();
             // A project context set up by an earlier test (the host's, an area's installers) is not this test's.

@@ -189,9 +189,6 @@ namespace School.Tests
             Player.RunFrames(80);
             var arrived = arrivals.GetComponentInChildren<StickerPackView>();
             arrived.FinishArrival();
-            // Tasks that earlier tests left failing are finalized now, and their errors logged before this test listens.
-            System.GC.Collect();
-            System.GC.WaitForPendingFinalizers();
             // A swipe cuts the pack only once the routine lets it, as it starts looking for cuts.
             Player.RunFrames(3);
             Assert.True(arrived.Sliceable.InteractionEnabled);
