@@ -16,7 +16,7 @@ namespace TalreLin.AccountServices.AppVersion.JsonArrayUtility
         /// Captures everything after "items": up to the final closing brace, so the output is the
         /// array alone.
         /// </summary>
-        private const string replacementPattern = @"^\s?{\s?""items"":\s?(?<json>.+)\s?}\s?$";
+        private const string replacementPattern = @"^\s*{\s*""items"":\s*(?<json>.+?)\s*}\s*$";
         private const string replacer = "${json}";
 
         public static T[] FromJsonArray<T>(string json)
@@ -36,7 +36,7 @@ namespace TalreLin.AccountServices.AppVersion.JsonArrayUtility
 
             string jsonObject = JsonUtility.ToJson(wrapper, prettyPrint);
 
-            return Regex.Replace(jsonObject, replacementPattern, replacer);
+            return Regex.Replace(jsonObject, replacementPattern, replacer, RegexOptions.Singleline);
         }
 
         [Serializable]
