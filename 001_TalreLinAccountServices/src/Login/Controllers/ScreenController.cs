@@ -48,10 +48,11 @@ namespace TalreLin.AccountServices.Login.Controllers
         }
 
         /// <summary>
-        /// Disposed without Cancel, so a Play still waiting is not cancelled through it.
+        /// Cancelled before disposal, so a Play still waiting is cancelled through it.
         /// </summary>
         private void OnDestroy()
         {
+            cancellationTokenSource.Cancel();
             cancellationTokenSource.Dispose();
         }
     }
