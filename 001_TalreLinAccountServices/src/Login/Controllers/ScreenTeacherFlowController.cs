@@ -38,7 +38,7 @@ namespace TalreLin.AccountServices.Login.Controllers
         [Inject]
         private SpinnerView introSpinnerView;
 
-        private readonly SingleAssignmentDisposable userDialogSubscription = new SingleAssignmentDisposable();
+        private readonly SerialDisposable userDialogSubscription = new SerialDisposable();
 
         private CancellationTokenSource refreshCancellation;
         private CancellationTokenSource loginCancellation;
@@ -146,8 +146,8 @@ namespace TalreLin.AccountServices.Login.Controllers
         private void HandleFailedLogin(Exception e)
         {
             view.HandleError();
-            // Assigning twice to a SingleAssignmentDisposable throws, so a second failed login in
-            // one lifetime would fail here.
+            // Assigning a new subscription disposes the previous one, so repeated failed logins in
+            // one lifetime each show their dialog.
             userDialogSubscription.Disposable = userDialog.RequestChoice("", e.Message, localizationManager.Get<string>("TalreLin.Ok")).CatchIgnore().Subscribe();
         }
     }
