@@ -164,8 +164,8 @@ namespace TalreLin.AccountServices.Login.Controllers
                 await UniTask.Delay(200, cancellationToken: composite.Token);
                 
                 // Not awaited: the selection flow runs on its own and Play returns at once. It
-                // also gets the caller's token, so flowCancellation no longer reaches it.
-                PlayUserTypeSelection(cancellationToken);
+                // gets the composite token, so flowCancellation still reaches it.
+                PlayUserTypeSelection(composite.Token);
             }
             catch(LoginAccessException)
             {
@@ -173,7 +173,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                 await spinnerView.SetVisibleAsync(false).ToUniTask(cancellationToken: composite.Token);
                 await UniTask.Delay(200, cancellationToken: composite.Token);
                 
-                PlayUserTypeSelection(cancellationToken);
+                PlayUserTypeSelection(composite.Token);
             }
             catch (OperationCanceledException)
             {
@@ -187,7 +187,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                 await spinnerView.SetVisibleAsync(false).ToUniTask(cancellationToken: composite.Token);
                 await UniTask.Delay(200, cancellationToken: composite.Token);
                 
-                PlayUserTypeSelection(cancellationToken);
+                PlayUserTypeSelection(composite.Token);
             }
         }
         
@@ -219,7 +219,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                 await welcomeBackController.Play(cancellationToken);
                 await userPlaySessionManager.Start();
             }
-            catch (Exception e)
+            catch (Exception e) when (!cancellationToken.IsCancellationRequested)
             {
                 if (loginAccess.LoggedIn)
                 {
@@ -315,7 +315,7 @@ namespace TalreLin.AccountServices.Login.Controllers
                         }
                 }
             }
-            catch (Exception e)
+            catch (Exception e) when (!token.IsCancellationRequested)
             {
                 Debug.Log($"===> {nameof(PlayUserTypeSelection)}: Unexpected error, restart login. Request Token {token.GetHashCode()}. " +
                     $"Exception {e.Message} \n Stack: {e.StackTrace}");
