@@ -35,6 +35,7 @@ namespace TalreLin.AccountServices.Login.Controllers
         private void OnDestroy()
         {
             Screen.OnGoToTalreLinAccount -= OnGoToTalreLinAccount;
+            loopRequest = false;
             userDialogDisposable?.Dispose();
         }
 
@@ -59,10 +60,13 @@ namespace TalreLin.AccountServices.Login.Controllers
                     // requested; the delay follows game time, not real time.
                     await UniTask.Delay(TimeSpan.FromSeconds(delayBetweenLoopIterations), ignoreTimeScale: false,
                         PlayerLoopTiming.Update);
-                    UserGroupCountVerification();
+                    if (loopRequest && this != null)
+                    {
+                        UserGroupCountVerification();
+                    }
                 }
 
-                if (groupsInfo.Length != 0)
+                if (groupsInfo.Length != 0 && this != null)
                 {
                     Complete();
                 }
