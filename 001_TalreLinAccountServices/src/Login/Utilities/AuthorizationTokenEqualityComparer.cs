@@ -24,7 +24,7 @@ namespace TalreLin.AccountServices.Login.Utilities
                    x.ExpiresIn == y.ExpiresIn && 
                    x.IssuedAt.Equals(y.IssuedAt) && 
                    string.Equals(x.RefreshToken, y.RefreshToken) && 
-                   x.Scope.SequenceEqual(y.Scope) && 
+                   (ReferenceEquals(x.Scope, y.Scope) || (x.Scope != null && y.Scope != null && x.Scope.SequenceEqual(y.Scope))) && 
                    string.Equals(x.TokenType, y.TokenType);
         }
 
@@ -38,9 +38,8 @@ namespace TalreLin.AccountServices.Login.Utilities
                 hashCode = (hashCode * 397) ^ obj.ExpiresIn;
                 hashCode = (hashCode * 397) ^ obj.IssuedAt.GetHashCode();
                 hashCode = (hashCode * 397) ^ (obj.RefreshToken != null ? obj.RefreshToken.GetHashCode() : 0);
-                // This hashes the Scope reference rather than its elements, so two tokens that
-                // Equals accepts can hash differently.
-                hashCode = (hashCode * 397) ^ (obj.Scope != null ? obj.Scope.GetHashCode() : 0);
+                // This hashes the Scope elements in order, matching how Equals compares them.
+                hashCode = (hashCode * 397) ^ (obj.Scope != null ? obj.Scope.Aggregate(0, (h, s) => (h * 397) ^ (ReferenceEquals(s, null) ? 0 : s.GetHashCode())) : 0);
                 hashCode = (hashCode * 397) ^ (obj.TokenType != null ? obj.TokenType.GetHashCode() : 0);
                 return hashCode;
             }
