@@ -350,6 +350,8 @@ namespace TalreLin.AccountServices.Login.Utilities
             }
             finally
             {
+                view.OnClose -= ViewOnOnCancel;
+                view.OnClose -= ViewOnOnClose;
                 cancelCancelTask.Dispose();
             }
 
