@@ -168,7 +168,8 @@ namespace TalreLin.AccountServices.Profiles.Controller
 
 		/// <summary>
 		/// Every call replaces the cancellation source, so a refresh cancels any earlier fetch
-		/// still in flight. Any failure closes the view before the user is warned.
+		/// still in flight; that cancelled fetch leaves the view open. Any other failure closes the
+		/// view before the user is warned.
 		/// </summary>
 		private async UniTask GetGroups()
 		{
@@ -230,7 +231,10 @@ namespace TalreLin.AccountServices.Profiles.Controller
 			}
 			catch (Exception exception)
 			{
-				SetDown();
+				if (!(exception is OperationCanceledException))
+				{
+					SetDown();
+				}
 				if (exception is BackendNetworkException)
 				{
 					userDialog.RequestChoice(
