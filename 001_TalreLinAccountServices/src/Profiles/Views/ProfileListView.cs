@@ -231,7 +231,7 @@ namespace TalreLin.AccountServices.Profiles.Views
         public void OrderBy(Func<ProfileViewData, string> keySelector)
         {
             string[] array = this.ProfileItems.Select<ProfileListItemView, ProfileViewData>((Func<ProfileListItemView, ProfileViewData>)(i => i.Profile)).OrderBy<ProfileViewData, string>(keySelector).Select<ProfileViewData, string>((Func<ProfileViewData, string>)(i => i.id)).ToArray<string>();
-            foreach (ProfileListItemView profileItem in this.ProfileItems)
+            foreach (ProfileListItemView profileItem in this.ProfileItems.OrderBy<ProfileListItemView, int>(i => ((IList<string>)array).IndexOf<string>(i.Profile.id)).ToList<ProfileListItemView>())
             {
                 int index = ((IList<string>)array).IndexOf<string>(profileItem.Profile.id);
                 if (index >= 0)
