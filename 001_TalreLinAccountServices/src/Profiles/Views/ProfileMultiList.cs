@@ -311,7 +311,10 @@ namespace TalreLin.AccountServices.Profiles.Views
             var profile = profiles.Find(p => p.id == id);
             profiles.RemoveAll(p => p.id == id);
             
-            profileList.RemoveProfileItem(profile);
+            if (profileList.ContainsProfileItem(id))
+            {
+                profileList.RemoveProfileItem(profile);
+            }
         }
 
         /// <summary>
