@@ -87,8 +87,10 @@ namespace TalreLin.AccountServices.Profiles.Views
         {
             // Compared before removal, since the index of the id is lost afterwards; an unknown id
             // gives -1 and matches only when nothing is selected.
-            var removingSelected = this.profileIndex == GetProfileIndex(id);
+            var removedIndex = GetProfileIndex(id);
+            var removingSelected = this.profileIndex == removedIndex;
             profiles.RemoveAll(p => p.id == id);
+            if (removedIndex >= 0 && removedIndex < profileIndex) profileIndex--;
 
             // select the first profile in case it would be out of bounds, if possible
             if (removingSelected && profiles.Count > 0)
