@@ -118,8 +118,8 @@ namespace TalreLin.AccountServices.Storage
                       .Subscribe(OnApplicationQuit)
                       .AddTo(subscriptions);
 
-            // ToString() is the id here, so Remove(IFullDataStorage) and OnDataModelChanged can
-            // find these storages again by the same key.
+            // ToString() is the id here, so Remove(IFullDataStorage) can find these storages again
+            // by the same key.
             foreach (IFullDataStorage storage in storages)
             {
                 InitializeAndAdd(storage, storage.ToString());
@@ -282,7 +282,14 @@ namespace TalreLin.AccountServices.Storage
             {
                 return;
             }
-            Remove(state.storage);
+            DebugLog($"Removing storage {state.storage}, changed {state.changed}, persist on removal {settings.persistOnRemoval}");
+            if (state.changed && state.enabled && settings.persistOnRemoval)
+            {
+                PersistChanges(state);
+            }
+
+            state.storage.OnDataChanged -= OnDataModelChanged;
+            storageStateMap.Remove(id);
         }
 
         public bool Contains(IFullDataStorage dataStorage)
@@ -336,9 +343,9 @@ namespace TalreLin.AccountServices.Storage
         private void OnDataModelChanged(IFullDataStorage dataStorage)
         {
             DebugLog($"Storage Changed {dataStorage})");
-            // Changes from a storage whose ToString() no longer matches its registered id are
-            // ignored.
-            if (storageStateMap.TryGetValue(dataStorage.ToString(), out DataStorageState state))
+            // The registered entry is found by reference, whatever id it was added under.
+            DataStorageState state = storageStateMap.Values.FirstOrDefault(s => s.storage == dataStorage);
+            if (state != null)
             {
                 state.changed = true;
                 onDataModelChanged?.Invoke(state.id, dataStorage);
