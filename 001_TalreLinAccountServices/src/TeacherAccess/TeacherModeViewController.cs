@@ -59,17 +59,18 @@ namespace TalreLin.AccountServices.TeacherAccess
 
             // Cancels any earlier prompt so only one request owns the shared token source.
             cancellationTokenSource?.Cancel();
-            cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+            var source = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+            cancellationTokenSource = source;
 
             // Clears leftover digits so a code typed for an earlier prompt cannot pass straight
             // through.
             teacherCodeView.Clear();
             await teacherCodeView.SetVisibleAsync(true).ToUniTask(teacherCodeView);
-            // Waits until the view closes, the typed code matches, or Space is released in the
-            // editor.
-            await UniTask.WaitUntil(() => !teacherCodeView.Visible || teacherMode.CheckCode(teacherCodeView.Code) || (Application.isEditor && Input.GetKeyUp(KeyCode.Space)), cancellationToken: cancellationToken);
             try
             {
+                // Waits until the view closes, the typed code matches, or Space is released in the
+                // editor.
+                await UniTask.WaitUntil(() => !teacherCodeView.Visible || teacherMode.CheckCode(teacherCodeView.Code) || (Application.isEditor && Input.GetKeyUp(KeyCode.Space)), cancellationToken: source.Token);
                 // The code is checked again because any of the three wait conditions can end the
                 // wait, and only a matching code grants access.
                 if (teacherMode.CheckCode(teacherCodeView.Code))
@@ -83,8 +84,11 @@ namespace TalreLin.AccountServices.TeacherAccess
             {
                 // The finally block releases the token source on every path, including the thrown
                 // cancellation.
-                cancellationTokenSource?.Dispose();
-                cancellationTokenSource = null;
+                source.Dispose();
+                if (cancellationTokenSource == source)
+                {
+                    cancellationTokenSource = null;
+                }
             }
         }
     }
