@@ -20,7 +20,7 @@ namespace TalreLin.AccountServices.UserDialog
 
     public bool Cancellable => this.cancellable;
 
-    private readonly MultipleAssignmentDisposable request = new MultipleAssignmentDisposable();
+    protected readonly MultipleAssignmentDisposable request = new MultipleAssignmentDisposable();
 
     /// <summary>
     /// Releases any pending request and hides the view.
@@ -28,7 +28,7 @@ namespace TalreLin.AccountServices.UserDialog
     public void
       Dispose()
     {
-      this.request.Dispose();
+      this.request.Disposable?.Dispose();
       this.SetVisible(false);
     }
   }
@@ -49,6 +49,8 @@ namespace TalreLin.AccountServices.UserDialog
         this.cancellable        = !String.IsNullOrEmpty(cancel);
         this.title.text         = title;
         this.message.text       = message;
+
+        this.request.Disposable = Disposable.Create(observer.OnCompleted);
 
         this.OnRequestSubscribed(observer, title, message, ok, cancel, args);
 
