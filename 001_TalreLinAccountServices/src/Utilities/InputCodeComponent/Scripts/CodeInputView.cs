@@ -190,14 +190,14 @@ namespace TalreLin.AccountServices.Utilities.InputCodeComponent.Scripts
         private void DisplayCursor()
         {
             // The cursor sits on the next empty slot, or on the last one when full; a code longer
-            // than codeSize would index past the list.
+            // than codeSize also keeps it on the last one.
             if(code.Length < codeSize)
             {
                 items[code.Length].Select();
             }
             else
             {
-                items[code.Length - 1].Select();
+                items[codeSize - 1].Select();
             }
         }
 
@@ -217,7 +217,7 @@ namespace TalreLin.AccountServices.Utilities.InputCodeComponent.Scripts
             }
             else
             {
-                items[code.Length - 1].Deselect();
+                items[codeSize - 1].Deselect();
             }
         }
     }
