@@ -54,6 +54,10 @@ namespace TalreLin.NumericalInput.Animations
         // Only the scale animation starts from zero, so the scaled variant must begin collapsed.
         root.localScale = Vector3.zero;
       }
+      else
+      {
+        root.localScale = Vector3.one;
+      }
       root.anchorMin = new Vector2(0.5f, y);
       root.anchorMax = new Vector2(0.5f, y);
       root.pivot = new Vector2(0.5f, y);
