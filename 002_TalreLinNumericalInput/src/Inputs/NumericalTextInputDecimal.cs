@@ -113,6 +113,7 @@ namespace TalreLin.NumericalInput.Inputs
 
         public override void SetValue(decimal value)
         {
+            isPositive = value >= 0;
             SetValue(value.ToString());
         }
 
@@ -135,7 +136,7 @@ namespace TalreLin.NumericalInput.Inputs
         public override void ResetValue()
         {
             base.ResetValue();
-            SetPositiveSign(true);
+            SetPositiveSign(defaultValue >= 0);
         }
 
         protected override void AddDigit(int _digit)

@@ -78,6 +78,7 @@ namespace TalreLin.NumericalInput.Inputs
 
         public override void SetValue(int value)
         {
+            isPositive = value >= 0;
             SetValue(value.ToString());
         }
 
@@ -97,7 +98,7 @@ namespace TalreLin.NumericalInput.Inputs
         public override void ResetValue()
         {
             base.ResetValue();
-            SetPositiveSign(true);
+            SetPositiveSign(defaultValue >= 0);
         }
 
         protected override void AddDigit(int _digit)
