@@ -91,6 +91,11 @@ namespace TalreLin.NumericalInput.Inputs
                 currentValueText = currentValue.ToString();
                 currentValueText += last == decimalSeparator ? last.ToString() : "";
             }
+            else if (!currentValueText.Any(char.IsDigit))
+            {
+                // A lone "-" or separator is read as zero.
+                currentValue = Clamp(decimal.Zero);
+            }
 
             // Parsing "-" alone fails and a clamped zero loses its sign, so the minus is forced
             // back while the sign is negative.

@@ -49,12 +49,16 @@ namespace TalreLin.NumericalInput.Inputs
 
             currentValueText = _value;
 
-            // NumberStyles.Any lets "-" prefixed text parse; a lone "-" fails and is kept as
-            // typed.
+            // NumberStyles.Any lets "-" prefixed text parse; a lone "-" fails and is read as zero.
             if (int.TryParse(currentValueText, NumberStyles.Any, CultureInfo.InvariantCulture,
                     out int result))
             {
                 currentValue = Clamp(result);
+                currentValueText = currentValue.ToString();
+            }
+            else if (!currentValueText.Any(char.IsDigit))
+            {
+                currentValue = Clamp(0);
                 currentValueText = currentValue.ToString();
             }
 
