@@ -156,7 +156,7 @@ namespace TalreLin.NumericalInput
                 input.onValueValidated -= Acknowledge;
                 
                 tokenSource.Dispose();
-                inputRequestCancellationMap.Remove(input);
+                if (inputRequestCancellationMap.TryGetValue(input, out var current) && current == tokenSource) inputRequestCancellationMap.Remove(input);
             }
             
             return value;

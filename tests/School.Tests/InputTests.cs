@@ -81,6 +81,25 @@ namespace School.Tests
         }
 
         [Fact]
+        public void ASecondRequestOnThePadIsStillCancelledWhenHidden()
+        {
+            var go = Inactive("keypad");
+            var keypad = go.AddComponent<NumericalTextInputInt>();
+            Serialized(keypad, "KeyController", go.AddComponent<NumericalInputKeyController>());
+            Serialized(keypad, "screenText", Child<Text>(go.transform));
+            Serialized(keypad, "buttonInvertSign", Child<Button>(go.transform));
+            Wake(go);
+
+            var first = multiplexer.RequestInput<int>();
+            var second = multiplexer.RequestInput<int>();
+            Player.RunFrames(2);
+            Assert.Equal((true, 0), first.GetAwaiter().GetResult());
+            keypad.Visible = false;
+            Player.RunFrames(2);
+            Assert.Equal((true, 0), second.GetAwaiter().GetResult());
+        }
+
+        [Fact]
         public void AValueOffTheTargetIsReportedAsTypedForTheCallerToJudge()
         {
             var go = Inactive("keypad");
