@@ -10,7 +10,7 @@ namespace TalreLin.NumericalInput.Tools
         /// </summary>
         public static int GetDigitCount(this decimal _value)
         {
-            float absLog10 = Mathf.FloorToInt(Mathf.Log10((float)_value) + 1f);
+            float absLog10 = Mathf.FloorToInt(Mathf.Log10(Mathf.Abs((float)_value)) + 1f);
             // Zero gives a log of -infinity and values below 1 give a negative count; both are
             // reset to 0, so 0.25 gives 0 + 2 = 2.
             if (Mathf.Sign(absLog10) < 0 || float.IsNaN(absLog10) || float.IsInfinity(absLog10) || float.IsPositiveInfinity(absLog10) || float.IsNegativeInfinity(absLog10)) {
