@@ -176,7 +176,7 @@ namespace TalreLin.Zenject.SceneContextHierarchy
                 case LoadSceneRelationship.Child:
                     // When the loader is not running in a scene context, Child falls back to no
                     // parent container.
-                    SceneContext.ParentContainers = Context.Container == null ? null : new[] { Context.Container };
+                    SceneContext.ParentContainers = Context == null || Context.Container == null ? null : new[] { Context.Container };
                     break;
 
                 default:
