@@ -56,7 +56,7 @@ namespace VALROVIA.Core.Math
             float _oriAng = -1.0f;
             float _ang = 0.0f;
             float _deltaAng = 0.0f;
-            for(int i = 1; i < _indexE - 1; i++)
+            for(int i = _indexS + 1; i < _indexE - 1; i++)
             {
                 _vect = _Lv[i] - _Lv[_indexS];
                 if (_oriAng == -1.0f)
@@ -80,7 +80,7 @@ namespace VALROVIA.Core.Math
 			int _nb = 0;
             // The start is clamped into the list. The end is inclusive and capped at Count-1, and
             // an empty range divides by 1, giving zero.
-            for(int i = Mathf.Min(Mathf.Max(0, _indexS), _lPnt.Count - 1); i < _lPnt.Count && i <= _indexE; ++i)
+            for(int i = Mathf.Max(0, Mathf.Min(_indexS, _lPnt.Count - 1)); i < _lPnt.Count && i <= _indexE; ++i)
 			{
 				_g += _lPnt[i];
 				_nb++;
