@@ -143,7 +143,7 @@ namespace VALROVIA.Core.Math
                 // This equals angleV + (angleV - anghle0) / 8, which turns the end tangent one
                 // eighth further past the first chord, away from the chord to the third point. For
                 // example, angleV 0.8 and anghle0 0 give 0.9.
-                float rotate = (9 * angleV - anghle0) / 8;
+                float rotate = angleV + Mathf.DeltaAngle(anghle0 * Mathf.Rad2Deg, angleV * Mathf.Rad2Deg) * Mathf.Deg2Rad / 8;
                 Vector2 v0 = new Vector2(Mathf.Cos(rotate), Mathf.Sin(rotate));
 
                 //Last point --
@@ -156,7 +156,7 @@ namespace VALROVIA.Core.Math
                 Vector2 u = _LPnt[i - 1] - _LPnt[i];
                 float angleU = Mathf.Atan2(u.y, u.x);
 
-                float rotate2 = (9 * angleU - anghleN) / 8;
+                float rotate2 = angleU + Mathf.DeltaAngle(anghleN * Mathf.Rad2Deg, angleU * Mathf.Rad2Deg) * Mathf.Deg2Rad / 8;
                 Vector2 v2 = new Vector2(Mathf.Cos(rotate2), Mathf.Sin(rotate2));
 
                 //Render the spline
