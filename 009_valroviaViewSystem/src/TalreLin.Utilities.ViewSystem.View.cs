@@ -38,9 +38,9 @@ namespace valrovia.ViewSystem {
                 // again.
                 if (!initializer.Equals(this)) initializer.Initialize(visible);
             }
-            // Not reached while the view itself is an initializer; the root is switched only by
-            // the handler-less animation below.
-            if (initializers.Length == 0) {
+            // The view itself does not count as an initializer here; without any other the root
+            // is switched directly.
+            if (initializers.All(initializer => initializer.Equals(this))) {
                 root.gameObject.SetActive(visible);
             }
             initialized = true;
@@ -86,21 +86,14 @@ namespace valrovia.ViewSystem {
                     enumerators[i] = handlers[i].SetVisibleAnimation(visible);
                 }
                 yield return SetVisibleAnimation(visible);
-                // With no handlers, the wait loop is skipped entirely.
-                bool allFinished = enumerators.Length == 0;
-                while (!allFinished) {
-                    allFinished = true;
-                    for (int i = 0; i < enumerators.Length; i++) {
-                        IEnumerator enumerator = enumerators[i];
-                        // Steps each handler by hand once per frame; a handler is done when
-                        // MoveNext returns false.
-                        if (enumerator != null && enumerator.MoveNext()) {
-                            allFinished = false;
-                        }
-                    }
-                    if (!allFinished) {
-                        yield return null;
-                    }
+                // Each handler runs as its own coroutine so the instructions it yields are
+                // honoured; the view waits until all have finished.
+                Coroutine[] running = new Coroutine[enumerators.Length];
+                for (int i = 0; i < enumerators.Length; i++) {
+                    if (enumerators[i] != null) running[i] = StartCoroutine(enumerators[i]);
+                }
+                for (int i = 0; i < running.Length; i++) {
+                    if (running[i] != null) yield return running[i];
                 }
                 // Cleared so finished enumerators are not held on to.
                 System.Array.Clear(enumerators, 0, enumerators.Length);

@@ -73,6 +73,23 @@ namespace School.Tests
         }
 
         [Fact]
+        public void AViewWithoutHandlersHiddenOnStartHidesItsRootUntilShown()
+        {
+            var go = new GameObject("popup");
+            var panel = new GameObject("Panel");
+            panel.transform.SetParent(go.transform);
+            var view = go.AddComponent<valrovia.ViewSystem.View>();
+            Serialized(view, "root", panel.transform);
+            view.InvisibleOnStart = true;
+            Player.Frame();
+            Assert.False(panel.activeSelf);
+
+            view.SetVisible(true);
+            Player.Frame();
+            Assert.True(panel.activeSelf);
+        }
+
+        [Fact]
         public void SlateRecordsStrokesAndClears()
         {
             var go = new GameObject("slate", typeof(RectTransform));

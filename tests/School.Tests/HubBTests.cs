@@ -156,7 +156,7 @@ namespace School.Tests
             var (tool, popup) = SandboxScene(true, "Nums_Sandbox_1");
             Assert.Equal("Tools", tool.transform.parent.name);
             Assert.True(tool.Tab.Visible);
-            Assert.Equal(new[] { "How many?", "Why?" }, popup.GetComponentsInChildren<Text>().Skip(1).Select(t => t.text));
+            Assert.Equal(new[] { "How many?", "Why?" }, popup.GetComponentsInChildren<Text>(true).Skip(1).Select(t => t.text));
 
             tool.Tab.GetComponent<Button>().onClick.Invoke();
             Assert.True(popup.Visible && !tool.Tab.Visible);
