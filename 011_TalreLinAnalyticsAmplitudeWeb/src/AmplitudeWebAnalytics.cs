@@ -28,6 +28,7 @@ namespace TalreLin.Analytics.AmplitudeWeb
         private bool isFirstRequestDone;
         private const int firstRequestEventBatchSize = 5;
         private int requestCount;
+        private bool isSending;
 
         /// <summary>
         /// Static, so Application.genuine is read only once per process, even with several
@@ -89,9 +90,8 @@ namespace TalreLin.Analytics.AmplitudeWeb
 
         void SetSDKUserProperties()
         {
-	        // Derived from the model and OS text only, so devices with the same model and OS get
-	        // the same id.
-	        userState.GeneralUserProperties.deviceId = (SystemInfo.deviceModel + " " + SystemInfo.operatingSystem).GetHashCode().ToString();
+	        // Uses the platform's unique identifier for this device.
+	        userState.GeneralUserProperties.deviceId = SystemInfo.deviceUniqueIdentifier;
 	        userState.GeneralUserProperties.platform = Application.platform.ToString();
 	        userState.GeneralUserProperties.osName = SystemInfo.operatingSystem;
 	        userState.GeneralUserProperties.country = RegionInfo.CurrentRegion.NativeName;
@@ -134,8 +134,9 @@ namespace TalreLin.Analytics.AmplitudeWeb
 
         async UniTask SendAnalytics(System.Threading.CancellationToken cancellationToken = default)
         {
-            if (events.Count == 0) 
+            if (events.Count == 0 || isSending) 
 	            return;
+            isSending = true;
             
             // Events are copied, not removed. They leave the queue only after a successful post,
             // so a failed batch stays queued for the next attempt.
@@ -156,6 +157,10 @@ namespace TalreLin.Analytics.AmplitudeWeb
             {
                 Debug.LogException(e);
                 // Failed to send events.
+            }
+            finally
+            {
+                isSending = false;
             }
         }
         
