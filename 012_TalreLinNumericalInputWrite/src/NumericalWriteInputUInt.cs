@@ -18,6 +18,10 @@ namespace TalreLin.NumericalInput.Write
                 int currentDigit = int.Parse(valueString[valueString.Length - 1 - i].ToString());
                 content.Boxes[i].CurrentNumber = currentDigit;
             }
+            for (int i = valueString.Length; i < content.DisplayBoxCount; ++i)
+            {
+                content.Boxes[i].CurrentNumber = -1;
+            }
 
             content.onValueChanged += ApplyBoxes;
         }
