@@ -48,8 +48,7 @@ namespace TalreLin.School.Activities.BigNoomsAndFlames_Sandbox
         }
 
         /// <summary>
-        /// A value of zero or less adds no block, yet the code below reads m_LGO[0], so at least
-        /// one block must exist at that point.
+        /// A value of zero or less adds no block, so the written text then stays at the origin.
         /// </summary>
         protected override void Compute_LL()
         {
@@ -72,7 +71,8 @@ namespace TalreLin.School.Activities.BigNoomsAndFlames_Sandbox
 
             m_TextWrittenValue.text = "" + m_Value;
             Vector3 newpos = Vector3.zero;
-            newpos = m_LGO[0].transform.localPosition;
+            if (m_LGO.Count > 0)
+                newpos = m_LGO[0].transform.localPosition;
             newpos.z = m_TextWrittenValue.transform.localPosition.z;
             m_TextWrittenValue.transform.localPosition = newpos;
 
