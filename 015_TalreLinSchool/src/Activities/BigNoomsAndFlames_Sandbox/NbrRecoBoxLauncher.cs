@@ -72,7 +72,7 @@ namespace TalreLin.School.Activities.BigNoomsAndFlames_Sandbox
                         lBox.Add(newBounds);
                         // The ids are read before Prepare, so they assume Prepare appends the new
                         // boxes after the existing count.
-                        indexToAdd.Add(m_NbrRecoMultiBox.GetNbBox() + digitIndex);
+                        indexToAdd.Add(m_NbrRecoMultiBox.GetNbBox() + lBox.Count - 1);
                     }
                     m_LBoxID.Add(indexToAdd);
                 }
