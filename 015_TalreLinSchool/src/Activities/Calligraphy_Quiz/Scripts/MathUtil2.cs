@@ -145,10 +145,11 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			float yy = 0.0f;
 			float xt, yt;
 
-			// The centre is returned but not subtracted: xx and yy stay zero, so the sums below
-			// are raw second moments about the origin. Centred input is needed for them to
-			// describe the spread.
+			// The centre is subtracted from every point, so the sums below are second moments
+			// about the centre and describe the spread.
 			center = CenterOfPoints (LPnt);
+			xx = center.x;
+			yy = center.y;
 
 			for (int i = 0; i < nbPoints; i++) {
 				Vector2 cPnt = LPnt [i];
@@ -190,6 +191,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			float xt, yt;
 
 			center = CenterOfPoints<T> (LPnt);
+			xx = center.x;
+			yy = center.y;
 
 			for (int i = 0; i < nbPoints; i++) {
 
@@ -244,6 +247,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			float xt, yt;
 
 			center = CenterOfPoints (LPnt);
+			xx = center.x;
+			yy = center.y;
 
 			Vector2 cPnt;
 			for (int i = 0; i < nbPoints; ++i) {
@@ -267,10 +272,10 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			maxDiam = avg + den;
 			minDiam = avg - den;
 
-			// sumXY was already doubled, so X here is 4 Sxy. When all points lie on a line along
+			// sumXY was already doubled, so X here is 2 Sxy. When all points lie on a line along
 			// X, both components are zero and Normalize leaves the zero vector.
-			maxDiamVector = new Vector2 (2.0f * sumXY, temp + den);
-			minDiamVector = new Vector2 (2.0f * sumXY, temp - den);
+			maxDiamVector = new Vector2 (sumXY, temp + den);
+			minDiamVector = new Vector2 (sumXY, temp - den);
 
 			maxDiamVector.Normalize ();
 			minDiamVector.Normalize ();
@@ -293,6 +298,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			float xt, yt;
 
 			center = CenterOfPoints<T> (LPnt);
+			xx = center.x;
+			yy = center.y;
 
 			Vector2 cPnt;
 			for (int i = 0; i < nbPoints; ++i) {
@@ -317,8 +324,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			maxDiam = avg + den;
 			minDiam = avg - den;
 
-			maxDiamVector = new Vector2 (2.0f * sumXY, temp + den);
-			minDiamVector = new Vector2 (2.0f * sumXY, temp - den);
+			maxDiamVector = new Vector2 (sumXY, temp + den);
+			minDiamVector = new Vector2 (sumXY, temp - den);
 
 			maxDiamVector.Normalize ();
 			minDiamVector.Normalize ();
@@ -355,6 +362,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float xt, yt;
 
             center = CenterOfPoints(LPnt, from, to);
+            xx = center.x;
+            yy = center.y;
 
             Vector2 cPnt;
             for (int i = from; i < to; i++)
@@ -392,6 +401,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float xt, yt;
 
             center = CenterOfPoints<T>(LPnt, from, to);
+            xx = center.x;
+            yy = center.y;
 
             Vector2 cPnt;
             for (int i = from; i < to; i++)
@@ -446,6 +457,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float xt, yt;
 
             center = CenterOfPoints(LPnt, from, to);
+            xx = center.x;
+            yy = center.y;
 
             Vector2 cPnt;
             for (int i = from; i < to; ++i)
@@ -470,8 +483,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             maxDiam = avg + den;
             minDiam = avg - den;
 
-            maxDiamVector = new Vector2(2.0f * sumXY, temp + den);
-            minDiamVector = new Vector2(2.0f * sumXY, temp - den);
+            maxDiamVector = new Vector2(sumXY, temp + den);
+            minDiamVector = new Vector2(sumXY, temp - den);
 
             maxDiamVector.Normalize();
             minDiamVector.Normalize();
@@ -493,6 +506,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float xt, yt;
 
             center = CenterOfPoints<T>(LPnt, from, to);
+            xx = center.x;
+            yy = center.y;
 
             Vector2 cPnt;
             for (int i = from; i < to; ++i)
@@ -518,8 +533,8 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             maxDiam = avg + den;
             minDiam = avg - den;
 
-            maxDiamVector = new Vector2(2.0f * sumXY, temp + den);
-            minDiamVector = new Vector2(2.0f * sumXY, temp - den);
+            maxDiamVector = new Vector2(sumXY, temp + den);
+            minDiamVector = new Vector2(sumXY, temp - den);
 
             maxDiamVector.Normalize();
             minDiamVector.Normalize();
@@ -628,7 +643,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 
 
 			if (Vector2.Dot (BA, BC) > -0.99999f) {  // abs(BA) isn't collinear to BC
-				return false;
+				return true;
 			}
 
 			// Same as curvature > threshold, because 1/r > t becomes r^2 * t^2 < 1 when both are
@@ -650,10 +665,9 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			float currentCR = float.MaxValue;
 			float d;
 			Vector2 pnt;
-			// The loop stops at endSearch - 3, so the last index in range is never used as a
-			// middle point. If startSearch == endSearch - 2 it never runs, pntToRtn stays -1 and
-			// the line after reads LP[-1].
-			for (int index = startSearch; index < endSearch - 2; index++) {
+			// The loop runs up to endSearch - 2, so the last triangle ends at endSearch and the
+			// loop runs at least once.
+			for (int index = startSearch; index <= endSearch - 2; index++) {
 				pnt = LP [index + 1];
 				// Squared circumradius; the smallest radius means the sharpest bend.
 				d = (pnt - CircumCenterOfTriangle (LP [index], pnt, LP [index + 2])).sqrMagnitude;
@@ -683,7 +697,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 			float currentCR = float.MaxValue;
 			float d;
 			Vector2 pnt;
-			for (int index = startSearch; index < endSearch - 2; index++) {
+			for (int index = startSearch; index <= endSearch - 2; index++) {
 				pnt = LP [index + 1];
 				d = (pnt - CircumCenterOfTriangle (LP [index], pnt, LP [index + 2])).sqrMagnitude;
 				if (d < currentCR) {
