@@ -57,6 +57,8 @@ namespace School.Tests
 
             // Times tables 2 to 3: eleven cards each, whether shown as product or result.
             Assert.Equal(22, cards.LoadCardBundle("multiplication_2_3").Cards.Count);
+            // A word-number bundle holds no cards of its own and still makes any card of its range.
+            Assert.Equal(3f, cards.LoadCardBundle("numberword_1_5").GetCard(3f).value);
             Assert.Throws<ArgumentException>(() => cards.LoadCardBundle("planets"));
         }
 

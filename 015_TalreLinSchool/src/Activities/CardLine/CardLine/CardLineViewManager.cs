@@ -227,7 +227,7 @@ namespace TalreLin.School.Activities.CardLine.CardLine
                     break;
                 case CardThumbnailType.Audio:
                     // Audio cards share one icon, so a single option is enough for the spin.
-                    sprites.Add(bundle.Cards[0].icon);
+                    sprites.Add(bundle.Cards.FirstOrDefault()?.icon);
                     yield return chosenView.FlipAnimation(sprites, chosen.icon);
                     break;
             }

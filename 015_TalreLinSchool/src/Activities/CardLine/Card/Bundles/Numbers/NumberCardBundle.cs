@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using TalreLin.School.Activities.CardLine.Card.Model;
 using UnityEngine;
 
@@ -60,7 +61,7 @@ namespace TalreLin.School.Activities.CardLine.Card.Bundles.Numbers  {
 				valueText = $"{value}",
 				thumbnailType = thumbnailType,
 				customThumbnailPrefab = customThumbnailPrefab,
-				icon = thumbnailType == CardThumbnailType.Audio ? Cards[0].icon : null
+				icon = thumbnailType == CardThumbnailType.Audio ? Cards.FirstOrDefault()?.icon : null
 			};
 		}
 
