@@ -120,13 +120,13 @@ namespace TalreLin.School.Activities.CardLine.Card.View
             }
 
 
-            // Selection relies on activeInHierarchy, so if the card itself is inactive no
-            // thumbnail is found and t stays null.
+            // Selection relies on activeSelf, so a thumbnail is found even while the card itself
+            // is inactive.
             CardThumbnailView t = null;
-            t = textThumbnail.gameObject.activeInHierarchy ? textThumbnail : t;
-            t = imageThumbnail.gameObject.activeInHierarchy ? imageThumbnail : t;
-            t = audioThumbnail.gameObject.activeInHierarchy ? audioThumbnail : t;
-            t = customThumbnail ? customThumbnail.gameObject.activeInHierarchy ? customThumbnail : t : t;
+            t = textThumbnail.gameObject.activeSelf ? textThumbnail : t;
+            t = imageThumbnail.gameObject.activeSelf ? imageThumbnail : t;
+            t = audioThumbnail.gameObject.activeSelf ? audioThumbnail : t;
+            t = customThumbnail ? customThumbnail.gameObject.activeSelf ? customThumbnail : t : t;
 
             t.SetContent(contentValue, contentText, contentImage);
 
