@@ -98,7 +98,7 @@ namespace TalreLin.School.Activities.CardLine.Card.View.Deck
 			// A missing resource adds nothing.
 			if (prefab)
 			{
-				AddDeck(prefab);
+				AddDeck(Instantiate(prefab));
 			}
 		}
 
