@@ -43,6 +43,7 @@ namespace TalreLin.School.Activities.CardLine.Game {
         
         private State state;
         private int levelStepIndex;
+        private Level.Level currentLevel;
 
         [System.Serializable] public class Settings {
             public AudioClip audioLose;
@@ -154,6 +155,7 @@ namespace TalreLin.School.Activities.CardLine.Game {
         /// after the last step.
         /// </summary>
         IEnumerator LevelPlaySession(Level.Level level) {
+            currentLevel = level;
             levelStepIndex = 0;
             LevelStep levelStep = level.GetStep(levelStepIndex);
 
@@ -186,10 +188,10 @@ namespace TalreLin.School.Activities.CardLine.Game {
                 cardLineManager.OnPlaySessionLost += OnLevelStepLost;
                 cardLineManager.OnPlaySessionComplete += OnLevelStepComplete;
 
-                // Every step allows 3 tries. The hearts follow the remaining tries through
-                // OnCardRefused.
+                // Every step allows as many tries as the level has hearts. The hearts follow the
+                // remaining tries through OnCardRefused.
                 yield return cardLineManager.StartPlaySession(levelStep.cardBundle, (int)levelStep.cardCount,
-                    (float)levelStep.minValue, (float)levelStep.maxValue, 3, levelStep.timer);
+                    (float)levelStep.minValue, (float)levelStep.maxValue, level.HeartCount, levelStep.timer);
 
                 cardLineManager.OnCardRefused -= OnCardRefused;
                 cardLineManager.OnPlaySessionWin -= OnLevelStepWon;
@@ -207,7 +209,9 @@ namespace TalreLin.School.Activities.CardLine.Game {
             }
 
             // Reached only when every step has been played through.
-            state.levelIndex += 1;
+            if (level == levelBundle.GetLevel(state.levelIndex)) {
+                state.levelIndex += 1;
+            }
             Save();
             yield return levelViewSystem.CompleteLevelAnimation(level);
         }
@@ -217,7 +221,7 @@ namespace TalreLin.School.Activities.CardLine.Game {
         }
 
         IEnumerator OnLevelStepLost() {
-            Level.Level level = levelBundle.GetLevel(state.levelIndex);
+            Level.Level level = currentLevel;
 
             // levelStepIndex still points at the step that was lost. Running out of time empties
             // the hearts, since refusals alone may have left some.
@@ -236,6 +240,10 @@ namespace TalreLin.School.Activities.CardLine.Game {
             }
 
             // Replay restarts the level from step 0 with full hearts.
+            cardLineManager.OnCardRefused -= OnCardRefused;
+            cardLineManager.OnPlaySessionWin -= OnLevelStepWon;
+            cardLineManager.OnPlaySessionLost -= OnLevelStepLost;
+            cardLineManager.OnPlaySessionComplete -= OnLevelStepComplete;
             StopAllCoroutines();
             StartCoroutine(LevelPlaySession(level));
         }
