@@ -35,6 +35,8 @@ namespace TalreLin.School.Activities.CardLine.Quiz {
             base.ComputeConfig(config);
 
             StopAllCoroutines();
+            cardLine.OnCardRefused -= OnCardRefused;
+            cardLine.OnPlaySessionWin -= OnPlaySessionWin;
             StartCoroutine(StartPlaySession(config));
         }
 
