@@ -96,10 +96,10 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Entities
                     break;
                 }
             }
-            // A platform that was seen once, or has no visible child now, may be destroyed, but
+            // A platform that was seen once and has no visible child now may be destroyed, but
             // never while its explosion is playing.
             canBeDestroyed = (hasBeenUsed
-                           || players)
+                           && players)
                            && !Exploded;
         }
 
