@@ -54,10 +54,10 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
                 bool isTie = true;
                 foreach (Player player in players)
                 {
-                    if (player.numberOver > playerWithMaxNumberOver.numberOver)
-                        playerWithMaxNumberOver = player;
                     if (player.numberOver != playerWithMaxNumberOver.numberOver)
                         isTie = false;
+                    if (player.numberOver > playerWithMaxNumberOver.numberOver)
+                        playerWithMaxNumberOver = player;
                 }
 
                 // When every player has the same numberOver, the candidate is picked at random
@@ -90,7 +90,7 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
                     if (platformGenerationSystem)
                     {
                         platformGenerationSystem.RemoveMandatoryPlatform(scoreMax);
-                        platformGenerationSystem.AddMandatoryPlatform(scores.entity.Value);
+                        platformGenerationSystem.AddMandatoryPlatform(delta);
                     }
                     // Set after the swap, so the old value (initially -1) is the one removed.
                     scoreMax = delta;
