@@ -62,8 +62,8 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
             }
             else
             {
-                var numberOverPlayer = (players.entity).GetComponent<Player>().numberOver;
-                var scoreSingle = (players.entity).GetComponent<Score>().Value;
+                var numberOverPlayer = remainingPlayer.GetComponent<Player>().numberOver;
+                var scoreSingle = remainingPlayer.GetComponent<Score>().Value;
                 gameOverScreen.Display("", "", remainingPlayer.color, RestartGame, numberOverPlayer, numberOverPlayer >= scoreSingle);
             }
             transform.parent.GetComponentsInChildren<IGameOver>().ToList().ForEach(g => g.OnGameOver(remainingPlayer));
