@@ -58,8 +58,8 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
                        nextPlatformLevel == platformLevel)
                 {
                     // Throws instead of looping forever once even the smallest jump passes
-                    // maxPlatform.
-                    if (platformLevel + minJump >= maxPlatform)
+                    // maxPlatform, or once only a jump of zero would stay within it.
+                    if (platformLevel + minJump > maxPlatform || (minJump == 0 && platformLevel == maxPlatform))
                     {
                         throw new System.InvalidOperationException($"Unable to generate Platforms - max reached: " +
                             $"platformLevel: {platformLevel}, nbPlatform {nbPlatform} maxPlatform {maxPlatform} minJump {minJump} maxJump {maxJump} randomSeed {randomSeed} ");
