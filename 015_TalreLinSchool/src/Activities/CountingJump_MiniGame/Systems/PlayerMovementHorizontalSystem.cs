@@ -67,12 +67,15 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
                     if(platforms[i].number == (player.number+player.numberChoice))
                     {
                         pForward = platforms[i];
-                        player.currentPlatform = i;
-                        // Reaching the last platform sets isFinished, which stops all further
-                        // Update processing for every player.
-                        if (i == platforms.Count - 1)
+                        if (!IsPlayerMoving(player))
                         {
-                            isFinished = true;
+                            player.currentPlatform = i;
+                            // Reaching the last platform sets isFinished, which stops all further
+                            // Update processing for every player.
+                            if (i == platforms.Count - 1)
+                            {
+                                isFinished = true;
+                            }
                         }
                         break;
                     }
