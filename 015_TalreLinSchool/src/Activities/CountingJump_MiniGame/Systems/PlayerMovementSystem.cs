@@ -172,8 +172,9 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
         private IEnumerator Suicide(Player player)
         {
             var origin = player.transform.localPosition;
-            // Throws if no platform has a number above the chosen one.
-            var target = GetGreaterNext(player.number + player.numberChoice).transform.position;
+            // Falls back to the player's own position if no platform has a number above the chosen one.
+            var nextPlatform = GetGreaterNext(player.number + player.numberChoice);
+            var target = nextPlatform ? nextPlatform.transform.position : player.transform.position;
             // The height comes from the chosen number so the fall starts where that number would
             // sit.
             target.y = GetSystem<PlatformGenerationSystem>().GetPlatformY(player.number + player.numberChoice);
