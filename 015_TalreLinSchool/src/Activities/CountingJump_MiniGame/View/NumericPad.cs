@@ -69,8 +69,9 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.View
         private void InitializeButton(NumericPadButton b, int index, bool showPlusSign)
         {
             b.Init(index, showPlusSign);
-            // Each call adds one more handler, so calling SetValues again on the same buttons
-            // fires clicks more than once.
+            // Any earlier handler is removed first, so calling SetValues again on the same buttons
+            // still fires each click once.
+            b.onClick -= OnButtonClicked;
             b.onClick += OnButtonClicked;
         }
 
