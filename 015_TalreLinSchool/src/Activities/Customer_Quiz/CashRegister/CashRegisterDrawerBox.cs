@@ -60,10 +60,11 @@ namespace TalreLin.School.Activities.Customer_Quiz.CashRegister
             {
                 if (child == item.transform)
                 {
+                    bool wasLast = child == transform.GetChild(transform.childCount - 1);
                     item.transform.SetParent(null);
 
                     // Relayouts only when the removed item is not the last child.
-                    if (child != transform.GetChild(transform.childCount - 1))
+                    if (!wasLast)
                     {
                         layoutContainer.UpdateLayout(-1);
                     }
