@@ -32,11 +32,13 @@ namespace TalreLin.School.Activities.Customer_Quiz.Currency
 
             var index = sortedElements.Count - 1;
 
-            while (amount > 0)
+            float tolerance = sortedElements[0].value * 0.01f;
+
+            while (amount > tolerance)
             {
                 var element = sortedElements[index];
 
-                if (element.value <= amount)
+                if (element.value <= amount + tolerance)
                 {
                     amount -= element.value;
 
