@@ -170,6 +170,9 @@ namespace TalreLin.School.Activities.Customer_Quiz
             // Stopping all coroutines first means a new sale always replaces a sale that is still
             // running, instead of running beside it.
             StopAllCoroutines();
+            cashRegister.ReturnActioned -= OnReturnActioned;
+            cashRegister.NumericKeyActioned -= OnNumericKeyActioned;
+            cashRegister.ReturnActioned -= OnReturnActionedForChange;
             StartCoroutine(SaleRoutine());
         }
 
@@ -1044,10 +1047,9 @@ namespace TalreLin.School.Activities.Customer_Quiz
         private void CreateNewCustomer()
         {
             var oldPrefab = lastCustomerPrefab;
-            // The loop draws until it picks a prefab other than the previous one. It therefore
-            // needs at least two prefabs in customerPrefabs, or it never ends after the first
-            // sale.
-            while (oldPrefab == lastCustomerPrefab)
+            // The loop draws until it picks a prefab other than the previous one. With a single
+            // prefab in customerPrefabs, that prefab is reused.
+            while (oldPrefab == null || (oldPrefab == lastCustomerPrefab && customerPrefabs.Count > 1))
             {
                 oldPrefab = customerPrefabs[UnityEngine.Random.Range(0, customerPrefabs.Count)];
             }
