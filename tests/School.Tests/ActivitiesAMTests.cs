@@ -128,6 +128,8 @@ namespace School.Tests
 
             var bought = items.GetItems(new CustomerQuizConfig { ItemCount = 2, Price1 = 12, Price2 = 3 }, euro, container);
             Assert.Equal(new[] { (12f, "book(Clone)", "EUR"), (3f, "apple(Clone)", "EUR") }, bought.Select(i => (i.price, i.name, i.unit)));
+            // Fixed prices stop at the first zero, whatever the item count.
+            Assert.Equal(new[] { 4f }, items.GetItems(new CustomerQuizConfig { ItemCount = 3, Price1 = 4 }, euro, container).Select(i => i.price));
             // Drawn prices: "Only5" makes every item after the first cost five.
             var round = new CustomerQuizConfig { ItemCount = 3, MinPrice = 2, MaxPrice = 2, ModeAdd = "Only5" };
             Assert.Equal(new[] { 2f, 5f, 5f }, items.GetItems(round, euro, container).Select(i => i.price));

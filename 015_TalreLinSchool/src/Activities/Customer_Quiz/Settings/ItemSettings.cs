@@ -148,9 +148,9 @@ namespace TalreLin.School.Activities.Customer_Quiz.Settings
 
             priceListOld = priceList;
 
-            for (var i = 0; i < settings.ItemCount; i++)
+            for (var i = 0; i < settings.ItemCount && i < priceList.Count; i++)
             {
-                // Requires the price list to hold at least ItemCount entries. With fixed prices it
+                // Stops at the end of the price list. With fixed prices it
                 // holds only the non-zero Price values.
                 float price = priceList[i];
 
