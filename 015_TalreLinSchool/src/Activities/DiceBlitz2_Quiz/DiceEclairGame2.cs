@@ -183,6 +183,7 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 			m_Deck.LimitDeck (max);
 			m_DisplayDice1 = config.DspDice1;
 			m_DisplayDice2 = config.DspDice2;
+			m_TimeDsp = config.TimeDsp;
 
 			// Blank equation while the curtains close, before ComputeTest fills it in.
 			SetEqt_LL ("", "", "", "","");
@@ -430,8 +431,8 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 
 		/// <summary>
 		/// Moves the left upper block onto the right one and gives the right one the combined
-		/// value. A total above 5 is split again: the right keeps that value, the left takes the
-		/// total minus 5 and moves back. For example 3 + 4 gives 7 on the right and 2 on the left.
+		/// value. A total above 5 is split again: the right keeps 5, the left takes the
+		/// total minus 5 and moves back. For example 3 + 4 gives 5 on the right and 2 on the left.
 		/// </summary>
 		ActionBase ActDiceAddition ()
 		{
@@ -443,7 +444,7 @@ namespace TalreLin.School.Activities.DiceBlitz2_Quiz {
 			};
 			ActionDelegate actDel = new ActionDelegate ();
 			actDel.StartActionEvent += () => {
-				m_DiceXR.SetValue (Val);
+				m_DiceXR.SetValue (Val > 5 ? 5 : Val);
 			};
 			serie.AddAction (ActIntAdd);
 			serie.AddAction (actDel);
