@@ -114,6 +114,7 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 			}
 
 			m_DisplayDice = config.DspDice;
+			m_TimeDsp = config.TimeDsp;
 			
 			// Blanks the equation, including the equal sign, until the curtains have closed.
 			SetEqt_LL("" , "", "", "", "");
@@ -352,10 +353,11 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 		        action.AddAction(new ActionWait(1.5f));
 	        }
 	        
-	        // The two 5-blocks are destroyed and replaced by set values 5 and 10 on the quiz
-	        // container; the remainder blocks are then poured in with their own animation.
-	        action.AddAction(new ActionInsertActionArg<ValuableQuiz, ValuableBase, bool, int>(AnimVerif_LL, m_VlbVerif, m_Dice5L, false, 5));
-	        action.AddAction(new ActionInsertActionArg<ValuableQuiz, ValuableBase, bool, int>(AnimVerif_LL, m_VlbVerif, m_Dice5R, false, 10));
+	        // The two blocks of at most 5 are destroyed and replaced by set values on the quiz
+	        // container (5 and 10 for 8 + 7, 3 and 7 for 3 + 4); the remainder blocks are then
+	        // poured in with their own animation.
+	        action.AddAction(new ActionInsertActionArg<ValuableQuiz, ValuableBase, bool, int>(AnimVerif_LL, m_VlbVerif, m_Dice5L, false, Mathf.Min(m_ValL, 5)));
+	        action.AddAction(new ActionInsertActionArg<ValuableQuiz, ValuableBase, bool, int>(AnimVerif_LL, m_VlbVerif, m_Dice5R, false, Mathf.Min(m_ValL, 5) + Mathf.Min(m_ValR, 5)));
 	        
 	        // Remainder blocks exist only for values above 5.
 	        if (m_DiceXL != null)
