@@ -153,6 +153,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
             // A display time of zero or less switches to manual mode, where the child presses a
             // button to close the curtains.
             m_ManualCurtain = config.TimeDsp <= 0;
+            m_TimeDsp = config.TimeDsp;
             m_VlbA.gameObject.SetActive(true);
             List<int> _l1 = AppUtils.Split(config.Value1, int.Parse, separators);
             List<int> _l2 = AppUtils.Split(config.Value2, int.Parse, separators);
@@ -568,7 +569,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz2_Quiz
                 Box _b = _lBox[i];
                 var _v = _b.m_Value;
                 int _nbM = Mathf.CeilToInt(_v / 2.0f);
-                for (int j = 0; j < _nbR; j++)
+                for (int j = 0; j < Mathf.Min(_nbR, _v); j++)
                 {
                     _b.GetSlot(j % _nbM * 2 + Mathf.FloorToInt(j / _nbM)).SetActive(false);
                 }
