@@ -227,7 +227,8 @@ namespace TalreLin.School.Activities.FracionShapeCompare_Quiz
                 quizValue = correctAnswerLeft;
 
                 quizTextBox.EnableValidateButton(true);
-                // Subscribed on every setup and removed only on a correct answer.
+                // Subscribed once per setup and removed on a correct answer.
+                quizTextBox.onValidate -= (AnswerCreate);
                 quizTextBox.onValidate += (AnswerCreate);
             }
         }
