@@ -280,7 +280,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 			float valL = UnityEngine.Random.Range(_conf.ValueMin, _conf.ValueMax);
 			float valR = UnityEngine.Random.Range(_conf.ValueMin, _conf.ValueMax);
 
-			if (Mathf.Abs(valL - valR) > _conf.ValueInter)
+			if (_conf.ValueInter != -1.0f)
 			{
 				while (Mathf.Abs(valL - valR) <= _conf.ValueInter)
 				{
