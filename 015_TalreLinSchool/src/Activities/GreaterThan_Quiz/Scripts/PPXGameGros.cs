@@ -38,6 +38,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 			// The progression must exist before the first generation, which indexes m_LProg by
 			// m_Step.
 			ComputeProg();
+			m_Step = 0;
 			base.StartPPXGame ();
 			
 			GenerateShapesGrosGame();
