@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Reflection;
 using TalreLin.School.Activities.FractionShape_Sandbox.InputTools;
 using TalreLin.School.Activities.FractionShape_Sandbox.Trashable;
+using TalreLin.School.Activities.GreaterThan_Quiz.Scripts;
 using TalreLin.School.Activities.LongAddition_Sandbox.Scripts;
 using TalreLin.School.Activities.MultGrid_Sandbox.Script;
 using UnityEngine;
@@ -44,6 +46,20 @@ namespace School.Tests
             Assert.False(target.Equals(new LongAdditionState { value1 = 3, value2 = 5, isAddition = false }));
             Assert.Equal(0, target.CompareTo(new LongAdditionState { value1 = 2, value2 = 6 }));
             Assert.True(target.CompareTo(new LongAdditionState { value1 = 9, value2 = 3, isAddition = false }) > 0);
+        }
+
+        [Fact]
+        public void PacPixStrokeThatBendsAtItsEndIsOneSegmentNotAnEqualsSign()
+        {
+            var pacPix = new GameObject("pacpix").AddComponent<PacPixMgr>();
+            // Straight along x, then turning up on its last points.
+            var stroke = new List<Vector3>();
+            for (int i = 0; i < 8; i++)
+                stroke.Add(new Vector3(i, 0, 0));
+            stroke.AddRange(new[] { new Vector3(7, 5, 0), new Vector3(7, 6, 0) });
+
+            typeof(PacPixMgr).GetMethod("ComputeLine", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pacPix, new object[] { stroke });
+            Assert.Single((List<List<Vector3>>)typeof(PacPixMgr).GetField("m_LLine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pacPix));
         }
 
         [Fact]

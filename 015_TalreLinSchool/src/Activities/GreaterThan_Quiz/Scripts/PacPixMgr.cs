@@ -542,13 +542,13 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
                     bool bIsALine = IsAline(lCurPnt, nStart, nLen);
                     if (!bIsALine)
                     {
-                        // lLineTmp is not cleared here, so if the next window is also not
-                        // straight, the same run can be stored again.
+                        // lLineTmp is cleared once stored, so the same run is not stored again.
                         if (lLineTmp.Count > sizeMin)
                         {
                             bRet = true;
                             var lUsed = new List<Vector3>(lLineTmp);
                             m_LLine.Add(lUsed);
+                            lLineTmp.Clear();
                         }
                         nStart = nLen;
                     }
