@@ -277,9 +277,9 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
                                 travelingDestination = platform;
                                 travelSpeedCurrent = travelSpeed;
                                 travelingEntity.TravelToPlatform(platform);
-                                // Stops after the first dispatch in this group. Later groups in
-                                // the outer loop may overwrite travelingEntity.
-                                break;
+                                // Stops after the first dispatch; only one entity travels at a
+                                // time, so later groups wait for the next pass.
+                                return;
                             }
                         }
                     }
