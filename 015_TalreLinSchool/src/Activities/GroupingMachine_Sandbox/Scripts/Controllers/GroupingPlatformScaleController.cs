@@ -74,12 +74,11 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
         /// <summary>
         /// Get the corresponding orthographic size to display the platforms on the current screen ratio.
         /// </summary>
-        public int GetOrthoSizeToFitPlatformsOnCurrentScreenRatio()
+        public float GetOrthoSizeToFitPlatformsOnCurrentScreenRatio()
         {
             // The base size is scaled for a 4:3 reference ratio by height/width and the margin.
-            // Example: level 1 on 16:9 landscape gives 10*4/3*0.5625*1.1 = 8.25, rounded to 8.
-            // Rounding to an int changes small sizes noticeably.
-            return Mathf.RoundToInt((useZoomLevel ? OrthoSizesForZoomLevel[zoomLevel-1] : orthoSizeForIpadRatio) * 4f / 3f * ((float)Screen.height / (float)Screen.width) * margin);
+            // Example: level 1 on 16:9 landscape gives 10*4/3*0.5625*1.1 = 8.25.
+            return (useZoomLevel ? OrthoSizesForZoomLevel[zoomLevel-1] : orthoSizeForIpadRatio) * 4f / 3f * ((float)Screen.height / (float)Screen.width) * margin;
         }
 
         public void ScalePlatform(GroupingPlatform platform)
@@ -105,7 +104,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
             // Workaround, original error message from QA :'This level contains 3 platforms, the middle one is lying out of the view.
             // It should be exactly in the center, as it is in the protofab'
             float x = (platformsCount / 2f * platformWidth) - platformWidth / 2f;
-            int orthographicSize = GetOrthoSizeToFitPlatformsOnCurrentScreenRatio();
+            float orthographicSize = GetOrthoSizeToFitPlatformsOnCurrentScreenRatio();
             // The root is placed 60% of the ortho size below centre and shifted left by a tenth of
             // it, so these offsets follow the zoom.
             float y = -orthographicSize * 0.6f;
