@@ -43,9 +43,9 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View
             var newYScale = valueEqualizedWithOtherPlatforms ? 100 : 50.0f;
 
             var tempTransform = platformGlowSpriteRenderer.transform;
-            // The x passed in is the world position, so local x only stays put while the parent
-            // adds no x offset.
-            tempTransform.DOLocalMove(new Vector2(tempTransform.position.x, newYPosition), 0.3f);
+            // The x passed in is the current local position, so local x stays put whatever the
+            // parent's offset.
+            tempTransform.DOLocalMove(new Vector2(tempTransform.localPosition.x, newYPosition), 0.3f);
             tempTransform.DOScale(new Vector2(tempTransform.localScale.x, newYScale), 0.3f);
             var iconColor = valueEqualizedWithOtherPlatforms ? equalizeColor : unequalizedColor;
             platformGlowSpriteRenderer.DOColor(iconColor, 0.35f);
