@@ -52,6 +52,7 @@ namespace TalreLin.School.Activities.Mission_Quiz {
             // Old rows are removed first so that a previous question's buttons do not stay on
             // screen.
             GameObjectExtension.ClearAllChild(rootButtons.gameObject);
+            this.answers.Clear();
 
             GameObject currenthLine = null;
             int currentLineIndex = 0;
