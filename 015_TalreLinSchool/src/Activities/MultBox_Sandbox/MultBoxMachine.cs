@@ -354,7 +354,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 					}
 				}
 				int NbToCreate = valueTot / m_Multiplier;
-				if (valueTot != 0)
+				if (NbToCreate != 0)
 				{
 					// The total is split into one stack of valueTot / multiplier per compartment.
 					// Total 15 with multiplier 5 gives five pieces of value 3.
