@@ -278,9 +278,8 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 		{
 			GameObject clone = instantiator.InstantiatePrefab(gameObject);
 			m_Machine.DeclareGameObjectFortrash(clone);
-			// This sets the value on the source piece, not on the clone, and the source is left
-			// with the new value.
-			m_Vlb.SetValue(_Value, 1000f);
+			// This sets the value on the clone; the source piece keeps its own value.
+			clone.GetComponent<ValuableBase>().SetValue(_Value, 1000f);
 
 			MultBoxMovement mm = clone.GetComponentRecu<MultBoxMovement>();
 			mm.OnCreation(m_Machine);
@@ -319,7 +318,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 		{
 			GameObject clone = instantiator.InstantiatePrefab(gameObject);
 			m_Machine.DeclareGameObjectFortrash(clone);
-			m_Vlb.SetValue(_Value, 1000f);
+			clone.GetComponent<ValuableBase>().SetValue(_Value, 1000f);
 
 			var movement = clone.GetComponentRecu<MultBoxMovement>();
 			movement.OnCreation(m_Machine);
