@@ -423,6 +423,7 @@ namespace TalreLin.School.Activities.MultGrid_Sandbox.Script{
 		public void ClearAllItem(){
 			for(int k = 0 ; k < m_LItem.Count ; k++){
 				m_LItem[k].SetState(MSBItem.State.Invisible);
+				Destroy(m_LItem[k].gameObject);
 			}
 		    m_LItem.Clear();
    		    Start_LItem();
@@ -465,6 +466,9 @@ namespace TalreLin.School.Activities.MultGrid_Sandbox.Script{
         /// </summary>
         public void FillPercent(int _NbLine, int _NbColumn) {
 		    ClearAllItem();
+		    for(int k = 0 ; k < m_LItem.Count ; k++){
+		        Destroy(m_LItem[k].gameObject);
+		    }
 		    m_LItem.Clear();
             Start_LItem();
 		    MSBP2Mgr lP2Mgr = new MSBP2Mgr();
