@@ -218,10 +218,10 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
 
 			/* Valeurs Brut */
 			List<string> LBrics = AppUtils.SplitText( config.LBricRep, separators );
+			m_LVlbPrefab.Clear();
 			for( int i = 0; i < LBrics.Count; i++ )
 			{
-				// Prefabs are appended and the list is never cleared, so each new config adds to
-				// the earlier entries.
+				// The list is cleared first, so it holds only the prefabs of the current config.
 				m_LVlbPrefab.Add( m_VlbBK.GetVlb( LBrics[i] ) );
 			}
 
