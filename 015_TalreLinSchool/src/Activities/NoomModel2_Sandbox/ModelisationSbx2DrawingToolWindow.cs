@@ -237,5 +237,10 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox
 			RemoveDrawingToolListeners();
 			RemoveItemSelectorListeners();
 		}
+
+		private void OnDestroy()
+		{
+			Destroy();
+		}
 	}
 }
