@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using TalreLin.School.Activities.NoomModelIntro2_Quiz;
 using TalreLin.School.Activities.NumberlineStrategy_Quiz;
 using TalreLin.School.Activities.NumberlineStrategy_Sandbox;
 using TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements;
+using TalreLin.School.Core.Tools.Model;
+using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using VALROVIA.Achievements;
 using VALROVIA.NumberLine;
@@ -46,6 +50,26 @@ namespace School.Tests
 
             Assert.Throws<ArgumentException>(() => Load("NumberLineStrategy_reproduce_5*2"));
             Assert.Throws<ArgumentException>(() => Load("NumberLineStrategy_solve_1+2+3"));
+        }
+
+        [Fact]
+        public void ModelIntroAdditionRowMustHoldBothDrawnValues()
+        {
+            ValuableBase Block(int value)
+            {
+                var block = new GameObject("block").AddComponent<ValuableBase>();
+                block.SetValue(value);
+                return block;
+            }
+            var model = new GameObject("model").AddComponent<ModelBase>();
+            Serialized(model, "m_DCol", new Dictionary<int, List<ValuableBase>> { [0] = new List<ValuableBase> { Block(5), Block(3) } });
+            Serialized(model, "m_LKeys", new List<int> { 0 });
+            var game = new GameObject("game").AddComponent<ModelIntroGame2>();
+            bool Addition(int value1, int value2) => (bool)typeof(ModelIntroGame2).GetMethod("CheckResult", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, new object[] { model, value1, value2, true });
+
+            Assert.True(Addition(3, 5));
+            // A row of 5 and 3 is no model of 5 + 5.
+            Assert.False(Addition(5, 5));
         }
 
         [Fact]

@@ -179,7 +179,8 @@ namespace TalreLin.School.Activities.NoomModelIntro2_Quiz
 
 			if (_isAddition)
 			{
-				if (l_val1.Count == 2 && l_val1.Contains(_val1) && l_val1.Contains(_val2))
+				if (l_val1.Count == 2 && ((l_val1[0] == _val1 && l_val1[1] == _val2) ||
+				                          (l_val1[0] == _val2 && l_val1[1] == _val1)))
 				{
 					l_Res = true;
 				}
