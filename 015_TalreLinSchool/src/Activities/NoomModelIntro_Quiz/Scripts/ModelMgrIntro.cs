@@ -135,11 +135,11 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
           pos = dCol[lKeys[1]][0].transform.position;
           // If the bottoms match, the bar sits on top of the shorter column; if the tops match, it
           // hangs from the base of the taller one.
-          if (pLeft.y == pRight.y)
+          if (Mathf.FloorToInt(pLeft.y) == Mathf.FloorToInt(pRight.y))
           {
             pos.y += ModelUtils.SumLVlb(dCol[lKeys[1]]); ;
           }
-          else if (eLeft.y == eRight.y)
+          else if (Mathf.FloorToInt(eLeft.y) == Mathf.FloorToInt(eRight.y))
           {
             pos.y = pLeft.y;
           }
@@ -148,11 +148,11 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
         {
           sum = ModelUtils.SumLVlb(dCol[lKeys[1]]) - ModelUtils.SumLVlb(dCol[lKeys[0]]);
           pos = dCol[lKeys[0]][0].transform.position;
-          if (pLeft.y == pRight.y)
+          if (Mathf.FloorToInt(pLeft.y) == Mathf.FloorToInt(pRight.y))
           {
             pos.y += ModelUtils.SumLVlb(dCol[lKeys[0]]);
           }
-          else if (eLeft.y == eRight.y)
+          else if (Mathf.FloorToInt(eLeft.y) == Mathf.FloorToInt(eRight.y))
           {
             pos.y = pRight.y;
           }
