@@ -87,7 +87,7 @@ namespace TalreLin.School.Activities.NoomModel_Sandbox.Scripts
 				eqtDsl.transform.parent = _model.transform;
 				eqtDsl.transform.position = _model.GetMdlPos() + new Vector3(0, -.15f, 0);
 
-				// OnRight reads m_DEqt for the model, so with DisplayEqt off that lookup throws.
+				// OnRight reads m_DEqt for the model to fill in the answer in its label.
 				m_DEqt.Add(_model, eqtDsl);
 			}
 
@@ -121,11 +121,15 @@ namespace TalreLin.School.Activities.NoomModel_Sandbox.Scripts
         void OnRight(IModelAnswerable _model, int _answer)
 		{
             ModelBase mdl = m_DSlot[_model];
-            string eqtStr = m_DEqt[mdl].text;
-            // Both "?" and "..." placeholders in the equation are replaced by the given answer.
-            eqtStr = eqtStr.Replace("?", _answer.ToString());
-            eqtStr = eqtStr.Replace("...", _answer.ToString());
-            m_DEqt[mdl].text = eqtStr;
+            TextMesh eqtDsl;
+            if (m_DEqt.TryGetValue(mdl, out eqtDsl))
+            {
+                string eqtStr = eqtDsl.text;
+                // Both "?" and "..." placeholders in the equation are replaced by the given answer.
+                eqtStr = eqtStr.Replace("?", _answer.ToString());
+                eqtStr = eqtStr.Replace("...", _answer.ToString());
+                eqtDsl.text = eqtStr;
+            }
 
             SoundMgr.PlaySoundOnCam("Sounds/victory", 1.0f, false);
             if(_model is SlotPointi)
