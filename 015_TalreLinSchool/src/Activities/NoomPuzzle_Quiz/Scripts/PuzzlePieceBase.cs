@@ -157,22 +157,22 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
 
 
         /// <summary>
-        /// These forward to the cache prefab reference, not to the instance created in
-        /// GenerateCache.
+        /// These forward to the cache instance created in GenerateCache, not to the cache prefab
+        /// reference.
         /// </summary>
         public virtual void OnSelected()
         {
-            m_CachePrefab.OnSelected();
+            m_CurrentCache.OnSelected();
         }
 
         public virtual void Selected()
         {
-            m_CachePrefab.Selected();
+            m_CurrentCache.Selected();
         }
 
         public virtual void EndSelected()
         {
-            m_CachePrefab.EndSelected();
+            m_CurrentCache.EndSelected();
         }
     }
 }
