@@ -160,6 +160,7 @@ namespace TalreLin.School.Activities.NoomsBlitz_Quiz
             m_DisplayBoxLeft = config.DspLeft;
             m_DisplayBoxRight = config.DspRight;
             m_DisplayEqt = config.DspEqt;
+            m_TimeDsp = config.TimeDsp;
             // The equation is blanked so the previous question's text does not show while the
             // curtains close.
             SetEqt_LL("", "", "", "", "");
