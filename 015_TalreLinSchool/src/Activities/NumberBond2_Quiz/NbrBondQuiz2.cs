@@ -110,6 +110,7 @@ namespace TalreLin.School.Activities.NumberBond2_Quiz {
                 
                 touchClone.GetComponent<Touchable>().m_TouchDown += () =>
                 {
+                    encapsulatedTouchClone.StopAllCoroutines();
                     encapsulatedTouchClone.StartCoroutine(FeedbackTimed_Coroutine(touchClone.gameObject));
                 };
             }
@@ -121,7 +122,6 @@ namespace TalreLin.School.Activities.NumberBond2_Quiz {
         /// </summary>
         private IEnumerator FeedbackTimed_Coroutine(GameObject touched)
         {
-            touched.GetComponent<TouchClone>().StopAllCoroutines();
             DestroyDottedLinesFeedback(touched.transform);
 
             touched.GetComponent<TouchClone>().StartCoroutine(Feedback_Coroutine(touched));
