@@ -46,11 +46,12 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 		/// </summary>
 		public override void SetMode(int _mode)
 		{
-			if(m_TextValue != null) m_TextValue.gameObject.SetActive(true);
-			if(m_TextProValue != null) m_TextProValue.gameObject.SetActive(true);
+			bool showEqt = _mode < 0 && m_Eqt;
+			if(m_TextValue != null) m_TextValue.gameObject.SetActive(!showEqt);
+			if(m_TextProValue != null) m_TextProValue.gameObject.SetActive(!showEqt);
 
-			if(m_TextEqt!= null)m_TextEqt.gameObject.SetActive(false);
-			if(m_TextProEqt!= null)m_TextProEqt.gameObject.SetActive(false);
+			if(m_TextEqt!= null)m_TextEqt.gameObject.SetActive(showEqt);
+			if(m_TextProEqt!= null)m_TextProEqt.gameObject.SetActive(showEqt);
 
 			m_CurrentMode = _mode;
 
