@@ -42,6 +42,8 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 
 		public override void Select()
 		{
+			if (isLocked)
+				return;
 			onSelected?.Invoke(this);
 		}
 
