@@ -38,8 +38,8 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 
 		public override void SetMode(int _mode)
 		{
-			m_TextValue.gameObject.SetActive(true);
-			m_TextEqt.gameObject.SetActive(false);
+			m_TextValue.gameObject.SetActive(!(_mode < 0 && equationMode));
+			m_TextEqt.gameObject.SetActive(_mode < 0 && equationMode);
 
 			currentMode = _mode;
 
