@@ -168,9 +168,10 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
         {
             // Leaves the previous slot before taking the new one so only one slot stays subscribed
             // to validation.
-            UnSelect(false);
+            if (eqt != currentKeyboardableEqt) UnSelect(false);
 
             currentKeyboardableEqt = eqt;
+            currentKeyboardableEqt.onValidate -= OnValidate;
             currentKeyboardableEqt.onValidate += OnValidate;
 
             onSelected?.Invoke(this);
