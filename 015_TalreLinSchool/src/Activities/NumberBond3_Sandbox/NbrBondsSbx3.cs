@@ -452,7 +452,7 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
             ActionDelegate ActUnSelect = new ActionDelegate();
             ActUnSelect.StartActionEvent += delegate
             {
-                m_Ghost.SetActive(true);
+                m_Ghost.SetActive(showGhost);
                 UnSelect();
             };
 
