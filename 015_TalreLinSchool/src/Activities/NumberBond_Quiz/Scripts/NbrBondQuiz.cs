@@ -91,7 +91,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
                 // time.
                 dummy.GetComponent<Touchable>().m_TouchDown += () =>
                 {
-                    encapsulatedTouchClone.StartCoroutine(FeedbackTimed_Coroutine(dummy.gameObject));
+                    StartCoroutine(FeedbackTimed_Coroutine(dummy.gameObject));
                 };
             }
         }
@@ -324,6 +324,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
 
             foreach (var bsq in m_DQuiz.Keys)
             {
+                bsq.m_OnValueDropedBSQ -= TestBSQ;
                 bsq.m_OnValueDropedBSQ += TestBSQ;
             }
 
@@ -338,6 +339,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
             GameObject leftTriggerObject = m_SpotLeft.GetComponentInChildren<BoxCollider>().gameObject;
             Destroy(leftTriggerObject.GetComponent<BoxCollider>());
             var leftTriggerCollider = leftTriggerObject.AddComponent<SphereCollider>();
+            leftTriggerCollider.enabled = leftTriggerObject.GetComponent<BoxCollider>().enabled;
             // SphereCollider radius is in local units. The world reach is switchDistance less half
             // the dragged circle's width, divided by the spot's scale. For example, 1.5 - 0.5 =
             // 1.0, which at scale 2 becomes a radius of 0.5.
@@ -346,6 +348,7 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
             GameObject rightTriggerObject = m_SpotRight.GetComponentInChildren<BoxCollider>().gameObject;
             Destroy(rightTriggerObject.GetComponent<BoxCollider>());
             var rightTriggerCollider = rightTriggerObject.AddComponent<SphereCollider>();
+            rightTriggerCollider.enabled = rightTriggerObject.GetComponent<BoxCollider>().enabled;
             rightTriggerCollider.radius = (switchDistance - touchClone.lossyScale.x * 0.5f) / rightTriggerObject.transform.lossyScale.x;
             #endregion
         }
