@@ -109,7 +109,7 @@ namespace TalreLin.School.Activities.NumberBond_Sandbox.Scripts {
                         clone.GetComponent<ValuableContainer>().StartCoroutine(Feedback_Coroutine(clone));
     				}
                 );
-                touchClone.GetComponent<Touchable>().m_TouchDown += () => encapsulatedTouchClone.StartCoroutine(FeedbackTimed_Coroutine(touchClone.gameObject));
+                touchClone.GetComponent<Touchable>().m_TouchDown += () => StartCoroutine(FeedbackTimed_Coroutine(encapsulatedTouchClone.gameObject));
             }
         }
         
