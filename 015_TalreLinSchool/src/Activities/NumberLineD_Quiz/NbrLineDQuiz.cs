@@ -112,7 +112,7 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			List<string> lRep = AppUtils.SplitText(config.LRep, separators);
 
 			// Obtenir la liste des cartes
-			int nMax = Random.Range(config.CardMax, config.CardMin+1);
+			int nMax = Random.Range(config.CardMin, config.CardMax+1);
 			
 
 			// Obtenir liste d'int
