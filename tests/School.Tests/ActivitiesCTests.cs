@@ -82,6 +82,13 @@ namespace School.Tests
         }
 
         [Fact]
+        public void AQuotientThatIsNotWholeEndsItsJumpsOnTheDividend()
+        {
+            // 7:2 is also 3.5 jumps of 2, the last one half a jump.
+            Assert.Equal("0,2,4,6,7", Path("7:2".ParseStrategyData()[2]));
+        }
+
+        [Fact]
         public void QuizEquationWritesEachJumpAndCanHideTheResult()
         {
             var generator = new GameObject("equation").AddComponent<StrategyEquationQuizGenerator>();

@@ -72,7 +72,7 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox
       result.Add(GenerateData(tokens));
 
       // To fit the limitations of our current switch calculator, we generate a second set of instructions that don't subtract.
-      if (tokens.Count <= 3)
+      if (tokens.Count == 3)
       {
         if (tokens.Any(t => t.Text == "-"))
         {
@@ -108,8 +108,8 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox
       // aXb = b + b + ... + b (a times)
       for (int i = 0; i < a; i++)
       {
-        sb1.AppendFormat(CultureInfo.InvariantCulture, "+{0}", b);
-        sb2.AppendFormat(CultureInfo.InvariantCulture, "-{0}", b);
+        sb1.AppendFormat(CultureInfo.InvariantCulture, "+{0}", Math.Min(1m, a - i) * b);
+        sb2.AppendFormat(CultureInfo.InvariantCulture, "-{0}", Math.Min(1m, a - i) * b);
       }
 
       result.Add(GenerateData(GenerateTokens(sb1.ToString())));
@@ -120,8 +120,8 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox
       sb2 = new StringBuilder(result1.ToString(CultureInfo.InvariantCulture));
       for (int i = 0; i < b; i++)
       {
-        sb1.AppendFormat(CultureInfo.InvariantCulture, "+{0}", a);
-        sb2.AppendFormat(CultureInfo.InvariantCulture, "-{0}", a);
+        sb1.AppendFormat(CultureInfo.InvariantCulture, "+{0}", Math.Min(1m, b - i) * a);
+        sb2.AppendFormat(CultureInfo.InvariantCulture, "-{0}", Math.Min(1m, b - i) * a);
       }
 
       result.Add(GenerateData(GenerateTokens(sb1.ToString())));
