@@ -175,9 +175,13 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 
 			// Each LimitDeck call applies the last limit given. DeckLimit defaults to -1, which
 			// means no explicit limit. In a session, the chapter's pedagogy maximum replaces the
-			// deck limit when it is lower or when no limit is set.
+			// deck limit when it is lower or when no limit is set. An under-ten config keeps its
+			// limit of 10 when no limit is set.
 			m_Deck.LimitDeck(config.LessThanTen ? 10 : 100);
-			m_Deck.LimitDeck(config.DeckLimit);
+			if (config.DeckLimit != -1 || !config.LessThanTen)
+			{
+				m_Deck.LimitDeck(config.DeckLimit);
+			}
 
 			if (statusManager.Status.InSession && pedagogyManager != null)
 			{
@@ -488,8 +492,8 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 			ActionDelegate nextAct = new ActionDelegate();
 			nextAct.StartActionEvent += delegate ()
 			{
-				m_ManualCurtain = false;
 				progressionController.AddStep(m_NextStep, true);
+				m_ManualCurtain = false;
 			};
 			serie.AddAction(new ActionWait(1f));
 			serie.AddAction(nextAct);
@@ -844,7 +848,10 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 				Nums3_First = tfr.GetChild(tfr.childCount - 1).gameObject;
 			}
 
-			PARA.AddAction(ChiffreGoToObject(Nums3_DernierPart, Nums3_First, offsetter));
+			if (m_ValSmall % 10 != 0)
+			{
+				PARA.AddAction(ChiffreGoToObject(Nums3_DernierPart, Nums3_First, offsetter));
+			}
 
 			int nbr_pdxXY = m_ValSmall / 10;
 			for (int i = 0; i < nbr_pdxXY; i++)
