@@ -203,8 +203,8 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
           Renderer render = GO.GetComponent<Renderer>();
           if (!render)
           {
-            // This looks on this component's own children, not on GO's.
-            render = GetComponentInChildren<Renderer>();
+            // This looks on GO's own children.
+            render = GO.GetComponentInChildren<Renderer>();
             GO = render.gameObject;
           }
           Material mat = render.material;
@@ -285,7 +285,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
           Renderer render = GO.GetComponent<Renderer>();
           if (!render)
           {
-            render = GetComponentInChildren<Renderer>();
+            render = GO.GetComponentInChildren<Renderer>();
             GO = render.gameObject;
           }
           Material mat = render.material;
