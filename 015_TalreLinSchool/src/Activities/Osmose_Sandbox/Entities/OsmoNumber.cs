@@ -358,7 +358,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
                     newAnchorDigit = d;
                     break;
                 }
-                else if (Math.Abs(d.Digit - anchorDigit) < Math.Abs(d.Digit - newAnchorDigit.Digit))
+                else if (Math.Abs(d.Digit - anchorDigit) < Math.Abs(newAnchorDigit.Digit - anchorDigit))
                 {
                     newAnchorDigit = d;
                 }
@@ -408,9 +408,9 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
             }
             if (this.snake.clickToScaleEnabled)
             {
-                // This assigns a list index to a field that elsewhere holds a digit power; the
-                // next Update resolves it through SetAnchorDigit.
-                this.anchorDigit = this.digits.IndexOf(d);
+                // The clicked digit's power becomes the anchor; the next Update resolves it
+                // through SetAnchorDigit.
+                this.anchorDigit = d.Digit;
                 // Toggling the field instead of calling SetBlobMode defers the change to
                 // UpdateBlobMode, which also updates the value from the items when leaving the
                 // grouped view.
@@ -474,6 +474,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
             {
                 if (this.digits[i]  && this.digits[i].gameObject)
                 {
+                    DetachDestroyer(this.digits[i]);
                     Destroy(this.digits[i].gameObject);
                 }
             }
@@ -514,7 +515,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
             this.digits = this.digits.OrderByDescending(dd => dd.Digit).ToList();
             var scale = blobMode == true ? this.blobModeScale : 1;
             digit.transform.localScale = new Vector3(scale, scale, scale);
-            // Destroying any single digit also destroys the whole number object.
+            // Destroying any single digit from outside also destroys the whole number object.
             digit.gameObject.AddComponent<OsmoNumberDestroyer>().osmoNumber = this;
             return digit;
         }
@@ -600,6 +601,15 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
             this.digits.RemoveAll(d => d == null || d.gameObject == null);
         }
 
+        private static void DetachDestroyer(OsmoDigit digit)
+        {
+            var destroyer = digit.GetComponent<OsmoNumberDestroyer>();
+            if (destroyer != null)
+            {
+                destroyer.osmoNumber = null;
+            }
+        }
+
         /// <summary>
         /// Zero digits are trimmed only from the outside inward, on each side of the ones place.
         /// Trimming stops at the first non-zero digit and never removes the ones digit. For
@@ -614,6 +624,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
                 var digit = this.GetDigit(d);
                 if (digit.Value == 0)
                 {
+                    DetachDestroyer(digit);
                     Destroy(digit.gameObject);
                 }
                 else
@@ -626,6 +637,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
                 var digit = this.GetDigit(d);
                 if (digit.Value == 0)
                 {
+                    DetachDestroyer(digit);
                     Destroy(digit.gameObject);
                 }
                 else
