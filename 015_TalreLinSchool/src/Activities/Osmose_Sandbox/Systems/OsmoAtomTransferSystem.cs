@@ -181,11 +181,8 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
                                         digit.pulsion = digit.AtomCount == 10;
                                         sourceDigit.pulsion = sourceDigit.AtomCount == 10;
 
-                                        // Restarting replaces a split still running, so atomFision
-                                        // always refers to the latest one.
-                                        if (atomFision != null)
-                                            StopCoroutine(atomFision);
-
+                                        // A split still running is left to finish; atomFision
+                                        // refers to the latest one.
                                         atomFision = StartCoroutine(AtomFision(sourceNumber, digit, a));
                                     }
                                     else
@@ -348,6 +345,8 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
             var elapsed = 0f;
             var duration = 1f;
 
+            var dist = d.Atoms.SegmentDistance;
+
             d.Atoms.SegmentDistance = 0;
 
             // Yields one frame before the fade, after spacing is set to zero.
@@ -376,6 +375,8 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
                 d.AddAtom(newAtom, true);
                 newAtoms.Add(newAtom);
             }
+
+            d.Atoms.SegmentDistance = dist;
 
             current.pulsion = true;
             atomFision = null;
