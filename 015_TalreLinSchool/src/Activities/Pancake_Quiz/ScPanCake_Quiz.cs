@@ -18,8 +18,8 @@ namespace TalreLin.School.Activities.Pancake_Quiz
         {
             base.Initialize();
 
-            // HasWon is subscribed here and again in ComputeConfig; every subscription calls it
-            // once per completion.
+            // HasWon is subscribed here and again in ComputeConfig, which drops the earlier
+            // subscription first, so a completion calls it once.
             this.pancake_LearningMode.OnGameCompleteAction += HasWon;
 
             var lGUIAnchor = this.m_StarBar.GetComponent<GUIAnchor>();
@@ -44,6 +44,7 @@ namespace TalreLin.School.Activities.Pancake_Quiz
             
             base.ComputeConfig(config);
 
+            this.pancake_LearningMode.OnGameCompleteAction -= HasWon;
             this.pancake_LearningMode.OnGameCompleteAction += HasWon;
             this.pancake_LearningMode.StartNewGame(config.Table, config.StartMultiplier, config.EndMultiplier);
         }
