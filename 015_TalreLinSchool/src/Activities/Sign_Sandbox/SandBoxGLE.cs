@@ -349,7 +349,8 @@ namespace TalreLin.School.Activities.Sign_Sandbox
             {
                 m_TextL.text=ComputeText_LL(m_LLeftVlb, m_FuncText);
                 m_TextR.text=ComputeText_LL(m_LRightVlb, m_FuncText);
-                m_TextSign.text = m_GLESign.CurrentSign.ToSymbol();
+                // Like the sign widget, equals-only mode shows no sign between unequal totals.
+                m_TextSign.text = m_EqualOnly && currentSign != GLESignTypes.Equals ? "" : m_GLESign.CurrentSign.ToSymbol();
             }
             else
             {
