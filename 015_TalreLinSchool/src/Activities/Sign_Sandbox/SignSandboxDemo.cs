@@ -320,7 +320,10 @@ namespace TalreLin.School.Activities.Sign_Sandbox
                 if (Time.time > m_StateTime + 0.5f)
                 {
                     PanelIntro.SetActive(false);
-                    StartStateClickOnTube();
+                    if (!StartStateClickOnTube())
+                    {
+                        StartStateWaiting();
+                    }
                 }
             }
         }
