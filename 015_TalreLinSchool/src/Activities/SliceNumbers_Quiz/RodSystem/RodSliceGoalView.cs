@@ -52,7 +52,10 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
             else
             {
                 float val = 0;
-                var isNumeric = float.TryParse(goalText, out val);
+                // A value expression is written with a dot; a value given as a number is formatted
+                // in the current culture.
+                var isNumeric = float.TryParse(goalText, NumberStyles.Float, CultureInfo.InvariantCulture, out val)
+                    || float.TryParse(goalText, out val);
 
                 if (!isNumeric)
                 {
