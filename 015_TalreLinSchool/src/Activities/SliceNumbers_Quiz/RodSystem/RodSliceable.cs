@@ -169,14 +169,14 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
 
         /// <summary>
         /// Maps local y from the rod centre to a value. Example: height 4 at scale 1 and y 0 gives
-        /// 0.5 * max. The min is not used, so this holds only when the range starts at 0.
+        /// min + 0.5 * (max - min).
         /// </summary>
         public float GetValueFromLocalY(float y)
         {
             var scaledRodHeight = sliceable.GetHeight() * this.transform.lossyScale.x;
             var shiftedY = y + scaledRodHeight * 0.5f;
             var scaleY = shiftedY / scaledRodHeight;
-            return max * scaleY;
+            return min + (max - min) * scaleY;
         }
     }
 }
