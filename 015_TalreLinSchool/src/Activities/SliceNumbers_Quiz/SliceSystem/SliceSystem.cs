@@ -233,12 +233,12 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
                 Vector2 intersection = new Vector2();
                 
 
-                // Only consecutive point pairs are tested, so the edge from the last point back to
-                // the first is never checked.
-                for (int j = 0; j < collider.points.Length - 1; j++)
+                // Consecutive point pairs are tested, including the edge from the last point back
+                // to the first.
+                for (int j = 0; j < collider.points.Length; j++)
                 {
                     Vector2 c1 = collider.points[j];
-                    Vector2 c2 = collider.points[j + 1];
+                    Vector2 c2 = collider.points[(j + 1) % collider.points.Length];
 
                     // Collider points are local, and the trail is in world space, so the points
                     // are converted before testing.
