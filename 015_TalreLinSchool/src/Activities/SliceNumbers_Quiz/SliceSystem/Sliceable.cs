@@ -244,11 +244,11 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
             var normalSlice = enterPoint - exitPoint;
             float sliceAngle2 = Vector2.Angle(transform.right, normalSlice);
 
-            // The second term subtracts 180 so a cut drawn in the opposite direction matches the
-            // same target angle.
+            // The second term mirrors the angle about 90 so a cut drawn in the opposite direction
+            // matches the same target angle.
             return Mathf.Min(
                 Mathf.Abs((sliceAngle2)      - sliceAngle),
-                Mathf.Abs((sliceAngle2 - 180) - sliceAngle));
+                Mathf.Abs((180 - sliceAngle2) - sliceAngle));
 
         }
 
@@ -512,6 +512,16 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
                 overlappingSlice = null;
                 notOverlappingSlice = null;
                 fixSlice = null;
+            }
+            else
+            {
+                foreach (var sp in origSlices)
+                {
+                    foreach (var go in sp.ChildObjects)
+                    {
+                        Destroy(go);
+                    }
+                }
             }
             // The original sprite is shown again so the rod can be cut once more.
             spriteRenderer.gameObject.SetActive(true);
