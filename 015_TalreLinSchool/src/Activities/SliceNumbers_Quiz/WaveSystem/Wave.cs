@@ -67,7 +67,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem
 
         public virtual void End()
         {
-            entities.ForEach(e => Destroy(e.gameObject));
+            entities.ForEach(e => { if (e) Destroy(e.gameObject); });
             entities.Clear();
         }
     }
