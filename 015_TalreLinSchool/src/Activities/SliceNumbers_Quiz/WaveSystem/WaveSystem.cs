@@ -35,6 +35,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem
         private Wave currentOld;
 
         private int loopCount;
+        private bool sequenceDone;
 
         public override void Start()
         {
@@ -51,7 +52,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem
                 return;
             }
 
-            if (current.IsOver())
+            if (current.IsOver() && !sequenceDone)
             {
                 current.End();
 
@@ -66,10 +67,15 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem
                 else
                 {
                     loopCount++;
-                    // When the final loop is done, current keeps the ended last wave. IsOver stays
-                    // true, so End and WaveEnd fire again every frame.
+                    // When the final loop is done, current keeps the ended last wave and the
+                    // sequence is marked done so End and WaveEnd are not fired again.
                     if (loopCount < loops || loops == -1)
+                    {
+                        currentOld = null;
                         SetCurrentWave(waves[0]);
+                    }
+                    else
+                        sequenceDone = true;
                     
                 }
             }
@@ -80,8 +86,8 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem
             current = wave;
 
             // Launching only when the wave differs from the previous call keeps a repeated call
-            // with the same wave from relaunching it. A one-wave list therefore never relaunches
-            // when it loops.
+            // with the same wave from relaunching it. Looping clears the previous wave first so a
+            // one-wave list still relaunches.
             if (current && current != currentOld)
             {
                 current.Launch(waveEntityContainer);
