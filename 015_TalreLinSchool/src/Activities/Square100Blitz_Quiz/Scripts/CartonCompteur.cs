@@ -103,7 +103,7 @@ namespace TalreLin.School.Activities.Square100Blitz_Quiz.Scripts
             if (c != 0)
             {
                 m_Centaine.gameObject.SetActive(true);
-                SetValue(m_Centaine, c.ToString(), m_ConfD);
+                SetValue(m_Centaine, c.ToString(), m_ConfC);
             }
             else
             {
