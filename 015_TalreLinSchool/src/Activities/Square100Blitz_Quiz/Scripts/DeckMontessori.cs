@@ -351,7 +351,7 @@ namespace TalreLin.School.Activities.Square100Blitz_Quiz.Scripts
 				int col = GetCol(Mathf.RoundToInt(m_LCarton[i].Value));
 
 				// Rows from 2 up get an extra half unit gap from the unit rows below them.
-				float rowOffset = row >= 2 ? 0.5f : -0.5f;
+				float rowOffset = row >= 2 ? 0.5f : 0f;
 
 				float deltaHundredY = useHundred ? 1.14f : 0;
 				float hundredOffsetY = useHundred ? 2.5f : 1.5f;
