@@ -32,6 +32,11 @@ namespace TalreLin.School.Activities.StatSandbox
 				entry.callback.AddListener((data) => { pressTimer = Time.time; pressed = true; });
 				trigger.triggers.Add(entry);
 
+				var upEntry = new EventTrigger.Entry();
+				upEntry.eventID = EventTriggerType.PointerUp;
+				upEntry.callback.AddListener((data) => { if (pressed) { pressed = false; thisRT.localScale = Vector3.one; } });
+				trigger.triggers.Add(upEntry);
+
 				callbackPressed = () => { value(transform.GetSiblingIndex()); };
 
 				foreach(var button in GetComponentsInChildren<Button>())
