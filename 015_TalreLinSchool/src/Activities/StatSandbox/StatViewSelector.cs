@@ -140,6 +140,7 @@ namespace TalreLin.School.Activities.StatSandbox {
 			// after input is re-enabled.
 			idxMoveFrom = currentDisplayedViewIndex;
 			idxMoveTo = idx;
+			currentDisplayedViewIndex = idx;
 			canvasGroupToDisappear = scrollRect.content.GetChild(idxMoveFrom).GetComponent<CanvasGroup>();
 			canvasGroupToAppear = scrollRect.content.GetChild(idxMoveTo).GetComponent<CanvasGroup>();
 			timer = Time.time;
@@ -162,7 +163,7 @@ namespace TalreLin.School.Activities.StatSandbox {
 
 
 		void Update() {
-			if (!inTransition) {
+			if (!inTransition && !canvasGroupToDisappear && idxMoveTo < 0) {
 				return;
 			} else if (canvasGroupToDisappear) {
 				// A length of 0 yields t = 1, which avoids dividing by zero and finishes in a
