@@ -162,7 +162,7 @@ namespace TalreLin.School.Activities.StatSandbox.Storage
             unchecked
             {
                 var hashCode = size.GetHashCode();
-                hashCode = (hashCode * 397) ^ (encodedTexture != null ? encodedTexture.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (encodedTexture != null ? encodedTexture.Aggregate(17, (h, v) => (h * 31) + v) : 0);
                 hashCode = (hashCode * 397) ^ idxColor;
                 return hashCode;
             }
