@@ -93,7 +93,20 @@ namespace TalreLin.School.Activities.StatSandbox.Storage
 
 		public override int GetHashCode()
 		{
-			return slots != null ? slots.GetHashCode() : 0;
+			if (slots == null)
+			{
+				return 0;
+			}
+
+			unchecked
+			{
+				int hash = 17;
+				foreach (StatSlot slot in slots)
+				{
+					hash = hash * 31 + EqualityComparer<StatSlot>.Default.GetHashCode(slot);
+				}
+				return hash;
+			}
 		}
 	}
 }
