@@ -106,7 +106,7 @@ namespace TalreLin.School.Activities.StatSandbox.Storage
 		{
 			unchecked
 			{
-				return (currentSnapshotIndex * 397) ^ (snapshots != null ? snapshots.GetHashCode() : 0);
+				return (currentSnapshotIndex * 397) ^ (snapshots != null ? snapshots.Aggregate(0, (h, s) => (h * 397) ^ (s != null ? s.GetHashCode() : 0)) : 0);
 			}
 		}
 		
