@@ -305,7 +305,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
                 // Units split the bar equally. For example, a 200-high bar with 4 units gives 50
                 // each, and unitHeightInPercent 0.8 leaves a gap of 5 above and below each unit.
                 float unitHeight = barHeight / amount;
-                float currentY = unitHeight / 2;
+                float currentY = 0;
                 // For example, width 60 with unitWidthInPercent 0.75 gives an inset of 7.5 on each
                 // side.
                 float halfUnitBoxDecalWidth = barWidth * (1 - unitWidthInPercent) / 2;
