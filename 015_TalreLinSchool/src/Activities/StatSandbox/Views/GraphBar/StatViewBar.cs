@@ -171,7 +171,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
             {
                 float categoWidth = barIntercolumn + barWidth;
                 int max = data.MaxData;
-                int maxNumberOnGradation = gradation.GetMeaningfullNextLargeUnit(max);
+                int maxNumberOnGradation = (gradation != null) ? gradation.GetMeaningfullNextLargeUnit(max) : Mathf.Max(max, 1);
                 // This rounds max up to a multiple of the gradation unit. For example, max 13 with
                 // unit 5 gives (1 + 2) * 5 = 15, and max 15 gives 15.
                 maxIdxYAxes = (((max % maxNumberOnGradation == 0) ? 0 : 1) + max / maxNumberOnGradation) * maxNumberOnGradation;

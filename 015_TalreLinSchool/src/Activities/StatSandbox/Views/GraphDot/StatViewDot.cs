@@ -232,7 +232,8 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphDot
 			{
 				// MaxData is rounded up to a multiple of the gradation unit. Example: MaxData 7
 				// with a unit of 5 gives 10. MaxData 10 stays 10.
-				int yVal = data.MaxData, nextY = gradation.GetMeaningfullNextLargeUnit(yVal);
+				// Without a gradation, the unit is MaxData itself, so the scale ends at MaxData.
+				int yVal = data.MaxData, nextY = (gradation != null) ? gradation.GetMeaningfullNextLargeUnit(yVal) : Mathf.Max(yVal, 1);
 				maxIdxYAxes = ((yVal%nextY==0)?0:1) + yVal/nextY;
 				maxIdxYAxes *= nextY;
 				// stepY is pixels per count. A maximum of 0 leaves it at 0, so every dot sits on
