@@ -69,7 +69,10 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                     StatLabel label = data.GetLabel(i);
                     int idxColor = label.idxColor;
                     Color32 barColor = GetColor(idxColor, ColorType.Edge);
-                    child.GetComponent<ImagePhotoshop>().ColorTint = barColor;
+                    var linePhotoshop = child.GetComponent<ImagePhotoshop>();
+                    if (linePhotoshop) {
+                        linePhotoshop.ColorTint = barColor;
+                    }
 
                     RectTransform leftSeparator = (RectTransform)child.GetChild(1);
                     float height = bar.rect.height;
