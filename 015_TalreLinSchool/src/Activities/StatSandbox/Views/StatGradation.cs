@@ -25,7 +25,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
 			int numberOfDefinedUnit = amount / unit + (amount % unit > 0 ? 1 : 0);
 			// For example, amount 20 gives unit 1, 20 units and 1 + 20 / 5 = 5 labels, reading 0,
 			// 5, 10, 15 and 20.
-			var labelAmount = GetMeaningfullLargeUnitAmount(amount);
+			var labelAmount = 1 + numberOfDefinedUnit / (GetMeaningfullLargeUnit(amount) / unit);
 
 			CheckGradationBarNumber(thisRT, numberOfDefinedUnit, labelAmount);
 			RefreshGradationBars(thisRT, unit, numberOfDefinedUnit);
@@ -97,7 +97,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
 			// Each bar is centred on its step, so the first one starts half a step below the
 			// bottom.
 			float heightOfFirstGradation = -heightOfOneGradation * 0.5f; 
-			int unit = GetMeaningfullLargeUnit(amount);
+			int unit = GetMeaningfullLargeUnit(amount) / GetMeaningfullUnit(amount);
 
 			int labelIdx = 0;
 			for (int i = 0; i <= amount; ++i) {
