@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using TalreLin.School.Activities.SliceNumbers_Quiz.Quiz;
 using TalreLin.School.Activities.SoundBlitz_Quiz;
+using TalreLin.School.Activities.SushiArray_Quiz;
 using TalreLin.School.Activities.SushiArray_Sandbox.Achievements;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.Time_MiniGame.PhotoMemory;
@@ -71,6 +73,15 @@ namespace School.Tests
             var division = (Achievement)loader.Load("SUSHIARRAY_AUDIO_12/3");
             Assert.NotNull(division.GetComponent(typeof(AchievementArraySolveDivision)));
             Assert.Throws<FormatException>(() => loader.Load("SUSHIARRAY_TEXT_3*"));
+        }
+
+        [Fact]
+        public void ASushiArrayQuizValueWrittenWithAColonIsADivision()
+        {
+            var quiz = new GameObject("quiz").AddComponent<SushiArray_Quiz>();
+            var achievement = (Achievement)typeof(SushiArray_Quiz).GetMethod("GetAchievement", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(quiz, new object[] { new SushiArrayQuizConfig { QuizValue = "12:3" } });
+            Assert.NotNull(achievement.GetComponent(typeof(AchievementArraySolveDivision)));
         }
     }
 }

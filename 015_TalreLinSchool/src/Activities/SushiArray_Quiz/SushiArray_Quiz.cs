@@ -142,13 +142,12 @@ namespace TalreLin.School.Activities.SushiArray_Quiz
         private const string achievementPrefix = "SUSHIARRAY_TEXT_";
 
         /// <summary>
-        /// The loader is built from the raw quiz value, so "3:4" reaches the regex unchanged. The
-        /// solver gets the '/' form instead.
+        /// The loader and the solver both get the '/' form, so "3:4" is read as "3/4".
         /// </summary>
         protected override IAchievement GetAchievement(SushiArrayQuizConfig question)
         {
             AchievementSushiArrayLoader achievementLoader = new AchievementSushiArrayLoader();
-            var achievement = achievementLoader.Load(achievementPrefix + question.QuizValue);
+            var achievement = achievementLoader.Load(achievementPrefix + question.QuizValue.Replace(":", @"/"));
             
             string questionValueForParse = question.QuizValue.Replace(":", @"/"); // incase value is 3:4 change to 3/4
             
@@ -194,8 +193,8 @@ namespace TalreLin.School.Activities.SushiArray_Quiz
 
             dragToolCreator.SetActive(question.Manipulative);
             trash.SetActive(question.Trash);
-            // Division mode is chosen from '/' only, so a "3:4" value leaves it off.
-            sushiDragCreator.SetDivisionMode(question.QuizValue.Contains("/"));
+            // Division mode is chosen from '/' or ':', so a "3:4" value turns it on.
+            sushiDragCreator.SetDivisionMode(question.QuizValue.Contains("/") || question.QuizValue.Contains(":"));
 
             // The scene is cleared before instantiating so sushi from the previous question do not
             // stay.
