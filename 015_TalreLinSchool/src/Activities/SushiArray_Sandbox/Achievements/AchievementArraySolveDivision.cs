@@ -36,7 +36,7 @@ namespace TalreLin.School.Activities.SushiArray_Sandbox.Achievements
             var otherCards = sushiModels.Except(groups).ToList();
             var arrayOfTheDividend = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.denominator).ToList();
             var otherCardsDividend = sushiModels.Except(arrayOfTheDividend).ToList();
-            var currentDividend = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.numerator).ToList();
+            var currentDividend = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.numerator - this.rest).ToList();
             var otherCardsQuotient = sushiModels.Except(currentDividend).ToList();
 
             // A single array of denominator rows and quotient columns, plus the rest
