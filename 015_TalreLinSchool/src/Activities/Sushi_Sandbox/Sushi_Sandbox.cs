@@ -132,6 +132,7 @@ namespace TalreLin.School.Activities.Sushi_Sandbox
             }
 
             sushiModel.SushisInScene.Add(sushi);
+            trash.RegisterGO(sushi.gameObject);
         }
 
         /// <summary>
@@ -171,7 +172,7 @@ namespace TalreLin.School.Activities.Sushi_Sandbox
         private void OnGameObjectTrashed(GameObject trashedGameObject)
         {
             Sushi trashedSushi = trashedGameObject.GetComponent<Sushi>();
-            if (trashedSushi != null && OnSushiDestroyed != null)
+            if (trashedSushi != null)
             {
                 SushiMergeable mergeableSushi = trashedSushi.GetComponent<SushiMergeable>();
                 if (mergeableSushi != null)
@@ -179,7 +180,7 @@ namespace TalreLin.School.Activities.Sushi_Sandbox
                     mergeableSushi.OnSushiMerged -= OnSushiMerged;
                 }
                 sushiModel.SushisInScene.Remove(trashedSushi);
-                OnSushiDestroyed(trashedSushi);
+                OnSushiDestroyed?.Invoke(trashedSushi);
             }
         }
 
