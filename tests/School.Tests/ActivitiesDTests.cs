@@ -64,6 +64,14 @@ namespace School.Tests
         }
 
         [Fact]
+        public void ASpanWhoseEndLeavesTheHourFreeComparesTheMinutesAlone()
+        {
+            var quarter = new DateTimeSpan { startTime = new Vector3(8, 15, -1), endTime = new Vector3(-1, 45, -1) };
+            Assert.True(quarter.DateTimeInSpan(new System.DateTime(2024, 3, 4, 9, 30, 0)));
+            Assert.False(quarter.DateTimeInSpan(new System.DateTime(2024, 3, 4, 9, 50, 0)));
+        }
+
+        [Fact]
         public void SushiArrayAchievementsAreLoadedFromTheirNames()
         {
             var loader = new AchievementSushiArrayLoader();

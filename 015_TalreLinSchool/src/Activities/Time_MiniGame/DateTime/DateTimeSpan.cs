@@ -92,27 +92,27 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 					1,
 					1,
 					1,
-					HoursConstraint(startTime) ? (int)startTime.x : 1,
-					MinutesConstraint(startTime) ? (int)startTime.y : 1,
-					SecondsConstraint(startTime) ? (int)startTime.z : 1
+					HoursConstraint(startTime) && HoursConstraint(endTime) ? (int)startTime.x : 1,
+					MinutesConstraint(startTime) && MinutesConstraint(endTime) ? (int)startTime.y : 1,
+					SecondsConstraint(startTime) && SecondsConstraint(endTime) ? (int)startTime.z : 1
 				);
 
 				System.DateTime timeEnd = new System.DateTime(
 					1,
 					1,
 					1,
-					HoursConstraint(startTime) ? (int)endTime.x : 1,
-					MinutesConstraint(startTime) ? (int)endTime.y : 1,
-					SecondsConstraint(startTime) ? (int)endTime.z : 1
+					HoursConstraint(startTime) && HoursConstraint(endTime) ? (int)endTime.x : 1,
+					MinutesConstraint(startTime) && MinutesConstraint(endTime) ? (int)endTime.y : 1,
+					SecondsConstraint(startTime) && SecondsConstraint(endTime) ? (int)endTime.z : 1
 				);
 
 				System.DateTime timeNow = new System.DateTime(
 					1,
 					1,
 					1,
-					HoursConstraint(startTime) ? _hours : 1,
-					MinutesConstraint(startTime) ? _minutes : 1,
-					SecondsConstraint(startTime) ? _seconds : 1
+					HoursConstraint(startTime) && HoursConstraint(endTime) ? _hours : 1,
+					MinutesConstraint(startTime) && MinutesConstraint(endTime) ? _minutes : 1,
+					SecondsConstraint(startTime) && SecondsConstraint(endTime) ? _seconds : 1
 				);
 
 				// End is exclusive and the window cannot wrap past midnight: start 22h with end 2h
