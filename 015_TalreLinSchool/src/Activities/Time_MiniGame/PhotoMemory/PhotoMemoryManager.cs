@@ -28,8 +28,8 @@ namespace TalreLin.School.Activities.Time_MiniGame.PhotoMemory {
 		PhotoMemory currentMemory;
 		readonly List<PhotoMemory> happeningMemories = new List<PhotoMemory>();
 		/// <summary>
-		/// Filled once in Start; memories whose target object was not found have no entry, so a
-		/// lookup for them in Update throws.
+		/// Filled once in Start; memories whose target object was not found have no entry, so
+		/// Update gives them no camera target.
 		/// </summary>
 		readonly Dictionary<PhotoMemory, Transform> targetMap = new Dictionary<PhotoMemory, Transform>();
 
@@ -97,8 +97,11 @@ namespace TalreLin.School.Activities.Time_MiniGame.PhotoMemory {
 				}
 
 				// Specified transform target
-				if (currentMemory.TargetDefined)
-					photoCameraManager.SetTarget(targetMap[currentMemory], currentMemory.locationBounds, currentMemory.locationOffset);
+				if (currentMemory.TargetDefined) {
+					Transform target;
+					targetMap.TryGetValue(currentMemory, out target);
+					photoCameraManager.SetTarget(target, currentMemory.locationBounds, currentMemory.locationOffset);
+				}
 				// Specified coordinates
 				else {
 					// Coordinate-only memories move this object to the location and use it as the
