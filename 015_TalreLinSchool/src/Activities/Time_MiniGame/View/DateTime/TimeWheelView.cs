@@ -245,7 +245,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.DateTime
                 image.fillAmount = 0;
             }
             elapsed = 0.0f;
-            // With a duration of 0 the loop never runs and the image keeps its previous fill.
+            // With a duration of 0 the loop never runs and the image is set to the target directly.
             while (elapsed < duration)
             {
                 elapsed = Mathf.Clamp(elapsed + Time.deltaTime, 0.0f, duration);
@@ -253,6 +253,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.DateTime
                 image.fillAmount = Interpolation.Interpolate(from, from + extent, elapsed, duration, ease);
                 yield return null;
             }
+            image.fillAmount = to;
         }
     }
 }
