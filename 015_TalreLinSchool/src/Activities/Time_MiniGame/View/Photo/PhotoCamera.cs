@@ -208,6 +208,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
                 // Flips between the two sizes. If the scaled size equals the base size, as with a
                 // percentage of 1, it stays on targetSize.
                 target = targetFocusSize == target ? targetSize : targetFocusSize;   
+                yield return null;
             }
         }
         
