@@ -51,11 +51,11 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
                 ? objectiveCamera.GetComponent<VignetteAndChromaticAberration>()  
                 : null;                                                           
 
-            // A camera already active at start goes through the toggle, which closes it, so the
-            // scene always starts with the camera closed.
+            // A camera already active at start is deactivated directly, without popping anything,
+            // so the scene always starts with the camera closed.
             if (photoCamera.gameObject.activeInHierarchy)                         
             {
-                OnPhotoCameraButtonClick();                                       
+                photoCamera.gameObject.SetActive(false);                          
             }                                                                     
 
             photoCameraButton.onClick.AddListener(OnPhotoCameraButtonClick);      
@@ -92,12 +92,13 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
 
         /// <summary>
         /// Each frame while the camera is open, restores the aberration to at least the configured
-        /// strength and re-enables it if something else lowered or disabled it. This assumes the
-        /// component was found in Start.
+        /// strength and re-enables it if something else lowered or disabled it. Does nothing if the
+        /// component was not found in Start.
         /// </summary>
         private void UpdateDirtyFixAberration()
         {
             if (objectiveCamera                                                   
+                && chromatic
                 && photoCamera.gameObject.activeInHierarchy)                      
             {
                 if (chromatic.chromaticAberration < chromaticAberration           
