@@ -244,14 +244,16 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
             chapterHeader.gameObject.SetActive(open);                                 
             inside.gameObject.SetActive(open);                                        
             
-            // A listener is added every time the album is closed. The click handlers remove all of
-            // them, so a cover click fires its action once however many closes came before.
+            // A listener is added every time the album is closed, replacing any earlier one, so a
+            // cover click fires its action once however many closes came before.
             if (!open && !backCover)                                              
             {
+                cover.onClick.RemoveListener(OnCoverClick);
                 cover.onClick.AddListener(OnCoverClick);                          
             }
             if (!open && backCover)                                               
             {
+                coverBack.onClick.RemoveListener(OnCoverBackClick);
                 coverBack.onClick.AddListener(OnCoverBackClick);                  
             }
             
