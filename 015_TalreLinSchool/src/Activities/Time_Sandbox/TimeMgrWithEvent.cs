@@ -236,9 +236,9 @@ public class TimeMgrWithEvent : MonoBehaviour{
     }
 
     public void RefreshTimer() {
-        // Forces all events to fire again with the running time, for listeners that were added
+        // Forces all events to fire again with the current time, for listeners that were added
         // late.
-        UpdateTime(timeAtLastUnpause.AddSeconds(Time.time - timer), true);
+        UpdateTime(IsPaused ? time : timeAtLastUnpause.AddSeconds(Time.time - timer), true);
     }
 }
 }
