@@ -21,12 +21,14 @@ namespace TalreLin.School.Activities._Quarantine.Pattern.Scripts
         public Valuable m_Vlb;
         public GameObject m_Root;
         public BoxCollider m_BxC;
+        Vector3 m_HalloBaseScl;
 
         [Inject] private IInstantiator instantiator;
 
         void Awake()
         {
             m_ActMgr.Start();
+            m_HalloBaseScl = m_Hallo.transform.localScale;
         }
 
         public void SetValuable(GameObject _v)
@@ -45,6 +47,7 @@ namespace TalreLin.School.Activities._Quarantine.Pattern.Scripts
             // Any running breath loop is stopped before restarting or hiding, so loops never stack
             // up.
             m_ActMgr.Clear();
+            m_Hallo.transform.localScale = m_HalloBaseScl;
             if(_value)
             {
                 ComputeBreath();
@@ -113,6 +116,7 @@ namespace TalreLin.School.Activities._Quarantine.Pattern.Scripts
             // gets a halo scale of 3.
             float _Size = Mathf.Max(_Bounds.size.x, _Bounds.size.y) * 1.5f;
             m_Hallo.transform.localScale = Vector3.one * _Size;
+            m_HalloBaseScl = m_Hallo.transform.localScale;
         }
     }
 }
