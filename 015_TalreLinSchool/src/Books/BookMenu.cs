@@ -210,14 +210,17 @@ namespace TalreLin.School.Books
             }
                 
             StartCoroutine(DisplayProgressBarCoroutine(asyncOP));
-            StartCoroutine(RefreshBookActivityCards(new WaitUntil(() => asyncOP.IsDone)));
+            StartCoroutine(RefreshBookActivityCards(new WaitUntil(() => asyncOP == null || asyncOP.IsDone)));
         }
 
         private void RefreshBookViewerComponents()
         {
             bookPageLoader = CreatePageLoader();
             
-            viewer.Init(bookPageLoader);
+            if (viewer != null)
+            {
+                viewer.Init(bookPageLoader);
+            }
         }
         
         private IEnumerator RefreshBookActivityCards(WaitUntil until)
@@ -236,13 +239,16 @@ namespace TalreLin.School.Books
         }
 
         /// <summary>
-        /// A null operation only waits one frame and carries on, so the loop below would
-        /// dereference null.
+        /// A null operation re-enables the clear-cache button and ends the coroutine before the
+        /// loop below.
         /// </summary>
         private IEnumerator DisplayProgressBarCoroutine(VALROVIA.WebCache.RegisterOperation asyncOP)
         {
             if (asyncOP == null)
-                yield return null;
+            {
+                clearCache.interactable = true;
+                yield break;
+            }
             
             progressBar.fillAmount = 0;
             progressBar.color = initialDownloaderBarColor;
