@@ -183,11 +183,11 @@ namespace TalreLin.School.Books
         {
             if (_page < 0)
             {
-                // The slot is passed as userData, so the result handler stores this page under the
-                // slot number and not under the page number.
+                // The page is passed as userData, so the result handler stores this page under the
+                // page number.
                 throw new ArgumentException("Page number cannot be negative");
             }
-            mBookPageLoader.DisplayBookPage(_page, _slot);
+            mBookPageLoader.DisplayBookPage(_page, _page);
         }
 
         void DisplayLoadingOnScreen(int _slot, int _page)
@@ -361,8 +361,8 @@ namespace TalreLin.School.Books
 
             foreach (int page in pages)
             {
-                // Throws on duplicate pages, for example "3,3" or overlapping ranges.
-                spriteCache.Add(page, null);
+                // Duplicate pages, for example "3,3" or overlapping ranges, keep their first position.
+                spriteCache[page] = null;
             }
 
             // Starting at -1 with a step of +1 lands on position 0, the first page.
