@@ -22,6 +22,11 @@ namespace TalreLin.School.Core.Achievements.Adapter
         /// </summary>
         public IAchievement Load(string resource)
         {
+            if (resource.StartsWith("Achievements/"))
+            {
+                resource = resource.Substring("Achievements/".Length);
+            }
+
             if (!resource.StartsWith("Ach_"))
             {
                 resource = "Ach_" + resource;
