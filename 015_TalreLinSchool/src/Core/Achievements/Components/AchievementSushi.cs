@@ -120,13 +120,13 @@ namespace TalreLin.School.Core.Achievements.Components
 
 		/// <summary>
 		/// Passes when the sum of Multiplicand * Multiplier over all sushis equals the solved
-		/// expression; for example pieces 3x2 and 4x1 total 10.
+		/// expression, or result when expression is empty; for example pieces 3x2 and 4x1 total 10.
 		/// </summary>
 		private bool MatchTotalValue()
 		{
 			var differenceInSushiCount = 0;
 			// The solved value is truncated to int, so a fractional result can never be matched.
-			var desiredTotal = (int)EquationQuizUtility.SolveEquation(expression);
+			var desiredTotal = string.IsNullOrEmpty(expression) ? result : (int)EquationQuizUtility.SolveEquation(expression);
 			var sushis = sushiModel.GetSushis();
 			foreach (var sushi in sushis)
 			{
