@@ -58,7 +58,7 @@ namespace TalreLin.School.Core.Achievements.Loaders
                     if ((double)value > 10 || (double)value < 0.001f) { throw new FormatException(""); }
                     // Decimals are stored in thousandths and truncated, for example 2.5 becomes
                     // 2500 and 0.0015 becomes 1.
-                    placeValueAchiever.Target = new PlaceValueNumber((float)(int)((double)value * 1000));
+                    placeValueAchiever.Target = new PlaceValueNumber((float)(int)((decimal)(double)value * 1000));
                     placeValueAchiever.IsDecimal = true;
                 }
                 else
