@@ -118,7 +118,10 @@ namespace TalreLin.School.Core.Activities.Quiz.Views
 
 
                 if (m_CurrentPct == 1f && !m_Stared)
+                {
                     m_Stared = true;
+                    onStarBarComplete?.Invoke(this);
+                }
             }
         }
 
