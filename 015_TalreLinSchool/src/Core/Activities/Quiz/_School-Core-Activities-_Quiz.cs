@@ -108,6 +108,8 @@ namespace TalreLin.School.Core.Activities.Quiz
 
 		private ActivityQuizController<C>.AnalyticsPatch analyticsPatch = new ActivityQuizController<C>.AnalyticsPatch();
 
+		private Action stepHandler;
+
 		public bool QuizEndAnimationEnabled
 		{
 			get
@@ -219,11 +221,13 @@ namespace TalreLin.School.Core.Activities.Quiz
 			// written into it.
 			this.originalQuizErrors = new List<int>();
 			this.originalQuizErrors.AddRange(this.progression.errors);
+			this.currentQuizErrors.Clear();
 			this.currentQuizErrors.AddRange(source);
 			// This runs before this call's handler is attached. On a first Initialize, positioning
 			// on the saved question therefore logs nothing and saves nothing.
 			this.progressionController.ComputeStep();
-			this.progressionController.onStep += delegate
+			this.progressionController.onStep -= this.stepHandler;
+			this.stepHandler = delegate
 			{
 				this.LogAnswerQuizAnalyticEvent();
 				this.SetProgression(this.progressionController.GetProgression());
@@ -235,6 +239,7 @@ namespace TalreLin.School.Core.Activities.Quiz
 					this.trackInfo = !flag;
 				}
 			};
+			this.progressionController.onStep += this.stepHandler;
 			this.m_StarBar.SetState(new TalreLin.School.Core.Activities.Quiz.Views.StarBarState
 			{
 				Pct = this.currentProgression,
@@ -938,11 +943,11 @@ namespace TalreLin.School.Core.Activities.Quiz
 		private int GetPreviousQuestionStepIndex()
 		{
 			int num = 0;
-			for (int i = 0; i < this.currentIndex - 1; i++)
+			for (int i = 0; i < this.currentIndex; i++)
 			{
 				num += this.configs[i].Step;
 			}
-			return num + this.currentStep;
+			return num + this.currentStep - 1;
 		}
 
 		public override int GetTotalQuestionCount()
