@@ -145,7 +145,7 @@ namespace TalreLin.School.Core.Activities.Sandbox
         {
             unchecked
             {
-                return (base.GetHashCode() * 397) ^ (this.achievements != null ? this.achievements.GetHashCode() : 0);
+                return (base.GetHashCode() * 397) ^ (this.achievements != null ? this.achievements.Aggregate(0, (hash, a) => hash + ((a.Key.GetHashCode() * 397) ^ (a.Value.accomplished ? 1 : 0))) : 0);
             }
         }
         #endregion
