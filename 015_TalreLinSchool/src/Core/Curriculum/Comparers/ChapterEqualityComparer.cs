@@ -12,8 +12,8 @@ namespace TalreLin.School.Core.Curriculum.Comparers
     {
         public bool Equals(IChapterInfo x, IChapterInfo y)
         {
-            // Logs before the null checks, so a null x throws here.
-            Debug.Log($"> Checking chapter {x.Index}");
+            // Logs before the null checks.
+            Debug.Log($"> Checking chapter {x?.Index}");
             
             if (ReferenceEquals(x, y)) return true;
             if (x is null) return false;
@@ -26,7 +26,7 @@ namespace TalreLin.School.Core.Curriculum.Comparers
         {
             unchecked
             {
-                return (obj.Index * 397) ^ (obj.Themes != null ? obj.Themes.GetHashCode() : 0);
+                return obj.Index * 397;
             }
         }
     }
