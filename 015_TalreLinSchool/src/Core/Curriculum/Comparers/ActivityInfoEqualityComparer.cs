@@ -8,11 +8,11 @@ namespace TalreLin.School.Core.Curriculum.Comparers
     {
         /// <summary>
         /// Compares by session name, so equal activities may sit in different curricula. The log
-        /// call runs before the null checks and dereferences x.
+        /// call runs before the null checks.
         /// </summary>
         public bool Equals(IActivityInfo x, IActivityInfo y)
         {
-            Debug.Log("===> Checking activity " + x.FullyQualifiedName());
+            Debug.Log("===> Checking activity " + x?.FullyQualifiedName());
             if (ReferenceEquals(x, y)) return true;
             if (x is null) return false;
             if (y is null) return false;
@@ -32,7 +32,7 @@ namespace TalreLin.School.Core.Curriculum.Comparers
         {
             unchecked
             {
-                var hashCode = (obj.Session != null ? obj.Session.GetHashCode() : 0);
+                var hashCode = (obj.Session?.Name != null ? obj.Session.Name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (obj.Name != null ? obj.Name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (obj.ConfigurationName != null ? obj.ConfigurationName.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (int) obj.AdvancementType;

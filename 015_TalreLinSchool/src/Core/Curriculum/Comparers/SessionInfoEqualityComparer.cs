@@ -12,7 +12,7 @@ namespace TalreLin.School.Core.Curriculum.Comparers
         /// </summary>
         public bool Equals(ISessionInfo x, ISessionInfo y)
         {
-            Debug.Log("==> Checking session " + x.Name);
+            Debug.Log("==> Checking session " + x?.Name);
       
             if (ReferenceEquals(x, y)) return true;
             if (x is null) return false;
@@ -37,15 +37,15 @@ namespace TalreLin.School.Core.Curriculum.Comparers
         }
 
         /// <summary>
-        /// Mixes the list and curriculum references into the hash.
+        /// Mixes the activity count and chapter index into the hash.
         /// </summary>
         public int GetHashCode(ISessionInfo obj)
         {
             unchecked
             {
-                var hashCode = (obj.Activities != null ? obj.Activities.GetHashCode() : 0);
+                var hashCode = (obj.Activities != null ? obj.Activities.Count() : 0);
                 hashCode = (hashCode * 397) ^ (obj.Name != null ? obj.Name.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (obj.Curriculum != null ? obj.Curriculum.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ obj.Theme.Chapter.Index;
                 hashCode = (hashCode * 397) ^ obj.Index;
                 hashCode = (hashCode * 397) ^ obj.Theme.Index;
                 hashCode = (hashCode * 397) ^ obj.Index;
