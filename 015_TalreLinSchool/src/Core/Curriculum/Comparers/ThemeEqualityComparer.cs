@@ -12,7 +12,7 @@ namespace TalreLin.School.Core.Curriculum.Comparers
         /// </summary>
         public bool Equals(IThemeInfo x, IThemeInfo y)
         {
-            Debug.Log($"=> Checking theme {x.Index}");
+            Debug.Log($"=> Checking theme {x?.Index}");
       
             if (ReferenceEquals(x, y)) return true;
             if (x is null) return false;
@@ -26,7 +26,7 @@ namespace TalreLin.School.Core.Curriculum.Comparers
         }
 
         /// <summary>
-        /// Includes the Sessions list reference, so its hash follows that list object.
+        /// Includes the number of sessions, so content-equal themes hash alike.
         /// </summary>
         public int GetHashCode(IThemeInfo obj)
         {
@@ -36,7 +36,7 @@ namespace TalreLin.School.Core.Curriculum.Comparers
                 hashCode = (hashCode * 397) ^ (obj.Name != null ? obj.Name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ obj.Index;
                 hashCode = (hashCode * 397) ^ obj.ChapterIndex;
-                hashCode = (hashCode * 397) ^ (obj.Sessions != null ? obj.Sessions.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (obj.Sessions != null ? obj.Sessions.Count() : 0);
                 return hashCode;
             }
         }
