@@ -193,6 +193,7 @@ namespace TalreLin.School.Core.Layouts
             {
                 anchor = touchable.GetComponent<Dragable>();
                 anchorIndex = elements.IndexOf(anchor);
+                scaleAnchorIndex = anchorIndex;
                 doScale = true;
             }
         }
