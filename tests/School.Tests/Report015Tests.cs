@@ -49,11 +49,9 @@ namespace School.Tests
                 UnityEngine.SceneManagement.LoadSceneMode.Single, LoadSceneRelationship.None)).Context.Container;
         }
 
-        [Fact]
-        public void GeneratedProgressionIsPublishedAsOneReportPerActivityInDevBuildsOnly()
+        /// <summary>A progression generator whose reports the report generator publishes, its toggle on.</summary>
+        static ProgressionGenerator ReportingGenerator(DiContainer profile)
         {
-            var profile = ProfileContext();
-
             var tool = new GameObject("Tool");
             var generator = tool.AddComponent<ProgressionGenerator>();
             var reporter = tool.AddComponent<ActivityReportGenerator>();
@@ -61,6 +59,14 @@ namespace School.Tests
             reporter.toggle.isOn = true;
             profile.InjectGameObject(tool);
             Player.Frame();
+            return generator;
+        }
+
+        [Fact]
+        public void GeneratedProgressionIsPublishedAsOneReportPerActivityInDevBuildsOnly()
+        {
+            var profile = ProfileContext();
+            var generator = ReportingGenerator(profile);
             List<ActivityProgression> generated = null;
             generator.onGenerationEnd += (_, progressions, _) => generated = progressions;
             var counting = profile.Resolve<ICurriculum>().Chapters.First().Themes.First().Sessions.First();
@@ -83,6 +89,20 @@ namespace School.Tests
             var quiz = Assert.IsType<ActivityQuizProgression>(generated[0]);
             Assert.Equal(("1", 3, Mathf.CeilToInt(quiz.time), quiz.errors.ToArray()), (sent[0].profileId, sent[0].stars, sent[0].timeSpent, sent[0].errorsPerStep));
             Assert.Equal(Assert.IsType<ActivitySandboxProgression>(generated[1]).ToReducedMap(), sent[1].achievements);
+        }
+
+        [Fact]
+        public void AMiniGameAmongTheGeneratedActivitiesGetsNoProgressionAndTheQuizKeepsItsReport()
+        {
+            var profile = ProfileContext();
+            var generator = ReportingGenerator(profile);
+            app.Resolve<ProductEnvironmentSettings>().isDev = true;
+            var counting = profile.Resolve<ICurriculum>().Chapters.First().Themes.First().Sessions.First();
+
+            generator.GenerateAdditiveProgression(new List<IActivityInfo> { counting.Activities[2], counting.Activities[0] });
+            Player.RunFrames(3);
+            Assert.Equal(new[] { ("Customer_Quiz", "1") },
+                profile.Resolve<ActivityReportManager>().GetState().reportsToSend.Select(r => (r.activity, r.activityConfigurationName)));
         }
 
         [Fact]

@@ -67,14 +67,22 @@ namespace TalreLin.School.Core.Progression.Generator
 			this.statusManager.SaveStatus();
 
 			var activityProgressions = new List<ActivityProgression>();
+			// The activities that got a progression, paired by index with activityProgressions.
+			var generatedActivities = new List<IActivityInfo>();
+			var activityIndex = 0;
 			var watch = Stopwatch.StartNew();
 
 			foreach (var progression in progressionGenerator.Generate(activityInfos))
 			{
+				var activityInfo = activityInfos[activityIndex++];
+				if (progression == null)
+					continue;
+
 				// Saving is deferred to one save after the loop.
 				statusManager.SetActivityStars(progression.name, progression.stars, skipSave: true);
 				progressionStatusManager.SetProgression(progression);
 				activityProgressions.Add(progression);
+				generatedActivities.Add(activityInfo);
 
 				// About one frame at 60 fps. After that, work yields so the UI keeps updating. The
 				// progress event gets the same growing list each time.
@@ -95,9 +103,8 @@ namespace TalreLin.School.Core.Progression.Generator
 
 			this.profileSession.Reload();
 
-			// Only the activity list is copied. The progression list is the one filled during the
-			// run.
-			onGenerationEnd?.Invoke(this, activityProgressions, new List<IActivityInfo>(activityInfos));
+			// The progression list is the one filled during the run.
+			onGenerationEnd?.Invoke(this, activityProgressions, generatedActivities);
 		}
 	}
 }
