@@ -79,7 +79,7 @@ namespace TalreLin.School.Core.Progression
         public override void InstallBindings()
         {
             // One shared instance for the container.
-            Container.Bind<ProgressionStatusManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<ProgressionStatusManager>().AsSingle();
         }
     }
 }
