@@ -152,8 +152,8 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Nodes
 		private readonly DiContainer container;
 		
 		/// <summary>
-		/// This field hides the base event, so handlers passed to the constructor go to the base
-		/// event and this one stays unset.
+		/// This field hides the base event; it holds the handler passed to the constructor, which
+		/// InjectNode runs after injection.
 		/// </summary>
 		private AlgoNodeBuilderEventHandler onCreate;
 
@@ -166,11 +166,12 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Nodes
 
 		public AlgoInjectorBuilder(DiContainer container, Expression expression, IAlgoNodeLibrary library,
 			EvaluationContext evaluationContext = null,
-			AlgoNodeBuilderEventHandler onCreate = null) : base(expression, library, evaluationContext, onCreate)
+			AlgoNodeBuilderEventHandler onCreate = null) : base(expression, library, evaluationContext, null)
 		{
 			this.container = container;
-			// Added after the base constructor, so injection runs after any handler passed to the
-			// constructor.
+			this.onCreate = onCreate;
+			// Handlers passed to the constructor are run by InjectNode, so injection runs before
+			// them.
 			base.onCreate += InjectNode; // Inject the node every time a node is created
 		}
 	}
