@@ -21,10 +21,10 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Views
         public RectTransform RectTransform => transform as RectTransform;
 
         /// <summary>
-        /// GetComponentInParent also checks this object itself, so a block may report itself as its
-        /// parent.
+        /// GetComponentInParent also checks this object itself, so the search starts at the parent
+        /// transform.
         /// </summary>
-        public IAlgoCodeNodeView Parent => GetComponentInParent<AlgoCodeNodeView>();
+        public IAlgoCodeNodeView Parent => transform.parent != null ? transform.parent.GetComponentInParent<AlgoCodeNodeView>() : null;
 
         public virtual string Token { get => token; set => token = value; }
 
