@@ -53,6 +53,17 @@ namespace UnityEngine
         public bool autoGenerateMips { get; set; } = true;
         /// <summary>Frees the GPU copy; the stand-in has none.</summary>
         public void Release() { }
+        public RenderTextureDescriptor descriptor => new RenderTextureDescriptor(width, height);
+        /// <summary>A texture of the descriptor's size; the stand-in keeps no pool.</summary>
+        public static RenderTexture GetTemporary(RenderTextureDescriptor desc) => new RenderTexture(desc.width, desc.height, 0);
+        public static void ReleaseTemporary(RenderTexture temp) => temp.Release();
+    }
+
+    public struct RenderTextureDescriptor
+    {
+        public RenderTextureDescriptor(int width, int height) { this.width = width; this.height = height; }
+        public int width { get; }
+        public int height { get; }
     }
 
     /// <summary>Draws nothing: the stand-in has no GPU.</summary>

@@ -175,9 +175,12 @@ namespace TalreLin.School.Core.Tools.BitmapDrawing.Scripts
 		// Run the Shader to Stamp the Brush to drawingCanvasRenderTexture
 		private void RunShaderToStampBrushOverBackgroundDrawing()
 		{
-			// The material reads the render texture as _MainTex and writes back into the same
-			// texture.
-			Graphics.Blit(null, drawingCanvasRenderTexture, combineBrushAndCanvasMaterial);
+			// The material reads the render texture as _MainTex and writes into a temporary
+			// texture, which is then copied back.
+			RenderTexture temporaryRenderTexture = RenderTexture.GetTemporary(drawingCanvasRenderTexture.descriptor);
+			Graphics.Blit(drawingCanvasRenderTexture, temporaryRenderTexture, combineBrushAndCanvasMaterial);
+			Graphics.Blit(temporaryRenderTexture, drawingCanvasRenderTexture);
+			RenderTexture.ReleaseTemporary(temporaryRenderTexture);
 		}
 
 
