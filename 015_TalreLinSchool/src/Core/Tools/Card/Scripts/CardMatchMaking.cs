@@ -27,11 +27,16 @@ namespace TalreLin.School.Core.Tools.Card.Scripts
 			{
 				return;
 			}
+			if (m_Tch != null && !ReferenceEquals(valuable, null) && valuable.m_OnClicked != null)
+			{
+				m_Tch.m_TouchDown -= valuable.m_OnClicked;
+			}
 			GameObjectExtension.ClearAllChild(m_Root);
 			this.isTextCard = isTextCard;
 			this.useTags = useTags;
 			value = card.value;
-			// Tags accumulate across calls because the list is never cleared here.
+			// Tags from earlier calls are cleared before the new card's tags are added.
+			tags.Clear();
 			tags.AddRange(card.tags.Select(tag => tag.tagValue));
 			container.SetToCreatePrefab(m_ObjToCreate);
 			container.SetValue(1f, 1f);
@@ -52,8 +57,8 @@ namespace TalreLin.School.Core.Tools.Card.Scripts
 			GameObjectExtension.DestroyAll<BoxCollider>(valuable.gameObject, true);
 			if (m_Tch != null && valuable.m_OnClicked != null)
 			{
-				// The touch handler is added again on each Compute call, so repeated calls fire it
-				// more than once.
+				// The previous visual's touch handler is removed above, so only the current one
+				// fires.
 				m_Tch.m_TouchDown += valuable.m_OnClicked;
 			}
 		}
@@ -67,9 +72,14 @@ namespace TalreLin.School.Core.Tools.Card.Scripts
 			{
 				return;
 			}
+			if (m_Tch != null && !ReferenceEquals(valuable, null) && valuable.m_OnClicked != null)
+			{
+				m_Tch.m_TouchDown -= valuable.m_OnClicked;
+			}
 			GameObjectExtension.ClearAllChild(m_Root);
 			isTextCard = true;
 			useTags = true;
+			tags.Clear();
 			tags.Add(tag.tagValue);
 			container.SetToCreatePrefab(m_ObjToCreate);
 			container.SetValue(1f, 1f);
