@@ -47,6 +47,10 @@ namespace TalreLin.School.Core.Tools.Card.Scripts
 			{
 				return;
 			}
+			if (m_Tch != null && (object)m_Valuable != null)
+			{
+				m_Tch.m_TouchDown -= m_Valuable.m_OnClicked;
+			}
 			GameObjectExtension.ClearAllChild(m_Root);
 			m_VlbCtn.SetToCreatePrefab(m_ObjToCreate);
 			m_VlbCtn.SetEquation(_eqt, _maxValue);
@@ -70,6 +74,10 @@ namespace TalreLin.School.Core.Tools.Card.Scripts
 			// Value is stored before the visual is built, so it is set even if building fails
 			// afterwards.
 			m_Value = _N;
+			if (m_Tch != null && (object)m_Valuable != null)
+			{
+				m_Tch.m_TouchDown -= m_Valuable.m_OnClicked;
+			}
 			GameObjectExtension.ClearAllChild(m_Root);
 			m_VlbCtn.SetToCreatePrefab(m_ObjToCreate);
 			m_VlbCtn.SetValue(_N, _maxValue);
