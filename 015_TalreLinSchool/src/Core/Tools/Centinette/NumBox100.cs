@@ -402,7 +402,7 @@ namespace TalreLin.School.Core.Tools.Centinette
             // Accepted only when this box is not locked, holds at least one unit, and together
             // with the previous box covers the request. Otherwise the lever springs back and
             // nothing is queued.
-            if (!IsLocked && value > 0 && value + precedentValue >= _value)
+            if (!IsLocked && value > 0 && value + precedentValue >= _value && (value >= _value || !precedentNumBox.IsLocked))
             {
                 // Both boxes are locked for the whole sequence, so no other lever can start a
                 // removal while the animations still read their values.
