@@ -291,6 +291,10 @@ namespace TalreLin.School.Core.Tools.Centinette
 			{
 				RejectSmart(m_CurrentInput.gameObject, true);
 				m_IsFilingBox = false;
+				if (m_EvtFill != null) m_EvtFill.Invoke(m_IsFilingBox);
+				if (m_EvtFillIvt != null) m_EvtFillIvt.Invoke(!m_IsFilingBox);
+
+				if (m_OnFill != null) m_OnFill.Invoke(m_IsFilingBox);
 				return;
 			}
 
