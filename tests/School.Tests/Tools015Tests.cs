@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TalreLin.School.Core.Tools.AlgoCode.Nodes;
+using TalreLin.School.Core.Tools.DisplaceableTools.Scripts;
 using UnityEngine;
 using valrovia.Expressions;
 using Xunit;
@@ -50,6 +51,22 @@ namespace School.Tests
 
             Assert.IsType<SequenceNode>(node);
             Assert.Equal(new[] { "a", "r", "r", "even" }, logged);
+        }
+
+        [Fact]
+        public void AClickOnALinkerThatPropagatesReachesItsParentsHandler()
+        {
+            var parent = new GameObject("Area").AddComponent<InteractableClickableAreaEventLinker>();
+            var child = new GameObject("Part").AddComponent<InteractableClickableAreaEventLinker>();
+            child.transform.SetParent(parent.transform);
+            child.propagateEvent = true;
+            int parentClicks = 0, childClicks = 0;
+            parent.OnClick += _ => parentClicks++;
+            child.OnClick += _ => childClicks++;
+
+            ((UnityEngine.EventSystems.IPointerClickHandler)child).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+
+            Assert.Equal((1, 1), (childClicks, parentClicks));
         }
 
         [Fact]

@@ -24,9 +24,9 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
 
             if (propagateEvent || !enabled)
             {
-                // GetComponentInParent also searches this object, so a handler on the same
-                // GameObject can be found here.
-                var parent = GetComponentInParent<IPointerClickHandler>() as Component;
+                // The search starts at the parent transform, so handlers on this
+                // GameObject are not found here.
+                var parent = transform.parent != null ? transform.parent.GetComponentInParent<IPointerClickHandler>() as Component : null;
                 if (parent != null)
                 {
                     ExecuteEvents.Execute<IPointerClickHandler>(
