@@ -26,9 +26,9 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
 
             if (propagateEvent || !enabled)
             {
-                // This search also includes this GameObject itself, so a handler on the same
-                // object can receive the event.
-                var parent = GetComponentInParent<IBeginDragHandler>() as Component;
+                // This search starts at the parent GameObject, so this linker does not receive
+                // its own event again.
+                var parent = transform.parent != null ? transform.parent.GetComponentInParent<IBeginDragHandler>() as Component : null;
                 if (parent != null)
                 {
                     ExecuteEvents.Execute<IBeginDragHandler>(
@@ -53,7 +53,7 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
 
             if (propagateEvent || !enabled)
             {
-                var parent = GetComponentInParent<IDragHandler>() as Component;
+                var parent = transform.parent != null ? transform.parent.GetComponentInParent<IDragHandler>() as Component : null;
                 if (parent != null)
                 {
                     ExecuteEvents.Execute<IDragHandler>(
@@ -78,7 +78,7 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
 
             if (propagateEvent || !enabled)
             {
-                var parent = GetComponentInParent<IEndDragHandler>() as Component;
+                var parent = transform.parent != null ? transform.parent.GetComponentInParent<IEndDragHandler>() as Component : null;
                 if (parent != null)
                 {
                     ExecuteEvents.Execute<IEndDragHandler>(
