@@ -62,7 +62,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
                 for (var j = 0; j < size.y; j++) {
                     // Flat index of the cell, with x as the outer loop; for a 4x4 board, (1,2)
                     // maps to 6. GetColor uses the same formula for one colour per cell.
-                    var index = (i * size.x) + j;
+                    var index = (i * size.y) + j;
                     var coordinates = new Vector2Int(i, j);
                     var (min, max) = Board.GetAnchorsFromCoordinates(coordinates);
 
@@ -157,7 +157,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
             }
 
             if (colorCount == size.x * size.y) {
-                return colors.ElementAt(coordinates.x * size.x + coordinates.y);
+                return colors.ElementAt(coordinates.x * size.y + coordinates.y);
             }
 
             if (colorCount == size.y) {
