@@ -81,7 +81,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
         }
 
         public DrawPencil AddPencil(DrawPencil drawPencil) {
-            if (!drawPencil.transform.parent == (bool)drawBoard.transform.parent) {
+            if (drawPencil.transform.parent != drawBoard.transform) {
                 drawPencil.transform.SetParent(drawBoard.transform);
             }
 
@@ -276,7 +276,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
         }
 
         private void RefreshSize() {
-            State.size = drawBoard.Size.x;
+            State.size = drawBoard.Size.x - 1;
         }
 
         private void RefreshColors() {
