@@ -84,7 +84,11 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
         }
 
         public override int GetHashCode() {
-            return (((size * 397) ^ (colors != null ? colors.GetHashCode() : 0)) * 397) ^ (pencils != null ? pencils.GetHashCode() : 0);
+            unchecked {
+                int colorsHash = colors != null ? colors.Aggregate(17, (h, c) => h * 31 + c.GetHashCode()) : 0;
+                int pencilsHash = pencils != null ? pencils.Aggregate(0, (h, p) => h + p.GetHashCode()) : 0;
+                return (((size * 397) ^ colorsHash) * 397) ^ pencilsHash;
+            }
         }
 
         /// <summary>
@@ -148,7 +152,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
 
         public override int GetHashCode() {
             unchecked {
-                return (coordinates.GetHashCode() * 397) ^ (points != null ? points.GetHashCode() : 0);
+                return (coordinates.GetHashCode() * 397) ^ (points != null ? points.Aggregate(17, (h, v) => h * 31 + v.GetHashCode()) : 0);
             }
         }
     }
