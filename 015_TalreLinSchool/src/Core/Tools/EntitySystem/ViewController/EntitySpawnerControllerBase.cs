@@ -132,6 +132,11 @@ namespace TalreLin.School.Core.Tools.EntitySystem.ViewController
             for (var i = 0; i < value; i++) SpawnFromButton(currentBtn);
         }
 
+        /// <summary>
+        /// The value of one of the spawns SpawnMultiple counts, so that the clamp is made in value.
+        /// </summary>
+        protected virtual int SpawnUnit(IPipeButton button) => Mathf.Max(1, button.Value);
+
         protected virtual void OnPipeClicked(IPipe button)
         {
             controlPanelManager?.GetControlPanel("Options").SetVisible(false);
@@ -163,7 +168,8 @@ namespace TalreLin.School.Core.Tools.EntitySystem.ViewController
 
             // Clamped to what fits under the maximum; e.g. max 3000, 2990 in play, request 25
             // gives 10.
-            var available = currentSpawner.GetSpawnableAmount(value);
+            var unit = SpawnUnit(button);
+            var available = currentSpawner.GetSpawnableAmount(value * unit) / unit;
 
             // The choice is ignored; whatever the dialog returns, the remaining amount is spawned
             // if any.

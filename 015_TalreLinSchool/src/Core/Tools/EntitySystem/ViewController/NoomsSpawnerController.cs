@@ -11,5 +11,10 @@ namespace TalreLin.School.Core.Tools.EntitySystem.ViewController
         {
             SpawnFromButton(currentBtn);
         }
+
+        /// <summary>
+        /// The count is the one piece's own value, so it is already in units.
+        /// </summary>
+        protected override int SpawnUnit(IPipeButton button) => 1;
     }
 }

@@ -35,6 +35,11 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
             }
         }
 
+        /// <summary>
+        /// The typed value is already in units: SpawnMultiple splits it into places.
+        /// </summary>
+        protected override int SpawnUnit(IPipeButton button) => 1;
+
         protected override void SpawnFromButton(IPipeButton button)
         {
             Vector3 pos = button.Transform.position;
