@@ -95,9 +95,10 @@ namespace TalreLin.School.Core.Tools.Hand {
     //---------------------------------------------------------------------------------------------------------
     private void	Compute_LL(List<int> _lIdx)
     {
-    	// Reset also sets Value to 0, so the instant path gives a hand showing the fingers while
-    	// Value reads 0.
+    	// Reset also sets Value to 0, so Value is kept here and put back after it.
+    	int l_Keep = Value;
     	Reset();
+    	Value = l_Keep;
         for (int i = 0; i < _lIdx.Count; i++)
         {
             int l_idx = _lIdx[i];
