@@ -77,9 +77,9 @@ namespace TalreLin.School.Core.Tools.Mesurer
         private void RemoveText(int _v) {
             for (var i = 0; i < _v; i++) {
                 var idx = m_LText.Count - 1;
-                // Only the TextMesh component is destroyed here; its GameObject stays in the
-                // scene.
-                Destroy(m_LText[idx]);
+                // The label's whole GameObject is destroyed here, not only its TextMesh
+                // component.
+                Destroy(m_LText[idx].gameObject);
                 m_LText.RemoveAt(idx);
             }
         }
