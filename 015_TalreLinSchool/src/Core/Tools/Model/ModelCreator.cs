@@ -278,9 +278,9 @@ namespace TalreLin.School.Core.Tools.Model
                 {
 
                     _pos2.x = GetPositionOfNoom(_tmpTot, _idxUp, _val);
-                    // In horizontal layout the slot sits on the top bar's line, not the bottom
+                    // In horizontal layout the slot sits on the bottom bar's line, not the top
                     // bar's.
-                    _pos2.y = _idxLine;
+                    _pos2.y = _idxLineD;
                 }
                 _mdlPp.transform.position = _pos2;
 
