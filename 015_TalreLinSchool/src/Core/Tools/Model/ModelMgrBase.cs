@@ -124,12 +124,14 @@ namespace TalreLin.School.Core.Tools.Model {
 				// Former neighbours are retested without the moved block; blocks already covered
 				// by a retest are removed so they are not tested again.
 				_lvlb.Remove(_vlb);
-				for (int i = 0; i < _lvlb.Count; i++) {
-					List<ValuableBase> _vlbN = ModelUtils.GetAdjacentVlb(_lvlb[i], m_LVlb);
+				while (_lvlb.Count > 0) {
+					ValuableBase vlbN0 = _lvlb[0];
+					List<ValuableBase> _vlbN = m_VerticalModels ? ModelUtils.GetAdjacentVlb(vlbN0, m_LVlb) : ModelUtils.GetAdjacentLinesVlb(vlbN0, m_LVlb);
 					TestModel_LLL(_vlbN);
 					for (int j = 0; j < _vlbN.Count; j++) {
 						_lvlb.Remove(_vlbN[j]);
 					}
+					_lvlb.Remove(vlbN0);
 				}
 			}
             else {
