@@ -57,6 +57,7 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
 
                 // Colliders are removed so the preview cannot be dragged like a real coin.
                 m_CurrentVlb.gameObject.DestroyAll<BoxCollider>();
+                Compute();
             }
         }
 
