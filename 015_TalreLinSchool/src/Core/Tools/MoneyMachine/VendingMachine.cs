@@ -155,7 +155,8 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
         {
             float sum = 0f;
             for (int i = 0; i < m_LCurrenItems.Count; i++)
-                sum += m_LCurrenItems[i].Price;
+                if (m_LCurrenItems[i] != null)
+                    sum += m_LCurrenItems[i].Price;
 
             float diff = m_CurrentValue - sum;
             bool obtain = m_CurrentValue >= sum;
