@@ -316,8 +316,8 @@ namespace TalreLin.School.Core.Tools.NbrLineC
 
             if (lastHeightLine != line && lastHeightLine != null)
             {
-                // A forced graduation keeps its label when the head leaves it.
-                if (!m_ForceGrad.Contains(lastHeightLine.Value))
+                // A forced graduation or a block top keeps its label when the head leaves it.
+                if (!m_ForceGrad.Contains(lastHeightLine.Value) && !IsBlockTop(lastHeightLine.Value))
                 {
                     lastHeightLine.ShowText(false);
                 }
@@ -330,6 +330,18 @@ namespace TalreLin.School.Core.Tools.NbrLineC
                 lastHeightLine.SetTextLocalXPos(-2.5f);
                 lastHeightLine.ShowText(true);
             }
+        }
+
+        private bool IsBlockTop(int _value)
+        {
+            int countV = 0;
+            for (int i = 0; i < m_LVlb.Count; i++)
+            {
+                countV += m_LVlb[i].IntValue;
+                if (countV == _value)
+                    return true;
+            }
+            return false;
         }
 
         NbrLineCLine Grad_LL(int _value)
