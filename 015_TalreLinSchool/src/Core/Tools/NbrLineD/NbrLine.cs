@@ -234,6 +234,7 @@ namespace TalreLin.School.Core.Tools.NbrLineD
         {
             m_ActMgr.Clear();
             m_IsFilling = false;
+            m_IsEmptying = false;
             EmptyLine();
             // The flag is set after EmptyLine so that EmptyLine still queues its series; because
             // the series clears the flag at its end, EmptyLine calls made meanwhile are ignored.
@@ -492,15 +493,21 @@ namespace TalreLin.School.Core.Tools.NbrLineD
             {
                 FillBox(ref start, end, GetBxFromValue(start + 1));
             }
+            // Boxes past the end are shown empty.
+            for (int i = (end + 9) / 10; i < m_LBox.Count; i++)
+            {
+                m_LBox[i].ClearSlot();
+            }
         }
 
         void FillBox(ref int _start, int _end, TalreLin.School.Core.Tools.NumBox.Box _bx)
         {
             int x = _start % 10;
             // x is the slot within the box, and the fill stops at the box's edge. Going from 7 to
-            // 23 fills 7-10, then 10-20, then 20-23.
+            // 23 fills 7-10, then 10-20, then 20-23. A box filled from its first slot is cleared
+            // first, so its slots past the end are shown empty.
             int nbr = Mathf.Min(x + (_end - _start), 10);
-            _bx.SetValue(x, nbr, false);
+            _bx.SetValue(x, nbr, x == 0);
 
             _start += (nbr - x);
         }
