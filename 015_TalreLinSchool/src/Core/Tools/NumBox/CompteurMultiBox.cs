@@ -22,6 +22,10 @@ namespace TalreLin.School.Core.Tools.NumBox
         void OnDestroy()
         {
             m_NmBx.m_OnValueChange -= AValueHasChanged;
+            for (int i = 0; i < m_LNumBox.Count; i++)
+            {
+                m_LNumBox[i].m_OnValueChange -= AValueHasChanged;
+            }
         }
 
         public void AddNumbox(NumBoxBase _Numb)
