@@ -409,6 +409,10 @@ namespace TalreLin.School.Core.Tools.NumBox
                 // In quiz mode the box count is left alone; only the displayed quiz value changes.
                 val = m_QuizVal = _value;
             }
+            if (m_NbrFull > 0 && val < (m_NbrFull + 1) * 10)
+            {
+                UnConcactBoxes();
+            }
             if (!m_QuizMode)
             {
                 ComputeLBox(val);
@@ -429,6 +433,8 @@ namespace TalreLin.School.Core.Tools.NumBox
             m_UnitBlocked = false;
             m_UnitName = "";
             m_QuizVal = 0;
+            // The merge is undone before the slots are cleared, since undoing it redraws them.
+            UnConcactBoxes();
             ClearBoxs();
             base.Reset();
         }
@@ -654,7 +660,7 @@ namespace TalreLin.School.Core.Tools.NumBox
                 numbx.transform.position = m_lBox[i].transform.position;
                 List.Add(numbx);
             }
-            SetValue(m_lBox[0].m_Value);
+            SetValue(m_lBox[0].m_Value + m_NbrFull * 10);
             return List;
         }
 
