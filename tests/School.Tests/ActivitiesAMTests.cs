@@ -429,6 +429,8 @@ namespace School.Tests
             {
                 if (turn) pipes.transform.Find("m_Tch").GetComponent<Touchable>().OnTouchDown();
                 Until(() => pipes.PipeList[tap].gameObject.activeInHierarchy && !pipes.PipeList[1 - tap].gameObject.activeSelf);
+                // A pipe just shown starts on the next frame, before the child can tap it.
+                UnityEngine.StandIn.Player.Frame();
                 pipes.PipeList[tap].GetTouchable().OnTouchDown();
                 Until(() => given.Count > 0);
                 var touch = given[0].GetComponent<Touchable>();

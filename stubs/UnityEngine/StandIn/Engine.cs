@@ -95,7 +95,8 @@ namespace UnityEngine.StandIn
             var list = new List<GameObject>();
             void Walk(GameObject g)
             {
-                if (activeOnly && !g.m_ActiveSelf) return;
+                // The object switched itself off still has its subtree switched off with it.
+                if (activeOnly && !g.m_ActiveSelf && g != go) return;
                 list.Add(g);
                 foreach (var c in g.m_Transform.m_Children.ToArray()) Walk(c.m_GameObject);
             }
