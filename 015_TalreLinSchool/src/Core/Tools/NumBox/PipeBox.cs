@@ -421,6 +421,7 @@ namespace TalreLin.School.Core.Tools.NumBox
                     m_IsFilingBox = false;
                     m_EvtFill?.Invoke(m_IsFilingBox);
                     m_EvtFillIvt?.Invoke(!m_IsFilingBox);
+                    m_OnFill?.Invoke(m_IsFilingBox);
                 }
 
                 if (m_CurrentInput != null)
