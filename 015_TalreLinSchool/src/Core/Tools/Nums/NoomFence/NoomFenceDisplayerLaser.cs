@@ -145,6 +145,8 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
         public override void Clear()
         {
             rootRods.ClearAllChild();
+            createdLasers.Clear();
+            RemoveListeners();
         }
 
         private void HandleStartMerge(NoomFenceMergeable targetFence, NoomFenceMergeable megedInFence)
