@@ -36,7 +36,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
                     if (i < numberOfRodBodies - 1)
                     {
                         var plus = CreatePlus();
-                        plus.transform.localPosition = new Vector3(0, i * _numberBase + 0.5f, 0f);
+                        plus.transform.localPosition = new Vector3(0, (i + 1) * _numberBase, 0f);
 
                         // Same rule as the horizontal rods: every (base/2)-th plus is enlarged
                         // from half scale to full size.
