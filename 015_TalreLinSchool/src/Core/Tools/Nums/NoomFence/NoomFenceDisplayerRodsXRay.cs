@@ -59,6 +59,11 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             rootXrays.ClearAllChild();
         }
 
+        private void OnDestroy()
+        {
+            Destroy();
+        }
+
         void Destroy()
         {
             ClearXrayRepresentations();
