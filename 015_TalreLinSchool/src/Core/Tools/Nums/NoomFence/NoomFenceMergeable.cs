@@ -203,9 +203,9 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             // the added fence. Example: with base 10, 7 + 6 gives 13, so 10 stay below and 3 carry
             // over.
             thisFenceDigits = Mathf.Min(mergedDigits, noomFence.NumberBase);
-            // This can be negative when the merged digits stay under NumberBase, and the move
-            // below runs only for a positive carry.
-            addFenceDigits = mergedDigits - noomFence.NumberBase;
+            // This is zero when the merged digits stay under NumberBase, and the move below runs
+            // only for a positive carry.
+            addFenceDigits = Mathf.Max(0, mergedDigits - noomFence.NumberBase);
 
             if (thisFenceSplitDigits != null)
             {
