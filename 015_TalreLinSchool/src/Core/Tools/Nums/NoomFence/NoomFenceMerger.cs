@@ -132,7 +132,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             // this side still sees the partner as nearest.
             if (!reciprocallyClosestMerger.CheckReciprocallyClosestToEachOther(numsMergeable))
             {
-                ExitClosest(reciprocallyClosestMergeable);
+                ExitClosest(reciprocallyClosestMerger.Mergeable);
             }
         }
 
@@ -174,11 +174,10 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
 
         private bool CheckReciprocallyClosestToEachOther(NoomFenceMergeable otherMergeable)
         {
-            // This overwrites the cached partner with the raw nearest, even when that one does not
-            // see this piece as nearest in return.
-            reciprocallyClosestMergeable = FindClosestMerger();
-            if (reciprocallyClosestMergeable == null) return false;
-            return reciprocallyClosestMergeable == otherMergeable;
+            // Compares the raw nearest with the asking piece without touching the cached partner.
+            NoomFenceMergeable closest = FindClosestMerger();
+            if (closest == null) return false;
+            return closest == otherMergeable;
         }
         private void AddToDraggedFenceOverlappingList(NoomFenceMergeable otherMergeable)
         {
