@@ -206,6 +206,8 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence.Scripts
 
         void OnRulerDragged(Touchable t)
         {
+            if (IsAnimatingEjection())
+                return;
             Vector3 mousePos = multiTouchManager.MousePosition();
             Vector3 worldMousePos = mainCamera.ScreenToWorldPoint(mousePos);
             // Keep the handle's own depth so only x and y follow the pointer.
@@ -387,6 +389,11 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence.Scripts
             noomFenceBeingCreated.NumberBase = numberBase;
             valuableBeingCreated = noomfence.GetComponent<ValuableBase>();
             valuableBeingCreated.SetValue(noomValue, 1000f);
+            var displayerManager = noomfence.GetComponentInChildren<NoomFenceDisplayerManager>();
+            if (noomValue < 0)
+                displayerManager.SetDisplayer(NoomFenceDisplayerType.LASER);
+            else
+                displayerManager.SetDisplayer(representationSwitch.IsOn ? NoomFenceDisplayerType.DOTS : NoomFenceDisplayerType.NOOMS);
             noomFenceBeingCreated.transform.position = new Vector3(UnityEngine.Random.Range(-2.0f, 2.0f), UnityEngine.Random.Range(-2.0f, -4.0f), 0);
 
             AddExpressionLabel(valuableBeingCreated);
@@ -450,6 +457,8 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence.Scripts
 
         void OnRulerDragEnd()
         {
+            if (IsAnimatingEjection())
+                return;
             OnNoomDragEnd();
         }
 
