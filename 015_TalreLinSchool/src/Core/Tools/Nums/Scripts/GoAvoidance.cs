@@ -35,7 +35,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
             {
                 Touchable hTch = hGoAvoid.m_Tch;
 
-                if ((hTch == null || !hTch.IsDraged) && !m_IsKinematic && !m_Tch.IsDraged)
+                if ((hTch != null && !hTch.IsDraged) && !m_IsKinematic && !m_Tch.IsDraged)
                 {
                     Vector3 hDir = m_Tch.GetRoot().transform.position - hTch.GetRoot().transform.position;
                     // Random jitter separates blocks whose positions coincide, where the
