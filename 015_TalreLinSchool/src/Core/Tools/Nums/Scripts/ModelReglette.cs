@@ -47,7 +47,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
             {
                 _size_v3 = new Vector3(1, 2, 1);
                 _off = Mathf.Min(Mathf.Sqrt(_size * 0.5f), 4) * .5f;
-                _size_v3 = new Vector3(1, 2 + _off, 1);
+                _size_v3 = new Vector3(1 + _off, 2, 1);
                 m_BxCol.size = _size_v3;
                 m_BxCol.center = new Vector3(_size_v3.x * .5f - _off, 0, -.25f);
             }
