@@ -510,7 +510,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 			}
 			else
 			{
-				Rslt = m_LSubValue.Count;
+				Rslt = 0;
 			}
 			return Rslt;
 		}
