@@ -198,6 +198,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
             int _dltValue = Mathf.RoundToInt(_vlb.Value) - this.IntValue;
             // The visual is a second instance of _vlb; _vlb itself is destroyed at the end of this
             // method.
+            if (visualObject != null) Destroy(visualObject);
             visualObject = instantiator.InstantiatePrefab(_vlb.gameObject);
 
             visualObject.DestroyAll<Dragable>();
