@@ -70,8 +70,9 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.DotsArray
             else
             {
                 // While the object is inactive a coroutine cannot run. The requested value is
-                // discarded and the scale snaps to the stored visibility.
-                visible = isVisible;
+                // stored and the scale snaps to it.
+                isVisible = visible;
+                onVisibleChange?.Invoke(this);
                 Vector3 scale = visible ? Vector3.one : Vector3.zero;
                 this.transform.localScale = scale;
             }
