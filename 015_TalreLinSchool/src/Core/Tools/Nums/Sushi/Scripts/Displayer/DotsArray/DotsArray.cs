@@ -21,9 +21,8 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.DotsArray
         public Vector2Int Size 
         { 
             get => size; 
-            // The setter passes x then y, but SetSize takes the multiplier first, so x ends up as
-            // rows.
-            set => SetSize(value.x, value.y);
+            // SetSize takes the multiplier first, so y is passed before x.
+            set => SetSize(value.y, value.x);
         }
 
         public Color DotsColor 
