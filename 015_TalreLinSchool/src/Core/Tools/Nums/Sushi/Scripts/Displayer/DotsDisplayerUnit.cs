@@ -59,7 +59,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer
             float distance = Mathf.Min(localClickDirection.magnitude, clickInteractionDistance) / clickInteractionDistance;
             // The kick is written straight into Current rather than Target, so the spring pulls
             // the dot back on later frames.
-            this.spring.Current = -(localClickDirection.normalized * (1 - distance)) * pushOnClickRadius;
+            this.spring.Current = (localClickDirection.normalized * (1 - distance)) * pushOnClickRadius;
         }
         public void SetDragSpeed( Vector2 delta)
         {
