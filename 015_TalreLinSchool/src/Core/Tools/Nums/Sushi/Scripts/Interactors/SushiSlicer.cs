@@ -162,7 +162,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors
             // A vertical cut must cross the full height and be within the threshold of 90 degrees.
             if (nbSlicedY == (_n.IsVertical ? _n.Multiplier : _n.Multiplicand))
             {
-                if ((90 - angle < sliceAngleTreshold))
+                if ((Mathf.Abs(90 - angle) < sliceAngleTreshold))
                 {
                     verticalSlice = true;
                 }
@@ -347,6 +347,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors
                 Destroy(m_CurrentParticle.gameObject);
                 m_CurrentParticle = null;
             }
+            currentSushi = null;
         }
 
         public Sushi currentSushi;
