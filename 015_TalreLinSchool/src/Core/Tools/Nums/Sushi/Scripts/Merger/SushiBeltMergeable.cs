@@ -43,7 +43,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger
         private void OnValueChanged(int _value)
         {
             m_Multiplier = _value;
-            m_Multiplier = 1;
+            m_Multiplicand = 1;
         }
 
         public override IEnumerator Merge(SushiMergeableBase _mergeable, MergerOrientation _mergerOrientation)
