@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using TalreLin.School.Core.Tools.AlgoCode.Nodes;
 using TalreLin.School.Core.Tools.DisplaceableTools.Scripts;
+using TalreLin.School.Core.Tools.Nums.Sushi.Scripts;
+using TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.DotsArray;
 using UnityEngine;
 using valrovia.Expressions;
 using Xunit;
@@ -67,6 +69,28 @@ namespace School.Tests
             ((UnityEngine.EventSystems.IPointerClickHandler)child).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
 
             Assert.Equal((1, 1), (childClicks, parentClicks));
+        }
+
+        [Fact]
+        public void ScissorsOverASushiOneColumnWideOfferNoCut()
+        {
+            var sushi = new GameObject("Sushi").AddComponent<Sushi>();
+            sushi.SetValues(3, 1);
+            var item = new GameObject("Scissors");
+            item.SetActive(false);
+            var labels = new List<ArrayDimensionInfoBase>();
+            for (int i = 0; i < 6; i++)
+                labels.Add(Serialized(new GameObject("Label").AddComponent<ArrayDimensionInfoTextMeshPro>(), "textMeshPro", new GameObject("Text").AddComponent<TMPro.TextMeshPro>()));
+            var line = item.AddComponent<LineRenderer>();
+            line.positionCount = 2;
+            var scissors = Serialized(Serialized(item.AddComponent<SushiScissorDraggingTool>(), "arraysDimensions", labels), "lineFeedback", line);
+            item.SetActive(true);
+
+            scissors.SetSushi(sushi);
+            // Above the sushi, over the left half of its only column: a cut there would leave a piece of no width.
+            scissors.SetCursor(sushi.transform.position + new Vector3(-0.3f, 4f, 0f));
+
+            Assert.Equal(("", ""), (labels[0].GetText(), labels[1].GetText()));
         }
 
         [Fact]

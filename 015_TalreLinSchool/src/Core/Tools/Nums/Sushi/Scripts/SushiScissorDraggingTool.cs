@@ -248,13 +248,13 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts
 			{
 				case CutOrientation.VERTICALY:
 					// Clamped to 1..width-1 so both pieces keep at least one column; with width 1
-					// the range is empty and Clamp returns width-1, which is 0, so no cut is made.
-					value = Mathf.Clamp(Mathf.RoundToInt(localPositionCursor.x), 1, sushiSize.x - 1);
+					// the range is empty and the value stays 0, so no cut is made.
+					value = sushiSize.x > 1 ? Mathf.Clamp(Mathf.RoundToInt(localPositionCursor.x), 1, sushiSize.x - 1) : 0;
 					break;
 				case CutOrientation.HORIZONTALY:
 					// Local y is negative over the array, so adding the height turns it into a
 					// count from the bottom: height 5 and y -3 give 2.
-					value = Mathf.Clamp(sushiSize.y + Mathf.RoundToInt(localPositionCursor.y), 1, sushiSize.y - 1);
+					value = sushiSize.y > 1 ? Mathf.Clamp(sushiSize.y + Mathf.RoundToInt(localPositionCursor.y), 1, sushiSize.y - 1) : 0;
 					break;
 				default:
 					break;
