@@ -133,10 +133,13 @@ namespace TalreLin.School.Core.Tools.OldScanner
 		// Update is called once per frame
 		void Update () 
 		{
-			// Rebuilt when the screen size changes; the old texture is not released here.
+			// Rebuilt when the screen size changes; the old texture is released here.
 			if(Screen.width != m_RndTex.width ||
 			   Screen.height != m_RndTex.height)
 			{
+				m_Cam.targetTexture = null;
+				m_RndTex.Release();
+				Destroy(m_RndTex);
 				m_RndTex = new RenderTexture(Screen.width,Screen.height,0);
 
 
