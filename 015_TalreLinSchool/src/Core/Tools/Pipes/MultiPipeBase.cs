@@ -157,7 +157,7 @@ namespace TalreLin.School.Core.Tools.Pipes {
 				ActionDelegate actDelegate = new ActionDelegate();
 
 				actDelegate.StartActionEvent += delegate {
-					ShowSwitcher(false);
+					ShowSwitcher(pipeList.Count > 1);
 				};
 
 				var ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.Linear, start, end, .35f);
