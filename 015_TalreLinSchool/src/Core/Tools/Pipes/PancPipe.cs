@@ -21,6 +21,8 @@ namespace TalreLin.School.Core.Tools.Pipes
 
         public GameObject ForcedVlb { get { return m_ForcedVlb; } }
 
+        private GameObject m_Preview;
+
         void Awake()
         {
             m_vlbCtn.m_BxCld = m_BxCol;
@@ -59,7 +61,10 @@ namespace TalreLin.School.Core.Tools.Pipes
             GameObject formToClone = m_ForcedVlb;
             if (formToClone == null)
                 formToClone = m_Pipe.m_OutPutPrefab;
+            if (m_Preview != null)
+                Destroy(m_Preview);
             var go = instantiator.InstantiatePrefab(formToClone);
+            m_Preview = go;
             if (go.GetComponent<Rigidbody>())
             {
                 var rb = go.GetComponent<Rigidbody>();
@@ -90,6 +95,8 @@ namespace TalreLin.School.Core.Tools.Pipes
             if (m_Pipe != null)
             {
                 var decal = m_Decal;
+                decal.x *= transform.localScale.x;
+                decal.y *= transform.localScale.y;
                 // Resets the local offset every frame, overriding any movement applied by parents
                 // or animation.
                 transform.localPosition = decal;
