@@ -93,6 +93,8 @@ namespace TalreLin.School.Core.Tools.PlaceValue
             
             rootSpawners.ClearAllChild();
             spawners.Clear();
+            wallsRoot.ClearAllChild();
+            backs.Clear();
 
             tenPowerMax = _tenPowerMax;
 
@@ -362,7 +364,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
             {
                 // Columns in or below the focused group of three get the white texture, the rest
                 // get the striped one.
-                if(Mathf.FloorToInt(_currentIdx / 3f) >= i)
+                if(Mathf.FloorToInt(_currentIdx / 3f) >= Mathf.FloorToInt(i / 3f))
                 {
                     spawners[i].SetCubestextures(textureWhite);
                 }
