@@ -289,10 +289,10 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 						entities.AddRange(downscaler.DownscaleEnumerable(entity));
 					}
 
-					// Every chained step follows this path, whatever the mode. If the first new
+					// Only ContextualChained mode follows this path. If the first new
 					// block can still be downscaled, the whole new group goes on to a further
 					// operation.
-					if (downscaler.IsDownscalable(entities.First()))
+					if (downscaler.mode == Mode.ContextualChained && downscaler.IsDownscalable(entities.First()))
 					{
 						downscaler.StartCoroutine(downscaler.StartDownscaleOperation(new PlaceValueEntityGroup(entities)));
 					}
