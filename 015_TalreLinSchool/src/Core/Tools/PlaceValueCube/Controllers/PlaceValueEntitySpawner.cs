@@ -40,9 +40,15 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
         {
             // Reset.
             syncFromModel = true;
-            entityManager.DestroyAll();
-            Spawn(placeValueNumber);
-            syncFromModel = false;
+            try
+            {
+                entityManager.DestroyAll();
+                Spawn(placeValueNumber);
+            }
+            finally
+            {
+                syncFromModel = false;
+            }
         }
 
         private void Spawn(PlaceValueNumber placeValueNumber)
@@ -50,11 +56,11 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
             var placeValuesCount = placeValueNumber.PlaceValues.Count();
             var cam = cameraPerspective.GetComponent<Camera>();
             float padding = 0.85f;
-            // Bounds take 85 percent of the view. The first axis uses orthographicSize and the
-            // second uses orthographicSize times aspect.
+            // Bounds take 85 percent of the view. The first axis uses orthographicSize times
+            // aspect and the second uses orthographicSize.
             var bounds = new Bounds(cam.transform.position,
-                new Vector3(cam.orthographicSize * padding * 2.0f,
-                    cam.orthographicSize * cam.aspect * 2.0f * padding));
+                new Vector3(cam.orthographicSize * cam.aspect * padding * 2.0f,
+                    cam.orthographicSize * 2.0f * padding));
 
             // Get extents.
             var extents = bounds.extents;
@@ -142,16 +148,17 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 
         /// <summary>
         /// Throws if one more cube of this place would push the value past max or the place count
-        /// would reach the pool size.
+        /// would reach the pool size; not while the cubes are rebuilt from the model, which
+        /// already counts them.
         /// </summary>
         public Entity.PlaceValueCube Spawn(int place, Vector3 position)
         {
-            if (model.GetValue() + PlaceValueUtility.GetPow10(place) > settings.max)
+            if (!syncFromModel && model.GetValue() + PlaceValueUtility.GetPow10(place) > settings.max)
             {
                 throw new ArgumentException("You reached the maximum value");
             }
 
-            if (model.GetValue(place) >= poolSettings.GetPoolSetting(place).poolSize)
+            if (!syncFromModel && model.GetValue(place) >= poolSettings.GetPoolSetting(place).poolSize)
             {
                 throw new ArgumentException("You reached the maximum number of entities");
             }
