@@ -64,9 +64,9 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers {
             CancelInteraction();
         }
         public void OnEndGroupDragHandler(PlaceValueEntityGroup group, PointerEventData data) {
-            // Only the first member's active flag is checked; a group of 9 or fewer, or an
-            // inactive one, just has its colours reset.
-            if (enabled && group.count >= 10 && group.members.First().active) {
+            // Only the first member's active flag is checked; a group of 9 or fewer, an
+            // inactive one, or one with no next place configured just has its colours reset.
+            if (enabled && group.count >= 10 && group.members.First().active && cubeSettings.ContainsSetting(group.place + 1)) {
                 StartCoroutine(StartUpscalingOperation(group));
             } else {
                 ResetUpscalingColors(group);
@@ -80,7 +80,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers {
         /// </summary>
         public bool AreUpscalable(IEnumerable<Entity.PlaceValueCube> entities) {
             //check if the next place exists and if the group count is greater or equal than 10
-            return cubeSettings.ContainsSetting(entities.First().Place + 1) && !(entities.Count() < 10);
+            return !(entities.Count() < 10) && cubeSettings.ContainsSetting(entities.First().Place + 1);
         }
         /// <summary>
         /// Interaction start and end events bracket each operation, so a chained upscale raises its
