@@ -84,11 +84,11 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Entity
 
         private void Start()
         {
-            // Unity's overloaded null check is bypassed by ??, so a destroyed but still referenced
-            // component is not replaced here.
-            collider = collider ?? GetComponent<BoxCollider>();
-            movable = movable ?? GetComponent<Movable>();
-            renderer = renderer ?? GetComponent<MeshRenderer>();
+            // Unity's overloaded null check is used, so a destroyed or unassigned
+            // component is replaced here.
+            collider = collider ? collider : GetComponent<BoxCollider>();
+            movable = movable ? movable : GetComponent<Movable>();
+            renderer = renderer ? renderer : GetComponent<MeshRenderer>();
             // Applies properties set before the component was ready.
             if (deferredProperties)
             {
