@@ -39,7 +39,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Test
 
         private void Create()
         {
-            particles = particles ?? new ParticleSystem.Particle[count];
+            particles = particles != null && particles.Length == count ? particles : new ParticleSystem.Particle[count];
             var length = particleSystem.GetParticles(particles);
             var position = origin;
             var scale = prefab.Size;
@@ -63,9 +63,8 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Test
             for (var i = 0; i < count; i++)
             {
                 ref var particle = ref particles[i];
-                // Each particle gets the position of cube number count, so they all end up on the
-                // same spot.
-                particle.position = position = PlaceValueLayoutUtility.GetPosition(count, prefab.Place, prefab.Size, spacing);
+                // Each particle gets the position of cube number i.
+                particle.position = position = PlaceValueLayoutUtility.GetPosition(i, prefab.Place, prefab.Size, spacing);
             }
 
             particleSystem.SetParticles(particles, count);
