@@ -25,7 +25,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
             // The button is only made visible when it was already visible; a hidden button stays
             // hidden.
             if (button.GetComponent<valrovia.ViewSystem.View>().Visible) {
-                button.GetComponent<valrovia.ViewSystem.View>().SetVisible(halfMarkEnabled);
+                button.GetComponent<valrovia.ViewSystem.View>().SetVisible(true);
             }
         }
 
