@@ -98,7 +98,7 @@ namespace TalreLin.School.Core.Tools.SushiSlasher
 			// spot; it is tweened to just above the inlet, with a duration of half the distance.
 			if (isWorking == false && _sushiMergeable.CurrentSpot == null)
 			{
-				
+				isWorking = true;
 				Vector2 pos = pipeUp.AnchorPoint.transform.position + Vector3.up * 0.5f;
 				float tweeningTime = Vector2.Distance(_sushiMergeable.transform.position, pos);
 				_sushiMergeable.transform.DOMove(pos, tweeningTime / 2).SetEase(Ease.OutQuart).OnComplete(() =>
