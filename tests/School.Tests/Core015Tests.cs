@@ -98,6 +98,14 @@ namespace School.Tests
             Assert.Equal((24f, 4f), (first, second));
         }
 
+        [Fact]
+        public void QuizArenaContentGivesASushiForADivision()
+        {
+            var prefab = new UnityEngine.GameObject("Sushi").AddComponent<TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Sushi>();
+            var sushi = Assert.Single(TalreLin.School.Core.Utilities.EquationQuizUtility.GetSushiFromEquations("10 / 5", new DiContainer(), prefab));
+            Assert.Equal((10, 5), (sushi.Multiplier, sushi.Multiplicand));
+        }
+
         class Questions : IConfigurable<ActivityQuizConfig>
         {
             public readonly List<ActivityQuizConfig> shown = new List<ActivityQuizConfig>();

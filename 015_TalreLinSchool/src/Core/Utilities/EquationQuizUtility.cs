@@ -425,6 +425,26 @@ namespace TalreLin.School.Core.Utilities
                     throw new ArgumentException("Sushi Quiz : ERROR, ArenaContent Mult equation has to much term : " + _terme.Print());
                 }
             }
+            else if (_terme is MthTermeGpDiv)
+            {
+                MthTermeGpDiv thisTermeDiv = _terme as MthTermeGpDiv;
+                if (thisTermeDiv.LTerm.Count == 2)
+                {
+                    if (int.TryParse(thisTermeDiv.LTerm[0].Print(), out var firstParamInt) && int.TryParse(thisTermeDiv.LTerm[1].Print(), out var secondParamInt) && firstParamInt != 0 && secondParamInt != 0)
+                    {
+                        currentSushi = instantiator.InstantiatePrefabForComponent<Sushi>(sushiPrefab);
+                        currentSushi.SetValues(firstParamInt, secondParamInt);
+                    }
+                    else
+                    {
+                        throw new ArgumentException("Sushi Quiz : ERROR, ArenaContent Div equation : " + _terme.Print());
+                    }
+                }
+                else
+                {
+                    throw new ArgumentException("Sushi Quiz : ERROR, ArenaContent Div equation has to much term : " + _terme.Print());
+                }
+            }
             else
             {
                 throw new ArgumentException("Sushi Quiz : ERROR, ArenaContent equation, type not recognized : " + _terme.Print());
