@@ -50,6 +50,7 @@ namespace TalreLin.School.Core.Valuables.Scripts
                 m_Root.gameObject.ClearAllChild();
             }
             m_LChild.Clear();
+            m_IndividualObjects.Clear();
             m_OnClicked = null;
         }
         /// <summary>
