@@ -21,6 +21,8 @@ namespace TalreLin.School.Core.Valuables.Scripts
         /// </summary>
         protected override void Compute(float _Value)
 		{			
+			if (m_ClearOnChange) Clear();
+
 			m_Value = _Value;
             
 			ValuableBase coins = m_CoinsEU;
