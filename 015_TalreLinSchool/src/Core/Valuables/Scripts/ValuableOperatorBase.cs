@@ -86,6 +86,7 @@ namespace TalreLin.School.Core.Valuables.Scripts
 		public virtual void SetSign( string text )
 		{
 			m_Sign.enabled = false;
+			m_SignTex = null;
 			m_OperatorSignText.text = text;
 			m_OperatorSignText.gameObject.SetActive( true );
 		}
