@@ -99,7 +99,8 @@ namespace TalreLin.School.Core.Valuables.Scripts
             if (m_LChild.Count != 1)
                 Debug.Log("PackAllChilds should have created one only child");
 
-            var pattis = m_LChild[0].transform.GetComponentsInChildren<Patti>();
+            var pattis = System.Array.FindAll(m_LChild[0].transform.GetComponentsInChildren<Patti>(),
+                p => p.gameObject.layer != LayerMask.NameToLayer("XRay"));
             if (pattis.Length != 2)
                 Debug.Log("We are waiting only two patti for numbers between 5 and 10");
 
