@@ -242,6 +242,7 @@ namespace TalreLin.School.Core.Valuables.Scripts {
                     Valuable valuableToKeep = m_LSubObjects[m_LSubObjects.Count - 1];
                     m_LSubObjects.Remove(valuableToKeep);
                     Destroy(valuableToKeep.gameObject);
+                    m_Valuable.ForceValue(SumValue());
                     RefreshValueText();
                 }
                 else {
