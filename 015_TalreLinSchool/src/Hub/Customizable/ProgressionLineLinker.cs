@@ -154,6 +154,7 @@ namespace TalreLin.School.Hub.Customizable {
             // so with 10 chapters and 2 hidden, indices 0 to 7 are refreshed. hubConfig must be
             // set through SetConfig before this runs.
             numberOfChapters -= hubConfig.numberOfHiddenChapters;
+            numberOfChapters = Mathf.Min(numberOfChapters, itemList.Count - 1);
             for (int chapterIndex = 0; chapterIndex <= numberOfChapters; chapterIndex++) {
                 
                 uint totalActivityInChapter = 0;
