@@ -374,7 +374,7 @@ namespace TalreLin.School.Hub.Digipad
                             m_sessionHubManager.CheckIntermediateAccess(status.Status, session);
 
                             status.LastOpenedChapterID = session.Theme.Chapter.Index;
-                            status.LastOpenedThemeInChapterID = session.Theme.Chapter.Index;
+                            status.LastOpenedThemeInChapterID = session.Theme.Index;
                             status.LastOpenedSessionInThemeID = session.Index;
                             status.MainScroll = sceneryLinker.SavablePosition;
                             sceneryLinker.Refresh();
