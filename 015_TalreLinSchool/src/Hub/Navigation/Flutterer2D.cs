@@ -78,6 +78,15 @@ namespace TalreLin.School.Hub.Navigation
 				flutteringChanger = null;
 			}
 		}
+		private void OnEnable()
+		{
+			FlutteringChecker();
+		}
+		private void OnDisable()
+		{
+			// Deactivation stops all coroutines, so the handle is cleared for OnEnable to restart it.
+			flutteringChanger = null;
+		}
 		private void FixedUpdate()
 		{
 			// Without fluttering the marker tracks the target directly; with fluttering the
