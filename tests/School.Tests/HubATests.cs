@@ -49,6 +49,7 @@ namespace School.Tests
                          "m_quizListScreen", "m_sessionScreen", "m_bookListScreen", "m_reportScreen" })
                 Serialized(navigation, field, screens[field] = Rect(field, canvas).gameObject);
             Serialized(navigation, "m_toSessionList", Rect("ToSessionList", canvas));
+            Serialized(navigation, "m_toSandboxList", Rect("ToSandboxList", canvas));
             container.Inject(navigation);
             Player.Frame();
             return navigation;
@@ -76,6 +77,17 @@ namespace School.Tests
             Player.RunFrames(5);
             Assert.Equal(ScreenType.Main, changes.Last());
             Assert.True(screens["m_mainScreen"].activeSelf && !screens["m_sessionListScreen"].activeSelf);
+        }
+
+        [Fact]
+        public void NavigationReturnsFromTheStartedSandboxListToTheMainScreen()
+        {
+            var navigation = Navigation(out var screens);
+            navigation.GoToScreenWithoutTransition(ScreenType.StartedSandboxes);
+            navigation.ChangeScreen_Main();
+            Player.RunFrames(5);
+            Assert.Equal(ScreenType.Main, navigation.CurrentScreen);
+            Assert.True(screens["m_mainScreen"].activeSelf && !screens["m_sandboxListScreen"].activeSelf);
         }
 
         [Fact]

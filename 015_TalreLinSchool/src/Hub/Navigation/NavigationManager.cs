@@ -372,6 +372,16 @@ namespace TalreLin.School.Hub.Navigation
                         if(this.ScreenChanged != null) this.ScreenChanged(ScreenType.Main);
                     }});
                     return false;
+                case (ScreenType.StartedSandboxes):
+                    m_animator.DoTransitions(new NavigationAnimationManager.TransitionType[] { NavigationAnimationManager.TransitionType.FadeIn, NavigationAnimationManager.TransitionType.ZoomOut },
+                                             null, null, Color.white, ComputeCenterOfElementInScreenCoord(m_toSandboxList, ((m_toSandboxList.parent as RectTransform).rect)), null, new NavigationAnimationManager.Callback[] { () =>
+                    {
+                        m_sandboxListScreen.SetActive(false);
+                        m_mainScreen.SetActive(true);
+                        if (Load != null) Load();
+                        if(this.ScreenChanged != null) this.ScreenChanged(ScreenType.Main);
+                    }});
+                    return false;
                 case (ScreenType.DefaultSandboxes):
                     m_animator.DoTransitions(new NavigationAnimationManager.TransitionType[] { NavigationAnimationManager.TransitionType.FadeIn, NavigationAnimationManager.TransitionType.ZoomOut },
                                              null, null, Color.white, ComputeCenterOfElementInScreenCoord(m_toSandboxList, ((m_toSandboxList.parent as RectTransform).rect)), null, new NavigationAnimationManager.Callback[] { () =>
