@@ -37,11 +37,11 @@ namespace TalreLin.School.Hub.Navigation
 
         /// <summary>
         /// Anchored position of each other ground when the scroll position is 0; each frame's
-        /// offset is added to this, so it must be captured before any scrolling.
+        /// offset is added to this, so it is derived back from the scroll position at capture time.
         /// </summary>
         private List<Vector2> posAt0ForGrounds;
         /// <summary>
-        /// Pixels each other ground moves per unit of normalized scroll: reference height times its
+        /// Pixels each other ground moves per unit of normalized scroll: reference height (width when horizontal) times its
         /// speed. Example: height 2000 and speed 0.5 give 1000.
         /// </summary>
         private List<float> mobilityFactors;
@@ -79,13 +79,14 @@ namespace TalreLin.School.Hub.Navigation
             mobilityFactors = new List<float>(otherGrounds.Count);
 
             //We create arrays remebering the reference position and the offset speed of each RectTransforms
-            var width = referenceGround.rect.height; //For vertical move
+            var width = scrollDirection == ScrollingDirection.Vertical ? referenceGround.rect.height : referenceGround.rect.width; //Size along the scroll axis
+            var scrollPos = GetScrollPosition();
             // Indexes otherGroundSpeeds with the same i, so that list needs at least as many
             // entries as otherGrounds or this throws.
             for (int i = 0; i < otherGrounds.Count; i++)
             {
                 mobilityFactors.Add(width * otherGroundSpeeds[i]);
-                posAt0ForGrounds.Add(otherGrounds[i].anchoredPosition);
+                posAt0ForGrounds.Add(otherGrounds[i].anchoredPosition - scrollPos * mobilityFactors[i] * GetAxis());
             }
 
             // Starting from the current position keeps Update from repositioning grounds until the
