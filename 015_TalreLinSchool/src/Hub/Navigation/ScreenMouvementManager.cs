@@ -214,9 +214,9 @@ namespace TalreLin.School.Hub.Navigation
 		{
 			if (_transitions.Length == 0)
 			{
-				if (LastOnFinishedCallback != null)
+				if (!_eraseTransition)
 				{
-					LastOnFinishedCallback();
+					return;
 				}
 				m_lengthRedux = 0;
 				// Only a sequence started by DoTransitions clears currentTransition, so an added
@@ -229,6 +229,11 @@ namespace TalreLin.School.Hub.Navigation
 				if (EndNavigation != null)
 				{
 					EndNavigation();
+				}
+				// Called last, so a transition that the callback starts is not ended here.
+				if (LastOnFinishedCallback != null)
+				{
+					LastOnFinishedCallback();
 				}
 				return;
 			}
@@ -386,9 +391,8 @@ namespace TalreLin.School.Hub.Navigation
 			// off screen.
 			_internalCallback();
 
-			// This assigns world position from a local-space value, which matches the start only
-			// when local and world coincide.
-			_oldPanel.position = fromOld;
+			// This restores the old panel to its starting local position.
+			_oldPanel.localPosition = fromOld;
 		}
 
 		// Zoom in : Make a screen circle of _color centered on the point _center
