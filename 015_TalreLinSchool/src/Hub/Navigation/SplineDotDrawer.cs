@@ -56,8 +56,7 @@ namespace TalreLin.School.Hub.Navigation
 
 
         /// <summary>
-        /// The particle buffer is sized only once, on the first call; later Draw calls with more
-        /// spline points would overflow it.
+        /// The particle buffer is grown whenever a Draw call yields more spline points than it holds.
         /// </summary>
         private void CreateParticleSystem()
         {
@@ -70,8 +69,10 @@ namespace TalreLin.School.Hub.Navigation
                     return;
                 }
 
-                particles = new ParticleSystem.Particle[points.Count];
             }
+
+            if (particles == null || particles.Length < points.Count)
+                particles = new ParticleSystem.Particle[points.Count];
         }
 
         private void DrawDotsWithParticleSystem()
