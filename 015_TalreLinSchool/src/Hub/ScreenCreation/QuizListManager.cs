@@ -39,7 +39,7 @@ namespace TalreLin.School.Hub.ScreenCreation
             teacherMode.onTeacherModeChanged += addedOnProfModChange;
 
             IViewInstantiator instantiatorQuizListContainer = new HierarchicalViewInstantiator(false);
-            instantiatorQuizListContainer.Init(instantiator, quizzListContainer, quizzListScrollRect);
+            instantiatorQuizListContainer.Init(instantiator, quizzListContainer, quizzListScrollRect, null);
 
             // The exit callback saves the scroll position so returning restores it.
             allUsedQuizInLdList = new StartedSandbox(activityManager,instantiatorQuizListContainer,this.settings,StatusInfo.FromPath.AllUsedQuizzesInLDList, () =>
