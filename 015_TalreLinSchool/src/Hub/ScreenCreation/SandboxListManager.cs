@@ -54,7 +54,7 @@ namespace TalreLin.School.Hub.ScreenCreation
 
             startedSandbox = new StartedSandbox(activityManager,sandboxStartedContainer,settings, StatusInfo.FromPath.StartedSandboxList, () =>
             {
-                status.StartedSandboxListScroll = startedSessionListScrollRect.verticalNormalizedPosition;
+                status.StartedSandboxListScroll = startedSandboxesListScrollRect.verticalNormalizedPosition;
             });
 
             InitTriggers();
@@ -90,7 +90,7 @@ namespace TalreLin.School.Hub.ScreenCreation
         {
             // The sandboxes come from the resource loader's lab screen list.
             allSandboxInDefaultConfigList.Create(SandboxUtility.GetLabScreenSandboxActivityInfos(resourceLoader));
-            StartCoroutine(UpdateResizingAtEndOfFrame(startedSandboxesListContainer.gameObject, defaultSandboxesListScrollRect,
+            StartCoroutine(UpdateResizingAtEndOfFrame(defaultSandboxesListContainer.gameObject, defaultSandboxesListScrollRect,
                 status.AllSandboxInDefaultConfigListScroll));
         }
 
