@@ -365,6 +365,10 @@ namespace TalreLin.School.Hub.ScreenCreation
             {
                 startedSessionList.ViewInstantiator.RefreshTitle(chapterId, 0, 0);
             }
+            else
+            {
+                chapterId = curriculum.Chapters.Count() - 1;
+            }
 
             List<ThemeAggregatedInfo> listTheme = new List<ThemeAggregatedInfo>();
 
