@@ -56,7 +56,7 @@ namespace TalreLin.School.Hub.ScreenCreation
                 var themeButton = themeContainer.parent.GetChild(0).GetComponent<EventTrigger>();
                 // The first theme button is kept as the MonoBehaviour that runs the title-fix
                 // coroutines for every theme.
-                coroutineCaller = coroutineCaller ?? themeButton;
+                coroutineCaller = coroutineCaller != null ? coroutineCaller : themeButton;
                 // The button is dereferenced here, before the null check below, so a missing
                 // EventTrigger throws at this line.
                 var toggler = themeButton.transform.GetChild(1).GetChild(1) as RectTransform;
