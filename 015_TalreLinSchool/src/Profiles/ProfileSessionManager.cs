@@ -75,6 +75,7 @@ namespace TalreLin.School.Profiles
                     {
                         // We're already in the only acceptable configuration,
                         // No need to reload or double load, return to be ready in 1 click. 
+                        profileContext = sceneContextLoader.Registry.GetContainerForScene(SceneManager.GetSceneByName("ProfileContext")).Resolve<ISceneContextLoader>();
                         return PlaySession;
                     }
 
@@ -82,8 +83,8 @@ namespace TalreLin.School.Profiles
                     // of loading the scene again with Single mode.
                     await transitioner.Transition(async token =>
                     {
-                        // profileContext stays unset when Start returns early. Reload uses it, so
-                        // Reload relies on a Start that ran the transition.
+                        // profileContext is also set when Start returns early. Reload uses it, so
+                        // every path of Start assigns it.
                         profileContext = !profileContextLoaded
                             ? await sceneContextLoader.LoadSceneAsync("ProfileContext", LoadSceneMode.Single, LoadSceneRelationship.None)
                             : sceneContextLoader.Registry.GetContainerForScene(SceneManager.GetSceneByName("ProfileContext")).Resolve<ISceneContextLoader>();
