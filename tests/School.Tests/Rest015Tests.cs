@@ -106,6 +106,14 @@ namespace School.Tests
         }
 
         [Fact]
+        public void AStoredStickerPackEntryOfAnotherTypeCountsAsNoStickerProgress()
+        {
+            var state = new DataPersistenceObjectModel();
+            state.GetData()["Stickers/Packs"] = new TalreLin.School.Core.Progression.StatusInfo();
+            Assert.Equal(0, new StateCommit(state).StickerProgression);
+        }
+
+        [Fact]
         public void ProfileStateIsACommitRankedByProgressionAndRestoringNoneDeletesTheFile()
         {
             var ann = OfflineProfiles();

@@ -139,9 +139,13 @@ namespace TalreLin.School.Profiles
                 int progressionVersion = status.version;
 
                 string stickerPackStage = "Stickers/Packs";
-                // A stored entry that is not a StickerPackManagerState becomes null here, and
-                // reading Progression would then throw.
+                // A stored entry that is not a StickerPackManagerState becomes null here, and is
+                // replaced by an empty state below.
                 StickerPackManagerState stickerPackState = stateAsDictionary.ContainsKey(stickerPackStage) ? stateAsDictionary[stickerPackStage] as StickerPackManagerState : new StickerPackManagerState();
+                if (stickerPackState == null)
+                {
+                    stickerPackState = new StickerPackManagerState();
+                }
                 int stickersProgression = stickerPackState.Progression;
                 // Numbers use the invariant culture so that GetValueFromMetadata parses them the
                 // same way on every device locale.
