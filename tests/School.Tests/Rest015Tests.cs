@@ -137,6 +137,22 @@ namespace School.Tests
         }
 
         [Fact]
+        public void ALostProfileFileThatTheCloudRefusesIsDeletedAndNotAdded()
+        {
+            var backend = new ProfileBackendStub(1, 0f);
+            var client = new ProfileClientStub(backend.CloudService, backend.ProfileService, 10);
+            backend.NetworkStub.HttpStatusCode = TalreLin.Net.Http.HttpStatusCode.Unauthorized;
+            var folder = ProductFilesDataStorage.GetProductStorageFolderPath(product);
+            Directory.CreateDirectory(folder);
+            var file = Path.Combine(folder, "profile_0.json");
+            File.WriteAllText(file, "{}");
+
+            SyncFrames.Run(new ProfileStorageRetriever(client.Manager, client.Manager, product).RetrieveLostProfiles());
+            Assert.False(File.Exists(file));
+            Assert.Empty(client.Manager);
+        }
+
+        [Fact]
         public void TheShippedProductsLocalizationModuleFollowsTheUiLocale()
         {
             var product = Resources.Load<Product>("School/Product");

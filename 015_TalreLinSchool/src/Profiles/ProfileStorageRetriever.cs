@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using TalreLin.School.Utilities;
+using TalreLin.Net.Http;
 
 namespace TalreLin.School.Profiles
 {
@@ -78,10 +79,9 @@ namespace TalreLin.School.Profiles
             catch (Exception e)
             {
                 CloudStorageExceptionBase inner = null;
-                // Walks the exception chain looking for a cloud storage error. The loop stops
-                // before checking the innermost exception, so an error only found there is not
-                // matched.
-                while (e.InnerException!= null)
+                // Walks the exception chain looking for a cloud storage error. The loop checks
+                // every exception in the chain, the innermost one included.
+                while (e != null)
                 {
 
                     if(e is CloudStorageExceptionBase)
@@ -93,8 +93,9 @@ namespace TalreLin.School.Profiles
                 }
 
                 // Only an unauthorized answer marks the profile as not the user's. Every other
-                // failure counts as authorized.
-                if(inner != null && inner.WebRequestException.ResponseCode == 401)
+                // failure counts as authorized. An error with no inner web request carries the code
+                // itself.
+                if(inner != null && (inner.WebRequestException?.ResponseCode == 401 || (inner as CloudStorageBackendException)?.StatusCode == HttpStatusCode.Unauthorized))
                 {
                     return false;
                 }
