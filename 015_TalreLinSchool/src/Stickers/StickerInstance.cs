@@ -137,7 +137,7 @@ namespace TalreLin.School.Stickers
 		public void OnAfterDeserialize()
 		{
 			// Components do not save their link back to the instance, so it is restored here.
-			foreach( var c in components )
+			foreach( var c in Components )
 				c.instance = this;
 			
 			UniqueId = $"{sticker}_{id}";
