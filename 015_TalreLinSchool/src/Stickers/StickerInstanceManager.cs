@@ -40,9 +40,12 @@ namespace TalreLin.School.Stickers
 				stickerInstances = new List<StickerInstance>();
 				stickerInstanceMap[sticker] = stickerInstances;
 			}
-			// The id is the number of instances of this sticker held right now, e.g. with two held
-			// the new one gets id 2.
-			var stickerInstance = new StickerInstance(sticker, stickerInstances.Count);
+			// The id starts at the number of instances of this sticker held right now and rises past
+			// any id already in use, e.g. with two held the new one gets id 2 unless it is taken.
+			var id = stickerInstances.Count;
+			var stickerInstance = new StickerInstance(sticker, id);
+			while( stickerInstances.Any(existing => Equals(existing.UniqueId, stickerInstance.UniqueId)) )
+				stickerInstance = new StickerInstance(sticker, ++id);
 
 			// NOTE: we fill in the StickerInstanceComponents with ones provided by the sticker definition
 			var stickerInstanceComponentProviders = sticker.GetComponents<IStickerInstanceComponentProvider>();
