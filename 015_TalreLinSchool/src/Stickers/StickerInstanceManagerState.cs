@@ -72,7 +72,13 @@ namespace TalreLin.School.Stickers
 		{
 			if (instances == null)
 				return 0;
-			return instances.GetHashCode();
+			unchecked
+			{
+				int hash = 17;
+				foreach (var instance in instances)
+					hash = hash * 31 + (instance != null ? instance.GetHashCode() : 0);
+				return hash;
+			}
 		}
 
 		#endregion
