@@ -83,6 +83,10 @@ namespace TalreLin.School.Stickers.Views.Desktop
         /// </summary>
         public void SetNavigationBarItemSelector(Movable.Movable selector)
         {
+            if (navigationBarItemSelector)
+            {
+                navigationBarItemSelector.MoveEnd -= OnNavigationBarItemSelectorMoveEnd;
+            }
             navigationBarItemSelector = selector;
             SetUpNavigationBarItemSelector();
             SetSelectorTarget();
@@ -92,6 +96,7 @@ namespace TalreLin.School.Stickers.Views.Desktop
         {
             if (navigationBarItemSelector)
             {
+                navigationBarItemSelector.MoveEnd -= OnNavigationBarItemSelectorMoveEnd;
                 navigationBarItemSelector.MoveEnd += OnNavigationBarItemSelectorMoveEnd;
             }
         }
