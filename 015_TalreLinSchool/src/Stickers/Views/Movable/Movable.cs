@@ -75,6 +75,7 @@ namespace TalreLin.School.Stickers.Views.Movable
         private Vector3 beginPosition;
 
         private Vector3 targetPosition;
+        private Vector3 targetLocalPosition;
         private Vector3 virtualPosition;
         private Vector3 toTransform;
 
@@ -91,8 +92,15 @@ namespace TalreLin.School.Stickers.Views.Movable
                 {
                     if (transform.parent)
                     {
-                        var displacement = transform.parent.position - parentOriginPosition;
-                        targetPosition = originPosition + displacement;
+                        if (targettingLocal)
+                        {
+                            targetPosition = transform.parent.TransformPoint(targetLocalPosition);
+                        }
+                        else
+                        {
+                            var displacement = transform.parent.position - parentOriginPosition;
+                            targetPosition = originPosition + displacement;
+                        }
                     }
                 }
             }
@@ -268,12 +276,13 @@ namespace TalreLin.School.Stickers.Views.Movable
         }
 
         /// <summary>
-        /// The local point is converted to world space once. Update then keeps it tracking the
-        /// parent only by way of originPosition, which SetTargetLocal does not set.
+        /// The local point is kept, and Update converts it to world space through the parent each
+        /// frame, so the target follows the parent.
         /// </summary>
         public void SetTargetLocal(Vector3 positionLocal, bool targettingEvents = false, float targettingSpeedScale = 1)
         {
             SetTarget(transform.parent ? transform.parent.TransformPoint(positionLocal) : positionLocal, targettingEvents, targettingSpeedScale);
+            targetLocalPosition = positionLocal;
             targettingLocal = true;
         }
 
