@@ -45,7 +45,9 @@ namespace TalreLin.School.Stickers.Views.Movable
 
         void Start()
         {
-            SetMovable(movable);
+            Movable initial = movable;
+            movable = null;
+            SetMovable(initial);
         }
 
         private void SetMovable(Movable movable)
