@@ -181,9 +181,11 @@ namespace TalreLin.School.Stickers.Views.Sticker
 			this.open = open;
 			if (animate)
 			{
-				// Stopping every coroutine also cancels a running expand, collapse or snap, which
-				// leaves expanding or collapsing stuck at true.
+				// Stopping every coroutine also cancels a running expand, collapse or snap, so
+				// expanding and collapsing are cleared here.
 				StopAllCoroutines();
+				expanding = false;
+				collapsing = false;
 				if (open)
 				{
 					StartCoroutine(OpenAnimation());
@@ -228,6 +230,8 @@ namespace TalreLin.School.Stickers.Views.Sticker
 			if (animate)
 			{
 				StopAllCoroutines();
+				expanding = false;
+				collapsing = false;
 				if (expanded)
 				{
 					StartCoroutine(ExpandAnimation());
@@ -527,8 +531,9 @@ namespace TalreLin.School.Stickers.Views.Sticker
 			closeGO.gameObject.SetActive(true);
 
 			// This restores the scale saved by OpenAnimation or ExpandAnimation. If neither has
-			// run yet, scaleTemp is still 0 and the album is scaled to zero.
-			GetComponent<Movable.MovableScaler>().SetNativeScale(scaleTemp, true);
+			// run yet, the scaler's original scale is used instead.
+			Movable.MovableScaler movableScaler = GetComponent<Movable.MovableScaler>();
+			movableScaler.SetNativeScale(scaleTemp > 0f ? scaleTemp : movableScaler.GetOriginalScale(), true);
 			yield return null;
 		}
 		private IEnumerator ExpandAnimation()
@@ -605,6 +610,7 @@ namespace TalreLin.School.Stickers.Views.Sticker
 			// Clearing the element here ends the per-frame rescale in UpdateExpandOnOverTimer,
 			// which runs only while expanding.
 			expandOnOverElement = null;
+			expandingOnOver = false;
 
 			expanding = false;
 		}
@@ -652,8 +658,8 @@ namespace TalreLin.School.Stickers.Views.Sticker
 			}
 
 			// This call animates, so its StopAllCoroutines also stops this coroutine and any move
-			// or scale still running. Because of that, collapsing is never reset to false on this
-			// path.
+			// or scale still running. Because of that, collapsing is reset to false by SetOpen on
+			// this path.
 			SetOpen(false);
 
 			collapsing = false;
