@@ -177,6 +177,7 @@ namespace TalreLin.School.Stickers.Views.Sticker
                 {
                     Sticker sticker = stickersByTag[i];
                     StickerView stickerInstantiated = stickerViewManager.CreateStickerInstanceView(sticker);
+                    stickerInstantiated.SetInteractable(elementInteractable);
                     stickerInstantiated.Element.Movable.enabled = elementMoveEnabled;
                     stickerInstantiated.Element.Movable.dragResetToOrigin = elementMoveResetToStart;
                     stickerInstantiated.Element.Movable.dragResetToFirstOrigin = elementMoveResetToStart;
