@@ -35,8 +35,11 @@ namespace TalreLin.School.Stickers.Views.Sticker
         {
             element.onTap += OnTap;
             // Applies the serialized value. When it is already true this changes nothing, because
-            // SetInteractable acts only on a change.
-            SetInteractable(interactable);
+            // SetInteractable acts only on a change; a serialized false saves the move state and
+            // turns movement off.
+            bool initialInteractable = interactable;
+            interactable = true;
+            SetInteractable(initialInteractable);
         }
 
         /// <summary>
