@@ -283,10 +283,9 @@ namespace TalreLin.School.Stickers.Views.Sticker
                 if (stickerInstance.Sticker.Type != StickerType.Collection)
 				{
                     // "default" marks a sticker that sits on a desktop rather than inside a
-                    // collection. GetStickerView indexes the dictionary directly, so a parent id
-                    // that is neither "default" nor a loaded sticker throws KeyNotFoundException
-                    // instead of reaching the log below.
-                    var stickerCollectionView = stickerInstance.ParentId == "default" ? null : GetStickerView(stickerInstance.ParentId) as StickerCollectionView;
+                    // collection. A parent id that is neither "default" nor a loaded sticker
+                    // reaches the log below and the sticker falls back to its desktop.
+                    var stickerCollectionView = stickerInstance.ParentId == "default" || !stickerIdMap.ContainsKey(stickerInstance.ParentId) ? null : GetStickerView(stickerInstance.ParentId) as StickerCollectionView;
 					if (stickerCollectionView)
 					{
 						stickerCollectionView.Add(stickerView, false, false);
@@ -630,8 +629,8 @@ namespace TalreLin.School.Stickers.Views.Sticker
 
         IEnumerator CollectionCompleteAnimation(StickerCollectionView collectionView)
         {
-            // Input is disabled for the whole reward sequence. It is turned back on only at the
-            // end of the branch below, so a collection without rewards never disables input.
+            // Input is disabled for the whole reward sequence. It is turned back on at the end of
+            // the method, whether or not the collection has rewards.
             multiDesktop.SetInteractable(false);
             stickerViews.ForEach(sv => sv.SetInteractable(false));
 
@@ -760,11 +759,11 @@ namespace TalreLin.School.Stickers.Views.Sticker
                     to = origin;
                     yield return StartCoroutine(AnimationUtils.Scale(rect, from, to, 0.5f, Ease.QuadInOut, Ease.QuadInOut, Ease.Linear));
                     collectionView.GetComponent<MovableScaler>().enabled = true;
-
-                    multiDesktop.SetInteractable(true);
-                    stickerViews.ForEach(sv => sv.SetInteractable(true));
                 }
             }
+
+            multiDesktop.SetInteractable(true);
+            stickerViews.ForEach(sv => sv.SetInteractable(true));
         }
         #endregion
 
