@@ -302,7 +302,7 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 		{
 			List<StickerView> explodedStickers = new List<StickerView>();
 
-			foreach (Sticker sticker in stickerPack.StickersPopulated)
+			foreach (var sticker in stickerPack.StickersPopulated)
 			{
 				StickerView newSticker = stickerViewManager.CreateStickerInstanceView(sticker);
 
