@@ -38,9 +38,11 @@ namespace TalreLin.School.Stickers.Views.StickerPack
 					Vector3 pointerPosition = Input.touchCount > 0 ? new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y) : Input.mousePosition;
 					position = Camera.main.ScreenToWorldPoint(pointerPosition);
 
-					// positionPast is never assigned, so velocity is the offset from its initial
-					// value.
-					velocity = position - positionPast;
+					// velocity is the offset from the previous frame's pointer position; a frame
+					// without motion keeps the last one.
+					if (position != positionPast)
+						velocity = position - positionPast;
+					positionPast = position;
 
 					worm.SetTarget(position, false);
 
