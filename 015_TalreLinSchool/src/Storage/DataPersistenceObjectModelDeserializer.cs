@@ -82,9 +82,9 @@ namespace TalreLin.School.Storage
             {
                 var dataReference = references[dataValues[index]];
 
-                var dataType = dataReference.RequiresNullType
+                var dataType = dataReference.RequiresNullType || !assemblyMap.TryGetValue(dataReference.asm, out var dataAssembly)
                     ? typeof(void)
-                    :  assemblyMap[dataReference.asm].GetType(dataReference.FullyQualifiedTypeName);
+                    :  dataAssembly.GetType(dataReference.FullyQualifiedTypeName);
                 
                 if (dataReference.InvalidTypeDefinition)
                 {
