@@ -485,6 +485,8 @@ namespace TalreLin.School.Utilities
 
             }
 
+            canvasGroup.alpha = to;
+
             //deactivate if faded out
             if (to == 0.0f & deactivateOnInvisible)
                 canvasGroup.gameObject.SetActive(false);
