@@ -29,9 +29,9 @@ namespace TalreLin.School.Utilities
             color = color == default(Color)
                 ? Color.black : color;
 
-            // One colour per bit; SetPixels needs this to cover the full texture.
-            var colorArray = new Color[bitArray.Length];
-            for (int i = 0; i < bitArray.Length; i++)
+            // One colour per pixel; SetPixels needs this to cover the full texture.
+            var colorArray = new Color[texture.width * texture.height];
+            for (int i = 0; i < colorArray.Length; i++)
             {
                 colorArray[i] = bitArray[i] ? Color.white : color;
             }
