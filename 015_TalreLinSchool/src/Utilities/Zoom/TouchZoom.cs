@@ -35,7 +35,7 @@ namespace TalreLin.School.Utilities.Zoom
         private void Update()
         {
             // Zoom with two finger
-            if (m_TchMgr.GetTouchCount() == 2)
+            if (m_TchMgr.GetTouchCount() == 2 && TestCurrentTouchable())
             {
                 float distance = GetMagnitude();
 
