@@ -10,7 +10,6 @@ public class ActionLoop : ActionSerie
     public ActionLoop(int _NbLoop)
     {
         this.m_NbLoop = _NbLoop;
-        base.m_IsLooping = true;
     }
 
     public override void StartAction()
@@ -33,9 +32,10 @@ public class ActionLoop : ActionSerie
         {
             return false;
         }
-        // This resets m_CurrentLoop to 0 as well, so a count of 2 or more is never reached by this
-        // path.
+        // This resets m_CurrentLoop to 0 as well, so the count is saved before and restored after.
+        int currentLoop = this.m_CurrentLoop;
         this.StartAction();
+        this.m_CurrentLoop = currentLoop;
         return true;
     }
 }
