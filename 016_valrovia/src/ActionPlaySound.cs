@@ -65,7 +65,7 @@ public class ActionPlaySound : ActionBase
             this.m_StartTimeStamp = Time.time;
             this.m_Started = true;
         }
-        else if (this.m_SoundSource != null && Time.time - this.m_StartTimeStamp >= this.m_SoundSource.clip.length)
+        else if ((this.m_Started && this.m_SoundSource == null) || (this.m_SoundSource != null && Time.time - this.m_StartTimeStamp >= this.m_SoundSource.clip.length))
         {
             this.m_DoAction = false;
         }

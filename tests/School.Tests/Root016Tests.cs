@@ -42,6 +42,23 @@ namespace School.Tests
             Assert.Equal(4f, interp.GetValue());
         }
 
+        [Fact]
+        public void ASoundThatCannotPlayEndsItsActionAndTheSerieGoesOn()
+        {
+            var log = new List<string>();
+            var serie = new ActionSerie();
+            serie.AddAction(new ActionPlaySound("Sounds/none", 1f, 0f));
+            serie.AddAction(() => log.Add("end"));
+            var mgr = new ActionMgr();
+            mgr.Add(serie);
+            for (int frames = 0; frames < 60 && mgr.GetNbAction() > 0; frames++)
+            {
+                Player.Frame();
+                mgr.Update();
+            }
+            Assert.Equal(new[] { "end" }, log);
+        }
+
         public class PipeConfig : IConfig
         {
             public string Name { get; set; }
