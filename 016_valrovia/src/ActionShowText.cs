@@ -173,5 +173,12 @@ public class ActionShowText : ActionBase
             if (NbLetter >= 0 && NbLetter < finalText.Length)
                 finalText = finalText.Substring(0, NbLetter);
         }
+
+        Color OldColor = GUI.color;
+        GUI.color = TextColor;
+        GUIStyle Style = new GUIStyle(GUI.skin.label);
+        Style.alignment = m_Anchor;
+        GUI.Label(R, finalText, Style);
+        GUI.color = OldColor;
     }
 }

@@ -84,6 +84,20 @@ namespace UnityEngine
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => value;
         public static string TextField(Rect position, string text) => text;
         public static int Toolbar(Rect position, int selected, string[] texts) => selected;
+        public static GUISkin skin { get; } = new GUISkin();
+        public static void Label(Rect position, string text, GUIStyle style) { }
+    }
+
+    public sealed class GUISkin
+    {
+        public GUIStyle label { get; } = new GUIStyle();
+    }
+
+    public sealed class GUIStyle
+    {
+        public TextAnchor alignment { get; set; }
+        public GUIStyle() { }
+        public GUIStyle(GUIStyle other) { alignment = other.alignment; }
     }
 
     public static partial class GUIUtility
