@@ -154,8 +154,8 @@ public static class AppUtils
 		return CSVToConfig<T>(textAsset.text);
 	}
 	/// <summary>
-	/// The first line holds the column names; outer semicolons are trimmed from every line first,
-	/// so a trailing ';' does not add an empty column.
+	/// The first line holds the column names; leading semicolons are trimmed from every line, and
+	/// trailing ones beyond the column count from data lines, so a trailing ';' adds no empty column.
 	/// </summary>
 	public static List<T> CSVToConfig<T>(string _textAsset) where T : IConfig, new()
 	{
@@ -163,7 +163,7 @@ public static class AppUtils
 			new char[] { '\n', '\r' },
 			StringSplitOptions.RemoveEmptyEntries).ToList();
 		for (int i = 0, j = textLines.Count; i < j; i++)
-            textLines[i] = textLines[i].Trim(';');
+            textLines[i] = textLines[i].TrimStart(';');
 
         // With only a header or no lines, one default config is returned instead of an empty list.
         if (textLines.Count < 2)
@@ -175,6 +175,9 @@ public static class AppUtils
 		}
 		string[] names = SplitText(textLines[0], ';').ToArray();
 		textLines.RemoveAt(0);
+		for (int i = 0; i < textLines.Count; i++)
+			while (textLines[i].EndsWith(";") && textLines[i].Split(';').Length > names.Length)
+				textLines[i] = textLines[i].Substring(0, textLines[i].Length - 1);
 
 		return CSVToConfig_LL<T>(names, textLines);
 	}

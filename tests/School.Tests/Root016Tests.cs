@@ -83,6 +83,13 @@ namespace School.Tests
         }
 
         [Fact]
+        public void CsvLineEndingInAnEmptyValueIsRead()
+        {
+            var configs = AppUtils.CSVToConfig<PipeConfig>("MaxValue;Name\n5;\n");
+            Assert.Equal((5, ""), (configs[0].MaxValue, configs[0].Name));
+        }
+
+        [Fact]
         public void CsvLineWithWrongValuesNamesTheLine()
         {
             var e = Assert.Throws<System.FormatException>(() => AppUtils.CSVToConfig<PipeConfig>("Name;MaxValue\na;1\nb;many\n"));
