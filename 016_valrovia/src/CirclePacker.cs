@@ -80,7 +80,7 @@ public class CirclePacker  {
 		for (int i = 0; i < _LElem.Count; i++)
 		{
 			Vector3 xy = _LElem[i];
-			delta1 = new Vector2((xy.x) - (m_Rct.width / 2f), (xy.y) - (m_Rct.height /2f));
+			delta1 = new Vector2((xy.x) - m_Rct.center.x, (xy.y) - m_Rct.center.y);
 			delta1 = delta1 * speed;
 			xy.x -= delta1.x; xy.y -= delta1.y;
 			_LElem[i] = xy;
