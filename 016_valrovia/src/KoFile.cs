@@ -48,9 +48,9 @@ public class KoFile
                         R += ";";
                     R += "(";
                     // "#.0000" drops a leading zero: 0.5 gives ".5000" and -1.25 gives "-1.2500".
-                    R += m_LLPnt[i][j].x.ToString("#.0000");
+                    R += m_LLPnt[i][j].x.ToString("#.0000", CultureInfo.InvariantCulture);
                     R += ",";
-                    R += m_LLPnt[i][j].y.ToString("#.0000");
+                    R += m_LLPnt[i][j].y.ToString("#.0000", CultureInfo.InvariantCulture);
                     R += ")";
                 }
                 R += "\r\n";
@@ -58,7 +58,7 @@ public class KoFile
 
             R += m_LetterFound.ToString() + "\r\n";
             R += m_NameLetterFound + "\r\n";
-            R += m_ScaleLetterFound.ToString() + "\r\n";
+            R += m_ScaleLetterFound.ToString(CultureInfo.InvariantCulture) + "\r\n";
             R += m_TimeOfWriting.ToString() + "\r\n";
 
             R += m_NameLetterTarget + "\r\n";
