@@ -202,6 +202,11 @@ public class MultiTouchMgr : ITickable
             {
                 m_HasStartDraging = false;
                 m_CurrentState = TouchState.ClickDown;
+                Touchable previous = GetTouchableFromTouchID(tch.fingerId);
+                if (previous != null)
+                {
+                    m_DID[previous] = -1;
+                }
                 Touchable tchable = GetTouchableAtPosition(tch.position, camera);
                 if (tchable != null)
                 {
