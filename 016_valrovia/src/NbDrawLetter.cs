@@ -574,6 +574,11 @@ public class NbrDrawLetter {
 
     public void Concat(NbrDrawLetter _KLD, Vector2 _Decal)
     {
+        if (m_LStroke.Count == 0)
+        {
+            m_NbLetter = 0;
+        }
+
         for (int i = 0; i < _KLD.m_LStroke.Count; i++)
         {
             // Inserting at i puts the added strokes before the existing ones, keeping their own
