@@ -283,8 +283,13 @@ public class NbrMorphMgr
 
 		/// Normalisation des distances entre 0 et 1
 		for (int j = 1; j < _InputStroke.m_LPnt.Count; j++) {
-			// Divides by zero when every input point lies on the same spot.
-			LTargetD[j] /= Length;
+			// When every input point lies on the same spot, all distances stay at 0 and every
+			// target is the spline's first point, so one spline step per segment is enough.
+			if (Length > 0f) {
+				LTargetD[j] /= Length;
+			} else {
+				MinD = float.MaxValue;
+			}
 		}
 
 		// on y applique le traitement de spline pour avoir plus de points de passage
