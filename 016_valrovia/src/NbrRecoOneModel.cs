@@ -125,8 +125,8 @@ public class NbrRecoOneModel {
         if (lsi != -1 && la < c_DistTwoLinesAreSame * m_Scale) {
             Hypot hyp = _LHypot[lsi];
             //Modification des extremites
-            float k1 = Vector2.Dot(_Line.m_P1 - hyp.m_P1, hyp.m_P2 - hyp.m_P1) / (hyp.m_P2 - hyp.m_P1).magnitude;
-            float k2 = Vector2.Dot(_Line.m_P2 - hyp.m_P1, hyp.m_P2 - hyp.m_P1) / (hyp.m_P2 - hyp.m_P1).magnitude;
+            float k1 = Vector2.Dot(_Line.m_P1 - hyp.m_P1, hyp.m_P2 - hyp.m_P1) / (hyp.m_P2 - hyp.m_P1).sqrMagnitude;
+            float k2 = Vector2.Dot(_Line.m_P2 - hyp.m_P1, hyp.m_P2 - hyp.m_P1) / (hyp.m_P2 - hyp.m_P1).sqrMagnitude;
             // The ordering check keeps m_P1 toward the hypothesis start even when the drawn line
             // runs the other way.
             if (k1 < k2) {
@@ -261,8 +261,11 @@ public class NbrRecoOneModel {
     /// </summary>
     private void AddToGlobalHypot(ref List<GlobalHypot> _LGH, List<Hypot> LHypotI) {
         List<GlobalHypot> tmpLGH = new List<GlobalHypot>();
+        int strokeIdx = m_LLHypot.IndexOf(LHypotI);
+        bool isNegated = strokeIdx >= 0 && m_Model.m_LStroke[strokeIdx].m_IsNegated;
         for (int k = 0; k < _LGH.Count; k++) {
             GlobalHypot gh = _LGH[k];
+            bool found = false;
             for (int p = 0; p < LHypotI.Count; p++) {
                 if (IsCompatibleHypot(gh, LHypotI[p])) {
                     GlobalHypot newgh = new GlobalHypot(gh);
@@ -281,16 +284,16 @@ public class NbrRecoOneModel {
                     newgh.m_LGHLoopID.AddRange(LHypotI[p].m_LHLoopID);
                     newgh.m_LNumHypot.Add(p);
                     tmpLGH.Add(newgh);
-                } else {
-                    // A negated stroke is optional: when nothing fits, the combination still
-                    // continues with a -1 placeholder. A required stroke with no compatible
-                    // hypothesis drops the combination.
-                    if (LHypotI[p].m_ModelStroke.m_IsNegated) {
-                        GlobalHypot newgh = new GlobalHypot(gh);
-                        newgh.m_LNumHypot.Add(-1);
-                        tmpLGH.Add(newgh);
-                    }
+                    found = true;
                 }
+            }
+            // A negated stroke is optional: when nothing fits, the combination still
+            // continues with a -1 placeholder. A required stroke with no compatible
+            // hypothesis drops the combination.
+            if (!found && isNegated) {
+                GlobalHypot newgh = new GlobalHypot(gh);
+                newgh.m_LNumHypot.Add(-1);
+                tmpLGH.Add(newgh);
             }
         }
         if (m_Verbose) {
