@@ -327,7 +327,7 @@ public class NbrSoundMgr
 	static List<NumberInfo> DecomposeNumber(NumberInfo _NumInfo)
 	{
 		// Chinese groups by ten thousands instead of thousands, so it has its own split.
-		if (m_PrimaryLang == "zhcn")
+		if (m_PrimaryLang == "cn")
 		{
 			return DecomposeNumber_zhcn(_NumInfo);
 		}
@@ -476,7 +476,7 @@ public class NbrSoundMgr
 			NumberInfo noom = new NumberInfo(iHundreds.ToString(), (iNum % 100 == 0) ? Option.BASE : Option.LIAISON);
 			LRes.Add(noom);
 		}
-		else if (iHundreds == 0 && iNum >= 1000 && iThousands != 0)
+		else if (iHundreds == 0 && iNum >= 1000 && iThousands != 0 && iNum % 100 != 0)
 		{
 			LRes.Add(new NumberInfo("0", Option.LIAISON));
 		}
