@@ -13,6 +13,7 @@ public class ObjectPool
 	private int loopIdx = 0;
 
 	private int m_ExpentionSize;
+	private System.Action<GameObject> m_Initialisator;
 
 	GameObject m_Container;
 	Transform m_ContainerTransform;
@@ -24,6 +25,7 @@ public class ObjectPool
 		m_Container = new GameObject(_Prefab.name + " Pool");
 		m_ContainerTransform = m_Container.transform;
 		m_ExpentionSize = _ExpentionSize;
+		m_Initialisator = Initialisator;
 
 		loopIdx = 0;
 
@@ -91,6 +93,8 @@ public class ObjectPool
 				go.SetActive(false);
 				go.transform.parent = m_ContainerTransform;
 				m_Pool.Add(go);
+				if (m_Initialisator != null)
+					m_Initialisator(go);
 			}
 		}
 
