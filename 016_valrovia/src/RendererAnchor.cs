@@ -71,10 +71,10 @@ public class RendererAnchor : MonoBehaviour
 
         Vector3 l_Center = b.center;
 
-        // In local mode the bounds centre is brought into this object's own space so it can be
+        // In local mode the bounds centre is brought into the parent's space so it can be
         // compared with localPosition.
-        if (m_IsLocale)
-            l_Center = transform.InverseTransformPoint(l_Center);
+        if (m_IsLocale && transform.parent != null)
+            l_Center = transform.parent.InverseTransformPoint(l_Center);
 
         switch (m_AnchorW)
 		{
