@@ -104,9 +104,12 @@ public class ScDrawNumber : MonoBehaviour {
 	void ChangeLetter(Vector2 Pos)
 	{
 		// Column plus four times row gives the drawing index; a click in a grid cell past the last
-		// drawing yields an index beyond the array.
-		CurrentDrawing = Mathf.FloorToInt((float)Pos.x /  sizex)
+		// drawing is ignored.
+		int Index = Mathf.FloorToInt((float)Pos.x /  sizex)
 			+ 4*Mathf.FloorToInt((float)Pos.y / sizey);
+		if (Index >= AllDrawings.Length)
+			return;
+		CurrentDrawing = Index;
 		TMCurrentName.text = AllDrawingsName[CurrentDrawing];
 
 		m_LetterDraw.m_Name = AllDrawingsName[CurrentDrawing].Replace(".png","");
