@@ -52,7 +52,7 @@ public class ScMain : MonoBehaviour
         }
         else
         {
-            CurrentFile += CurrentFile % m_KoFile.m_LFiles.Count - 2020;
+            CurrentFile += m_KoFile.m_LFiles.Count - 2020 % m_KoFile.m_LFiles.Count;
         }
         CurrentFile %= m_KoFile.m_LFiles.Count;
             
