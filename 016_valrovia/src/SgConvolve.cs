@@ -157,7 +157,7 @@ public class SgConvolve
 			}
 			for (int i = imDstWidth - mid; i < imDstWidth; i++) {
 				float temp = 0;
-				for (int kernelj = -mid; kernelj < i + 2 - imDstHeight; kernelj++){ 
+				for (int kernelj = -mid; kernelj <= imDstWidth - 1 - i; kernelj++){ 
 					temp += (float)Convert.ChangeType(_Src.Get ( i + kernelj, j),typeof(float))* _KernelX [kernelj + mid]; 
 				}
 				_Dst.Set (i , j , (T)Convert.ChangeType(temp,typeof(T)));
@@ -174,7 +174,7 @@ public class SgConvolve
 		{
 			for (int j = 0; j < mid; j++) {
 				float temp = 0;
-				for (int kerneli = mid-j; kerneli < mid; kerneli++) {
+				for (int kerneli = -j; kerneli <= mid; kerneli++) {
 					temp += (float)Convert.ChangeType(_Src.Get ( i , j + kerneli),typeof(float))* _KernelY [kerneli + mid]; 
 				}
 				_Dst.Set ( i , j , (T)Convert.ChangeType(temp,typeof(T)));
@@ -188,7 +188,7 @@ public class SgConvolve
 			}
 			for (int j = imDstHeight - mid; j < imDstHeight; j++) {
 				float temp = 0;
-				for (int kerneli = -mid; kerneli < j + 2 - imDstHeight; kerneli++)
+				for (int kerneli = -mid; kerneli <= imDstHeight - 1 - j; kerneli++)
 				temp += (float)Convert.ChangeType(_Src.Get ( i , j + kerneli),typeof(float))* _KernelY [kerneli + mid]; 
 				 _Dst.Set ( i , j , (T)Convert.ChangeType(temp,typeof(T)));
 			}
