@@ -230,9 +230,9 @@ public class SgFollowEdge : System.Object
 		
 		for (int p = 0; p < nb; p++) 
 		{
-			// Only pixels whose left neighbour is outside the region start a walk. The left
-			// neighbour of a row's first pixel is the last pixel of the row above.
-			if (p == 0 || _Mask.Get (p - 1) <= 0)// si on arive directement sur une region on ne le traite pas ....
+			// Only pixels whose left neighbour is outside the region start a walk. A row's
+			// first pixel has no left neighbour.
+			if (p % _Mask.GetWidth() == 0 || _Mask.Get (p - 1) <= 0)// si on arive directement sur une region on ne le traite pas ....
 			{
 				if (_Mask.Get (p) > 0 && work.Get(p) == 0 )
 				{
