@@ -152,9 +152,9 @@ public class SgRegionMap : MonoBehaviour
 					{
 						//Gestion de l'id de la region
 						cur_id = ++_NbRegion;
-						// _IDConnexion is sized to the mask, which bounds the possible run count,
-						// because a new run starts at least every other pixel.
-						_IDConnexion.Set( cur_id, cur_id ); //MAJ d'une nouvelle region dans les connexions
+						// _IDConnexion is sized to the mask, which bounds the possible run count;
+						// run ID k is stored at index k-1.
+						_IDConnexion.Set( cur_id-1, cur_id ); //MAJ d'une nouvelle region dans les connexions
 					}
 
 					//Assignation d'une region a ce pixel
@@ -197,17 +197,17 @@ public class SgRegionMap : MonoBehaviour
 					//Segment adjacent. On verifie s'il y a une connexion
 					// Il y a une connexion
 					
-					int ID_Connexion = _IDConnexion.Get(id); //On trouve avec quel limite il y a connexion.
-					int ID_current = _IDConnexion.Get(_currentRegion);
+					int ID_Connexion = _IDConnexion.Get(id-1); //On trouve avec quel limite il y a connexion.
+					int ID_current = _IDConnexion.Get(_currentRegion-1);
                     
 					//Limite avec lequel il y a connexion à remplacer par le min des ID
 					//On ne change pas les ID de ligne deja generes pour eviter des problemes de signe.
 					if(ID_Connexion < ID_current ) // Si l'ID courant déja vue est plus grand que le pixel en haut on le remplace par l'ID le plus petit
 					{             
-						_IDConnexion.Set(_currentRegion,ID_Connexion);
+						_IDConnexion.Set(_currentRegion-1,ID_Connexion);
 						// Every earlier line ID that pointed to the old root is relabelled, so
 						// each entry points directly at its final root without path chasing.
-						for(int i = 1; i < _currentRegion; ++i)
+						for(int i = 0; i < _currentRegion-1; ++i)
 						{
 							if(_IDConnexion.Get(i) == ID_current)
 							{
@@ -219,7 +219,7 @@ public class SgRegionMap : MonoBehaviour
                     // The symmetric case moves the class of the pixel above onto the current root.
                     if(ID_Connexion > ID_current) // dans le cas opposé on doit remplacer l'ancien ID de toute la région
 					{
-						for(int i = 1; i < _currentRegion; ++i)
+						for(int i = 0; i < _currentRegion-1; ++i)
 						{
 							if(_IDConnexion.Get(i) == ID_Connexion)
 							{
@@ -281,6 +281,10 @@ public class SgRegionMap : MonoBehaviour
 					gCurrRegion = ++_NbRegion;
 					region_of_point.Add( new List<int>() );
 				}
+				else
+				{
+					gCurrRegion = _DstLines.Get(0,j-1);
+				}
 				_DstLines.Set(0,j,gCurrRegion);
 				//add new point for region surface
 				region_of_point[gCurrRegion-1].Add(j*w); // -1 according to the previous comment
@@ -294,10 +298,10 @@ public class SgRegionMap : MonoBehaviour
 
 					if( _Mask.Get(i-1,j) != _Mask.Get(i,j) )
 					{
-						if(_Mask.Get(i,j-1) > 0f)
+						if(_Mask.Get(i,j-1) == _Mask.Get(i,j))
 						{
-							// This reuses the label above, with no check that the value above
-							// equals the current pixel's value.
+							// This reuses the label above when the value above equals the current
+							// pixel's value.
 							gCurrRegion = _DstLines.Get(i,j-1);
 						}
 						else
@@ -324,6 +328,14 @@ public class SgRegionMap : MonoBehaviour
 									}
 									region_of_point[el_min-1].AddRange(region_of_point[el_max-1]); // -1 according to the previous comment
 									region_of_point.RemoveAt(el_max-1); // -1 according to the previous comment
+									// Labels above el_max shift down by one to match the list indices.
+									for(int k = el_max-1; k < region_of_point.Count; k++)
+									{
+										foreach(int p in region_of_point[k])
+										{
+											_DstLines.Set(p,(byte)(k+1));
+										}
+									}
 					}
 						
 					//Assignation d'une region a ce pixel
@@ -339,8 +351,8 @@ public class SgRegionMap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Replaces each line ID by its root. Background 0 maps to 0 because entry 0 of the connection
-	/// table stays 0.
+	/// Replaces each line ID by its root, stored at index ID-1 of the connection table. Background 0
+	/// maps to 0.
 	/// </summary>
 	private static void RenumberRegion( ref SgSignal<int> _DstRegion, SgSignal<int> _IDConnexion )
 	{
@@ -348,7 +360,7 @@ public class SgRegionMap : MonoBehaviour
 		for( int i=0;i<nbreg;i++ )
 		{
 			int cur_id = _DstRegion.Get(i);
-			int new_id = _IDConnexion.Get(cur_id);
+			int new_id = cur_id==0 ? 0 : _IDConnexion.Get(cur_id-1);
 			_DstRegion.Set(i,new_id);
 		}
 	}
