@@ -304,7 +304,8 @@ namespace TALRETRA.Math.Equation
                         ReturnBolean = true;
                         MthTermeGpDiv _gpDiv = _gpBase.Parent as MthTermeGpDiv;
                         MthTermeGpBase _newParent = _gpBase.Parent.Parent;
-                        _newParent.RemoveTerme(_gpDiv);
+                        MthTermeGpAdd _newAdd = new MthTermeGpAdd();
+                        _newParent.ReplaceTerme(_gpDiv, _newAdd);
 
                         for (int i = 0; i < _gpBase.LTerm.Count; i++)
                         {
@@ -318,7 +319,7 @@ namespace TALRETRA.Math.Equation
                             {
                                 _newGpDiv.AddTerme_LL(new MthTermeNum(-1), 1);
                             }
-                            _newParent.AddTerme(_newGpDiv);
+                            _newAdd.AddTerme(_newGpDiv);
                         }
                         _gpDiv.RemoveTerme(_gpBase);
                         // The old sum is emptied so that any reference to it still held in this
