@@ -115,7 +115,7 @@ namespace TALRETRA.Math.Equation
 
         public virtual string SortedPrint()
         {
-            string s_ToPrint = "";
+            string s_ToPrint = SortedPrint(0, false);
             return s_ToPrint;
         }
 
