@@ -57,8 +57,8 @@ namespace TALRETRA.Math.Equation
             {
                 UnityEngine.Debug.Log("Ooops");
             }
-            // An empty string throws here when it is indexed, after the log.
-            if (val[0] == '-')
+            // An empty string is logged and kept as an empty positive value.
+            if (val != "" && val[0] == '-')
             {
                 sign = MthSign.NEGATIV;
             }
