@@ -170,7 +170,7 @@ namespace TALRETRA.Math.Equation
 
                 for (int ii = 0; ii < gpTerme.LTerm.Count; ii++)
                 {
-                    GetTermes_LL(_recurs, ref _Termes, gpTerme.LTerm[ii], _Pow, _types);
+                    GetTermes_LL(_recurs, ref _Termes, gpTerme.LTerm[ii], _Pow && !(_recurs && gpTerme.LTerm[ii] is MthTermeGpBase), _types);
 
                     if (_recurs && gpTerme.LTerm[ii] is MthTermeGpBase)
                     {
@@ -764,9 +764,9 @@ namespace TALRETRA.Math.Equation
                             }
                             else
                             {
-                                // Non-numeric sums start at -1, and only a full one-to-one match
+                                // Non-numeric sums start at 0, and only a full one-to-one match
                                 // of their terms turns the result into 1.
-                                returnValue = -1;
+                                returnValue = 0;
 
                                 var lTerm1 = new List<MthTermeBase>();
                                 lTerm1.AddRange((term1 as MthTermeGpBase).LTerm);
@@ -794,7 +794,7 @@ namespace TALRETRA.Math.Equation
                                         if (!found)
                                         {
                                             //not equal
-                                            returnValue = -1;
+                                            returnValue = 0;
                                             return returnValue;
                                         }
                                     }
