@@ -57,9 +57,10 @@ public class NbrRecoRelation
         
         // if one of the both relations IGNORED 
 
-        if (m_Ignore
-            || _KRR.m_Ignore
-            || (m_PPos1 == PntPos.OutSide && _KRR.m_PPos1 == PntPos.OutSide)
+        if (m_Ignore || _KRR.m_Ignore)
+            return 1;
+
+        if ((m_PPos1 == PntPos.OutSide && _KRR.m_PPos1 == PntPos.OutSide)
             || (m_PPos2 == PntPos.OutSide && _KRR.m_PPos2 == PntPos.OutSide))
         {
             Res = 1;
