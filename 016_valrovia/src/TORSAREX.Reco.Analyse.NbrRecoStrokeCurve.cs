@@ -38,7 +38,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
 
     public override NbrRecoStrokeBase CreateInvertHorizontal()
     {
-        return new NbrRecoStrokeCurve(-m_Center.x, m_Center.y, m_AlphaMin * 180 / Mathf.PI, m_AlphaMax * 180 / Mathf.PI, m_IsNegated);
+        return new NbrRecoStrokeCurve(-m_Center.x, m_Center.y, 180 - m_AlphaMax * 180 / Mathf.PI, 180 - m_AlphaMin * 180 / Mathf.PI, m_IsNegated);
     }
 
     public override float GetLength()
@@ -283,7 +283,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
                 // Searching resumes after the loop, so each crossing is handled once.
                 _startI = FirstDoublePnt.i1;
             }
-            if (_startI + 2 < _LPnt.Count)
+            if (_startI + 2 < _LPnt.Count && _startI + 2 <= LRes)
             {
                 NbrRecoStrokeCurve Cu = new NbrRecoStrokeCurve(_LPnt.GetRange(_startI, LRes - _startI + 1));
                 Cu.m_ID1 = _startI; Cu.m_ID2 = LRes;

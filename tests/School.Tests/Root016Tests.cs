@@ -125,5 +125,20 @@ namespace School.Tests
             Assert.Equal((1, 7, -1), (one, seven, none));
             Assert.Equal("7", model7.Model.m_Name);
         }
+
+        [Fact]
+        public void AThreeWrittenMirroredIsRecognised()
+        {
+            var reco = new GameObject("reco").AddComponent<OCR_NbrReco>();
+            reco.m_SaveOnline = false;
+            // One stroke of two arcs round the left: from the top right to the middle, then on to the bottom right.
+            var corners = new List<float>();
+            foreach (var (y, from, to) in new[] { (330f, 45f, 270f), (190f, 90f, 315f) })
+                for (float a = from; a <= to; a += 15)
+                    corners.AddRange(new[] { 200 + 70 * Mathf.Cos(a * Mathf.Deg2Rad), y + 70 * Mathf.Sin(a * Mathf.Deg2Rad) });
+
+            int three = reco.Recognition(new List<List<Vector2>> { Stroke(corners.ToArray()) }, out var model);
+            Assert.Equal((3, "3Inv"), (three, model.Model.m_Name));
+        }
     }
 }
