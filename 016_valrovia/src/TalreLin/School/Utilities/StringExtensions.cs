@@ -7,9 +7,9 @@ namespace TalreLin.School.Utilities
     {
         public static string ToTitleCase(this string str)
         {
-            // Shifts the first char down by 32, so 'c' (99) becomes 'C' (67); an empty string
+            // Uppercases the first char, so 'c' becomes 'C'; an empty string
             // throws.
-            return $"{(char) (str[0] + 65 - 97)}{str.Substring(1)}";
+            return $"{char.ToUpperInvariant(str[0])}{str.Substring(1)}";
         }
 
 
@@ -31,7 +31,7 @@ namespace TalreLin.School.Utilities
 
                 if (unicodeCategory != UnicodeCategory.NonSpacingMark)
                 {
-                    stringBuilder.Append((char) (c + 65 - 97));
+                    stringBuilder.Append(char.ToUpperInvariant(c));
                 }
             }
 
