@@ -56,7 +56,7 @@ public class TouchClone : MonoBehaviour {
         //on vient se connecter au touchmanager
         //on recherche un objet a connecter
 
-        ExecuteEvents.Execute<IPointerDownHandler>(clone.gameObject, new BaseEventData(EventSystem.current), (x, y) => { x.OnPointerDown(y as PointerEventData); });
+        ExecuteEvents.Execute<IPointerDownHandler>(clone.gameObject, new PointerEventData(EventSystem.current), (x, y) => { x.OnPointerDown(y as PointerEventData); });
         
         if (m_EvtCloned != null)
         {
@@ -77,7 +77,7 @@ public class TouchClone : MonoBehaviour {
     {
         if (clone)
         {
-            ExecuteEvents.Execute<IDragHandler>(clone.gameObject, new BaseEventData(EventSystem.current), (x, y) => { x.OnDrag(y as PointerEventData); });
+            ExecuteEvents.Execute<IDragHandler>(clone.gameObject, new PointerEventData(EventSystem.current), (x, y) => { x.OnDrag(y as PointerEventData); });
         }
     }
     /// <summary>
@@ -95,7 +95,7 @@ public class TouchClone : MonoBehaviour {
     {
         if (clone)
         {
-            ExecuteEvents.Execute<IPointerUpHandler>(clone.gameObject, new BaseEventData(EventSystem.current), (x, y) => { x.OnPointerUp(y as PointerEventData); });
+            ExecuteEvents.Execute<IPointerUpHandler>(clone.gameObject, new PointerEventData(EventSystem.current), (x, y) => { x.OnPointerUp(y as PointerEventData); });
         }
 
         clone = null;
