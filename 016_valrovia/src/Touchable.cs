@@ -222,7 +222,7 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 		ComputeDDelegate(m_DTouchUp);
 
 		// Exactly one of drag-end or click fires per release. Drag-end listeners registered
-		// through AddDraggedEnd are never invoked here.
+		// through AddDraggedEnd are invoked in the drag-end branch.
 		if (m_Draged)
 		{
 			if (m_DraggedEnd != null)
@@ -239,6 +239,8 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 			{
 				m_EvtDraggedEndTch.Invoke(this);
 			}
+
+			ComputeDDelegate(m_DDraggedEnd);
         }
         else
         {
@@ -633,6 +635,7 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 	{
 		m_IsHold = false;
 		m_Draged = false;
+		firsTouchDown = false;
 	}
 
 	// IMPLEMENTATION OF IPointerDownHandler

@@ -96,6 +96,19 @@ namespace School.Tests
             Assert.StartsWith("Line 2:", e.Message);
         }
 
+        [Fact]
+        public void StopEndsTheHoldOfATouchThatIsStillDown()
+        {
+            var touchable = new GameObject("touchable").AddComponent<Touchable>();
+            touchable.OnPointerDown(null);
+            Player.Frame();
+            Assert.True(touchable.IsHold);
+            // A popup stops the interaction while the finger stays on the screen.
+            touchable.Stop();
+            Player.Frame();
+            Assert.False(touchable.IsHold);
+        }
+
         /// <summary>A pen stroke through the given corners (screen pixels), one point every 5 pixels, as a finger gives them.</summary>
         static List<Vector2> Stroke(params float[] xy)
         {
