@@ -202,6 +202,7 @@ public class ActionTutoDragGo : ActionTutobase
         m_Speed = _speed;
         m_GoToDrag = _goToDrag;
         m_FadeIn = _fadeIn;
+        m_FadeOut = _fadeOut;
     }
     public override void StartAction()
     {
