@@ -103,6 +103,7 @@ namespace VALROVIA.Achievements
                         dynamicAchievements.Add(achievement as UnityEngine.Object);
                         break;
                     }
+                    achievement = null;
                 }
                 catch(AchievementLoaderException)
                 {
