@@ -56,13 +56,15 @@ namespace VALROVIA.Basket
 		
 		public		override	bool	Update_LL()
 		{
-			// The sound is started at most once. If PlaySound returns null, m_DoAction stays true
-			// and the action never ends.
+			// The sound is started at most once. If PlaySound returns null, m_DoAction is cleared
+			// and the action ends at once.
 			if ((m_Started == false) && (m_SoundSource == null) && (Time.fixedTime > (m_StartTime + m_WaitLength)))
 			{
 				m_SoundSource = BkSoundMgr.Inst.PlaySound( m_SoundName, m_Volume );
 				m_StartTimeStamp = Time.time;
 				m_Started = true;
+				if (m_SoundSource == null)
+					m_DoAction = false;
 			}
 			else if ((m_SoundSource != null) && ((Time.time - m_StartTimeStamp) >= m_SoundSource.clip.length))
 				m_DoAction = false;
