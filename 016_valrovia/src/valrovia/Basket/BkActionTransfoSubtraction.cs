@@ -98,7 +98,7 @@ namespace VALROVIA.Basket
 
 		/// <summary>
 		/// The "1" travels in two moves: first into the carry holder, then onto the low column's
-		/// tray. The action ends when the second move finishes, even if the fade is still running.
+		/// tray. The action ends once the second move and the fade have both finished.
 		/// </summary>
 		public override bool Update_LL()
 		{
@@ -107,13 +107,13 @@ namespace VALROVIA.Basket
 				if (Update_StepMoveOne(0) == false)
 					m_StepMoveOne++;
 			}
-			else
+			else if (m_StepMoveOne == 1)
 			{
 				if (Update_StepMoveOne(1 ) == false)
 				{
 					UnityEngine.Object.Destroy(GOTheOne);
 					AddTenToLowCard();
-					return (false);
+					m_StepMoveOne++;
 				}
 			}
 
@@ -124,7 +124,7 @@ namespace VALROVIA.Basket
 					m_Step++;
 				}
 			}
-			return (true);
+			return (m_Step == 0 || m_StepMoveOne < 2);
 		}
 
 
@@ -232,7 +232,7 @@ namespace VALROVIA.Basket
 				color.a = Alpha;
 				ASprite_OldCard[i].color = color;
 				color.a = 1.0f - Alpha;
-				if (i < ASprite_TheOne.Length)
+				if (i < ASprite_TheOne.Length && ASprite_TheOne[i] != null)
 					ASprite_TheOne[i].color = color;
 			}
 			if (Alpha > 0.0f)
