@@ -1311,10 +1311,11 @@ namespace VALROVIA.Basket
 
             if (m_ActClose != null)
             {
-                // Opening during a close aborts that close, so its delayed hide, callback and flag
-                // reset never run.
+                // Opening during a close aborts that close, so its delayed hide and callback never
+                // run. The closing flag is cleared here instead.
                 m_ActClose.Abort();
                 m_ActClose = null;
+                m_IsClosing = false;
             }
 
             ShowBackround(true);
