@@ -195,6 +195,11 @@ namespace VALROVIA.Basket
                     _LStr.Add("MINUS");
                     _LStr.Add((-_Nb1).ToString());
                 }
+                else
+                {
+                    _LStr.Add("PLUS");
+                    _LStr.Add(_Nb1.ToString());
+                }
 
                 _LStr.Add("WAIT0.25");
                 if (SaySoluce)
