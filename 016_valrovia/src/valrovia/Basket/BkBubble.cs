@@ -51,17 +51,20 @@ namespace VALROVIA.Basket
             if (m_BubbleAlwaysOnScreen)
             {
                 // A bubble clamped on the last frame is moved 3 units closer to the camera, and
-                // its collider is shifted back by 3 so the touch area stays put. The offset builds
-                // up each frame while the bubble stays out of screen.
+                // its collider is shifted back by 3 so the touch area stays put. The offset is
+                // taken from the rest depth, so it stays at 3 while the bubble stays out of screen.
+                var _localPos = transform.localPosition;
                 if (m_BubbleIsOutOfScreen)
                 {
-                    transform.localPosition += new Vector3(0, 0, -3);
+                    _localPos.z = m_LocalPos.z - 3;
                     GetComponent<BoxCollider>().center = new Vector3(0, 0, 3);
                 }
                 else
                 {
+                    _localPos.z = m_LocalPos.z;
                     GetComponent<BoxCollider>().center = Vector3.zero;
                 }
+                transform.localPosition = _localPos;
                 m_BubbleIsOutOfScreen = false;
 
                 var _pos = transform.position;
