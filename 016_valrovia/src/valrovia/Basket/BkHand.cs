@@ -236,11 +236,16 @@ namespace VALROVIA.Basket {
             {
                 trCurrentTray = BkLevel.Inst.m_TrayMgr.FindTray(m_HandPos);
             }
+
+            if (trCurrentTray == null)
+            {
+                m_LCompatibleTray = new List<BkTray>();
+                return;
+            }
             
             m_LCompatibleTray = BkLevel.Inst.m_TrayMgr.FindLCompatibleTray(trCurrentTray);
 
-            // trCurrentTray is used without a null check, so a click must land on a tray or an
-            // active transformation.
+            // trCurrentTray is known to be non-null here; a click elsewhere has already returned.
             m_CurrentColumn = trCurrentTray.m_ColumnPower;
 
             BkLevel.Inst.m_TransfoMgr.PrepareTransfoFx(trCurrentTray.m_ColumnPower);
