@@ -93,7 +93,7 @@ namespace VALROVIA.Basket
                 Count += m_TsTrayMgr.CountNbInColumn(i) * ConvFactor;
                 if (_Hand.m_CurrentColumn == i)
                 {
-                    Count += _Hand.m_LItem.Count;
+                    Count += _Hand.m_LItem.Count * ConvFactor;
                 }
                 ConvFactor *= 10;
             }
