@@ -520,6 +520,7 @@ namespace VALROVIA.Basket
 			if ( _Tray is BkTrayChest && !( ( BkTrayChest ) _Tray ).CanPutItemInside() )
 			{
 				// Only add itself
+				LTray.Add( _Tray );
 				return LTray;
 			}
 
