@@ -117,6 +117,7 @@ namespace VALROVIA.Diagnostics {
 			timeCallMax = 0;
 			timeInternal = 0;
 			calls = 0;
+			callsOutOfBudget = 0;
 			report = ProfilingReport.None;
 			reportBudget = ProfilingReport.None;
 			callBudget = 0;
