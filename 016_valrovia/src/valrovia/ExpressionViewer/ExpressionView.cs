@@ -267,8 +267,9 @@ namespace valrovia.ExpressionViewer
             if (onExpressionNodeClicked != null)
             {
                 // selectedObject is set by the node that was tapped. A tap on the root itself
-                // leaves it unset, so this could fail.
-                onExpressionNodeClicked(this, eventData.selectedObject.GetComponent<ExpressionNodeView>(), eventData);
+                // leaves it unset, in which case no node view is passed.
+                var selected = eventData.selectedObject;
+                onExpressionNodeClicked(this, selected != null ? selected.GetComponent<ExpressionNodeView>() : null, eventData);
             }
         }
 

@@ -202,7 +202,7 @@ namespace valrovia.ExpressionViewer
         private void OnExpressionNodeClicked(ExpressionView view, ExpressionNodeView nodeView, UnityEngine.EventSystems.PointerEventData eventData)
         {
             // A tap lands on an operand; the merge is attempted on its parent operator.
-            if (nodeView.Parent is ExpressionOperatorView)
+            if (nodeView != null && nodeView.Parent is ExpressionOperatorView)
             {
                 TryMerge(nodeView.Parent as ExpressionOperatorView);
             }
