@@ -214,7 +214,7 @@ namespace valrovia.ExpressionViewer
             if(resultType == 19) // real
             {
                 var n = (double)resultValue;
-                if(n * Math.Pow(10, decimalPartSize) != ((int)(n * Math.Pow(10, decimalPartSize))))
+                if(n != Math.Round(n, decimalPartSize))
                 {
                     return string.Format("{0:0.##…}", resultValue);
                 }
