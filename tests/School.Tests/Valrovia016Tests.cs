@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using valrovia.Expressions;
+using valrovia.ExpressionViewer;
 using VALROVIA.Achievements;
 using VALROVIA.Core;
 using VALROVIA.Diagnostics;
@@ -55,6 +56,23 @@ namespace School.Tests
             var expression = new Expression("x-2-3");
             Assert.False(expression.CanMerge(expression.Root));
             Assert.Throws<FormatException>(() => new Expression("2*(3+"));
+        }
+
+        [Fact]
+        public void AGroupedRightSubtractionIsShownInBrackets()
+        {
+            var prefabs = new GameObject("prefabs");
+            ExpressionTokenView Token(GameObject owner) { var token = Part<ExpressionTokenView>(owner); Part<Text>(token.gameObject); return token; }
+            var binary = new GameObject("binary", typeof(RectTransform)).AddComponent<ExpressionBinaryOperatorView>();
+            foreach (var field in new[] { "operation", "parenthesisLeft", "parenthesisRight" }) Serialized(binary, field, Token(binary.gameObject));
+            var bundle = ScriptableObject.CreateInstance<ExpressionViewBundle>();
+            Serialized(Serialized(bundle, "expressionTextViewPrefab", Token(prefabs)), "expressionBinaryOperatorPrefab", binary);
+            var view = new GameObject("view", typeof(RectTransform)).AddComponent<ExpressionView>();
+
+            new ExpressionViewBuilder(new DiContainer(), new Expression("10-(4-1)"), view, bundle).Build();
+            var root = view.GetComponentInChildren<ExpressionBinaryOperatorView>();
+            Assert.True(((ExpressionBinaryOperatorView)root.Right).Parenthesis);
+            Assert.False(root.Parenthesis);
         }
 
         [Fact]

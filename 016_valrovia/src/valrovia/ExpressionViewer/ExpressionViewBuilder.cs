@@ -92,6 +92,7 @@ namespace valrovia.ExpressionViewer
             valrovia.Expressions.Token currentToken = binary.Token;
             // The top-level operator compares against itself, so it never gets brackets.
             valrovia.Expressions.Token parentToken = (stack.Count > 0) ? stack.Peek().Token : currentToken;
+            bool isRightOperand = stack.Count > 0 && ReferenceEquals((stack.Peek() as ExpressionBinaryOperator)?.Right, binary);
 
             stack.Push(binary);
             viewStack.Push(viewStack.Peek().AddChild(bundle.Instantiate(injector, binary.Token, viewStack.Peek().transform)));
@@ -104,7 +105,7 @@ namespace valrovia.ExpressionViewer
             // Brackets are shown when the parent binds tighter than this operator, for example a
             // sum under a product. With keepNonDiacriticParenthesis, any explicit brackets from
             // the source are kept too.
-            if (parentToken.Precedence() > currentToken.Precedence() || (keepNonDiacriticParenthesis && currentToken.Parenthesis))
+            if (parentToken.Precedence() > currentToken.Precedence() || (isRightOperand && parentToken.Precedence() == currentToken.Precedence()) || (keepNonDiacriticParenthesis && currentToken.Parenthesis))
             {
                 (viewStack.Peek() as ExpressionBinaryOperatorView).Parenthesis = true;
             }
