@@ -169,8 +169,8 @@ namespace valrovia.ExpressionViewer
 
                 ExpressionViewMergeCommand next = queue.Dequeue();
                 // Skips null commands and commands whose merge node is gone. If every remaining
-                // command is skipped, Dequeue throws once the queue is empty.
-                while (next == null || !next.MergeNode)
+                // command is skipped, no merge starts.
+                while ((next == null || !next.MergeNode) && queue.Count > 0)
                 {
                     next = queue.Dequeue();
                 }
