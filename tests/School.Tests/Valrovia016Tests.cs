@@ -59,6 +59,13 @@ namespace School.Tests
         }
 
         [Fact]
+        public void AnOperatorBeforeANegatedOperandIsNotMerged()
+        {
+            var expression = new Expression("5+-x");
+            Assert.False(expression.CanMerge(expression.Root));
+        }
+
+        [Fact]
         public void AGroupedRightSubtractionIsShownInBrackets()
         {
             var prefabs = new GameObject("prefabs");

@@ -100,13 +100,15 @@ namespace valrovia.Expressions {
         }
 
         /// <summary>
-        /// Unary operators and functions end the walk without changing Mergeable.
+        /// Unary operators and functions end the walk and block the merge.
         /// </summary>
         public void Visit(ExpressionUnaryOperator unary) {
+            merge.Mergeable = false;
             return;
         }
 
         public void Visit(ExpressionFunction function) {
+            merge.Mergeable = false;
             return;
         }
 
