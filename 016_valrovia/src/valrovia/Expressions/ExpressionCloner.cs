@@ -72,6 +72,7 @@ namespace valrovia.Expressions {
             for (var i = args.Length - 1; i >= 0; i--) {
                 args[i] = stack.Pop();
             }
+            clone.Args = args;
         }
     }
 }
