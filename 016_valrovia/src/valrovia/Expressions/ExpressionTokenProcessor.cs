@@ -33,13 +33,17 @@ namespace valrovia.Expressions {
             // At the root the stack is empty, so the node is compared with itself and gets no
             // brackets unless its token asks for them.
             Token topToken = stack.Count > 0 ? stack.Peek().Token : currentToken;
+            ExpressionBinaryOperator parent = stack.Count > 0 ? stack.Peek() as ExpressionBinaryOperator : null;
+            bool rightChild = parent != null && ReferenceEquals(parent.Right, binary);
             // The node stays on the stack while both children are written, so each child is
             // compared with this node as its parent.
             stack.Push(binary);
 
             // should we surround subexpression with parentheses? Only if precedence of the parent
-            // expression is higher than this.
-            bool parens = topToken.Precedence() > currentToken.Precedence() || currentToken.Parenthesis;
+            // expression is higher than this, or equal when this is the parent's right operand.
+            bool parens = topToken.Precedence() > currentToken.Precedence()
+                || (rightChild && topToken.Precedence() == currentToken.Precedence())
+                || currentToken.Parenthesis;
 
             if (parens)
                 tokenConsumer.Invoke(new Token(TokenType.OpenParenthesis, Token.GetTokenText(TokenType.OpenParenthesis), false));
