@@ -77,8 +77,8 @@ namespace VALROVIA.GeometryBoard {
 					oldPointList.Add(point);
 				}
 				// The wave ends once every point has been played; inactive points are never added,
-				// so the loop relies on the count matching the active points.
-				if(oldPointList.Count >= totalPointCount)
+				// so it also ends when no further points remain to play.
+				if(oldPointList.Count >= totalPointCount || movePointList.Count == 0)
 					yield break;
 				// Each ring of neighbours plays 0.04 s after the previous one.
 				yield return new WaitForSeconds(0.04f);
