@@ -208,7 +208,7 @@ namespace VALROVIA.GeometryBoard
         {
             // The collider is off while snapping, so trigger events do not re-register pegs during
             // the move.
-            myCol.enabled = false;
+            myCol.enabled = !start;
             this.autoAdjustCoord = start;
             this.autoAdjustCoordDuration = duration;
             this.autoAdjustCoordTimer = 0;
