@@ -278,6 +278,11 @@ namespace VALROVIA.GeometryBoard
 			// drop more than 52 units from the nearest centre deletes the point.
 			if (dis > boardyPointSize * 1.3f)
 			{
+				var _elasticPoint = _point as ElasticPoint;
+				if (_elasticPoint != null && _elasticPoint.CurrentElastic != null)
+				{
+					_elasticPoint.CurrentElastic.RemovePoint(_elasticPoint);
+				}
 				uiScript.ResetMenu();
 				DeleteAGeoPoint(_point);
 				return true;
@@ -437,15 +442,14 @@ namespace VALROVIA.GeometryBoard
 				{
 					uiScript.OnToggleShowGrid(false);
 				}
-				(currentBoard as GeometryBoardSquare).ScaleCoordinateRange(data.boardSize0, 0f);
-				(currentBoard as GeometryBoardSquare).SetGridStartCoordinate(data.startCoordinate.x, data.startCoordinate.y, 0f);
-
 				currentBoard.gameObject.SetActive(false);
 
 				selectedBoardType = data.boardType;
 
 				currentBoard = myBoards.Where(b => b.boardyType == selectedBoardType).FirstOrDefault();
 				currentBoard.gameObject.SetActive(true);
+				(currentBoard as GeometryBoardSquare).ScaleCoordinateRange(data.boardSize0, 0f);
+				(currentBoard as GeometryBoardSquare).SetGridStartCoordinate(data.startCoordinate.x, data.startCoordinate.y, 0f);
 				InitBoardEffect();
 				ChangeMapMode(data.mapMode);
 			}
