@@ -29,7 +29,7 @@ namespace VALROVIA.GeometryBoard
 
 					linePosList.Add(c.ToVector());
 					elasticData.angles = GeometryShapeDetector.GetGeometryAngles(linePosList);
-					elasticData.geometryType = GeometryShapeDetector.GetGeometryType(linePosList);
+					elasticData.geometryType = GeometryShapeDetector.GetGeometryType(new List<Vector2>(linePosList));
 				}
 				data.elasticDatas.Add(elasticData);
 			}
