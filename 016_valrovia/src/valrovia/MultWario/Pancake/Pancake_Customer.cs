@@ -300,7 +300,7 @@ namespace VALROVIA.MultWario.Pancake
 
         public void BadAnswer()
         {
-            string text = localizationManager.GetObject("multwario.pancake.good", localeManager.CurrentLocaleUI) as string;
+            string text = localizationManager.GetObject("multwario.pancake.bad", localeManager.CurrentLocaleUI) as string;
             text = string.IsNullOrEmpty(text) ? "NOOO" : text;
             SetSpeechText(text, badAnswerTextColor);
             StartCoroutine(Vomit());
