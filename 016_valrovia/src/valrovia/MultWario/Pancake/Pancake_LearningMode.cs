@@ -22,12 +22,14 @@ namespace VALROVIA.MultWario.Pancake
         IEnumerator nextOperationCroroutine;
 
         [SerializeField] float challengeBasicTime;
+        float baseChallengeTime;
         int lastQuizMultiplier;
 
         void Awake()
         {
             main = FindObjectOfType<Pancake>();
             pancakeUI = FindObjectOfType<Pancake_UI>();
+            baseChallengeTime = challengeBasicTime;
         }
 
         public void StartNewGame(int num, int _startMultiplier, int _endMultiplier)
@@ -38,6 +40,7 @@ namespace VALROVIA.MultWario.Pancake
             tableNumber = num;
             multiplier = startMultiplier = _startMultiplier;
             maxMultiplier = _endMultiplier;
+            challengeBasicTime = baseChallengeTime;
             challengeBasicTime = GetChallengeTime();
             // Gold per customer shrinks as the range widens, e.g. range 1 to 10 gives 115 / 28,
             // integer 4.
