@@ -213,6 +213,7 @@ namespace VALROVIA.MultWario.Pancake
 						}
 
 						case TouchPhase.Ended:
+						case TouchPhase.Canceled:
 						{
 							DropDragObject(touch.fingerId);
 							break;
