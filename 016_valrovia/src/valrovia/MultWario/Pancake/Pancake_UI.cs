@@ -116,7 +116,7 @@ namespace VALROVIA.MultWario.Pancake
 				// ストック時にgotoで一気に複数段飛ばすと前のバーに表示されないバグを回避
 				if(steps > 0 && RatingBars[steps - 1].fillAmount < 1f)
 				{
-					RatingBars[steps - 1].fillAmount = 1;
+					for(var i = 0; i < steps; i++) RatingBars[i].fillAmount = 1;
 				}
 				else
 				{
@@ -130,7 +130,7 @@ namespace VALROVIA.MultWario.Pancake
 			}
 			else
 			{
-				RatingBars[RatingBars.Length - 1].fillAmount = 1;
+				for(var i = 0; i < RatingBars.Length; i++) RatingBars[i].fillAmount = 1;
 			}
 		}
 
