@@ -96,7 +96,7 @@ namespace VALROVIA.MultWario.SuperPolice
 
             // isWait is cleared here, but every turn start sets it back to true until tiles begin
             // spawning.
-            gameStart = isWait = false;
+            gameStart = isWait = startCreateTiles = false;
             showTuto = false;
             superPoliceUI.InitUI();
         }
