@@ -58,8 +58,9 @@ namespace VALROVIA.NumberLine
 
         public void OnEndDrag(PointerEventData eventData)
         {
-            if (!Interactable || !IsDragging) return;
+            if (!IsDragging) return;
             this.IsDragging = false;
+            if (!Interactable) return;
             this.onDragEnd?.Invoke(eventData);
         }
 
