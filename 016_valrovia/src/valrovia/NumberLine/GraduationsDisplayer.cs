@@ -228,6 +228,8 @@ namespace VALROVIA.NumberLine
             // Destroys the views as well as dropping them; the next display will create new ones.
             graduationsViewContainer.gameObject.ClearAllChild();
             graduationsViewPool.Clear();
+            activatedGraduationsMap.Clear();
+            activatedGraduationsKeys.Clear();
         }
 
         public override string ToString()
