@@ -44,6 +44,10 @@ namespace VALROVIA.NumberLine.HeadMarks
 
 		public void ClearPointstoHide ()
 		{
+			foreach (var point in pointsToHide)
+			{
+				SetValueVisibility (point, false);
+			}
 			pointsToHide.Clear ();
 		}
 
