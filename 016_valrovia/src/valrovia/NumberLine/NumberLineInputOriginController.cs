@@ -62,7 +62,7 @@ namespace VALROVIA.NumberLine
 		{
 			dragInitialized = true;
 			originStartValue = numberLineController.OriginPosition;
-			startDragPosition = Camera.main.ScreenToWorldPoint(eventData.pointerCurrentRaycast.screenPosition);
+			startDragPosition = Camera.main.ScreenToWorldPoint(eventData.position);
 			deltaIntertia = 0;
 		}
 		private void OnNumberLineDrag(INumberLine _numberline, PointerEventData eventData)
@@ -70,7 +70,7 @@ namespace VALROVIA.NumberLine
 			if (!isLocked)
 			{
 				if(!dragInitialized) InitializeDrag(eventData);
-				currentDragPosition = Camera.main.ScreenToWorldPoint(eventData.pointerCurrentRaycast.screenPosition);
+				currentDragPosition = Camera.main.ScreenToWorldPoint(eventData.position);
 				// The origin follows the world-space x offset from the drag start, not the change
 				// since the last frame.
 				double originPosition = originStartValue + (currentDragPosition - startDragPosition).x;

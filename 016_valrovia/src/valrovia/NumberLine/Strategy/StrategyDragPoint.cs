@@ -51,7 +51,7 @@ namespace VALROVIA.NumberLine.Strategy {
         public void Drag(PointerEventData eventData) {
             lastPointerEventData = eventData;
             // Dragging snaps through the ruler and hides the control UI until the drag ends.
-            SetCurrentPoint(snapRuler.GetSnapValue(numberLine, eventData.pointerCurrentRaycast.screenPosition));
+            SetCurrentPoint(snapRuler.GetSnapValue(numberLine, eventData.position));
             RefreshPosition(false);
             ShowControlUI(false);
         }
@@ -134,7 +134,7 @@ namespace VALROVIA.NumberLine.Strategy {
             if (IsDragging) {
                 // When the line moves under a held pointer, the last pointer position is snapped
                 // again.
-                SetCurrentPoint(snapRuler.GetSnapValue(numberLine, lastPointerEventData.pointerCurrentRaycast.screenPosition));
+                SetCurrentPoint(snapRuler.GetSnapValue(numberLine, lastPointerEventData.position));
             }
             RefreshPosition();
         }
