@@ -179,7 +179,7 @@ namespace VALROVIA.NumberLine
             {
                 StopCoroutine(_size);
             }
-            _size = StartCoroutine(LerpAsyncCoroutine(_displayer, _from, _to * _displayer.InitialParameters.GraduationsTextSize * 0.5f, 0.5f, _displayer.SetGraduationsTextSize, _size));
+            _size = StartCoroutine(LerpAsyncCoroutine(_displayer, _from * _displayer.InitialParameters.GraduationsTextSize * 0.5f, _to * _displayer.InitialParameters.GraduationsTextSize * 0.5f, 0.5f, _displayer.SetGraduationsTextSize, _size));
 
             if(_alpha != null)
             {
