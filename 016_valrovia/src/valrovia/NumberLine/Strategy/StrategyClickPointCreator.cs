@@ -53,8 +53,8 @@ namespace VALROVIA.NumberLine.Strategy
 
         IEnumerator CreateNewPointCoroutine(PointerEventData _eventData)
         {
-            // If adding fails the coroutine reference is never cleared, and later clicks stay
-            // ignored.
+            // The coroutine reference is cleared once the coroutine ends, whether adding succeeds
+            // or not.
             if (creatorManager.AddNewPoint(_eventData))
             {
                 creatorManager.SetSnapPoint(_eventData);
@@ -63,9 +63,14 @@ namespace VALROVIA.NumberLine.Strategy
                 yield return new WaitForSeconds(0.1f);
 
                 creatorManager.SnapEnd();
-
-                createNewPointCoroutine = null;
             }
+            else
+            {
+                // Waits a frame so the reference is set by StartCoroutine before it is cleared.
+                yield return null;
+            }
+
+            createNewPointCoroutine = null;
         }
     }
 }
