@@ -89,6 +89,18 @@ namespace School.Tests
         }
 
         [Fact]
+        public void AStartPointAlreadyInTheStrategyMovesToTheFrontAndClearingDropsTheTargets()
+        {
+            var points = new[] { 3.0, 5.0, 8.0 }.Select(NumberLineUtils.CreateNumberLinePointFromValue).ToList();
+            var strategy = new StrategyData(points);
+            strategy.SetStartPoint(points[2]);
+            Assert.Equal("8,3,5", Path(strategy));
+            strategy.SetTargetPoints(points[2], points[1]);
+            strategy.ClearPoints();
+            Assert.Null(strategy.TargetEndPoint);
+        }
+
+        [Fact]
         public void QuizEquationWritesEachJumpAndCanHideTheResult()
         {
             var generator = new GameObject("equation").AddComponent<StrategyEquationQuizGenerator>();

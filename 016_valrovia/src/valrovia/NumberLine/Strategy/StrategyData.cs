@@ -72,7 +72,9 @@ namespace VALROVIA.NumberLine.Strategy {
                 return;
             }
             
-            numberLinePoints.Remove(firstPoint);
+            if (!numberLinePoints.Remove(startPoint)) {
+                numberLinePoints.Remove(firstPoint);
+            }
             numberLinePoints.Insert(0, startPoint);
 
         }
@@ -127,6 +129,9 @@ namespace VALROVIA.NumberLine.Strategy {
                 if (!p.isLocked) {
                     numberLinePoints.Remove(p);
                 }
+            }
+            if (numberLinePoints.Count == 0) {
+                SetTargetPoints(null, null);
             }
         }
         
