@@ -164,6 +164,10 @@ namespace VALROVIA.NumericalInputTemporary
                 return;
             }
             string str = currentValueText + _digit.ToString();
+            if (!isPositive && !str.Contains("-"))
+            {
+                str = str.Insert(0, "-");
+            }
             SetValue(str);
             onDigitChanged?.Invoke();
         }
@@ -326,9 +330,17 @@ namespace VALROVIA.NumericalInputTemporary
 
         private int GetDigits(double _value)
         {
-            // Multiplies by ten until there is no fraction: 2.25 gives 2 decimals. Binary doubles
-            // such as 0.1 may need many more steps before the remainder reaches zero.
-            double currentValue = _value;
+            // Multiplies by ten until there is no fraction: 2.25 gives 2 decimals. The value is
+            // converted to decimal first, so binary doubles such as 0.1 count as typed.
+            decimal currentValue;
+            try
+            {
+                currentValue = (decimal)_value;
+            }
+            catch (OverflowException)
+            {
+                return 0;
+            }
             int decimals = 0;
             while (currentValue % 1 != 0)
             {
