@@ -34,7 +34,7 @@ namespace VALROVIA.UIUtils
 				// without a representative glyph are in front of the substring
 				int length = text.Length;
 				// Clamping keeps both offsets inside the text; each character with no glyph before
-				// the start (or anywhere, for the end) then shifts the offset back one quad.
+				// the start (or up to the end, for the end) then shifts the offset back one quad.
 				var charStartOffset = Mathf.Clamp(charStartIndex, 0, text.Length - 1);
 				var charEndOffset = Mathf.Clamp(charEndIndex, 0, text.Length - 1);
 				for (int i = 0; i < length; i++)
@@ -44,9 +44,10 @@ namespace VALROVIA.UIUtils
 						if (i < charStartIndex)
 							--charStartOffset;
 
-						// Every hidden character in the whole text is subtracted from the end
-						// offset, not only those before the end index.
-						--charEndOffset;
+						// Only hidden characters up to the end index are subtracted from the end
+						// offset.
+						if (i <= charEndIndex)
+							--charEndOffset;
 					}
 				}
 
@@ -413,6 +414,7 @@ namespace VALROVIA.UIUtils
 			int indexVertices = 0;
 			int lineNumber = 0;
 			float minX = -1000;
+			bool newlineSinceGlyph = false;
 			for (int i = 0; i < nbChar; ++i)
 			{
 				if (UITextExtension.CharHasARepresentation(source.text[i]))
@@ -422,10 +424,11 @@ namespace VALROVIA.UIUtils
 					textAnalyse.minimumX = Mathf.Min(textAnalyse.minimumX, x);
 					// A glyph starting left of the previous one means the line wrapped; explicit
 					// newlines are counted separately below.
-					if (x < minX && i > 1 && source.text[i - 1] != '\n') // Nouvelle ligne !
+					if (x < minX && i > 1 && !newlineSinceGlyph) // Nouvelle ligne !
 					{
 						++lineNumber;
 					}
+					newlineSinceGlyph = false;
 				
 					minX = x;
 					// Vertex 1 minus vertex 3 per glyph; summed here and divided by the glyph
@@ -442,6 +445,7 @@ namespace VALROVIA.UIUtils
 				if (source.text[i] == '\n')
 				{
 					++lineNumber;
+					newlineSinceGlyph = true;
 				}
 			}
 			// With no visible glyph indexVertices is 0, so the mean becomes NaN or infinite.
