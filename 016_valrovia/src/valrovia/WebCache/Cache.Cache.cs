@@ -104,12 +104,14 @@ namespace VALROVIA.WebCache
 
         private RegisterOperation RegisterThreaded(List<string> _urls)
         {
+            EditableRegisterOperation op;
             IsDoneRegistering = false;
             lock (m_lock)
             {
                 // A call during a running batch appends to the same queue and grows the same
                 // operation's Total instead of starting a new one.
                 _urls.ForEach(url => m_urls.Enqueue(url));
+                m_isDone = false;
                 if (m_registerOp == null)
                 {
                     m_registerOp = new EditableRegisterOperation(_urls.Count);
@@ -118,16 +120,18 @@ namespace VALROVIA.WebCache
                 {
                     m_registerOp.AmmendList(_urls.Count);
                 }
+
+                // A new thread is started only when none is stored; DownloadQueue nulls it when the
+                // queue empties.
+                if (m_thread == null)
+                    m_thread = new Thread(new ThreadStart(DownloadQueue));
+                if (m_thread.ThreadState == ThreadState.Unstarted)
+                    m_thread.Start();
+
+                op = m_registerOp;
             }
 
-            // A new thread is started only when none is stored; DownloadQueue nulls it when the
-            // queue empties.
-            if (m_thread == null)
-                m_thread = new Thread(new ThreadStart(DownloadQueue));
-            if (m_thread.ThreadState == ThreadState.Unstarted)
-                m_thread.Start();
-
-            return m_registerOp;
+            return op;
         }
 
         /// <summary>
@@ -202,6 +206,12 @@ namespace VALROVIA.WebCache
                         url = m_urls.Dequeue();
                     // Cleared to empty once the queue is drained.
                     m_currentlyDownloaded = b ? url : "";
+                    if (!b)
+                    {
+                        m_isDone	= true;
+                        m_thread	= null;
+                        m_registerOp	= null;
+                    }
                 }
 
                 if (b)
@@ -221,12 +231,8 @@ namespace VALROVIA.WebCache
                 }
             }
 
-            IsDoneRegistering = true;
             if (m_verbose)
                 UnityEngine.Debug.Log("Downloaded everything!");
-
-            m_thread	= null;
-            m_registerOp	= null;
         }
 
         /// <summary>
