@@ -48,7 +48,7 @@ namespace VALROVIA.WebCache
         /// </summary>
         protected override WebRequest GetWebRequest(Uri uri)
         {
-            stopwatch.Start();
+            stopwatch.Restart();
             base.DownloadProgressChanged += (sender, args) => {
                 stopwatch.Reset();
                 stopwatch.Start();
