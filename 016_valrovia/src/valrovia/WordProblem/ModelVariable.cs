@@ -58,6 +58,14 @@ namespace VALROVIA.WordProblem
                 return;
 
             value = _val;
+
+            var number = ToNumber();
+            if (number != null)
+            {
+                bool multy = (float)number.Value / (float)Multiplicator % 1f != 0;
+                FractionValue = multy ? "" : (number.Value / Multiplicator).ToString();
+            }
+
             if (OnValueChange != null)
                 OnValueChange();
         }
