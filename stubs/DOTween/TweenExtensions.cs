@@ -86,6 +86,7 @@ namespace DG.Tweening
             t.DoKill();
         }
 
+        public static bool IsActive(this Tween t) => t != null && t.active;
         public static bool IsPlaying(this Tween t) => t.active && t.isPlaying;
         public static bool IsComplete(this Tween t) => t.active && t.isComplete;
 

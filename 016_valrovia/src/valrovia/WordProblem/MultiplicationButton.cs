@@ -28,6 +28,7 @@ namespace VALROVIA.WordProblem
         protected Vector2 moveOffset;
         bool isMoving;
         bool isShowing;
+        Tween scaleTween;
 
         Collider2D col;
         Image img;
@@ -99,7 +100,11 @@ namespace VALROVIA.WordProblem
 
             isShowing = true;
             col.enabled = true;
-            transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.OutBounce);
+            img.DOKill();
+            img.color = new Color(img.color.r, img.color.g, img.color.b, 1f);
+            if (scaleTween.IsActive())
+                scaleTween.Kill();
+            scaleTween = transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.OutBounce);
         }
 
         public void Hide()
@@ -110,7 +115,9 @@ namespace VALROVIA.WordProblem
 
             isShowing = false;
             col.enabled = false;
-            transform.DOScale(Vector3.zero, 0.1f);
+            if (scaleTween.IsActive())
+                scaleTween.Kill();
+            scaleTween = transform.DOScale(Vector3.zero, 0.1f);
         }
 
         public void StartMove(Vector2 pos)
