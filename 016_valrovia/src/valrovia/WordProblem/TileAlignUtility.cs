@@ -88,6 +88,7 @@ namespace VALROVIA.WordProblem
             startIndex = endIndex = -1;
             foreach (ValueTileBase tile in targetList)
             {
+                startIndex = endIndex = -1;
                 // A tile of width 120 split by 3 gives segments of 40, with snap points at offsets
                 // 0, 40, 80 and 120. That is Multiplicator + 1 points.
                 float val = tile.SizeDelta.x / tile.ModelVar.Multiplicator;
