@@ -47,8 +47,11 @@ namespace VALROVIA.WordProblem
                 {
                     // Grouped tiles are trashed through their group, once per group. Ungrouped
                     // tiles are trashed one by one.
-                    if (tile.CurrentGroup != null && !removeGrpomList.Contains(tile.CurrentGroup))
-                        removeGrpomList.Add(tile.CurrentGroup);
+                    if (tile.CurrentGroup != null)
+                    {
+                        if (!removeGrpomList.Contains(tile.CurrentGroup))
+                            removeGrpomList.Add(tile.CurrentGroup);
+                    }
                     else if (!removeTileList.Contains(tile))
                         removeTileList.Add(tile);
                 }
