@@ -144,7 +144,7 @@ public class ValueTile : ValueTileBase
 				if (Mathf.Abs(xPos - SizeDelta.x) > pieceSize - 5)
 				{
 					int nbPiece = Mathf.RoundToInt((xPos - SizeDelta.x) / pieceSize);
-					if (ModelVar.Multiplicator + nbPiece <= maxMultiplicator)
+					if (ModelVar.Multiplicator + nbPiece <= maxMultiplicator && ModelVar.Multiplicator + nbPiece >= 1)
 					{
 						ModelVar.SetMultiplicator(ModelVar.Multiplicator + nbPiece);
 						float resizeOffset = pieceSize * nbPiece;
