@@ -322,12 +322,13 @@ namespace VALROVIA.WordProblem
                 for (int i = index; i < currentLine.list.Count; i++)
                 {
                     ValueTileBase t = currentLine.list[i];
-                    // Each shifted tile is centred at the previous tile's right edge plus the half
-                    // widths summed so far, e.g. widths 40 and 60 after edge 100 give centres 120
-                    // and 170.
+                    // Each shifted tile is centred at the previous tile's right edge plus the widths
+                    // of the tiles shifted before it and half its own width, e.g. widths 40 and 60
+                    // after edge 100 give centres 120 and 170.
                     size += t.SizeDelta.x / 2f;
                     posX = currentLine.list[index - 1].RightPoint.x + size;
-                    t.SetAnchorPos(new Vector2(posX, AnchorPos.y), 0.1f);
+                    size += t.SizeDelta.x / 2f;
+                    t.SetAnchorPos(new Vector2(posX, t.AnchorPos.y), 0.1f);
                     
                     t.SetLinkedLRTile(currentLine.list[i - 1], LinkTileSide.Left);
                 }
@@ -617,9 +618,9 @@ namespace VALROVIA.WordProblem
                     // 4.
                     if (range != f.ModelVar.Multiplicator)
                     {
-                        // Integer division truncates, so a value not divisible by the part count
-                        // yields a rounded-down target.
-                        int targetValue = (result.Value / f.ModelVar.Multiplicator) * range;
+                        // The value is multiplied before dividing, so only a target that is not a
+                        // whole number is rounded down.
+                        int targetValue = (result.Value * range) / f.ModelVar.Multiplicator;
 
                         if (currentTile.ModelVar.ToNumber().Value != targetValue)
                             return false;
