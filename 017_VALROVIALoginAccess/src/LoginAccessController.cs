@@ -186,6 +186,7 @@ namespace VALROVIA.LoginAccess
             // user.
             var toReturn = currentUser;
             oAuthenticator = null;
+            oAuthManager.CurrentToken = null;
             // Only an authenticator this class installed is removed; one supplied from outside is
             // left on the user service.
             if (userServiceNeedsAuthenticatorDisposal)

@@ -63,6 +63,16 @@ namespace School.Tests
         }
 
         [Fact]
+        public void Logout_ends_the_session()
+        {
+            browser.Login = "s1";
+            var controller = Controller(NewOAuthManager(), new MemoryDataStorage());
+            Run(controller.Login());
+            Run(controller.Logout());
+            Assert.True(controller.SessionExpired);
+        }
+
+        [Fact]
         public void No_session_raises_LoginException_and_a_refused_refresh_LoginAccessException()
         {
             var controller = Controller(NewOAuthManager(), new MemoryDataStorage());
