@@ -83,7 +83,9 @@ namespace Ralvania.Profiles
             return x.Metadata.SequenceEqual(y.Metadata);
         }
         
-        public int GetHashCode(IProfile obj) => obj.Metadata != null ? obj.Metadata.GetHashCode() : 0;
+        public int GetHashCode(IProfile obj) => obj.Metadata != null
+            ? obj.Metadata.Aggregate(17, (h, m) => unchecked(h * 31 + (m != null ? m.GetHashCode() : 0)))
+            : 0;
     }
     
     public class SameProfileAndData : IEqualityComparer<IProfile>
@@ -100,7 +102,7 @@ namespace Ralvania.Profiles
 
         public int GetHashCode(IProfile obj) => 
             ((obj.Id != null ? obj.Id.GetHashCode() : 0) * 397 ^ (obj.Nickname != null ? obj.Nickname.GetHashCode() : 0)) 
-                                                                * 397 ^ (obj.Metadata != null ? obj.Metadata.GetHashCode() : 0);
+                                                                * 397 ^ (obj.Metadata != null ? obj.Metadata.Aggregate(17, (h, m) => unchecked(h * 31 + (m != null ? m.GetHashCode() : 0))) : 0);
     }
     
     public class SameProfileAndCloudData : IEqualityComparer<IProfile>
@@ -121,6 +123,9 @@ namespace Ralvania.Profiles
 
         public int GetHashCode(IProfile obj) =>
             ((obj.Id != null ? obj.Id.GetHashCode() : 0) * 397 ^ (obj.Nickname != null ? obj.Nickname.GetHashCode() : 0))
-            * 397 ^ (obj.Metadata != null ? obj.Metadata.GetHashCode() : 0);
+            * 397 ^ (obj.Metadata != null
+                ? obj.Metadata.OfType<Synchronization.Metadata.IProfileCloudMetadata>()
+                    .Aggregate(17, (h, m) => unchecked(h * 31 + m.GetHashCode()))
+                : 0);
     }
 }
