@@ -37,8 +37,15 @@ namespace Ralvania.Profiles.Storage
 		{
 			unchecked
 			{
-				// The hash uses the list reference, not the ids the comparison looks at.
-				var hashCode = obj.profiles != null ? obj.profiles.GetHashCode() : 0;
+				// The hash combines the profile ids the comparison looks at.
+				var hashCode = 0;
+				if (obj.profiles != null)
+				{
+					foreach (var profile in obj.profiles)
+					{
+						hashCode = (hashCode * 397) ^ comparer.GetHashCode(profile);
+					}
+				}
 				hashCode = (hashCode * 397) ^ (obj.current != null ? obj.current.GetHashCode() : 0);
 				hashCode = (hashCode * 397) ^ obj.capacity;
 				return hashCode;
