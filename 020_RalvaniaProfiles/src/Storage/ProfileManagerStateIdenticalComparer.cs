@@ -38,9 +38,9 @@ namespace Ralvania.Profiles.Storage
 		{
 			unchecked
 			{
-				// The hash uses the list reference, so equal states held in different lists may
-				// hash differently.
-				var hashCode = obj.profiles != null ? obj.profiles.GetHashCode() : 0;
+				// The hash uses the profile count, so equal states held in different lists
+				// hash alike.
+				var hashCode = obj.profiles != null ? obj.profiles.Count() : 0;
 				hashCode = (hashCode * 397) ^ (obj.current != null ? obj.current.GetHashCode() : 0);
 				hashCode = (hashCode * 397) ^ obj.capacity;
 				return hashCode;
