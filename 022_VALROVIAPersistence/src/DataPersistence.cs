@@ -53,7 +53,10 @@ namespace VALROVIA.Persistence
 
         public void DeleteAll()
         {
-            PlayerPrefs.DeleteAll();
+            foreach (var key in m_LKeys)
+            {
+                PlayerPrefs.DeleteKey(Prefix(key));
+            }
             m_LKeys.Clear();
             SaveKeys();
         }

@@ -163,6 +163,19 @@ namespace School.Tests
         }
 
         [Fact]
+        public void PlayerPrefsPersistenceDeleteAllKeepsAnotherPrefixsData()
+        {
+            var app = new DataPersistence("app");
+            var other = new DataPersistence("other");
+            app.SetString("a", "1");
+            other.SetString("b", "2");
+            app.DeleteAll();
+            Assert.False(app.HasKey("a"));
+            Assert.Equal("2", other.GetString("b"));
+            Assert.Equal(new[] { "b" }, new DataPersistence("other").GetAllKeys());
+        }
+
+        [Fact]
         public void BsonSerializerRoundTrips()
         {
             var value = new JObject { ["s"] = "x" };
