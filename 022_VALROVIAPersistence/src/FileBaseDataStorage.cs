@@ -150,7 +150,6 @@ namespace VALROVIA.Persistence
                         currentData[kv.Key] = nonPersistedModelSets.ContainsKey(kv.Key) ? nonPersistedModelSets[kv.Key] : unserData[kv.Key];
                     }
                 }
-                nonPersistedModelSets.Clear();
                 return targetCase;
             } catch (InvalidCastException ice)
             {
