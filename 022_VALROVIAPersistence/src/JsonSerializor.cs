@@ -60,6 +60,7 @@ namespace VALROVIA.Persistence
                 {
                     ContractResolver = contractResolver,
                     TypeNameHandling = TypeNameHandling.Auto,
+                    SerializationBinder = SaveTypeBinder.For<U>(),
                 };
 
                 using (JsonReader reader = new JsonTextReader(_textReader))
@@ -82,6 +83,7 @@ namespace VALROVIA.Persistence
                 {
                     ContractResolver = contractResolver,
                     TypeNameHandling = TypeNameHandling.Auto,
+                    SerializationBinder = SaveTypeBinder.For<U>(),
                 };
 
                 return JsonConvert.DeserializeObject<U>(_serialData, serializerSettings);
@@ -90,6 +92,45 @@ namespace VALROVIA.Persistence
             {
                 Debug.LogError("Deserialization exception : Data : " + _serialData + " " + exception);
                 throw exception;
+            }
+        }
+
+        private sealed class SaveTypeBinder : DefaultSerializationBinder
+        {
+            private readonly Assembly[] allowedAssemblies;
+
+            public SaveTypeBinder(params Assembly[] _allowedAssemblies)
+            {
+                allowedAssemblies = _allowedAssemblies;
+            }
+
+            public static SaveTypeBinder For<U>() => typeof(U).Assembly == typeof(object).Assembly
+                ? new SaveTypeBinder(typeof(JsonSerializor).Assembly)
+                : new SaveTypeBinder(typeof(JsonSerializor).Assembly, typeof(U).Assembly);
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                    throw new JsonSerializationException("Type not permitted in save data: " + typeName);
+                return type;
+            }
+
+            private bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType)
+                {
+                    foreach (var arg in type.GetGenericArguments())
+                        if (!IsAllowed(arg))
+                            return false;
+                    var definition = type.GetGenericTypeDefinition();
+                    return Array.IndexOf(allowedAssemblies, definition.Assembly) >= 0 ||
+                           definition.Namespace == "System.Collections.Generic";
+                }
+                return type.IsPrimitive || type == typeof(string) ||
+                       Array.IndexOf(allowedAssemblies, type.Assembly) >= 0;
             }
         }
 
