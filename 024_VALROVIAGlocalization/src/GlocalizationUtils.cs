@@ -171,7 +171,7 @@ namespace VALROVIA.Glocalization
 
 		public static string[] GetLocalizableFields(Type type)
 		{
-			// Throws for a type that is both a Component and ILocalizable; every other type
+			// Throws for a type that is neither a Component nor ILocalizable; every other type
 			// passes.
 			if (!IsLocalizableHodlerType(type))
 			{
@@ -208,7 +208,7 @@ namespace VALROVIA.Glocalization
 
 		public static bool IsLocalizableHodlerType(Type type)
 		{
-			return !TypeUtils.Extends(type, typeof(Component)) || !type.Implements(typeof(ILocalizable));
+			return TypeUtils.Extends(type, typeof(Component)) || type.Implements(typeof(ILocalizable));
 		}
 
 		public static bool IsExcludedField(string field)
@@ -322,9 +322,9 @@ namespace VALROVIA.Glocalization
 
 			if (!supportedExternalFormatTypeMap.ContainsKey(externalBundleFormat))
 			{
-				// Logs an unknown format, then still indexes the map, which throws
-				// KeyNotFoundException.
+				// Logs an unknown format and returns null.
 				Debug.Log("External bundle format '" + externalBundleFormat + "' is not supported");
+				return null;
 			}
 
 			return supportedExternalFormatTypeMap[externalBundleFormat];
