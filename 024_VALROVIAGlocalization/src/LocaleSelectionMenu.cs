@@ -128,13 +128,14 @@ namespace VALROVIA.Glocalization
     }
 
     /// <summary>
-    /// Destroy is deferred to the end of the frame, so the destroyed buttons still count in
-    /// ContainsLocaleSelectionButton until then.
+    /// Destroy is deferred to the end of the frame, so the buttons are detached from the container
+    /// first and no longer count in ContainsLocaleSelectionButton.
     /// </summary>
     public void ClearLocaleSelectionButtons()
     {
-      foreach (LocaleSelectionMenuButton choiceButton in LocaleSelectionMenuButtons)
+      foreach (LocaleSelectionMenuButton choiceButton in LocaleSelectionMenuButtons.ToList())
       {
+        choiceButton.transform.SetParent(null);
         Destroy(choiceButton.gameObject);
       }
     }
