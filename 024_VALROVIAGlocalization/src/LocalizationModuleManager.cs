@@ -14,12 +14,12 @@ namespace VALROVIA.Glocalization
   public class LocalizationModuleManager : ILocaleHandler
   {
     /// <summary>
-    /// locale is used by the parameterless unload. localeUI is used by the parameterless obtain and
-    /// load. Both stay null until OnLocaleSet runs.
+    /// localeUI is used by the parameterless obtain, load and unload. Both stay null until
+    /// OnLocaleSet runs.
     /// </summary>
     private Glocale locale, localeUI;
     /// <summary>
-    /// Cache keyed by bundle entry. Load only reads it; nothing here adds to it. Unload removes
+    /// Cache keyed by bundle entry. Load adds each bundle it loads from Resources. Unload removes
     /// entries from it and unloads their assets.
     /// </summary>
     private readonly Dictionary<LocalizationBundleEntry, ILocalizationBundle> localizationBundleMap
@@ -114,18 +114,19 @@ namespace VALROVIA.Glocalization
               throw new InvalidOperationException("The bundle with path " +
                 entry.LocalizationBundleResourcePath + " was not found");
             }
+            localizationBundleMap[entry] = localizationBundle;
             result.Add(localizationBundle);
             continue;
           }
           else if(entry.LocalizationBundleMode == LocalizationBundleMode.External)
           {
-            var resourcePath = entry.LocalizationBundleResourcePath;
-            // The extension comes from LocalizationBundlePath, while the emptiness check and Parse
-            // use LocalizationBundleResourcePath. The dot is removed, so "strings.csv" becomes
+            var bundlePath = entry.LocalizationBundlePath;
+            // The extension and the emptiness check use LocalizationBundlePath, and Parse its
+            // Resources path. The dot is removed, so "strings.csv" becomes
             // "csv" to compare with ExternalBundleExtension.
             var extension = IO.Path.GetExtension(entry.LocalizationBundlePath).Replace(".", "");
 
-            if(string.IsNullOrEmpty(resourcePath))
+            if(string.IsNullOrEmpty(bundlePath))
             {
               throw new InvalidOperationException("The path for bundle in module " +
                 localizationModule.name + " is null or empty");
@@ -176,11 +177,11 @@ namespace VALROVIA.Glocalization
     }
 
     /// <summary>
-    /// This uses locale, while the parameterless load uses localeUI.
+    /// This uses localeUI, as the parameterless load does.
     /// </summary>
     public void UnloadLocalizationModules()
     {
-      UnloadLocalizationModules(this.locale);
+      UnloadLocalizationModules(this.localeUI);
     }
 
     public void RegisterModuleProvider(ILocalizationModuleProvider moduleProvider)
