@@ -193,9 +193,9 @@ namespace VALROVIA.Glocalization
 		public IEnumerable<string> GetKeys(Glocale locale)
 		{
 			var glocale = locale;
-			ILocalizationRepository<T> repository = this.localeRepository;
-			// repository starts as the cached UI repository, so when that is set the loop is
-			// skipped and its keys are returned whatever locale is passed.
+			ILocalizationRepository<T> repository = null;
+			// repository starts as null, so the loop always walks the chain from the locale
+			// that is passed.
 			while(glocale && repository == null)
 			{
 				repository = 

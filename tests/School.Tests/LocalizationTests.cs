@@ -62,6 +62,15 @@ namespace School.Tests
         }
 
         [Fact]
+        public void KeysAreListedForTheAskedLocaleNotTheUiLocale()
+        {
+            var locales = Get<LocaleManager>();
+            locales.SetLocaleUI("fr-FR");
+
+            Assert.Contains("only.en", Get<ILocalizationTypeManager<string>>().GetKeys(locales.GetLocale("en-US")));
+        }
+
+        [Fact]
         public void LocalizerSetsTextAndFontAndFollowsTheLocale()
         {
             AddFonts<LocalizationFontBundle, LocalizationFont, Font>(() => new Font());
