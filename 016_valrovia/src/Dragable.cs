@@ -138,8 +138,8 @@ public class Dragable : Touchable
     }
 
     /// <summary>
-    /// Rounds away from zero in steps of _grid, then adds _decal: grid 1, pos 2.3 gives 3, pos -2.3
-    /// gives -3, pos 0 gives 0.
+    /// Rounds up in steps of _grid, then adds _decal: grid 1, pos 2.3 gives 3, pos -2.3 gives -2,
+    /// pos 0 gives 0.
     /// </summary>
     protected virtual float Grid_LL(float _pos, float _grid, float _decal)
     {

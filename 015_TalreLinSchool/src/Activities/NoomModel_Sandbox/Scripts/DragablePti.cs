@@ -6,7 +6,7 @@ namespace TalreLin.School.Activities.NoomModel_Sandbox.Scripts
     public class DragablePti : Dragable
     {
         /// <summary>
-        /// Rounds away from zero to the next grid step, flooring negatives and ceiling positives,
+        /// Rounds up to the next grid step, flooring the size of negatives and ceiling positives,
         /// then applies the offset.
         /// </summary>
         protected override float Grid_LL(float _pos, float _grid, float _decal)

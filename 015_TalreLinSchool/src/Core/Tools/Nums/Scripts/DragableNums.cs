@@ -112,7 +112,8 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
             float fAbs = Mathf.Abs(_pos);
             Func<float, int> iSign;
 
-            // Rounding away from zero on both sides keeps snapping symmetric around the origin.
+            // Negatives floor their size and positives ceil it, so both round up; with the y offset of
+            // GetPosGrided below this snaps y to the nearest step.
             if (_pos < 0)
             {
                 iSign = Mathf.FloorToInt;
