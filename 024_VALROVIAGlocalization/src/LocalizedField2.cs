@@ -237,13 +237,14 @@ namespace VALROVIA.Glocalization
   /// A temporary workaround for the <see cref="UnityEngine.SerializeField"/> issue with generic types declared at runtime.
   /// </summary>
   /// <typeparam name="T">The type of the component containing localized fields.</typeparam>
+  [ Serializable ]
   public class LocalizedFieldBase<T>
   {
     private T container;
     [ SerializeField ]
-    private readonly string name;
+    private string name;
     [ SerializeField ]
-    private readonly string key;
+    private string key;
 
     private LocalizedFieldMemberType memberType = LocalizedFieldMemberType.None;
 
