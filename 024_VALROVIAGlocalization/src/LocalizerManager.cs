@@ -87,6 +87,12 @@ namespace VALROVIA.Glocalization
 
         public void Unregister(ILocalizer localizer)
         {
+            if (localizer is ILocalizable localizable) {
+                Unregister(localizable);
+
+                return;
+            }
+
             localizers.Remove(localizer);
         }
 
