@@ -265,10 +265,10 @@ namespace VALROVIA.Backend.UserBackend {
                 hashCode = (hashCode * 397) ^ reportedAt.GetHashCode();
                 hashCode = (hashCode * 397) ^ stars;
                 hashCode = (hashCode * 397) ^ (version != null ? version.GetHashCode() : 0);
-                // The array and dictionary are hashed by reference, so two reports can be equal
-                // under Equals yet hash differently.
-                hashCode = (hashCode * 397) ^ (errorsPerStep != null ? errorsPerStep.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (achievements != null ? achievements.GetHashCode() : 0);
+                // The array and dictionary are hashed element by element in enumeration order,
+                // matching Equals.
+                hashCode = (hashCode * 397) ^ (errorsPerStep != null ? errorsPerStep.Aggregate(17, (h, e) => h * 31 + e) : 0);
+                hashCode = (hashCode * 397) ^ (achievements != null ? achievements.Aggregate(17, (h, p) => h * 31 + (((p.Key != null ? p.Key.GetHashCode() : 0) * 397) ^ p.Value.GetHashCode())) : 0);
                 return hashCode;
             }
         }
