@@ -65,9 +65,10 @@ namespace VALROVIA.Backend.UserBackend {
             // Copies the given items into the existing list instead of keeping the caller's
             // sequence; a null value throws inside AddRange.
             set {
+                var items = value?.ToList();
                 profiles = profiles ?? new List<UserStudentInfo>();
                 profiles.Clear();
-                profiles.AddRange(value);
+                profiles.AddRange(items);
             }
         }
 
@@ -90,9 +91,10 @@ namespace VALROVIA.Backend.UserBackend {
                 var hashCode = (id != null ? id.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (name != null ? name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (code != null ? code.GetHashCode() : 0);
-                // The profile list is hashed by reference, so groups that are equal under Equals
-                // can hash differently.
-                hashCode = (hashCode * 397) ^ (profiles != null ? profiles.GetHashCode() : 0);
+                // The profile list is hashed element by element, in order, to match Equals.
+                if (profiles != null)
+                    foreach (var profile in profiles)
+                        hashCode = (hashCode * 397) ^ EqualityComparer<UserStudentInfo>.Default.GetHashCode(profile);
                 return hashCode;
             }
         }
