@@ -21,7 +21,14 @@ namespace VALROVIA.Backend.OAuth.Async
             oAuth.AuthorizationTokenReady += OnAuthorizationTokenReady;
 
             oAuth.RefreshToken();
-            return await task.Task;
+            try
+            {
+                return await task.Task;
+            }
+            finally
+            {
+                oAuth.AuthorizationTokenReady -= OnAuthorizationTokenReady;
+            }
 
             void OnAuthorizationTokenReady(AuthorizationToken token)
             {
@@ -44,7 +51,14 @@ namespace VALROVIA.Backend.OAuth.Async
             oAuth.AuthorizationTokenReady += OnAuthorizationTokenReady;
 
             oAuth.Authenticate();
-            return await task.Task;
+            try
+            {
+                return await task.Task;
+            }
+            finally
+            {
+                oAuth.AuthorizationTokenReady -= OnAuthorizationTokenReady;
+            }
 
             void OnAuthorizationTokenReady(AuthorizationToken token)
             {
