@@ -52,7 +52,7 @@ namespace Ralvania.Synchronization
 				return true;
 
 			// Keys and values are compared in enumeration order, not as a set of pairs.
-			return Data.SequenceEqual(other.Data)
+			return (Data == null ? other.Data == null : other.Data != null && Data.SequenceEqual(other.Data))
 			       && Metadata.Keys.SequenceEqual(other.Metadata.Keys)
 			       && Metadata.Values.SequenceEqual(other.Metadata.Values);
 		}
