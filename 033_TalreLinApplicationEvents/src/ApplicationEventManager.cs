@@ -62,7 +62,7 @@ namespace TalreLin.ApplicationEvents {
                 var dt = this.stopwatch.Elapsed;
                 UnityEngine.Debug.Log($"===> resume {dt} of inactivity");
                 // Handlers are called in list order: injected ones first, then added ones.
-                foreach (var handler in this.eventHandlers.OfType<IApplicationResumeHandler>()) {
+                foreach (var handler in this.eventHandlers.OfType<IApplicationResumeHandler>().ToList()) {
                     UnityEngine.Debug.Log("===> resuming IApplicationResumeHandler " + handler.GetType().Name);
                     handler.OnApplicationResume(dt);
                 }
