@@ -61,7 +61,7 @@ namespace Ralvania.Synchronization
             
             if (state == SynchronizationState.Faulted && IsPausableFault(synchronizer.Fault, out var pausableFaultTimeSpan))
             {
-                Pause(pausableFaultTimeSpan, state, synchronizer.Fault);
+                Pause(pausableFaultTimeSpan, synchronizer.Fault.State, synchronizer.Fault);
             }
 
             return state;
@@ -72,9 +72,8 @@ namespace Ralvania.Synchronization
             // TimeSpan.MaxValue means an indefinite pause, because adding it to Now would
             // overflow.
             var expirationDate = timeSpan == TimeSpan.MaxValue ? DateTime.MaxValue : DateTime.Now.Add(timeSpan);
-            // The pause wraps the inner fault; state and exception are not used, and the inner
-            // Fault must be non-null.
-            PauseFault = new SynchronizationPauseException(synchronizer.Fault.State, expirationDate, synchronizer.Fault);
+            // The pause wraps the given state and exception.
+            PauseFault = new SynchronizationPauseException(state, expirationDate, exception);
         }
 
         public void Resume()
