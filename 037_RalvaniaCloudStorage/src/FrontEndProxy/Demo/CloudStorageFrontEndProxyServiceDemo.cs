@@ -49,9 +49,9 @@ namespace Ralvania.CloudStorage.FrontEndProxy.Demo
 				File = file,
 				Metadata = new Dictionary<string, string>()
 				{
-					{ "additionalProp1", "string" },
-					{ "additionalProp2", "string" },
-					{ "additionalProp3", "string" },
+					{ "additionalprop1", "string" },
+					{ "additionalprop2", "string" },
+					{ "additionalprop3", "string" },
 				},
 				Identifier = MD5Utility.CalculateHexEncodedMD5Hash(file)
 			};

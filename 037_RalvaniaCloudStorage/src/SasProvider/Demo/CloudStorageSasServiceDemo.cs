@@ -60,9 +60,9 @@ namespace Ralvania.CloudStorage.SasProvider.Demo
                 File = imageToUpload.GetRawTextureData(),
                 Metadata = new Dictionary<string, string>()
                 {
-                    { "additionalProp1", "string1" },
-                    { "additionalProp2", "string2" },
-                    { "additionalProp3", "string3" },
+                    { "additionalprop1", "string1" },
+                    { "additionalprop2", "string2" },
+                    { "additionalprop3", "string3" },
                 }
             };
             // Create, Upload, Download, GetMetadata and Delete all call this, so they all target
@@ -93,9 +93,9 @@ namespace Ralvania.CloudStorage.SasProvider.Demo
                 File = imageToUpload.GetRawTextureData(),
                 Metadata = new Dictionary<string, string>()
                 {
-                    { "additionalProp4", "string4" },
-                    { "additionalProp5", "string5" },
-                    { "additionalProp6", "string6" },
+                    { "additionalprop4", "string4" },
+                    { "additionalprop5", "string5" },
+                    { "additionalprop6", "string6" },
                 },
                 Identifier = ETagCache
             };
