@@ -13,17 +13,39 @@ namespace Ralvania.CloudStorage.Stubs
 	public class CloudStorageStub : ICloudStorageStub, IEnumerable<CloudStorageStub.Resource>
 	{
 		[Serializable]
-		public class Resource : IMetadataHolder
+		public class Resource : IMetadataHolder, ISerializationCallbackReceiver
 		{
 			public string authToken;
 			public string path;
 			public string data;
 			public string identifier;
 			/// <summary>
-			/// Stored as a list of pairs so Unity can serialize it; duplicate keys are allowed here
-			/// and make the Metadata getter throw.
+			/// Stored as a list of pairs, mirrored into key and value lists so Unity can serialize it;
+			/// duplicate keys are allowed here and make the Metadata getter throw.
 			/// </summary>
+			[NonSerialized]
 			public List<KeyValuePair<string, string>> metadata = new();
+
+			[SerializeField]
+			private List<string> metadataKeys = new();
+			[SerializeField]
+			private List<string> metadataValues = new();
+
+			public void OnBeforeSerialize()
+			{
+				metadataKeys = metadata?.Select(p => p.Key).ToList() ?? new List<string>();
+				metadataValues = metadata?.Select(p => p.Value).ToList() ?? new List<string>();
+			}
+
+			public void OnAfterDeserialize()
+			{
+				metadata = new List<KeyValuePair<string, string>>();
+				if (metadataKeys == null || metadataValues == null)
+					return;
+				int count = Math.Min(metadataKeys.Count, metadataValues.Count);
+				for (int i = 0; i < count; i++)
+					metadata.Add(new KeyValuePair<string, string>(metadataKeys[i], metadataValues[i]));
+			}
 
 			public IDictionary<string, string> Metadata
 			{
