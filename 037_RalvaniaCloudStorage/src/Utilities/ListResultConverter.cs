@@ -35,7 +35,7 @@ namespace Ralvania.CloudStorage.Utilities
                 Inventory = new Dictionary<string, MetadataResult>()
             };
 
-            foreach (var result in token)
+            foreach (var result in token ?? new JObject())
             {
                 // Each entry's value must be a flat object whose values convert to strings.
                 var metadataResult = new MetadataResult()
