@@ -36,7 +36,7 @@ namespace Ralvania.CloudStorage.Utilities
                 Metadata = new Dictionary<string, string>()
             };
             
-            foreach (var keyValuePair in metadata)
+            foreach (var keyValuePair in metadata ?? new JObject())
             {
                 // Keys are lowercased so the MetadataHolderExtensions lookups match. Values become
                 // text, so numbers and booleans are kept as their string form.
