@@ -6,8 +6,10 @@ using Ralvania.CloudStorage.Config;
 using Ralvania.CloudStorage.FrontEndProxy;
 using Ralvania.CloudStorage.Models;
 using Ralvania.CloudStorage.SasProvider;
+using Ralvania.CloudStorage.Utilities;
 using TalreLin.Net.Http;
 using UnityEngine;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace School.Tests
@@ -55,6 +57,14 @@ namespace School.Tests
         {
             var config = Config();
             CreateReadUpdateListDelete(new CloudStorageSasService(new SasProviderWithAuthTokenService(config.AuthToken, config.Uri), new BlobStorageService()));
+        }
+
+        [Fact]
+        public void ResponsesWithoutMetadataOrInventoryReadAsEmpty()
+        {
+            Assert.Empty(JsonConvert.DeserializeObject<MetadataListResult>("{}", new ListResultConverter()).Inventory);
+            Assert.Empty(JsonConvert.DeserializeObject<ReadResult>("{\"file\":\"b25l\"}", new ReadResultConverter()).Metadata);
+            Assert.Empty(JsonConvert.DeserializeObject<UpdateResult>("{\"pathToResource\":\"a\"}", new UpdateResultConverter()).Metadata);
         }
     }
 }

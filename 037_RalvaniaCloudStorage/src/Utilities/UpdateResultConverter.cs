@@ -35,7 +35,7 @@ namespace Ralvania.CloudStorage.Utilities
                 Metadata = new Dictionary<string, string>()
             };
             
-            foreach (var keyValuePair in metadata)
+            foreach (var keyValuePair in metadata ?? new JObject())
             {
                 // Keys are lowercased for the MetadataHolderExtensions lookups. Two keys equal
                 // after lowercasing cannot both be added.
