@@ -15,7 +15,7 @@ namespace TalreLin.AccountServices.Profiles
         public ProfileManagerStorer(
             IStateable<ProfileManagerState> stateable,
             IObservable<ProfileManagerState> observable, 
-            IFullDataStorage storage) : base(stateable, observable, storage, (Ralvania.Profiles.Storage.ProfileManagerStorer.Settings) null)
+            IFullDataStorage storage) : base(stateable, observable, storage, null)
         {
             
         }

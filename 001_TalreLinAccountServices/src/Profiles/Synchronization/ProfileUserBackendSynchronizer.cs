@@ -54,13 +54,13 @@ namespace TalreLin.AccountServices.Profiles.Synchronization
             this.studentService = studentService;
             this.groupService = groupService;
 
-            ((IInternalProfile)profile).onInternalUpdate += OnUpdated;
+            profile.onInternalUpdate += OnUpdated;
         }
 
 
         public override void Dispose()
         {
-            ((IInternalProfile)Profile).onInternalUpdate -= OnUpdated;
+            Profile.onInternalUpdate -= OnUpdated;
             base.Dispose();
         }
 

@@ -71,11 +71,11 @@ namespace TalreLin.AccountServices.Profiles.Views
             set
             {
                 this.profile = value;
-                if ((bool)(UnityEngine.Object)this.profileAvatar)
+                if ((bool)profileAvatar)
                     this.profileAvatar.sprite = this.profile.avatar;
-                if ((bool)(UnityEngine.Object)this.profileName)
+                if ((bool)profileName)
                     this.profileName.text = this.profile.FullName;
-                if ((bool)(UnityEngine.Object)this.groupContainer)
+                if ((bool)groupContainer)
                     this.RefreshGroups();
                 this.name = this.profile.id;
                 this.Interactable = this.profile.interactable;
@@ -125,7 +125,7 @@ namespace TalreLin.AccountServices.Profiles.Views
             // getter still reads selection.
             set
             {
-                if (!(bool)(UnityEngine.Object)this.selection)
+                if (!(bool)selection)
                     return;
                 this.selection.isOn = value;
             }
@@ -151,7 +151,7 @@ namespace TalreLin.AccountServices.Profiles.Views
         {
             get
             {
-                return this.actionContainer.Cast<Transform>().Select<Transform, ProfileListItemActionView>((Func<Transform, ProfileListItemActionView>)(t => t.GetComponent<ProfileListItemActionView>()));
+                return this.actionContainer.Cast<Transform>().Select<Transform, ProfileListItemActionView>(t => t.GetComponent<ProfileListItemActionView>());
             }
         }
 
@@ -164,7 +164,7 @@ namespace TalreLin.AccountServices.Profiles.Views
             base.Start();
             foreach (ProfileListItemActionView action in this.Actions)
                 this.AddAction(action);
-            if (!(bool)(UnityEngine.Object)this.selection)
+            if (!(bool)selection)
                 return;
             this.selection.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<bool>(this.OnSelectionChange));
         }
@@ -176,13 +176,13 @@ namespace TalreLin.AccountServices.Profiles.Views
         public void AddAction(ProfileListItemActionView action)
         {
             action.onProfileListItemAction += new ProfileListItemActionView.ProfileListItemActionViewEvent(this.OnAction);
-            if ((UnityEngine.Object)action.transform.parent != (UnityEngine.Object)this.actionContainer)
-                action.transform.SetParent((Transform)this.actionContainer);
+            if (action.transform.parent != actionContainer)
+                action.transform.SetParent(actionContainer);
         }
 
         public ProfileListItemActionView GetAction(string name)
         {
-            return this.Actions.FirstOrDefault<ProfileListItemActionView>((Func<ProfileListItemActionView, bool>)(a => a.Action == name));
+            return this.Actions.FirstOrDefault<ProfileListItemActionView>(a => a.Action == name);
         }
 
         /// <summary>

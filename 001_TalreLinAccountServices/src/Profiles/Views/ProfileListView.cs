@@ -79,7 +79,7 @@ namespace TalreLin.AccountServices.Profiles.Views
                 foreach (Component component in this.ItemContainer)
                 {
                     ProfileListItemView item = component.GetComponent<ProfileListItemView>();
-                    if ((bool)(UnityEngine.Object)item)
+                    if ((bool)item)
                         yield return item;
                 }
             }
@@ -123,9 +123,9 @@ namespace TalreLin.AccountServices.Profiles.Views
         {
             GridLayoutGroup component = this.ItemContainer.GetComponent<GridLayoutGroup>();
             RectTransform itemContainer = this.ItemContainer;
-            int childCount = ((Transform)this.ItemContainer).childCount;
+            int childCount = ItemContainer.childCount;
             Vector2 cellSize = component.cellSize;
-            RectOffset padding = ((LayoutGroup)component).padding;
+            RectOffset padding = component.padding;
             Vector2 spacing = component.spacing;
             itemContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (float)padding.top + cellSize.y * (float)childCount + spacing.y * (float)(childCount - 1) + (float)padding.bottom);
             cellSize.x = this.ItemContainer.rect.width - (float)padding.left - (float)padding.right;
@@ -138,14 +138,14 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         private void LateUpdate()
         {
-            if (!this.settings.emptyMessageEnabled || ((Component)this.ItemContainer).transform.childCount == this.childCountCache)
+            if (!this.settings.emptyMessageEnabled || ItemContainer.transform.childCount == this.childCountCache)
                 return;
-            this.childCountCache = ((Component)this.ItemContainer).transform.childCount;
+            this.childCountCache = ItemContainer.transform.childCount;
             DOTween.Kill(this.fadeEmptyMessage, false);
             DOTween.Kill(this.fadeContent, false);
             // SetLink ties the tweens to this GameObject, so they die with it.
-            this.fadeEmptyMessage.DOFade(this.childCountCache == 0 ? 1f : 0.0f, 0.25f).SetLink(((Component)this).gameObject);
-            this.fadeContent.DOFade(this.childCountCache == 0 ? 0.0f : 1f, 0.25f).SetLink(((Component)this).gameObject);
+            this.fadeEmptyMessage.DOFade(this.childCountCache == 0 ? 1f : 0.0f, 0.25f).SetLink(this.gameObject);
+            this.fadeContent.DOFade(this.childCountCache == 0 ? 0.0f : 1f, 0.25f).SetLink(this.gameObject);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         public ProfileListItemView CreateProfileItem(ProfileViewData profile)
         {
-            ProfileListItemView profileListItemView = this.injector.InstantiatePrefabForComponent<ProfileListItemView>((UnityEngine.Object)this.settings.profileListItemPrefab, (Transform)this.ItemContainer);
+            ProfileListItemView profileListItemView = this.injector.InstantiatePrefabForComponent<ProfileListItemView>(settings.profileListItemPrefab, ItemContainer);
             this.AddProfileItem(profile, profileListItemView);
             return profileListItemView;
         }
@@ -168,9 +168,9 @@ namespace TalreLin.AccountServices.Profiles.Views
             item.Profile = profile;
             item.onProfileAction += new ProfileListItemView.ProfileListItemViewActionEvent(this.OnProfileActionClicked);
             item.onProfileSelectionChanged += new ProfileListItemView.ProfileListItemViewSelectionEvent(this.OnProfileSelectionChanged);
-            if ((UnityEngine.Object)((Component)item).transform.parent == (UnityEngine.Object)this.ItemContainer)
+            if (item.transform.parent == ItemContainer)
                 return;
-            ((Component)item).transform.SetParent((Transform)this.ItemContainer);
+            item.transform.SetParent(ItemContainer);
         }
 
         private void OnProfileSelectionChanged(ProfileListItemView item, bool selected)
@@ -205,7 +205,7 @@ namespace TalreLin.AccountServices.Profiles.Views
             ProfileListItemView profileItem = this.GetProfileItem(id);
             profileItem.onProfileAction -= new ProfileListItemView.ProfileListItemViewActionEvent(this.OnProfileActionClicked);
             profileItem.onProfileSelectionChanged -= new ProfileListItemView.ProfileListItemViewSelectionEvent(this.OnProfileSelectionChanged);
-            Destroy(((Component)profileItem).gameObject);
+            Destroy(profileItem.gameObject);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         public bool ContainsProfileItem(string id)
         {
-            using (IEnumerator<ProfileListItemView> enumerator = this.ProfileItems.Where<ProfileListItemView>((Func<ProfileListItemView, bool>)(item => item.Profile.id == id)).GetEnumerator())
+            using (IEnumerator<ProfileListItemView> enumerator = this.ProfileItems.Where<ProfileListItemView>(item => item.Profile.id == id).GetEnumerator())
                 return enumerator.MoveNext();
         }
 
@@ -221,7 +221,7 @@ namespace TalreLin.AccountServices.Profiles.Views
         {
             if (!this.ContainsProfileItem(id))
                 throw new ArgumentException("Profile item with id " + id + " does not exist");
-            return this.ProfileItems.Where<ProfileListItemView>((Func<ProfileListItemView, bool>)(item => item.Profile.id == id)).First<ProfileListItemView>();
+            return this.ProfileItems.Where<ProfileListItemView>(item => item.Profile.id == id).First<ProfileListItemView>();
         }
 
         /// <summary>
@@ -230,12 +230,12 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         public void OrderBy(Func<ProfileViewData, string> keySelector)
         {
-            string[] array = this.ProfileItems.Select<ProfileListItemView, ProfileViewData>((Func<ProfileListItemView, ProfileViewData>)(i => i.Profile)).OrderBy<ProfileViewData, string>(keySelector).Select<ProfileViewData, string>((Func<ProfileViewData, string>)(i => i.id)).ToArray<string>();
-            foreach (ProfileListItemView profileItem in this.ProfileItems.OrderBy<ProfileListItemView, int>(i => ((IList<string>)array).IndexOf<string>(i.Profile.id)).ToList<ProfileListItemView>())
+            string[] array = this.ProfileItems.Select<ProfileListItemView, ProfileViewData>(i => i.Profile).OrderBy<ProfileViewData, string>(keySelector).Select<ProfileViewData, string>(i => i.id).ToArray<string>();
+            foreach (ProfileListItemView profileItem in this.ProfileItems.OrderBy<ProfileListItemView, int>(i => array.IndexOf<string>(i.Profile.id)).ToList<ProfileListItemView>())
             {
-                int index = ((IList<string>)array).IndexOf<string>(profileItem.Profile.id);
+                int index = array.IndexOf<string>(profileItem.Profile.id);
                 if (index >= 0)
-                    ((Component)profileItem).transform.SetSiblingIndex(index);
+                    profileItem.transform.SetSiblingIndex(index);
             }
         }
 
