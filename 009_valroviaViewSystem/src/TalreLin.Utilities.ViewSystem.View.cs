@@ -64,7 +64,7 @@ namespace valrovia.ViewSystem {
             // animation.
             var changed = this.visible != visible;
             this.visible = visible;
-            if (changed && onVisibilityChange != null) onVisibilityChange((IView)this);
+            if (changed && onVisibilityChange != null) onVisibilityChange(this);
             // Coroutines cannot start on an inactive object, so it is activated first.
             if (!gameObject.activeInHierarchy) gameObject.SetActive(true);
             StartCoroutine(SetVisibleAnimation());
@@ -76,7 +76,7 @@ namespace valrovia.ViewSystem {
         public IEnumerator SetVisibleAsync(bool visible) {
             var changed = this.visible != visible;
             this.visible = visible;
-            if (changed && onVisibilityChange != null) onVisibilityChange((IView)this);
+            if (changed && onVisibilityChange != null) onVisibilityChange(this);
             yield return SetVisibleAnimation();
         }
 
