@@ -111,7 +111,7 @@ namespace TalreLin.School.Books
             int pageNumber = (int)userData;
 
             if (status == ResourceStatus.Cached)
-                spriteCache[pageNumber] = page as Sprite;
+                spriteCache[pageNumber] = page;
             else
                 spriteCache[pageNumber] = m_pageNotFound;
         }

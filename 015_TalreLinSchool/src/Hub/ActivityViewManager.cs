@@ -110,11 +110,11 @@ namespace TalreLin.School.Hub
             switch (activityInfo.ToolType)
             {
                 case ActivityToolType.Quiz:
-                    objectToCongigure = instantiator.AddCard(container, withStar? hubSettings.smallQuizCardPrefab: hubSettings.smallQuizCardWithoutStarPrefab, "", "", "", Resources.Load<Sprite>("ActivityIcons/" + activityInfo.Name), withStar ? GetStars(activityInfo) : -1, withStar ? () => { Launch(activityInfo, screenType, onExit, container); } : (Action)null, AddMoreConfiguration);
+                    objectToCongigure = instantiator.AddCard(container, withStar? hubSettings.smallQuizCardPrefab: hubSettings.smallQuizCardWithoutStarPrefab, "", "", "", Resources.Load<Sprite>("ActivityIcons/" + activityInfo.Name), withStar ? GetStars(activityInfo) : -1, withStar ? () => { Launch(activityInfo, screenType, onExit, container); } : null, AddMoreConfiguration);
                     objectToCongigure.name = activityInfo.ToString();
                     break;
                 case ActivityToolType.Sandbox:
-                    objectToCongigure = instantiator.AddCard(container, withStar ? hubSettings.smallSandboxCardPrefab : hubSettings.smallSandboxCardWithoutStarPrefab, "", "", "", Resources.Load<Sprite>("ActivityIcons/" + activityInfo.Name), withStar ? GetStars(activityInfo) : -1, withStar ? () => { Launch(activityInfo, screenType, onExit, container); } : (Action)null, AddMoreConfiguration);
+                    objectToCongigure = instantiator.AddCard(container, withStar ? hubSettings.smallSandboxCardPrefab : hubSettings.smallSandboxCardWithoutStarPrefab, "", "", "", Resources.Load<Sprite>("ActivityIcons/" + activityInfo.Name), withStar ? GetStars(activityInfo) : -1, withStar ? () => { Launch(activityInfo, screenType, onExit, container); } : null, AddMoreConfiguration);
                     objectToCongigure.name = activityInfo.ToString();
                     break;
                 case ActivityToolType.MiniGame:

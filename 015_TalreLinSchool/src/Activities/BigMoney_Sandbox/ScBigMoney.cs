@@ -79,7 +79,7 @@ namespace TalreLin.School.Activities.BigMoney_Sandbox
             if (config.LCoins != null)
             {
                 // For example, "1,5,10" becomes the entries Coins_1, Coins_5 and Coins_10.
-                List<int> lCoins = AppUtils.Split<int>((string)config.LCoins, System.Int32.Parse, separators);
+                List<int> lCoins = AppUtils.Split<int>(config.LCoins, System.Int32.Parse, separators);
 
                 for (int i = 0; i < lCoins.Count; i++)
                 {
@@ -94,7 +94,7 @@ namespace TalreLin.School.Activities.BigMoney_Sandbox
             if (config.LBankNotes != null)
             {
                 lCbValue.Clear();
-                List<int> lBills = AppUtils.Split<int>((string)config.LBankNotes, System.Int32.Parse, separators);
+                List<int> lBills = AppUtils.Split<int>(config.LBankNotes, System.Int32.Parse, separators);
                 for (int i = 0; i < lBills.Count; i++)
                 {
                     lCbValue.Add("BankNotes_" + lBills[i].ToString());

@@ -20,7 +20,7 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
         {
             // The copy is made before the touch handler is subscribed, so it does not carry this
             // script's subscription.
-            GameObject go = Instantiate(gameObject) as GameObject;
+            GameObject go = Instantiate(gameObject);
             go.transform.parent = transform;
             go.transform.localPosition = new Vector3(0, 0, 0.1F);
             go.transform.localScale = new Vector3(1.35F, 1.35F, 1);

@@ -35,7 +35,7 @@ namespace TalreLin.School.Activities.NoomH_Sandbox
 		{
 			base.ComputeConfig(config);
 
-			var tmpSpecificConfig = config as NoomSandboxConfig;
+			var tmpSpecificConfig = config;
 			m_Grid.gameObject.SetActive(tmpSpecificConfig.Grid);
 		}
 

@@ -43,15 +43,15 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
       base.ComputeConfig(config);
       // Stops coroutines from the previous question before switching quizzes.
       this.StopAllCoroutines();
-      if ((UnityEngine.Object) this.currentQuiz != (UnityEngine.Object) null)
+      if (currentQuiz != null)
       {
         // Previous quiz's handlers are detached so a reused quiz does not fire twice on the next
         // answer.
         this.currentQuiz.Reset();
         NumberLineStrategyQuizBase rightQuiz = this.currentQuiz;
-        rightQuiz.OnRightAnswer = (Action) Delegate.Remove((Delegate) rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
+        rightQuiz.OnRightAnswer = (Action) Delegate.Remove(rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
         NumberLineStrategyQuizBase wrongQuiz = this.currentQuiz;
-        wrongQuiz.OnWrongAnswer = (Action) Delegate.Remove((Delegate) wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
+        wrongQuiz.OnWrongAnswer = (Action) Delegate.Remove(wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
       }
       this.ConfigureNewQuiz(config);
     }
@@ -63,20 +63,20 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
       // validate icon.
       this.quizTextBoxButtonImage.sprite = quizType != NumberlineStrategySolveType.Solve ? this.validateDefaultSprite : this.validateKeyboardSprite;
       this.currentQuiz = this.SelectQuiz(quizType);
-      if ((UnityEngine.Object) this.currentQuiz == (UnityEngine.Object) null)
+      if (currentQuiz == null)
         throw new Exception("NumberLineStrategy Quiz : No quiz controller found for " + _conf.QuizSolveType);
       this.equationViewToggle.Disable(_conf.DisableEquationView);
       NumberLineStrategyQuizBase rightQuiz = this.currentQuiz;
       // Handlers are attached before ConfigureQuiz so answers raised during setup are not missed.
-      rightQuiz.OnRightAnswer = (Action) Delegate.Combine((Delegate) rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
+      rightQuiz.OnRightAnswer = (Action) Delegate.Combine(rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
       NumberLineStrategyQuizBase wrongQuiz = this.currentQuiz;
-      wrongQuiz.OnWrongAnswer = (Action) Delegate.Combine((Delegate) wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
+      wrongQuiz.OnWrongAnswer = (Action) Delegate.Combine(wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
       this.currentQuiz.ConfigureQuiz(_conf);
     }
 
     private NumberLineStrategyQuizBase SelectQuiz(NumberlineStrategySolveType _type)
     {
-      NumberLineStrategyQuizBase sq = (NumberLineStrategyQuizBase) null;
+      NumberLineStrategyQuizBase sq = null;
       for (int index = 0; index < this.strategyQuizzes.Count; ++index)
       {
         if (this.strategyQuizzes[index].QuizType == _type)
@@ -98,12 +98,12 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
     /// </summary>
     private void OnDestroy()
     {
-      if ((UnityEngine.Object) this.currentQuiz != (UnityEngine.Object) null)
+      if (currentQuiz != null)
       {
         NumberLineStrategyQuizBase rightQuiz = this.currentQuiz;
-        rightQuiz.OnRightAnswer = (Action) Delegate.Remove((Delegate) rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
+        rightQuiz.OnRightAnswer = (Action) Delegate.Remove(rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
         NumberLineStrategyQuizBase wrongQuiz = this.currentQuiz;
-        wrongQuiz.OnWrongAnswer = (Action) Delegate.Remove((Delegate) wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
+        wrongQuiz.OnWrongAnswer = (Action) Delegate.Remove(wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
       }
       this.endAnim.End -= new FeedbackPlayer.AnimationPlayerEvent(this.RightAnswer);
     }

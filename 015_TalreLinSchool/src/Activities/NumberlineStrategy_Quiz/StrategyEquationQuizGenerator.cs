@@ -35,16 +35,16 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
               // its magnitude.
               double num = (double) (_strategy.Points[index].DecimalValue - _strategy.Points[index - 1].DecimalValue);
               if (num >= 0.0)
-                stringBuilder.AppendFormat(" + {0}", (object) num);
+                stringBuilder.AppendFormat(" + {0}", num);
               else
-                stringBuilder.AppendFormat(" - {0}", (object) -num);
+                stringBuilder.AppendFormat(" - {0}", -num);
             }
           }
           // A single point yields only its value with no equals part.
           if (hideLastPointValue)
             stringBuilder.Append(" = " + hideValue);
           else
-            stringBuilder.AppendFormat(" = {0}", (object) _strategy.Points.Last<NumberLinePoint>().FullValue);
+            stringBuilder.AppendFormat(" = {0}", _strategy.Points.Last().FullValue);
         }
       }
       return stringBuilder.ToString();

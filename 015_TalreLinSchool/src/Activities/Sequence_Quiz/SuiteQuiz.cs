@@ -48,7 +48,7 @@ namespace TalreLin.School.Activities.Sequence_Quiz
         /// </summary>
         private void OnHexaSelected(Hexa _h)
         {
-            (currentInput as NumericalInputBase<uint>).SetValue((uint)(_h.Value > 0 ? (uint)_h.Value : 0));
+            (currentInput as NumericalInputBase<uint>).SetValue(_h.Value > 0 ? (uint)_h.Value : 0);
             RequestInput();
         }
 

@@ -18,7 +18,7 @@ namespace TalreLin.School.Core.Curriculum
             set => sandboxQuestions = value;
         }
 
-        public int Index => ((IActivityInfo)this).GetIndex();
+        public int Index => this.GetIndex();
 
         [SerializeField]
         private string name;
@@ -79,7 +79,7 @@ namespace TalreLin.School.Core.Curriculum
 
         public override string ToString() =>
             new StringBuilder()
-                .Append(((IActivityInfo) this).FullyQualifiedNameWithTracking())
+                .Append(this.FullyQualifiedNameWithTracking())
                 .Append(' ')
                 .Append(AdvancementType)
                 .ToString();

@@ -119,8 +119,8 @@ namespace TalreLin.School.Core.Curriculum
         /// </summary>
         public static string GetHumanIndexPath(this ISessionInfo sessionInfo)
         {
-            string chapterIndex = ((IIndexedCurriculumNode)sessionInfo.Theme.Chapter).GetHumanIndex().ToString();
-            string themeIndex = ((IIndexedCurriculumNode)sessionInfo.Theme).GetHumanIndex().ToString();
+            string chapterIndex = sessionInfo.Theme.Chapter.GetHumanIndex().ToString();
+            string themeIndex = sessionInfo.Theme.GetHumanIndex().ToString();
             string humanIndex = sessionInfo.GetHumanIndex().ToString();
             return chapterIndex + '.' + themeIndex + '.' + humanIndex;
         }
@@ -156,7 +156,7 @@ namespace TalreLin.School.Core.Curriculum
         {
             if (config.displayChapterAndSessionOnly)
             {
-                string chapterIndex = ((IIndexedCurriculumNode)sessionInfo.Theme.Chapter).GetHumanIndex().ToString();
+                string chapterIndex = sessionInfo.Theme.Chapter.GetHumanIndex().ToString();
                 string humanIndex = (sessionInfo.GetIndexInChapter() + 1).ToString();
                 return chapterIndex + '.' + humanIndex;
             }

@@ -42,7 +42,7 @@ namespace TalreLin.School.Hub.ScreenCreation
             foreach (var activityGroup in activityGroups)
             {
                 var themeContainer =
-                    ViewInstantiator.AddContainer(presets.mainContainerPrefab, activityGroup.Key, "") as RectTransform;
+                    ViewInstantiator.AddContainer(presets.mainContainerPrefab, activityGroup.Key, "");
                 var configurationContainer =
                     ViewInstantiator.AddSubContainer(presets.quizGroupContainerPrefab, themeContainer, "") as
                         RectTransform;

@@ -47,7 +47,7 @@ namespace TalreLin.School.Hub.ScreenCreation
             foreach (var theme in themeList)
             {
                 var themeContainer = ViewInstantiator.AddContainer(presets.mainContainerPrefabForSession, theme.name,
-                    theme.id) as RectTransform;
+                    theme.id);
                 (themeContainer.parent.GetChild(0).GetChild(0).GetChild(0) as RectTransform).gameObject.SetActive(true);
                 themeContainer.name = "Container " + theme.id;
 

@@ -43,7 +43,7 @@ namespace TalreLin.School.Stickers.Packs
 
         public override int GetHashCode()
         {
-            return (Packs as object).GetHashCode();
+            return Packs.GetHashCode();
         }
     }
     

@@ -69,7 +69,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 GameObject go1 = instantiator.InstantiatePrefab(prefabDraw);
                 // The drawing prefab is scaled from the card height in pixels, e.g. a 0.5 rect in
                 // a 400-pixel container gives 0.5 * 400 * 1.15 = 230.
-                RectTransform rt1 = (RectTransform)LayoutMgr.AddRectTransform(ref go1, new Rect(0f, 0f, 1f, 1f), rt, -1f);
+                RectTransform rt1 = LayoutMgr.AddRectTransform(ref go1, new Rect(0f, 0f, 1f, 1f), rt, -1f);
                 rt1.Translate(0f, PourcentageCarteBasGauche, 0f);
                 Vector3 ZERO = rt1.localPosition;
                 ZERO.z = -10f;
@@ -89,7 +89,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 ret.AddToReset(ret2.StartWriting);
             }
             // The card is pushed to z -10, and its drawing area to z -10 inside it.
-            Vector3 Zer = ((Transform)rt).localPosition; Zer.z = -10; ((Transform)rt).localPosition = Zer;
+            Vector3 Zer = rt.localPosition; Zer.z = -10; rt.localPosition = Zer;
             ret.m_NumberTarget = _target;
             return ret;
         }

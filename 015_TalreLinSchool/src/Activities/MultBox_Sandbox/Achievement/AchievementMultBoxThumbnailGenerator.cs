@@ -85,7 +85,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox.Achievement
             {
                 for (int i = 0; i < left; i++)
                 {
-                    GameObject numOne = GameObject.Instantiate(m_NumOne) as GameObject;
+                    GameObject numOne = GameObject.Instantiate(m_NumOne);
                     numOne.transform.position = m_MultBoxMachine.m_MachineRight.PosOnRightSide(m_OriLeft.position, i, left);
                     m_LNums.Add(numOne);
                 }
@@ -100,7 +100,7 @@ namespace TalreLin.School.Activities.MultBox_Sandbox.Achievement
                 for (int i = 0; i < right; i++)
                 {
 
-                    GameObject numOne = GameObject.Instantiate(m_NumOne) as GameObject;
+                    GameObject numOne = GameObject.Instantiate(m_NumOne);
                     numOne.transform.position = m_MultBoxMachine.m_MachineRight.PosOnRightSide(m_OriRight.position, i, right);
                     m_LNums.Add(numOne);
                 }

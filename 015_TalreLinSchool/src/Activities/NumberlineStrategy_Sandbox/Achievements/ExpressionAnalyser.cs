@@ -37,15 +37,15 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements
       this.operandTokens = this.FindTokensWithMask(this.operandMask);
     }
 
-    public int CountTokenOccurence(string _tokenText) => this.tokens.Count<Token>((Func<Token, bool>) (token => token.Text == _tokenText));
+    public int CountTokenOccurence(string _tokenText) => this.tokens.Count<Token>(token => token.Text == _tokenText);
 
-    public int CountTokenOccurence(int _tokenType) => this.tokens.Count<Token>((Func<Token, bool>) (token => token.Type == _tokenType));
+    public int CountTokenOccurence(int _tokenType) => this.tokens.Count<Token>(token => token.Type == _tokenType);
 
-    public List<Token> FindTokens(int _tokenType) => this.tokens.FindAll((Predicate<Token>) (token => token.Type == _tokenType));
+    public List<Token> FindTokens(int _tokenType) => this.tokens.FindAll(token => token.Type == _tokenType);
 
     /// <summary>
     /// Returns an empty list when no token type shares a bit with the mask.
     /// </summary>
-    public List<Token> FindTokensWithMask(int _mask) => this.tokens.FindAll((Predicate<Token>) (token => (token.Type & _mask) != 0));
+    public List<Token> FindTokensWithMask(int _mask) => this.tokens.FindAll(token => (token.Type & _mask) != 0);
   }
 }

@@ -91,7 +91,7 @@ namespace TalreLin.School.Activities.Rounding_Quiz.Scripts
             string decimalPlace;
             // Finnish gets the illative case for the place-value name so the instruction sentence
             // reads grammatically; every other culture uses the default form.
-            if (((CultureInfo)localeManager.CurrentLocaleUI.CultureInfo).Equals(CultureInfo.GetCultureInfo("fi-FI")))
+            if (localeManager.CurrentLocaleUI.CultureInfo.Equals(CultureInfo.GetCultureInfo("fi-FI")))
             {
                 // Log10 turns RoundTo into a power of ten, e.g. RoundTo 100 gives power 2, RoundTo
                 // 0.1 gives power -1.

@@ -31,7 +31,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
         public override void Start()
         {
             base.Start();
-            sliceSystem = (SliceSystem.SliceSystem)this.GetSystem<SliceSystem.SliceSystem>();
+            sliceSystem = this.GetSystem<SliceSystem.SliceSystem>();
         }
 
         /// <summary>

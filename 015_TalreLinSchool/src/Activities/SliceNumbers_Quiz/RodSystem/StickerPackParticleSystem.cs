@@ -31,7 +31,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
             {
                 if (slice.JustBegun)
                 {
-                    var particles = (ParticleSystem)GameObject.Instantiate(particlesCutOutPrefab);
+                    var particles = GameObject.Instantiate(particlesCutOutPrefab);
                     var sliceDir = slice.exitPosition - slice.enterPosition;
                     sliceDir.Normalize();
                     // Moves the particles one rod width along the cut direction from the point
@@ -77,7 +77,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
         {
             yield return new WaitForSeconds(0.3f);
             yield return new WaitForSeconds(0.3f);
-            var explosion = (ParticleSystem)GameObject.Instantiate(particlesExplosionPrefab);
+            var explosion = GameObject.Instantiate(particlesExplosionPrefab);
 
             if (explosionSound)
             {

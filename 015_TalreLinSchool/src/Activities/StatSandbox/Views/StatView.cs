@@ -282,7 +282,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
                 (byte)((seed * 134) % 256),
                 (byte)((seed * 685) % 256),
                 (byte)((seed * 432) % 256),
-                (byte)255);
+                255);
         }
 
         protected enum ColorType {

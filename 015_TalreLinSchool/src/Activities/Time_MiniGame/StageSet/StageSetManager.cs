@@ -64,12 +64,12 @@ namespace TalreLin.School.Activities.Time_MiniGame.StageSet
 
             // The materials are copied so the SetColor methods tint this scene only and leave the
             // shared assets unchanged.
-            m_MaterialPlan1_2 = Instantiate(m_MaterialPlan1) as Material;
-            m_MaterialPlan2_2 = Instantiate(m_MaterialPlan2) as Material;
-            m_MaterialPlan3_2 = Instantiate(m_MaterialPlan3) as Material;
+            m_MaterialPlan1_2 = Instantiate(m_MaterialPlan1);
+            m_MaterialPlan2_2 = Instantiate(m_MaterialPlan2);
+            m_MaterialPlan3_2 = Instantiate(m_MaterialPlan3);
 
-            m_MaterialPlanEcole_2 = Instantiate(m_MaterialPlanEcole) as Material;
-            m_MaterialPlanMaison_2 = Instantiate(m_MaterialPlanMaison) as Material;
+            m_MaterialPlanEcole_2 = Instantiate(m_MaterialPlanEcole);
+            m_MaterialPlanMaison_2 = Instantiate(m_MaterialPlanMaison);
             
             SetSpriteMaterialPlan1(m_Plan1.transform, m_MaterialPlan1_2, m_MaterialPlanMaison_2, m_MaterialPlanEcole_2);
             SetSpriteMaterial(m_PlanDeco.transform, m_MaterialPlan2_2);

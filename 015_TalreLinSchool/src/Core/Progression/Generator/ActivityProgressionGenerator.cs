@@ -119,8 +119,8 @@ namespace TalreLin.School.Core.Progression.Generator
 			var csv = configLoader.LoadConfig(confKey, false);
 			csv = AppUtils.CleanCSVFile(csv);
 			var confType = Activities.ActivityUtility.GetConfigType(activityInfo.Name);
-			return (P) GenerateConfig(activityInfo,
-				Activities.ActivityUtility.CSVToConfig(confType, csv).Cast<C>().ToList());
+			return GenerateConfig(activityInfo,
+                Activities.ActivityUtility.CSVToConfig(confType, csv).Cast<C>().ToList());
 		}
 
 		protected abstract P GenerateConfig(IActivityInfo activityInfo, List<C> configs);

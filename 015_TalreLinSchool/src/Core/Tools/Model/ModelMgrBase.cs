@@ -308,7 +308,7 @@ namespace TalreLin.School.Core.Tools.Model {
                         slt.SetContent(mdlCntX.ContentTex, mdlCntX.ContentSz);
                     }
                     Destroy(vlbX.gameObject);
-                    ans = slt as IModelAnswerable;
+                    ans = slt;
                 }
 			}
             return ans;

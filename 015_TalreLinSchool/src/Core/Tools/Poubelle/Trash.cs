@@ -160,7 +160,7 @@ namespace TalreLin.School.Core.Tools.Poubelle
         {
             if (this.m_Explosion != null)
             {
-                GameObject Inst = Instantiate(this.m_Explosion, this.m_GoSpot.transform.position, this.m_Explosion.transform.rotation) as GameObject;
+                GameObject Inst = Instantiate(this.m_Explosion, this.m_GoSpot.transform.position, this.m_Explosion.transform.rotation);
                 Inst.transform.parent = this.transform;
                 Inst.transform.localRotation = this.m_Explosion.transform.rotation;
             }

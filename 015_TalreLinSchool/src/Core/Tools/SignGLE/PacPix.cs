@@ -56,7 +56,7 @@ namespace TalreLin.School.Core.Tools.SignGLE
             var PosR = new Vector3(0.23f * -(int)this.currentSign, -0.2f, -0.2f);
             // Sign 0 has no side to face, so the pupils spread apart instead, one to each side and
             // a little higher.
-            if ((int)this.currentSign == 0)
+            if (currentSign == 0)
             {
                 PosL = new Vector3(0.23f, -0.1f, -0.2f);
                 PosR = new Vector3(-0.23f, -0.1f, -0.2f);
@@ -203,7 +203,7 @@ namespace TalreLin.School.Core.Tools.SignGLE
         private ActionBase OpenMouth_LL(float _value, VALROVIA.Core.Math.Ease _fct, float _speed)
         {
             ActionBase ActOpenMouth = null;
-            if ((int)this.currentSign == 0)
+            if (currentSign == 0)
             {
                 ActOpenMouth = this.OpenMouthMode0(0.75f * _value, _fct, _speed);
             }

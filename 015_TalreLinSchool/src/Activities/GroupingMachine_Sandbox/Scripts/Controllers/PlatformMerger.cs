@@ -16,7 +16,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
         {
             foreach (Dragable dragable in platform.Dragables)
             {
-                ((Touchable)dragable).m_DraggedTch += OnPlatformDrag;
+                dragable.m_DraggedTch += OnPlatformDrag;
             }
         }
 
@@ -24,7 +24,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
         {
             foreach (var dragable in platform.Dragables)
             {
-                ((Touchable)dragable).m_DraggedTch -= OnPlatformDrag;
+                dragable.m_DraggedTch -= OnPlatformDrag;
             }
         }
 

@@ -54,7 +54,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
         {
             foreach (Dragable dragable in platform.Dragables)
             {
-                Touchable touchable = (Touchable)dragable;
+                Touchable touchable = dragable;
                 // Both handlers are attached to the same drag event, so each drag update blocks
                 // the platform's contents and then checks for trashing.
                 touchable.m_DraggedTch += OnPlatformDragStart;
@@ -66,7 +66,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
         {
             foreach (var dragable in platform.Dragables)
             {
-                Touchable touchable = (Touchable)dragable;
+                Touchable touchable = dragable;
                 touchable.m_DraggedTch -= OnPlatformDragStart;
                 touchable.m_DraggedTch -= OnPlatformDragEnd;
             }

@@ -317,7 +317,7 @@ namespace TalreLin.School.Activities._Quarantine.Pattern.Scripts
         {
             var _NewDrag = instantiator.InstantiatePrefab(m_DragonPrefab);
             _NewDrag.transform.position = new Vector3(20, 20, 0);
-            var _Drag = _NewDrag.GetComponent<Dragon>() as Dragon;
+            var _Drag = _NewDrag.GetComponent<Dragon>();
             m_Dragon = _Drag;
 
             var _EndPos = Camera.main.transform.position;

@@ -102,7 +102,7 @@ namespace TalreLin.School.Core.Tools.AlgoCode.Views
             var definition = viewDefinitionLibrary.GetDefinition(token.Text);
 
             var container = isRoot
-                ? rootView as IAlgoCodeNodeContainer
+                ? rootView
                 : viewNodeStack.Peek() as IAlgoCodeNodeContainer;
 
             var nodeView = isRoot

@@ -178,7 +178,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 			var rendRslt = Rslt.GetComponent<Renderer>();
 			// Each block gets its own material copy so changing one texture never affects other
 			// blocks.
-			rendRslt.material = Instantiate(m_NumMat) as Material;
+			rendRslt.material = Instantiate(m_NumMat);
 			rendRslt.material.mainTexture = m_LTex[_value - 1];
 		}
 
@@ -262,7 +262,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 			stch.m_AtRuntime = false;
 
 			var rendRslt = Rslt.GetComponent<Renderer>();
-			rendRslt.material = Instantiate(m_NumMat) as Material;
+			rendRslt.material = Instantiate(m_NumMat);
 			rendRslt.material.mainTexture = _tex;
 
 			Rslt.transform.localRotation = Quaternion.identity;
@@ -339,7 +339,7 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 			stch.m_AtRuntime = false;
 
 			var rendRslt = Rslt.GetComponent<Renderer>();
-			rendRslt.material = Instantiate(m_NumMat) as Material;
+			rendRslt.material = Instantiate(m_NumMat);
 			rendRslt.material.mainTexture = _tex;
 
 			Rslt.transform.localRotation = Quaternion.identity;

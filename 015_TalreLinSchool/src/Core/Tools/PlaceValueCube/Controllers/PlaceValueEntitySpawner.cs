@@ -127,7 +127,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
             {
                 // Example: max 1000, value 930, Place 1 gives (1000-930)/10 = 7 cubes, capped at
                 // amount.
-                int numberOfSpawnableCubes = (int)((settings.max - (int)model.GetValue()) / PlaceValueUtility.GetPow10(Place));
+                int numberOfSpawnableCubes = (settings.max - (int)model.GetValue()) / PlaceValueUtility.GetPow10(Place);
 
                 returnValue = numberOfSpawnableCubes > 0 ? Mathf.Min(numberOfSpawnableCubes, amount) : numberOfSpawnableCubes;
             }

@@ -39,7 +39,7 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
         public void SetValue(int _value, bool isPositive, int _valueMax = 1000)
         {
             this.isPositive = isPositive;
-            ((ValuableBase)this).SetValue(_value, _valueMax);
+            this.SetValue(_value, _valueMax);
         }
 
         public override void SetValue(float _value, float _valueMax = 1000)
