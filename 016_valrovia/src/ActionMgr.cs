@@ -164,7 +164,7 @@ public class ActionMgr
     {
         if (_obj is T)
         {
-            return (T)((object)_obj);
+            return (T)_obj;
         }
         throw new Exception("Obj is not : " + typeof(T));
     }

@@ -15,7 +15,7 @@ public class BootLoader : MonoBehaviour
     {
         if (m_PrefabToInstantiate != null && !InstanceExist(m_PrefabToInstantiate))
         {
-            var Go = (GameObject)GameObject.Instantiate(m_PrefabToInstantiate);
+            var Go = GameObject.Instantiate(m_PrefabToInstantiate);
             // The instance gets the prefab's name because InstanceExist compares by name; Unity's
             // default name adds "(Clone)".
             Go.name = m_PrefabToInstantiate.name;

@@ -33,7 +33,7 @@ public class GUIAnchor : MonoBehaviour
             if (m_CamName == "")
                 m_Cam = Camera.main;
             else
-                m_Cam = (GameObject.Find(m_CamName) as GameObject).GetComponent<Camera>();
+                m_Cam = GameObject.Find(m_CamName).GetComponent<Camera>();
         }
     }
 	void LateUpdate()

@@ -34,7 +34,7 @@ public class ObjectPool
 
 		for (int i = 0; i < _InitialSize; i++) 
 		{
-			var go = Object.Instantiate(m_Prefab) as GameObject;
+			var go = Object.Instantiate(m_Prefab);
 			go.SetActive(false);
 			go.transform.parent = m_ContainerTransform;
 			m_Pool.Add(go);
@@ -89,7 +89,7 @@ public class ObjectPool
 			loopIdx = m_Pool.Count;
 			for (int i = m_ExpentionSize;i>=0;i--)
 			{
-				var go = Object.Instantiate(m_Prefab) as GameObject;
+				var go = Object.Instantiate(m_Prefab);
 				go.SetActive(false);
 				go.transform.parent = m_ContainerTransform;
 				m_Pool.Add(go);

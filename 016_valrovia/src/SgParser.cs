@@ -29,7 +29,7 @@ public class SgParser : IEnumerable
 	// Implementation IEnumerable
 	IEnumerator IEnumerable.GetEnumerator()
 	{
-		return (IEnumerator)GetEnumerator();
+		return GetEnumerator();
 	}
 	public P2iEnumerator GetEnumerator()
 	{
@@ -101,7 +101,7 @@ public class P2iEnumerator : IEnumerator
 	{
 		get
 		{
-			return (P2i)Current;
+			return Current;
 		}
 	}
 

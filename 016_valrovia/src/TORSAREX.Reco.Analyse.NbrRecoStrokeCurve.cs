@@ -106,7 +106,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
         m_CompleteTurn = false;
         // Skips the first three and last two points. A step heading outside the arc range, tested
         // also with a 2π shift either way, marks a full turn.
-        for (int i = 3; i < (int)(m_LP.Count - 2); i++)
+        for (int i = 3; i < m_LP.Count - 2; i++)
         {
             Vector2 V = ((Vector2)m_LP[i] - (Vector2)m_LP[i - 1] );
             float Angle = Mathf.Atan2(V.x, -V.y);
@@ -182,7 +182,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
         List<NbrRecoStrokeCurve> LRes = new List<NbrRecoStrokeCurve>();
         // Each found curve moves the scan to its last index so the next search starts at its end
         // point.
-        for (int i = 0; i < (int)(_LPnt.Count - 2); i++)
+        for (int i = 0; i < _LPnt.Count - 2; i++)
         {
             List<NbrRecoStrokeCurve> LL = FindOneCurve_LL(_LPnt, i, _LPOri);
             foreach (NbrRecoStrokeCurve F in LL)
@@ -206,7 +206,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
     static List<NbrRecoStrokeCurve> FindOneCurve_LL(List<NbrRecoPnt> _LPnt, int _startI, List<NbrRecoPnt> _LPOri)
     {
         int LRes = -1;
-        if( (int)(_startI+2) >= _LPnt.Count)
+        if(_startI + 2 >= _LPnt.Count)
         {
             return new List<NbrRecoStrokeCurve>();
         }
@@ -229,7 +229,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
 
         // Extends while turning stays one-sided; it stops at the first point where both sides have
         // bent past the threshold, and LRes is the last index kept.
-        for (int i = _startI+1; i < (int)(_LPnt.Count - 2); i++)
+        for (int i = _startI+1; i < _LPnt.Count - 2; i++)
         {
             Curv = GetCurvValue(_LPnt[i   ], _LPnt[i + 1], _LPnt[i + 2]);
             if (Curv > 0)
@@ -311,7 +311,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
     static DoubleID FindFirstCrossing_LL(List<NbrRecoPnt> _LPnt, int _from )
     {
         Vector2 P = Vector2.zero;
-        for (int i = _from +1 ; i < (int)(_LPnt.Count - 1); i++)
+        for (int i = _from +1 ; i < _LPnt.Count - 1; i++)
         {
             if (_LPnt[i-1] == _LPnt[i])
                 continue;

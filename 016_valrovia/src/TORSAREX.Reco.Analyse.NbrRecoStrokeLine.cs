@@ -101,7 +101,7 @@ public class NbrRecoStrokeLine : NbrRecoStrokeBase
         // Lines must be longer than a quarter of the given length.
         _ThreshLength *= 0.25f;   // relative threshold
 
-        for (int i = 0; i < (int)(_LPnt.Count - 1); i++)
+        for (int i = 0; i < _LPnt.Count - 1; i++)
         {
 
             NbrRecoStrokeLine l = FindOneLine_LL(_LPnt, i, _ThreshLength);

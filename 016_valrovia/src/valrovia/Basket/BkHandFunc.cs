@@ -135,13 +135,13 @@ namespace VALROVIA.Basket
 
                 if (NbTot == 4)
                 {
-                    float x = ((int)(i / 2) - 0.5f) * 2;
+                    float x = (i / 2 - 0.5f) * 2;
                     float y = ((i % 2) - 0.5f) * 2;
                     vec = new Vector3(Radius * x, Radius * y, vec.z);
                 }
                 if (NbTot == 6)
                 {
-                    float x = ((int)(i / 3) - 0.5f) * 2;
+                    float x = (i / 3 - 0.5f) * 2;
                     float y = ((i % 3) - 1);
                     vec = new Vector3(Radius * x, Radius * y, vec.z);
                 }

@@ -36,7 +36,7 @@ namespace VALROVIA.Entities
             {
                 if(componentType.IsInstanceOfType(component))
                 {
-                    return (IEntityComponent)component;
+                    return component;
                 }
             }
             return null;
@@ -62,7 +62,7 @@ namespace VALROVIA.Entities
         {
             foreach(var component in components)
             {
-                yield return (IEntityComponent)component;
+                yield return component;
             }
         }
 
@@ -72,7 +72,7 @@ namespace VALROVIA.Entities
             {
                 if(componentType.IsInstanceOfType(component))
                 {
-                    yield return (IEntityComponent)component;
+                    yield return component;
                 }
             }
         }

@@ -203,7 +203,7 @@ namespace valrovia.ExpressionViewer
             // Only valid after Merge and before the sequence is killed; Complete(true) also fires
             // the callbacks, so reattach still happens.
             if(sequence == null) throw new InvalidOperationException("Cannot complete before start merge");
-            ((Tween)sequence).Complete(true);
+            sequence.Complete(true);
         }
 
         private string FormatDecimalString(object resultValue, int resultType, int decimalPartSize = 0)

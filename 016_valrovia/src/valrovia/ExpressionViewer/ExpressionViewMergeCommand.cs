@@ -24,7 +24,7 @@ namespace valrovia.ExpressionViewer
         /// True only while playing; a paused or killed sequence reads as not started.
         /// </summary>
         public bool IsStart => sequence != null && sequence.IsPlaying();
-        public bool IsComplete => sequence == null ? false : (sequence as Tween).IsComplete();
+        public bool IsComplete => sequence == null ? false : sequence.IsComplete();
         public float TimeScale
         {
             // Reads 1 before Merge, and setting it before Merge has no effect; Merge takes its own

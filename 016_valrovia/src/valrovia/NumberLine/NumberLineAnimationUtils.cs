@@ -174,7 +174,7 @@ namespace VALROVIA.NumberLine
    
 			    yield return color.a;
    
-			    if (!((bool)(UnityEngine.Object) renderer))
+			    if (!((bool)renderer))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 		    // Setting the final alpha again makes sure the target is reached even when the
@@ -211,7 +211,7 @@ namespace VALROVIA.NumberLine
    
 			    yield return color.a;
    
-			    if (!((bool)(UnityEngine.Object) image))
+			    if (!((bool)image))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 		    color.a = to;
@@ -245,7 +245,7 @@ namespace VALROVIA.NumberLine
    
 			    yield return color.a;
    
-			    if (!((bool)(UnityEngine.Object) textMesh))
+			    if (!((bool)textMesh))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 		    color.a = to;
@@ -279,7 +279,7 @@ namespace VALROVIA.NumberLine
    
 			    yield return canvasGroup.alpha;
    
-			    if (!((bool)(UnityEngine.Object) canvasGroup))
+			    if (!((bool)canvasGroup))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 
@@ -307,7 +307,7 @@ namespace VALROVIA.NumberLine
    
 			    yield return audio.volume;
    
-			    if (!((bool)(UnityEngine.Object) audio))
+			    if (!((bool)audio))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -337,7 +337,7 @@ namespace VALROVIA.NumberLine
    
 			    yield return color;
    
-			    if (!((bool)(UnityEngine.Object) renderer))
+			    if (!((bool)renderer))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -414,7 +414,7 @@ namespace VALROVIA.NumberLine
    
 			    yield return newPos;
    
-			    if (!((bool)(UnityEngine.Object) transform))
+			    if (!((bool)transform))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -489,7 +489,7 @@ namespace VALROVIA.NumberLine
 
 			    yield return null;
    
-			    if (!((bool)(UnityEngine.Object) transform))
+			    if (!((bool)transform))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -518,7 +518,7 @@ namespace VALROVIA.NumberLine
 
 			    yield return null;
    
-                if (!(bool)(UnityEngine.Object) transform)
+                if (!(bool)transform)
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -547,7 +547,7 @@ namespace VALROVIA.NumberLine
 
 			    yield return null;
    
-                if (!(bool)(UnityEngine.Object) transform)
+                if (!(bool)transform)
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -584,7 +584,7 @@ namespace VALROVIA.NumberLine
 
 			    yield return null;
 
-			    if (!((bool)(UnityEngine.Object) transform))
+			    if (!((bool)transform))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -628,7 +628,7 @@ namespace VALROVIA.NumberLine
 
 			    yield return null;
 
-			    if (!((bool)(UnityEngine.Object) transform))
+			    if (!((bool)transform))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }
@@ -657,7 +657,7 @@ namespace VALROVIA.NumberLine
 
 			    yield return newScale;
 
-			    if (!((bool)(UnityEngine.Object) transform))
+			    if (!((bool)transform))
 				    yield break; // stop, because we got destroyed while wait
 		    }
 	    }

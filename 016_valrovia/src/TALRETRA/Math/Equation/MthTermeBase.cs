@@ -74,7 +74,7 @@ namespace TALRETRA.Math.Equation
         /// </summary>
         public virtual MthTermeBase Clone()
         {
-            return null as MthTermeBase;
+            return null;
         }
 
         protected internal virtual int GetIndex()
