@@ -42,7 +42,7 @@ namespace Ralvania.Profiles.Synchronization
         /// </summary>
         public static async UniTask<IProfile> SynchronizedUpdate(this ISyncProfileManager manager, IProfile profile, CancellationToken cancellationToken = default)
         {
-            ((IInternalProfile) profile).InternalUpdate();
+            profile.InternalUpdate();
             await manager.Synchronize(profile, cancellationToken);
             manager.Update(profile);
 
