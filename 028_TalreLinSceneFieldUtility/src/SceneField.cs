@@ -41,7 +41,7 @@ namespace TalreLin.SceneFieldUtility
 			}
 			// Casts force a reference comparison; without them == would call Equals again and
 			// recurse.
-			if ((object) this == (object) other)
+			if (this == (object) other)
 			{
 				return true;
 			}
