@@ -162,11 +162,11 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 
                 // Placement rects are fractions of the root canvas size, so they are scaled by it
                 // here.
-                Vector2 ants = (rt.root.transform as RectTransform).sizeDelta;
+                Vector2 canvasSize = (rt.root.transform as RectTransform).sizeDelta;
                 
                 // Neither side of the collider may exceed 30% of the canvas width, e.g. 1920 wide
                 // gives 576.
-                float hard = ants.x*0.3f;
+                float hard = canvasSize.x*0.3f;
 
                 // Picture types get a square collider taken from the shorter side of the rect,
                 // with a framed background image behind it.
@@ -175,11 +175,11 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                     if (r.width > r.height)
                     {
                         // The 50 taken off leaves room around the picture inside the frame.
-                        bxcoll.size = new Vector3(r.height * ants.y - 50, r.height * ants.y - 50, 1);
+                        bxcoll.size = new Vector3(r.height * canvasSize.y - 50, r.height * canvasSize.y - 50, 1);
                     }
                     else
                     {
-                        bxcoll.size = new Vector3(r.width * ants.x, r.width * ants.x, 1);
+                        bxcoll.size = new Vector3(r.width * canvasSize.x, r.width * canvasSize.x, 1);
                     }
                     
                     if (bxcoll.size.y  > hard)
@@ -205,7 +205,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 }
                 else
                 {
-                    bxcoll.size = new Vector3(r.size.x * ants.x, r.size.y * ants.y, 1 );
+                    bxcoll.size = new Vector3(r.size.x * canvasSize.x, r.size.y * canvasSize.y, 1 );
                     
                     if (bxcoll.size.y  > hard)
                     {
