@@ -145,23 +145,23 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 			// and 3, and 4 gives a single 4 with no second block.
 			int val5 = _val1 > 5 ? 5 : _val1;
 			int valX = _val1 > 5 ? _val1 - 5 : 0;
-			var quby = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
-			quby.SetValue(val5);
-			quby.transform.SetParent(_root.transform);
-			quby.transform.localScale = Vector3.one;
-			quby.transform.localPosition = Vector3.zero;
-			_v5 = quby;
+			var dice = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+			dice.SetValue(val5);
+			dice.transform.SetParent(_root.transform);
+			dice.transform.localScale = Vector3.one;
+			dice.transform.localPosition = Vector3.zero;
+			_v5 = dice;
 
 			// The second block exists only above 5; _vX is nulled otherwise so a block left from a
 			// previous round is never animated.
 			if (valX > 0)
 			{
-				quby = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
-				quby.SetValue(valX);
-				quby.transform.SetParent(_root.transform);
-				quby.transform.localScale = Vector3.one;
-				quby.transform.localPosition = new Vector3(0f, 2.5f, 0f);
-				_vX = quby;
+				dice = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefab);
+				dice.SetValue(valX);
+				dice.transform.SetParent(_root.transform);
+				dice.transform.localScale = Vector3.one;
+				dice.transform.localPosition = new Vector3(0f, 2.5f, 0f);
+				_vX = dice;
 			}
 			else
 			{
