@@ -313,8 +313,8 @@ namespace TalreLin.School.Activities.CountingShape2_Quiz
                 // A number card is shown at the end of each group and on the last object, so the
                 // child sees the running total.
                 bool lHasANumberCard = CountingShapeShowError.IsAEndOfGroup(i + 1) || i + 1 == m_ChildAnswer;
-                CountingShapeGoToBoite libject = new CountingShapeGoToBoite(lObject, l_TargetBoite, i + 1, l_DelayBeforePutInBoite, lHasANumberCard);
-                lAction.AddAction(libject);
+                CountingShapeGoToBoite lGoToBoite = new CountingShapeGoToBoite(lObject, l_TargetBoite, i + 1, l_DelayBeforePutInBoite, lHasANumberCard);
+                lAction.AddAction(lGoToBoite);
 
                 if (lHasANumberCard)
                 {
