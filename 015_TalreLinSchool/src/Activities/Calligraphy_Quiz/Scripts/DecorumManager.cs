@@ -166,7 +166,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 
                 // Neither side of the collider may exceed 30% of the canvas width, e.g. 1920 wide
                 // gives 576.
-                float hard = canvasSize.x*0.3f;
+                float maxColliderSize = canvasSize.x*0.3f;
 
                 // Picture types get a square collider taken from the shorter side of the rect,
                 // with a framed background image behind it.
@@ -182,13 +182,13 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                         bxcoll.size = new Vector3(r.width * canvasSize.x, r.width * canvasSize.x, 1);
                     }
                     
-                    if (bxcoll.size.y  > hard)
+                    if (bxcoll.size.y  > maxColliderSize)
                     {
-                        bxcoll.size = new Vector3(bxcoll.size.x, hard, 1);
+                        bxcoll.size = new Vector3(bxcoll.size.x, maxColliderSize, 1);
                     }
-                    if (bxcoll.size.x > hard)
+                    if (bxcoll.size.x > maxColliderSize)
                     {
-                        bxcoll.size = new Vector3(hard, bxcoll.size.y, 1);                    
+                        bxcoll.size = new Vector3(maxColliderSize, bxcoll.size.y, 1);                    
                     }
                     
                     Image i = go.AddComponent<Image>();
@@ -207,13 +207,13 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 {
                     bxcoll.size = new Vector3(r.size.x * canvasSize.x, r.size.y * canvasSize.y, 1 );
                     
-                    if (bxcoll.size.y  > hard)
+                    if (bxcoll.size.y  > maxColliderSize)
                     {
-                        bxcoll.size = new Vector3(bxcoll.size.x, hard, 1);
+                        bxcoll.size = new Vector3(bxcoll.size.x, maxColliderSize, 1);
                     }
-                    if (bxcoll.size.x > hard)
+                    if (bxcoll.size.x > maxColliderSize)
                     {
-                        bxcoll.size = new Vector3(hard, bxcoll.size.y, 1);
+                        bxcoll.size = new Vector3(maxColliderSize, bxcoll.size.y, 1);
                         
                     }
                 }
