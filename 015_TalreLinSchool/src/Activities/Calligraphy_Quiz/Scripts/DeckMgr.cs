@@ -41,16 +41,16 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
         {
             for (int i = 0; i < _il.m_CellNumber; ++i)
             {
-                ScCardBase tmp = m_CardMgr.Create(m_LayoutMgr.GetPlacement()[i], _il.m_NumberTarget, _il.m_LCardLine[i], _parent, _il.m_LCardSize[i]);
-                m_Deck.Add(tmp);
-                tmp.EndDrawCardEvent += mDecorumManager.SetBGCardWithNumber;
-                tmp.EndDrawCardEvent += OneSuccess;
-                tmp.EndDrawCardEvent += (Image Img) =>
+                ScCardBase card = m_CardMgr.Create(m_LayoutMgr.GetPlacement()[i], _il.m_NumberTarget, _il.m_LCardLine[i], _parent, _il.m_LCardSize[i]);
+                m_Deck.Add(card);
+                card.EndDrawCardEvent += mDecorumManager.SetBGCardWithNumber;
+                card.EndDrawCardEvent += OneSuccess;
+                card.EndDrawCardEvent += (Image Img) =>
                 {
                     NbrSoundMgr.PlayNumber(_il.m_NumberTarget, NbrSoundMgr.Option.BASE);
                 };
 
-                tmp.EndFailCardEvent += OneFail;
+                card.EndFailCardEvent += OneFail;
             }
 
             m_AtLeastOneFailed = false;
