@@ -33,14 +33,14 @@ namespace TalreLin.School.Activities.Equation_Quiz
             // A copy without Dragable is shown in the slot, and the incoming object is destroyed,
             // so the caller's instance does not persist.
             GameObject go = instantiator.InstantiatePrefab(_vlb.gameObject);
-            ValuableBase temp = go.GetComponent<ValuableBase>();
+            ValuableBase copy = go.GetComponent<ValuableBase>();
             go.DestroyAll<Dragable>();
-            base.SetAnswer(temp);
-            temp.transform.parent = transform;
-            temp.transform.localPosition = Vector3.zero;
-            temp.transform.localScale = Vector3.one;
+            base.SetAnswer(copy);
+            copy.transform.parent = transform;
+            copy.transform.localPosition = Vector3.zero;
+            copy.transform.localScale = Vector3.one;
             m_Rnd.SetActive(false);
-            instantiator.InstantiateComponent<RendererAnchor>(temp.gameObject).Compute();
+            instantiator.InstantiateComponent<RendererAnchor>(copy.gameObject).Compute();
             Destroy(_vlb.gameObject);
         }
 
