@@ -254,13 +254,13 @@ namespace TalreLin.School.Activities.Equation_Quiz
 
         ValuableOperatorBase CreateOperation_LLL(GameObject _Go1, GameObject _Go2, ValuableOperatorBase _vlb, GameObject _GoWhichFillsTheSlot = null, bool isRight = false)
         {
-            ValuableOperatorBase temp = instantiator.InstantiatePrefabForComponent<ValuableOperatorBase>(_vlb);
-            temp.m_Vertical = true;
-            temp.m_Decal = false;
+            ValuableOperatorBase operation = instantiator.InstantiatePrefabForComponent<ValuableOperatorBase>(_vlb);
+            operation.m_Vertical = true;
+            operation.m_Decal = false;
             if (_GoWhichFillsTheSlot != null)
-                temp.SetGO(_Go1, _Go2, _GoWhichFillsTheSlot,isRight);
-            else temp.SetGO(_Go1, _Go2);
-            return temp;
+                operation.SetGO(_Go1, _Go2, _GoWhichFillsTheSlot,isRight);
+            else operation.SetGO(_Go1, _Go2);
+            return operation;
         }
 
         ValuableOperatorBase ConfigOperator(ValuableOperatorBase _vO, OperationConfig _conf)
@@ -406,13 +406,13 @@ namespace TalreLin.School.Activities.Equation_Quiz
 
         ValuableBase GetRep(string _rep)
         {
-            GameObject temp = m_VlBk.GetElement(_rep);
-            if (temp == null)
+            GameObject element = m_VlBk.GetElement(_rep);
+            if (element == null)
             {
                 Debug.Log(_rep);
-                temp = m_VlBk.GetElement("Interro");
+                element = m_VlBk.GetElement("Interro");
             }
-            return temp.GetComponent<ValuableBase>();
+            return element.GetComponent<ValuableBase>();
         }
 
         ValuableOperatorBase GetVlbOpe(OperationConfig _opC)
@@ -565,11 +565,11 @@ namespace TalreLin.School.Activities.Equation_Quiz
         {
             GameObject go = null;
          
-                ValuableBase temp = instantiator.InstantiatePrefabForComponent<ValuableBase>(_rep);
-                temp.SetValue(_Value);
-                go = temp.gameObject;
+                ValuableBase valuable = instantiator.InstantiatePrefabForComponent<ValuableBase>(_rep);
+                valuable.SetValue(_Value);
+                go = valuable.gameObject;
 
-                Pack(temp.LChild);
+                Pack(valuable.LChild);
                 if (go.GetComponent<BoxCollider>() != null)
                     go.GetComponent<BoxCollider>().FitWithRenderer();
                 Dragable drg = go.GetComponentRecu<Dragable>();
