@@ -106,10 +106,10 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
             {
                 bottomNumber += Random.Range(3, maxStep + 1);
                 bottomNumber = Mathf.Clamp(bottomNumber, 0, maxStep);
-                int exist = GetNextMandatory(0, maxStep);
-                if (exist != -1)
+                int mandatory = GetNextMandatory(0, maxStep);
+                if (mandatory != -1)
                 {
-                    bottomNumber = Mathf.Clamp(bottomNumber, 0, exist);
+                    bottomNumber = Mathf.Clamp(bottomNumber, 0, mandatory);
                 }
                 bottomNumberStart = bottomNumber;
             }
