@@ -286,8 +286,8 @@ namespace TalreLin.School.Activities.GroupingMachine_Quiz
                     for (var i = 0; i < amount; i++)
                     {
                         formationIndex++;
-                        var valuableBase2 = appleSpawnerController.SpawnAtPos(spawnPosition + GetGridFormationSpawnOffsetForIndex(formationIndex), 1);
-                        initialEntities.Add(valuableBase2.gameObject);
+                        var apple = appleSpawnerController.SpawnAtPos(spawnPosition + GetGridFormationSpawnOffsetForIndex(formationIndex), 1);
+                        initialEntities.Add(apple.gameObject);
                     }
                     break;
                 case Representation.PlaceValueCubes:
