@@ -87,19 +87,19 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Entities
         /// </summary>
         private void OnBecameInvisible()
         {
-            bool players = true;
+            bool noneVisible = true;
             foreach (var v in visibilities)
             {
                 if (v.Visible)
                 {
-                    players = false;
+                    noneVisible = false;
                     break;
                 }
             }
             // A platform that was seen once and has no visible child now may be destroyed, but
             // never while its explosion is playing.
             canBeDestroyed = (hasBeenUsed
-                           && players)
+                           && noneVisible)
                            && !Exploded;
         }
 
