@@ -310,7 +310,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 // out again once it leaves. Removing the last child leaves the others in place.
                 var needsUpdateDropZone = cangeItemIndex != customerChangeDropZone.transform.childCount - 1;
                 
-                var localPosition = clickedItem.transform.position;
+                var worldPosition = clickedItem.transform.position;
 
                 // The drawer decides which box receives the item. The item is parented to that box
                 // before the target slot is read, so childCount - 1 is its own new slot.
@@ -321,7 +321,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 // The start point is converted into drawer-box space because this Move call takes
                 // local positions. The call in the else branch passes true and uses world
                 // positions.
-                Vector3 startPosition = drawerBox.transform.InverseTransformPoint(localPosition);
+                Vector3 startPosition = drawerBox.transform.InverseTransformPoint(worldPosition);
                 Vector3 endPosition = drawerBox.GetComponent<IDistributor>().GetPosition(drawerBox.transform.childCount - 1);
 
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
@@ -340,7 +340,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 // apparent size.
                 itemScaleMap[touchable.gameObject] = touchable.transform.localScale;
 
-                Vector3 localPosition = clickedItem.transform.position;
+                Vector3 worldPosition = clickedItem.transform.position;
                 
                 IDistributor customerChangeDistributor = customerChangeDropZone.GetComponent<IDistributor>();
 
@@ -353,7 +353,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyFly);
-                clickedItem.StartCoroutine(AnimationUtils.Move(clickedItem.transform, localPosition, endPosition, 0.8f, Ease.ElasticOut, Ease.ElasticOut, true));
+                clickedItem.StartCoroutine(AnimationUtils.Move(clickedItem.transform, worldPosition, endPosition, 0.8f, Ease.ElasticOut, Ease.ElasticOut, true));
             }
         }
 
@@ -423,7 +423,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
 
             if (touchableBounds.Intersects(dropZonebounds))
             {
-                Vector3 localPosition = currencyItem.transform.position;
+                Vector3 worldPosition = currencyItem.transform.position;
                 
                 IDistributor customerChangeDistributor = customerChangeDropZone.GetComponent<IDistributor>();
 
@@ -436,7 +436,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyFly);
-                currencyItem.StartCoroutine(AnimationUtils.Move(currencyItem.transform, localPosition, endPosition, 0.8f, Ease.ElasticOut, Ease.ElasticOut, true));
+                currencyItem.StartCoroutine(AnimationUtils.Move(currencyItem.transform, worldPosition, endPosition, 0.8f, Ease.ElasticOut, Ease.ElasticOut, true));
             }
             else
             {
@@ -448,7 +448,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                     needsUpdateLayout = false;
                 }
                 
-                Vector3 localPosition = currencyItem.transform.position;
+                Vector3 worldPosition = currencyItem.transform.position;
 
                 CashRegisterDrawerBox drawerBox = cashRegister.Drawer.AddCurrencyItem(currencyItem, false);
                 currencyItem.transform.SetParent(drawerBox.transform);
@@ -456,7 +456,7 @@ namespace TalreLin.School.Activities.Customer_Quiz
                 // written when the item first left the drawer.
                 currencyItem.transform.localScale = itemScaleMap[currencyItem.gameObject];
 
-                Vector3 startPosition = drawerBox.transform.InverseTransformPoint(localPosition);
+                Vector3 startPosition = drawerBox.transform.InverseTransformPoint(worldPosition);
                 Vector3 endPosition = drawerBox.GetComponent<IDistributor>().GetPosition(drawerBox.transform.childCount - 1);
 
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
@@ -940,12 +940,12 @@ namespace TalreLin.School.Activities.Customer_Quiz
 
             foreach (var currency in customerCurrencyItems)
             {
-                Vector3 localPosition = currency.transform.position;
+                Vector3 worldPosition = currency.transform.position;
 
                 CashRegisterDrawerBox drawerBox = cashRegister.Drawer.AddCurrencyItem(currency, false);
                 currency.transform.SetParent(drawerBox.transform);
                 Vector3 endPosition = drawerBox.GetComponent<IDistributor>().GetPosition(drawerBox.transform.childCount - 1);
-                Vector3 startPosition = drawerBox.transform.InverseTransformPoint(localPosition);
+                Vector3 startPosition = drawerBox.transform.InverseTransformPoint(worldPosition);
 
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyFly);
@@ -966,12 +966,12 @@ namespace TalreLin.School.Activities.Customer_Quiz
             foreach (Transform currencyTransform in customerChangeDropZone)
             {
                 CurrencyItem currency = currencyTransform.GetComponent<CurrencyItem>();
-                Vector3 localPosition = currency.transform.position;
+                Vector3 worldPosition = currency.transform.position;
                 Vector3 endPosition = customer.MoneyContainer.position;
 
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyFly);
-                currency.StartCoroutine(AnimationUtils.Move(currency.transform, localPosition, endPosition, 0.5f, Ease.ElasticOut, Ease.ElasticOut, true));
+                currency.StartCoroutine(AnimationUtils.Move(currency.transform, worldPosition, endPosition, 0.5f, Ease.ElasticOut, Ease.ElasticOut, true));
                 coroutine = currency.StartCoroutine(AnimationUtils.Scale(currency.transform, currency.transform.localScale.x, currency.transform.localScale.x / 4, 0.5f, Ease.QuadIn, Ease.QuadIn, Ease.QuadIn));
                 yield return new WaitForSeconds(0.2f);
             }
@@ -992,12 +992,12 @@ namespace TalreLin.School.Activities.Customer_Quiz
             Coroutine coroutine = null;
             foreach (var currency in customerCurrencyItems)
             {
-                Vector3 localPosition = currency.transform.position;
+                Vector3 worldPosition = currency.transform.position;
                 Vector3 endPosition = customer.MoneyContainer.position;
 
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyDrop);
                 SoundMgr.PlaySoundOnCam(soundSettings.moneyFly);
-                currency.StartCoroutine(AnimationUtils.Move(currency.transform, localPosition, endPosition, 0.5f, Ease.ElasticOut, Ease.ElasticOut, true));
+                currency.StartCoroutine(AnimationUtils.Move(currency.transform, worldPosition, endPosition, 0.5f, Ease.ElasticOut, Ease.ElasticOut, true));
                 coroutine = currency.StartCoroutine(AnimationUtils.Scale(currency.transform, currency.transform.localScale.x, currency.transform.localScale.x / 4, 0.5f, Ease.QuadIn, Ease.QuadIn, Ease.QuadIn));
                 yield return new WaitForSeconds(0.2f);
             }
