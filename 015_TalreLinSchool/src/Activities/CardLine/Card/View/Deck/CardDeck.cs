@@ -257,14 +257,14 @@ namespace TalreLin.School.Activities.CardLine.Card.View.Deck
 			// This stops every coroutine on this component, not only the moves. The new moves
 			// start from the current positions.
 			StopAllCoroutines();
-			// table counts cards placed and slot counts slots placed. Open slots take
+			// cardIndex counts cards placed and slot counts slots placed. Open slots take
 			// slotContainer children in row order, whatever their slot index.
-			for (int index = 0, table = 0, slot = 0; index < ElementCount; index++)
+			for (int index = 0, cardIndex = 0, slot = 0; index < ElementCount; index++)
 			{
 				bool isSlot = slotIndex1 == index || slotIndex2 == index;
 				// Slots move in a fifth of the time, e.g. 0.4 s becomes 0.08 s.
 				float duration = isSlot ? easingDuration * 0.2f : easingDuration;
-				Transform target = isSlot ? slotContainer.GetChild(slot) : cardContainer.GetChild(table);
+				Transform target = isSlot ? slotContainer.GetChild(slot) : cardContainer.GetChild(cardIndex);
 				// A slot reset to x = 0 by HideSlots snaps into place instead of sliding out from
 				// the centre.
 				if (!easing || (isSlot && target.localPosition.x == 0))
@@ -275,7 +275,7 @@ namespace TalreLin.School.Activities.CardLine.Card.View.Deck
 				{
 					StartCoroutine(AnimationUtils.Move(target, target.localPosition, GetElememtLocalPositionAt(index), duration, easingFunction, easingFunction));
 				}
-				table += isSlot ? 0 : 1;
+				cardIndex += isSlot ? 0 : 1;
 				slot += isSlot ? 1 : 0;
 			}
 			UpdateLayoutCacheValues();
