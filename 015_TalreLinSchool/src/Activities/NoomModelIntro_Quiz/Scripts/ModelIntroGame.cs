@@ -228,17 +228,17 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
       // Example: 7 and 3 offer 7.
       if (m_MdlMgr.m_CurrentModel.LKeys.Count == 2)
       {
-        var num1 = PlopAnswer_LL(Mathf.Max(m_CurrentValue1, m_CurrentValue2), new Vector3(-4.5f,
+        var largerNums = PlopAnswer_LL(Mathf.Max(m_CurrentValue1, m_CurrentValue2), new Vector3(-4.5f,
         0, 0));
-        m_LGoInput.Add(num1.gameObject);
+        m_LGoInput.Add(largerNums.gameObject);
       }
       else
       {
         // Otherwise both original values are offered, second on the left and first on the right.
-        var num1 = PlopAnswer_LL(this.m_CurrentValue2, new Vector3(-4.5f, 0.0f, 0), "Prefab/NumsEat");
-        var num0 = PlopAnswer_LL(this.m_CurrentValue1, new Vector3(4.5f, 0.0f, 0), "Prefab/NumsEat");
-        this.m_LGoInput.Add(num1.gameObject);
-        this.m_LGoInput.Add(num0.gameObject);
+        var secondNums = PlopAnswer_LL(this.m_CurrentValue2, new Vector3(-4.5f, 0.0f, 0), "Prefab/NumsEat");
+        var firstNums = PlopAnswer_LL(this.m_CurrentValue1, new Vector3(4.5f, 0.0f, 0), "Prefab/NumsEat");
+        this.m_LGoInput.Add(secondNums.gameObject);
+        this.m_LGoInput.Add(firstNums.gameObject);
       }
 
       for (int i = 0; i < m_LGoInput.Count; i++)
