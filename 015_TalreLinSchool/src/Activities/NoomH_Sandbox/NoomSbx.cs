@@ -35,8 +35,7 @@ namespace TalreLin.School.Activities.NoomH_Sandbox
 		{
 			base.ComputeConfig(config);
 
-			var tmpSpecificConfig = config;
-			m_Grid.gameObject.SetActive(tmpSpecificConfig.Grid);
+			m_Grid.gameObject.SetActive(config.Grid);
 		}
 
 		private void ComputeDragNums(Nums _n)
