@@ -33,11 +33,11 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
             {
               // Jumps are differences of consecutive points; a negative one is written as minus
               // its magnitude.
-              double num = (double) (_strategy.Points[index].DecimalValue - _strategy.Points[index - 1].DecimalValue);
-              if (num >= 0.0)
-                stringBuilder.AppendFormat(" + {0}", num);
+              double jump = (double) (_strategy.Points[index].DecimalValue - _strategy.Points[index - 1].DecimalValue);
+              if (jump >= 0.0)
+                stringBuilder.AppendFormat(" + {0}", jump);
               else
-                stringBuilder.AppendFormat(" - {0}", -num);
+                stringBuilder.AppendFormat(" - {0}", -jump);
             }
           }
           // A single point yields only its value with no equals part.
