@@ -34,20 +34,20 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox.Achievements
       Achievement instance = ScriptableObject.CreateInstance<Achievement>();
       instance.name = resource;
       instance.ThumbnailType = AchievementThumbnailType.Image;
-      string str = match.Groups["expression"].Value;
+      string expression = match.Groups["expression"].Value;
       ExpressionAnalyser expressionAnalyser = new ExpressionAnalyser();
-      expressionAnalyser.ProcessExpression(str);
+      expressionAnalyser.ProcessExpression(expression);
       // A binary expression such as 5*6 yields exactly two operand tokens; any other count is
       // rejected.
       if (expressionAnalyser.OperandTokens.Count != 2)
-        throw new ArgumentException(resource + " is invalid, SOLVE : Invalid syntax for " + str + ", only one argument accepted. (i.e : SOLVE_5*6 SOLVE_3/4 SOLVE_30+28 SOLVE_13-6)");
+        throw new ArgumentException(resource + " is invalid, SOLVE : Invalid syntax for " + expression + ", only one argument accepted. (i.e : SOLVE_5*6 SOLVE_3/4 SOLVE_30+28 SOLVE_13-6)");
       AchievementNumberLineStrategySolve achivement = instance.AddComponent<AchievementNumberLineStrategySolve>();
       State.NumberLineStrategySolveState target = new State.NumberLineStrategySolveState();
       // Every strategy parsed from the expression is kept, so any of them can count as a match in
       // the state comparison.
-      target.strategies = StrategyStringParser.ParseStrategyData(str);
-      target.correctAnswerPoint = StrategyStringParser.GetCurrentNumberLinePoint(str);
-      achivement.Expression = str;
+      target.strategies = StrategyStringParser.ParseStrategyData(expression);
+      target.correctAnswerPoint = StrategyStringParser.GetCurrentNumberLinePoint(expression);
+      achivement.Expression = expression;
       achivement.Target = target;
       return instance;
     }
