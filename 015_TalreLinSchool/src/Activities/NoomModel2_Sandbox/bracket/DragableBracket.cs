@@ -41,7 +41,7 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox.bracket
 
 		protected override float Grid_LL(float _pos, float _grid, float _decal)
 		{
-			float num = Mathf.Abs(_pos);
+			float absPos = Mathf.Abs(_pos);
 			System.Func<float, int> floorFunc;
 			// Negative positions round down and positive ones up, so snapping always moves away
 			// from zero.
@@ -53,7 +53,7 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox.bracket
 			{
 				floorFunc = Mathf.CeilToInt;
 			}
-			return AppUtils.NbrV_LL(ref num, _grid, floorFunc) * _grid * Mathf.Sign(_pos) + _decal;
+			return AppUtils.NbrV_LL(ref absPos, _grid, floorFunc) * _grid * Mathf.Sign(_pos) + _decal;
 		}
 
 		public override Vector3 GetPosGrided(Vector3 _pos)
