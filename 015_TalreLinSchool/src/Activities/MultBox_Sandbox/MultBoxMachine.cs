@@ -82,8 +82,8 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 			ComputeValueInEachArea();
 			m_Equation.ComputeText(m_Multiplicand, m_Multiplier, m_Result, m_ValueOnCenter, m_MultiplicandIsFound, m_ResultIsFound);
 
-			string text1 = TalreLin.AccountServices.Localization.LegacyLocalizationManager.Get("Math.Times");
-			string textToDisplay = string.Join(" ", m_Multiplier.ToString(), text1, m_Multiplicand.ToString());
+			string timesText = TalreLin.AccountServices.Localization.LegacyLocalizationManager.Get("Math.Times");
+			string textToDisplay = string.Join(" ", m_Multiplier.ToString(), timesText, m_Multiplicand.ToString());
 			
 			m_ResultDisplayer.SetEquation(textToDisplay);
 			m_ResultDisplayer.SetResult(m_Result.ToString());
