@@ -130,9 +130,9 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 
         public void ObjCreatedWithPipe(GameObject _go, PipeBase _emitingPipe)
         {
-            MultBoxMovement obj = instantiator.InstantiateComponent<MultBoxMovement>(_go);
-            obj.m_EmitingPipe = (_emitingPipe as PipeVlb);
-            obj.OnCreation(m_Machine);
+            MultBoxMovement movement = instantiator.InstantiateComponent<MultBoxMovement>(_go);
+            movement.m_EmitingPipe = (_emitingPipe as PipeVlb);
+            movement.OnCreation(m_Machine);
         }
 
         public void AddOneToMultiplier(bool m_IsUpButton)
