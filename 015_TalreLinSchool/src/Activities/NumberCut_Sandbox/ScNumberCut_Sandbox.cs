@@ -115,7 +115,6 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
             {
                 TouchClone clone = components[i];
                 GameObject gameObject = clone.gameObject;
-                TouchClone clone2 = clone;
                 // Destroy is deferred to the end of the frame, so the old box collider and the new
                 // trigger sphere both exist until then.
                 UnityEngine.Object.Destroy(gameObject.GetComponent<BoxCollider>());
@@ -133,7 +132,7 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
                     // because the handler stays on the key.
                     if (this.m_State == ScNumberCut_Sandbox.State.AskTotalNumber)
                     {
-                        ValuableNumbers componentRecu = clone2.gameObject.GetComponentRecu<ValuableNumbers>();
+                        ValuableNumbers componentRecu = clone.gameObject.GetComponentRecu<ValuableNumbers>();
                         // Key values are stored as floats and rounded to the nearest whole number.
                         SetTotalNumber(Mathf.RoundToInt(componentRecu.Value));
                         this.SetState_DoDecomposition();
