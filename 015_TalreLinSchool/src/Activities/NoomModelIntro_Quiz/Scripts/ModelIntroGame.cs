@@ -52,13 +52,13 @@ namespace TalreLin.School.Activities.NoomModelIntro_Quiz.Scripts
     /// </summary>
     void AddEqtDsp(ModelBase _model) {
       string s = _model.ToString();
-      TextMesh asd = this.instantiator.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
-      asd.text = s.ToString();
-      asd.transform.parent = _model.transform;
-      asd.transform.position = _model.GetMdlPos() + new Vector3(0, -0.15f, 0);
+      TextMesh label = this.instantiator.InstantiatePrefabForComponent<TextMesh>(m_EqtDsl);
+      label.text = s.ToString();
+      label.transform.parent = _model.transform;
+      label.transform.position = _model.GetMdlPos() + new Vector3(0, -0.15f, 0);
       // Tagged "DoNotBounds" so the label is kept out of bounds computed over the model.
-      asd.gameObject.tag = "DoNotBounds";
-      this.m_CurrentEqtDsp = asd;
+      label.gameObject.tag = "DoNotBounds";
+      this.m_CurrentEqtDsp = label;
     }
 
     private List<GameObject> m_LGoModel = new List<GameObject>();
