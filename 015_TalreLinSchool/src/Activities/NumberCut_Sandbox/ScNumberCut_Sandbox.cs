@@ -503,8 +503,8 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
         /// </summary>
         private void ChangeTotal()
         {
-            int toto = Mathf.RoundToInt(m_SpotUp.Value);
-            SetTotalNumber(toto);
+            int total = Mathf.RoundToInt(m_SpotUp.Value);
+            SetTotalNumber(total);
             this.SetState_DoDecomposition();
         }
         /// <summary>
