@@ -48,10 +48,8 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
         // Previous quiz's handlers are detached so a reused quiz does not fire twice on the next
         // answer.
         this.currentQuiz.Reset();
-        NumberLineStrategyQuizBase rightQuiz = this.currentQuiz;
-        rightQuiz.OnRightAnswer = (Action) Delegate.Remove(rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
-        NumberLineStrategyQuizBase wrongQuiz = this.currentQuiz;
-        wrongQuiz.OnWrongAnswer = (Action) Delegate.Remove(wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
+        this.currentQuiz.OnRightAnswer = (Action) Delegate.Remove(this.currentQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
+        this.currentQuiz.OnWrongAnswer = (Action) Delegate.Remove(this.currentQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
       }
       this.ConfigureNewQuiz(config);
     }
@@ -66,11 +64,9 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
       if (currentQuiz == null)
         throw new Exception("NumberLineStrategy Quiz : No quiz controller found for " + _conf.QuizSolveType);
       this.equationViewToggle.Disable(_conf.DisableEquationView);
-      NumberLineStrategyQuizBase rightQuiz = this.currentQuiz;
       // Handlers are attached before ConfigureQuiz so answers raised during setup are not missed.
-      rightQuiz.OnRightAnswer = (Action) Delegate.Combine(rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
-      NumberLineStrategyQuizBase wrongQuiz = this.currentQuiz;
-      wrongQuiz.OnWrongAnswer = (Action) Delegate.Combine(wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
+      this.currentQuiz.OnRightAnswer = (Action) Delegate.Combine(this.currentQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
+      this.currentQuiz.OnWrongAnswer = (Action) Delegate.Combine(this.currentQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
       this.currentQuiz.ConfigureQuiz(_conf);
     }
 
@@ -100,10 +96,8 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
     {
       if (currentQuiz != null)
       {
-        NumberLineStrategyQuizBase rightQuiz = this.currentQuiz;
-        rightQuiz.OnRightAnswer = (Action) Delegate.Remove(rightQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
-        NumberLineStrategyQuizBase wrongQuiz = this.currentQuiz;
-        wrongQuiz.OnWrongAnswer = (Action) Delegate.Remove(wrongQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
+        this.currentQuiz.OnRightAnswer = (Action) Delegate.Remove(this.currentQuiz.OnRightAnswer, new Action(this.OnQuizRightAnswer));
+        this.currentQuiz.OnWrongAnswer = (Action) Delegate.Remove(this.currentQuiz.OnWrongAnswer, new Action(this.WrongAnswer));
       }
       this.endAnim.End -= new FeedbackPlayer.AnimationPlayerEvent(this.RightAnswer);
     }
