@@ -339,8 +339,8 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 
 			serie.AddAction(m_CtnMgr.Close_LL(0f, false, true));
 
-			ActionDelegate ccac = new ActionDelegate();
-			ccac.StartActionEvent += delegate ()
+			ActionDelegate setupQuestion = new ActionDelegate();
+			setupQuestion.StartActionEvent += delegate ()
 			{
 				m_CrtCpt.gameObject.SetActive(false);
 				m_VlbQ.gameObject.SetActive(m_QuestionVisual);
@@ -349,7 +349,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 
 				SetEqt_LL(m_Val1LL.ToString(), " " + m_Sign + " ", m_Val2LL.ToString(), " " + EquationQuizUtility.UnknownVariableLiteral + " ", "=");
 			};
-			serie.AddAction(ccac);
+			serie.AddAction(setupQuestion);
 
 			serie.AddAction(m_CtnMgr.Open_LL());
 
@@ -412,12 +412,12 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 		{
 			ActionSerie serie = new ActionSerie();
 
-			ActionDelegate ccds = new ActionDelegate();
-			ccds.StartActionEvent += delegate ()
+			ActionDelegate hideDeck = new ActionDelegate();
+			hideDeck.StartActionEvent += delegate ()
 			{
 				m_Deck.gameObject.SetActive(false);
 			};
-			serie.AddAction(ccds);
+			serie.AddAction(hideDeck);
 
 			serie.AddAction(m_CtnMgr.Open_LL(false));
 
@@ -428,14 +428,14 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 
 
 
-			ActionDelegate ava = new ActionDelegate();
-			ava.StartActionEvent += delegate ()
+			ActionDelegate showQuestion = new ActionDelegate();
+			showQuestion.StartActionEvent += delegate ()
 			{
 				m_VlbQ.gameObject.SetActive(true);
 				m_RA.Compute();
 
 			};
-			serie.AddAction(ava);
+			serie.AddAction(showQuestion);
 
 			float def_time = (m_QuestionVisual) ? 0.5f : 1f;
 			serie.AddAction(new ActionWait(def_time));
