@@ -42,14 +42,14 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script
 
             // Whether the bar was moving before this frame's block update. A landing counts as an
             // impact only when it follows movement.
-            bool hasCantMove = IsMoving();
+            bool wasMoving = IsMoving();
             for (int idblock = 0; idblock < m_LBlock.Count; idblock++)
             {
                 m_LBlock[idblock].Update(_max, _max*3);
             }
 
 
-            DoPossibleFallAndImpact(hasCantMove);
+            DoPossibleFallAndImpact(wasMoving);
             // At most one dead block is removed per frame, so several dead blocks take several
             // frames to clear.
             for (int idBlock = 0; idBlock < m_LBlock.Count; idBlock++)
