@@ -214,7 +214,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
             // The add button takes the colour at index slot count, which is the next slot's index.
             plusRT.GetComponent<ImagePhotoshop>().ColorTint = GetColor(data.CurrentSnapshotSlotCount, ColorType.Edge);
             // At most six categories, so the add button is hidden at six.
-            plusRT.gameObject.SetActive(data.CurrentSnapshotSlotCount < 6);
+            plusRT.gameObject.SetActive(data.CurrentSnapshotSlotCount < maxBucket);
         }
 
         // ==========================================================================
