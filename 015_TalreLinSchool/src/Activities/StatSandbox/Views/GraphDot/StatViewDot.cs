@@ -185,7 +185,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphDot
 			else
 				addCatego = ConstructButton(labelsRT, RectTransformAnchorPosition.BottomLeft, ButtonType.PlusCatego, 0);
 			// The add-category button is hidden once six categories exist.
-			addCatego.gameObject.SetActive(data.CurrentSnapshotSlotCount < 6);
+			addCatego.gameObject.SetActive(data.CurrentSnapshotSlotCount < maxBucket);
 			//// Destroy useless segment children, then construct missing ones
 			int i2;
 			// There are always one fewer segment than dots. With zero dots, nothing is trimmed and
