@@ -151,7 +151,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 				addBtn = ConstructButton(labelsParentRT, RectTransformAnchorPosition.StretchBottomCorners, ButtonType.PlusCatego, 0);
 			}
 			// Six is the slot limit: the add button is hidden once every colour is used.
-			addBtn.gameObject.SetActive(data.CurrentSnapshotSlotCount < 6);
+			addBtn.gameObject.SetActive(data.CurrentSnapshotSlotCount < maxBucket);
 		}
 		private void RefreshPieParts(RectTransform thisRT)
 		{
@@ -210,7 +210,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 			int count = labelsRT.childCount;
 			// At the slot limit the add button is hidden, so it is not counted when centring the
 			// row of labels.
-			if (data.CurrentSnapshotSlotCount >= 6)
+			if (data.CurrentSnapshotSlotCount >= maxBucket)
 			{
 				count--;
 			}
