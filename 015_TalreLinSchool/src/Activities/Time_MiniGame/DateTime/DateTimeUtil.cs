@@ -128,22 +128,22 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 
 		public static float GetDayOfWeekAngle(System.DateTime dt, bool continuous = true) {
 			// Monday is 0 degrees; Sunday (value 0) becomes -51.4 and is moved to 308.6 degrees.
-			float angle = ((int)dt.DayOfWeek - 1) * 360f / 7f;
+			float angle = ((int)dt.DayOfWeek - 1) * 360f / DAYS_PER_WEEK;
 			if (angle < 0)
 				angle += 360;
 			if (continuous) {
-				angle += dt.Hour * 360f / 24f / 7f;
-				angle += dt.Minute * 360f / 60f / 24f / 7f;
+				angle += dt.Hour * 360f / 24f / DAYS_PER_WEEK;
+				angle += dt.Minute * 360f / 60f / 24f / DAYS_PER_WEEK;
 			}
 			return angle;
 		}
 
 		public static float GetDayOfWeekAngle(System.DateTime dt, ref float angleDayComplete) {
 			float angleFraction;
-			angleDayComplete = ((int)dt.DayOfWeek - 1) * 360f / 7f;
+			angleDayComplete = ((int)dt.DayOfWeek - 1) * 360f / DAYS_PER_WEEK;
 			if (angleDayComplete < 0)
 				angleDayComplete += 360;
-			angleFraction = angleDayComplete + dt.Hour * 360f / 24f / 7f + dt.Minute * 360f / 60f / 24f / 7f;
+			angleFraction = angleDayComplete + dt.Hour * 360f / 24f / DAYS_PER_WEEK + dt.Minute * 360f / 60f / 24f / DAYS_PER_WEEK;
 			return angleFraction;
 		}
 
@@ -242,7 +242,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 				angleDay += 360;
 
 			System.DateTime _nextDateTime = sourceDT;
-			int _j = Mathf.FloorToInt((angleDay) * 7 / 360f);
+			int _j = Mathf.FloorToInt((angleDay) * DAYS_PER_WEEK / 360f);
 			// _j runs 1 to 7 with Monday as 1, matching GetDayOfWeekAngle; Sunday is 7 and, as 7 %
 			// 7, matches DayOfWeek.Sunday.
 			_j = (_j % DAYS_PER_WEEK) + 1;
