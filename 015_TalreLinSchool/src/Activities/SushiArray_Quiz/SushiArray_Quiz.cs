@@ -83,11 +83,9 @@ namespace TalreLin.School.Activities.SushiArray_Quiz
         /// </summary>
         private async void RequestInput(uint correctValue)
         {
-            var (complete, val) = await inputMultiplexer.Request<uint>(correctValue, null).SuppressCancellationThrow();
+            var (wasCanceled, validValue) = await inputMultiplexer.Request<uint>(correctValue, null).SuppressCancellationThrow();
             // SuppressCancellationThrow yields true in the first element when the request was
-            // cancelled, so complete means cancelled here.
-            bool wasCanceled = complete;
-            uint validValue = val;
+            // cancelled.
             if (wasCanceled)
             {
                 Reset();
