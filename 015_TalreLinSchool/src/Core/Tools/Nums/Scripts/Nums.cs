@@ -30,12 +30,12 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
         {
             // Captured before the rebuild so listeners fire only on a real change, while the
             // blocks are rebuilt on every call.
-            bool flag = _value != m_Value;
+            bool changed = _value != m_Value;
             m_Value = _value; 
             Compute_LL();
             base.gameObject.name = "Num_" + m_Value;
 
-            if (flag)
+            if (changed)
             {
                 if (m_OnValueChange != null)
                 {
