@@ -400,17 +400,17 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
             {
                 SoundMgr.PlaySoundOnCam("Sounds/caisseEnregistreuse", .5f, false);
 
-                float fge = _vlb.Value;
+                float coinValue = _vlb.Value;
                 // The dropped coin is consumed; only its value remains, in the total.
                 Destroy(_vlb.gameObject);
 
                 if (m_InputBug != null)
-                    fge = m_InputBug(fge);
+                    coinValue = m_InputBug(coinValue);
 
                 // Adding as decimal keeps values like 0.1 + 0.2 from showing float artefacts on
                 // the counter.
-                float pplm = (float)((decimal)m_CurrentValue + (decimal)fge);
-                SetValue(pplm);
+                float total = (float)((decimal)m_CurrentValue + (decimal)coinValue);
+                SetValue(total);
 
                 if (m_OnInsertCoins != null)
                     m_OnInsertCoins(Value);
