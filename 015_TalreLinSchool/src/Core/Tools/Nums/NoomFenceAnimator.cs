@@ -16,10 +16,10 @@ namespace TalreLin.School.Core.Tools.Nums
 		override protected Vector3 PosFromValue()
 		{
 			// Shifted by one so a multiple of the base lands on the top row, not row zero.
-			int foo = (GetIntValue() - 1) % noomFenceBase + 1;
+			int row = (GetIntValue() - 1) % noomFenceBase + 1;
 
 			// The small negative z draws the counter just in front of the fence.
-			return new Vector3(Mathf.FloorToInt((float)(GetIntValue() - 1) / noomFenceBase), foo - 0.5f, - 0.01f);
+			return new Vector3(Mathf.FloorToInt((float)(GetIntValue() - 1) / noomFenceBase), row - 0.5f, - 0.01f);
 		}
 
 		override protected int GetIntValue()
