@@ -62,10 +62,10 @@ namespace TalreLin.School.Core.Tools.NbrLineD
         void Drag()
         {
             Vector3 p = transform.localPosition;
-            float mGams = Camera.main.orthographicSize * Camera.main.aspect / transform.lossyScale.x;
+            float halfWidth = Camera.main.orthographicSize * Camera.main.aspect / transform.lossyScale.x;
             // The clamp lets the start of the line move no further right than half the screen, and
             // its end no further left than half the screen from the left edge.
-            p.x = Mathf.Clamp(p.x, -(m_NbrLine.Size() - mGams), mGams);
+            p.x = Mathf.Clamp(p.x, -(m_NbrLine.Size() - halfWidth), halfWidth);
             transform.localPosition = p;
         }
 
