@@ -58,8 +58,7 @@ namespace TalreLin.School.Core.Tools.SushiMultiPedestal
         private Vector3 GetLocalPos(PointerEventData eventData)
         {
             var worldPos = Camera.main.ScreenToWorldPoint(eventData.position);
-            var returnValue = this.transform.InverseTransformPoint(worldPos);
-            return returnValue;
+            return this.transform.InverseTransformPoint(worldPos);
         }
 
         public void SetPedestalNumbers(int _count)
