@@ -116,10 +116,10 @@ namespace TalreLin.School.Core.Tools.DrawBoard
             // on screen.
             localPoints = renderer.Points.ToList();
 
-            var position2 = handle.transform.localPosition;
+            var handlePosition = handle.transform.localPosition;
             // Adds a temporary point that follows the handle; Accept replaces it when the move
             // ends.
-            localPoints.Add(new Vector2(position2.x, position2.y));
+            localPoints.Add(new Vector2(handlePosition.x, handlePosition.y));
             renderer.Points = localPoints.ToArray();
 
             // Order 2 while dragging and 1 after a drag keeps the pencil that moved last above the
@@ -131,8 +131,8 @@ namespace TalreLin.School.Core.Tools.DrawBoard
 
         private void OnHandleMove(Movable handle, Vector3 position)
         {
-            var position2 = handle.transform.localPosition;
-            localPoints[localPoints.Count - 1] = new Vector2(position2.x, position2.y);
+            var handlePosition = handle.transform.localPosition;
+            localPoints[localPoints.Count - 1] = new Vector2(handlePosition.x, handlePosition.y);
             renderer.Points = localPoints.ToArray();
 
             OnPencilMove?.Invoke(this);
