@@ -203,10 +203,10 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 
 			if (m_XRay)
 			{
-				var xrayParameters =  CreateXRay(_value);
+				var goXray =  CreateXRay(_value);
 				
-				xrayParameters.transform.parent = Rslt.transform;
-				xrayParameters.transform.localPosition = new Vector3(0, 0, -1);
+				goXray.transform.parent = Rslt.transform;
+				goXray.transform.localPosition = new Vector3(0, 0, -1);
 				if (_value > 5)
 				{
 					var goXrayM5 = CreateXRayMarks_LL(m_XRayMark2);
