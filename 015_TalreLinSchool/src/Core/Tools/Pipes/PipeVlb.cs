@@ -417,11 +417,11 @@ namespace TalreLin.School.Core.Tools.Pipes
                 // Names are stored without the "Vlb_" prefix, matching how GetConfig writes them.
                 var rep = conf.PipeViewRepresentation.Replace("Vlb_", "");
 
-                var tmp = this.valuableBk.GetVlb(rep);
+                var representation = this.valuableBk.GetVlb(rep);
 
-                if (tmp != null && pancPipe != null)
+                if (representation != null && pancPipe != null)
                 {
-                    pancPipe.ForceRepresentation(tmp);
+                    pancPipe.ForceRepresentation(representation);
                 }
             }
         }
