@@ -753,12 +753,12 @@ namespace TalreLin.School.Core.Tools.Centinette
         /// </summary>
         public override void StartAction()
         {
-            GameObject temp = GameObject.Instantiate(m_BoxListHundred.m_ImageFull100);
-            temp.transform.parent = m_BoxListHundred.m_ImageFull100.transform.parent;
-            temp.transform.localPosition = m_BoxListHundred.m_ImageFull100.transform.localPosition;
-            temp.transform.localScale = m_BoxListHundred.m_ImageFull100.transform.localScale;
-            temp.SetActive(true);
-            m_BoxListHundred.m_LHundredFull.Add(temp);
+            GameObject clone = GameObject.Instantiate(m_BoxListHundred.m_ImageFull100);
+            clone.transform.parent = m_BoxListHundred.m_ImageFull100.transform.parent;
+            clone.transform.localPosition = m_BoxListHundred.m_ImageFull100.transform.localPosition;
+            clone.transform.localScale = m_BoxListHundred.m_ImageFull100.transform.localScale;
+            clone.SetActive(true);
+            m_BoxListHundred.m_LHundredFull.Add(clone);
             // The index is kept so that later additions to the list do not change which clone this
             // action animates.
             m_IdxInList = m_BoxListHundred.m_LHundredFull.Count - 1;
