@@ -79,15 +79,15 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence.Scripts
 
         public void AddNoomfence(NoomFence noomfence)
         {
-            NoomFenceListItem temp = new NoomFenceListItem();
-            temp.noomFence = noomfence;
-            temp.noomFenceTransform = noomfence.transform;
-            temp.noomFenceMergeable = noomfence.gameObject.GetComponent<NoomFenceMergeable>();
+            NoomFenceListItem item = new NoomFenceListItem();
+            item.noomFence = noomfence;
+            item.noomFenceTransform = noomfence.transform;
+            item.noomFenceMergeable = noomfence.gameObject.GetComponent<NoomFenceMergeable>();
 
-            temp.noomFenceMergeable.mergeStarts += HandleStartMerge;
-            temp.noomFenceMergeable.mergeComplete += HandleMergeComplete;
+            item.noomFenceMergeable.mergeStarts += HandleStartMerge;
+            item.noomFenceMergeable.mergeComplete += HandleMergeComplete;
 
-            fencesInScene.Add(temp);
+            fencesInScene.Add(item);
             // A new fence turns auto zoom back on, even after the user has zoomed by hand.
             autoZoomEnabled = true;
         }
