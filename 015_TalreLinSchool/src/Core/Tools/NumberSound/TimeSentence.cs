@@ -109,19 +109,19 @@ namespace TalreLin.School.Core.Tools.NumberSound
             }
 
             // Works on a copy so this sentence keeps its word forms.
-            List<string> tmp = this.Select(item => (string)item.Clone()).ToList();
+            List<string> words = this.Select(item => (string)item.Clone()).ToList();
 
             if (minuteIdx != -1 && m_MinuteIsANumber)
             {
-                tmp[minuteIdx] = minute.ToString();
+                words[minuteIdx] = minute.ToString();
             }
             if (hourIdx != -1 && m_HourIsANumber)
             {
-                tmp[hourIdx] = hour.ToString();
+                words[hourIdx] = hour.ToString();
             }
 
             // XOR sets the Digit flag here, since the check above proved it unset.
-            return new TimeSentence(tmp, minuteIdx, m_MinuteIsANumber, hourIdx, m_HourIsANumber, style ^ NumberTimeManager.Style.Digit, minute, hour);
+            return new TimeSentence(words, minuteIdx, m_MinuteIsANumber, hourIdx, m_HourIsANumber, style ^ NumberTimeManager.Style.Digit, minute, hour);
         }
     }
 }
