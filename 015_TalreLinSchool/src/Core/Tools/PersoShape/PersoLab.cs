@@ -224,7 +224,7 @@ namespace TalreLin.School.Core.Tools.PersoShape
 
 		private ActionBase ActPop()
 		{
-			ActionSerie tmp = new ActionSerie();
+			ActionSerie actSerie = new ActionSerie();
 			// EaseOutBack overshoots past 1 before settling, giving a pop over 0.6 seconds.
 			ActionInterpolateVec3 ActInt = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.BackOut, Vector3.zero,Vector3.one,0.6f, null);
 			ActInt.m_UpdateValue += ()=>
@@ -232,9 +232,9 @@ namespace TalreLin.School.Core.Tools.PersoShape
 				m_CurrentPerso.transform.localScale = ActInt.GetValue();
 			};
 
-			tmp.AddAction(ActInt);
+			actSerie.AddAction(ActInt);
 
-			return tmp;
+			return actSerie;
 		}
 
 		public bool CanConfig(IConfig _conf)
