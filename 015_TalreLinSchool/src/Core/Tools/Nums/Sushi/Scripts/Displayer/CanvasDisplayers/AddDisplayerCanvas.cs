@@ -34,15 +34,15 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
             // stack new rows on the old ones.
             container.gameObject.ClearAllChild();
 
-            float tmp = _multiplier;
-            // NbrV is given tmp by reference. Afterwards tmp is the value for one partial row and
+            float remain = _multiplier;
+            // NbrV is given remain by reference. Afterwards remain is the value for one partial row and
             // roundCount the number of full rows of ten.
-            int roundCount = AppUtils.NbrV(ref tmp, 10);
+            int roundCount = AppUtils.NbrV(ref remain, 10);
 
-            // A zero tmp means no partial row is built, so the array shows only full rows.
-            if (tmp > 0)
+            // A zero remain means no partial row is built, so the array shows only full rows.
+            if (remain > 0)
             {
-                GameObject addInt1 = CreateSubSushiBlock((int)tmp, _multiplier, _multiplicand);
+                GameObject addInt1 = CreateSubSushiBlock((int)remain, _multiplier, _multiplicand);
                 addInt1.transform.SetParent(container);
                 addInt1.transform.localPosition = Vector3.zero;
                 addInt1.transform.localScale = Vector3.one;

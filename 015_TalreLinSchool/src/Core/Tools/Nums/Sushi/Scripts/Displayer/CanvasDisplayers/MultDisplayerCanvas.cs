@@ -54,12 +54,12 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
         {
             container.gameObject.ClearAllChild();
 
-            float tmp = _multiplier;
-            int roundCount = AppUtils.NbrV(ref tmp, 10);
+            float remain = _multiplier;
+            int roundCount = AppUtils.NbrV(ref remain, 10);
 
-            if (tmp > 0)
+            if (remain > 0)
             {
-                GameObject addInt1 = CreateSubSushiBlock((int)tmp, _multiplier, _multiplicand);
+                GameObject addInt1 = CreateSubSushiBlock((int)remain, _multiplier, _multiplicand);
                 addInt1.transform.SetParent(container);
                 addInt1.transform.localPosition = Vector3.zero;
                 addInt1.transform.localScale = Vector3.one;
@@ -75,7 +75,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
 
             // A zero remainder means the last row was a full ten, so the head uses the ten sprite.
             // headTextures needs ten entries.
-            int finalValueInt = tmp == 0 ? 10 : (int)tmp;
+            int finalValueInt = remain == 0 ? 10 : (int)remain;
 
             head.enabled = true;
             head.sprite = headTextures[finalValueInt - 1];
@@ -94,8 +94,8 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
         {
             containerMultiplicand.gameObject.ClearAllChild();
 
-            float tmp = _multiplicand;
-            int roundCount = AppUtils.NbrV(ref tmp, 10);
+            float remain = _multiplicand;
+            int roundCount = AppUtils.NbrV(ref remain, 10);
 
             for (int i = 0; i < roundCount; i++)
             {
@@ -111,10 +111,10 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
                 }
             }
 
-            for (int i = 0; i < (int)tmp; i++)
+            for (int i = 0; i < (int)remain; i++)
             {
                 MultiplicandDisplayerCanvas multiplicand = Instantiate(multiplicandDisplayerCanvasPrefab);
-                multiplicand.ComputeMultiplicand((int)tmp, _multiplier);
+                multiplicand.ComputeMultiplicand((int)remain, _multiplier);
                 multiplicand.gameObject.AddComponent<LayoutElement>().flexibleWidth = 1f / _multiplicand;
                 multiplicand.transform.SetParent(containerMultiplicand);
                 multiplicand.transform.localPosition = Vector3.zero;
