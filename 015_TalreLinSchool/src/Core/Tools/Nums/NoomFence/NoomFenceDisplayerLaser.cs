@@ -45,11 +45,11 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
         /// </summary>
         protected GameObject CreateVerticalLaser(int index)
         {
-            var obj = Instantiate(laserTemplate);
-            obj.name = obj.name + "_" + index.ToString();
-            obj.SetActive(true);
-            obj.transform.SetParent(rootRods.transform);
-            obj.transform.localEulerAngles = new Vector3(0, 0, 90);
+            var laser = Instantiate(laserTemplate);
+            laser.name = laser.name + "_" + index.ToString();
+            laser.SetActive(true);
+            laser.transform.SetParent(rootRods.transform);
+            laser.transform.localEulerAngles = new Vector3(0, 0, 90);
 
             // Integer division groups indexes in tens: 0–9 is sector 1, 10–19 is sector 2, and so
             // on. The floor call does not change the result.
@@ -65,11 +65,11 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
                 Random.InitState(sector + 4);
                 if (Random.value > 0.5)
                 {
-                    obj.transform.localEulerAngles = new Vector3(0, 0, 90);
+                    laser.transform.localEulerAngles = new Vector3(0, 0, 90);
                 }
                 else
                 {
-                    obj.transform.localEulerAngles = new Vector3(0, 0, 270);
+                    laser.transform.localEulerAngles = new Vector3(0, 0, 270);
                 }
                 
                 int[] frames;
@@ -91,14 +91,14 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
                     newFrames[i] = frames[(i + index) % frames.Length];
                 }
 
-                obj.GetComponent<SpriteSheet>().PlayAnim(Random.Range(0.04f, 0.1f), true, newFrames);
+                laser.GetComponent<SpriteSheet>().PlayAnim(Random.Range(0.04f, 0.1f), true, newFrames);
             }
             else
             {
-                obj.GetComponent<SpriteSheet>().PlayAnim(0.15f, true, new int[] {0, 4, 5, 6, 1, 3, 2, 1});
+                laser.GetComponent<SpriteSheet>().PlayAnim(0.15f, true, new int[] {0, 4, 5, 6, 1, 3, 2, 1});
             }
 
-            return obj;
+            return laser;
         }
 
         /// <summary>
@@ -107,21 +107,21 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
         /// </summary>
         protected GameObject CreateHorizontalLaser(int index)
         {
-            var obj = Instantiate(laserTemplate);
-            obj.name = obj.name + "_" + index.ToString();
-            obj.SetActive(true);
-            obj.transform.SetParent(rootRods.transform);
+            var laser = Instantiate(laserTemplate);
+            laser.name = laser.name + "_" + index.ToString();
+            laser.SetActive(true);
+            laser.transform.SetParent(rootRods.transform);
 
             if (Random.value > 0.5f)
             {
-                obj.transform.localEulerAngles = new Vector3(0, 0, 180);
+                laser.transform.localEulerAngles = new Vector3(0, 0, 180);
             }
 
             float rnd = Random.Range(0.005f, 0.025f);
 
-            obj.GetComponent<SpriteSheet>().PlayAnim(rnd, true, new int[] {0, 1, 2, 3, 4, 5, 6});
+            laser.GetComponent<SpriteSheet>().PlayAnim(rnd, true, new int[] {0, 1, 2, 3, 4, 5, 6});
 
-            return obj;
+            return laser;
         }
 
         /// <summary>
