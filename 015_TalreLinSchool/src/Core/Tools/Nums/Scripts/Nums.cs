@@ -85,23 +85,23 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
             {
                 for (int i = 0; i < m_LGO.Count - 1; i++)
                 {
-                    var obj = instantiator.InstantiatePrefab(m_PlusPrefab);
-                    obj.transform.parent = m_LGO[i+1].transform;
+                    var plus = instantiator.InstantiatePrefab(m_PlusPrefab);
+                    plus.transform.parent = m_LGO[i+1].transform;
                     
                     
                     if (m_IsVertival)
                     {
-                        obj.transform.localPosition = new Vector3(0, -0.5f, -0.01f);
+                        plus.transform.localPosition = new Vector3(0, -0.5f, -0.01f);
                     }
                     else
                     {
-                        obj.transform.localPosition = new Vector3(-0.5f, 0 , -0.01f);
+                        plus.transform.localPosition = new Vector3(-0.5f, 0 , -0.01f);
                     }
                     
-                    m_LSign.Add(obj);
+                    m_LSign.Add(plus);
                     if (!m_ShowSign)
                     {
-                        obj.SetActive(false);
+                        plus.SetActive(false);
                     }
                 }
             }
