@@ -46,14 +46,14 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
             }
             
             placeValueLabelMap[place] = value;
-            string str = placeLabelTemplate;
+            string label = placeLabelTemplate;
             foreach(KeyValuePair<int, string> entry in placeValueLabelMap)
             {
                 // Fills the {place} slots with the stored label values; slots that have not been
                 // set yet stay as written.
-                str = str.Replace("{" + entry.Key + "}", entry.Value);
+                label = label.Replace("{" + entry.Key + "}", entry.Value);
             }
-            placeLabel.text = str;
+            placeLabel.text = label;
             
             if (place < placeLabelTexts.Count) {
                 placeLabelTexts[place].text = value;    
