@@ -99,18 +99,18 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
         private void Refresh() {
             int i = 0;
             foreach (int place in settings.GetSettings().Select(s => s.place).OrderByDescending(s => s)) {
-                int num;
+                int count;
                 // A place that has not been set reads as 0 from TryGetValue.
-                placeValueMap.TryGetValue(place, out num);
+                placeValueMap.TryGetValue(place, out count);
                 if (placeValueMode == PlaceValueMode.Negative) {
                     // Negative mode passes a non-positive exponent, place+1-placeNumber, and keeps
                     // the unrounded result for the decimal format.
-                    outputParams[i] = PlaceValueUtility.GetPlaceValueUnits(num, place + 1 - placeNumber);
+                    outputParams[i] = PlaceValueUtility.GetPlaceValueUnits(count, place + 1 - placeNumber);
                 }
                 else
                 {
                     // The D format needs an integer, so the result is cast to int.
-                    outputParams[i] = (int)PlaceValueUtility.GetPlaceValueUnits(num, place);
+                    outputParams[i] = (int)PlaceValueUtility.GetPlaceValueUnits(count, place);
                 }
                 ++i;
             }
@@ -137,12 +137,12 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
             }
             
             placeValueLabelMap[place] = value;
-            string str = placeLabelTemplate;
+            string label = placeLabelTemplate;
             foreach(KeyValuePair<int, string> entry in placeValueLabelMap)
             {
-                str = str.Replace("{" + entry.Key + "}", entry.Value);
+                label = label.Replace("{" + entry.Key + "}", entry.Value);
             }
-            placeLabel.text = str;
+            placeLabel.text = label;
             
             if (place < placeLabelTexts.Count) {
                 placeLabelTexts[place].text = value;    
