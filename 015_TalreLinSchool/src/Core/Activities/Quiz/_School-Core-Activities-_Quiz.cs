@@ -231,12 +231,12 @@ namespace TalreLin.School.Core.Activities.Quiz
 			{
 				this.LogAnswerQuizAnalyticEvent();
 				this.SetProgression(this.progressionController.GetProgression());
-				bool flag = this.progressionController.IsFull();
+				bool isFull = this.progressionController.IsFull();
 				// Tracking stops once the last question is passed and is never turned back on
 				// here.
 				if (this.trackInfo)
 				{
-					this.trackInfo = !flag;
+					this.trackInfo = !isFull;
 				}
 			};
 			this.progressionController.onStep += this.stepHandler;
@@ -399,30 +399,30 @@ namespace TalreLin.School.Core.Activities.Quiz
 
 		private int GetStarsFromErrors(ActivityQuizProgression progression)
 		{
-			int num = 0;
+			int stars = 0;
 			// Zero stars until the quiz is finished, full, or was completed before.
 			if (this.quizHasFinished || this.alreadyCompleted || this.progressionController.IsFull())
 			{
 				int totalQuestionCount = this.m_progressionController.GetTotalQuestionCount();
 				int amountOfStepsWithError = progression.GetAmountOfStepsWithError();
-				float num2 = (float)(totalQuestionCount - amountOfStepsWithError) / (float)totalQuestionCount;
+				float resultRate = (float)(totalQuestionCount - amountOfStepsWithError) / (float)totalQuestionCount;
 				// With the default thresholds of 0.8 and 0.4 and 10 questions: 1 with errors gives
 				// 0.9 and 3 stars; 5 gives 0.5 and 2 stars; 7 gives 0.3 and 1 star. A rated quiz
 				// gets at least one star.
-				if (num2 >= this.m_Settings.threeStarsErrorThreshold)
+				if (resultRate >= this.m_Settings.threeStarsErrorThreshold)
 				{
-					num = 3;
+					stars = 3;
 				}
-				else if (num2 >= this.m_Settings.twoStarsErrorThreshold)
+				else if (resultRate >= this.m_Settings.twoStarsErrorThreshold)
 				{
-					num = 2;
+					stars = 2;
 				}
 				else
 				{
-					num = 1;
+					stars = 1;
 				}
 			}
-			return num;
+			return stars;
 		}
 
 		[Obsolete("Use Coroutines or DOTween Sequences instead of Actions", false)]
@@ -854,14 +854,14 @@ namespace TalreLin.School.Core.Activities.Quiz
 				step = this.currentStep
 			};
 			List<int> list = new List<int>();
-			int num = 0;
+			int stepIndex = 0;
 			foreach (T t in this.configs)
 			{
 				// Flattens the map into one entry per question. Missing keys become 0.
 				for (int i = 0; i < t.Step; i++)
 				{
-					list.Add((!this.ErrorPerStepMap.ContainsKey(num)) ? 0 : this.ErrorPerStepMap[num]);
-					num++;
+					list.Add((!this.ErrorPerStepMap.ContainsKey(stepIndex)) ? 0 : this.ErrorPerStepMap[stepIndex]);
+					stepIndex++;
 				}
 			}
 			result.errors = list;
@@ -899,10 +899,10 @@ namespace TalreLin.School.Core.Activities.Quiz
 				}
 				else
 				{
-					int num = this.currentStep - this.configs[this.currentIndex].Step;
+					int remainingSteps = this.currentStep - this.configs[this.currentIndex].Step;
 					this.currentIndex = Mathf.Min(this.configs.Count - 1, this.currentIndex + 1);
 					this.currentStep = 0;
-					this.AddSteps(num);
+					this.AddSteps(remainingSteps);
 				}
 			}
 		}
@@ -922,32 +922,32 @@ namespace TalreLin.School.Core.Activities.Quiz
 				else
 				{
 					this.currentIndex = Mathf.Max(0, this.currentIndex - 1);
-					int num = this.currentStep;
+					int remainingSteps = this.currentStep;
 					this.currentStep = this.configs[this.currentIndex].Step;
-					this.RemoveSteps(Mathf.Abs(num));
+					this.RemoveSteps(Mathf.Abs(remainingSteps));
 				}
 			}
 		}
 
 		public override int GetCurrentQuestionStepIndex()
 		{
-			int num = 0;
+			int stepsBefore = 0;
 			for (int i = 0; i < this.currentIndex; i++)
 			{
-				num += this.configs[i].Step;
+				stepsBefore += this.configs[i].Step;
 			}
 			// For example, with Steps 3 and 4, step 2 of the second config gives 5.
-			return num + this.currentStep;
+			return stepsBefore + this.currentStep;
 		}
 
 		private int GetPreviousQuestionStepIndex()
 		{
-			int num = 0;
+			int stepsBefore = 0;
 			for (int i = 0; i < this.currentIndex; i++)
 			{
-				num += this.configs[i].Step;
+				stepsBefore += this.configs[i].Step;
 			}
-			return num + this.currentStep - 1;
+			return stepsBefore + this.currentStep - 1;
 		}
 
 		public override int GetTotalQuestionCount()
