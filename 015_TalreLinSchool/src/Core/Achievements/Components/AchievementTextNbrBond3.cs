@@ -10,9 +10,9 @@ namespace TalreLin.School.Core.Achievements.Components
         /// </summary>
         public override bool Evaluate()
         {
-            string[] tmp2 = m_Formula.Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries)[1].Split(new char[] { 'a' }, System.StringSplitOptions.RemoveEmptyEntries);
-            var a = int.Parse(tmp2[0]);
-            var b = int.Parse(tmp2[1]);
+            string[] addends = m_Formula.Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries)[1].Split(new char[] { 'a' }, System.StringSplitOptions.RemoveEmptyEntries);
+            var a = int.Parse(addends[0]);
+            var b = int.Parse(addends[1]);
             var c = a + b;
 
             var comp = FindObjectOfType<NbrBondsSbx3>();
