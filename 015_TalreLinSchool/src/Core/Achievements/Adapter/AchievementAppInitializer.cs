@@ -27,9 +27,9 @@ namespace TalreLin.School.Core.Achievements.Adapter
                 {
                     achievementManager.LoadAndAdd(resource);
                 }
-                catch (AchievementLoaderException janken)
+                catch (AchievementLoaderException e)
                 {
-                    Debug.LogException(janken);
+                    Debug.LogException(e);
                 }
             }
 
