@@ -853,18 +853,18 @@ namespace TalreLin.School.Core.Activities.Quiz
 				index = this.currentIndex,
 				step = this.currentStep
 			};
-			List<int> list = new List<int>();
+			List<int> errors = new List<int>();
 			int stepIndex = 0;
-			foreach (T t in this.configs)
+			foreach (T config in this.configs)
 			{
 				// Flattens the map into one entry per question. Missing keys become 0.
-				for (int i = 0; i < t.Step; i++)
+				for (int i = 0; i < config.Step; i++)
 				{
-					list.Add((!this.ErrorPerStepMap.ContainsKey(stepIndex)) ? 0 : this.ErrorPerStepMap[stepIndex]);
+					errors.Add((!this.ErrorPerStepMap.ContainsKey(stepIndex)) ? 0 : this.ErrorPerStepMap[stepIndex]);
 					stepIndex++;
 				}
 			}
-			result.errors = list;
+			result.errors = errors;
 			return result;
 		}
 
