@@ -1002,8 +1002,7 @@ namespace TalreLin.School.Core.Activities.Quiz
 		public void IncreaseCurrentStepErrorCount(int _count)
 		{
 			int currentStepErrorCount = this.GetCurrentStepErrorCount();
-			int value = currentStepErrorCount + _count;
-			this.ErrorPerStepMap[this.GetCurrentQuestionStepIndex()] = value;
+			this.ErrorPerStepMap[this.GetCurrentQuestionStepIndex()] = currentStepErrorCount + _count;
 		}
 	}
 	[Serializable]
