@@ -320,20 +320,20 @@ namespace TalreLin.School.Core.Utilities
         /// <summary>
         /// Same rules as the product version, applied to a division group.
         /// </summary>
-        public static void DecodeDivision(MthTermeGpDiv mthTermeGpMult, ref float firstParam, ref float secondParam)
+        public static void DecodeDivision(MthTermeGpDiv mthTermeGpDiv, ref float firstParam, ref float secondParam)
         {
-            if (!mthTermeGpMult.LTerm.All(term => term is MthTermeNum))
+            if (!mthTermeGpDiv.LTerm.All(term => term is MthTermeNum))
             {
                 float res = 0;
-                MthTermesUtils.IsFullNumeric(mthTermeGpMult, ref res);
+                MthTermesUtils.IsFullNumeric(mthTermeGpDiv, ref res);
                 firstParam = res;
                 secondParam = 1;
             }
             else
             {
-                if (mthTermeGpMult.LTerm.Count == 2 &&
-                    TryParse(mthTermeGpMult.LTerm[0].Print(), out var firstParamInt) &&
-                    TryParse(mthTermeGpMult.LTerm[1].Print(), out var secondParamInt) &&
+                if (mthTermeGpDiv.LTerm.Count == 2 &&
+                    TryParse(mthTermeGpDiv.LTerm[0].Print(), out var firstParamInt) &&
+                    TryParse(mthTermeGpDiv.LTerm[1].Print(), out var secondParamInt) &&
                     firstParamInt != 0 &&
                     secondParamInt != 0)
                 {
