@@ -59,18 +59,18 @@ public class ActionInterpolate : ActionBase
 
     public override bool Update_LL()
     {
-        float num = Time.time - this.m_StartTime;
+        float elapsed = Time.time - this.m_StartTime;
         // The last frame goes through EndAction so the value lands exactly on the end value, not
         // the last eased sample.
-        if (num >= this.m_Duration)
+        if (elapsed >= this.m_Duration)
         {
             this.EndAction();
             return false;
         }
-        float num2 = this.m_EndValue - this.m_StartValue;
+        float range = this.m_EndValue - this.m_StartValue;
         // Eases the difference from 0 and adds the start; start 10, end 4 eases 0 to -6 and adds
         // 10.
-        this.m_Result = this.m_StartValue + Interpolation.Interpolate(0f, 0f + num2, num, this.m_Duration, this.m_InterpolType);
+        this.m_Result = this.m_StartValue + Interpolation.Interpolate(0f, 0f + range, elapsed, this.m_Duration, this.m_InterpolType);
         if (this.m_UpdateValue != null)
         {
             this.m_UpdateValue();
@@ -99,10 +99,10 @@ public class ActionInterpolate : ActionBase
 
     public override void Abort()
     {
-        float num = this.m_EndValue - this.m_StartValue;
+        float range = this.m_EndValue - this.m_StartValue;
         // Samples the curve at elapsed 1 s, not at the full duration, and does not call
         // m_UpdateValue.
-        this.m_Result = this.m_StartValue + Interpolation.Interpolate(0f, 0f + num, 1f, this.m_Duration, this.m_InterpolType);
+        this.m_Result = this.m_StartValue + Interpolation.Interpolate(0f, 0f + range, 1f, this.m_Duration, this.m_InterpolType);
         base.Abort();
     }
 
