@@ -87,23 +87,23 @@ public class ActionMoveGameObject : ActionBase
             Debug.Log("ActionMoveGameObjet Update GO = null");
             return false;
         }
-        float num = Time.time - this.m_StartTime;
+        float elapsed = Time.time - this.m_StartTime;
         // The last frame goes through EndAction so the object lands exactly on the end position.
-        if (num >= this.m_Duration)
+        if (elapsed >= this.m_Duration)
         {
             this.EndAction();
             return false;
         }
         // Eases a 0-to-1 weight; at weight 0.25 the position is 75% start and 25% end.
-        float num2 = Interpolation.Interpolate(0f, 1f, num, this.m_Duration, this.m_InterpolType);
-        Vector3 b = this.m_StartValue * (1f - num2) + this.m_EndValue * num2;
+        float weight = Interpolation.Interpolate(0f, 1f, elapsed, this.m_Duration, this.m_InterpolType);
+        Vector3 position = this.m_StartValue * (1f - weight) + this.m_EndValue * weight;
         if (this.m_AffectLocalPosition)
         {
-            this.m_GameObject.transform.localPosition = b;
+            this.m_GameObject.transform.localPosition = position;
         }
         else
         {
-            this.m_GameObject.transform.position = b;
+            this.m_GameObject.transform.position = position;
         }
         if (this.m_UpdateValue != null)
         {
