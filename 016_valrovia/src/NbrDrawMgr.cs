@@ -647,7 +647,7 @@ public class NbrDrawMgr : Touchable
 
     private bool OnDragFinger(Vector3 _Where)
     {
-        bool _bool = true;
+        bool advanced = true;
         //////////////////
         //////////////////
         Vector3 start = m_LastMousePos;
@@ -664,9 +664,9 @@ public class NbrDrawMgr : Touchable
 
         // Loops so one fast drag can advance several spline points in a single event, until a
         // point is out of reach or the end is hit.
-        while (_bool)
+        while (advanced)
         {
-            _bool = false;
+            advanced = false;
 
             Color placeHolder = Color.black;
             Vector3 a1 = SetZ(m_CurrentLetter.GetSplinePnt(m_Finger_CurrentPoint, ref placeHolder));
@@ -748,7 +748,7 @@ public class NbrDrawMgr : Touchable
                 }
                 else
                 {
-                    _bool = true;
+                    advanced = true;
                 }
 
             }
