@@ -196,17 +196,17 @@ namespace VALROVIA.WebCache
         private void DownloadQueue()
         {
             string url = "";
-            bool b = true;
-            while (b)
+            bool hasUrl = true;
+            while (hasUrl)
             {
                 lock (m_lock)
                 {
-                    b = m_urls.Count > 0;
-                    if (b)
+                    hasUrl = m_urls.Count > 0;
+                    if (hasUrl)
                         url = m_urls.Dequeue();
                     // Cleared to empty once the queue is drained.
-                    m_currentlyDownloaded = b ? url : "";
-                    if (!b)
+                    m_currentlyDownloaded = hasUrl ? url : "";
+                    if (!hasUrl)
                     {
                         m_isDone	= true;
                         m_thread	= null;
@@ -214,7 +214,7 @@ namespace VALROVIA.WebCache
                     }
                 }
 
-                if (b)
+                if (hasUrl)
                 {
                     // DownloadOne is async so we keep iterating
                     var wc = DownloadOne(url, m_registerOp);
