@@ -44,15 +44,15 @@ namespace VALROVIA.Basket
 
 		public override bool Update_LL( )
 		{
-			float	local = Time.time - m_StartTime;
-			if (local >= m_Duration)
+			float	elapsed = Time.time - m_StartTime;
+			if (elapsed >= m_Duration)
 			{
 				EndAction();
 				return (false);
 			}
 			// The curve's output scales the span; for example, curve 0.5 with start 2 and end 6
 			// gives 4.
-			m_Result = m_StartValue + m_Curve.Evaluate( local / m_Duration ) * (m_EndValue - m_StartValue);
+			m_Result = m_StartValue + m_Curve.Evaluate( elapsed / m_Duration ) * (m_EndValue - m_StartValue);
 			if (m_UpdateValue != null)
 				m_UpdateValue();
 			return (true);
