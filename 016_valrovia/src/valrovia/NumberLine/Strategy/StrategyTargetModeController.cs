@@ -94,9 +94,9 @@ namespace VALROVIA.NumberLine.Strategy
         void StrategyModeChange(StrategyMode mode)
         {
             // Runs Init or Reset only when the shown state actually changes.
-            bool mode2 = (mode == StrategyMode.Target);
-            if (isShown == mode2) return;
-            Show(mode2);
+            bool isTargetMode = (mode == StrategyMode.Target);
+            if (isShown == isTargetMode) return;
+            Show(isTargetMode);
             if (isShown)
             {
                 Init();
