@@ -230,10 +230,10 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         public void OrderBy(Func<ProfileViewData, string> keySelector)
         {
-            string[] array = this.ProfileItems.Select<ProfileListItemView, ProfileViewData>(i => i.Profile).OrderBy<ProfileViewData, string>(keySelector).Select<ProfileViewData, string>(i => i.id).ToArray<string>();
-            foreach (ProfileListItemView profileItem in this.ProfileItems.OrderBy<ProfileListItemView, int>(i => array.IndexOf<string>(i.Profile.id)).ToList<ProfileListItemView>())
+            string[] orderedIds = this.ProfileItems.Select<ProfileListItemView, ProfileViewData>(i => i.Profile).OrderBy<ProfileViewData, string>(keySelector).Select<ProfileViewData, string>(i => i.id).ToArray<string>();
+            foreach (ProfileListItemView profileItem in this.ProfileItems.OrderBy<ProfileListItemView, int>(i => orderedIds.IndexOf<string>(i.Profile.id)).ToList<ProfileListItemView>())
             {
-                int index = array.IndexOf<string>(profileItem.Profile.id);
+                int index = orderedIds.IndexOf<string>(profileItem.Profile.id);
                 if (index >= 0)
                     profileItem.transform.SetSiblingIndex(index);
             }
