@@ -213,8 +213,8 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         public bool ContainsProfileItem(string id)
         {
-            using (IEnumerator<ProfileListItemView> enumerator = this.ProfileItems.Where<ProfileListItemView>(item => item.Profile.id == id).GetEnumerator())
-                return enumerator.MoveNext();
+            using (IEnumerator<ProfileListItemView> matchingItems = this.ProfileItems.Where<ProfileListItemView>(item => item.Profile.id == id).GetEnumerator())
+                return matchingItems.MoveNext();
         }
 
         public ProfileListItemView GetProfileItem(string id)
