@@ -121,15 +121,15 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         private void Update()
         {
-            GridLayoutGroup component = this.ItemContainer.GetComponent<GridLayoutGroup>();
+            GridLayoutGroup grid = this.ItemContainer.GetComponent<GridLayoutGroup>();
             RectTransform itemContainer = this.ItemContainer;
             int childCount = ItemContainer.childCount;
-            Vector2 cellSize = component.cellSize;
-            RectOffset padding = component.padding;
-            Vector2 spacing = component.spacing;
+            Vector2 cellSize = grid.cellSize;
+            RectOffset padding = grid.padding;
+            Vector2 spacing = grid.spacing;
             itemContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (float)padding.top + cellSize.y * (float)childCount + spacing.y * (float)(childCount - 1) + (float)padding.bottom);
             cellSize.x = this.ItemContainer.rect.width - (float)padding.left - (float)padding.right;
-            component.cellSize = cellSize;
+            grid.cellSize = cellSize;
         }
 
         /// <summary>
