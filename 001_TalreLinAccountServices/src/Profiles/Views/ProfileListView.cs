@@ -122,12 +122,11 @@ namespace TalreLin.AccountServices.Profiles.Views
         private void Update()
         {
             GridLayoutGroup grid = this.ItemContainer.GetComponent<GridLayoutGroup>();
-            RectTransform itemContainer = this.ItemContainer;
             int childCount = ItemContainer.childCount;
             Vector2 cellSize = grid.cellSize;
             RectOffset padding = grid.padding;
             Vector2 spacing = grid.spacing;
-            itemContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (float)padding.top + cellSize.y * (float)childCount + spacing.y * (float)(childCount - 1) + (float)padding.bottom);
+            this.ItemContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (float)padding.top + cellSize.y * (float)childCount + spacing.y * (float)(childCount - 1) + (float)padding.bottom);
             cellSize.x = this.ItemContainer.rect.width - (float)padding.left - (float)padding.right;
             grid.cellSize = cellSize;
         }
