@@ -31,14 +31,14 @@ namespace TalreLin.AccountServices.Storage
             }
         }
 
-        private void OnDataModelChanged(string arg1, IFullDataStorage arg2)
+        private void OnDataModelChanged(string id, IFullDataStorage storage)
         {
-            onDataModelChanged?.Invoke(arg1, arg2);
+            onDataModelChanged?.Invoke(id, storage);
         }
 
-        private void OnDataModelPersisted(string arg1, IFullDataStorage arg2)
+        private void OnDataModelPersisted(string id, IFullDataStorage storage)
         {
-            onDataModelPersisted?.Invoke(arg1, arg2);
+            onDataModelPersisted?.Invoke(id, storage);
         }
 
         public void SetEnabled(string id, bool enabled)
