@@ -101,11 +101,11 @@ namespace VALROVIA.Glocalization.Internal
 			// entry.
 			if (ContainsKey(localization.Key))
 			{
-				ILocalization<T> localization2 = localizationMap[localization.Key];
+				ILocalization<T> storedLocalization = localizationMap[localization.Key];
 
 				localizationMap.Remove(localization.Key);
-				localizationTypeList.Remove(localization2);
-				localizationList.Remove(localization2);
+				localizationTypeList.Remove(storedLocalization);
+				localizationList.Remove(storedLocalization);
 			}
 		}
 
