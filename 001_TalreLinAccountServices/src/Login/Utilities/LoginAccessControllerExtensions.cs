@@ -404,10 +404,10 @@ namespace TalreLin.AccountServices.Login.Utilities
                 return forceLogoutController.ForceLogout();
             }
             
-            var loginAccessController1 = loginAccessController as LoginAccessController;
-            if (loginAccessController1 != null)
+            var concreteController = loginAccessController as LoginAccessController;
+            if (concreteController != null)
             {
-                return loginAccessController1.Logout();
+                return concreteController.Logout();
             }
 
             throw new InvalidOperationException(
