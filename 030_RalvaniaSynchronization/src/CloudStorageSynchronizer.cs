@@ -121,7 +121,7 @@ namespace Ralvania.Synchronization
 			        case HttpStatusCode.NotFound:
 			            throw new SynchronizationException(state, exception);
 			        case HttpStatusCode.RequestEntityTooLarge	:
-			        case (HttpStatusCode) 414:
+			        case HttpStatusCode.URITooLong:
 			            Pause(TimeSpan.MaxValue, state, exception);
 			            break;
                     case HttpStatusCode.InternalServerError:
@@ -371,7 +371,7 @@ namespace Ralvania.Synchronization
                 {
                     case HttpStatusCode.TooManyRequests:
                     case HttpStatusCode.RequestEntityTooLarge:
-                    case (HttpStatusCode) 414:
+                    case HttpStatusCode.URITooLong:
                     case HttpStatusCode.InternalServerError:
                     case HttpStatusCode.BadGateway:
                     case HttpStatusCode.ServiceUnavailable:
