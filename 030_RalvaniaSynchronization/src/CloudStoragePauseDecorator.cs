@@ -38,7 +38,7 @@ namespace Ralvania.Synchronization
 		                    timeSpan = TimeSpan.FromMilliseconds(settings.tooManyRequestsPauseDuration);
 		                    return true;
 		                case HttpStatusCode.RequestEntityTooLarge	:
-		                case (HttpStatusCode) 414:
+		                case HttpStatusCode.URITooLong:
 		                    // TimeSpan.MaxValue means paused until the game restarts.
 		                    timeSpan = TimeSpan.MaxValue;
 		                    return true;
