@@ -301,13 +301,13 @@ namespace TalreLin.AccountServices.Login.Utilities
                         do
                         {
                             //logout failed display error with retry option
-                            var (button1, isCanceledConfirm) = await DisplayLoginAccessErrorMessage(userDialog,
+                            var (isCancelled, isCanceledConfirm) = await DisplayLoginAccessErrorMessage(userDialog,
                                 LogOut, e, true, cancelCancelTask.Token);
 
 
                             // Returns when the wait was cancelled or the Cancel button was chosen
                             // instead of Try again.
-                            if (button1 || !isCanceledConfirm)
+                            if (isCancelled || !isCanceledConfirm)
                             {
                                 //closed or cancelled
                                 return null;
