@@ -332,12 +332,12 @@ namespace TalreLin.AccountServices.Login.Utilities
                         // A short pause before the next dialog, so it is not opened while the
                         // previous one is still closing.
                         await UniTask.Delay(200, false, cancellationToken: cancelCancelTask.Token);
-                        var (c1, button2) = await userDialog.RequestChoice(ForceLogoutTitle,
+                        var (isCanceled, logoutAnyway) = await userDialog.RequestChoice(ForceLogoutTitle,
                             ForceLogoutWarning, LogoutAnyways, Cancel).ToUniTask(false, cancelCancelTask.Token).SuppressCancellationThrow();
                         
                         // Forces the logout only when the dialog was not cancelled and "log out
                         // anyway" was chosen.
-                        if (!c1 && button2)
+                        if (!isCanceled && logoutAnyway)
                         {
                             await ForceLogout(controller);
                         }
