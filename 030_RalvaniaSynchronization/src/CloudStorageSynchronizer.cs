@@ -188,7 +188,7 @@ namespace Ralvania.Synchronization
 				metadata = await Peek(cancellationToken, requestId);
 
 			}
-			catch (CloudStorageBackendException ex) when ((int) ex.StatusCode == 404)
+			catch (CloudStorageBackendException ex) when (ex.StatusCode == HttpStatusCode.NotFound)
 			{
 				// init remote
 				if (LocalExists())
