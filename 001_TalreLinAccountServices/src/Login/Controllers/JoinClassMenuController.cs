@@ -108,7 +108,7 @@ namespace TalreLin.AccountServices.Login.Controllers
             {
                 // Without brackets, && binds tighter than ||: a 404 backend error, or any
                 // InvalidClassCodeException.
-                if (e is BackendException httpEx && (int)httpEx.StatusCode == 404 || e is InvalidClassCodeException)
+                if (e is BackendException httpEx && httpEx.StatusCode == HttpStatusCode.NotFound || e is InvalidClassCodeException)
                 {
                     // The dialog is awaited and cancellation swallowed, so destroying the screen
                     // skips the wait silently.
