@@ -105,7 +105,6 @@ namespace VALROVIA.Glocalization
 
           if(entry.LocalizationBundleMode == LocalizationBundleMode.Standard)
           {
-            var resourcePath = entry.LocalizationBundleResourcePath;
             // The "as" cast turns an asset that is not an ILocalizationBundle into null, so a
             // wrong type fails the same way as a missing path.
             var localizationBundle = Resources.Load(entry.LocalizationBundleResourcePath) as ILocalizationBundle;
