@@ -76,9 +76,9 @@ namespace TalreLin.AccountServices.Profiles.Views
         {
             get
             {
-                foreach (Component component in this.ItemContainer)
+                foreach (Component child in this.ItemContainer)
                 {
-                    ProfileListItemView item = component.GetComponent<ProfileListItemView>();
+                    ProfileListItemView item = child.GetComponent<ProfileListItemView>();
                     if ((bool)item)
                         yield return item;
                 }
