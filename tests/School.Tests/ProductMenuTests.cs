@@ -1,4 +1,4 @@
-// Tests of 015's developer product menu (issue 14) through ProductMenuController as its scene holds it.
+// Tests of 015's developer product menu through ProductMenuController as its scene holds it.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
