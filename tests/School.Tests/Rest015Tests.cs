@@ -1,4 +1,4 @@
-// Tests of 015's save files and profile context (issue 14): through the classes as their installers bind them.
+// Tests of 015's save files and profile context: through the classes as their installers bind them.
 using System.IO;
 using Ralvania.Profiles;
 using Ralvania.Profiles.Session;
