@@ -1,5 +1,5 @@
-// Tests of 015's profile context jobs (issue 14): consistency repair, reports, progression reset, sticker packs, teacher
-// login and books, clock words and the demo's account (issue 23), through the app's project context as the host installs it and a profile context as its scene holds it.
+// Tests of 015's profile context jobs: consistency repair, reports, progression reset, sticker packs, teacher
+// login and books, clock words and the demo's account, through the app's project context as the host installs it and a profile context as its scene holds it.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
