@@ -87,19 +87,16 @@ namespace TalreLin.Diagnostics.Reports
         /// </summary>
         public static Exception ParseBackendException(UnityWebRequestException webRequestException)
         {
-            var isNetworkError = false;
             var isHttpError = webRequestException.Result == UnityWebRequest.Result.ProtocolError || webRequestException.Result == UnityWebRequest.Result.DataProcessingError;
-            isNetworkError = webRequestException.Result == UnityWebRequest.Result.ConnectionError;
+            var isNetworkError = webRequestException.Result == UnityWebRequest.Result.ConnectionError;
 
             if (isHttpError)
             {
-                var error = new DiagnosticsReporterException(webRequestException.ResponseCode, webRequestException.Message, webRequestException);
-                return error;
+                return new DiagnosticsReporterException(webRequestException.ResponseCode, webRequestException.Message, webRequestException);
             }
             else if (isNetworkError)
             {
-                var error = new DiagnosticsReporterNetworkException(webRequestException.ResponseCode, "Network Error: " + webRequestException.Message, webRequestException);
-                return error;
+                return new DiagnosticsReporterNetworkException(webRequestException.ResponseCode, "Network Error: " + webRequestException.Message, webRequestException);
             }
             else
             {
