@@ -279,8 +279,7 @@ namespace VALROVIA.Core.Math
             Vector2 vaire = _v2 - _sommit;
 
             Vector2 src = _pt - _sommit;
-            Vector2 perp = vaire;
-            float t2 = VectorUtil.Cross(perp, src);
+            float t2 = VectorUtil.Cross(vaire, src);
             bool b1 = Mathf.Sign(t1) == Mathf.Sign(t2);
 
             // The bisector check rejects the opposite vertical angle, which passes the side tests
