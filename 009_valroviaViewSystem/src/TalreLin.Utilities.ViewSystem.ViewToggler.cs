@@ -18,7 +18,7 @@ namespace valrovia.ViewSystem {
         void Start() {
             view = GetComponent<IView>();
             target.OnVisibleChange += OnVisibilityChange;
-            toggle.onValueChanged.AddListener(OnOverlayClick);
+            toggle.onValueChanged.AddListener(OnToggleValueChanged);
         }
 
         /// <summary>
@@ -26,14 +26,14 @@ namespace valrovia.ViewSystem {
         /// </summary>
         void OnDestroy() {
             target.OnVisibleChange -= OnVisibilityChange;
-            toggle.onValueChanged.RemoveListener(OnOverlayClick);
+            toggle.onValueChanged.RemoveListener(OnToggleValueChanged);
         }
 
         void OnVisibilityChange(IView view) {
             if (!selfChange) toggle.isOn = view.Visible;
         }
 
-        void OnOverlayClick(bool value) {
+        void OnToggleValueChanged(bool value) {
             selfChange = true;
             target.SetVisible(value);
             selfChange = false;
