@@ -67,7 +67,7 @@ namespace TalreLin.NumericalInput.Write
             }
         }
 
-        private void BoxValidated(int obj)
+        private void BoxValidated(int number)
         {
             if (onValueChanged != null) onValueChanged();
         }
