@@ -13,9 +13,9 @@ namespace TalreLin.NumberRecognitionBox.NumberRecognizer
 
         public Mnist(Model model, WorkerFactory.Type type)
         {
-            var allocator = false;
+            var verbose = false;
 
-            worker = WorkerFactory.CreateWorker(type, model, allocator);
+            worker = WorkerFactory.CreateWorker(type, model, verbose);
         }
 
         public void Dispose()
