@@ -47,8 +47,7 @@ namespace TalreLin.NumberRecognitionBox.NumberRecognizer
 
         public override float[] Execute(Texture2D texture)
         {
-            var result = mnist.GetResult(texture);
-            return result;
+            return mnist.GetResult(texture);
         }
     }
 }
