@@ -50,9 +50,9 @@ namespace TalreLin.Accessibility
 			return view.Visible && enableGroup;
 		}
 
-		void OnVisibleChange(valrovia.ViewSystem.IView obj)
+		void OnVisibleChange(valrovia.ViewSystem.IView changedView)
 		{
-			EnableGroup(obj.Visible);
+			EnableGroup(changedView.Visible);
 		}
 
 		void EnableGroup(bool enable)
