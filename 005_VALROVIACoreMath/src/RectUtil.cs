@@ -61,14 +61,14 @@ namespace VALROVIA.Core.Math
         /// 
         public static float DistToRect(Rect _R, Vector2 _Pos)
         {
-            float _ApproxDist;
+            float _YDist;
             float _MaxX = _R.x + _R.width, _MaxY = _R.y + _R.height;
             // Per-axis gap outside the rect, zero inside. The max of both gaps is a Chebyshev
             // distance, not a Euclidean one.
             float _XDist = (_Pos.x < _R.x ? _R.x - _Pos.x : (_Pos.x > _MaxX ? _Pos.x - _MaxX : 0.0f));
-            _ApproxDist = (_Pos.y < _R.y ? _R.y - _Pos.y : (_Pos.y > _MaxY ? _Pos.y - _MaxY : 0.0f));
+            _YDist = (_Pos.y < _R.y ? _R.y - _Pos.y : (_Pos.y > _MaxY ? _Pos.y - _MaxY : 0.0f));
 
-            return Mathf.Max(_XDist, _ApproxDist);
+            return Mathf.Max(_XDist, _YDist);
         }
 
         /// <summary>
