@@ -39,9 +39,9 @@ namespace TalreLin.Analytics.AmplitudeWeb
             for (var i = 0; i < amount; i++) Dequeue();
         }
 
-        public void AddRange(IEnumerable<T> enu)
+        public void AddRange(IEnumerable<T> collection)
         {
-            foreach (var item in enu)
+            foreach (var item in collection)
             {
                 Enqueue(item);
             }
