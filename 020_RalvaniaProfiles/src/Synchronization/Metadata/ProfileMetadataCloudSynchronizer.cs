@@ -120,7 +120,7 @@ namespace Ralvania.Profiles.Synchronization.Metadata
 			Settings settings) :
 			base(entity, cloudStorageService, triggers, settings)
 		{
-            Entity.onInternalUpdate += OnUpdated;
+			Entity.onInternalUpdate += OnUpdated;
 			RemoteResourcePath = entity.GetCloudResourcePath(resourceName);
 		}
 
@@ -132,7 +132,7 @@ namespace Ralvania.Profiles.Synchronization.Metadata
 		public void Dispose()
 		{
 			base.Dispose();
-            Entity.onInternalUpdate -= OnUpdated;
+			Entity.onInternalUpdate -= OnUpdated;
 		}
 
 		private void OnUpdated(IProfile profile)

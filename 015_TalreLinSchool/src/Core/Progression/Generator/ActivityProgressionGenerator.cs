@@ -120,7 +120,7 @@ namespace TalreLin.School.Core.Progression.Generator
 			csv = AppUtils.CleanCSVFile(csv);
 			var confType = Activities.ActivityUtility.GetConfigType(activityInfo.Name);
 			return GenerateConfig(activityInfo,
-                Activities.ActivityUtility.CSVToConfig(confType, csv).Cast<C>().ToList());
+				Activities.ActivityUtility.CSVToConfig(confType, csv).Cast<C>().ToList());
 		}
 
 		protected abstract P GenerateConfig(IActivityInfo activityInfo, List<C> configs);
