@@ -139,11 +139,11 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
                 ConstructButton(labelImageRT, RectTransformAnchorPosition.BottomLeft, ButtonType.PlusUnit, i);
 
                 // construct label content
-                GameObject customLabel2 = new GameObject("CustomLabel");
+                GameObject customLabelGO = new GameObject("CustomLabel");
                 // This becomes child 0 of the change-icon button, which is where RefreshLabel
                 // looks for it.
-                RectTransform customLabelRT = customLabel2.AddRectransform(labelButtonChangeIconRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.MiddleMiddle);
-                customLabel2.AddComponent<RawImage>();
+                RectTransform customLabelRT = customLabelGO.AddRectransform(labelButtonChangeIconRT, RectTransformAnchorPosition.StretchFourCorners, RectTransformPivotPosition.MiddleMiddle);
+                customLabelGO.AddComponent<RawImage>();
             }
 
             // create add button
