@@ -176,7 +176,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
             for (j = thisRT.childCount; j < data.CurrentSnapshotSlotCount; j++) {
                 var thisLine = new GameObject("Part" + j);
 
-                RectTransform thisRT2 = thisLine.AddRectransform(thisRT,
+                RectTransform lineRT = thisLine.AddRectransform(thisRT,
                         RectTransformAnchorPosition.MiddleMiddle,
                         RectTransformPivotPosition.MiddleMiddle);
 
@@ -193,7 +193,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                 // Bar childs
                 var thisBar = new GameObject("Bar");
 
-                thisBar.AddRectransform(thisRT2,
+                thisBar.AddRectransform(lineRT,
                         RectTransformAnchorPosition.StretchFourCorners,
                         RectTransformPivotPosition.MiddleMiddle);
 
@@ -206,10 +206,10 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                 // The creation order fixes the child indices that RefreshLine reads. Minus and
                 // plus go to 1 and 2, which RefreshLine lays out as separators, then label 3,
                 // counter 4. Bar is index 0.
-                ConstructButton(thisRT2, RectTransformAnchorPosition.MiddleLeft, ButtonType.MinusUnit, j);
-                ConstructButton(thisRT2, RectTransformAnchorPosition.MiddleRight, ButtonType.PlusUnit, j);
+                ConstructButton(lineRT, RectTransformAnchorPosition.MiddleLeft, ButtonType.MinusUnit, j);
+                ConstructButton(lineRT, RectTransformAnchorPosition.MiddleRight, ButtonType.PlusUnit, j);
 
-                RectTransform labelRT = ConstructButton(thisRT2, RectTransformAnchorPosition.MiddleLeft, ButtonType.Label, j);
+                RectTransform labelRT = ConstructButton(lineRT, RectTransformAnchorPosition.MiddleLeft, ButtonType.Label, j);
 
                 var customLabel = new GameObject("CustomLabel");
 
@@ -221,7 +221,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
 
                 var counter = new GameObject("Count");
 
-                counter.AddRectransform(thisRT2,
+                counter.AddRectransform(lineRT,
                         RectTransformAnchorPosition.MiddleRight,
                         RectTransformPivotPosition.MiddleMiddle);
 
