@@ -335,12 +335,12 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                 else {
                     var thisChild = new GameObject("UnitMerged");
 
-                    RectTransform thisRT = thisChild.AddRectransform(barRT,
+                    RectTransform mergedRT = thisChild.AddRectransform(barRT,
                             RectTransformAnchorPosition.StretchFourCorners,
                             RectTransformPivotPosition.BottomMiddle);
 
-                    thisRT.offsetMin = new Vector2(barInPadding + (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + height);
-                    thisRT.offsetMax = -thisRT.offsetMin;
+                    mergedRT.offsetMin = new Vector2(barInPadding + (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + height);
+                    mergedRT.offsetMax = -mergedRT.offsetMin;
 
                     var thisImage = thisChild.AddComponent<Image>();
                     thisImage.sprite = fullBarSprite;
