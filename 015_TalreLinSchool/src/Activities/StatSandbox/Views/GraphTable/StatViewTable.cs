@@ -242,12 +242,12 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
         }
 
         void FillBar(RectTransform barRT, int amount, Color32 barColor) {
-            float height;
+            float verticalMargin;
             {
                 Rect rect = barRT.rect;
                 // This is the empty margin above and below the units. For example, a 40 high bar
                 // with unitHeightInPercent 0.8 leaves 40*0.2*0.5 = 4 on each side.
-                height = rect.height * (1 - unitHeightInPercent) * 0.5f;
+                verticalMargin = rect.height * (1 - unitHeightInPercent) * 0.5f;
             }
 
             // Below the merge threshold there is one child per unit. At or above it the bar
@@ -289,23 +289,23 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                     // group instead of taking a slot of its own.
                     if (groupUnitBy5 && ((j + 1) % 5 == 0)) {
                         Rect parentRect = ((RectTransform) thisChild.parent).rect;
-                        float parentHeight = parentRect.height - (2 * (barInPadding + height));
+                        float parentHeight = parentRect.height - (2 * (barInPadding + verticalMargin));
 
                         thisChild.offsetMin = new Vector2(barInPadding + cumul - 5 * unitAlotedSpace +
                                 (unitAlotedSpace * (1 - (unitWidthInPercent * 0.33f))),
-                                barInPadding + height + (0.4f * parentHeight));
+                                barInPadding + verticalMargin + (0.4f * parentHeight));
                         thisChild.offsetMax = new Vector2(barInPadding + cumul - 5 * unitAlotedSpace +
                                 unitAlotedSpace - barRT.rect.width + (unitWidthInPercent * unitAlotedSpace * 0.66f),
-                                -barInPadding - height + (4.5f * unitAlotedSpace) - (0.4f * parentHeight));
+                                -barInPadding - verticalMargin + (4.5f * unitAlotedSpace) - (0.4f * parentHeight));
                         thisChild.rotation = Quaternion.Euler(0f, 0f, -75f);
 
                     }
 
                     else {
                         thisChild.offsetMin = new Vector2(barInPadding + cumul +
-                                (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + height);
+                                (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + verticalMargin);
                         thisChild.offsetMax = new Vector2(barInPadding + cumul + unitAlotedSpace - barRT.rect.width,
-                                -barInPadding - height);
+                                -barInPadding - verticalMargin);
                     }
 
                     thisChild.GetComponent<Image>().color = barColor;
@@ -327,7 +327,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
 
                     thisChild.name = "UnitMerged";
                     thisChild.GetComponent<Image>().sprite = fullBarSprite;
-                    thisChild.offsetMin = new Vector2(barInPadding + (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + height);
+                    thisChild.offsetMin = new Vector2(barInPadding + (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + verticalMargin);
                     // The negated offsets give equal insets on all four sides of the stretched
                     // bar.
                     thisChild.offsetMax = -thisChild.offsetMin;
@@ -339,7 +339,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
                             RectTransformAnchorPosition.StretchFourCorners,
                             RectTransformPivotPosition.BottomMiddle);
 
-                    mergedRT.offsetMin = new Vector2(barInPadding + (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + height);
+                    mergedRT.offsetMin = new Vector2(barInPadding + (unitAlotedSpace * (1 - unitWidthInPercent)), barInPadding + verticalMargin);
                     mergedRT.offsetMax = -mergedRT.offsetMin;
 
                     var thisImage = thisChild.AddComponent<Image>();
