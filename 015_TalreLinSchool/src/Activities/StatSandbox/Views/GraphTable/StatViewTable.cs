@@ -128,9 +128,9 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphTable {
             // Both sides are inset by half the leftover width, which leaves a square button
             // lineHeight wide. For example, a 300 wide table with lineHeight 20 gives an inset of
             // 140 on each side.
-            float lineWidth = (thisRT.rect.width - lineHeight) * 0.5f;
-            buttonRT.offsetMin = new Vector2(lineWidth, cumul - lineHeight);
-            buttonRT.offsetMax = new Vector2(-lineWidth, cumul);
+            float buttonInset = (thisRT.rect.width - lineHeight) * 0.5f;
+            buttonRT.offsetMin = new Vector2(buttonInset, cumul - lineHeight);
+            buttonRT.offsetMax = new Vector2(-buttonInset, cumul);
             buttonRT.GetComponent<ImagePhotoshop>().ColorTint =
                     GetColor(data.CurrentSnapshotSlotCount, ColorType.Edge);
             // The button is tinted with the colour the next slot would get. It is hidden once
