@@ -227,13 +227,13 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 
 			// The last child is the add button; it takes the next position in the row and the
 			// colour of the next unused slot.
-			RectTransform addMinusRT = labelsRT.GetChild(labelsRT.childCount - 1) as RectTransform;
+			RectTransform addButtonRT = labelsRT.GetChild(labelsRT.childCount - 1) as RectTransform;
 			// The add button is square with side labelWidth and is shifted by half the height
 			// difference so it lines up vertically with the taller labels.
 			float halfDiffHeight = (labelHeight - labelWidth) * 0.5f;
-			addMinusRT.offsetMin = new Vector2(position, -halfDiffHeight - labelBarDistance - labelWidth);
-			addMinusRT.offsetMax = new Vector2(position + labelWidth, -halfDiffHeight - labelBarDistance);
-			addMinusRT.GetComponent<ImagePhotoshop>().ColorTint = GetColor(data.CurrentSnapshotSlotCount, ColorType.Edge);
+			addButtonRT.offsetMin = new Vector2(position, -halfDiffHeight - labelBarDistance - labelWidth);
+			addButtonRT.offsetMax = new Vector2(position + labelWidth, -halfDiffHeight - labelBarDistance);
+			addButtonRT.GetComponent<ImagePhotoshop>().ColorTint = GetColor(data.CurrentSnapshotSlotCount, ColorType.Edge);
 		}
 		private void RefreshLabel(float position, RectTransform labelRT, Color32 barColor, StatLabel label)
 		{
