@@ -270,7 +270,6 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 				angleHour += 360;
 
 			float _currentAngle = GetHourAngle(sourceDT);
-			System.DateTime _resultDateTime = sourceDT;
 			float _angleDifference = angleHour - _currentAngle;
 			// Takes the shorter way round the dial, so dragging past 12 moves the time by at most
 			// 6 hours either way and can cross into another day.
@@ -278,7 +277,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 				_angleDifference -= 360 * Mathf.Sign(_angleDifference);
 			TimeSpan _timeChange = TimeSpan.FromHours(_angleDifference * 12 / 360f);
 
-			return _resultDateTime + _timeChange;
+			return sourceDT + _timeChange;
 		}
 
 		public static System.DateTime ChangeDateTimeFromAngleMinute(System.DateTime dt, float angleMinute) {
@@ -289,14 +288,13 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 				angleMinute += 360;
 
 			float _currentAngle = GetMinuteAngle(dt);
-			System.DateTime _resultDateTime = dt;
 			float _angleDifference = angleMinute - _currentAngle;
 			if (Mathf.Abs(_angleDifference) > 180)
 				_angleDifference -= 360 * Mathf.Sign(_angleDifference);
 			// 6 degrees per minute: a 90 degree change adds 15 minutes.
 			TimeSpan _timeChange = TimeSpan.FromMinutes(_angleDifference * 60 / 360f);
 
-			return _resultDateTime + _timeChange;
+			return dt + _timeChange;
 		}
 
 		public static System.DateTime ChangeDateTimeFromAngleSecond(System.DateTime sourceDT, float angleSecond) {
@@ -307,7 +305,6 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 				angleSecond += 360;
 
 			float _currentAngle = GetSecondAngle(sourceDT);
-			System.DateTime _resultDateTime = sourceDT;
 			float _angleDifference = angleSecond - _currentAngle;
 			if (Mathf.Abs(_angleDifference) > 180)
 				_angleDifference -= 360 * Mathf.Sign(_angleDifference);
@@ -315,7 +312,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 			// fraction of a second.
 			TimeSpan _timeChange = TimeSpan.FromSeconds(_angleDifference * 60 / 360f);
 
-			return _resultDateTime + _timeChange;
+			return sourceDT + _timeChange;
 		}
 
 		#region Format mores
