@@ -187,24 +187,24 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 				return sourceDT;
 			while (angleMonth < 0)
 				angleMonth += 360;
-			int _i = Mathf.FloorToInt((angleMonth) * 12 / 360f);
-			float _fractionAngle = angleMonth - _i * 360f / 12;
+			int _month = Mathf.FloorToInt((angleMonth) * 12 / 360f);
+			float _fractionAngle = angleMonth - _month * 360f / 12;
 			// Angles of 360 or more wrap: 390 degrees gives January.
-			_i = (_i % 12) + 1;
-			int _j = 0;
+			_month = (_month % 12) + 1;
+			int _day = 0;
 
 			if (continuous) {
-				_j = Mathf.FloorToInt((_fractionAngle) * 28 * 12 / 360f);
-				float _fractionAngle2 = _fractionAngle - _j * 360f / 28f / 12f;
-				_j = (_j % 28) + 1;
-				int _k = Mathf.FloorToInt(_fractionAngle2 * 24 * 28 * 12 / 360f) % 12;
+				_day = Mathf.FloorToInt((_fractionAngle) * 28 * 12 / 360f);
+				float _fractionAngle2 = _fractionAngle - _day * 360f / 28f / 12f;
+				_day = (_day % 28) + 1;
+				int _hour = Mathf.FloorToInt(_fractionAngle2 * 24 * 28 * 12 / 360f) % 12;
 			} else {
 				// Keeps the day, clamped to the new month's length: 31 March moved to April
 				// becomes 30 April.
-				_j = Mathf.Clamp(sourceDT.Day, 1, System.DateTime.DaysInMonth(sourceDT.Year, _i));
+				_day = Mathf.Clamp(sourceDT.Day, 1, System.DateTime.DaysInMonth(sourceDT.Year, _month));
 			}
 
-			return new System.DateTime(sourceDT.Year, _i, _j, sourceDT.Hour, sourceDT.Minute, sourceDT.Second);
+			return new System.DateTime(sourceDT.Year, _month, _day, sourceDT.Hour, sourceDT.Minute, sourceDT.Second);
 		}
 
 		public static System.DateTime ChangeDateTimeFromAngleDay(System.DateTime sourceDT, float angleDay) {
@@ -224,14 +224,14 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 
 			// The day count comes from the target month, but the year is kept, so stepping back
 			// from January or forward from December stays in the same year.
-			int _i = System.DateTime.DaysInMonth(sourceDT.Year, _nowMonth);
-			int _j = Mathf.FloorToInt((angleDay) * _i / 360f);
-			float _fractionAngle = angleDay - _j * 360f / _i;
-			_j = (_j % _i) + 1;
+			int _daysInMonth = System.DateTime.DaysInMonth(sourceDT.Year, _nowMonth);
+			int _day = Mathf.FloorToInt((angleDay) * _daysInMonth / 360f);
+			float _fractionAngle = angleDay - _day * 360f / _daysInMonth;
+			_day = (_day % _daysInMonth) + 1;
 			// The leftover angle within a day sets the hour; minutes and seconds are kept.
-			int _k = Mathf.FloorToInt((_fractionAngle) * 24 * _i / 360f);
+			int _hour = Mathf.FloorToInt((_fractionAngle) * 24 * _daysInMonth / 360f);
 
-			return new System.DateTime(sourceDT.Year, _nowMonth, _j, _k, sourceDT.Minute, sourceDT.Second);
+			return new System.DateTime(sourceDT.Year, _nowMonth, _day, _hour, sourceDT.Minute, sourceDT.Second);
 		}
 
 		public static System.DateTime ChangeDateTimeFromAngleDayOfWeek(System.DateTime sourceDT, float angleDay, bool continuous = false) {
@@ -242,19 +242,19 @@ namespace TalreLin.School.Activities.Time_MiniGame.DateTime {
 				angleDay += 360;
 
 			System.DateTime _nextDateTime = sourceDT;
-			int _j = Mathf.FloorToInt((angleDay) * DAYS_PER_WEEK / 360f);
-			// _j runs 1 to 7 with Monday as 1, matching GetDayOfWeekAngle; Sunday is 7 and, as 7 %
+			int _dayOfWeek = Mathf.FloorToInt((angleDay) * DAYS_PER_WEEK / 360f);
+			// _dayOfWeek runs 1 to 7 with Monday as 1, matching GetDayOfWeekAngle; Sunday is 7 and, as 7 %
 			// 7, matches DayOfWeek.Sunday.
-			_j = (_j % DAYS_PER_WEEK) + 1;
+			_dayOfWeek = (_dayOfWeek % DAYS_PER_WEEK) + 1;
 
-			if (_j != (int)sourceDT.DayOfWeek) {
+			if (_dayOfWeek != (int)sourceDT.DayOfWeek) {
 				int _originalDayOfWeek = (int)sourceDT.DayOfWeek;
 				// Only a move of one day forward or back is applied; any larger jump leaves the
 				// date unchanged.
-				if (_j % DAYS_PER_WEEK == (_originalDayOfWeek + 1) % DAYS_PER_WEEK) {
+				if (_dayOfWeek % DAYS_PER_WEEK == (_originalDayOfWeek + 1) % DAYS_PER_WEEK) {
 					_nextDateTime = _nextDateTime.AddDays(1);
 				}
-				if (_j % DAYS_PER_WEEK == (_originalDayOfWeek + DAYS_PER_WEEK - 1) % DAYS_PER_WEEK) {
+				if (_dayOfWeek % DAYS_PER_WEEK == (_originalDayOfWeek + DAYS_PER_WEEK - 1) % DAYS_PER_WEEK) {
 					_nextDateTime = _nextDateTime.AddDays(-1);
 				}
 			}
