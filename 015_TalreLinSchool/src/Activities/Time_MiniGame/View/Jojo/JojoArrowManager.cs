@@ -57,17 +57,17 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Jojo
 
             // Jojo's left edge is past the camera's right edge, so the character is off screen to
             // the right; float.MaxValue means no extent was reported.
-            bool showLeft = min != float.MaxValue && min > Camera.main.transform.position.x + Camera.main.orthographicSize * Camera.main.aspect;
+            bool showRight = min != float.MaxValue && min > Camera.main.transform.position.x + Camera.main.orthographicSize * Camera.main.aspect;
             // Jojo's right edge is past the camera's left edge, so the character is off screen to
             // the left; float.MinValue means no extent was reported.
-            bool showRight = max != float.MinValue && max < Camera.main.transform.position.x - Camera.main.orthographicSize * Camera.main.aspect;
+            bool showLeft = max != float.MinValue && max < Camera.main.transform.position.x - Camera.main.orthographicSize * Camera.main.aspect;
             // The jump target is the far edge of Jojo's extent in the direction of travel, and 0
             // when Jojo is visible.
-            if (showLeft)
+            if (showRight)
             {
                 currentAnimation = max;
             }
-            else if (showRight)
+            else if (showLeft)
             {
                 currentAnimation = min;
             }
@@ -80,13 +80,11 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Jojo
             bool hideOnOpenCamera = hideArrowsWhenPhotoCameraOpen && photoCameraViewManager.GetPhotoCameraOpen();
             bool hideOnOpenView = hideOnOpenAlbum || hideOnOpenCamera;
 
-            showLeft = showLeft && !hideOnOpenView;
             showRight = showRight && !hideOnOpenView;
+            showLeft = showLeft && !hideOnOpenView;
 
-            // The left arrow shows when Jojo is off to the left, which is the showRight flag, and
-            // the right arrow is paired the same crossed way.
-            leftArrow.gameObject.SetActive(showRight);
-            rightArrow.gameObject.SetActive(showLeft);
+            leftArrow.gameObject.SetActive(showLeft);
+            rightArrow.gameObject.SetActive(showRight);
 
             leftArrow.interactable = arrowJumpEnabled;
             rightArrow.interactable = arrowJumpEnabled;
