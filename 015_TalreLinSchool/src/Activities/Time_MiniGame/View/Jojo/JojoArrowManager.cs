@@ -42,7 +42,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Jojo
         [SerializeField]
         private Ease arrowJumpEase = Ease.SineOut;
 
-        private float currentAnimation = 0.0f;
+        private float jumpTargetX = 0.0f;
 
         public void Start()
         {
@@ -65,15 +65,15 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Jojo
             // when Jojo is visible.
             if (showRight)
             {
-                currentAnimation = max;
+                jumpTargetX = max;
             }
             else if (showLeft)
             {
-                currentAnimation = min;
+                jumpTargetX = min;
             }
             else
             {
-                currentAnimation = 0.0f;
+                jumpTargetX = 0.0f;
             }
 
             bool hideOnOpenAlbum = hideArrowsWhenAlbumOpen && photoMemoryAlbumViewManager.GetAlbumViewOpen();
@@ -98,7 +98,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Jojo
 
             Vector3 fromPosition = Camera.main.transform.position;
             Vector3 toPosition = fromPosition;
-            toPosition.x = currentAnimation;
+            toPosition.x = jumpTargetX;
 
             // Only x changes, so the camera keeps its y and z while jumping to the target from the
             // last Update.
