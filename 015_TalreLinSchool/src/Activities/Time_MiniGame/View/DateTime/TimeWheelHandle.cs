@@ -93,10 +93,10 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.DateTime
                 camera = canvas.worldCamera;
             }
             Vector3 worldSpacePosition = camera.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y));
-            Vector3 dragDir = transform.position;            
+            Vector3 center = transform.position;            
             // Vector2.Angle is unsigned (0..180), so the side must come from the cross product.
-            float angle = Vector2.Angle(Vector2.up, worldSpacePosition - dragDir);
-            Vector3 cross = Vector3.Cross(Vector3.up, worldSpacePosition - dragDir);
+            float angle = Vector2.Angle(Vector2.up, worldSpacePosition - center);
+            Vector3 cross = Vector3.Cross(Vector3.up, worldSpacePosition - center);
             // Cross(up, d).z equals -d.x. A pointer to the right gives a negative Z rotation,
             // which Angle reports as clockwise, for example 90.
             angle *= Mathf.Sign(cross.z);            
