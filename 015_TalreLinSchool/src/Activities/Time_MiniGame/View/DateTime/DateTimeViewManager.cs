@@ -133,7 +133,6 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.DateTime
             {
                 StopAllCoroutines();
 
-                // The cast gives both branches of the conditional a common type.
                 openViewWhenHidden = date.IsOpened() ? date : time;
 
                 time.Close();
