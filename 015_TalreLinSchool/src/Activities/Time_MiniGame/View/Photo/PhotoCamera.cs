@@ -49,7 +49,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
         private Vector2 size;                                            
         private bool focused;                                            
         private bool focusedOld;                                         
-        private int i;                                                   
+        private int pictureCount;                                                   
         
         #endregion
         #region Unity methods
@@ -161,8 +161,8 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
                 recorder.gameObject.SetActive(true);                              
                 texture = recorder.CaptureScreenShot();                           
                 // The post-increment stores under the current count. The event below rebuilds that
-                // same key as i - 1.
-                textureMap[$"{i++}"] = texture;                                   
+                // same key as pictureCount - 1.
+                textureMap[$"{pictureCount++}"] = texture;                                   
                 // Runs on the recorder so the recorder stays up for half a second after the
                 // capture.
                 recorder.StartCoroutine(DeactivateScreenRecorder());              
@@ -171,7 +171,7 @@ namespace TalreLin.School.Activities.Time_MiniGame.View.Photo
             // When focused without a recorder, the texture is null and the index still refers to
             // the last stored picture. Before any capture it is "-1".
             if (focused && FocusedPicture != null)                                
-                FocusedPicture(target, $"{i - 1}", texture);                       
+                FocusedPicture(target, $"{pictureCount - 1}", texture);                       
                         
             if (!focused && UnfocusedPicture != null)                             
                 UnfocusedPicture(target);                       
