@@ -49,12 +49,12 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.WaveSystem
         {
             entityContainer = (entityContainer) ? entityContainer : this.entityContainer;
             this.entities.Clear();
-            foreach (Transform prefab in entities)
+            foreach (Transform entity in entities)
             {
-                this.entities.Add(prefab);
-                prefab.transform.SetParent(entityContainer);
+                this.entities.Add(entity);
+                entity.transform.SetParent(entityContainer);
                 // The integer Random.Range excludes 10, so the tilt is -10 to 9.
-                prefab.gameObject.SetZRot(UnityEngine.Random.Range(-10, 10), true);
+                entity.gameObject.SetZRot(UnityEngine.Random.Range(-10, 10), true);
             }
         }
 
