@@ -62,8 +62,8 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
             // accurate cut. Example: with 4 entries and an error of half the epsilon, 4 * 0.5 = 2;
             // results past the list end clamp to the last entry.
             int i = Mathf.Clamp(Mathf.RoundToInt(feedbacks.Count * percentageSliceErrorSelected / slice.sliceable.SlicePercentageEpsilon), 0, feedbacks.Count - 1);
-            RodSliceFeedback bestSlice = feedbacks[i];
-            popup.Show($"{bestSlice.message}!!!", bestSlice.color, true);
+            RodSliceFeedback feedback = feedbacks[i];
+            popup.Show($"{feedback.message}!!!", feedback.color, true);
         }
     }
 }
