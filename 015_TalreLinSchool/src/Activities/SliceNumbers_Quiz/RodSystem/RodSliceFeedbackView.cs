@@ -32,8 +32,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
         {
             this.text.text = textToShow;
             this.text.color = color;
-            var initialScale = background.transform.localScale.x;
-            var targetScale = initialScale;
+            var targetScale = background.transform.localScale.x;
             var scaleBackground = StartCoroutine(AnimationUtils.Scale(background.transform, 0.15f, targetScale, 0.3f, Ease.BackOut, Ease.BackOut, Ease.BackOut));
             text.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
             yield return new WaitForSeconds(0.1f);
