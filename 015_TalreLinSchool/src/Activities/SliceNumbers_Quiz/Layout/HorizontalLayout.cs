@@ -54,11 +54,11 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.Layout
             // With width 20, margin 0.1 and 3 children the step is 16 / 4 = 4, so x is -6, -2, 2,
             // 6.
             var incrementX = (horizontalSize - horizontalSize * widthMarginPercentage * 2) / (transform.childCount + 1);
-            var width = horizontalSize * widthMarginPercentage - horizontalSize*0.5f;
+            var startX = horizontalSize * widthMarginPercentage - horizontalSize*0.5f;
 
             for (int i = 0; i < transform.childCount; i++)
             {
-                targets.Add(new Vector3(width + incrementX * (i+1), 0, 0));
+                targets.Add(new Vector3(startX + incrementX * (i+1), 0, 0));
                 entities.Add(transform.GetChild(i));
                 if (startAtTarget)
                 {
