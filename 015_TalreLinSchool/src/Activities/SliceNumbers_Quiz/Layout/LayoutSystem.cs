@@ -194,12 +194,12 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.Layout
             var horizontalSize = Camera.main.orthographicSize * 2 * Camera.main.aspect;
             // Divides by count + 1 so the gaps at both ends equal the gaps between entities.
             var incrementX = (horizontalSize - horizontalSize * widthMarginPercentage * 2) / (targets.Count + 1);
-            var width = horizontalSize * widthMarginPercentage - horizontalSize*0.5f;
+            var startX = horizontalSize * widthMarginPercentage - horizontalSize*0.5f;
 
             for (int i = 0; i < targets.Count; i++)
             {
                 var pos = targets[i];
-                pos.x = width + incrementX * (i+1);
+                pos.x = startX + incrementX * (i+1);
                 targets[i] = pos;
             }
         }
@@ -209,12 +209,12 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.Layout
             var verticalSize = Camera.main.orthographicSize * 2;
             // With size 10, margin 0.1 and 1 target the step is 8 / 2 = 4, so y is -4 + 4 = 0.
             var incrementY = (verticalSize - verticalSize * heightMarginPercentage * 2) / (targets.Count + 1);
-            var height = verticalSize * heightMarginPercentage - verticalSize*0.5f;
+            var startY = verticalSize * heightMarginPercentage - verticalSize*0.5f;
 
             for (int i = 0; i < targets.Count; i++)
             {
                 var pos = targets[i];
-                pos.y = height + incrementY * (i+1);
+                pos.y = startY + incrementY * (i+1);
                 targets[i] = pos;
             }
         }
