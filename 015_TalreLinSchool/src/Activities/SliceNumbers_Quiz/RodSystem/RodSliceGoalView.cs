@@ -67,27 +67,27 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
                         if (goalText.Contains(o.ToString()))
                         {
                             var spliteds = goalText.Split(o);
-                            var fractions = new System.Collections.Generic.List<float>();
+                            var operands = new System.Collections.Generic.List<float>();
                             foreach (var f in spliteds)
                             {
                                 // Invariant culture, so "0.5" reads the same in every locale.
                                 var t = float.Parse(f, CultureInfo.InvariantCulture);
                                 if (unitSystem != null)
                                 {
-                                    fractions.Add(unitSystem.ConvertValue(t, unit));
+                                    operands.Add(unitSystem.ConvertValue(t, unit));
 
                                 }
                                 else
                                 {
-                                    fractions.Add(t);
+                                    operands.Add(t);
                                 }
                             }
 
                             // Short operand pairs stay on one line. Example: 12 and 3 give "123",
                             // length 3, so "12+3" is shown on one line; longer pairs move the
                             // operator to a second line and align right.
-                            bool oneLine = $"{fractions[0]}{fractions[1]}".Length <= 4;
-                            var result = MathExpressionFormatter.Format((oneLine ? $"{fractions[0]}{o}{fractions[1]}" : $"{fractions[0]}\n{o}{fractions[1]}").Replace(':', '/'));
+                            bool oneLine = $"{operands[0]}{operands[1]}".Length <= 4;
+                            var result = MathExpressionFormatter.Format((oneLine ? $"{operands[0]}{o}{operands[1]}" : $"{operands[0]}\n{o}{operands[1]}").Replace(':', '/'));
 
                             text.alignment = oneLine ? TextAlignmentOptions.Midline : TextAlignmentOptions.Right;
                             goalText = result;
