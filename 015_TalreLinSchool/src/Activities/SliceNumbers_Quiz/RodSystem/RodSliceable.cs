@@ -55,9 +55,9 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
         /// Gradation has to be set up before the slice percentage and layout, which use the new min
         /// and max.
         /// </summary>
-        public void Config(float value, int min, int max, List<int> gradationValues, string valueExpression, UnitSystem.UnitSystem unit, string valueUnit, string gradationUnit)
+        public void Config(float value, int min, int max, List<int> gradationValues, string valueExpression, UnitSystem.UnitSystem unitSystem, string valueUnit, string gradationUnit)
         {
-            this.SetUpGradation(value, min, max, gradationValues, valueExpression, unit, valueUnit, gradationUnit);
+            this.SetUpGradation(value, min, max, gradationValues, valueExpression, unitSystem, valueUnit, gradationUnit);
             this.SetUpSliceable();
             this.UpdateGradationLayout();
         }
@@ -74,7 +74,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
             gradation.transform.SetLocalX(halfWidth);
         }
 
-        public void SetUpGradation(float _value, int _min, int _max, List<int> _gradationValues, string _valueExpression, UnitSystem.UnitSystem unit, string _valueUnit, string _gradationUnit)
+        public void SetUpGradation(float _value, int _min, int _max, List<int> _gradationValues, string _valueExpression, UnitSystem.UnitSystem _unitSystem, string _valueUnit, string _gradationUnit)
         {
             this.value = _value;
             this.valueExpression = _valueExpression;
@@ -83,9 +83,9 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
             this.gradationValues = _gradationValues;
             // When only one of the two units is set and the other one is known to the unit system,
             // the missing one copies it.
-            if(unit != null)
+            if(_unitSystem != null)
             {
-                var allUnits = unit.GetUnits();
+                var allUnits = _unitSystem.GetUnits();
                 if(string.IsNullOrEmpty(_valueUnit) && allUnits.Contains(_gradationUnit))
                 {
                     _valueUnit = _gradationUnit;
@@ -94,7 +94,7 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.RodSystem
                 {
                     _gradationUnit = _valueUnit;
                 }
-                this.unitSystem = unit;
+                this.unitSystem = _unitSystem;
                 this.valueUnit = _valueUnit;
                 this.gradationUnit = _gradationUnit;
             }
