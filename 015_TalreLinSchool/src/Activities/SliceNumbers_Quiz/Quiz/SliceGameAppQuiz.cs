@@ -178,15 +178,15 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.Quiz
 					// Stair rods grow by MaxGradation each: with MaxGradation 10 and 3 rods the
 					// maxima are 10, 20, 30, using prefab 1, 2, 3.
 					int scale = config.MaxGradation;
-					int gradation = 1;
+					int prefabNumber = 1;
 					for (int i = 0; i < config.RodCount; i++)
 					{
 						var rod = rodWaveData.rods[i];
-						rod.prefab = config.GetPrefabName(gradation);
+						rod.prefab = config.GetPrefabName(prefabNumber);
 						rod.min = config.MinGradation;
 						rod.max = config.MaxGradation + i * scale;
 
-						gradation++;
+						prefabNumber++;
 					}
 
 					// The optional reverse turns the stair around so it can read short to long or
