@@ -241,14 +241,14 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
         {
             // Vector2.Angle gives 0 to 180 degrees, so cutting in either direction lands in that
             // range.
-            var normalSlice = enterPoint - exitPoint;
-            float sliceAngle2 = Vector2.Angle(transform.right, normalSlice);
+            var cutDirection = enterPoint - exitPoint;
+            float cutAngle = Vector2.Angle(transform.right, cutDirection);
 
             // The second term mirrors the angle about 90 so a cut drawn in the opposite direction
             // matches the same target angle.
             return Mathf.Min(
-                Mathf.Abs((sliceAngle2)      - sliceAngle),
-                Mathf.Abs((180 - sliceAngle2) - sliceAngle));
+                Mathf.Abs((cutAngle)      - sliceAngle),
+                Mathf.Abs((180 - cutAngle) - sliceAngle));
 
         }
 
@@ -532,8 +532,8 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
             if (debugSlice)
             {
                 Gizmos.color = Color.red;
-                var normalSlice = (Vector2) GetSliceDirection();
-                Vector2 perpendicularDirection = new Vector2(-normalSlice.y, normalSlice.x);
+                var sliceDirection = (Vector2) GetSliceDirection();
+                Vector2 perpendicularDirection = new Vector2(-sliceDirection.y, sliceDirection.x);
                 var height =
                     spriteRenderer.sprite.bounds.extents.y * 2f * transform.localScale.x;
                 var width = 
@@ -542,21 +542,21 @@ namespace TalreLin.School.Activities.SliceNumbers_Quiz.SliceSystem
                 var pos = (Vector2) transform.position;
                 up.Normalize();
                 var target = pos + up * height * (slicePercentage - 0.5f);
-                var source = target - normalSlice * width;
-                var destination = target + normalSlice * width;
+                var source = target - sliceDirection * width;
+                var destination = target + sliceDirection * width;
                 Gizmos.DrawLine(new Vector3(source.x, source.y, 0), new Vector3(destination.x, destination.y, 0));
                 
                 Gizmos.color = Color.blue;
                 // These two lines show the accepted band but are offset along the perpendicular of
                 // the cut direction, not the rod's up axis like the red line.
                 var target2 = (Vector2) transform.position + perpendicularDirection * height * (slicePercentage + slicePercentageEpsilon - 0.5f);
-                source = target2 - normalSlice * width;
-                destination = target2 + normalSlice * width;
+                source = target2 - sliceDirection * width;
+                destination = target2 + sliceDirection * width;
                 Gizmos.DrawLine(new Vector3(source.x, source.y, 0), new Vector3(destination.x, destination.y, 0));
                 
                 var target3 = (Vector2) transform.position + perpendicularDirection * height * (slicePercentage - slicePercentageEpsilon - 0.5f);
-                source = target3 - normalSlice * width;
-                destination = target3 + normalSlice * width;
+                source = target3 - sliceDirection * width;
+                destination = target3 + sliceDirection * width;
                 Gizmos.DrawLine(new Vector3(source.x, source.y, 0), new Vector3(destination.x, destination.y, 0));
             }
         }
