@@ -65,10 +65,10 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
             aOn.StartActionEvent += () => { m_Levier.SetIsActivated(false); };
 
             // Duration grows with distance: one index step of 3.1 units gives about 0.23 s.
-            float distance = Mathf.Abs(_from.x - _to.x) * 0.075f;
+            float duration = Mathf.Abs(_from.x - _to.x) * 0.075f;
             ActionParallel aPara = new ActionParallel();
-            aPara.AddAction(AccelerateRot(distance * .3f));
-            aPara.AddAction(Move_LLL(_from, _to, distance));
+            aPara.AddAction(AccelerateRot(duration * .3f));
+            aPara.AddAction(Move_LLL(_from, _to, duration));
 
             ActionDelegate aOff = new ActionDelegate();
             aOff.StartActionEvent += () =>
