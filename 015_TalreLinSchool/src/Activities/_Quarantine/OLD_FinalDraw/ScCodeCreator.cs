@@ -93,24 +93,20 @@ namespace TalreLin.School.Activities._Quarantine.OLD_FinalDraw
         }
 
 
-        /// <summary>
-        /// Loop names are swapped: y walks the width and x the height, and both the Get and Set
-        /// calls use that same order.
-        /// </summary>
         public static void DrawOnImage(ref SgSignal<Color> ImBase, P2i _Pos, SgSignal<Color> ImToDraw)
         {
-            for (int y = 0; y < ImToDraw.GetWidth(); y++)
+            for (int x = 0; x < ImToDraw.GetWidth(); x++)
             {
-                for (int x = 0; x < ImToDraw.GetHeight(); x++)
+                for (int y = 0; y < ImToDraw.GetHeight(); y++)
                 {
                     
-                    Color C = ImToDraw.Get(y, x);
+                    Color C = ImToDraw.Get(x, y);
                     // Transparent pixels are skipped so the background shows; any partly visible
                     // pixel is made fully opaque.
                     if (C.a > 0)
                     {
                         C.a = 1;
-                        ImBase.Set(_Pos.x + y, _Pos.y + x, C);
+                        ImBase.Set(_Pos.x + x, _Pos.y + y, C);
                     }
                 }
             }
