@@ -50,10 +50,10 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
             // eater must not compete for food.
             if (transform.parent == null)
             {
-                var ableEven = _vlb.gameObject.GetComponentRecu<NumsEateable>();
-                if (ableEven != null)
+                var eatble = _vlb.gameObject.GetComponentRecu<NumsEateable>();
+                if (eatble != null)
                 {
-                    ableEven.RegisterEater(this);
+                    eatble.RegisterEater(this);
                 }
             }
         }
@@ -73,10 +73,10 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 
         private void Exit(ValuableBase _vlb)
         {
-            var ableEven = _vlb.gameObject.GetComponentRecu<NumsEateable>();
-            if (ableEven != null)
+            var eatble = _vlb.gameObject.GetComponentRecu<NumsEateable>();
+            if (eatble != null)
             {
-                ableEven.UnRegisterEater(this);
+                eatble.UnRegisterEater(this);
             }
         }
 
@@ -88,13 +88,13 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
         {
             if (transform.parent == null)
             {
-                var ableEven = _vlb.gameObject.GetComponentRecu<NumsEateable>();
+                var eatble = _vlb.gameObject.GetComponentRecu<NumsEateable>();
                 var av = _vlb.gameObject.GetComponentRecu<NumsAvoidance>();
                 if (av != null)
                 {
                     av.enabled = false;
                 }
-                if (m_NsAnim != null && ableEven != null)
+                if (m_NsAnim != null && eatble != null)
                 {
                     m_NsAnim.OpenMouth();
                 }
