@@ -110,16 +110,16 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             Vector3 entryPointRelativeToNoomfence = noomFence.transform.InverseTransformPoint(mainCamera.ScreenToWorldPoint(screenPoint));
             // Height of the partial last column; 0 means every column is full, so no part is
             // empty.
-            int numberBase = Mathf.Abs(noomFence.Value) % noomFence.NumberBase;
+            int digits = Mathf.Abs(noomFence.Value) % noomFence.NumberBase;
             int width = Mathf.FloorToInt(noomFence.GetSize().x);
             int entryPointSignedTileX = Mathf.FloorToInt(Mathf.Abs(entryPointRelativeToNoomfence.x) + 0.5f);
-            if (numberBase == 0)
+            if (digits == 0)
             { 
                 return false;
             }
             // For value 13 with base 10 the last column holds 3, so a point there above y 3 falls
             // in the empty space.
-            return entryPointSignedTileX == width - 1 && entryPointRelativeToNoomfence.y > numberBase;
+            return entryPointSignedTileX == width - 1 && entryPointRelativeToNoomfence.y > digits;
         }
 
         void SLice_LL(Vector3 _mousePos)
@@ -192,7 +192,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
 
             int sliceHorPos = Mathf.RoundToInt(entryPointRelativeToNoomfence.y + Mathf.Abs(exitPointRelativeToNoomfence.y - entryPointRelativeToNoomfence.y));
             int sliceVerPos = Mathf.RoundToInt(entryPointRelativeToNoomfence.x + Mathf.Abs(exitPointRelativeToNoomfence.x - entryPointRelativeToNoomfence.x) + .25f);
-            int numberBase = Mathf.Abs(_n.Value) % _n.NumberBase;
+            int digits = Mathf.Abs(_n.Value) % _n.NumberBase;
 
             // A cut is only made if its row lies strictly inside the fence, so neither part would
             // be empty.
@@ -207,14 +207,14 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
                 {
                     // With every column full, the last column is treated as a full column of
                     // height NumberBase.
-                    if (numberBase == 0) numberBase = _n.NumberBase;
+                    if (digits == 0) digits = _n.NumberBase;
                     float sliceLenghtOnLastColumn = Mathf.Abs(Mathf.Max(exitPointRelativeToNoomfence.x, size.x - 1)
                         - Mathf.Max(entryPointRelativeToNoomfence.x, size.x - 1));
                     // On wider fences only the last column is cut, and only if the swipe covered
                     // more than 0.35 of it.
-                    if (sliceHorPos < numberBase && sliceLenghtOnLastColumn > 0.35f)
+                    if (sliceHorPos < digits && sliceLenghtOnLastColumn > 0.35f)
                     {
-                        SplitRightmostRodAndSliceHorizontally(_n, sliceHorPos, numberBase);
+                        SplitRightmostRodAndSliceHorizontally(_n, sliceHorPos, digits);
                     }
                     else return false;
                 }
@@ -225,10 +225,10 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             {
                 // A cut just before the partial last column has to cover that column's height, not
                 // a full column.
-                if (numberBase>0 && sliceVerPos == size.x - 1)
+                if (digits>0 && sliceVerPos == size.x - 1)
                 {
-                    signedTileDistanceY = Mathf.RoundToInt(Mathf.Abs(exitPointRelativeToNoomfence.y - Mathf.Min(entryPointRelativeToNoomfence.y, numberBase)));
-                    if (signedTileDistanceY < numberBase)
+                    signedTileDistanceY = Mathf.RoundToInt(Mathf.Abs(exitPointRelativeToNoomfence.y - Mathf.Min(entryPointRelativeToNoomfence.y, digits)));
+                    if (signedTileDistanceY < digits)
                     {
                         return false;
                     }
