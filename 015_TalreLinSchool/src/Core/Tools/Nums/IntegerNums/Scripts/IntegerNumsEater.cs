@@ -126,19 +126,18 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
             }
 
             IntegerNums eateableIntegerNums = _eatbl.GetComponent<IntegerNums>();
-            // isEaterPositive here actually holds the eateable's sign and defaults to positive
-            // when it has no IntegerNums.
-            bool isEaterPositive = true;
+            // isEateablePositive defaults to positive when the eateable has no IntegerNums.
+            bool isEateablePositive = true;
             bool differentSign = false;
             bool isPositive = nums.IsPositive;
             int resp = 0;
 
             if (eateableIntegerNums != null)
             {
-                isEaterPositive = eateableIntegerNums.IsPositive;
+                isEateablePositive = eateableIntegerNums.IsPositive;
             }
 
-            if (nums.IsPositive != isEaterPositive)
+            if (nums.IsPositive != isEateablePositive)
             {
                 differentSign = true;
                 if (!nums.IsPositive)
