@@ -30,10 +30,10 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
         /// <summary>
         /// Passing false disables dragging and slicing; true enables both again.
         /// </summary>
-        public void Freeze(bool isFrozen)
+        public void Freeze(bool interactable)
         {
-            dragable.enabled = isFrozen;
-            m_Slicable = isFrozen;
+            dragable.enabled = interactable;
+            m_Slicable = interactable;
         }
 
         public void SetValue(int _value, bool isPositive, int _valueMax = 1000)
