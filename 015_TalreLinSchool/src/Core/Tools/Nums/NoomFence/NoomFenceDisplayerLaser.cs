@@ -29,7 +29,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             RemoveListeners();
             AddListeners();
 
-            for (int index = -_value, i = 0; i < index; i++)
+            for (int laserCount = -_value, i = 0; i < laserCount; i++)
             {
                 var laserGO = CreateVerticalLaser(i);
                 // The column is the index divided by the base and the row is the remainder,
