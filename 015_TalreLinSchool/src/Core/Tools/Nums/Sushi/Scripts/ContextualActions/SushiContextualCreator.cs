@@ -80,7 +80,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions
             if (IsOperating(sushi)) return;
             // Cancelling the other sushis first keeps buttons on one piece at a time.
             CancelOperationsForOtherSushis(sushi);
-            StartCoroutine(StartSliceOperation(sushi));
+            StartCoroutine(StartCreateOperation(sushi));
         }
         
         public void OnSushiDrag(Sushi sushi)
@@ -104,7 +104,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.ContextualActions
             sushiCreatorDragingTool.SetSushi(null);
         }
 
-        private IEnumerator StartSliceOperation(Sushi sushi)
+        private IEnumerator StartCreateOperation(Sushi sushi)
         {
             var alphaButton = Instantiate(contextualButtonPrefab, contextualButtonContainer);
             // The prefab must have a child named "Icon" with an Image, or this line throws.
