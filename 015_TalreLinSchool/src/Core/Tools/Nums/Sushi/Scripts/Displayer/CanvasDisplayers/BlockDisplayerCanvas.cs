@@ -90,9 +90,9 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
                 verticalLine.transform.localScale = Vector3.one;
                 verticalLine.transform.localPosition = Vector3.zero;
                 // Despite the name, this is an x anchor. Columns are spaced by stepV.
-                float offsetY = (i + 1) * 5 * stepV;
-                verticalLine.anchorMin = new Vector2(offsetY, 0);
-                verticalLine.anchorMax = new Vector2(offsetY, 1);
+                float offsetX = (i + 1) * 5 * stepV;
+                verticalLine.anchorMin = new Vector2(offsetX, 0);
+                verticalLine.anchorMax = new Vector2(offsetX, 1);
                 verticalLine.offsetMin = Vector2.zero;
                 verticalLine.offsetMax = Vector2.zero;
 
