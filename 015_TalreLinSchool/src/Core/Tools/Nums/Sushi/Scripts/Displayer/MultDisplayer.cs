@@ -55,12 +55,12 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer
             sortingGroup = multiplicand.AddComponent<SortingGroup>();
             sortingGroup.sortingOrder = 1;
 
-            float dozen = _multiplier;
-            AppUtils.NbrV(ref dozen, 10);
+            float remain = _multiplier;
+            AppUtils.NbrV(ref remain, 10);
             // A multiple of 10 uses the head for 10, so _headTextures[9] is used rather than index
             // -1.
-            if (dozen == 0) dozen = 10;
-            head = this.CreateBody_LL((int)dozen, m_headTextures);
+            if (remain == 0) remain = 10;
+            head = this.CreateBody_LL((int)remain, m_headTextures);
             head.transform.SetParent(m_Root.transform);
             // The head grows with the smaller side, 0.35 per unit, but never goes below scale 1.
             // For 5 x 8 the scale is 1.75.
