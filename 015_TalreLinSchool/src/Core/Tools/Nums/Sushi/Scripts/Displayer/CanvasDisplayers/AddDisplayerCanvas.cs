@@ -42,18 +42,18 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
             // A zero remain means no partial row is built, so the array shows only full rows.
             if (remain > 0)
             {
-                GameObject addInt1 = CreateSubSushiBlock((int)remain, _multiplier, _multiplicand);
-                addInt1.transform.SetParent(container);
-                addInt1.transform.localPosition = Vector3.zero;
-                addInt1.transform.localScale = Vector3.one;
+                GameObject subSushiBlock = CreateSubSushiBlock((int)remain, _multiplier, _multiplicand);
+                subSushiBlock.transform.SetParent(container);
+                subSushiBlock.transform.localPosition = Vector3.zero;
+                subSushiBlock.transform.localScale = Vector3.one;
             }
 
             for (int i = 0; i < roundCount; i++)
             {
-                GameObject addInt1 = CreateSubSushiBlock(10, _multiplier, _multiplicand);
-                addInt1.transform.SetParent(container);
-                addInt1.transform.localPosition = Vector3.zero;
-                addInt1.transform.localScale = Vector3.one;
+                GameObject subSushiBlock = CreateSubSushiBlock(10, _multiplier, _multiplicand);
+                subSushiBlock.transform.SetParent(container);
+                subSushiBlock.transform.localPosition = Vector3.zero;
+                subSushiBlock.transform.localScale = Vector3.one;
             }
 
             // Plus signs depend only on the multiplicand, so they are rebuilt even when the row
