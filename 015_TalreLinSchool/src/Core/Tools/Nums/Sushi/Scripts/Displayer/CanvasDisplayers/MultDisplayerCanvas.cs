@@ -59,18 +59,18 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
 
             if (remain > 0)
             {
-                GameObject addInt1 = CreateSubSushiBlock((int)remain, _multiplier, _multiplicand);
-                addInt1.transform.SetParent(container);
-                addInt1.transform.localPosition = Vector3.zero;
-                addInt1.transform.localScale = Vector3.one;
+                GameObject subSushiBlock = CreateSubSushiBlock((int)remain, _multiplier, _multiplicand);
+                subSushiBlock.transform.SetParent(container);
+                subSushiBlock.transform.localPosition = Vector3.zero;
+                subSushiBlock.transform.localScale = Vector3.one;
             }
 
             for (int i = 0; i < roundCount; i++)
             {
-                GameObject addInt1 = CreateSubSushiBlock(10, _multiplier, _multiplicand);
-                addInt1.transform.SetParent(container);
-                addInt1.transform.localPosition = Vector3.zero;
-                addInt1.transform.localScale = Vector3.one;
+                GameObject subSushiBlock = CreateSubSushiBlock(10, _multiplier, _multiplicand);
+                subSushiBlock.transform.SetParent(container);
+                subSushiBlock.transform.localPosition = Vector3.zero;
+                subSushiBlock.transform.localScale = Vector3.one;
             }
 
             // A zero remainder means the last row was a full ten, so the head uses the ten sprite.
