@@ -16,12 +16,12 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors
             sushiDragRotator.onDragEnd += UnlockSlicer;
         }
 
-        private void LockSlicer(SushiDragRotator _slicer)
+        private void LockSlicer(SushiDragRotator _sushiDragRotator)
         {
             numsBlockSlicer.gameObject.SetActive(false);
         }
 
-        private void UnlockSlicer(SushiDragRotator _slicer)
+        private void UnlockSlicer(SushiDragRotator _sushiDragRotator)
         {
             numsBlockSlicer.gameObject.SetActive(true);
         }
