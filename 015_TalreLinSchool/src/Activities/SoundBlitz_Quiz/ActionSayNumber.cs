@@ -46,7 +46,7 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
 
         public override bool Update_LL()
         {
-            bool tBool = NbrSoundMgr.IsStillPlayingSentence(m_IDPlay);
+            bool tIsPlaying = NbrSoundMgr.IsStillPlayingSentence(m_IDPlay);
             // The talking face blinks on and off about three times a second while the sentence
             // plays: Time × 3 is floored, and even values show the face.
             if (Mathf.FloorToInt((Time.time - m_StartTime) * 3f) % 2 == 0)
@@ -59,11 +59,11 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
             }
 
             // When playback ends the face is hidden, and returning false ends the action.
-            if (!tBool)
+            if (!tIsPlaying)
             {
                 m_Game.ShowFace(null);
             }
-            return tBool;
+            return tIsPlaying;
         }
     }
 
@@ -100,12 +100,12 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
 
         public override bool Update_LL()
         {
-            bool tBool = NbrSoundMgr.IsStillPlayingSentence(m_IDPlay);
-            if (!tBool)
+            bool tIsPlaying = NbrSoundMgr.IsStillPlayingSentence(m_IDPlay);
+            if (!tIsPlaying)
             {
                 m_Game.ShowFace(null);
             }
-            return tBool;
+            return tIsPlaying;
         }
     }
 
