@@ -85,12 +85,12 @@ namespace TalreLin.School.Activities.SushiBlitz_Quiz
         /// starts.
         /// </summary>
         IEnumerator ShowVerification() {
-            var successSerie = new ActionSerie();
+            var verificationSerie = new ActionSerie();
             
-            successSerie.AddAction(curtainManager.Open_LL(false, true));
-            successSerie.AddAction(ActionStarBarSetVisible(true));
+            verificationSerie.AddAction(curtainManager.Open_LL(false, true));
+            verificationSerie.AddAction(ActionStarBarSetVisible(true));
             
-            actionManager.Add(successSerie);
+            actionManager.Add(verificationSerie);
             yield return new WaitWhile(() => actionManager.GetNbAction() > 0);
             yield return SushisVerificationCoroutine();
         }
@@ -184,9 +184,9 @@ namespace TalreLin.School.Activities.SushiBlitz_Quiz
         /// </summary>
         IEnumerator CreateQuestion(SushiBlitzQuizConfig _conf) {
             yield return null;
-            var successSerie = new ActionSerie();
+            var questionSerie = new ActionSerie();
 
-            successSerie.AddAction(curtainManager.Close_LL(0, false, true));
+            questionSerie.AddAction(curtainManager.Close_LL(0, false, true));
 
             var createAction = new ActionDelegate();
             createAction.StartActionEvent += () =>
@@ -195,17 +195,17 @@ namespace TalreLin.School.Activities.SushiBlitz_Quiz
                 CreateSushis(_conf);
             };
 
-            successSerie.AddAction(createAction);
-            successSerie.AddAction(curtainManager.Open_LL(true, true));
-            successSerie.AddAction(ActionStarBarSetVisible(false));
-            successSerie.AddAction(curtainManager.Close_LL(_conf.TimeDisplay, true, true));
+            questionSerie.AddAction(createAction);
+            questionSerie.AddAction(curtainManager.Open_LL(true, true));
+            questionSerie.AddAction(ActionStarBarSetVisible(false));
+            questionSerie.AddAction(curtainManager.Close_LL(_conf.TimeDisplay, true, true));
 
             var inputAction = new ActionDelegate();
             inputAction.StartActionEvent += OpenInputAndRequest;
             
-            successSerie.AddAction(inputAction);
+            questionSerie.AddAction(inputAction);
             
-            actionManager.Add(successSerie);
+            actionManager.Add(questionSerie);
         }
 
         /// <summary>
