@@ -391,9 +391,7 @@ namespace TalreLin.School.Activities.Sign_Sandbox
             // This text uses IntValue, while the totals in SumLVlb use Value.
             ListVlbSorted.ApplyFunc( v => LVInt.Add(v.IntValue));
 
-            var final = _func.Invoke(LVInt);
-
-            return final;
+            return _func.Invoke(LVInt);
         }
 
 
