@@ -59,10 +59,6 @@ namespace TalreLin.School.Activities.VendingMoney_Sandbox
             base.ComputeConfig(config);
 
 
-            MultiPipeBase mpBillet = null;
-            MultiPipeBase mpPiece = m_PipePiece;
-            mpBillet = m_PipeBillet;
-
             // The same coin prefab serves coins and banknotes; the pipe's forced value sets what
             // each produces.
             ValuableCoins vlb = m_VlbBK.GetVlb("CoinsDragable") as ValuableCoins;
@@ -70,8 +66,8 @@ namespace TalreLin.School.Activities.VendingMoney_Sandbox
             ConfiurePipe(vlb.gameObject, config);
 
      
-            mpPiece.SetMaxValue(config.ValueMax);
-            mpBillet.SetMaxValue(config.ValueMax);
+            m_PipePiece.SetMaxValue(config.ValueMax);
+            m_PipeBillet.SetMaxValue(config.ValueMax);
         }
 
         void ConfiurePipe(GameObject _VlbPrefab, VendingMoneySandboxConfig _conf)
