@@ -60,18 +60,14 @@ namespace TalreLin.School.Activities.VendingMoney2_Sandbox
                     m_VendingOutput2.AddToPrices(config.PriceAddition);
             }
 
-            MultiPipeBase mpBillet = null;
-            MultiPipeBase mpPiece = m_PipePiece;
-            mpBillet = m_PipeBillet;
-
             ValuableCoins vlb = m_VlbBK.GetVlb("CoinsDragable") as ValuableCoins;
             // This variant feeds the coin prefab to VendingMachine2.
             m_VM.SetMoney(vlb);
             ConfiurePipe(vlb.gameObject, config);
 
 
-            mpPiece.SetMaxValue(config.ValueMax);
-            mpBillet.SetMaxValue(config.ValueMax);
+            m_PipePiece.SetMaxValue(config.ValueMax);
+            m_PipeBillet.SetMaxValue(config.ValueMax);
         }
 
         void ConfiurePipe(GameObject _VlbPrefab, VendingMoneySandboxConfig _conf)
