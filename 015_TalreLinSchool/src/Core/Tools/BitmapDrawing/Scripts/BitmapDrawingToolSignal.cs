@@ -189,7 +189,7 @@ namespace TalreLin.School.Core.Tools.BitmapDrawing.Scripts
 		private void DrawLine(Vector2 fromScreenPos, Vector2 toScreenPos)
 		{
 			// Set brush radius in pixels from the world/pixel ratio of the drawing area
-			float desiredBrushDiameter = pixels.GetHeight() / brushSize / 2f /
+			float desiredBrushRadius = pixels.GetHeight() / brushSize / 2f /
 				                         (drawingArea.size.y / (2 * mainCamera.orthographicSize));
 			
 			// positions in signal pixels
@@ -198,14 +198,14 @@ namespace TalreLin.School.Core.Tools.BitmapDrawing.Scripts
 			
 			float dist = Vector2.Distance(fromSignalPos, toSignalPos);
 			float lineDensity = 10f;
-			// Disks are spaced a fifth of desiredBrushDiameter apart (diameter*2/10), overlapping
+			// Disks are spaced a fifth of desiredBrushRadius apart (radius*2/10), overlapping
 			// heavily so the stroke looks continuous.
-			float floatStep = desiredBrushDiameter * 2 / lineDensity;
+			float floatStep = desiredBrushRadius * 2 / lineDensity;
 			int numOfPoints = Mathf.Max(1, Mathf.CeilToInt(dist / floatStep));
 			for (int i = 1; i <= numOfPoints; i++)
 			{
 				Vector2 interpolatedPos = Vector2.Lerp(fromSignalPos, toSignalPos, ((float) i / (float) numOfPoints));
-				pixels.SetDisk((P2i) interpolatedPos, desiredBrushDiameter, brushColor);
+				pixels.SetDisk((P2i) interpolatedPos, desiredBrushRadius, brushColor);
 			}
 
 			// The whole texture is rebuilt once per segment, not once per disk.
