@@ -172,20 +172,20 @@ namespace TalreLin.School.Core.Tools.CateBox.Scripts
             // The duration grows with how far the scale has to change, so a half-open panel closes
             // faster. Example: from scale one to zero, the distance is about 1.73, so 0.25 times
             // that gives about 0.43 s.
-            float speed = Vector3.Distance(startScl, _endScl) * 0.25f;
-            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.Linear, startScl, _endScl, speed);
+            float duration = Vector3.Distance(startScl, _endScl) * 0.25f;
+            ActionInterpolateVec3 ActIntScl = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.Linear, startScl, _endScl, duration);
             ActIntScl.m_UpdateValue += delegate ()
             {
                 m_Root.transform.localScale = ActIntScl.GetValue();
             };
 
-            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.Linear, startPos, _endPos, speed);
+            ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.Linear, startPos, _endPos, duration);
             ActIntPos.m_UpdateValue += delegate ()
             {
                 m_Root.transform.localPosition = ActIntPos.GetValue();
             };
 
-            ActionInterpolate ActIntAlpha = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadOut, startAlpha, _endAlpha, speed);
+            ActionInterpolate ActIntAlpha = new ActionInterpolate(VALROVIA.Core.Math.Ease.QuadOut, startAlpha, _endAlpha, duration);
             ActIntAlpha.m_UpdateValue += delegate ()
             {
                 SetBackAlpha(ActIntAlpha.GetValue());
