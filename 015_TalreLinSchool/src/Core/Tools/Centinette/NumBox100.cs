@@ -312,9 +312,9 @@ namespace TalreLin.School.Core.Tools.Centinette
                 NAnim.transform.localScale = Vector3.zero;
                 NAnim.transform.position = m_EjectPoint.transform.position;
                 if (m_BornBox != null) {
-                    var croco = NAnim.gameObject.GetComponentRecu<Dragable>();
-                    if (croco != null) {
-                        croco.m_BornBox = m_BornBox;
+                    var dragable = NAnim.gameObject.GetComponentRecu<Dragable>();
+                    if (dragable != null) {
+                        dragable.m_BornBox = m_BornBox;
                     }
                 }
                 lNumAnim.Add(NAnim);
@@ -491,10 +491,10 @@ namespace TalreLin.School.Core.Tools.Centinette
             NP.GetComponent<ValuableBase>().SetValue(1);
             if (m_BornBox != null)
             {
-                var croco = NP.GetComponentRecu<Dragable>();
-                if (croco != null)
+                var dragable = NP.GetComponentRecu<Dragable>();
+                if (dragable != null)
                 {
-                    croco.m_BornBox = m_BornBox;
+                    dragable.m_BornBox = m_BornBox;
                 }
             }
             Slot.SetActive(false);
