@@ -108,22 +108,22 @@ namespace TalreLin.School.Core.Tools.Grid {
         {
             Color l_Col = m_TxtColor;
             float l_Size = 0.05f;
-            float l_Jump = 1f;
+            float l_Alpha = 1f;
             if (i%l_step == 0)
             {
                 // Labels on the step get bigger with zoom: 0.05 at size 10, 0.1 at size 20.
                 l_Size *= l_BigTxtSt/10f;
-                l_Jump = 1f;
+                l_Alpha = 1f;
             }
             else
             {
                 // Labels off the step shrink and fade by the square root of size/10; at size 40
                 // both are halved. Below size 10 the alpha goes above 1.
                 l_Size /= Mathf.Sqrt(l_BigTxtSt/10f);
-                l_Jump /= Mathf.Sqrt(l_BigTxtSt/10f);
+                l_Alpha /= Mathf.Sqrt(l_BigTxtSt/10f);
 
             }
-            l_Col.a = l_Jump;
+            l_Col.a = l_Alpha;
             m_LGradRnd[i].GetMat().color = l_Col;
             m_LGrad[i].characterSize = l_Size;
         }
