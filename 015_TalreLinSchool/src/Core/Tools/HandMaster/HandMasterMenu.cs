@@ -35,8 +35,7 @@ namespace TalreLin.School.Core.Tools.HandMaster {
     	// up with the world; the main camera is only looked up once, in Start.
     	if (m_MainCam != null)
     	{
-            var transform1 = m_Cam.transform;
-            transform1.position = m_MainCam.transform.position;
+            m_Cam.transform.position = m_MainCam.transform.position;
     		m_Cam.orthographicSize = m_MainCam.orthographicSize;
     	}
     }
