@@ -217,7 +217,7 @@ namespace TalreLin.School.Core.Tools.Levier
                 start -= 360;
             }
             var endPoint = _value ? m_AngleBorn : -m_AngleBorn;
-            var val = Mathf.Abs(endPoint - start) * 0.005f / m_Speed;
+            var duration = Mathf.Abs(endPoint - start) * 0.005f / m_Speed;
 
             var SwitchVal = new ActionDelegate();
             SwitchVal.StartActionEvent += () => {
@@ -226,7 +226,7 @@ namespace TalreLin.School.Core.Tools.Levier
             };
 
             var ActInt = new ActionInterpolate(Ease.SineInOut,
-                start, endPoint, val);
+                start, endPoint, duration);
             ActInt.m_UpdateValue += () => {
                 SetRot(ActInt.GetValue());
             };
