@@ -215,18 +215,18 @@ namespace TalreLin.School.Core.Tools.Model
 
 
                     Vector3 _pos = Vector3.zero;
-                    int humValue = int.Parse(_lD[i]);
+                    int termValue = int.Parse(_lD[i]);
                     if (_vertical)
                     {
                         _pos.x = 1;
-                        _pos.y = GetPositionOfNoom(_tmpTot, _idxUp, humValue);
+                        _pos.y = GetPositionOfNoom(_tmpTot, _idxUp, termValue);
 
                         _idxUp = _idxUp + int.Parse(_lD[i]) ;
                     }
                     else
                     {
 
-                        _pos.x = GetPositionOfNoom(_tmpTot, _idxUp, humValue);
+                        _pos.x = GetPositionOfNoom(_tmpTot, _idxUp, termValue);
                         _pos.y = _idxLineD;
                         _idxUp = _idxUp + int.Parse(_lD[i]) ;
                     }
