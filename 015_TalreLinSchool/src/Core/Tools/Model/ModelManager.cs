@@ -93,17 +93,17 @@ namespace TalreLin.School.Core.Tools.Model {
 				}
 
 				if (answer) {
-					bool allNumsAreVerticals = true;
+					bool allSameOrientation = true;
 					// Safe to cast here because the previous check has already confirmed every
 					// entry is an IModelBlock.
 					var vrtcal = (lVlb[0] as IModelBlock).IsVertical;
 					for (int i = 0; i < lVlb.Count; i++) {
 						if ((lVlb[i] as IModelBlock).IsVertical != vrtcal) {
-							allNumsAreVerticals = false;
+							allSameOrientation = false;
 							break;
 						}
 					}
-					answer &= allNumsAreVerticals;
+					answer &= allSameOrientation;
 				}
 			}
 			return answer;
