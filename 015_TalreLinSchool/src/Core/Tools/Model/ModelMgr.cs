@@ -92,17 +92,17 @@ namespace TalreLin.School.Core.Tools.Model {
 				}
 
 				if (answer) {
-					bool allNumsAreVerticals = true;
+					bool allSameOrientation = true;
 					// The previous check guarantees every entry is ModelNums, so this cast does
 					// not yield null.
 					var vrtcal = (lVlb[0] as ModelNums).IsVertical;
 					for (int i = 0; i < lVlb.Count; i++) {
 						if ((lVlb[i] as ModelNums).IsVertical != vrtcal) {
-							allNumsAreVerticals = false;
+							allSameOrientation = false;
 							break;
 						}
 					}
-					answer &= allNumsAreVerticals;
+					answer &= allSameOrientation;
 				}
 			}
 			return answer;
