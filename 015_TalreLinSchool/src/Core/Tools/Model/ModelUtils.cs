@@ -67,12 +67,11 @@ namespace TalreLin.School.Core.Tools.Model
             var blnRet = false;
             if (_vlb1 != null && _vlb2 != null)
             {
-                var vlbLower = _vlb1.transform.position.x < _vlb2.transform.position.x ? _vlb1 : _vlb2;
-                var vlbHigher = vlbLower == _vlb1 ? _vlb2 : _vlb1;
+                var vlbLeft = _vlb1.transform.position.x < _vlb2.transform.position.x ? _vlb1 : _vlb2;
+                var vlbRight = vlbLeft == _vlb1 ? _vlb2 : _vlb1;
                 blnRet = Mathf.RoundToInt(Mathf.Abs(_vlb1.transform.position.y - _vlb2.transform.position.y)) == 0;
-                // The variables named lower and higher here are ordered by x, so this measures
-                // overlap along the row.
-                blnRet &= vlbHigher.transform.position.x - (vlbLower.transform.position.x + vlbLower.Value) < -0.01f;
+                // The blocks are ordered by x, so this measures overlap along the row.
+                blnRet &= vlbRight.transform.position.x - (vlbLeft.transform.position.x + vlbLeft.Value) < -0.01f;
             }
             return blnRet;
         }
