@@ -60,7 +60,7 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
 			decimal sum = GetCoinSum(GetValuableCoins());
 			this.m_LSubObjects.ForEach((x) => { sum += GetCoinSum(x as ValuableCoins); });
 			sum = System.Math.Round(sum, 2);
-			return (float)(float)sum;
+			return (float)sum;
 		}
 
 		private decimal GetCoinSum(ValuableCoins coin)
