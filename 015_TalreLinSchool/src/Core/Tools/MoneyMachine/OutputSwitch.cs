@@ -76,10 +76,10 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
                 m_Machine.SetOutput(m_LOutput[m_CurrentIdx]);
                 m_CurrentVlb.SetValue(m_LOutput[m_CurrentIdx]);
                 new Packer(m_BoxCl).Pack(m_CurrentVlb.LChild);
-                Vector3 scl = m_CurrentVlb.transform.localPosition;
+                Vector3 localPosition = m_CurrentVlb.transform.localPosition;
                 // Pulls the preview slightly toward the viewer so it draws in front of the panel.
-                scl.z = -.01f;
-                m_CurrentVlb.transform.localPosition = scl;
+                localPosition.z = -.01f;
+                m_CurrentVlb.transform.localPosition = localPosition;
 
                 Refresh();
             }
