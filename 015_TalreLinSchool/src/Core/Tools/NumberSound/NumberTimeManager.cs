@@ -46,8 +46,8 @@ namespace TalreLin.School.Core.Tools.NumberSound
             int hourIdx = -1; // position of hour part in time sentence
             int minute = 0;
             int hour = 0;
-            bool isHour = true;
             bool minuteIsANumber = true;
+            bool hourIsANumber = true;
 
             // A culture not listed here yields an empty sentence with both indices at -1.
             switch (culture.Name)
@@ -63,11 +63,11 @@ namespace TalreLin.School.Core.Tools.NumberSound
                     sentence.AddRange(GetTime_NO(culture, time, isDigit, out minuteIdx, out hourIdx, out minute, out hour));
                     break;
                 case "fi-FI":
-                    sentence.AddRange(GetTime_FI(time, isDigit, isApprox, out minuteIdx, out isHour, out hourIdx, out minute, out hour));
+                    sentence.AddRange(GetTime_FI(time, isDigit, isApprox, out minuteIdx, out minuteIsANumber, out hourIdx, out minute, out hour));
                     break;
             }
 
-            return new TimeSentence(sentence, minuteIdx, isHour, hourIdx, minuteIsANumber, style, minute, hour);
+            return new TimeSentence(sentence, minuteIdx, minuteIsANumber, hourIdx, hourIsANumber, style, minute, hour);
         }
 
         /// <summary>
