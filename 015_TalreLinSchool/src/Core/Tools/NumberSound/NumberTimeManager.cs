@@ -83,10 +83,10 @@ namespace TalreLin.School.Core.Tools.NumberSound
             sentence.AddRange(GetHourPart_FR(hour, minute, isOn12H, isNegative, isDigit, isApprox, out hourIdx));
 
             // Minutes
-            int tmpIdx = sentence.Count;
+            int minutePartStart = sentence.Count;
             // minute is passed by ref because "moins" rewrites it to the count to the next hour.
             sentence.AddRange(GetMinutePart_FR(ref minute, isDigit, isApprox, isNegative, out minuteIdx));
-            minuteIdx = minuteIdx == -1 ? -1 : minuteIdx + tmpIdx;
+            minuteIdx = minuteIdx == -1 ? -1 : minuteIdx + minutePartStart;
             return sentence;
         }
 
