@@ -500,8 +500,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
                 // and sets no hourIdx.
                 if (isApprox && minute == 0)
                 {
-                    var hourAbr = hour;
-                    if (hourAbr == 0 || hourAbr == 12)
+                    if (hour == 0 || hour == 12)
                     {
                         if (is24H) // Midnight
                         {
