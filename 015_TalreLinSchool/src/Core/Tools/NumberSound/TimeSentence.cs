@@ -43,14 +43,14 @@ namespace TalreLin.School.Core.Tools.NumberSound
                 this[0] = this[0].ToTitleCase();
             }
 
-            var step = string.Join(" ", ToArray());
+            var joined = string.Join(" ", ToArray());
 
             if (firstLetterCapital)
             {
                 this[0] = this[0].ToLowerInvariant();
             }
 
-            return step;
+            return joined;
         }
 
         public string Join(string hourColor, string minuteColor, string normalColor, bool firstLetterCapital = true)
@@ -75,7 +75,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
                 this[hourIdx] = Colorize(this[hourIdx], hourColor);
             }
             
-            var step = string.Join(" ", ToArray());
+            var joined = string.Join(" ", ToArray());
 
             if (minuteIdx != -1)
             {
@@ -91,7 +91,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
                 this[0] = this[0].ToLowerInvariant();
             }
 
-            return Colorize(step, normalColor);
+            return Colorize(joined, normalColor);
         }
         
         private string Colorize(string text, string color)
