@@ -119,14 +119,13 @@ namespace TalreLin.School.Core.Tools.PersoShape
 			// other change only reconfigures the existing one.
 			if(m_CurrentPerso == null || m_CurrentConfig.Name != m_CurrentPerso.name)
 			{
-					// Despite the name, this stays true only when there was no character before,
-					// so the pop-in animation plays for a new character after a drag, not for a
-					// shape swap.
-					bool isNotNull = true;
+					// This stays true only when there was no character before, so the pop-in
+					// animation plays for a new character after a drag, not for a shape swap.
+					bool hadNoPerso = true;
 
 					if(m_CurrentPerso != null)
 					{
-						isNotNull = false;
+						hadNoPerso = false;
 						// Unparented before Destroy so it leaves the stand's hierarchy at once,
 						// since Destroy only takes effect at the end of the frame.
 						m_CurrentPerso.transform.parent = null;
@@ -154,7 +153,7 @@ namespace TalreLin.School.Core.Tools.PersoShape
 					
 					m_RA.Compute();
 
-					if(isNotNull)
+					if(hadNoPerso)
 					{
 						// Scale starts at zero and ActPop grows it to one.
 						m_CurrentPerso.transform.localScale = Vector3.zero;
