@@ -53,13 +53,13 @@ namespace TalreLin.School.Core.Tools.PersoShape
 		public				Color				m_Col = Color.white;
 
 		/// <summary>
-		/// The first argument is the destination, despite its name.
+		/// The first argument is the destination.
 		/// </summary>
-		private void CopyTransform(GameObject _From, GameObject _to)
+		private void CopyTransform(GameObject _to, GameObject _from)
 		{
-			_From.transform.localPosition 	= _to.transform.localPosition;
-			_From.transform.localRotation 	= _to.transform.localRotation;
-			_From.transform.localScale 		= _to.transform.localScale;
+			_to.transform.localPosition 	= _from.transform.localPosition;
+			_to.transform.localRotation 	= _from.transform.localRotation;
+			_to.transform.localScale 		= _from.transform.localScale;
 		}
 
 		/// <summary>
