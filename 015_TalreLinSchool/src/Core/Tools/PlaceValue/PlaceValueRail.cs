@@ -573,12 +573,11 @@ namespace TalreLin.School.Core.Tools.PlaceValue
             spawners.ForEach(x => { x.Clear(); });
 
 
-            // The names are swapped: minPow holds the highest digit power and maxPow the lowest;
-            // the loop runs from low to high.
-            int minPow = GetMaxDigitPower(_val);
-            int maxPow = DigitUtil.GetMinDigitPower(_val);
+            // The loop runs from low to high.
+            int maxPow = GetMaxDigitPower(_val);
+            int minPow = DigitUtil.GetMinDigitPower(_val);
 
-            for (int i = maxPow; i <= minPow; i++)
+            for (int i = minPow; i <= maxPow; i++)
             {
                 for (int j = 0; j < spawners.Count; j++)
                 {
