@@ -140,32 +140,32 @@ namespace TalreLin.School.Core.Tools.PlaceValue
 
                 for (int l = 0; l < 3; l++)
                 {
-                    float powerRange = 1f;
-                    float size = sizeGeneral;
-                    float scale = 0.5f;
                     float scaleCam = 1f;
+                    float size = sizeGeneral;
+                    float spawnDepth = 0.5f;
+                    float spawnSize = 1f;
                     // Power shown by this column. Index 0 holds 10^-nbrDecimal. Example:
                     // nbrDecimal 2, j 1, l 0 gives power 1.
                     int currentPower = j * 3 + l - nbrDecimal;
 
-                    // The three columns in a group get their own width, cube scale and camera
+                    // The three columns in a group get their own width, spawn depth and camera
                     // zoom, so each group of three repeats the same look ten times larger.
                     if (l == 0)
                     {
                         size = size / 8f;
-                        powerRange = sizeBox0;
+                        scaleCam = sizeBox0;
                     }
                     else if (l == 1)
                     {
                         size = size / 3;
-                        powerRange = sizeBox0 * 2f;
-                        scaleCam = 10f;
+                        scaleCam = sizeBox0 * 2f;
+                        spawnSize = 10f;
                     }
                     else if (l == 2)
                     {
                         size = size / (2f);
-                        scale = 5.5f;
-                        powerRange = sizeBox0 * 4;
+                        spawnDepth = 5.5f;
+                        scaleCam = sizeBox0 * 4;
                     }
                     size *= 0.75f;
                     // Half width before and half after places the spawner at the centre of its
@@ -177,10 +177,8 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                     spawner.transform.SetParent(rootSpawners.transform);
                     spawner.transform.localScale = Vector3.one;
 
-                    // The arguments are passed by position into differently named parameters:
-                    // scaleCam lands in _spawnSize, sizeBox0 in _scale, powerRange in _scaleCam
-                    // and scale in _spawnDepth. ScaleCam later returns powerRange.
-                    spawner.Setup(currentPower, scaleCam, size, sizeBox0, powerRange, scale, Instantiate(cubesPrefab[l]),nbrDecimal);
+                    // sizeBox0 lands in _scale, the scale of the column's cube grid.
+                    spawner.Setup(currentPower, spawnSize, size, sizeBox0, scaleCam, spawnDepth, Instantiate(cubesPrefab[l]),nbrDecimal);
                     spawner.transform.position = spawnerPos;
                     spawner.SetCubestextures(textureWhite);
                     spawner.onSelected += MoveToSpawner;

@@ -54,8 +54,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
         public float ScaleCam => scaleCam;
 
         /// <summary>
-        /// Parameter names do not line up with what PlaceValueRail passes; read the caller by
-        /// position.
+        /// PlaceValueRail passes its sizeBox0 as _scale.
         /// </summary>
         public void Setup(int _pow, float _spawnSize, float _size, float _scale, float _scaleCam, float _spawnDepth, PlaceValueSpawnerGrid _prefab, int _nbrDecimal = 0)
         {
