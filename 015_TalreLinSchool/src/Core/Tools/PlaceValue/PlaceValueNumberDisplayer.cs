@@ -69,7 +69,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
         {
             numberText.text = "";
 
-            int precedentIdx = 0;
+            int precedentPow = 0;
             bool zeroState = true;
 
             for (int i = 0; i < placeValueRail.Spawners.Count; i++)
@@ -95,7 +95,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
 
                 if (placeValueRail.Spawners[idx].Pow == -1 )
                 {
-                    if(precedentIdx == 0)
+                    if(precedentPow == 0)
                     {
                         numberText.text += zeroState ? GetHexaColor(comaColor) + "." + "</color>" : ".";
                     }
@@ -126,7 +126,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                     numberText.text += "</color>";
                 }
 
-                precedentIdx = placeValueRail.Spawners[idx].Pow;
+                precedentPow = placeValueRail.Spawners[idx].Pow;
             }
             // Each decimal digit is inserted right after the point, so a later spawner ends up
             // before an earlier one, reversing their order.
