@@ -146,25 +146,25 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                             zeroState = false;
 
                         int index = i;
-                        string str = "";
+                        string digitText = "";
 
                         if (index == placeValueRail.CurrentIdx)
                         {
-                            str += GetHexaColor(selectedColor);
+                            digitText += GetHexaColor(selectedColor);
                         }
                         else if (zeroState == true)
                         {
-                            str += GetHexaColor(zeroColor);
+                            digitText += GetHexaColor(zeroColor);
                         }
                         int count = placeValueRail.Spawners[i].CubesCount;
-                        str += count > 9 ? "?" : count.ToString();
+                        digitText += count > 9 ? "?" : count.ToString();
 
                         if (index == placeValueRail.CurrentIdx || zeroState)
                         {
-                            str += "</color>";
+                            digitText += "</color>";
                         }
 
-                        numberText.text = numberText.text.Insert(decimalStart, str);
+                        numberText.text = numberText.text.Insert(decimalStart, digitText);
                     }
                 }
 
