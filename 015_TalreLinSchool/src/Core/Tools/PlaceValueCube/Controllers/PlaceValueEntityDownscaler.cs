@@ -128,10 +128,10 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 		public bool IsDownscalable(Entity entity)
 		{
 			var place = entity.Place;
-			var minPlace = this.GetTargetPlace(entity);
+			var targetPlace = this.GetTargetPlace(entity);
 			// For example, with place 2, decrement 1 and min 0, the target is 1, so the block can
 			// be downscaled. At place 0 the target equals the place, so it cannot.
-			return minPlace < place;
+			return targetPlace < place;
 		}
 
 		public int GetTargetPlace(Entity entity)
