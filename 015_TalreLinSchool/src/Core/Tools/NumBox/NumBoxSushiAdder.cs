@@ -54,9 +54,9 @@ namespace TalreLin.School.Core.Tools.NumBox
             currentSushi = droppedSushi.GetComponent<Sushi>();
             // The move lasts a tenth of the distance in seconds, so it runs at a constant 10 units
             // per second; a rod 5 units away takes 0.5 s.
-            var time = Vector3.Distance(currentSushi.transform.position, pipeBox.transform.position);
+            var distance = Vector3.Distance(currentSushi.transform.position, pipeBox.transform.position);
             currentSushi.transform
-                .DOMove(pipeBox.transform.position, time / 10)
+                .DOMove(pipeBox.transform.position, distance / 10)
                 .OnComplete(ReplaceLeftmostSushiRodWithNoom);
 
             // Removing before adding keeps a single subscription, so OnNoomFillsPipe is never
