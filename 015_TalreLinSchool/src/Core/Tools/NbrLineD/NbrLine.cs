@@ -409,11 +409,11 @@ namespace TalreLin.School.Core.Tools.NbrLineD
 
             int lastCount = m_LBox.Count;
             
-            float clampedVal = _value;
+            float remainder = _value;
             // zCount = ceil(value / 10), at least 1. For example 95 gives 9 whole boxes plus 1 for
             // the remaining 5, so 10 boxes.
-            int zCount = NbrV(ref clampedVal, 10); //Every number needs to fit in a 10 shoebox
-            if (clampedVal > 0)
+            int zCount = NbrV(ref remainder, 10); //Every number needs to fit in a 10 shoebox
+            if (remainder > 0)
                 zCount += 1;
 
             zCount = Mathf.Max(1, zCount); //Every number needs to fit in a 10 shoebox            
