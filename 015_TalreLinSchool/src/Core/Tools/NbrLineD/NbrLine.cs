@@ -575,9 +575,9 @@ namespace TalreLin.School.Core.Tools.NbrLineD
                 // LValue holds 0-based indices, while GetSlot and GetTxMesh take 1-based values.
                 GameObject GoSlot = GetSlot(m_LValue[i] + 1);
                 TextMesh TxM = GetTxMesh(m_LValue[i] + 1);
-                ActionDelegate test = new ActionDelegate();
+                ActionDelegate actEmptySlot = new ActionDelegate();
 
-                test.StartActionEvent += () =>
+                actEmptySlot.StartActionEvent += () =>
                 {
                     if (m_Explosion != null)
                         Instantiate(m_Explosion, GoSlot.transform.position, m_Explosion.transform.rotation);
@@ -586,7 +586,7 @@ namespace TalreLin.School.Core.Tools.NbrLineD
                     TxM.text = "";
                 };
 
-                s.AddAction(test);
+                s.AddAction(actEmptySlot);
                 // Waits shrink as 0.2 / (i+1)^2 (0.2, 0.05, 0.022, ...), so long values empty in
                 // an accelerating burst.
                 s.AddAction(new ActionWait((0.2f / Mathf.Pow(i + 1, 2))));
