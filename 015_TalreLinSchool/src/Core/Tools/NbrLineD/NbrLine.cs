@@ -253,13 +253,13 @@ namespace TalreLin.School.Core.Tools.NbrLineD
             // Both flags block a second series, so a double tap cannot queue the explosions twice.
             if (!m_IsFilling && !m_IsEmptying)
             {
-                ActionSerie TestSerie = new ActionSerie();
+                ActionSerie emptySerie = new ActionSerie();
 
-                TestSerie.AddAction(ComputeActRewind());
-                TestSerie.AddAction(ComputeActEmpty());
-                TestSerie.AddAction(() => { Refresh(); });
+                emptySerie.AddAction(ComputeActRewind());
+                emptySerie.AddAction(ComputeActEmpty());
+                emptySerie.AddAction(() => { Refresh(); });
 
-                m_ActMgr.Add(TestSerie);
+                m_ActMgr.Add(emptySerie);
             }
         }
         void EmptyLine_LL()
