@@ -189,8 +189,8 @@ namespace TalreLin.School.Core.Tools.SignGLE
 			float x = m_RootUp.transform.localPosition.x;
 			m_LipUp.transform.localPosition = new Vector3(-x, 0f, 0f);
 
-			float y = m_RootDown.transform.localPosition.x;
-			m_LipDown.transform.localPosition = new Vector3(-y, 0f, 0f);
+			float xDown = m_RootDown.transform.localPosition.x;
+			m_LipDown.transform.localPosition = new Vector3(-xDown, 0f, 0f);
 		}
 
 		protected void ActLeft()
