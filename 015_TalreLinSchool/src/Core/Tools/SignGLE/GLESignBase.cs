@@ -57,9 +57,9 @@ namespace TalreLin.School.Core.Tools.SignGLE
 		{
 			List<Renderer> ls = new List<Renderer>();
 
-			List<Renderer> trfs = gameObject.GetComponentsInChildren<Renderer>().ToList();
+			List<Renderer> renderers = gameObject.GetComponentsInChildren<Renderer>().ToList();
 
-			foreach(Renderer r in trfs)
+			foreach(Renderer r in renderers)
 			{
 				r.material.color = _Col;
 			}
