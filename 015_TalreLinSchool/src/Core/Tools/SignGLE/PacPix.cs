@@ -52,18 +52,16 @@ namespace TalreLin.School.Core.Tools.SignGLE
             ActionParallel ActParallPupPos = new ActionParallel();
             // Pupils shift 0.23 opposite to the sign value, so with a sign of 1 both sit at x =
             // -0.23 and look the same way.
-            var PosL = new Vector3(0.23f * -(int)this.currentSign, -0.2f, -0.2f);
             var PosR = new Vector3(0.23f * -(int)this.currentSign, -0.2f, -0.2f);
+            var PosL = new Vector3(0.23f * -(int)this.currentSign, -0.2f, -0.2f);
             // Sign 0 has no side to face, so the pupils spread apart instead, one to each side and
             // a little higher.
             if (currentSign == 0)
             {
-                PosL = new Vector3(0.23f, -0.1f, -0.2f);
-                PosR = new Vector3(-0.23f, -0.1f, -0.2f);
+                PosR = new Vector3(0.23f, -0.1f, -0.2f);
+                PosL = new Vector3(-0.23f, -0.1f, -0.2f);
             }
-            // Arguments go in as (R, L) while the method takes (L, R), so the left pupil gets
-            // PosR; only the sign 0 case tells them apart.
-            ActParallPupPos.AddAction(this.PuppilleLook(PosR, PosL));
+            ActParallPupPos.AddAction(this.PuppilleLook(PosL, PosR));
             this.m_IsBeating = true;
             // Added after the beat in the same series, so it fires only once the shrink back and
             // the m_IsBeating reset have run.
@@ -107,15 +105,15 @@ namespace TalreLin.School.Core.Tools.SignGLE
             ActParallMoveRoot.AddAction(ActIntRotUp);
             ActParallMoveRoot.AddAction(ActIntRotDown);
 
-            var PosL = new Vector3(0.23f * -dir, -0.2f, -0.2f);
             var PosR = new Vector3(0.23f * -dir, -0.2f, -0.2f);
+            var PosL = new Vector3(0.23f * -dir, -0.2f, -0.2f);
             if (dir == 0)
             {
-                PosL = new Vector3(0.23f, -0.1f, -0.2f);
-                PosR = new Vector3(-0.23f, -0.1f, -0.2f);
+                PosR = new Vector3(0.23f, -0.1f, -0.2f);
+                PosL = new Vector3(-0.23f, -0.1f, -0.2f);
             }
-            // Pupils take the same (R, L) swap as in Beat so both paths end with the same gaze.
-            ActParallMoveRoot.AddAction(this.PuppilleLook(PosR, PosL));
+            // Pupils take the same positions as in Beat so both paths end with the same gaze.
+            ActParallMoveRoot.AddAction(this.PuppilleLook(PosL, PosR));
             ActSerieBase.AddAction(ActParallMoveRoot);
             return ActSerieBase;
         }
