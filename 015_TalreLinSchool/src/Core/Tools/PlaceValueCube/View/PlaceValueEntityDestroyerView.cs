@@ -78,8 +78,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.View
             Vector3 c = candidate.center;
             c.z = bounds.center.z;
             candidate.center = c;
-            bool result = bounds.Intersects(candidate);
-            return result;
+            return bounds.Intersects(candidate);
         }
 
         public void Play() {
