@@ -269,12 +269,12 @@ namespace TalreLin.School.Core.Tools.Soustracteur
 
 		void ExploseNums(Touchable _n)
 		{
-			TalreLin.School.Core.Tools.Nums.Scripts.Nums nuDown = _n.GetRoot().GetComponent<TalreLin.School.Core.Tools.Nums.Scripts.Nums>();
+			TalreLin.School.Core.Tools.Nums.Scripts.Nums touchedNums = _n.GetRoot().GetComponent<TalreLin.School.Core.Tools.Nums.Scripts.Nums>();
 			bool boom = true;
 			// Touching the block while nothing has been moved (full value on the down block, both
 			// rulers at rest) gives it back intact. Any other touch, or a drag, explodes the
 			// touched block into one effect per unit of its value.
-			if (nuDown.Value == m_StartValue 
+			if (touchedNums.Value == m_StartValue 
 				&& m_RgltDown.transform.localPosition.y == 0f 
 				&& m_RgltUp.transform.localPosition.y == m_StartValue)
 			{
@@ -289,7 +289,7 @@ namespace TalreLin.School.Core.Tools.Soustracteur
 			if (boom)
 			{
 				SoundMgr.PlaySoundOnCam("Sounds/appear2", 0.5f, false);
-				int nb = (int) nuDown.Value;
+				int nb = (int) touchedNums.Value;
 				for (int i = 0; i < nb; i++)
 				{
 					GameObject fx = instantiator.InstantiatePrefab(m_FxExplosion);
@@ -299,7 +299,7 @@ namespace TalreLin.School.Core.Tools.Soustracteur
 
 				// The component is destroyed immediately so that Detach no longer sees it as a
 				// live block. The GameObject itself goes at the end of the frame.
-				DestroyImmediate(nuDown);
+				DestroyImmediate(touchedNums);
 				Destroy(_n.GetRoot().gameObject);
 			}
 
