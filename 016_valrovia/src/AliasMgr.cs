@@ -17,10 +17,10 @@ public class AliasMgr  {
 		foreach (string sz in lal)
 		{
 			var items = sz.Split(new char[] { ':'}, System.StringSplitOptions.RemoveEmptyEntries);
-			List<string> test = new List<string>(); test.Add(items[0].ToLower());
+			List<string> aliases = new List<string>(); aliases.Add(items[0].ToLower());
 			if (items.Length>1)
-				test.AddRange(items[1].Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).ToList());
-			RegisterAlias_LL(items[0], test);
+				aliases.AddRange(items[1].Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).ToList());
+			RegisterAlias_LL(items[0], aliases);
 		}
 
 	}
