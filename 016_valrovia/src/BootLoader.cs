@@ -49,13 +49,13 @@ public class BootLoader : MonoBehaviour
 
     public static bool AddInstance(GameObject _Go)
     {
-        bool exist = false;
+        bool added = false;
         if (!InstanceExist(_Go))
         {
             m_LUniqueInstances.Add(_Go);
             // True means the object was added, not that it was already there.
-            exist = true;
+            added = true;
         }
-        return exist;
+        return added;
     }
 }
