@@ -200,15 +200,15 @@ namespace TALRETRA.Utils
         {
             //NOTES STACK is pushing the end of the queue first
             TRslt Rslt = default(TRslt);
-            Stack<TInput> op = new Stack<TInput>();
-            Stack<TInput> poutout = new Stack<TInput>();
+            Stack<TInput> rpnOutput = new Stack<TInput>();
+            Stack<TInput> operators = new Stack<TInput>();
 
             // The first stack receives the RPN output and the second holds pending operators.
-            if (ToRPN(_lvalue, ref op, ref poutout))
+            if (ToRPN(_lvalue, ref rpnOutput, ref operators))
             {
                 // A Stack enumerates top first, so it is reversed to read the RPN from its first
                 // token.
-                Queue<TInput> rpn = new Queue<TInput>(Enumerable.Reverse(op));
+                Queue<TInput> rpn = new Queue<TInput>(Enumerable.Reverse(rpnOutput));
                 Stack<TRslt> output = new Stack<TRslt>();
                 while (rpn.Count > 0)
                 {
