@@ -191,7 +191,7 @@ namespace TALRETRA.Math.Equation
 
         public virtual List<string> GetAlphaPart(bool _signed)
         {
-            List<string> igb = new List<string>();
+            List<string> alphaPart = new List<string>();
             List<MthTermeStr> alphaTermList = new List<MthTermeStr>();
             MthTermesUtils.GetTermes(false, ref alphaTermList, this);
             alphaTermList.RemoveAll((MthTermeStr _tr) =>
@@ -203,15 +203,15 @@ namespace TALRETRA.Math.Equation
             {
                 if (_signed)
                 {
-                    igb.Add(alphaTermList[i].SzSignedValue);
+                    alphaPart.Add(alphaTermList[i].SzSignedValue);
                 }
                 else
                 {
-                    igb.Add(alphaTermList[i].SzValue);
+                    alphaPart.Add(alphaTermList[i].SzValue);
                 }
             }
-            igb.Sort();
-            return igb;
+            alphaPart.Sort();
+            return alphaPart;
         }
 
         public virtual void Sort(int _signed = 0)
