@@ -485,7 +485,7 @@ namespace TALRETRA.Math.Equation
                     var term2 = gpMult.LTerm[0]; //Normalement, c'est forcéemnt un unitaire
 
                     // ====== ai-je une soustraction? => je passe tt à + mais je passe le signe en negatif ====== 
-                    MthTermeGpBase newMult = new MthTermeGpAdd();
+                    MthTermeGpBase newAdd = new MthTermeGpAdd();
 
                     // In a subtraction every term after the first is negated, so it can be rebuilt
                     // as a sum. For example, (a-b)c becomes ac + (-b)c.
@@ -502,11 +502,11 @@ namespace TALRETRA.Math.Equation
                         // The factor is cloned for each term so the new products never share one
                         // node.
                         var trm = Operate(_gpBase.LTerm[ii], Clone_LL(term2), "*");
-                        newMult.AddTerme(trm);
+                        newAdd.AddTerme(trm);
                     }
 
                     gpMult.RemoveTerme(term2);
-                    gpMult.AddTerme(newMult);
+                    gpMult.AddTerme(newAdd);
                 }
                 else if (_gpBase.Parent is MthTermeGpDiv)
                 {
@@ -517,10 +517,10 @@ namespace TALRETRA.Math.Equation
                     // The sum's sibling terms in the division are multiplied into each of its
                     // terms. When the sum is a denominator, the products go back into the
                     // denominator, as selected by -1.
-                    List<MthTermeBase> baroeur = new List<MthTermeBase>();
-                    baroeur = gpDiv.GetBrother(_gpBase);
+                    List<MthTermeBase> brothers = new List<MthTermeBase>();
+                    brothers = gpDiv.GetBrother(_gpBase);
 
-                    if (baroeur.Count>0)
+                    if (brothers.Count>0)
                     {
                         actionDone = true;
                         List<MthTermeBase> elmtsGp = new List<MthTermeBase>();
@@ -533,18 +533,18 @@ namespace TALRETRA.Math.Equation
                             _gpBase.RemoveTerme(elmtsGp[ii]);
                         }
 
-                        for (int ii = 0; ii < baroeur.Count; ii++)
+                        for (int ii = 0; ii < brothers.Count; ii++)
                         {
-                            gpDiv.RemoveTerme(baroeur[ii]);
+                            gpDiv.RemoveTerme(brothers[ii]);
                         }
 
 
                         for (int ii = 0; ii < elmtsGp.Count; ii++)
                         {
 
-                            for (int jj = 0; jj < baroeur.Count; jj++)
+                            for (int jj = 0; jj < brothers.Count; jj++)
                             {
-                                _gpBase.AddTerme_LL(new MthTermeGpMult(Clone_LL(elmtsGp[ii]), Clone_LL(baroeur[jj])), isDeno ? -1 : 1);
+                                _gpBase.AddTerme_LL(new MthTermeGpMult(Clone_LL(elmtsGp[ii]), Clone_LL(brothers[jj])), isDeno ? -1 : 1);
                             }
                         }
                     }
