@@ -308,14 +308,14 @@ public class Packer : IPacker
         }
         // Pulls each object toward half the canvas size by a factor of 0.1 divided by the pass
         // index. On pass 0 this divides by zero, the result fails isValid, and no pull is applied.
-        float iter = 0.1f / iterationCount;
+        float speed = 0.1f / iterationCount;
         for (int i = 0; i < lPos.Count; i++)
         {
             Vector3 posa1 = lPos[i];
             // The target is m_CSize/2, not the origin. m_CSize is the collider's local size, or
             // one with no canvas.
             process = new Vector2((posa1.x - (float)(m_CSize.x / 2f)), (posa1.y - (float)(m_CSize.y / 2f)));
-            process *= iter;
+            process *= speed;
             posa1.x -= process.x;
             posa1.y -= process.y;
             lPos[i] = isValid(posa1) ? posa1 : lPos[i];
