@@ -70,15 +70,15 @@ public class MultiTouchMgr : ITickable
     /// Removes only the first matching entry, which is enough because registration never stores
     /// duplicates.
     /// </summary>
-    private void UnRegisterIgnoredLayer_LL(string _layers)
+    private void UnRegisterIgnoredLayer_LL(string _layerName)
     {
-        int layer = LayerMask.NameToLayer(_layers);
+        int layer = LayerMask.NameToLayer(_layerName);
         m_LIgnoredLayers.Remove(layer);
     }
     
-    private void RegisterIgnoredLayer_LL(string _layers)
+    private void RegisterIgnoredLayer_LL(string _layerName)
     {
-        int layer = LayerMask.NameToLayer(_layers);
+        int layer = LayerMask.NameToLayer(_layerName);
         if (m_LIgnoredLayers.Contains(layer) == false)
         {
             m_LIgnoredLayers.Add(layer);
