@@ -206,7 +206,7 @@ public class NbrDrawMgr : Touchable
         {
             // The loop sound is only created once per drag; a stationary finger or lifting
             // destroys it, so the next drag starts a fresh one.
-            if(pl.CurrentState == MultiTouchMgr.TouchState.Drag && m_SoundPen == null)
+            if(m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Drag && m_SoundPen == null)
             {
                 m_SoundPen = SoundMgr.PlaySoundOnCam("Sound/INGAME_Loop_finger", 1f, true);
             }
@@ -228,7 +228,7 @@ public class NbrDrawMgr : Touchable
     {
         base.OnStationnary();
 
-        if(pl.CurrentState == MultiTouchMgr.TouchState.Stationnary && m_SoundPen != null)
+        if(m_TouchMgr.CurrentState == MultiTouchMgr.TouchState.Stationnary && m_SoundPen != null)
         {
             Destroy(m_SoundPen.gameObject);
         }

@@ -109,10 +109,10 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 		*/
 	public bool IsDraged { get { return m_Draged; } } 
 
-	protected MultiTouchMgr pl = null;
+	protected MultiTouchMgr m_TouchMgr = null;
 	/** Gets the touch manager. You should then interogate it for touching status.
 		*/
-	public MultiTouchMgr TouchMgr { get { return pl; } }
+	public MultiTouchMgr TouchMgr { get { return m_TouchMgr; } }
 
 	/// <summary>
 	/// Zenject may inject after OnEnable has already run with no manager. Registering here covers
@@ -121,7 +121,7 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 	[Inject]
 	void Init(MultiTouchMgr _tchMgr)
 	{
-		pl = _tchMgr;
+		m_TouchMgr = _tchMgr;
 		if (enabled)
 		{
 			Register();
@@ -135,21 +135,21 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 
 	private void Register()
 	{
-		// When pl is still null, nothing is marked as registered, so the later Init call can
+		// When m_TouchMgr is still null, nothing is marked as registered, so the later Init call can
 		// register.
-		if (!m_Registered && pl != null)
+		if (!m_Registered && m_TouchMgr != null)
 		{
 			m_Registered = true;
-			pl.Register(this);
+			m_TouchMgr.Register(this);
 		}
 	}
 
 	private void Unregister()
 	{
-		if (m_Registered && pl != null)
+		if (m_Registered && m_TouchMgr != null)
 		{
 			m_Registered = false;
-			pl.UnRegister(this);
+			m_TouchMgr.UnRegister(this);
 		}
 	}
 
@@ -166,9 +166,9 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 	protected virtual void OnDestroy() 
 	{
 		Unregister();
-		if (pl != null)
+		if (m_TouchMgr != null)
 		{
-			pl = null;
+			m_TouchMgr = null;
 		}
 	}
 
@@ -474,7 +474,7 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 		*/
 	public Vector3 GetMyTouchPosition()
 	{
-		return pl.GetTchTouchPosition(this);
+		return m_TouchMgr.GetTchTouchPosition(this);
 	}
 
     /** Returns the transform handles by this touchable
