@@ -783,8 +783,8 @@ public class NbrDrawMgr : Touchable
         m_State = State.Explosion;
 
         GOFingerHead.SetActive(false);
-        bool go = GOExplosion != null;
-        if (go)
+        bool hasExplosion = GOExplosion != null;
+        if (hasExplosion)
         {
 
             GameObject GOExpl = Instantiate<GameObject>(GOExplosion);
@@ -818,7 +818,7 @@ public class NbrDrawMgr : Touchable
 
 
         // Short delay lets the burst show before the trails are removed.
-        if (go) newSerie.AddAction(new ActionWait(0.15f));
+        if (hasExplosion) newSerie.AddAction(new ActionWait(0.15f));
 
         newSerie.AddAction(ComputEndAction());
 
