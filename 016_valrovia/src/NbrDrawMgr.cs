@@ -397,10 +397,10 @@ public class NbrDrawMgr : Touchable
         {
             // A new hint-hand component is added on every StartTutor; each one destroys itself
             // once the burst state is seen.
-            var newAct = instantiator.InstantiateComponent<NbrDrawTutoHand>(gameObject);
+            var tutoHand = instantiator.InstantiateComponent<NbrDrawTutoHand>(gameObject);
 
-            newAct.m_KLAD = this;
-            newAct.m_Hand = m_HandTuto;
+            tutoHand.m_KLAD = this;
+            tutoHand.m_Hand = m_HandTuto;
 
         }
     }
