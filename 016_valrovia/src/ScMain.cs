@@ -373,19 +373,19 @@ public class ScMain : MonoBehaviour
         GUI.DrawTexture(new Rect(Size + 10, Size + 10, Size, Size), m_TextureRegion);
 
         Rect R = new Rect(Screen.width - 400, Screen.height - 50, 400, 50);
-        int renderMode=GUI.Toolbar(R,m_CurrentLetter, ALetterName);
-        if (renderMode != m_CurrentLetter)
+        int chosenLetter=GUI.Toolbar(R,m_CurrentLetter, ALetterName);
+        if (chosenLetter != m_CurrentLetter)
         {
-            m_CurrentLetter = renderMode;
+            m_CurrentLetter = chosenLetter;
             // Start re-reads the file list as well as redrawing the chosen letter.
             Start();
         }
 
         R = new Rect(Screen.width - 200, Screen.height - 100, 150, 50);
-        float Test1 = GUI.HorizontalSlider(R, m_Scale, 2f, 20);
-        if (Test1 != m_Scale)
+        float scale = GUI.HorizontalSlider(R, m_Scale, 2f, 20);
+        if (scale != m_Scale)
         {
-            m_Scale = Test1;
+            m_Scale = scale;
         }
         R.x -= 100;
         R.width = 100;
