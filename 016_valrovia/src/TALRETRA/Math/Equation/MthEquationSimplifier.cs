@@ -113,7 +113,7 @@ namespace TALRETRA.Math.Equation
                         // is taken from the term that owns that exponent, so the logged expression
                         // shows the whole expression and not only the exponent.
                         MthTermeBase _startTrm = _trm.IsPow() ? _trm.PowRoot : _trm;
-                        string a = _startTrm.GetRoot().Print(-1);
+                        string rootBefore = _startTrm.GetRoot().Print(-1);
 
                         // A rule can restructure or detach LGp[i] while later rules still run on
                         // the same reference; any damage from this is cleaned up on the next pass
@@ -122,7 +122,7 @@ namespace TALRETRA.Math.Equation
                         simplify |= s;
                         if (s)
                         {
-                            TALRETRA.Utils.Logger.Log(_simplifyFunc[j].Method.Name + "\n" + a + "\n" + _startTrm.GetRoot().Print(-1), "Simplification");
+                            TALRETRA.Utils.Logger.Log(_simplifyFunc[j].Method.Name + "\n" + rootBefore + "\n" + _startTrm.GetRoot().Print(-1), "Simplification");
                         }
                     }
                 }
