@@ -981,15 +981,15 @@ namespace VALROVIA.Basket
             Vector3 pos = transf.GetPos();
             // Moves the card 3 units toward the camera so it draws above the transfo.
             pos.z = pos.z - 3;
-            GameObject tricky = transf.CreateCardOnTransfo(GetCurrentModel().GetColor(), pos, Value);
+            GameObject card = transf.CreateCardOnTransfo(GetCurrentModel().GetColor(), pos, Value);
 
             // Same slot layout as GetCardOnTransfo. It must stay in step with PrepareCards.
-            m_LTemporaryCard[GetNbCollumn() + transf.m_ColumnPowerLow] = tricky;
+            m_LTemporaryCard[GetNbCollumn() + transf.m_ColumnPowerLow] = card;
 
             // The card springs a third of a column width to the left, toward the column it carries
             // into.
             Vector3 target = new Vector3(-m_Level.GetCollumnWidth() / 3, 0, 0);
-            var act = new ActionMoveGameObject(tricky, Ease.ElasticOut, pos + target, 0.6f, null);
+            var act = new ActionMoveGameObject(card, Ease.ElasticOut, pos + target, 0.6f, null);
             m_ActionMgr.Add(act);
 
             #endregion CREATE CARD
