@@ -732,11 +732,11 @@ namespace VALROVIA.Basket
             else // CurrentIsSubstraction
             {
 
-                BkTray tButton = m_Level.m_TrayMgr.GetTray(transfo.m_ColumnPowerHigh, 0);
+                BkTray highTray = m_Level.m_TrayMgr.GetTray(transfo.m_ColumnPowerHigh, 0);
 
-                if (tButton.m_TrayItemMgr.CountNbItem() == 0 && !tButton.m_CarryHasAddedTen)
+                if (highTray.m_TrayItemMgr.CountNbItem() == 0 && !highTray.m_CarryHasAddedTen)
                 {
-                    tButton.DoNoNoFx();
+                    highTray.DoNoNoFx();
                     m_BkSoundMgr.PlaySound("RecoUnknown", 0.4f);
                     return;
                 }
