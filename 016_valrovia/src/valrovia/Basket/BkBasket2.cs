@@ -966,8 +966,8 @@ namespace VALROVIA.Basket
             card.transform.position = (min + max) * 0.5f;
 
             // Enlarges the card by 41/36 (about 1.14) so it covers the chest's outer frame.
-            float fUseless = 41 / 36.0f;
-            card.transform.localScale = new Vector3((max.x - min.x) * fUseless, (max.y - min.y) * fUseless, 1);
+            float fEnlargeCard = 41 / 36.0f;
+            card.transform.localScale = new Vector3((max.x - min.x) * fEnlargeCard, (max.y - min.y) * fEnlargeCard, 1);
 
             m_LTemporaryCard[chest.m_ColumnPower] = card;
             return card;
