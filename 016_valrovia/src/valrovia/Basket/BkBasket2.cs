@@ -1060,16 +1060,16 @@ namespace VALROVIA.Basket
 
             // If the number to be displayed in the top right corner is big, we always display it in final mode
             // because it is too difficult to masochistically assemble lots of cards to complete each bottom chest.
-            bool bSomethingIsForbidden = true;
+            bool bPutInOrder = true;
             // Totals of 100 or more are always shown as one number. Asking for per-column counts
             // of that size would mean assembling too many cards.
             if (m_Option.m_VisuMode == BkOption.VisuMode.ShowCard || counter.GetTotalUnknown() >= 100)
             {
-                m_Level.AddItemInLine(iLigne++, counter.GetTotalUnknown(), true, bSomethingIsForbidden);
+                m_Level.AddItemInLine(iLigne++, counter.GetTotalUnknown(), true, bPutInOrder);
             }
             else
             {
-                m_Level.AddItemInLine(iLigne++, counter.GetNbUnknownPerColumn(), bSomethingIsForbidden);
+                m_Level.AddItemInLine(iLigne++, counter.GetNbUnknownPerColumn(), bPutInOrder);
             }
 
             m_Level.SetGoalValue(nbBascket);
