@@ -1509,14 +1509,14 @@ namespace VALROVIA.Basket
             m_SignNegSubstract.SetActive(false);
             m_SignPlus.SetActive(true);
 
-            Vector3 LocalPosMinus = m_SignPlus.transform.localPosition;
+            Vector3 LocalPosPlus = m_SignPlus.transform.localPosition;
             // Moves the sign left as the screen widens. At aspect 1.333 this gives -3.62, and at
             // about 1.778 (16:9) it gives -3.62 - 1.76 = -5.38. Wider screens extrapolate along
             // the same line.
-            LocalPosMinus.x = -3.62f - 1.76f * (UnityEngine.Camera.main.aspect - 1.333f) / 0.4444778f;
+            LocalPosPlus.x = -3.62f - 1.76f * (UnityEngine.Camera.main.aspect - 1.333f) / 0.4444778f;
 
 
-            m_SignPlus.transform.localPosition = LocalPosMinus;
+            m_SignPlus.transform.localPosition = LocalPosPlus;
 
 
             for (int i = 0; i < m_ACaisseSubstract.Length; i++)
