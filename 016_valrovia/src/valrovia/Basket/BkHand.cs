@@ -262,15 +262,15 @@ namespace VALROVIA.Basket {
 
                     // Up to ten can be held, minus what the transformation above already holds, so
                     // hand plus transformation never exceed ten: 4 there allows 6.
-                    int maxItemInTransfo = 10;
+                    int maxItemInHand = 10;
                     BkTransfo2 transfoSup = BkLevel.Inst.m_TransfoMgr.GetTransfoSup(m_CurrentColumn);
 
                     if (transfoSup != null)
                     {
-                        maxItemInTransfo -= transfoSup.m_LItem.Count;
+                        maxItemInHand -= transfoSup.m_LItem.Count;
                     }
 
-                    if (BkBasket2.Inst.GetOption().m_MaxOneItemInHand) maxItemInTransfo = 1;
+                    if (BkBasket2.Inst.GetOption().m_MaxOneItemInHand) maxItemInHand = 1;
 
                     // One counter per pass; the loop repeats until a pass over all compatible
                     // trays finds nothing within reach.
@@ -278,7 +278,7 @@ namespace VALROVIA.Basket {
                     {
                         CanCollectMore = false;
 
-                        if (m_MaxInHand == MaxInHand.NoLimit || m_LItem.Count < maxItemInTransfo)
+                        if (m_MaxInHand == MaxInHand.NoLimit || m_LItem.Count < maxItemInHand)
                         {
                             foreach (BkTray t in m_LCompatibleTray)
                             {
