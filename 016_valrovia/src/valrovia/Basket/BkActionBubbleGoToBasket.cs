@@ -103,9 +103,9 @@ namespace VALROVIA.Basket
 
             if (deltaTime > m_Duration*3/4f )
             {
-                float azmul = (deltaTime - m_Duration * 3 / 4f)*4/m_Duration;
+                float shrinkProgress = (deltaTime - m_Duration * 3 / 4f)*4/m_Duration;
                 // Shrinks from 1.4 to 0.8 over the last quarter.
-                fScaleFactor = fScaleMaxi - (fScaleMaxi-0.8f)*azmul;
+                fScaleFactor = fScaleMaxi - (fScaleMaxi-0.8f)*shrinkProgress;
             }
 
             m_GOBubble.transform.localScale = new Vector3(fScaleFactor, fScaleFactor, 1f);
