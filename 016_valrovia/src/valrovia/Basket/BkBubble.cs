@@ -155,9 +155,9 @@ namespace VALROVIA.Basket
             CheckSpaces(m_TextNum1);
         }
 
-        public void SetInt2(int _Num1)
+        public void SetInt2(int _Num2)
         {
-            m_TextNum2.text = _Num1.ToString();
+            m_TextNum2.text = _Num2.ToString();
             CheckSpaces(m_TextNum2);
         }
 
