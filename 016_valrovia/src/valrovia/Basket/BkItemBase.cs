@@ -99,9 +99,9 @@ namespace VALROVIA.Basket
 			// Overwrites m_Pos with the local position before creating the copy.
 			m_Pos = m_GO.transform.localPosition;
 			// The copy is placed under the same parent and column and always has type Zero.
-			BkItemBase	Apple2 = _Model.CreateItem( m_GO.transform.parent.gameObject , m_Pos , m_Column , ModelType.Zero );
-			Apple2.gameObject.SetActive( true );
-			return Apple2;
+			BkItemBase	Zero = _Model.CreateItem( m_GO.transform.parent.gameObject , m_Pos , m_Column , ModelType.Zero );
+			Zero.gameObject.SetActive( true );
+			return Zero;
 		}
 
 		//--------------------------------
