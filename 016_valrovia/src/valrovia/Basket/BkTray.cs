@@ -103,15 +103,15 @@ namespace VALROVIA.Basket
 				// Negative items sit 2 units further along z than positive ones placed at the same
 				// spot.
 				if(NbSigned < 0) PosRandom.z += 2f;
-				BkItemBase Prefab = CurrentModel.CreateItem(BkModelBk.m_CreatedItemDir , PosRandom , m_ColumnPower ,
+				BkItemBase Item = CurrentModel.CreateItem(BkModelBk.m_CreatedItemDir , PosRandom , m_ColumnPower ,
 					BkItemBase.GetModelType(NbSigned));
-				m_TrayItemMgr.AddItem(Prefab);
+				m_TrayItemMgr.AddItem(Item);
 
 				if(BkTutoMgr.Instance != null)
 				{
-					BkTutoMgr.Instance.m_TutoClicListPosition_Counting.SetTarget(Prefab.transform);
+					BkTutoMgr.Instance.m_TutoClicListPosition_Counting.SetTarget(Item.transform);
 				}
-				Prefab.ActivatePhysic(false);
+				Item.ActivatePhysic(false);
 			}
 			// The chest is looked up by its clone name on every call, so the tutorial always ends
 			// with the chest as its last target.
