@@ -360,9 +360,9 @@ namespace VALROVIA.Basket
 		/// The new card is built before the old one is destroyed; Destroy on a null card is
 		/// tolerated.
 		/// </summary>
-		public void ChangeCardTo(int _Num2)
+		public void ChangeCardTo(int _NbSigned)
 		{
-			GameObject CreatedCard = CreateCard(_Num2);
+			GameObject CreatedCard = CreateCard(_NbSigned);
 			GameObject.Destroy(m_GOCard);		// remove original card if exist
 			m_GOCard = CreatedCard;
 		}
