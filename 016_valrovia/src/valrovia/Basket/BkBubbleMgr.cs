@@ -53,14 +53,12 @@ namespace VALROVIA.Basket
             // Icons are prefab-like objects found by name under "IconBk", which must exist in the
             // scene with a child named after the enum value.
             var root = GameObject.Find("IconBk/" + _Icon.ToString());
-            var result = instantiator.InstantiatePrefab(root);
-            return result;
+            return instantiator.InstantiatePrefab(root);
         }
 
         public GameObject GetIcon(IconEnum _Icon)
         {
-            var _go = GameObject.Find("IconBk/" + _Icon.ToString());
-            return _go;
+            return GameObject.Find("IconBk/" + _Icon.ToString());
         }
 
         /// <summary>
