@@ -23,16 +23,16 @@ namespace VALROVIA.Basket
 
 		float m_StartTime;
 
-		public BkActionHandMoveAfterRelease( BkItemBase Item, Vector3 m_HandPos, List<BkTray> m_LCompatibleTray )
+		public BkActionHandMoveAfterRelease( BkItemBase Item, Vector3 _HandPos, List<BkTray> _LCompatibleTray )
 		{
 			m_Item = Item;
 			Vector3		PosItem = m_Item.GetPos();
 
-			Vector3		EndPos = BkTrayMgr.FindNearestCompatiblePos(m_LCompatibleTray, PosItem );
+			Vector3		EndPos = BkTrayMgr.FindNearestCompatiblePos(_LCompatibleTray, PosItem );
 			BkTray		Tray = BkLevel.Inst.m_TrayMgr.FindTray( EndPos );
 			// The offset is measured in 2D only. When the hand is already on the target, the
 			// direction cannot be normalised, so a small random jitter is used instead.
-			Vector2		vDirection = (Vector2)(EndPos - m_HandPos);
+			Vector2		vDirection = (Vector2)(EndPos - _HandPos);
 			if (vDirection.magnitude < 0.001f)
 			{
 				EndPos += new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f), 0.0f);
