@@ -8,7 +8,7 @@ namespace VALROVIA.NumberLine
     public abstract class Cancelable : MonoBehaviour, ICancelable
     {
         [Inject]
-        protected ICancelableManager qh;
+        protected ICancelableManager cancelableManager;
 
         public abstract void Cancel();
       

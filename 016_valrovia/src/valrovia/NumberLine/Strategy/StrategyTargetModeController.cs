@@ -62,7 +62,7 @@ namespace VALROVIA.NumberLine.Strategy
             if (startTargetPointer != null || startTargetPointer == pointer) return;
 
             // Registers as cancelable so that cancel can undo this selection.
-            qh.AddCancelable(this);
+            cancelableManager.AddCancelable(this);
 
             isDragging = true;
             startTargetPointer = pointer;
@@ -130,7 +130,7 @@ namespace VALROVIA.NumberLine.Strategy
 
         void Init()
         {
-            qh.AddCancelable(this);
+            cancelableManager.AddCancelable(this);
 
             pointer0.SetInteractable(false);
             pointer1.SetInteractable(false);
@@ -183,7 +183,7 @@ namespace VALROVIA.NumberLine.Strategy
             dragPoint.onPositionUpdate -= RefreshPosition;
             dragPoint.onClickValidate -= DragPointValidateSetTargetPoint;
             dragPoint.onClickValidate -= DragPointValidateSetTargetStartEndPoint;
-            qh.RemoveCancelable(this);
+            cancelableManager.RemoveCancelable(this);
         }
 
         public void NumberLineUpdated(INumberLine _numberline)
