@@ -79,25 +79,25 @@ namespace VALROVIA.NumberLine
 
 
 
-            IEnumerator zoomIterator = NumberLineAnimationUtils.Lerp(
+            IEnumerator moveIterator = NumberLineAnimationUtils.Lerp(
                 OriginPosition,
                 _targetPos,
                 _duration,
                 Ease.Linear,
                 null);
 
-            while (zoomIterator.MoveNext())
+            while (moveIterator.MoveNext())
             {
                 // The lerp yields float values during the animation; anything else is passed
                 // through to Unity unchanged.
-                if (zoomIterator.Current != null && zoomIterator.Current is float)
+                if (moveIterator.Current != null && moveIterator.Current is float)
                 {
-                    float current = (float)zoomIterator.Current;
+                    float current = (float)moveIterator.Current;
                     bornParameters.BornOriginPosition(current, numberLine.NumberLinePositionsCalculator, ref lineParameters);
                     ParametersUpdated();
                 }
 
-                yield return zoomIterator.Current;
+                yield return moveIterator.Current;
             }
 
             moveToPositionCoroutine = null;
