@@ -101,8 +101,8 @@ namespace VALROVIA.NumberLine
 		#region Coroutines
 		System.Collections.IEnumerator Initertia(double _x, float _t)
 		{
-			double endValue = numberLineController.OriginPosition;
-			yield return NumberLineAnimationUtils.Lerp(endValue, endValue + _x, _t, Ease.QuintOut, numberLineController.SetOriginPosition);
+			double startValue = numberLineController.OriginPosition;
+			yield return NumberLineAnimationUtils.Lerp(startValue, startValue + _x, _t, Ease.QuintOut, numberLineController.SetOriginPosition);
 		}
 		#endregion
 		#endregion
