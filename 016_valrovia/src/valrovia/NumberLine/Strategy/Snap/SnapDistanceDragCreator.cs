@@ -28,8 +28,7 @@ namespace VALROVIA.NumberLine.Strategy.Snap
             bool allowSnap = AllowSnap(_context);
             if(allowSnap)
             {
-                var result = GetSnapDragResult(_numberline, _screenPosition);
-                _snapDragResult = result;
+                _snapDragResult = GetSnapDragResult(_numberline, _screenPosition);
             }
             return allowSnap;
         }
