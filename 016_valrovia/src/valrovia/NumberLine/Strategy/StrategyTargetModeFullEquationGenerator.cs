@@ -18,9 +18,8 @@ namespace VALROVIA.NumberLine.Strategy
             builder.Append(GenerateFomula(_strategy.Points));
 
             NumberLinePoint lastPoint = _strategy.Points.Last();
-            // The name is inverted; true means the last value is hidden.
-            bool showValue = headMarkViewValueHider.ContainPoints(lastPoint);
-            builder.AppendFormat(" = {0}", showValue ? hideValue : lastPoint.DecimalValue.ToString());
+            bool isHidden = headMarkViewValueHider.ContainPoints(lastPoint);
+            builder.AppendFormat(" = {0}", isHidden ? hideValue : lastPoint.DecimalValue.ToString());
             return builder.ToString();
         }
 
