@@ -47,10 +47,10 @@ namespace VALROVIA.NumberLine.Strategy
             NumberLinePoint endPoint = _strategy.TargetEndPoint;
             decimal deltaValue = endPoint.DecimalValue - startPoint.DecimalValue;
 
-            // The name is inverted: true while the last placed point is not yet the target end,
-            // and only then is the jump hidden.
-            bool endPointIsCurrentPoint = !_strategy.Points.Last().Equals(endPoint);
-            builder.AppendFormat(deltaValue >= 0 ? " + {0}" : " - {0}", endPointIsCurrentPoint ? hideValue : Math.Abs(deltaValue).ToString());
+            // True while the last placed point is not yet the target end, and only then is the jump
+            // hidden.
+            bool endPointIsNotCurrentPoint = !_strategy.Points.Last().Equals(endPoint);
+            builder.AppendFormat(deltaValue >= 0 ? " + {0}" : " - {0}", endPointIsNotCurrentPoint ? hideValue : Math.Abs(deltaValue).ToString());
             return builder.ToString();
         }
     }
