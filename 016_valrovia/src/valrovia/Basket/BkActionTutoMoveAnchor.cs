@@ -4,8 +4,7 @@ using VALROVIA.Core.Math;
 namespace VALROVIA.Basket
 {
 	/// <summary>
-	/// Moves the tutorial hand's viewport anchor in a straight line. Although the last argument is
-	/// named as a speed factor, it is used as the duration in seconds.
+	/// Moves the tutorial hand's viewport anchor in a straight line.
 	/// </summary>
 	public class BkActionTutoMoveAnchor : ActionTutobase
 	{
@@ -14,11 +13,11 @@ namespace VALROVIA.Basket
 		private Vector3 m_EndPos = Vector3.zero;
 		private float m_Duration;
 
-		public BkActionTutoMoveAnchor(GameObject _HandAnim, Vector3 _startPos, Vector3 _endPos, float _speedFactor=1f) : base(_HandAnim)
+		public BkActionTutoMoveAnchor(GameObject _HandAnim, Vector3 _startPos, Vector3 _endPos, float _duration=1f) : base(_HandAnim)
 		{
 			m_StartPos = _startPos;
 			m_EndPos =  _endPos;
-			m_Duration = _speedFactor;
+			m_Duration = _duration;
 			ComputeAction();
 
 			// The first update runs at once so the hand does not show its old place for one frame.
@@ -33,13 +32,13 @@ namespace VALROVIA.Basket
 		/// This form reads the start from the hand's position when the action starts. The handlers
 		/// are therefore hooked only then, on each start.
 		/// </summary>
-		public BkActionTutoMoveAnchor(GameObject _HandAnim, Vector3 _endPos, float _speedFactor = 1f) : base(_HandAnim)
+		public BkActionTutoMoveAnchor(GameObject _HandAnim, Vector3 _endPos, float _duration = 1f) : base(_HandAnim)
 		{
 			StartActionEvent += delegate
 			{
 				m_StartPos = _HandAnim.transform.position;
 				m_EndPos = _endPos;
-				m_Duration = _speedFactor;
+				m_Duration = _duration;
 				ComputeAction();
 				m_ActIntV.StartAction();
 			};
