@@ -51,14 +51,14 @@ namespace VALROVIA.Basket
 
             // After the slide, makes the hand follow the target so the taps stay on it if the
             // target moves.
-            ActionDelegate ski = new ActionDelegate();
-            ski.StartActionEvent += () =>
+            ActionDelegate startFollow = new ActionDelegate();
+            startFollow.StartActionEvent += () =>
             {
                 GUIAnchorForceFollowTransform follow = m_Hand.AddComponent<GUIAnchorForceFollowTransform>();
                 follow.m_ToFollow = m_TargetToClic.gameObject;
             };
 
-            act.AddAction(ski);
+            act.AddAction(startFollow);
 
             act.AddAction(new ActionTutoClicDownUp(m_Hand, true));
             act.AddAction(new ActionWait(0.5f));
