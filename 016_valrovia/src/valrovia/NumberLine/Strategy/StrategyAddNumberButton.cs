@@ -13,14 +13,14 @@ namespace VALROVIA.NumberLine.Strategy {
         private Button button;
         void Start() {
             button = GetComponent<Button>();
-            button.onClick.AddListener(OnClickAddOne);
+            button.onClick.AddListener(OnClickAddNumber);
         }
 
         /// <summary>
         /// addNum is a float that CurrentPointAddNumber widens to double, for example 1 for a "+1"
         /// button.
         /// </summary>
-        void OnClickAddOne() {
+        void OnClickAddNumber() {
             dragPoint.CurrentPointAddNumber(addNum);
         }
 
