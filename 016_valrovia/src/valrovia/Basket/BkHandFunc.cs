@@ -33,9 +33,9 @@ namespace VALROVIA.Basket
                 // triangles below.
                 if (NbTot == 3 || NbTot == 5 || NbTot == 7 || NbTot == 6)
                 {
-                    float angle = Mathf.Cos(i * 2 * Mathf.PI / NbTot + Mathf.PI * 0.5f);
-                    float angle2 = Mathf.Sin(i * 2 * Mathf.PI / NbTot + Mathf.PI * 0.5f);
-                    vec = new Vector3(Radius * angle, Radius * angle2, 0);
+                    float cosAngle = Mathf.Cos(i * 2 * Mathf.PI / NbTot + Mathf.PI * 0.5f);
+                    float sinAngle = Mathf.Sin(i * 2 * Mathf.PI / NbTot + Mathf.PI * 0.5f);
+                    vec = new Vector3(Radius * cosAngle, Radius * sinAngle, 0);
                 }
                 if (NbTot == 4)
                 {
@@ -49,9 +49,9 @@ namespace VALROVIA.Basket
                     float angleRotate = Mathf.PI;
                     if (i >= 3) angleRotate = 0;
                     float angletot = angleRotate + (i % 3) * 2 * Mathf.PI / 3;
-                    float angle = Mathf.Cos(angletot);
-                    float angle2 = Mathf.Sin(angletot);
-                    Vector3 v1 = new Vector3(Radius * 0.33f * angle, Radius * 0.33f * angle2, 0);
+                    float cosAngle = Mathf.Cos(angletot);
+                    float sinAngle = Mathf.Sin(angletot);
+                    Vector3 v1 = new Vector3(Radius * 0.33f * cosAngle, Radius * 0.33f * sinAngle, 0);
                     vec = v2 + v1;
                 }
                 if (NbTot == 8)
@@ -164,9 +164,9 @@ namespace VALROVIA.Basket
                     }
                     else
                     {
-                        float angle = Mathf.Cos((i - 1) * 2 * Mathf.PI / (NbTot - 1) + Mathf.PI * 0.5f);
-                        float angle2 = Mathf.Sin((i - 1) * 2 * Mathf.PI / (NbTot - 1) + Mathf.PI * 0.5f);
-                        vec = new Vector3(Radius * angle, Radius * angle2, 0);
+                        float cosAngle = Mathf.Cos((i - 1) * 2 * Mathf.PI / (NbTot - 1) + Mathf.PI * 0.5f);
+                        float sinAngle = Mathf.Sin((i - 1) * 2 * Mathf.PI / (NbTot - 1) + Mathf.PI * 0.5f);
+                        vec = new Vector3(Radius * cosAngle, Radius * sinAngle, 0);
                         vec = VectorUtil.Rotate(vec, -Time.time * Mathf.PI);
                         return SetZFromXY(vec);
                     }
