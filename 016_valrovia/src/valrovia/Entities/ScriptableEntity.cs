@@ -50,9 +50,9 @@ namespace VALROVIA.Entities
         {
             foreach(var component in components)
             {
-                if(component is CC component1)
+                if(component is CC typedComponent)
                 {
-                    return component1;
+                    return typedComponent;
                 }
             }
             return default(CC);
@@ -81,9 +81,9 @@ namespace VALROVIA.Entities
         {
             foreach(var component in components)
             {
-                if(component is CC component1)
+                if(component is CC typedComponent)
                 {
-                    yield return component1;
+                    yield return typedComponent;
                 }
             }            
         }
