@@ -27,8 +27,8 @@ namespace VALROVIA.UIUtils
 			{
                 // Generate the Text geometry into a TextGenerator
                 var textGenerator = new TextGenerator(text.Length);
-				var rect = source.rectTransform.rect.size;
-				textGenerator.Populate(text, source.GetGenerationSettings(rect));
+				var size = source.rectTransform.rect.size;
+				textGenerator.Populate(text, source.GetGenerationSettings(size));
 
 				// Offset the start and end index of the substring by checking how many characters
 				// without a representative glyph are in front of the substring
@@ -96,8 +96,8 @@ namespace VALROVIA.UIUtils
             string text = source.text;
 
             var textGenerator = new TextGenerator(text.Length);
-            var rect = source.rectTransform.rect.size;
-            textGenerator.Populate(text, source.GetGenerationSettings(rect));
+            var size = source.rectTransform.rect.size;
+            textGenerator.Populate(text, source.GetGenerationSettings(size));
             return textGenerator.verts;
         }
 
@@ -413,7 +413,7 @@ namespace VALROVIA.UIUtils
 			textAnalyse.meanCharSize = Vector2.zero;
 			int indexVertices = 0;
 			int lineNumber = 0;
-			float minX = -1000;
+			float previousX = -1000;
 			bool newlineSinceGlyph = false;
 			for (int i = 0; i < nbChar; ++i)
 			{
@@ -424,13 +424,13 @@ namespace VALROVIA.UIUtils
 					textAnalyse.minimumX = Mathf.Min(textAnalyse.minimumX, x);
 					// A glyph starting left of the previous one means the line wrapped; explicit
 					// newlines are counted separately below.
-					if (x < minX && i > 1 && !newlineSinceGlyph) // Nouvelle ligne !
+					if (x < previousX && i > 1 && !newlineSinceGlyph) // Nouvelle ligne !
 					{
 						++lineNumber;
 					}
 					newlineSinceGlyph = false;
 				
-					minX = x;
+					previousX = x;
 					// Vertex 1 minus vertex 3 per glyph; summed here and divided by the glyph
 					// count below.
 					textAnalyse.meanCharSize.x += vertices[indexVertices*4+1].position.x - vertices[indexVertices*4+3].position.x;
