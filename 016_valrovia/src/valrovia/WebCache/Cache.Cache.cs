@@ -164,8 +164,7 @@ namespace VALROVIA.WebCache
 				};
 
 				wc.DownloadFileCompleted += (object sender, AsyncCompletedEventArgs args) => {
-					string localURL = url;
-					UnityEngine.Debug.Log(((string)args.UserState) + "    downloaded finished! Error? " + args.Error?.ToString() + "    From url=" + localURL);
+					UnityEngine.Debug.Log(((string)args.UserState) + "    downloaded finished! Error? " + args.Error?.ToString() + "    From url=" + url);
 				};
 			}
 
