@@ -136,11 +136,11 @@ namespace VALROVIA.FractionTool.Circle
                 onParamsChanged.Invoke(this);
         }
 
-        private void UpdateDiameter(float _radius)
+        private void UpdateDiameter(float _diameter)
         {
             // The value is used as a uniform scale, so a diameter of 2 doubles the sprite.
-            diameter = _radius;
-            spriteRenderer.transform.localScale = Vector3.one * _radius;
+            diameter = _diameter;
+            spriteRenderer.transform.localScale = Vector3.one * _diameter;
         }
 
         /// <summary>
