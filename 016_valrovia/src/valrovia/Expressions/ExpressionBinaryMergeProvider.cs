@@ -78,15 +78,15 @@ namespace valrovia.Expressions {
                 return;
             }
 
-            var aux = binary.Token;
+            var current = binary.Token;
             var head = stack.Peek().Token;
             // In (x+2)+(3+y), both inner operators match the head, so 2 and 3 are merged. A
             // parenthesised inner node blocks the merge when the flag is set, and so does a
             // differing operator under a commutative head.
-            if (head.Precedence() != aux.Precedence()
-                || ((merge.ConsiderNonDiacriticParenthesis && aux.Parenthesis)
-                || (!head.Conmutative() && head.Type == aux.Type && head.Associativity() == EOperatorAssociativity.None)
-                || (head.Conmutative() && head.Type != aux.Type))) {
+            if (head.Precedence() != current.Precedence()
+                || ((merge.ConsiderNonDiacriticParenthesis && current.Parenthesis)
+                || (!head.Conmutative() && head.Type == current.Type && head.Associativity() == EOperatorAssociativity.None)
+                || (head.Conmutative() && head.Type != current.Type))) {
                     merge.Mergeable = false;
                     return;
             }
