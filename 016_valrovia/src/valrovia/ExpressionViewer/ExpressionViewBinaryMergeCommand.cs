@@ -208,10 +208,10 @@ namespace valrovia.ExpressionViewer
 
         private string FormatDecimalString(object resultValue, int resultType, int decimalPartSize = 0)
         {
-            // Type code 19 is treated as real; a real value is formatted specially only when it
+            // A float literal is treated as real; a real value is formatted specially only when it
             // has more decimals than decimalPartSize, e.g. 2.5 prints plainly with 2 digits but
             // 1.005 does not.
-            if(resultType == 19) // real
+            if(resultType == TokenType.LITERAL_FLOAT) // real
             {
                 var n = (double)resultValue;
                 if(n != Math.Round(n, decimalPartSize))
