@@ -11,15 +11,15 @@ namespace valrovia.ExpressionViewer
     public abstract class ExpressionViewMergeCommand
     {
         protected ExpressionMerge merge;
-        protected ExpressionBinaryOperatorView po;
+        protected ExpressionBinaryOperatorView mergeNodeView;
         protected ExpressionViewController controller;
         protected Sequence sequence;
 
         public abstract void Merge(float timeScale = 1f, Action onKill = null);
         public abstract void Complete();
 
-        public ExpressionView Expression => po.Root;
-        public ExpressionBinaryOperatorView MergeNode => po;
+        public ExpressionView Expression => mergeNodeView.Root;
+        public ExpressionBinaryOperatorView MergeNode => mergeNodeView;
         /// <summary>
         /// True only while playing; a paused or killed sequence reads as not started.
         /// </summary>
@@ -45,7 +45,7 @@ namespace valrovia.ExpressionViewer
             this.merge = merge;
             // Null when the merge node's view is not a binary operator view, so Expression and
             // MergeNode then fail or return null.
-            this.po = controller.GetExpressionNodeView(merge.MergeNode) as ExpressionBinaryOperatorView;
+            this.mergeNodeView = controller.GetExpressionNodeView(merge.MergeNode) as ExpressionBinaryOperatorView;
         }
     }
 }
