@@ -214,10 +214,10 @@ namespace valrovia.ExpressionViewer
         /// </summary>
         public bool IsMerging(ExpressionOperatorView o)
         {
-            bool c = current != null && current.MergeNode == o;
-            bool b = (queue.Where(m => m.MergeNode == o).Count()) > 0;
+            bool isCurrent = current != null && current.MergeNode == o;
+            bool isQueued = (queue.Where(m => m.MergeNode == o).Count()) > 0;
 
-            return c || b;
+            return isCurrent || isQueued;
         }
 
         public bool CanMerge(ExpressionNodeView nodeView)
