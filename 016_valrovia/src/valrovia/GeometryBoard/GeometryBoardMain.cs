@@ -515,10 +515,10 @@ namespace VALROVIA.GeometryBoard
 
 					if (ePo != null)
 					{
-						var zValue = tmpPoint.RectTransform.position;
+						var targetPos = tmpPoint.RectTransform.position;
 						ePo.SetCurrentBoardPoint(tmpPoint);
 						ePo.transform.position
-							= new Vector3(zValue.x, zValue.y, ePo.transform.position.z);
+							= new Vector3(targetPos.x, targetPos.y, ePo.transform.position.z);
 					}
 				}
 
@@ -554,10 +554,10 @@ namespace VALROVIA.GeometryBoard
 
 				if (sPo != null)
 				{
-					var zValue = tmpPoint.RectTransform.position;
+					var targetPos = tmpPoint.RectTransform.position;
 					sPo.SetCurrentBoardPoint(tmpPoint);
 					sPo.transform.position
-						= new Vector3(zValue.x, zValue.y, sPo.transform.position.z);
+						= new Vector3(targetPos.x, targetPos.y, sPo.transform.position.z);
 				}
 			}
 
