@@ -88,24 +88,24 @@ namespace VALROVIA.GeometryBoard
             // text.
             if (CurrentBoardPoint is GeometryBoardCenterPoint)
             {
-                var point2 = CurrentBoardPoint as GeometryBoardCenterPoint;
-                SetCoordinate(point2.CurrentBoardPoint0.CurrentCoordinate);
+                var centerPoint = CurrentBoardPoint as GeometryBoardCenterPoint;
+                SetCoordinate(centerPoint.CurrentBoardPoint0.CurrentCoordinate);
 
 
                 if (textCoordinate.gameObject.activeSelf)
                 {
-                    SetCoordinateText(point2.StrCoord);
+                    SetCoordinateText(centerPoint.StrCoord);
                 }
             }
             else
             {
-                var point1 = CurrentBoardPoint as GeometryBoardPoint;
-                var coord = point1.CurrentCoordinate;
+                var boardPoint = CurrentBoardPoint as GeometryBoardPoint;
+                var coord = boardPoint.CurrentCoordinate;
                 SetCoordinate(coord);
 
                 if (textCoordinate.gameObject.activeSelf)
                 {
-                    SetCoordinateText(point1.GetCoordText());
+                    SetCoordinateText(boardPoint.GetCoordText());
                 }
             }
         }
