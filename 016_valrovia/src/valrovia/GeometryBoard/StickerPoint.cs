@@ -104,9 +104,9 @@ namespace VALROVIA.GeometryBoard
             // centre point, or the current peg and its closest neighbour.
             if (CurrentBoardPoint is GeometryBoardCenterPoint)
             {
-                GeometryBoardCenterPoint rtPoint = (GeometryBoardCenterPoint)CurrentBoardPoint;
-                scalePoint0 = rtPoint.CurrentBoardPoint0.RectTransform;
-                scalePoint1 = rtPoint.CurrentBoardPoint1.RectTransform;
+                GeometryBoardCenterPoint centerPoint = (GeometryBoardCenterPoint)CurrentBoardPoint;
+                scalePoint0 = centerPoint.CurrentBoardPoint0.RectTransform;
+                scalePoint1 = centerPoint.CurrentBoardPoint1.RectTransform;
             }
             else
             {
