@@ -354,13 +354,13 @@ namespace VALROVIA.NumericalInputTemporary
         {
             // log10 plus one, floored, gives the integer digit count, 345 giving 3. Zero and
             // negative values give infinity or NaN, which is treated as 0.
-            float digitMax = Mathf.FloorToInt(Mathf.Log10((float)_value) + 1);
-            if (Mathf.Sign(digitMax) < 0 || float.IsNaN(digitMax) || float.IsInfinity(digitMax)
-                || float.IsPositiveInfinity(digitMax) || float.IsNegativeInfinity(digitMax))
+            float integerDigits = Mathf.FloorToInt(Mathf.Log10((float)_value) + 1);
+            if (Mathf.Sign(integerDigits) < 0 || float.IsNaN(integerDigits) || float.IsInfinity(integerDigits)
+                || float.IsPositiveInfinity(integerDigits) || float.IsNegativeInfinity(integerDigits))
             {
-                digitMax = 0;
+                integerDigits = 0;
             }
-            return Mathf.FloorToInt(digitMax) + GetDigits(_value);
+            return Mathf.FloorToInt(integerDigits) + GetDigits(_value);
         }
 
         private bool IsDecimal(string expression)
