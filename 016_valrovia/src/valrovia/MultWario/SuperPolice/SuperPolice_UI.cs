@@ -176,12 +176,12 @@ namespace VALROVIA.MultWario.SuperPolice
 
             for (int i = 0; i < 12; i++)
             {
-                var nla = injector.InstantiatePrefab(p_numberLineNumber);
-                nla.transform.SetParent(numberLineGroup, false);
-                nla.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+                var number = injector.InstantiatePrefab(p_numberLineNumber);
+                number.transform.SetParent(numberLineGroup, false);
+                number.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
                 // Slot i holds num * (i + 1). For table 3, that is 3, 6, … 36.
-                nla.GetComponent<SuperPolice_NumberLineNum>().SetNumberTextNumber(oldTableNumber * (i + 1));
-                numberLineList[i] = nla;
+                number.GetComponent<SuperPolice_NumberLineNum>().SetNumberTextNumber(oldTableNumber * (i + 1));
+                numberLineList[i] = number;
             }
 
             for (int i = 0; i < 12; i++)
