@@ -117,20 +117,20 @@ namespace VALROVIA.MultWario.SuperPolice
             var xPos = -outOfScreenXPoint * direction;
             // Picks one of 13 rows, 0 to 12. It keeps redrawing until the row differs from the
             // previous figure's row by at least 3, so new figures do not overlap.
-            var yPos = UnityEngine.Random.Range(0, 13);
+            var yCase = UnityEngine.Random.Range(0, 13);
 
-            while (Mathf.Abs(yPos - main.GetTileLastYCase()) <= 2)
+            while (Mathf.Abs(yCase - main.GetTileLastYCase()) <= 2)
             {
-                yPos = UnityEngine.Random.Range(0, 13);
+                yCase = UnityEngine.Random.Range(0, 13);
             }
 
-            main.SetTileLastYCase(yPos);
+            main.SetTileLastYCase(yCase);
 
             // Maps row 0..12 onto y from maxYPoint to -maxYPoint. With 120, each step is 20, so
             // row 6 gives 0 and row 12 gives -120.
-            var yPos2 = maxYPoint - maxYPoint * 2 / 12 * yPos;
+            var yPos = maxYPoint - maxYPoint * 2 / 12 * yCase;
 
-            myRectTransform.anchoredPosition = new Vector2(xPos, yPos2);
+            myRectTransform.anchoredPosition = new Vector2(xPos, yPos);
 
             ChangeMoveMode(_moveMode != null ? _moveMode.Value : moveMode, _speed);
 
