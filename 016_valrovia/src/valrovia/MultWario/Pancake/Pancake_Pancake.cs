@@ -186,10 +186,10 @@ namespace VALROVIA.MultWario.Pancake
 				foreach (var t in targets)
 				{
 					var tPos = t.transform.position;
-					var dir = tPos.y > transform.position.y;
-					var dirX = tPos.x < (transform.position.x + size.x / 2) && tPos.x > (transform.position.x - size.x / 2);
+					var isAbove = tPos.y > transform.position.y;
+					var isWithinWidth = tPos.x < (transform.position.x + size.x / 2) && tPos.x > (transform.position.x - size.x / 2);
 
-					if (dir && dirX)
+					if (isAbove && isWithinWidth)
 					{
 						t.GetComponent<Pancake_Pancake>().SetPepareForEatFeedback(false);
 						t.GetComponent<Rigidbody2D>().isKinematic = true;
