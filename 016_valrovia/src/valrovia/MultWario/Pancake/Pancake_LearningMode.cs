@@ -112,9 +112,9 @@ namespace VALROVIA.MultWario.Pancake
                 case 0:
                 case 1:
                     // Turn 1 picks a random stack size up to max + 2, never above 12.
-                    int op = (turnCount > 0) ? Random.Range(multiplier, maxMultiplier + 3) : multiplier;
-                    if (op > 12) op = 12;
-                    main.LaunchNormalMode(tableNumber, multiplier, turnCount * 2, op, false);
+                    int pancakeCount = (turnCount > 0) ? Random.Range(multiplier, maxMultiplier + 3) : multiplier;
+                    if (pancakeCount > 12) pancakeCount = 12;
+                    main.LaunchNormalMode(tableNumber, multiplier, turnCount * 2, pancakeCount, false);
                     break;
                 case 2:
                 case 3:
