@@ -61,11 +61,11 @@ public class ValueTile : ValueTileBase
 
     public override void RefreshView()
     {
-        int? before = ModelVar.ToNumber();
+        int? number = ModelVar.ToNumber();
 
         background.color = CurrentColor;
         // A dotted border marks a value that is empty or not a whole number.
-        borderImg.sprite = (before == null) ? borderPointed : border;
+        borderImg.sprite = (number == null) ? borderPointed : border;
 
         textName.SetText(ModelVar.Name, true);
         textValue.SetText(ModelVar.ValueVisuel, true);
