@@ -370,9 +370,9 @@ namespace VALROVIA.WordProblem
 
             // The first tile of the top line sets the top edge and row height, so this throws if
             // TileLines is empty; height is row height times line count.
-            ValueTileBase zoomTile = TileLines[0].list[0];
-            Vector2 leftTop = new Vector2(leftPoint, zoomTile.TopPoint.y);
-            Vector2 rightBottom = new Vector2(rightPoint, zoomTile.TopPoint.y - (zoomTile.SizeDelta.y * TileLines.Count));
+            ValueTileBase topTile = TileLines[0].list[0];
+            Vector2 leftTop = new Vector2(leftPoint, topTile.TopPoint.y);
+            Vector2 rightBottom = new Vector2(rightPoint, topTile.TopPoint.y - (topTile.SizeDelta.y * TileLines.Count));
 
             SizeDelta = new Vector2(rightBottom.x - leftTop.x, leftTop.y - rightBottom.y);
             AnchorPos = (leftTop + rightBottom) * 0.5f;
@@ -594,13 +594,13 @@ namespace VALROVIA.WordProblem
 
                 int minIndex = -1;
                 int maxIndex = -1;
-                // rv is the width of one part; a width of 90 split into 3 gives part edges at 0,
+                // pieceSize is the width of one part; a width of 90 split into 3 gives part edges at 0,
                 // 30, 60 and 90 from the left.
-                float rv = f.SizeDelta.x / f.ModelVar.Multiplicator;
+                float pieceSize = f.SizeDelta.x / f.ModelVar.Multiplicator;
 
                 for (int i = 0; i <= f.ModelVar.Multiplicator; i++)
                 {
-                    float left = f.LeftPoint.x + (rv * i);
+                    float left = f.LeftPoint.x + (pieceSize * i);
 
                     if (Mathf.Abs(left - currentTile.LeftPoint.x) < 1f)
                         minIndex = i;
