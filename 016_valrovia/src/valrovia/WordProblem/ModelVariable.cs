@@ -62,8 +62,8 @@ namespace VALROVIA.WordProblem
             var number = ToNumber();
             if (number != null)
             {
-                bool multy = (float)number.Value / (float)Multiplicator % 1f != 0;
-                FractionValue = multy ? "" : (number.Value / Multiplicator).ToString();
+                bool hasRemainder = (float)number.Value / (float)Multiplicator % 1f != 0;
+                FractionValue = hasRemainder ? "" : (number.Value / Multiplicator).ToString();
             }
 
             if (OnValueChange != null)
@@ -82,8 +82,8 @@ namespace VALROVIA.WordProblem
             {
                 // FractionValue is set only when the value divides evenly, e.g. 12 and 4 give "3"
                 // while 10 and 4 give "". It is left unchanged when the value is not an integer.
-                bool multy = (float)number.Value / (float)Multiplicator % 1f != 0;
-                FractionValue = multy ? "" : (number.Value / Multiplicator).ToString();
+                bool hasRemainder = (float)number.Value / (float)Multiplicator % 1f != 0;
+                FractionValue = hasRemainder ? "" : (number.Value / Multiplicator).ToString();
             }
             
 
