@@ -63,8 +63,8 @@ namespace VALROVIA.WordProblem
             {
                 // The rect width becomes half the preferred width for the new text; 300 preferred
                 // gives 150.
-                var extents = text.GetGenerationSettings(text.rectTransform.rect.size);
-                float txtW = textGen.GetPreferredWidth(text.text, extents);
+                var settings = text.GetGenerationSettings(text.rectTransform.rect.size);
+                float txtW = textGen.GetPreferredWidth(text.text, settings);
                 text.rectTransform.sizeDelta = new Vector2(txtW / 2, text.rectTransform.sizeDelta.y);
                 shakeFx.Play();
             }
