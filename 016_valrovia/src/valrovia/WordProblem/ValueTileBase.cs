@@ -332,7 +332,7 @@ namespace VALROVIA.WordProblem
         {
             var dragDiff = dragPos.x - this.originDragPos.x;
             var newDiffSize = this.originSize.x + (this.resizeSide == LinkTileSide.Left ? -dragDiff : dragDiff);
-            var sizeDiff = this.SizeDelta.x;
+            var currentSize = this.SizeDelta.x;
 
             // Special case for static valueBracket.
             var linkTileSideRef = this.resizeSide == LinkTileSide.Left ? this.resizePointL : this.resizePointR;
@@ -354,7 +354,7 @@ namespace VALROVIA.WordProblem
                 }
 
 
-                var linkedTileAddSizeDiff = linkedTile.SizeDelta.x - (newDiffSize - sizeDiff);
+                var linkedTileAddSizeDiff = linkedTile.SizeDelta.x - (newDiffSize - currentSize);
                 if (linkedTileAddSizeDiff < this.MinSize || linkedTileAddSizeDiff > this.maxSize)
                 {
                     var addSize = (linkedTileAddSizeDiff < this.MinSize ? this.MinSize : this.maxSize) - linkedTileAddSizeDiff;
@@ -417,12 +417,12 @@ namespace VALROVIA.WordProblem
         /// </summary>
         void RefreshSidePoints()
         {
-            var sizeX = this.SizeDelta.x / 2;
-            var sizeY = this.SizeDelta.y / 2;
-            this.LeftPoint = new Vector2(this.AnchorPos.x - sizeX, this.AnchorPos.y);
-            this.RightPoint = new Vector2(this.AnchorPos.x + sizeX, this.AnchorPos.y);
-            this.BottomPoint = new Vector2(this.AnchorPos.x, this.AnchorPos.y - sizeY);
-            this.TopPoint = new Vector2(this.AnchorPos.x, this.AnchorPos.y + sizeY);
+            var halfSizeX = this.SizeDelta.x / 2;
+            var halfSizeY = this.SizeDelta.y / 2;
+            this.LeftPoint = new Vector2(this.AnchorPos.x - halfSizeX, this.AnchorPos.y);
+            this.RightPoint = new Vector2(this.AnchorPos.x + halfSizeX, this.AnchorPos.y);
+            this.BottomPoint = new Vector2(this.AnchorPos.x, this.AnchorPos.y - halfSizeY);
+            this.TopPoint = new Vector2(this.AnchorPos.x, this.AnchorPos.y + halfSizeY);
         }
 
         void AutoResizeLinkedTiles()
