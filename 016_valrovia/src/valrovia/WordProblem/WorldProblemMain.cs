@@ -370,22 +370,22 @@ namespace VALROVIA.WordProblem
                 return;
 
             linkTarget.canApplyValue = true;
-            float sizeX, startX;
+            float tileDistL, tileDistR;
             // Works out both a whole-tile alignment and a fraction alignment, then switches to
             // fraction mode when the fraction span fits better on the chosen side.
-            TileAlignUtility.AlignToTiles(bracket, closest, out linkTarget.LinkStartIndex, out linkTarget.LinkEndIndex, out linkTarget.sizeX, out sizeX, out startX);
-            int __linkStartIndex, __linkEndIndex;
-            float __sizeX, __sizeX_left, __sizeX_right;
-            TileAlignUtility.AlignToFraction(bracket, closest, out __linkStartIndex, out __linkEndIndex, out __sizeX, out __sizeX_left, out __sizeX_right);
+            TileAlignUtility.AlignToTiles(bracket, closest, out linkTarget.LinkStartIndex, out linkTarget.LinkEndIndex, out linkTarget.sizeX, out tileDistL, out tileDistR);
+            int fractionStartIndex, fractionEndIndex;
+            float fractionSizeX, fractionDistL, fractionDistR;
+            TileAlignUtility.AlignToFraction(bracket, closest, out fractionStartIndex, out fractionEndIndex, out fractionSizeX, out fractionDistL, out fractionDistR);
 
             LinkTileSide targetLinkSide = linkTarget.linkSide;
-            if (((targetLinkSide == LinkTileSide.TopLeft || targetLinkSide == LinkTileSide.BottomLeft) && __sizeX_right < startX) ||
-                ((targetLinkSide == LinkTileSide.TopRight || targetLinkSide == LinkTileSide.BottomRight) && __sizeX_left < sizeX))
+            if (((targetLinkSide == LinkTileSide.TopLeft || targetLinkSide == LinkTileSide.BottomLeft) && fractionDistR < tileDistR) ||
+                ((targetLinkSide == LinkTileSide.TopRight || targetLinkSide == LinkTileSide.BottomRight) && fractionDistL < tileDistL))
             {
                 linkTarget.part = 0;
-                linkTarget.sizeX = __sizeX;
-                linkTarget.LinkStartIndex = __linkStartIndex;
-                linkTarget.LinkEndIndex = __linkEndIndex;
+                linkTarget.sizeX = fractionSizeX;
+                linkTarget.LinkStartIndex = fractionStartIndex;
+                linkTarget.LinkEndIndex = fractionEndIndex;
                 linkTarget.alignMode = AlignTileMode.Fraction;
             }
         }
