@@ -172,9 +172,9 @@ namespace VALROVIA.MultWario.SuperPolice
                 }
             }
 
-            numberLineList = new GameObject[12];
+            numberLineList = new GameObject[MultWario_Manager.MaxMultiplier];
 
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < MultWario_Manager.MaxMultiplier; i++)
             {
                 var number = injector.InstantiatePrefab(p_numberLineNumber);
                 number.transform.SetParent(numberLineGroup, false);
@@ -184,7 +184,7 @@ namespace VALROVIA.MultWario.SuperPolice
                 numberLineList[i] = number;
             }
 
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < MultWario_Manager.MaxMultiplier; i++)
             {
                 numberLineList[i].SetActive(false);
             }
