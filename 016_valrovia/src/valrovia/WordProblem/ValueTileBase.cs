@@ -331,7 +331,7 @@ namespace VALROVIA.WordProblem
         protected float GetResizeAddSize(Vector2 dragPos)
         {
             var dragDiff = dragPos.x - this.originDragPos.x;
-            var newDiffSize = this.originSize.x + (this.resizeSide == LinkTileSide.Left ? -dragDiff : dragDiff);
+            var newSize = this.originSize.x + (this.resizeSide == LinkTileSide.Left ? -dragDiff : dragDiff);
             var currentSize = this.SizeDelta.x;
 
             // Special case for static valueBracket.
@@ -354,20 +354,20 @@ namespace VALROVIA.WordProblem
                 }
 
 
-                var linkedTileAddSizeDiff = linkedTile.SizeDelta.x - (newDiffSize - currentSize);
-                if (linkedTileAddSizeDiff < this.MinSize || linkedTileAddSizeDiff > this.maxSize)
+                var linkedTileNewSize = linkedTile.SizeDelta.x - (newSize - currentSize);
+                if (linkedTileNewSize < this.MinSize || linkedTileNewSize > this.maxSize)
                 {
-                    var addSize = (linkedTileAddSizeDiff < this.MinSize ? this.MinSize : this.maxSize) - linkedTileAddSizeDiff;
+                    var addSize = (linkedTileNewSize < this.MinSize ? this.MinSize : this.maxSize) - linkedTileNewSize;
                     dragDiff += this.resizeSide == LinkTileSide.Left ? addSize : -addSize;
-                    newDiffSize = this.originSize.x + (this.resizeSide == LinkTileSide.Left ? -dragDiff : dragDiff);
+                    newSize = this.originSize.x + (this.resizeSide == LinkTileSide.Left ? -dragDiff : dragDiff);
                 }
             }
 
             // The final clamp runs after the linked-tile clamp, so this tile's own limits win if
             // the two conflict.
-            if (newDiffSize < this.MinSize || newDiffSize > this.maxSize)
+            if (newSize < this.MinSize || newSize > this.maxSize)
             {
-                var addSize = newDiffSize - (newDiffSize < this.MinSize ? this.MinSize : this.maxSize);
+                var addSize = newSize - (newSize < this.MinSize ? this.MinSize : this.maxSize);
                 dragDiff += this.resizeSide == LinkTileSide.Left ? addSize : -addSize;
             }
 
