@@ -6,12 +6,12 @@ namespace Ralvania.Profiles
     /// <summary>
     /// Removes its observer from the shared list it was given. Generic over the observed item type.
     /// </summary>
-    public class Unsubscriber<ProfileManagerState> : IDisposable
+    public class Unsubscriber<T> : IDisposable
     {
-        private readonly List<IObserver<ProfileManagerState>> observers;
-        private readonly IObserver<ProfileManagerState> observer;
+        private readonly List<IObserver<T>> observers;
+        private readonly IObserver<T> observer;
 
-        public Unsubscriber(List<IObserver<ProfileManagerState>> observers, IObserver<ProfileManagerState> observer)
+        public Unsubscriber(List<IObserver<T>> observers, IObserver<T> observer)
         {
             this.observers = observers;
             this.observer = observer;
