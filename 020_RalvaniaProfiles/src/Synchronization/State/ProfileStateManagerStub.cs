@@ -20,13 +20,13 @@ namespace Ralvania.Profiles.Synchronization.State
 
         private readonly List<IObserver<ICommit>> observers = new List<IObserver<ICommit>>();
 
-        private readonly IProfileSession profile;
+        private readonly IProfileSession profileSession;
 
         private Commit commit;
 
-        public ProfileStateManagerStub(IProfileSession profile)
+        public ProfileStateManagerStub(IProfileSession profileSession)
         {
-            this.profile = profile;
+            this.profileSession = profileSession;
         }
 
         public IDisposable Subscribe(IObserver<ICommit> observer)
@@ -44,7 +44,7 @@ namespace Ralvania.Profiles.Synchronization.State
 
             // The playing check comes before the one-shot exception, so a rejected call leaves
             // that exception pending.
-            if (profile.IsPlaying()) throw new ProfileStateSynchronizationException(profile.Profile, $"{profile} is playing");
+            if (profileSession.IsPlaying()) throw new ProfileStateSynchronizationException(profileSession.Profile, $"{profileSession} is playing");
 
             if (NextSetStateException != null)
             {
@@ -57,8 +57,8 @@ namespace Ralvania.Profiles.Synchronization.State
             // Replaces the stored data and commit, then copies progress and generation onto the
             // profile.
             ResourceData = state.Data.GetString();
-            commit = new Commit(profile.Profile, state);
-            commit.UpdateProfileData(profile.Profile);
+            commit = new Commit(profileSession.Profile, state);
+            commit.UpdateProfileData(profileSession.Profile);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Ralvania.Profiles.Synchronization.State
 
             // Metadata comes from the profile's current ProfileProgression, with a fresh
             // last-modified time.
-            return new Commit(profile.Profile, ResourceData.GetBytes());
+            return new Commit(profileSession.Profile, ResourceData.GetBytes());
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Ralvania.Profiles.Synchronization.State
         public void UpdateState(ICommit commit)
         {
             ResourceData = commit.Data.GetString();
-            this.commit = new Commit(profile.Profile, commit);
+            this.commit = new Commit(profileSession.Profile, commit);
             foreach (var observer in observers)
                 observer.OnNext(commit);
         }
