@@ -144,8 +144,7 @@ namespace Ralvania.Profiles.Synchronization.Metadata
 			var lastModified = GetLocal().GetLastModifiedDateTime();
 			now = now < lastModified ? lastModified + System.TimeSpan.FromSeconds(60) : now;
 
-			var localCommit = new Commit(profile, now);
-			this.commit = localCommit;
+			this.commit = new Commit(profile, now);
 		}
 
 		public override UniTask SetLocal(ICommit commit,
