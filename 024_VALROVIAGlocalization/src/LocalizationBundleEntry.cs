@@ -35,11 +35,11 @@ namespace VALROVIA.Glocalization
         {
             get
             {
-                string localizationBundleResourcePath = LocalizationBundlePath;
+                string bundlePath = LocalizationBundlePath;
                 // The path must contain "/Resources/". The part after it, without its extension,
                 // is the Resources load path, e.g. "Assets/Game/Resources/Text/en.json" becomes
                 // "Text/en".
-                return localizationBundleResourcePath.Substring(localizationBundleResourcePath.IndexOf("/Resources/") + "/Resources/".Length).Replace(System.IO.Path.GetExtension(localizationBundleResourcePath), "");
+                return bundlePath.Substring(bundlePath.IndexOf("/Resources/") + "/Resources/".Length).Replace(System.IO.Path.GetExtension(bundlePath), "");
             }
         }
         
