@@ -35,12 +35,12 @@ namespace VALROVIA.Glocalization
 		/// duplicate in either sequence throws ArgumentException during construction.
 		/// </summary>
 		public LocalizationModuleManager(
-      IEnumerable<ILocalizationModuleProvider> localizationModules,
+      IEnumerable<ILocalizationModuleProvider> localizationModuleProviders,
       IEnumerable<ILocalizationBundleParser> localizationBundleParsers)
     {
-      foreach(var localizationModule in localizationModules)
+      foreach(var localizationModuleProvider in localizationModuleProviders)
       {
-        RegisterModuleProvider(localizationModule);
+        RegisterModuleProvider(localizationModuleProvider);
       }
       foreach(var localizationBundleParser in localizationBundleParsers)
       {
