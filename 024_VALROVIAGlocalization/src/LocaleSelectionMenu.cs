@@ -151,11 +151,11 @@ namespace VALROVIA.Glocalization
         throw new System.ArgumentException("The menu already contains a button for culture " + cultureName);
       }
 
-      LocaleSelectionMenuButton localeChoiceMenuButtons = Instantiate(localeSelectionButtonPrefab, container);
-      localeChoiceMenuButtons.CultureName = cultureName;
-      localeChoiceMenuButtons.Label = label;
-      localeChoiceMenuButtons.Flag = flag;
-      localeChoiceMenuButtons.onLocaleSelected += OnLocaleSelected;
+      LocaleSelectionMenuButton localeSelectionButton = Instantiate(localeSelectionButtonPrefab, container);
+      localeSelectionButton.CultureName = cultureName;
+      localeSelectionButton.Label = label;
+      localeSelectionButton.Flag = flag;
+      localeSelectionButton.onLocaleSelected += OnLocaleSelected;
     }
 
     /// <summary>
