@@ -116,14 +116,14 @@ namespace VALROVIA.Glocalization.Plugin
         /// Splits only at the first '=', so "k=a=b" gives key "k" and value "a=b"; keys and values
         /// are not trimmed.
         /// </summary>
-        private static string[] SplitLine(string str)
+        private static string[] SplitLine(string line)
         {
-            int index = str.IndexOf('=');
+            int index = line.IndexOf('=');
             if (index == -1)
             {
                 return new string[0];
             }
-            return new string[] { str.Substring(0, index), str.Substring(index + 1) };
+            return new string[] { line.Substring(0, index), line.Substring(index + 1) };
         }
     }
 }
