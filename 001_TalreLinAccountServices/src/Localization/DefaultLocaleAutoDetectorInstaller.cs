@@ -48,29 +48,29 @@ namespace TalreLin.AccountServices.Localization
 
         private Glocale GetStartupLocale()
         {
-            var cultureInfo = GetCurrentCulture();
+            var cultureName = GetCurrentCulture();
 
             // Match order: exact culture name, then the part before the hyphen ("fr-CA" gives
             // "fr"), then any locale starting with the name and a hyphen ("fr" finds "fr-FR").
             Glocale locale = System.Linq.Enumerable.FirstOrDefault(
-                localeSettings.Locales, l => l.CultureName == cultureInfo);
+                localeSettings.Locales, l => l.CultureName == cultureName);
 
             var systemLanguage = UnityEngine.Application.systemLanguage;
-            UnityEngine.Debug.Log("Auto detected current culture " + cultureInfo);
+            UnityEngine.Debug.Log("Auto detected current culture " + cultureName);
 
             if (locale == null)
             {
-                if (cultureInfo.Contains("-"))
+                if (cultureName.Contains("-"))
                 {
-                    cultureInfo = cultureInfo.Substring(0, cultureInfo.IndexOf("-"));
+                    cultureName = cultureName.Substring(0, cultureName.IndexOf("-"));
                     locale = System.Linq.Enumerable.FirstOrDefault(
-                        localeSettings.Locales, l => l.CultureName == cultureInfo);
+                        localeSettings.Locales, l => l.CultureName == cultureName);
                 }
 
                 if (locale == null)
                 {
                     locale = System.Linq.Enumerable.FirstOrDefault(
-                        localeSettings.Locales, x => x.CultureName.StartsWith(cultureInfo + "-"));
+                        localeSettings.Locales, x => x.CultureName.StartsWith(cultureName + "-"));
                 }
             }
             // With an Unknown system language the result may be null and is still written as the
@@ -80,7 +80,7 @@ namespace TalreLin.AccountServices.Localization
                 return locale;
             }
 
-            UnityEngine.Debug.Log("Failed to retrieve locale for culture: " + cultureInfo + ", try with Language");
+            UnityEngine.Debug.Log("Failed to retrieve locale for culture: " + cultureName + ", try with Language");
 
             // Last try compares against the enum name, such as "French", so it only matches
             // locales named that way.
