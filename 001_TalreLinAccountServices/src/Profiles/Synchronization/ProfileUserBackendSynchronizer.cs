@@ -116,7 +116,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization
                 // Captured before the await so a rename from the backend can be detected
                 // afterwards.
                 var oldName = Profile.Nickname;
-                var studentIdTask = groupService.GetGroupsInfo(cancellationToken);
+                var groupsTask = groupService.GetGroupsInfo(cancellationToken);
                 var userType = userTypeManager.UserType;
 
                 // Teachers and parents fetch the student by profile id; other users take the
@@ -125,7 +125,7 @@ namespace TalreLin.AccountServices.Profiles.Synchronization
                     await UniTask.WhenAll(userType == UserType.Teacher ||
                                           userType == UserType.Parent
                             ? studentService.GetStudent(Profile.Id, cancellationToken)
-                            : UniTask.FromResult(loginAccessController.CurrentUser as UserStudentInfo), studentIdTask);
+                            : UniTask.FromResult(loginAccessController.CurrentUser as UserStudentInfo), groupsTask);
 
                 syncing = true;
                         // Teachers and parents keep only groups that list this profile; students
