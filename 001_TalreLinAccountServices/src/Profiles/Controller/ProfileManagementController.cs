@@ -317,12 +317,12 @@ namespace TalreLin.AccountServices.Profiles.Controller
 				}
 
 				case "delete": {
-					var delay = TalreLin.AccountServices.UserDialog.Choice.UserChoiceDialogExtension.
+					var delayedChoice = TalreLin.AccountServices.UserDialog.Choice.UserChoiceDialogExtension.
 					   RequestChoice(userDialog!, DeleteWarn_Title, DeleteWarn_Message(profileData.FullName), Yes, No)
 					  .Delay(TimeSpan.FromSeconds(0.3f));
 					// SuppressCancellationThrow makes destroying the screen while the dialog is
 					// open count as "canceled" and not as a throw. Only an explicit yes proceeds.
-					var (canceled, choice) = await delay.ToUniTask(false, this.GetCancellationTokenOnDestroy()).SuppressCancellationThrow();
+					var (canceled, choice) = await delayedChoice.ToUniTask(false, this.GetCancellationTokenOnDestroy()).SuppressCancellationThrow();
 					if(!canceled && choice) {
 						// Remove
 						actionView!.Enabled = false;
@@ -464,9 +464,9 @@ namespace TalreLin.AccountServices.Profiles.Controller
 			// destroying the screen also ends the stream.
 			var cancellation = profileCancellationMap[profile.Id] = CancellationTokenSource.CreateLinkedTokenSource(this.GetCancellationTokenOnDestroy());
 			var syncStatusView = itemView.GetComponentInChildren<ISynchronizationStatusView>();
-			var syncManager = profileSynchronizerManager.Get(profile);
-			syncStatusView.State = syncManager.State;
-			await syncManager.StateStream.ForEachAwaitAsync(async state => {
+			var synchronizer = profileSynchronizerManager.Get(profile);
+			syncStatusView.State = synchronizer.State;
+			await synchronizer.StateStream.ForEachAwaitAsync(async state => {
 				// A watcher cancelled in CancelRefreshStatus may still receive a state already in
 				// flight. It must not write to a list item that has been removed.
 				if(cancellation.IsCancellationRequested) {
