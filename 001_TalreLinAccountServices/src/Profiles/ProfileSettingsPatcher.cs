@@ -33,11 +33,9 @@ namespace TalreLin.AccountServices.Profiles
 
         private void Patch()
         {
-            var patchTaskList = profileManager;
-
             // The patches are never awaited, so Initialize returns before any upload finishes. Any
             // failure surfaces as an unobserved UniTask exception.
-            foreach (var profile in patchTaskList)
+            foreach (var profile in profileManager)
             {
                 // Run each patch in an individual task
                 Patch(profile).Forget();
