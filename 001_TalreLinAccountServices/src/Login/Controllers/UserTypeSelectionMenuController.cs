@@ -52,7 +52,7 @@ namespace TalreLin.AccountServices.Login.Controllers
             Screen.OnUserTypeSelection -= OnOutdatedAppControlAttempt;
         }
 
-        private void OnOutdatedAppControlAttempt(UserType obj)
+        private void OnOutdatedAppControlAttempt(UserType userType)
         {
             outdatedAppDialogController.DisplayDialog();
         }
