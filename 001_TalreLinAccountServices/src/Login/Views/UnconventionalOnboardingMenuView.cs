@@ -63,9 +63,9 @@ namespace TalreLin.AccountServices.Login.Views
             goToTalreLinAccountButton.onClick.AddListener(OnTalreLinAccountButtonClicked);
         }
 
-        private void OnVisibleChange(IView obj)
+        private void OnVisibleChange(IView view)
         {
-            if (obj.Visible)
+            if (view.Visible)
             {
                 // Plays the bounce each time the view turns visible, not only the first time.
                 noomAnimator.SetTrigger("Bounce");

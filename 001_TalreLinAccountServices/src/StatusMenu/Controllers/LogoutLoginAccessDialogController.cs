@@ -28,10 +28,10 @@ namespace TalreLin.AccountServices.StatusMenu.Controllers
             simpleDialogView.OnVisibleChange -= OnVisibleChange;
         }
         
-        private void OnVisibleChange(valrovia.ViewSystem.IView obj)
+        private void OnVisibleChange(valrovia.ViewSystem.IView view)
         {
             // Hiding the dialog also raises the event; only the shown state starts a logout.
-            if (obj.Visible)
+            if (view.Visible)
             {
                 // The token is tied to this object's lifetime, so destroying it cancels a logout
                 // still in progress.
