@@ -24,17 +24,17 @@ namespace TalreLin.AccountServices.Profiles
         private readonly IApplicationEventManager applicationEventManager;
         private readonly SpinnerView spinnerView;
         private readonly Settings settings;
-        private readonly IProfileSessionManager profileSession;
+        private readonly IProfileSessionManager profileSessionManager;
 
         public ProfileSyncStorageOnResume(IApplicationEventManager applicationEventManager
             , SpinnerView spinnerView
-            , IProfileSessionManager profileSession
+            , IProfileSessionManager profileSessionManager
             , ITransitioner transitioner
             , Settings settings = null)
         {
             this.applicationEventManager = applicationEventManager;
             this.spinnerView = spinnerView;
-            this.profileSession = profileSession;
+            this.profileSessionManager = profileSessionManager;
             this.settings = settings ?? new Settings();
         }
     
@@ -46,7 +46,7 @@ namespace TalreLin.AccountServices.Profiles
         public void OnApplicationResume(TimeSpan inactivity)
         {
             // We will only try to sync on resume if the session is currently playing
-            if (profileSession.IsPlaying(Synchronizer.Entity) && inactivity.TotalSeconds > settings.inactivityTimeBeforeTrigger)
+            if (profileSessionManager.IsPlaying(Synchronizer.Entity) && inactivity.TotalSeconds > settings.inactivityTimeBeforeTrigger)
             {
                 // The task is not awaited, so the check keeps running after this handler returns.
                 CheckConflicts();
@@ -67,7 +67,7 @@ namespace TalreLin.AccountServices.Profiles
             
             try
             {
-                var session = profileSession.GetOrCreate(Synchronizer.Entity);
+                var session = profileSessionManager.GetOrCreate(Synchronizer.Entity);
                 
                 cancellationTokenSource = new CancellationTokenSource();
                 // This token covers both the spinner wait and the first sync. After 5 seconds the

@@ -12,12 +12,12 @@ namespace TalreLin.AccountServices.Profiles
     /// </summary>
     public class ProfileSyncStorageOnStateChanged : SynchronizationTrigger<ProfileStateCloudSynchronizer, IProfile>, IObserver<ICommit>
     {
-        private readonly IProfileSessionManager profileSession;
+        private readonly IProfileSessionManager profileSessionManager;
         private IDisposable storageChangeSubscription;
 
-        public ProfileSyncStorageOnStateChanged(IProfileSessionManager profileSession)
+        public ProfileSyncStorageOnStateChanged(IProfileSessionManager profileSessionManager)
         {
-            this.profileSession = profileSession;
+            this.profileSessionManager = profileSessionManager;
         }
         
         public override void Initialize()
@@ -44,7 +44,7 @@ namespace TalreLin.AccountServices.Profiles
         public void OnNext(ICommit value)
         {
             // This condition prevents calling Synchronize() before the user have granted storage permission
-            if (profileSession.GetOrCreate(Synchronizer.Entity).IsPlaying() && !Synchronizer.IsSynchronizing)
+            if (profileSessionManager.GetOrCreate(Synchronizer.Entity).IsPlaying() && !Synchronizer.IsSynchronizing)
             {
                 // Start synchronization after state has been changed, and do it on the same thread to ensure that
                 // the state is synchronized as soon as possible without any delays

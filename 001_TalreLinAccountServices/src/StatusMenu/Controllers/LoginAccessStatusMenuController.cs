@@ -17,7 +17,7 @@ namespace TalreLin.AccountServices.StatusMenu.Controllers
         [SerializeField] private LoginAccessStatusMenuView loginAccessStatusMenuView;
         [SerializeField] private ClassCodeDialogController classCodeDialogController;
         
-        [Inject] private IProfileSessionManager profileSession;
+        [Inject] private IProfileSessionManager profileSessionManager;
 
         private void Start()
         {
@@ -35,7 +35,7 @@ namespace TalreLin.AccountServices.StatusMenu.Controllers
         {
             // Quits the current session without awaiting it; the menu does not wait for the quit
             // to finish.
-            profileSession.GetCurrent().Quit().Forget();
+            profileSessionManager.GetCurrent().Quit().Forget();
         }
 
         private async void DisplayClassCode(ProfileViewData.Group groupViewData)
