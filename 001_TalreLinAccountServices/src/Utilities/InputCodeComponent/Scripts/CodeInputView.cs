@@ -141,9 +141,9 @@ namespace TalreLin.AccountServices.Utilities.InputCodeComponent.Scripts
         private void Initialize()
         {
             // Clears any placeholder children left in the container before building the items.
-            foreach(Transform container in codeItemContainer)
+            foreach(Transform item in codeItemContainer)
             {
-                Destroy(container.gameObject);
+                Destroy(item.gameObject);
             }
 
             for(var i = 0; i < codeSize; i++)
