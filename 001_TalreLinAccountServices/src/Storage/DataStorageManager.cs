@@ -388,9 +388,9 @@ namespace TalreLin.AccountServices.Storage
         public void PersistChanges()
         {
             DebugLog("PersistChanges: " + storageStateMap.Count.ToString() + " storages");
-            foreach (KeyValuePair<string, DataStorageState> state in storageStateMap)
+            foreach (KeyValuePair<string, DataStorageState> pair in storageStateMap)
             {
-                DataStorageState dataStorageState = state.Value;
+                DataStorageState dataStorageState = pair.Value;
                 if (dataStorageState.changed && dataStorageState.enabled)
                 {
                     PersistChanges(dataStorageState);
