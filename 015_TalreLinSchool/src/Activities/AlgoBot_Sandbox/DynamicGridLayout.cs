@@ -81,8 +81,8 @@ namespace TalreLin.School.Activities.AlgoBot_Sandbox
             var widthCellPercentage = 1f / Columns;
             var heightCellPercentage = 1f / Rows;
             
-            var x = 0;
-            var y = 0;
+            var row = 0;
+            var column = 0;
 
             for (var i = 0; i < transform.childCount; i++)
             {
@@ -98,9 +98,8 @@ namespace TalreLin.School.Activities.AlgoBot_Sandbox
                 for (var j = 0; j < size.x; j++)
                 for (var k = 0; k < size.y; k++)
                 {
-                    // The y counter is used as the column and x as the row. For each child, the
-                    // cells it spans are merged into one anchor box by min and max.
-                    var (anchorMin, anchorMax) = GetAnchorForCell(y + j, x + k, widthCellPercentage, heightCellPercentage);
+                    // For each child, the cells it spans are merged into one anchor box by min and max.
+                    var (anchorMin, anchorMax) = GetAnchorForCell(column + j, row + k, widthCellPercentage, heightCellPercentage);
 
                     minAnchor = Vector2.Min(anchorMin, minAnchor);
                     maxAnchor = Vector2.Max(anchorMax, maxAnchor);
@@ -114,16 +113,16 @@ namespace TalreLin.School.Activities.AlgoBot_Sandbox
                 rt.offsetMin = zero;
                 rt.sizeDelta = zero;
                 
-                // The child's height advances x, wrapping modulo Rows. When x returns to 0, y
+                // The child's height advances row, wrapping modulo Rows. When row returns to 0, column
                 // moves to the next value modulo Columns, so layout continues from the first
                 // position once every column has been used.
-                x += size.y;
-                x %= Rows;
+                row += size.y;
+                row %= Rows;
 
-                if (x != 0) continue;
+                if (row != 0) continue;
                 
-                y++;
-                y %= Columns;
+                column++;
+                column %= Columns;
             }
         }
     }
