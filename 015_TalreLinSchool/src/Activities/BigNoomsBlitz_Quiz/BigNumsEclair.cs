@@ -733,8 +733,8 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			//Remplirage unité
 			if (_LNumsL[_LNumsL.Count - 1].m_Value < 10 && _LNumsR[_LNumsR.Count - 1].m_Value < 10)
 			{
-				ActionDelegate _pipeAction = new ActionDelegate();
-				_pipeAction.StartActionEvent += delegate ()
+				ActionDelegate _showUnitLeft = new ActionDelegate();
+				_showUnitLeft.StartActionEvent += delegate ()
 				{
 					m_UnitLeft.gameObject.SetActive(true);
 
@@ -742,7 +742,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 					_LNumsL[_LNumsL.Count - 1].gameObject.SetActive(false);
 				};
 
-				_action.AddAction(_pipeAction);
+				_action.AddAction(_showUnitLeft);
 
 				_action.AddAction(new ActionWait(0.5f));
 
