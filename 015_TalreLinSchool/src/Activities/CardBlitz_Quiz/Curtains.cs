@@ -405,27 +405,27 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
 
             List<List<GameObject>> lLLGO = new List<List<GameObject>>();
 
-            int Num = _lGO.Count;
-            float NumF = Num / 5f;
+            int Remaining = _lGO.Count;
+            float NumF = Remaining / 5f;
 
-            int Tmp = 0;
+            int GroupSize = 0;
             // Groups are filled five at a time with the remainder last, e.g. 12 objects give
             // groups of 5, 5 and 2.
-            while (Num > 0)
+            while (Remaining > 0)
             {
-                if (Num / 5f >= 1)
+                if (Remaining / 5f >= 1)
                 {
-                    Tmp = 5;
+                    GroupSize = 5;
                 }
                 else
                 {
-                    Tmp = Num % 5;//4 3 2 1
+                    GroupSize = Remaining % 5;//4 3 2 1
                 }
 
-                Num -= Tmp;
+                Remaining -= GroupSize;
 
                 List<GameObject> lTmpLG = new List<GameObject>();
-                for (int j = 0; j < Tmp; ++j)
+                for (int j = 0; j < GroupSize; ++j)
                 {
                     lTmpLG.Add(lCopy[0]);
                     lCopy.RemoveAt(0);
