@@ -179,12 +179,12 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
             m_Root.SetActive(false);
             ActS.AddAction(m_CurtainMgr.Close_LL(0, false, true));
 
-            ActionDelegate ActHide = new ActionDelegate();
-            ActHide.StartActionEvent += () =>
+            ActionDelegate ActShow = new ActionDelegate();
+            ActShow.StartActionEvent += () =>
 			{
                 m_Root.SetActive(true);
 			};
-            ActS.AddAction(ActHide);
+            ActS.AddAction(ActShow);
 
             ActS.AddAction(m_CurtainMgr.Open_LL(true, true));
 			ActS.AddAction(ActionStarBarSetVisible(false));
