@@ -527,15 +527,15 @@ namespace TalreLin.School.Activities.CardBlitz_Quiz
             else if (CanShowNumBoxSglComparison())
                 ActS.AddAction(m_WaitNext.CreateActionWaitNext(0.5f));
 
-            ActionDelegate ActDestroy = new ActionDelegate();
-            ActDestroy.StartActionEvent += () =>
+            ActionDelegate ActResult = new ActionDelegate();
+            ActResult.StartActionEvent += () =>
 			{
 				if (!m_AnswerIsCorrect)
 					WrongAnswer();
 				else
 					RightAnswer();
 			};
-            ActS.AddAction(ActDestroy);
+            ActS.AddAction(ActResult);
 
             return ActS;
 		}
