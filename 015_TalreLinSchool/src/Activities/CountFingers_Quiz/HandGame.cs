@@ -124,7 +124,7 @@ namespace TalreLin.School.Activities.CountFingers_Quiz
             return ActSerMain;
         }
 
-        private ActionBase ActZoomHand(bool _Left)
+        private ActionBase ActZoomHand(bool _Both)
         {
             ActionSerie ActSerMain = new ActionSerie();
             ActionInterpolateVec3 ActIntL = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, Vector3.one, Vector3.one * 1.5f, 0.3f);
@@ -134,7 +134,7 @@ namespace TalreLin.School.Activities.CountFingers_Quiz
 
             ActSerMain.AddAction(ActIntL);
             // With true both hands grow to 1.5x, the left and then the right.
-            if (_Left)
+            if (_Both)
                 ActSerMain.AddAction(ActIntR);
             return ActSerMain;
         }
