@@ -200,10 +200,10 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float bigMaxHighest = _xBorder;
             // The side flag carries over from big to medium to small cards, so the alternation
             // continues across size groups.
-            bool right = false;
+            bool left = false;
             for(int i = 0; i < _IdxBig; i++)
             {
-                if(right)
+                if(left)
                 {
                     _Big.Add(new Rect(bigXPos - bigAvailableWidth, bigYPos, bigAvailableWidth, bigAvailableHeight));
                     // The strip under each big card becomes decoration. Its height is 1 - 0.075 -
@@ -219,7 +219,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                     bigMaxHighest = Mathf.Max(bigMaxHighest, bigXPos2 + bigAvailableWidth);
                     bigXPos2 += (bigAvailableWidth + _sepH);
                 }
-                right = !right;
+                left = !left;
             }
 
             float mediumAvailableHeight = 0.4f;
@@ -234,7 +234,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float mediumWidth2 = 0.0f;
             for(int i = 0; i < _IdxMedium; i++)
             {
-                if(right)
+                if(left)
                 {
                     _Medium.Add(new Rect(bigXPos - mediumAvailableWidth, mediumYPos, mediumAvailableWidth, mediumAvailableHeight));
                     bigMinLowest = Mathf.Min(bigMinLowest, bigXPos - mediumAvailableWidth);
@@ -286,7 +286,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                         mediumWidth2 = 0.0f;
                     }
                 }
-                right = !right;
+                left = !left;
             }
 
             float smallAvailableHeight = 0.25f;
@@ -309,7 +309,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float smallYPos2 = mediumYPos2;
             for(int i = 0; i < _IdxSmall; i++)
             {
-                if(right)
+                if(left)
                 {
                     _Small.Add(new Rect(bigXPos - smallAvailableWidth, smallYPos, smallAvailableWidth, smallAvailableHeight));
                     bigMinLowest = Mathf.Min(bigMinLowest, bigXPos - smallAvailableWidth);
@@ -353,7 +353,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                         mediumWidth2 = 0.0f;
                     }
                 }
-                right = !right;
+                left = !left;
             }
 
             // A column left partly filled when the loop ends gives its lower remainder to
@@ -428,11 +428,11 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float bigMinLowest = _xBorder;
             float bigMaxHighest = _xBorder;
             float resBigYPos = bigYPos;
-            bool right = false;
+            bool left = false;
             
             for(int i = 0; i < _IdxBig; i++)
             {
-                if(right)
+                if(left)
                 {
                     _Big.Add(new Rect(bigXPos - bigAvailableWidth, bigYPos - bigAvailableHeight, bigAvailableWidth, bigAvailableHeight));
                     // The space above each big card becomes decoration, 0.925 - 0.68 - 0.05 -
@@ -448,7 +448,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                     bigMaxHighest = Mathf.Max(bigMaxHighest, bigXPos2 + bigAvailableWidth);
                     bigXPos2 += (bigAvailableWidth + _sepH);
                 }
-                right = !right;
+                left = !left;
             }
 
             float mediumAvailableHeight = 0.4f;
@@ -461,7 +461,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float mediumWidth2 = 0.0f;
             for(int i = 0; i < _IdxMedium; i++)
             {
-                if(right)
+                if(left)
                 {
                     _Medium.Add(new Rect(bigXPos - mediumAvailableWidth, mediumYPos - mediumAvailableHeight, mediumAvailableWidth, mediumAvailableHeight));
                     bigMinLowest = Mathf.Min(bigMinLowest, bigXPos - mediumAvailableWidth);
@@ -508,7 +508,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                         mediumWidth2 = 0.0f;
                     }
                 }
-                right = !right;
+                left = !left;
             }
 
             float smallAvailableHeight = 0.25f;
@@ -532,7 +532,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
             float smallYPos2 = mediumYPos2;
             for(int i = 0; i < _IdxSmall; i++)
             {
-                if(right)
+                if(left)
                 {
                     _Small.Add(new Rect(bigXPos - smallAvailableWidth, smallYPos - smallAvailableHeight, smallAvailableWidth, smallAvailableHeight));
                     bigMinLowest = Mathf.Min(bigMinLowest, bigXPos - smallAvailableWidth);
@@ -576,7 +576,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                         mediumWidth2 = 0.0f;
                     }
                 }
-                right = !right;
+                left = !left;
             }
 
             // Leftover space above a partly filled last column becomes decoration when it is
