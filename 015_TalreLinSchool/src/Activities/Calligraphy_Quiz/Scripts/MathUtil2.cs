@@ -746,16 +746,16 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 
 			// Sums the straight distances between consecutive points. An empty list throws when
 			// LP[0] is read.
-			float minLength = 0.0f;
+			float length = 0.0f;
 			Vector2 lastPnt = LP [0];
 			Vector2 curPnt;
 			for (int index = 1; index < LP.Count; index++) {
 				curPnt = LP [index];
-				minLength += Vector3.Distance (lastPnt, curPnt);
+				length += Vector3.Distance (lastPnt, curPnt);
 				lastPnt = curPnt;
 			}
 
-			return minLength;
+			return length;
 		}
 
 
@@ -763,17 +763,17 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
 		public static float LengthOfCurve (List<Vector2> LP, int from, int to)
 		{
 
-			float minLength = 0.0f;
+			float length = 0.0f;
 			Vector2 lastPnt = LP [from];
 			Vector2 curPnt;
 			// Point 'to' itself is not included, matching the other range overloads.
 			for (int index = from + 1; index < to; index++) {
 				curPnt = LP [index];
-				minLength += Vector3.Distance (lastPnt, curPnt);
+				length += Vector3.Distance (lastPnt, curPnt);
 				lastPnt = curPnt;
 			}
 
-			return minLength;
+			return length;
 		}
 
 	}
