@@ -37,7 +37,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
         private Color color;
 
         private AudioSource m_SoundPen;
-        private float m_TimeUntilAudioStart;
+        private float m_LastPenMoveTime;
 
         private void Awake()
         {
@@ -132,10 +132,10 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                                     m_SoundPen = SoundMgr.PlaySoundOnCam("Sound/INGAME_Loop_finger", 1f, true);
                                 // Refreshed on each accepted point, so the minimum duration counts
                                 // from the last movement.
-                                m_TimeUntilAudioStart = Time.time;
+                                m_LastPenMoveTime = Time.time;
                             }
                         }
-                        else if (m_SoundPen != null && Time.time - m_TimeUntilAudioStart >= m_AudioMinDuration)
+                        else if (m_SoundPen != null && Time.time - m_LastPenMoveTime >= m_AudioMinDuration)
                         {
                             Destroy(m_SoundPen.gameObject);
                         }
