@@ -71,9 +71,9 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 // a 400-pixel container gives 0.5 * 400 * 1.15 = 230.
                 RectTransform rt1 = LayoutMgr.AddRectTransform(ref go1, new Rect(0f, 0f, 1f, 1f), rt, -1f);
                 rt1.Translate(0f, PourcentageCarteBasGauche, 0f);
-                Vector3 ZERO = rt1.localPosition;
-                ZERO.z = -10f;
-                rt1.localPosition = ZERO;
+                Vector3 LocalPos1 = rt1.localPosition;
+                LocalPos1.z = -10f;
+                rt1.localPosition = LocalPos1;
 
                 ret2.m_DrawArea = go1.GetComponent<NbrDrawMgr>();
                 ret2.m_TutorDist = LineTypeToDist(_type, _size);
@@ -89,7 +89,7 @@ namespace TalreLin.School.Activities.Calligraphy_Quiz.Scripts
                 ret.AddToReset(ret2.StartWriting);
             }
             // The card is pushed to z -10, and its drawing area to z -10 inside it.
-            Vector3 Zer = rt.localPosition; Zer.z = -10; rt.localPosition = Zer;
+            Vector3 LocalPos = rt.localPosition; LocalPos.z = -10; rt.localPosition = LocalPos;
             ret.m_NumberTarget = _target;
             return ret;
         }
