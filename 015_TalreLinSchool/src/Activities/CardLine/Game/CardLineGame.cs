@@ -259,11 +259,11 @@ namespace TalreLin.School.Activities.CardLine.Game {
             yield break;
         }
 
-        void UpdateStepText(Level.Level level, int levelStep) {
+        void UpdateStepText(Level.Level level, int stepIndex) {
             // The index is clamped to the last step. With 3 steps, index 5 shows "3 / 3".
-            levelStep = levelStep < level.Steps.Count ? levelStep : level.Steps.Count - 1;
+            stepIndex = stepIndex < level.Steps.Count ? stepIndex : level.Steps.Count - 1;
             stepText.text = $"{LegacyLocalizationManager.Get("Gym.Activity.CardLine.Level")} " + level.name + "\t\t"
-                + LegacyLocalizationManager.Get("Gym.Activity.CardLine.Step") + " " + (levelStep + 1) + " / " + level.Steps.Count;
+                + LegacyLocalizationManager.Get("Gym.Activity.CardLine.Step") + " " + (stepIndex + 1) + " / " + level.Steps.Count;
         }
 
         void ResetStepText() {
