@@ -120,11 +120,10 @@ namespace TalreLin.School.Activities.CardLine.View.Heart {
             heartCount = (heartCount < 0) ? 0 : heartCount;
             this.heartCount = heartCount;
 
-            // Holds the signed difference, not just its sign. Its absolute value is the number of
-            // hearts to add or remove.
-            int sign = heartCount - heartCountOld;
-            for (int i = 0; i < Mathf.Abs(sign); i++) {
-                if (sign < 0 && heartViews.Count > 0) {
+            // Its absolute value is the number of hearts to add or remove.
+            int difference = heartCount - heartCountOld;
+            for (int i = 0; i < Mathf.Abs(difference); i++) {
+                if (difference < 0 && heartViews.Count > 0) {
                     HeartView h = heartViews[heartViews.Count - 1];
                     // Taken out of the list right away, even when animated, so the list always
                     // matches the new count while the heart plays its own destroy animation.
