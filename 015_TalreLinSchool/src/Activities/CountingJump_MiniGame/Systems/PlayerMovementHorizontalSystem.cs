@@ -223,15 +223,14 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
         /// </summary>
         private Platform GetCLosestToErrorHorizontal(Player player)
         {
-            // This holds an index, not a count; the search starts at the player's current
-            // platform.
-            int platformsCount = player.currentPlatform;
+            // The search starts at the player's current platform.
+            int currentPlatformIndex = player.currentPlatform;
             int sum = player.number + player.numberChoice;
-            Platform p = platforms[platformsCount];
+            Platform p = platforms[currentPlatformIndex];
             // The starting best distance equals the size of the pick, so a platform wins only if
             // it is closer to the chosen number than that.
             int distance = Math.Abs(sum - player.number);
-            for (int i = platformsCount; i <= (platformsCount + maxDistanceHorizontal) && i < platforms.Count; i++)
+            for (int i = currentPlatformIndex; i <= (currentPlatformIndex + maxDistanceHorizontal) && i < platforms.Count; i++)
             {
                 int pDistance = Math.Abs(platforms[i].number - sum);
                 if(pDistance < distance)
