@@ -57,13 +57,13 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
         private void GeneratePlatforms()
         {
             // Get the index of the next existing platform
-            int bottomExists = GetSmallerNearestPlatformNumber(bottomNumber, maxStep);
+            int existingBottomNumber = GetSmallerNearestPlatformNumber(bottomNumber, maxStep);
             // Starts from an existing platform just below the range so new ones link to it within
             // maxStep.
-            int nextBottomNumber = bottomExists != -1 ? bottomExists : bottomNumber;
+            int nextBottomNumber = existingBottomNumber != -1 ? existingBottomNumber : bottomNumber;
 
-            int upExists = GetGreaterNearestPlatformNumber(upNumber, maxStep);
-            int nextUpNumber = upExists != -1 ? upExists : upNumber;
+            int existingUpNumber = GetGreaterNearestPlatformNumber(upNumber, maxStep);
+            int nextUpNumber = existingUpNumber != -1 ? existingUpNumber : upNumber;
 
             // Create platform if not existing
             while (nextBottomNumber <= nextUpNumber)
