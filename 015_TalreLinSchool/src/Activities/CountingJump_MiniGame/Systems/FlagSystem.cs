@@ -79,21 +79,21 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
         }
         private void UpdateFlagPlatform()
         {
-            int delta = 0;
+            int highestScore = 0;
             if (scores.Count > 0)
             {
                 // Only a change in the highest score updates the mandatory platforms, which keeps
                 // the flagged number present when platforms are generated.
-                delta = scores.Max(s => s.Value);
-                if (delta != scoreMax)
+                highestScore = scores.Max(s => s.Value);
+                if (highestScore != scoreMax)
                 {
                     if (platformGenerationSystem)
                     {
                         platformGenerationSystem.RemoveMandatoryPlatform(scoreMax);
-                        platformGenerationSystem.AddMandatoryPlatform(delta);
+                        platformGenerationSystem.AddMandatoryPlatform(highestScore);
                     }
                     // Set after the swap, so the old value (initially -1) is the one removed.
-                    scoreMax = delta;
+                    scoreMax = highestScore;
                 }
             }
         }
