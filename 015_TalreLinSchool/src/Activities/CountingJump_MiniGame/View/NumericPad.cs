@@ -36,12 +36,12 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.View
             for (int i = minValue; i <= maxValue; i++)
             {
                 if (i == 0) continue;
-                int myI = i;
+                int buttonValue = i;
                 if (i < 0)
                 {
-                    myI = minValue - i - 1;
+                    buttonValue = minValue - i - 1;
                 }
-                InitializeButton(buttons[buttonIndex], myI, ShowPlusSign);
+                InitializeButton(buttons[buttonIndex], buttonValue, ShowPlusSign);
                 buttons[buttonIndex].gameObject.SetActive(true);
                 buttonIndex++;
             }
@@ -66,9 +66,9 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.View
             }
         }
 
-        private void InitializeButton(NumericPadButton b, int index, bool showPlusSign)
+        private void InitializeButton(NumericPadButton b, int value, bool showPlusSign)
         {
-            b.Init(index, showPlusSign);
+            b.Init(value, showPlusSign);
             // Any earlier handler is removed first, so calling SetValues again on the same buttons
             // still fires each click once.
             b.onClick -= OnButtonClicked;
