@@ -20,12 +20,12 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
 
         public void Update()
         {
-            int deadPlayers = players.FindAll(p => p.flag).Count;
+            int flaggedPlayers = players.FindAll(p => p.flag).Count;
             // Any flagged player hides the score view; it shows again when none are.
-            if (deadPlayers > 0 && scoreView.gameObject.activeInHierarchy)
+            if (flaggedPlayers > 0 && scoreView.gameObject.activeInHierarchy)
             {
                 scoreView.gameObject.SetActive(false);
-            }else if(deadPlayers == 0 && !scoreView.gameObject.activeInHierarchy)
+            }else if(flaggedPlayers == 0 && !scoreView.gameObject.activeInHierarchy)
             {
                 scoreView.gameObject.SetActive(true);
             }
