@@ -54,7 +54,7 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
 
             if (m_DoNoNo)
             {
-                Vector3 tScale = Vector3.zero;
+                Vector3 tAngles = Vector3.zero;
                 var elapsed = Time.time - m_StartTime;
                 if (elapsed > m_TimeBounceLength)
                 {
@@ -62,15 +62,15 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
                 }
                 else
                 {
-                    var scale = m_StartScale.x * (1.0f + m_NoNoStrength * Mathf.Sin(elapsed * 7.0f * 3.14f / m_TimeBounceLength) *
+                    var angle = m_StartScale.x * (1.0f + m_NoNoStrength * Mathf.Sin(elapsed * 7.0f * 3.14f / m_TimeBounceLength) *
                              Mathf.Exp(-elapsed / m_TimeBounceLength * 3.0f));
-                    // Here "scale" is an angle in degrees on z, starting at up to about 45 degrees
+                    // The angle is in degrees on z, starting at up to about 45 degrees
                     // times the x scale.
-                    tScale = new Vector3(0.0f, 0.0f, scale);
+                    tAngles = new Vector3(0.0f, 0.0f, angle);
                 }
                 // Writes world rotation, and once the shake ends the last angle is kept rather
                 // than reset.
-                gameObject.transform.eulerAngles = tScale;
+                gameObject.transform.eulerAngles = tAngles;
             }
         }
         #endregion
