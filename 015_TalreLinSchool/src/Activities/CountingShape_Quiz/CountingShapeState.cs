@@ -120,12 +120,12 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
                 {
                     // Objects inside both counts bounce as matches; objects beyond either count
                     // bounce with the other sound.
-                    bool IsError = m_NbBouncedObject < m_ChildAnswer && m_NbBouncedObject < m_ExpectedAnswer;
+                    bool IsMatch = m_NbBouncedObject < m_ChildAnswer && m_NbBouncedObject < m_ExpectedAnswer;
 
-                    if (IsError) SoundMgr.PlaySoundOnCam("Sounds/blok2", 0.4f, false);
+                    if (IsMatch) SoundMgr.PlaySoundOnCam("Sounds/blok2", 0.4f, false);
                     else SoundMgr.PlaySoundOnCam("Sounds/puuu", 0.4f, false);
 
-                    m_CountingShapeGame.BounceGameObject(m_NbBouncedObject, IsError);
+                    m_CountingShapeGame.BounceGameObject(m_NbBouncedObject, IsMatch);
                     m_NbBouncedObject++;
                 }
             }
