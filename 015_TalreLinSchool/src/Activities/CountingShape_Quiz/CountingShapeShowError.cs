@@ -150,16 +150,16 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
 		private void UpdateShowChildAnswer()
         {
 			float time = Time.time - m_StartTime;
-			float coef = 1f;
-            if(time < coef)
+			float duration = 1f;
+            if(time < duration)
             {
-				float t = time/coef;
+				float t = time/duration;
 				Vector3 pos = m_CardStartPos;
-				pos.x = Easing.CubicInOut(t, m_CardStartPos.x, m_CardEndPos.x - m_CardStartPos.x, coef);
+				pos.x = Easing.CubicInOut(t, m_CardStartPos.x, m_CardEndPos.x - m_CardStartPos.x, duration);
 				float v = m_CardEndPos.y - m_CardStartPos.y;
 				// The added term is an arc that is zero at both ends and peaks at t = 0.5 with
 				// half the horizontal distance, so the card hops instead of sliding.
-				pos.y = Easing.Linear(t, m_CardStartPos.y, v, coef) + (m_CardEndPos.x-m_CardStartPos.x) *0.5f* (1 - Mathf.Abs(t-coef/2)/(coef/2));				
+				pos.y = Easing.Linear(t, m_CardStartPos.y, v, duration) + (m_CardEndPos.x-m_CardStartPos.x) *0.5f* (1 - Mathf.Abs(t-duration/2)/(duration/2));				
 				m_TheCard.transform.position = pos;
 			}
             else
