@@ -139,8 +139,8 @@ namespace TalreLin.School.Activities.CountingShape_Quiz
         {
 			StartState(State.ShowChildAnswer);
 			CardVlb cardSource = m_CountingShapeGame.m_CardDeckCurrent.GetCardWithValue(m_ChildAnswer);			
-			GameObject theOtherCard = m_CountingShapeGame.m_ShowNumModel.gameObject;
-			m_TheCard = m_CountingShapeGame.instantiator.InstantiatePrefab(theOtherCard);
+			GameObject numberPrefab = m_CountingShapeGame.m_ShowNumModel.gameObject;
+			m_TheCard = m_CountingShapeGame.instantiator.InstantiatePrefab(numberPrefab);
 			m_TheCard.GetComponent<CountingShapeShowNum>().SetNumber(m_ChildAnswer);
 			m_TheCard.transform.position = cardSource.transform.position;
 			m_CardStartPos = cardSource.transform.position + new Vector3(0, 0, -0.1f);
