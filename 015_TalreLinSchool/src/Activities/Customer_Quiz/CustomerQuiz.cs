@@ -1046,21 +1046,21 @@ namespace TalreLin.School.Activities.Customer_Quiz
 
         private void CreateNewCustomer()
         {
-            var oldPrefab = lastCustomerPrefab;
+            var prefab = lastCustomerPrefab;
             // The loop draws until it picks a prefab other than the previous one. With a single
             // prefab in customerPrefabs, that prefab is reused.
-            while (oldPrefab == null || (oldPrefab == lastCustomerPrefab && customerPrefabs.Count > 1))
+            while (prefab == null || (prefab == lastCustomerPrefab && customerPrefabs.Count > 1))
             {
-                oldPrefab = customerPrefabs[UnityEngine.Random.Range(0, customerPrefabs.Count)];
+                prefab = customerPrefabs[UnityEngine.Random.Range(0, customerPrefabs.Count)];
             }
 
-            lastCustomerPrefab = oldPrefab;
+            lastCustomerPrefab = prefab;
 
-            customer = UnityEngine.Object.Instantiate(oldPrefab);
+            customer = UnityEngine.Object.Instantiate(prefab);
             customer.transform.SetParent(root);
             // The prefab's own scale is reapplied because SetParent without
             // worldPositionStays=false keeps the world scale under the scaled root.
-            customer.transform.localScale = oldPrefab.transform.localScale;
+            customer.transform.localScale = prefab.transform.localScale;
         }
 
         private List<Item> CreateRandomItems(int count, Currency.Currency currency)
