@@ -176,13 +176,13 @@ namespace TalreLin.School.Activities.Customer_Quiz.CashRegister
             var itemsToAdd = new List<Currency.CurrencyItem>();
             var itemsToRemove = new List<Currency.CurrencyItem>();
 
-            foreach (var currencyItem in currency.elements)
+            foreach (var element in currency.elements)
             {
-                var box = drawer.GetBox(currencyItem.value);
+                var box = drawer.GetBox(element.value);
 
                 if (box.transform.childCount < 5)
                 {
-                    currencyFactory.CreateHomogeneousSet(5 - box.transform.childCount, currencyItem.value).ForEach(i => itemsToAdd.Add(i as Currency.CurrencyItem));
+                    currencyFactory.CreateHomogeneousSet(5 - box.transform.childCount, element.value).ForEach(i => itemsToAdd.Add(i as Currency.CurrencyItem));
                     continue;
                 }
 
@@ -211,11 +211,11 @@ namespace TalreLin.School.Activities.Customer_Quiz.CashRegister
 
             var items = new List<Currency.CurrencyItem>();
 
-            foreach (var currencyItem in currency.elements)
+            foreach (var element in currency.elements)
             {
                 // Random.Range with ints excludes the upper bound, so each box starts with 5 to 7
                 // items.
-                currencyFactory.CreateHomogeneousSet(UnityEngine.Random.Range(5, 8), currencyItem.value).ForEach(i => items.Add(i as Currency.CurrencyItem));
+                currencyFactory.CreateHomogeneousSet(UnityEngine.Random.Range(5, 8), element.value).ForEach(i => items.Add(i as Currency.CurrencyItem));
             }
 
             items.ForEach(i => i.orientation = global::TalreLin.School.Activities.Customer_Quiz.Currency.CurrencyItemOrientation.Perspective);
