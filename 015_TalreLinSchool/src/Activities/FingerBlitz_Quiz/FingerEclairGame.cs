@@ -169,13 +169,13 @@ namespace TalreLin.School.Activities.FingerBlitz_Quiz
 
             if (m_CurrentValue == m_CtCpt.CurrentValue)
             {
-                var lAOpen = new ActionDelegate();
-                lAOpen.StartActionEvent += () =>
+                var lARight = new ActionDelegate();
+                lARight.StartActionEvent += () =>
                 {
                     // A correct answer always moves forward one step.
                     m_NextStep = 1;
                 };
-                lA.AddAction(lAOpen);
+                lA.AddAction(lARight);
 
                 var lAfeedb = new ActionDelegate();
                 lAfeedb.StartActionEvent += () =>
@@ -190,8 +190,8 @@ namespace TalreLin.School.Activities.FingerBlitz_Quiz
             }
             else
             {
-                var lAFaster = new ActionDelegate();
-                lAFaster.StartActionEvent += () =>
+                var lAWrong = new ActionDelegate();
+                lAWrong.StartActionEvent += () =>
                 {
                     TrackError();
                     ErrorNotifier.Notify();
@@ -199,7 +199,7 @@ namespace TalreLin.School.Activities.FingerBlitz_Quiz
                     // back.
                     m_NextStep = progressionController.CurrentConfig.Back;
                 };
-                lA.AddAction(lAFaster);
+                lA.AddAction(lAWrong);
 
                 lA.AddAction(m_WaitNext.CreateActionWaitNext(1f));
             }
