@@ -314,14 +314,14 @@ namespace TalreLin.School.Activities.DiceBlitz_Quiz
 	            action.AddAction(m_WaitNext.CreateActionWaitNext(1.5f));
             }
             
-            ActionDelegate ActDelLoseGameDialog = new ActionDelegate();
-            ActDelLoseGameDialog.StartActionEvent += () =>
+            ActionDelegate ActDelAddStep = new ActionDelegate();
+            ActDelAddStep.StartActionEvent += () =>
             {
 				progressionController.AddStep(m_NextStep);   
             };
             
             action.AddAction(new ActionWait(1f));
-            action.AddAction(ActDelLoseGameDialog);
+            action.AddAction(ActDelAddStep);
 
             return action;
         }
