@@ -244,7 +244,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz_Quiz
 
             actS.AddAction(ActInt);
             //Anim number sound
-            List<int> lcorn = new List<int>() { 9, 4, 4, 5, 3, 5, 6, 4, 8, 6 };
+            List<int> lReacCount = new List<int>() { 9, 4, 4, 5, 3, 5, 6, 4, 8, 6 };
             // Folds any value into 1..10: 13 gives 3, 10 stays 10.
             int val = (_value - 1) % 10 + 1;
 
@@ -252,7 +252,7 @@ namespace TalreLin.School.Activities.DoubleBoxBlitz_Quiz
 
             // The table entry for val bounds the random suffix, including the entry itself: for
             // val 1 the suffix runs from 01 to 09.
-            Sound = "NOOM " + Mathf.Clamp(val, 1, 10).ToString("00") + "_REAC " + Random.Range(1, lcorn[Mathf.Clamp(val - 1, 0, 9)] + 1).ToString("00");
+            Sound = "NOOM " + Mathf.Clamp(val, 1, 10).ToString("00") + "_REAC " + Random.Range(1, lReacCount[Mathf.Clamp(val - 1, 0, 9)] + 1).ToString("00");
 
             ActionDelegate actSPlay = new ActionDelegate();
             actSPlay.StartActionEvent += () =>
