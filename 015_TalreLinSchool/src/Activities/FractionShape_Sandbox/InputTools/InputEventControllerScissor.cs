@@ -96,7 +96,7 @@ namespace TalreLin.School.Activities.FractionShape_Sandbox.InputTools
             {
                 Transform parent = _circle.gameObject.transform.parent;
                 // Degrees per slice, e.g. denominator 4 gives 90.
-                float units = 360f / denominator;
+                float sliceAngle = 360f / denominator;
 
                 List<CirclePartFraction> cirlceList = new List<CirclePartFraction>();
                 for (int i = 0; i < denominator; i++)
@@ -107,11 +107,11 @@ namespace TalreLin.School.Activities.FractionShape_Sandbox.InputTools
                     instance.transform.SetParent(parent);
 
                     instance.CirclePart.SetDiameter(_circle.Diameter);
-                    instance.CirclePart.SetSliceAngle(units);
+                    instance.CirclePart.SetSliceAngle(sliceAngle);
 
                     // Offset by -90 so slice 0 starts at the top; with 4 slices the angles are
                     // -90, 0, 90, 180.
-                    float angle = units * i - 90;
+                    float angle = sliceAngle * i - 90;
                     instance.CirclePart.SetRotateAngle(angle);
 
                     Vector3 start = _circle.transform.position;
@@ -119,7 +119,7 @@ namespace TalreLin.School.Activities.FractionShape_Sandbox.InputTools
 
                     // Aims at the slice middle, so each piece drifts one world unit outward along
                     // its own bisector.
-                    angle -= units * 0.5f;
+                    angle -= sliceAngle * 0.5f;
                     end.x += Mathf.Cos(-angle * Mathf.Deg2Rad);
                     end.y += Mathf.Sin(-angle * Mathf.Deg2Rad);
                     instance.transform.position = start;
