@@ -358,9 +358,9 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 			if (equation.Contains("/"))
 			{
 				var texts = equation.Split('/');
-				int fraction = int.Parse(texts[0]);
-				int div = int.Parse(texts[1]);
-				return fraction <= div;
+				int numerator = int.Parse(texts[0]);
+				int denominator = int.Parse(texts[1]);
+				return numerator <= denominator;
 			}
 			return false;
 		}
