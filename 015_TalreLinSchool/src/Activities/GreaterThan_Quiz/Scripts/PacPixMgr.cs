@@ -533,11 +533,11 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
 
             if (lCurPnt.Count >= sizeMin)
             {
-                bool bFlagEnd = true;
+                bool bContinue = true;
 
                 int nStart = 0;
                 int nLen = 2;
-                while (bFlagEnd)
+                while (bContinue)
                 {
                     bool bIsALine = IsAline(lCurPnt, nStart, nLen);
                     if (!bIsALine)
@@ -562,7 +562,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts
                     }
 
                     nLen++;
-                    bFlagEnd = nLen < lCurPnt.Count;
+                    bContinue = nLen < lCurPnt.Count;
 
                 }
 
