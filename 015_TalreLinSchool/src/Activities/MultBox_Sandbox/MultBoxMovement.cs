@@ -174,10 +174,10 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 
 			// Components from the outer game that are not used inside the machine are stripped so
 			// they do not react to this piece.
-			NumsEater nums = transform.GetComponent<NumsEater>();
-			if (nums != null)
+			NumsEater numsEater = transform.GetComponent<NumsEater>();
+			if (numsEater != null)
 			{
-				Destroy(nums);
+				Destroy(numsEater);
 			}
 
 			ValuableSpot spot = transform.GetComponent<ValuableSpot>();
@@ -216,10 +216,10 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 
 			if (m_Machine.m_DestructionFx != null)
 			{
-				GameObject apparitionFx = instantiator.InstantiatePrefab(m_Machine.m_DestructionFx.gameObject);
-				apparitionFx.SetActive(true);
-				apparitionFx.transform.parent = transform.parent;
-				apparitionFx.transform.localPosition = transform.localPosition + new Vector3(0, 0, -5f);
+				GameObject destructionFx = instantiator.InstantiatePrefab(m_Machine.m_DestructionFx.gameObject);
+				destructionFx.SetActive(true);
+				destructionFx.transform.parent = transform.parent;
+				destructionFx.transform.localPosition = transform.localPosition + new Vector3(0, 0, -5f);
 			}
 		}
 
@@ -645,16 +645,16 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 					// same compartment, so every compartment stacks the same way.
 					for (int numBrother = 0; numBrother < m_Brotherhood.m_LBrother.Count; numBrother++)
 					{
-						MultiBoxStack ss = m_Brotherhood.m_LBrother[numBrother].m_Stack;
+						MultiBoxStack brotherStack = m_Brotherhood.m_LBrother[numBrother].m_Stack;
 
 						for (int i = 0; i < mbm_Closest.m_Brotherhood.m_LBrother.Count; i++)
 						{
 							MultBoxMovement brotherMbm = mbm_Closest.m_Brotherhood.m_LBrother[i];
-							bool isOnSameCompartment = ss.m_MBMovement.m_CurrentCompartment == brotherMbm.m_CurrentCompartment;
+							bool isOnSameCompartment = brotherStack.m_MBMovement.m_CurrentCompartment == brotherMbm.m_CurrentCompartment;
 
 							if (isOnSameCompartment)
 							{
-								ss.AddToStack(brotherMbm.m_Stack);
+								brotherStack.AddToStack(brotherMbm.m_Stack);
 							}
 						}
 					}
