@@ -18,14 +18,14 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
             base.SetVlb(_vlb);
             int dizaine = 0;
             int cent = 0;
-            int q = 0;
+            int unite = 0;
 
             // Padded to three digits, e.g. 7 gives "007", so units, tens and hundreds can be read
             // by position.
             var flaps = m_CtCpt.CurrentValue.ToString("000");
             if(flaps.Length > 0)
             {
-                q = int.Parse(flaps[flaps.Length - 1].ToString());
+                unite = int.Parse(flaps[flaps.Length - 1].ToString());
             }
             if (flaps.Length > 1)
             {
@@ -40,7 +40,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
             var val = _vlb.IntValue + "";
             if (val.Length == 1)
             {
-                q = int.Parse(val[val.Length - 1].ToString());
+                unite = int.Parse(val[val.Length - 1].ToString());
             }
             else if (val.Length == 2)
             {
@@ -52,7 +52,7 @@ namespace TalreLin.School.Activities.MoneyBlitz_Quiz
                 dizaine = int.Parse(val[val.Length - 2].ToString()) * 10;
                 cent = int.Parse(val[val.Length - 3].ToString()) * 100;
             }
-            m_CtCpt.SetValue(q + dizaine + cent);
+            m_CtCpt.SetValue(unite + dizaine + cent);
         }
     }
 }
