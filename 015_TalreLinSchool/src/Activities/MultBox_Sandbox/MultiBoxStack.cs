@@ -43,8 +43,8 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
             
 
             // Else take a new one
-            GameObject prevTextMesh = GameObject.Find("TextValueModel");
-            GameObject newTexMesh = instantiator.InstantiatePrefab(prevTextMesh);
+            GameObject textValueModel = GameObject.Find("TextValueModel");
+            GameObject newTexMesh = instantiator.InstantiatePrefab(textValueModel);
             newTexMesh.transform.parent = m_MBMovement.transform;
             newTexMesh.transform.localPosition = new Vector3(0, 1.2f, 0);
             newTexMesh.transform.localScale = new Vector3(1, 1, 1);
