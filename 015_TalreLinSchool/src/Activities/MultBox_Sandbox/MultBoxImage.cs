@@ -97,9 +97,6 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
 
         public void UpdateTextureSingleBox(int NbBox)
         {
-            int _W = m_SignalColor.GetWidth();
-            int _H = m_SignalColor.GetWidth();
-
             for (int i = 0; i < m_SignalColor.GetWidth(); i++)
             {
                 for (int j = 0; j < m_SignalColor.GetHeight(); j++)
@@ -125,9 +122,6 @@ namespace TalreLin.School.Activities.MultBox_Sandbox
             int _NbRow = (NbBox + 1) / 2;
             int _NbColumn = 2;
             if (NbBox < 2) { _NbColumn = 1; }
-
-            int _W = m_SignalColor.GetWidth();
-            int _H = m_SignalColor.GetWidth();
 
             for (int i = 0; i < m_SignalColor.GetWidth(); i++)
             {
