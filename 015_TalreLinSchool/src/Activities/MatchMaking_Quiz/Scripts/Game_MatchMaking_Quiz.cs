@@ -114,24 +114,24 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
         private void ComputeNonNumericalCombinations(MatchMakingQuizConfig conf, CombinationType combinationType, int cardNumber)
         {
             List<string> lSz = AppUtils.SplitText(conf.LRep, separators);
-            List<MatchMakingCard> bundleGameObjects = new List<MatchMakingCard>();
+            List<MatchMakingCard> cards = new List<MatchMakingCard>();
             foreach (string sz in lSz)
             {
-                bundleGameObjects.AddRange(bundleLocalizer.GetBundle(sz).Cards);
+                cards.AddRange(bundleLocalizer.GetBundle(sz).Cards);
             }
 
             // Caps the number of pairs at the pooled card count.
-            cardNumber = Mathf.Min(cardNumber, bundleGameObjects.Count());
+            cardNumber = Mathf.Min(cardNumber, cards.Count());
             
             if (combinationType == CombinationType.Textual)
             {
-                ComputeTextualCombinations(conf, bundleGameObjects, cardNumber);
+                ComputeTextualCombinations(conf, cards, cardNumber);
                 return;
             }
 
             if (combinationType == CombinationType.Logical)
             {
-                ComputeLogicalCombinations(conf, bundleGameObjects, cardNumber);
+                ComputeLogicalCombinations(conf, cards, cardNumber);
                 return;
             }
         }
@@ -144,9 +144,9 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
         {
             for (int i = 0; i < cardNumber; i++)
             {
-                MatchMakingCard randomBundle = AppUtils.GetElt(cards);
-                m_LGO.Add(CreateCardMatchMaking(randomBundle, isTextCard: true));
-                m_LGO.Add(CreateCardMatchMaking(randomBundle, isTextCard: false));
+                MatchMakingCard randomCard = AppUtils.GetElt(cards);
+                m_LGO.Add(CreateCardMatchMaking(randomCard, isTextCard: true));
+                m_LGO.Add(CreateCardMatchMaking(randomCard, isTextCard: false));
             }
         }
         
@@ -172,11 +172,11 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
             // Leaves one pair slot for either the intruder pair or a random final pair.
             for (int i = 0; i < cardNumber - 1; i++)
             {
-                MatchMakingCard randomBundle = AppUtils.GetElt(cards);
-                MatchMakingCard.Tag randomTag = randomBundle.tags[UnityEngine.Random.Range(0, randomBundle.tags.Count())];
+                MatchMakingCard randomCard = AppUtils.GetElt(cards);
+                MatchMakingCard.Tag randomTag = randomCard.tags[UnityEngine.Random.Range(0, randomCard.tags.Count())];
                 associatedTags.Add(randomTag);
                 m_LGO.Add(CreateCardMatchMaking(randomTag));
-                m_LGO.Add(CreateCardMatchMaking(randomBundle, isTextCard:false, useTags: true));
+                m_LGO.Add(CreateCardMatchMaking(randomCard, isTextCard:false, useTags: true));
             }
             
             
@@ -244,12 +244,12 @@ namespace TalreLin.School.Activities.MatchMaking_Quiz.Scripts {
         /// <summary>
         /// Builds a card from a bundle entry, showing text or picture, optionally its tags.
         /// </summary>
-        private GameObject CreateCardMatchMaking(MatchMakingCard bundle, bool isTextCard, bool useTags = false) {
+        private GameObject CreateCardMatchMaking(MatchMakingCard card, bool isTextCard, bool useTags = false) {
             GameObject Element = m_VlbBk.GetElement("MatchMaking");
             GameObject Inst = instantiator.InstantiatePrefab(m_CardMatchMakingPrefab);
             CardMatchMaking Cd = Inst.GetComponent<CardMatchMaking>();
             Cd.m_ObjToCreate = Element;
-            Cd.Compute(bundle, isTextCard, useTags);
+            Cd.Compute(card, isTextCard, useTags);
             AlignCard(Inst);
             return Inst;
         }
