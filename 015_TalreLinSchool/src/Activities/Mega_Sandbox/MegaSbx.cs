@@ -253,13 +253,13 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 			float mPipeWidth = _lMP.Count / (_lMP.Count + 1f);
 			float camWidth = Camera.main.orthographicSize * 2 * Camera.main.aspect * mPipeWidth;
 
-			float re = width - camWidth;
-			if (re > 0)
+			float excess = width - camWidth;
+			if (excess > 0)
 			{
 				// The scale is width/(2*width - camWidth), which is larger than plain
 				// camWidth/width. Example: width 12 and camWidth 8 give 12/16 = 0.75, while 8/12
 				// would be about 0.67.
-				float scaling = width / (width + re);
+				float scaling = width / (width + excess);
 				Debug.Log("Scaling is " + scaling);
 
 				foreach (MultiPipeBase mP in _lMP)
