@@ -125,8 +125,8 @@ namespace TalreLin.School.Activities.Mission_Quiz
         protected void OnQuestionStateChanged(MissionStepQuestion _question)
         {
             // This only drives the button colour; ValidateStep checks again on its own.
-            var question = AllQuestionsAnswered();
-            validateButton.color = question ? validateEnable : validateDisable;
+            var allAnswered = AllQuestionsAnswered();
+            validateButton.color = allAnswered ? validateEnable : validateDisable;
         }
 
         protected bool AllQuestionsAnswered()
