@@ -69,11 +69,11 @@ namespace TalreLin.School.Activities.NoomCarpet_Quiz
         private ActionBase ActBalance()
         {
             ActionSerie Res = new ActionSerie() { m_IsLooping = true };
-            float R1 = 10F;
-            float R2 = 3F;
-            ActionInterpolate ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.CubicInOut, R1, -R1, R2);
+            float Angle = 10F;
+            float Duration = 3F;
+            ActionInterpolate ActInt = new ActionInterpolate(VALROVIA.Core.Math.Ease.CubicInOut, Angle, -Angle, Duration);
             ActInt.m_UpdateValue += () => { m_Root.SetZRot(ActInt.GetValue(), true); };
-            ActionInterpolate ActInt2 = new ActionInterpolate(VALROVIA.Core.Math.Ease.CubicInOut, -R1, R1, R2);
+            ActionInterpolate ActInt2 = new ActionInterpolate(VALROVIA.Core.Math.Ease.CubicInOut, -Angle, Angle, Duration);
             ActInt2.m_UpdateValue += () => { m_Root.SetZRot(ActInt2.GetValue(), true); };
 
             Res.AddAction(ActInt);
