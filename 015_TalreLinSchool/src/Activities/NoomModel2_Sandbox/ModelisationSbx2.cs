@@ -213,11 +213,11 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox
         private void OnModelDestroyed(GameObject gameObject)
         {
             ModelBase modelToDelete = null;
-            foreach (ModelBase eqt in m_DEqt.Keys)
+            foreach (ModelBase model in m_DEqt.Keys)
             {
-                if (eqt.gameObject == gameObject)
+                if (model.gameObject == gameObject)
                 {
-                    modelToDelete = eqt;
+                    modelToDelete = model;
                 }
             }
             if(modelToDelete != null)
@@ -319,8 +319,8 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox
 
             //camera dezoom
 
-            float n = Mathf.Clamp(config.MaxValue / 2f, 5f, 11f);
-            Camera.main.orthographicSize = n + 2;
+            float scrollHeight = Mathf.Clamp(config.MaxValue / 2f, 5f, 11f);
+            Camera.main.orthographicSize = scrollHeight + 2;
             if (config.CamSize != -1)
             {
                 Camera.main.orthographicSize = config.CamSize;
