@@ -42,18 +42,18 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox.bracket
 		protected override float Grid_LL(float _pos, float _grid, float _decal)
 		{
 			float absPos = Mathf.Abs(_pos);
-			System.Func<float, int> floorFunc;
+			System.Func<float, int> roundFunc;
 			// Negative positions round down and positive ones up, so snapping always moves away
 			// from zero.
 			if (_pos < 0f)
 			{
-				floorFunc = Mathf.FloorToInt;
+				roundFunc = Mathf.FloorToInt;
 			}
 			else
 			{
-				floorFunc = Mathf.CeilToInt;
+				roundFunc = Mathf.CeilToInt;
 			}
-			return AppUtils.NbrV_LL(ref absPos, _grid, floorFunc) * _grid * Mathf.Sign(_pos) + _decal;
+			return AppUtils.NbrV_LL(ref absPos, _grid, roundFunc) * _grid * Mathf.Sign(_pos) + _decal;
 		}
 
 		public override Vector3 GetPosGrided(Vector3 _pos)
@@ -78,23 +78,23 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox.bracket
 		public override Vector3 BornPos(Vector3 _pos)
 		{
 			Transform mTransform = GetTransform();
-			Vector3 vector = _pos;
+			Vector3 pos = _pos;
 			if (m_Born != Vector3.zero)
 			{
 				if (m_BornIsLocal && (mTransform.parent != null))
 				{
-					vector = mTransform.parent.InverseTransformPoint(vector);
+					pos = mTransform.parent.InverseTransformPoint(pos);
 				}
-				vector.x = (m_Born.x != 0f) ? Mathf.Clamp(vector.x, m_BornMin.x, m_BornMax.x) : vector.x;
+				pos.x = (m_Born.x != 0f) ? Mathf.Clamp(pos.x, m_BornMin.x, m_BornMax.x) : pos.x;
 				// The top limit is one unit lower than configured on y.
-				vector.y = (m_Born.y != 0f) ? Mathf.Clamp(vector.y, m_BornMin.y, (m_BornMax.y - 1f)) : vector.y;
-				vector.z = (m_Born.z != 0f) ? Mathf.Clamp(vector.z, m_BornMin.z, m_BornMax.z) : vector.z;
+				pos.y = (m_Born.y != 0f) ? Mathf.Clamp(pos.y, m_BornMin.y, (m_BornMax.y - 1f)) : pos.y;
+				pos.z = (m_Born.z != 0f) ? Mathf.Clamp(pos.z, m_BornMin.z, m_BornMax.z) : pos.z;
 				if (m_BornIsLocal && (mTransform.parent != null))
 				{
-					vector = mTransform.parent.TransformPoint(vector);
+					pos = mTransform.parent.TransformPoint(pos);
 				}
 			}
-			return vector;
+			return pos;
 		}
 	}
 }
