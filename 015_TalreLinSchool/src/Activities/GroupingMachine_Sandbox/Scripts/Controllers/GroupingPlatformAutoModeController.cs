@@ -302,15 +302,15 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
         GroupableEntity FindClosestEntityToPoint(IEnumerable<GroupableEntity> candidateEntities, Vector2 point)
         {
             GroupableEntity closestEntity = null;
-            float closestSignedDistance = Mathf.Infinity;
+            float closestSqrDistance = Mathf.Infinity;
             foreach (var entity in candidateEntities)
             {
                 // The squared distance is never negative. Only the ordering matters, so no square
                 // root is needed.
-                var signedDistance = Vector2.SqrMagnitude((Vector2)entity.transform.position - point);
-                if (signedDistance < closestSignedDistance)
+                var sqrDistance = Vector2.SqrMagnitude((Vector2)entity.transform.position - point);
+                if (sqrDistance < closestSqrDistance)
                 {
-                    closestSignedDistance = signedDistance;
+                    closestSqrDistance = sqrDistance;
                     closestEntity = entity;
                 }
             }
