@@ -29,7 +29,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Models
 
         public GroupingMachineSandboxStatus GetState()
         {
-            var platformValues = new List<MachineValues>();
+            var machines = new List<MachineValues>();
 
 
             foreach (var rootPlatform in groupingPlatformManager.GetRootPlatforms())
@@ -40,13 +40,13 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Models
                     currentMachineValues.platformValues.Add(groupingPlatform.Model.Value);
                 }
 
-                platformValues.Add(currentMachineValues);
+                machines.Add(currentMachineValues);
             }
 
             var freeEntities = groupableEntityManager.GetFreeEntities();
 
 
-            return new GroupingMachineSandboxStatus(freeEntities.Count(), platformValues,
+            return new GroupingMachineSandboxStatus(freeEntities.Count(), machines,
                 groupableEntityManager.GetFreeEntitiesTotalValue());
         }
     }
