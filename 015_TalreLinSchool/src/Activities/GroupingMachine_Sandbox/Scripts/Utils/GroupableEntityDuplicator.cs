@@ -117,10 +117,10 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Utils
         /// </summary>
         private IEnumerable<GroupableEntity> Duplicate(Valuable valuable, Vector3 position)
         {
-            var noomEntities = new List<GroupableEntity>();
+            var appleEntities = new List<GroupableEntity>();
             for (var i = 0; i < valuable.Value; i++)
-                noomEntities.Add(appleSpawnerController.SpawnAtPos(position, 1).GetComponent<GroupableEntity>());
-            return noomEntities;
+                appleEntities.Add(appleSpawnerController.SpawnAtPos(position, 1).GetComponent<GroupableEntity>());
+            return appleEntities;
         }
     }
 
