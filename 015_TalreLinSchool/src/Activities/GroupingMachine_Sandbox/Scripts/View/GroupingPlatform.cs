@@ -183,10 +183,10 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View
             // +150 amount as offset (starter) as base height of droparea, +25 each time we add a row (three objects in one row)
             dropAreaSize.y = 150 + (model.Entities.Count / 3) * 25;
             dropArea.size = dropAreaSize;
-            Vector3 dropAreaOffsetY = dropArea.center;
+            Vector3 dropAreaCenter = dropArea.center;
             // Centre sits 15 above the base plus half the height, so the area grows upward only.
-            dropAreaOffsetY.y = 15 + dropArea.size.y / 2;
-            dropArea.center = dropAreaOffsetY;
+            dropAreaCenter.y = 15 + dropArea.size.y / 2;
+            dropArea.center = dropAreaCenter;
         }
 
         /// <summary>
