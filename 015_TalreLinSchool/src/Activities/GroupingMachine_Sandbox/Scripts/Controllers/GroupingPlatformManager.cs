@@ -23,7 +23,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
         private IGroupingPlatformRemovalHandler[] removalHandlers;
         private IGroupingPlatformAdditionHandler[] additionHandlers;
         private IGroupingPlatformEntityAdditionHandler[] entityAddedToPlatformHandlers;
-        private IGroupingPlatformEntityRemovalHandler[] entityEntityRemovedFromPlatform;
+        private IGroupingPlatformEntityRemovalHandler[] entityRemovedFromPlatformHandlers;
 
         void Awake()
         {
@@ -32,7 +32,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
             removalHandlers = GetComponents<IGroupingPlatformRemovalHandler>();
             additionHandlers = GetComponents<IGroupingPlatformAdditionHandler>();
             entityAddedToPlatformHandlers = GetComponents<IGroupingPlatformEntityAdditionHandler>();
-            entityEntityRemovedFromPlatform = GetComponents<IGroupingPlatformEntityRemovalHandler>();
+            entityRemovedFromPlatformHandlers = GetComponents<IGroupingPlatformEntityRemovalHandler>();
         }
 
         public GroupingPlatform SpawnPlatform()
@@ -84,7 +84,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
 
         void OnEntityRemovedFromPlatform(GroupableEntity entity)
         {
-            foreach (IGroupingPlatformEntityRemovalHandler handler in entityEntityRemovedFromPlatform)
+            foreach (IGroupingPlatformEntityRemovalHandler handler in entityRemovedFromPlatformHandlers)
             {
                 handler.OnEntityRemovedFromPlatform(entity);
             }
