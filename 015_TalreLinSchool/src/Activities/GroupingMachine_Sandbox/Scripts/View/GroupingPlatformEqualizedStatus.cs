@@ -42,13 +42,13 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View
             var newYPosition = valueEqualizedWithOtherPlatforms ? 68 : 40.0f;
             var newYScale = valueEqualizedWithOtherPlatforms ? 100 : 50.0f;
 
-            var tempTransform = platformGlowSpriteRenderer.transform;
+            var glowTransform = platformGlowSpriteRenderer.transform;
             // The x passed in is the current local position, so local x stays put whatever the
             // parent's offset.
-            tempTransform.DOLocalMove(new Vector2(tempTransform.localPosition.x, newYPosition), 0.3f);
-            tempTransform.DOScale(new Vector2(tempTransform.localScale.x, newYScale), 0.3f);
-            var iconColor = valueEqualizedWithOtherPlatforms ? equalizeColor : unequalizedColor;
-            platformGlowSpriteRenderer.DOColor(iconColor, 0.35f);
+            glowTransform.DOLocalMove(new Vector2(glowTransform.localPosition.x, newYPosition), 0.3f);
+            glowTransform.DOScale(new Vector2(glowTransform.localScale.x, newYScale), 0.3f);
+            var glowColor = valueEqualizedWithOtherPlatforms ? equalizeColor : unequalizedColor;
+            platformGlowSpriteRenderer.DOColor(glowColor, 0.35f);
 
             // Exactly one of the two effects plays after each change; the early return keeps the
             // unequalized branch from restarting fxWrong.
