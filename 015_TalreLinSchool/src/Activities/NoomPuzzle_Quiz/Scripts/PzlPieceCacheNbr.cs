@@ -24,7 +24,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
             m_Txt.text = _pzl.Value + "";
             m_Txt.transform.position = center;
 
-            Vector3 dir = Vector3.zero;
+            Vector3 nearestPnt = Vector3.zero;
             float dist = float.PositiveInfinity;
             for(int i = 0;i < _pzl.LPnt.Count; i++)
             {
@@ -32,11 +32,11 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
                 if(d < dist)
                 {
                     dist = d;
-                    dir = _pzl.LPnt[i];
+                    nearestPnt = _pzl.LPnt[i];
                 }
             }
-            dir.z = -1;
-            m_Txt.transform.position = dir;
+            nearestPnt.z = -1;
+            m_Txt.transform.position = nearestPnt;
         }
 
         protected override Vector3 ComputeCAcheCenter()
