@@ -72,7 +72,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
             return pzl;
         }
 
-        private List<Vector2> GetSubL(Vector2 _start, Texture2D _tex, out Color _color, List<Vector2> _lPzP, int _maxSize = -1)
+        private List<Vector2> GetSubL(Vector2 _start, Texture2D _tex, out Color _color, List<Vector2> _lPntUnavailable, int _maxSize = -1)
         {
             List<Vector2> LPnt = new List<Vector2>();
             //read start pixel color
@@ -81,7 +81,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
 
             LPnt.Add(_start);
             //Test Near -> Recursif
-            ParseTex(ref LPnt, _start, c, _tex, _lPzP, _maxSize);
+            ParseTex(ref LPnt, _start, c, _tex, _lPntUnavailable, _maxSize);
 
             return LPnt;
         }
@@ -89,38 +89,38 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
         /// <summary>
         /// Recursive four-way flood fill; a large region recurses once per pixel and can run deep.
         /// </summary>
-        private void ParseTex(ref List<Vector2> _lPnt, Vector2 _center, Color _col, Texture2D _tex, List<Vector2> _lPzP, int _maxSize = -1)
+        private void ParseTex(ref List<Vector2> _lPnt, Vector2 _center, Color _col, Texture2D _tex, List<Vector2> _lPntUnavailable, int _maxSize = -1)
         {
             //Compute ColorPoint sur le pixel de gauche
             var tst = _center + new Vector2(-1, 0);
-            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPzP, _maxSize);
+            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPntUnavailable, _maxSize);
 
             //Compute ColorPoint sur le pixel de droite
             tst = _center + new Vector2(1, 0);
-            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPzP, _maxSize);
+            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPntUnavailable, _maxSize);
 
             //Compute ColorPoint sur le pixel du haut
             tst = _center + new Vector2(0, 1);
-            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPzP, _maxSize);
+            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPntUnavailable, _maxSize);
 
             //Compute ColorPoint sur le pixel du bas
             tst = _center + new Vector2(0, -1);
-            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPzP, _maxSize);
+            ParseTex_LL(ref _lPnt, tst, _col, _tex, _lPntUnavailable, _maxSize);
         }
 
-        private void ParseTex_LL(ref List<Vector2> _lPnt, Vector2 _pos, Color _col, Texture2D _tex, List<Vector2> _lPzP, int _maxSize = -1)
+        private void ParseTex_LL(ref List<Vector2> _lPnt, Vector2 _pos, Color _col, Texture2D _tex, List<Vector2> _lPntUnavailable, int _maxSize = -1)
         {
             //If maxSize is designated
             if (_maxSize <= 0 || _lPnt.Count < _maxSize)
             {
                 //If the point is not inside already other puzzlepiece, we test it
-                if (!_lPnt.Contains(_pos) && !_lPzP.Contains(_pos))
+                if (!_lPnt.Contains(_pos) && !_lPntUnavailable.Contains(_pos))
                 {
                     //if the color is the same, we test new pixels near this one
                     if (TestColor_LL(_pos, _col, _tex) == true)
                     {
                         _lPnt.Add(_pos);
-                        ParseTex(ref _lPnt, _pos, _col, _tex, _lPzP, _maxSize);
+                        ParseTex(ref _lPnt, _pos, _col, _tex, _lPntUnavailable, _maxSize);
                     }
                 }
             }
