@@ -36,16 +36,16 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script
         {
             // Block update speed. The second argument passed to each block is three times this
             // value.
-            float _max = m_Speed;
+            float _speed = m_Speed;
             if (m_FallFast)
-                _max = m_SpeedMax;
+                _speed = m_SpeedMax;
 
             // Whether the bar was moving before this frame's block update. A landing counts as an
             // impact only when it follows movement.
             bool wasMoving = IsMoving();
             for (int idblock = 0; idblock < m_LBlock.Count; idblock++)
             {
-                m_LBlock[idblock].Update(_max, _max*3);
+                m_LBlock[idblock].Update(_speed, _speed*3);
             }
 
 
