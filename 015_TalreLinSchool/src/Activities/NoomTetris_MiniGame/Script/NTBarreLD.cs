@@ -37,7 +37,7 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script {
 
 		public NTBarreBase CreateNewBarre() {
 			int size;
-			bool _WayDown;
+			bool _OnRight;
 			int Level;
 
 			// Random.Range with ints excludes the upper bound, so _Type is 0..10: values 0-1 give
@@ -56,9 +56,9 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script {
 					Level = Mathf.Min(ScNoomTetris.Inst.m_ResultCounter + 4, 6);
 					size = UnityEngine.Random.Range(2, Level);
 					// Range(1, 3) returns 1 or 2, so each direction has an even chance.
-					_WayDown = UnityEngine.Random.Range(1, 3) == 1;
+					_OnRight = UnityEngine.Random.Range(1, 3) == 1;
 					// Expand bars always start at column 4 rather than using StartJ.
-					return new NTBarreExpand(0, 4, size, _WayDown, m_ModelBlock, m_ModelExpand, m_Grid, NTColor.GetColorNoom(size), instantiator);
+					return new NTBarreExpand(0, 4, size, _OnRight, m_ModelBlock, m_ModelExpand, m_Grid, NTColor.GetColorNoom(size), instantiator);
 				}
 			}
 		}
@@ -95,19 +95,19 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script {
 
 		public NTBarreBase CreateNewMiddleBarre() {
 			int size = UnityEngine.Random.Range(1, 6);
-			bool _WayDown = UnityEngine.Random.Range(1, 3) == 1;
+			bool _OnRight = UnityEngine.Random.Range(1, 3) == 1;
 			int _Rand = UnityEngine.Random.Range(0, 7);
 			if (_Rand < 2) return new NTBarreBase(0, StartJ(size), size, m_ModelBlock, m_Grid, NTColor.GetColorNoom(size), instantiator);
 			if (_Rand < 4) return new NTBarreDouble(0, StartJ(size), size, m_ModelBlock, m_Grid, NTColor.GetColorNoom(size), instantiator);
-			return new NTBarreExpand(0, StartJ(size), size, _WayDown, m_ModelBlock, m_ModelExpand, m_Grid, NTColor.GetColorNoom(size), instantiator);
+			return new NTBarreExpand(0, StartJ(size), size, _OnRight, m_ModelBlock, m_ModelExpand, m_Grid, NTColor.GetColorNoom(size), instantiator);
 		}
 
 		public NTBarreBase CreateNewDifficultBarre() {
 			int size = UnityEngine.Random.Range(5, 7);
-			bool _WayDown = UnityEngine.Random.Range(1, 3) == 1;
+			bool _OnRight = UnityEngine.Random.Range(1, 3) == 1;
 			int _Rand = UnityEngine.Random.Range(0, 4);
 			if (_Rand < 2) return new NTBarreBase(0, StartJ(size), size, m_ModelBlock, m_Grid, NTColor.GetColorNoom(size), instantiator);
-			return new NTBarreExpand(0, StartJ(size), size, _WayDown, m_ModelBlock, m_ModelExpand, m_Grid, NTColor.GetColorNoom(size), instantiator);
+			return new NTBarreExpand(0, StartJ(size), size, _OnRight, m_ModelBlock, m_ModelExpand, m_Grid, NTColor.GetColorNoom(size), instantiator);
 		}
 
 		/// <summary>
