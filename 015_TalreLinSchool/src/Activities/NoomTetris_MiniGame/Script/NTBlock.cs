@@ -53,9 +53,9 @@ namespace TalreLin.School.Activities.NoomTetris_MiniGame.Script {
 				// Each frame shrinks the scale towards zero by at most half the remaining gap;
 				// below 0.05 the block becomes Dead and stops moving.
 				float _Step = Mathf.Min(Time.deltaTime * 5f, 0.5f);
-				Vector3 _TargetScale = m_GameObject.transform.localScale;
-				_TargetScale = _TargetScale * (1 - _Step) + m_TargetScale * _Step;
-				m_GameObject.transform.localScale = _TargetScale;
+				Vector3 _Scale = m_GameObject.transform.localScale;
+				_Scale = _Scale * (1 - _Step) + m_TargetScale * _Step;
+				m_GameObject.transform.localScale = _Scale;
 				if (m_GameObject.transform.localScale.x < 0.05f) m_State = State.Dead;
 			}
 			if (m_State == State.Dead) return;
