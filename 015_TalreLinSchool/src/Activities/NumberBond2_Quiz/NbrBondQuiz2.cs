@@ -70,12 +70,12 @@ namespace TalreLin.School.Activities.NumberBond2_Quiz {
 
             base.StartInternal();
 
-            Vector3 groundPos = m_BoxPacker.transform.localScale;
+            Vector3 packerScale = m_BoxPacker.transform.localScale;
             // Sets the packer width to 80% of the visible world width. Example: orthographic size
             // 5 and aspect 1.6 give 5 * 2 * 1.6 = 16 units, so the width becomes 12.8.
-            groundPos.x = Camera.main.orthographicSize * 2 * Camera.main.aspect;
-            groundPos.x *= 0.8f;
-            m_BoxPacker.transform.localScale = groundPos;
+            packerScale.x = Camera.main.orthographicSize * 2 * Camera.main.aspect;
+            packerScale.x *= 0.8f;
+            m_BoxPacker.transform.localScale = packerScale;
         }
 
         private void InitClavier() {
