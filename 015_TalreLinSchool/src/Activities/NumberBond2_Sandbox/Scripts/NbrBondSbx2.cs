@@ -328,11 +328,9 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 		{
 			int OUT = 0;
 
-			var _ptn = _pos;
-
 			if (_verticale)
 			{
-				if (_ptn.x >= 0)
+				if (_pos.x >= 0)
 				{
 					OUT = 1;
 				}
@@ -343,7 +341,7 @@ namespace TalreLin.School.Activities.NumberBond2_Sandbox.Scripts
 			}
 			else
 			{
-				if (_ptn.y >= 0)
+				if (_pos.y >= 0)
 				{
 					OUT = 1;
 				}
