@@ -409,16 +409,16 @@ namespace TalreLin.School.Activities.NumberBond3_Quiz
         /// The hidden value's display produces a clickable ghost slot; the others produce a counter
         /// showing their value.
         /// </summary>
-        ActionBase AnimStartOneNoom(int Val, NumberBondKeyboardController _Dsp, int WhichOrder, ref Clickable3D clickableGhost, float duration)
+        ActionBase AnimStartOneNoom(int Val, NumberBondKeyboardController _Dsp, int WhichSide, ref Clickable3D clickableGhost, float duration)
         {
             ActionBase action;
             if (currentKeybordableBond == _Dsp)
             {
-                action = ShowGhost_LL(Val, _Dsp.transform.position, GetBondPos(Val, WhichOrder), out clickableGhost, duration);
+                action = ShowGhost_LL(Val, _Dsp.transform.position, GetBondPos(Val, WhichSide), out clickableGhost, duration);
             }
             else
             {
-                action = AnimVerif_LL(Val, _Dsp.transform.position, GetBondPos(Val, WhichOrder), duration);
+                action = AnimVerif_LL(Val, _Dsp.transform.position, GetBondPos(Val, WhichSide), duration);
             }
             return action;
         }
