@@ -258,18 +258,18 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
                 m_EquationIsADouble = true;
             }
 
-            List<NbrBondEqt> lLeftEqt = new List<NbrBondEqt>();
-            lLeftEqt.Add(numberBondEqts[0]);
+            List<NbrBondEqt> lMainEqt = new List<NbrBondEqt>();
+            lMainEqt.Add(numberBondEqts[0]);
             if (!m_EquationIsADouble)
             {
-                lLeftEqt.Add(numberBondEqts[1]);
+                lMainEqt.Add(numberBondEqts[1]);
             }
 
-            List<NbrBondEqt> lRightEqt = new List<NbrBondEqt>();
-            lRightEqt.Add(numberBondEqts[2]);
+            List<NbrBondEqt> lLeftEqt = new List<NbrBondEqt>();
+            lLeftEqt.Add(numberBondEqts[2]);
 
-            List<NbrBondEqt> lMainEqt = new List<NbrBondEqt>();
-            lMainEqt.Add(numberBondEqts[3]);
+            List<NbrBondEqt> lRightEqt = new List<NbrBondEqt>();
+            lRightEqt.Add(numberBondEqts[3]);
 
             // The single valuable is the whole and goes on the main disk with slots 0 and 1; the
             // two parts go on the left and right disks.
@@ -279,22 +279,22 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
                 vlbLinkedToLeft = lWrongPaths[0];
                 vlbLinkedToRight = lWrongPaths[1];
 
-                m_DVlbEqt.Add(lCorrectPaths[0], lLeftEqt);
-                m_DVlbEqt.Add(lWrongPaths[0], lRightEqt);
-                // In a double the second part shares the right-disk list, so both equal parts lead
+                m_DVlbEqt.Add(lCorrectPaths[0], lMainEqt);
+                m_DVlbEqt.Add(lWrongPaths[0], lLeftEqt);
+                // In a double the second part shares the left-disk list, so both equal parts lead
                 // to the same equation.
-                m_DVlbEqt.Add(lWrongPaths[1], m_EquationIsADouble ? lRightEqt : lMainEqt);
+                m_DVlbEqt.Add(lWrongPaths[1], m_EquationIsADouble ? lLeftEqt : lRightEqt);
 
-                lLeftEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[0]));
+                lMainEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[0]));
                 if (!m_EquationIsADouble)
                 {
-                    lLeftEqt[1].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[0]));
+                    lMainEqt[1].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[0]));
                 }
 
-                lRightEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[0]));
+                lLeftEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[0]));
                 if (!m_EquationIsADouble)
                 {
-                    lMainEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[1]));
+                    lRightEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[1]));
                 }
             }
             else
@@ -303,20 +303,20 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
                 vlbLinkedToLeft = lCorrectPaths[0];
                 vlbLinkedToRight = lCorrectPaths[1];
 
-                m_DVlbEqt.Add(lWrongPaths[0], lLeftEqt);
-                m_DVlbEqt.Add(lCorrectPaths[0], lRightEqt);
-                m_DVlbEqt.Add(lCorrectPaths[1], m_EquationIsADouble ? lRightEqt : lMainEqt);
+                m_DVlbEqt.Add(lWrongPaths[0], lMainEqt);
+                m_DVlbEqt.Add(lCorrectPaths[0], lLeftEqt);
+                m_DVlbEqt.Add(lCorrectPaths[1], m_EquationIsADouble ? lLeftEqt : lRightEqt);
 
-                lLeftEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[0]));
+                lMainEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[0]));
                 if (!m_EquationIsADouble)
                 {
-                    lLeftEqt[1].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[0]));
+                    lMainEqt[1].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lWrongPaths[0]));
                 }
 
-                lRightEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[0]));
+                lLeftEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[0]));
                 if (!m_EquationIsADouble)
                 {
-                    lMainEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[1]));
+                    lRightEqt[0].SetLAnswer(m_CurrentModel.ComputeLSzEqt(lCorrectPaths[1]));
                 }
             }
 
@@ -325,12 +325,12 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
             // carries over.
             if (!m_EquationIsADouble)
             {
-                lLeftEqt[0].AddLinkedEqt(lLeftEqt[1]);
-                lLeftEqt[1].AddLinkedEqt(lLeftEqt[0]);
+                lMainEqt[0].AddLinkedEqt(lMainEqt[1]);
+                lMainEqt[1].AddLinkedEqt(lMainEqt[0]);
             }
             else
             {
-                lLeftEqt[0].ClearLinkedEqt();
+                lMainEqt[0].ClearLinkedEqt();
             }
 
             TextMain.SetValue(vlbLinkedToMain.Value.ToString());
