@@ -149,30 +149,30 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
 
             // Corners of the bounds box; the four segments below are its bottom, left, right and
             // top edges.
-            Vector2 Left = new Vector2(bnds.min.x, bnds.min.y);
-            Vector2 Right = new Vector2(bnds.min.x + bnds.size.x, bnds.min.y);
-            Vector2 Down = new Vector2(bnds.min.x, bnds.min.y + bnds.size.y);
-            Vector2 Up = new Vector2(bnds.min.x + bnds.size.x, bnds.min.y + bnds.size.y);
+            Vector2 BottomLeft = new Vector2(bnds.min.x, bnds.min.y);
+            Vector2 BottomRight = new Vector2(bnds.min.x + bnds.size.x, bnds.min.y);
+            Vector2 TopLeft = new Vector2(bnds.min.x, bnds.min.y + bnds.size.y);
+            Vector2 TopRight = new Vector2(bnds.min.x + bnds.size.x, bnds.min.y + bnds.size.y);
 
             Vector2 Vec = Vector2.zero;
             bool intersect = false;
 
-            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, Left, Right))
+            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, BottomLeft, BottomRight))
             {
                 DistMin = Mathf.Min(DistMin, Vector2.Distance(Pos, Vec));
                 intersect = true;
             }
-            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, Left, Down))
+            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, BottomLeft, TopLeft))
             {
                 DistMin = Mathf.Min(DistMin, Vector2.Distance(Pos, Vec));
                 intersect = true;
             }
-            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, Up, Right))
+            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, TopRight, BottomRight))
             {
                 DistMin = Mathf.Min(DistMin, Vector2.Distance(Pos, Vec));
                 intersect = true;
             }
-            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, Up, Down))
+            if (GeometryUtil.IntersectSegmentSegment(ref Vec, Pos, Center, TopRight, TopLeft))
             {
                 DistMin = Mathf.Min(DistMin, Vector2.Distance(Pos, Vec));
                 intersect = true;
