@@ -140,10 +140,10 @@ namespace TalreLin.School.Activities.NumberBond3_Sandbox
         /// centre. When the segment crosses no edge the point is inside the box, so the result is
         /// 0.
         /// </summary>
-        protected virtual float DstToNums(GameObject _pzl, Vector3 _pos)
+        protected virtual float DstToNums(GameObject _go, Vector3 _pos)
         {
             float DistMin = Mathf.Infinity;
-            var bnds = GameObjectExtension.BoundsRender(_pzl);
+            var bnds = GameObjectExtension.BoundsRender(_go);
             Vector2 Center = bnds.center;
             Vector2 Pos = _pos;
 
