@@ -134,8 +134,8 @@ namespace TalreLin.School.Activities.NumberBond4_Quiz
             ActionDelegate TmpWar = new ActionDelegate();
             TmpWar.StartActionEvent += WrongAnswer;
 
-            ActionDelegate TmpStOFFErr = new ActionDelegate();
-            TmpStOFFErr.StartActionEvent += () =>
+            ActionDelegate TmpShowErr = new ActionDelegate();
+            TmpShowErr.StartActionEvent += () =>
             {
                 errorNotifier.DisplayError();
                 _key.ShowErrorState();
@@ -143,7 +143,7 @@ namespace TalreLin.School.Activities.NumberBond4_Quiz
 
             tmpAct.AddAction(TmpWar);
             tmpAct.AddAction(new ActionWait(0.5f));
-            tmpAct.AddAction(TmpStOFFErr);
+            tmpAct.AddAction(TmpShowErr);
 
             return tmpAct;
         }
