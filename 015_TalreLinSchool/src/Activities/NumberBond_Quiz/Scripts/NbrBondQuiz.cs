@@ -166,9 +166,9 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
                 lineRendererLeft.SetPosition(0, lineRendererLeft.transform.position);
                 if (isLineRendererLeftDoted)
                 {
-                    Vector2 charge = lineRendererLeft.material.mainTextureOffset;
-                    charge.x -= Time.deltaTime;
-                    lineRendererLeft.material.mainTextureOffset = charge;
+                    Vector2 texOffset = lineRendererLeft.material.mainTextureOffset;
+                    texOffset.x -= Time.deltaTime;
+                    lineRendererLeft.material.mainTextureOffset = texOffset;
                     if (UnityEngine.Vector2.Distance(lineRendererLeft.GetPosition(1), lineRendererLeft.transform.position) < switchDistance)
                     {
                         lineRendererLeft.material = continuousLine;
@@ -189,9 +189,9 @@ namespace TalreLin.School.Activities.NumberBond_Quiz.Scripts
                 lineRendererRight.SetPosition(0, lineRendererRight.transform.position);
                 if (isLineRendererRightDoted)
                 {
-                    Vector2 charge = lineRendererRight.material.mainTextureOffset;
-                    charge.x -= Time.deltaTime;
-                    lineRendererRight.material.mainTextureOffset = charge;
+                    Vector2 texOffset = lineRendererRight.material.mainTextureOffset;
+                    texOffset.x -= Time.deltaTime;
+                    lineRendererRight.material.mainTextureOffset = texOffset;
                     if (UnityEngine.Vector2.Distance(lineRendererRight.GetPosition(1), lineRendererRight.transform.position) < switchDistance)
                     {
                         lineRendererRight.material = continuousLine;
