@@ -525,10 +525,10 @@ namespace TalreLin.School.Activities.NumberBond_Sandbox.Scripts {
         {
             float initLocalScale = objectToTransform.transform.localScale.x;
             Vector3 initLocalPositoin = objectToTransform.transform.localPosition;
-            float timer = Time.time;
-            while (Time.time - timer < time)
+            float startTime = Time.time;
+            while (Time.time - startTime < time)
             {
-                float t = (Time.time - timer) / time;
+                float t = (Time.time - startTime) / time;
                 objectToTransform.localScale = Vector3.one * Mathf.Lerp(initLocalScale, targetLocalScale, t);
                 objectToTransform.localPosition = Vector3.Lerp(initLocalPositoin, targetLocalPosition, t);
                 yield return null;
