@@ -110,36 +110,36 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
         /// </summary>
         private void PrepareClavierFor_AskTotalNumber()
         {
-            TouchClone[] components = this.m_Clavier.GetComponentsInChildren<TouchClone>();
-            for (int i = 0; i < components.Length; i++)
+            TouchClone[] touchClones = this.m_Clavier.GetComponentsInChildren<TouchClone>();
+            for (int i = 0; i < touchClones.Length; i++)
             {
-                TouchClone clone = components[i];
-                GameObject gameObject = clone.gameObject;
+                TouchClone touchClone = touchClones[i];
+                GameObject keyObject = touchClone.gameObject;
                 // Destroy is deferred to the end of the frame, so the old box collider and the new
                 // trigger sphere both exist until then.
-                UnityEngine.Object.Destroy(gameObject.GetComponent<BoxCollider>());
-                SphereCollider sphereCollider = gameObject.AddComponent<SphereCollider>();
+                UnityEngine.Object.Destroy(keyObject.GetComponent<BoxCollider>());
+                SphereCollider sphereCollider = keyObject.AddComponent<SphereCollider>();
                 sphereCollider.radius = 0.5f;
                 sphereCollider.isTrigger = true;
-                Touchable component = clone.GetComponent<Touchable>();
+                Touchable touchable = touchClone.GetComponent<Touchable>();
                 // Clear the clone listener and the touch handlers before adding new ones, so
                 // handlers from earlier state changes do not stack.
-                clone.m_EvtCloned.RemoveAllListeners();
-                component.m_TouchDown = null;
-                component.m_TouchDown += delegate ()
+                touchClone.m_EvtCloned.RemoveAllListeners();
+                touchable.m_TouchDown = null;
+                touchable.m_TouchDown += delegate ()
                 {
                     // The state is checked when the touch happens, not when the handler is added,
                     // because the handler stays on the key.
                     if (this.m_State == ScNumberCut_Sandbox.State.AskTotalNumber)
                     {
-                        ValuableNumbers componentRecu = clone.gameObject.GetComponentRecu<ValuableNumbers>();
+                        ValuableNumbers valuableNumbers = touchClone.gameObject.GetComponentRecu<ValuableNumbers>();
                         // Key values are stored as floats and rounded to the nearest whole number.
-                        SetTotalNumber(Mathf.RoundToInt(componentRecu.Value));
+                        SetTotalNumber(Mathf.RoundToInt(valuableNumbers.Value));
                         this.SetState_DoDecomposition();
                     }
                 };
                 // A zero drag axis keeps keys in place while the learner is picking a total.
-                clone.GetComponent<Dragable>().m_DragAxis = new UnityEngine.Vector3(0f, 0f, 0f);
+                touchClone.GetComponent<Dragable>().m_DragAxis = new UnityEngine.Vector3(0f, 0f, 0f);
             }
         }
 
@@ -149,18 +149,18 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
         /// </summary>
         private void PrepareClavierFor_DoDecomposition()
         {
-            TouchClone[] components = this.m_Clavier.GetComponentsInChildren<TouchClone>();
-            for (int i = 0; i < components.Length; i++)
+            TouchClone[] touchClones = this.m_Clavier.GetComponentsInChildren<TouchClone>();
+            for (int i = 0; i < touchClones.Length; i++)
             {
-                TouchClone clone = components[i];
-                TouchClone encapsulatedTouchClone = clone;
+                TouchClone touchClone = touchClones[i];
+                TouchClone encapsulatedTouchClone = touchClone;
                 UnityEngine.Object.Destroy(encapsulatedTouchClone.GetComponent<BoxCollider>());
                 SphereCollider sphereCollider = encapsulatedTouchClone.gameObject.AddComponent<SphereCollider>();
                 sphereCollider.radius = 0.5f;
                 sphereCollider.isTrigger = true;
 
-                clone.m_EvtCloned.RemoveAllListeners();
-                clone.m_EvtCloned.AddListener((GameObject clonedObject) =>
+                touchClone.m_EvtCloned.RemoveAllListeners();
+                touchClone.m_EvtCloned.AddListener((GameObject clonedObject) =>
                 {
                     if (this.m_State == ScNumberCut_Sandbox.State.DoDecomposition)
                     {
@@ -180,17 +180,17 @@ namespace TalreLin.School.Activities.NumberCut_Sandbox
                         clonedObject.GetComponent<ValuableContainer>().StartCoroutine(Feedback_Coroutine(clonedObject));
                     }
                 });
-                Touchable component = clone.GetComponent<Touchable>();
-                component.m_TouchDown = null;
-                component.m_TouchDown += delegate ()
+                Touchable touchable = touchClone.GetComponent<Touchable>();
+                touchable.m_TouchDown = null;
+                touchable.m_TouchDown += delegate ()
                 {
                     if (this.m_State == ScNumberCut_Sandbox.State.DoDecomposition)
                     {
                         // A tap with no drag shows the guide lines only briefly.
-                        encapsulatedTouchClone.StartCoroutine(FeedbackTimed_Coroutine(clone.gameObject));
+                        encapsulatedTouchClone.StartCoroutine(FeedbackTimed_Coroutine(touchClone.gameObject));
                     }
                 };
-                clone.GetComponent<Dragable>().m_DragAxis = new UnityEngine.Vector3(1f, 1f, 0f);
+                touchClone.GetComponent<Dragable>().m_DragAxis = new UnityEngine.Vector3(1f, 1f, 0f);
             }
         }
 
