@@ -82,16 +82,16 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
                 string valueable = AppUtils.GetElt(lValue, false);
                 m_LCard.Add(CreateCard(m_VlbBk.GetElement(valueable), spot));
 
-                int noStar = 5;
+                int starThreshold = 5;
                 if (config.Mode == 0)
-                    noStar = 12;
+                    starThreshold = 12;
                 else if (config.Mode == 2)
-                    noStar = 0;
+                    starThreshold = 0;
 
                 // Random.Range(0, 11) yields 0..10, so the threshold sets the chance of a star: 5
                 // gives 6 in 11, 12 never, 0 always. Mode 0 means no stars, Mode 2 means every
                 // spot gets one, any other Mode about half.
-                if (UnityEngine.Random.Range(0, 11) >= noStar)
+                if (UnityEngine.Random.Range(0, 11) >= starThreshold)
                 {
                     m_LCard[i].ShowStar(false);
                     GameObject star = instantiator.InstantiatePrefab(m_StarPrefab);
