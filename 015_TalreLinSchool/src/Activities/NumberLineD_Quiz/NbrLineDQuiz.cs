@@ -422,7 +422,7 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			EndPos.z-=1;
 			// The travel time scales with distance, 0.075 seconds per local unit, so far cards do
 			// not move faster.
-			float dist = Vector3.Distance(StartPos, EndPos)*0.075f;
+			float duration = Vector3.Distance(StartPos, EndPos)*0.075f;
 
 			_cd.transform.localPosition = StartPos;
 
@@ -431,7 +431,7 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			ActIntScl.m_UpdateValue += ()=> { _cd.transform.localScale = ActIntScl.GetValue();};
 
 			// Push position
-			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, StartPos, EndPos, dist);
+			ActionInterpolateVec3 ActIntPos = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadInOut, StartPos, EndPos, duration);
 			ActIntPos.m_UpdateValue += ()=> { _cd.transform.localPosition = ActIntPos.GetValue();};
 
 			ActionInterpolateVec3 ActIntScl2 = new ActionInterpolateVec3(VALROVIA.Core.Math.Ease.QuadOut, Vector3.one, Vector3.one*0.175f, 0.35f);
