@@ -326,8 +326,8 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 		void FillNbrline(CardNbrLine _card)
 		{
 			int  valCd   = _card.IntValue;
-			int  hasSpot = Mathf.Clamp(m_NbrLine.GetValueFromWorldPos(_card.transform.position), 1, m_NbrLine.Range());
-			bool isVal   = valCd == hasSpot;
+			int  spot = Mathf.Clamp(m_NbrLine.GetValueFromWorldPos(_card.transform.position), 1, m_NbrLine.Range());
+			bool isVal   = valCd == spot;
 
 			// A card whose star is hidden is right only when a star for its value is still on the
 			// line, so placing the same value twice after the star is collected counts as wrong.
@@ -337,7 +337,7 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			if (isVal) 	// Cas ou la valeur est la bonne
 				ComputeWin();
 			else	   	// Cas ou la valeur est mauvaise
-				ComputeLoose(valCd,hasSpot);
+				ComputeLoose(valCd,spot);
 		}
 
 		// Ne pass AddStep 2 fois !
