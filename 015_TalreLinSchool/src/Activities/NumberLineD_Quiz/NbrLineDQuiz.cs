@@ -539,10 +539,10 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			WinActSerie.AddAction(()=> m_NbrLine.m_IsFilling = true);
 
 			// Créer l'étoile
-			GameObject cfoolStar=instantiator.InstantiatePrefab(m_StarPrefab);
-			cfoolStar.transform.position = new Vector3(0,0,-5);
-			cfoolStar.transform.localScale = Vector3.one*4;
-			cfoolStar.SetActive(false);
+			GameObject rewardStar=instantiator.InstantiatePrefab(m_StarPrefab);
+			rewardStar.transform.position = new Vector3(0,0,-5);
+			rewardStar.transform.localScale = Vector3.one*4;
+			rewardStar.SetActive(false);
  
 			// La carte est a sa place
 			WinActSerie.AddAction(ActCardInNbrLine(m_CurrentCard, Value));
@@ -565,7 +565,7 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 			}
  
 			// Lance l'action
-			WinActSerie.AddAction(new ActionInsertActionArg<CardNbrLine,GameObject>(ActStartWin,m_CurrentCard, cfoolStar));
+			WinActSerie.AddAction(new ActionInsertActionArg<CardNbrLine,GameObject>(ActStartWin,m_CurrentCard, rewardStar));
 
 
 			// Action de fin !
