@@ -580,13 +580,13 @@ namespace TalreLin.School.Activities.NumberLineD_Quiz
 		private ActionBase ActCardInNbrLine(CardNbrLine _cd, int _value)
 		{
 			ActionSerie ActCNbrServi = new ActionSerie();
-			GameObject goKylume = m_NbrLine.GetBxFromValue(_value).gameObject;
-			_cd.transform.parent = goKylume.transform;
+			GameObject goBox = m_NbrLine.GetBxFromValue(_value).gameObject;
+			_cd.transform.parent = goBox.transform;
 
 			// Reads the start from m_CurrentCard rather than _cd, so both must be the same card
 			// when this is built.
-			Vector3 StartPos = goKylume.transform.InverseTransformPoint(m_CurrentCard.transform.position);
-			Vector3 EndPos = goKylume.transform.InverseTransformPoint(m_NbrLine.GetSlot(_value).transform.position);
+			Vector3 StartPos = goBox.transform.InverseTransformPoint(m_CurrentCard.transform.position);
+			Vector3 EndPos = goBox.transform.InverseTransformPoint(m_NbrLine.GetSlot(_value).transform.position);
 			Vector3 startScale = _cd.transform.localScale;
 			Vector3 endScale = Vector3.one * 0.175f;
 
