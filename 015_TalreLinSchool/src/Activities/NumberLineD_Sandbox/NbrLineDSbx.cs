@@ -403,9 +403,8 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
             if (m_TchMgr.CurrentState == MultiTouchMgr.TouchState.Drag && m_TchMgr.CurrentTouchable != null &&
                 m_TchMgr.CurrentTouchable.GetRoot().gameObject.GetComponentRecu<ValuableBase>() != null)
             {
-                ValuableBase t_CurrentVlb = m_TchMgr.CurrentTouchable.GetRoot().gameObject
+                m_CurrentVlb = m_TchMgr.CurrentTouchable.GetRoot().gameObject
                     .GetComponent<ValuableBase>();
-                m_CurrentVlb = t_CurrentVlb;
             }
 
             // Nothing is shown while the line is unstable or while the rubber is active.
