@@ -231,8 +231,8 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
       act_Init.StartActionEvent += () => {
 
         // indice dans le pii, le 10 de 1 10.
-        var GetFirstBoxPositionIndex = m_Reverse ? 1 :(int)m_NbrLine.Value ;
-        var posStart = m_NbrLine.GetSlot(GetFirstBoxPositionIndex).transform.position;
+        var firstBoxPositionIndex = m_Reverse ? 1 :(int)m_NbrLine.Value ;
+        var posStart = m_NbrLine.GetSlot(firstBoxPositionIndex).transform.position;
         SetLasers(m_CurrentValue, posStart, m_Reverse);
         // Here the card drops to zero at once, since all lasers fire together, rather than
         // counting down one unit at a time.
