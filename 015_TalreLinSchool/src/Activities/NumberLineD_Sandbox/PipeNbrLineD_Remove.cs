@@ -64,22 +64,22 @@ namespace TalreLin.School.Activities.NumberLineD_Sandbox
         // Captured once here; every removal loop below runs this many steps, even if the card
         // changes during the animation.
         m_CurrentValue = GetValuableIntValue();
-        var vo = new ActionSerie();
-        vo.AddAction( ActScaleVlb() );
+        var act = new ActionSerie();
+        act.AddAction( ActScaleVlb() );
 
         // remplissage en cours.
         m_NbrLine.m_IsFilling = true;
         // Laser mode takes priority, so m_SmartMode is only read when m_LaserMode is false.
         if(m_LaserMode){
-          vo.AddAction( RemoveVlb_Laser());
+          act.AddAction( RemoveVlb_Laser());
         }
         else if(m_SmartMode == false){
-          vo.AddAction( RemoveVlb() );
+          act.AddAction( RemoveVlb() );
         }
         else{
-          vo.AddAction( RemoveVlb_Smart() );
+          act.AddAction( RemoveVlb_Smart() );
         }
-        m_ActMgr.Add(vo);
+        m_ActMgr.Add(act);
       }
     }
 
