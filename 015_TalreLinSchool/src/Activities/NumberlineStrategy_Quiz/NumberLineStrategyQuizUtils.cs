@@ -43,13 +43,13 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Quiz
       List<NumberLinePoint> numberLinePointList = new List<NumberLinePoint>();
       if (!string.IsNullOrEmpty(_conf.LockedPoints))
       {
-        string[] strArray = _conf.LockedPoints.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-        for (int index = 0; index < strArray.Length; ++index)
+        string[] lockedValues = _conf.LockedPoints.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+        for (int index = 0; index < lockedValues.Length; ++index)
         {
           double result = 0.0;
           // Parsing uses the current culture, so the decimal separator depends on the device
           // locale.
-          if (double.TryParse(strArray[index], out result))
+          if (double.TryParse(lockedValues[index], out result))
           {
             NumberLinePoint point = NumberLineUtils.CreateNumberLinePointFromValue(result);
             numberLinePointList.Add(point);
