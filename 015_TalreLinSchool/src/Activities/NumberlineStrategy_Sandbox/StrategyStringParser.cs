@@ -78,10 +78,10 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox
         {
           // Points[1] is the result of the first path; for "12-5" it is 7, giving "12-7", "7+5"
           // and "5+7".
-          string roundingCorrection = result[0].Points[1].FullValue.ToString(CultureInfo.InvariantCulture);
-          result.Add(GenerateData(GenerateTokens(string.Format("{0}{1}{2}", tokens[0], tokens[1], roundingCorrection))));
-          result.Add(GenerateData(GenerateTokens(string.Format("{0}+{1}", roundingCorrection, tokens[2]))));
-          result.Add(GenerateData(GenerateTokens(string.Format("{0}+{1}", tokens[2], roundingCorrection))));
+          string difference = result[0].Points[1].FullValue.ToString(CultureInfo.InvariantCulture);
+          result.Add(GenerateData(GenerateTokens(string.Format("{0}{1}{2}", tokens[0], tokens[1], difference))));
+          result.Add(GenerateData(GenerateTokens(string.Format("{0}+{1}", difference, tokens[2]))));
+          result.Add(GenerateData(GenerateTokens(string.Format("{0}+{1}", tokens[2], difference))));
         }
       }
 
