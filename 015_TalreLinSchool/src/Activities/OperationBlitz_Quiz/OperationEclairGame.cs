@@ -214,8 +214,8 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 			// Only these three representations are animated here. Any other Rep is replaced:
 			// "Patti" becomes "ChildFinger" and everything else becomes "NumsRod3". So m_Rep
 			// always holds one of these three values after this point.
-			var unwantedValuables = new[] { "ChildFinger", "NumBoxSglPiped0", "NumsRod3" };
-			if (!unwantedValuables.Contains(config.Rep))
+			var allowedValuables = new[] { "ChildFinger", "NumBoxSglPiped0", "NumsRod3" };
+			if (!allowedValuables.Contains(config.Rep))
 			{
 				if (config.Rep == "Patti")
 				{
