@@ -557,8 +557,8 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 
 					// Whole tens of the subtrahend are taken from the front of the rod. This
 					// assumes the first children are full tens.
-					int nbr_pdxXY = m_ValSmall / 10;
-					for (int i = 0; i < nbr_pdxXY; i++)
+					int nbrTens = m_ValSmall / 10;
+					for (int i = 0; i < nbrTens; i++)
 					{
 						m_lvlToHighlite.Add(tfr_NumsRod3.GetChild(i).gameObject);
 					}
@@ -786,8 +786,8 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 		{
 			ActionSerie _serieDelete = new ActionSerie();
 
-			int nbr_pdxXY = Mathf.FloorToInt(_answer.IntValue / 10f);
-			for (int i = 0; i < nbr_pdxXY; i++)
+			int nbrTens = Mathf.FloorToInt(_answer.IntValue / 10f);
+			for (int i = 0; i < nbrTens; i++)
 			{
 				_serieDelete.AddAction(new ActionWait(0.5f));
 
@@ -814,7 +814,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 					GameObject.Destroy(_answer.gameObject);
 				}
 			};
-			if (nbr_pdxXY > 0)
+			if (nbrTens > 0)
 			{
 				_serieDelete.AddAction(new ActionWait(1));
 			}
@@ -853,12 +853,12 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 				PARA.AddAction(ChiffreGoToObject(Nums3_DernierPart, Nums3_First, offsetter));
 			}
 
-			int nbr_pdxXY = m_ValSmall / 10;
-			for (int i = 0; i < nbr_pdxXY; i++)
+			int nbrTens = m_ValSmall / 10;
+			for (int i = 0; i < nbrTens; i++)
 			{
 				// The moving tens land to the left of the first piece, spaced 1.1 units apart.
 				// With 2 tens, they land at x offsets -2.2 and -1.1.
-				Vector2 Decal = new Vector2((i - nbr_pdxXY) * 1.1f, 0);
+				Vector2 Decal = new Vector2((i - nbrTens) * 1.1f, 0);
 				PARA.AddAction(ChiffreGoToObject(Nums3_PremierPart, tfr.GetChild(i).gameObject, Decal));
 			}
 
