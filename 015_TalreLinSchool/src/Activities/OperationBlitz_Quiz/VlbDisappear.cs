@@ -181,7 +181,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 
           ActionInterpolate glowExpense = new ActionInterpolate(Ease.ElasticOut, 0, glowEdgeSize, glowExpendingTime / _speed, null);
           glowExpense.m_UpdateValue += () => { mat.SetFloat("_OutlineWidth", glowExpense.GetValue()); };
-          ActionInterpolate disappear = new ActionInterpolate(Ease.ElasticOut, 1, 0, 1f / _speed, null);
+          ActionInterpolate disappear = new ActionInterpolate(Ease.ElasticOut, 1, 0, disappearinTime / _speed, null);
           disappear.m_UpdateValue += () => { Color c = mat.color; c.a = disappear.GetValue(); mat.color = c; };
           Vector3 size = GO.transform.localScale;
           ActionInterpolate shrink = new ActionInterpolate(Ease.ElasticOut, 1, 0, shrinkingTime / _speed, null);
@@ -264,7 +264,7 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
           Vector3 size = GO.transform.localScale;
           ActionInterpolate grow = new ActionInterpolate(Ease.ElasticOut, 0, 1, shrinkingTime / _speed, null);
           grow.m_UpdateValue += () => { GO.transform.localScale = size * grow.GetValue(); };
-          ActionInterpolate appear = new ActionInterpolate(Ease.ElasticOut, 0, 1, 1f / _speed, null);
+          ActionInterpolate appear = new ActionInterpolate(Ease.ElasticOut, 0, 1, disappearinTime / _speed, null);
           appear.m_UpdateValue += () => { Color d = mat.color; d.a = appear.GetValue(); mat.color = d; };
           ActionInterpolate glowDisappear = new ActionInterpolate(Ease.ElasticOut, glowEdgeSize, 0, glowExpendingTime / _speed, null);
           glowDisappear.m_UpdateValue += () => { mat.SetFloat("_OutlineWidth", glowDisappear.GetValue()); };
