@@ -22,9 +22,9 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts {
 				_pzl.z = 0;
 				Vector3 _pos3d = 0.5f * (_pos + _pzl);
 				Vector3 _lscale = new Vector3(Vector3.Distance(_pos, _pzl), m_Rnd.transform.localScale.y, 1f);
-				Vector3 _dist = _pzl - _pos;
+				Vector3 _dir = _pzl - _pos;
 
-				float _angle = Mathf.Atan2(_dist.y, _dist.x)*Mathf.Rad2Deg;
+				float _angle = Mathf.Atan2(_dir.y, _dir.x)*Mathf.Rad2Deg;
 
 				m_Rnd.transform.localScale = _lscale;
 				m_Rnd.transform.position = _pos3d;
