@@ -394,8 +394,8 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
                 m_AnimEnd.Play();
             };
 
-            var actStartHosgard = new ActionDelegate();
-            actStartHosgard.StartActionEvent += () =>
+            var actRightAnswer = new ActionDelegate();
+            actRightAnswer.StartActionEvent += () =>
             {
                 // Clears the remaining number blocks before reporting the right answer.
                 this.DestroyAll();
@@ -414,7 +414,7 @@ namespace TalreLin.School.Activities.NoomPuzzle_Quiz.Scripts
                 actions.AddAction(new ActionWait(2f));
             }
             
-            actions.AddAction(actStartHosgard);
+            actions.AddAction(actRightAnswer);
 
             return actions;
         }
