@@ -62,27 +62,27 @@ namespace TalreLin.School.Stickers.Views.Entities
                 }
             }
 
-            Vector3 position_ = eyeIrisImage.transform.position;
-            Vector3 position__ = transform.position + irisDirection;
-            if (Vector3.Distance(position_, position__) > 0.01f)
+            Vector3 currentPosition = eyeIrisImage.transform.position;
+            Vector3 targetPosition = transform.position + irisDirection;
+            if (Vector3.Distance(currentPosition, targetPosition) > 0.01f)
             {
-                position_.x = Mathf.SmoothStep(position_.x, position__.x, irisSpeed * Time.deltaTime);
-                position_.y = Mathf.SmoothStep(position_.y, position__.y, irisSpeed * Time.deltaTime);
+                currentPosition.x = Mathf.SmoothStep(currentPosition.x, targetPosition.x, irisSpeed * Time.deltaTime);
+                currentPosition.y = Mathf.SmoothStep(currentPosition.y, targetPosition.y, irisSpeed * Time.deltaTime);
 
-                eyeIrisImage.transform.position = position_;
+                eyeIrisImage.transform.position = currentPosition;
             }
 
             // The white of the eye shifts by only a fraction of the iris offset. At ratio 0.25 and
             // an iris offset of 0.4, it shifts 0.1, which gives a parallax effect.
             Vector3 openDirection = irisDirection * eyeOpenDirectionRatio;
-            position_ = eyeOpenedImage.transform.position;
-            position__ = transform.position + openDirection;
-            if (Vector3.Distance(position_, position__) > 0.01f)
+            currentPosition = eyeOpenedImage.transform.position;
+            targetPosition = transform.position + openDirection;
+            if (Vector3.Distance(currentPosition, targetPosition) > 0.01f)
             {
-                position_.x = Mathf.SmoothStep(position_.x, position__.x, irisSpeed * Time.deltaTime);
-                position_.y = Mathf.SmoothStep(position_.y, position__.y, irisSpeed * Time.deltaTime);
+                currentPosition.x = Mathf.SmoothStep(currentPosition.x, targetPosition.x, irisSpeed * Time.deltaTime);
+                currentPosition.y = Mathf.SmoothStep(currentPosition.y, targetPosition.y, irisSpeed * Time.deltaTime);
 
-                eyeOpenedImage.transform.position = position_;
+                eyeOpenedImage.transform.position = currentPosition;
             }
 
             elapsed += Time.deltaTime;
