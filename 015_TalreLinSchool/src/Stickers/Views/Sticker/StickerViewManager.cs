@@ -710,9 +710,9 @@ namespace TalreLin.School.Stickers.Views.Sticker
                     var origin = rect.localScale.x;
                     // Shrinks to 80% while shaking, then grows by 1.4 from there; with origin 1.0
                     // that is 0.8 and then 1.12, before going back to origin at the end.
-                    var grow = origin * 0.8f;
+                    var shrunk = origin * 0.8f;
                     collectionView.GetComponent<MovableScaler>().enabled = false;
-                    StartCoroutine(AnimationUtils.Scale(rect, origin, grow, 1.0f, Ease.CubicInOut, Ease.CubicInOut, Ease.Linear));
+                    StartCoroutine(AnimationUtils.Scale(rect, origin, shrunk, 1.0f, Ease.CubicInOut, Ease.CubicInOut, Ease.Linear));
 
                     yield return StartCoroutine(AnimationUtils.Shake(collectionView.transform, 1f, .15f, false, true, null));
                     var from = rect.localScale.x;
