@@ -155,14 +155,14 @@ namespace TalreLin.School.Hub.ScreenCreation
             // The title height is read from the header sibling, and the parent height is title
             // plus content.
             var titleHeight = GetThemeTitleHeight(themeContainer);
-            var themeContent = GetThemeContentHeight(themeContainer, toOpen);
+            var themeContentHeight = GetThemeContentHeight(themeContainer, toOpen);
             var sizeDelta = themeContainer.sizeDelta;
-            sizeDelta.y = themeContent;
+            sizeDelta.y = themeContentHeight;
             themeContainer.sizeDelta = sizeDelta;
 
             var mainContainer = themeContainer.parent as RectTransform;
             sizeDelta = mainContainer.sizeDelta;
-            sizeDelta.y = titleHeight + themeContent;
+            sizeDelta.y = titleHeight + themeContentHeight;
 
             mainContainer.sizeDelta = sizeDelta;
 
@@ -202,8 +202,8 @@ namespace TalreLin.School.Hub.ScreenCreation
 
             // First guess: about 43 characters per line, and 37 units of padding per line.
             // Example: 90 characters give 90/43 ≈ 2.09, so 3 lines and 111 padding.
-            var height = (float) (sessionTitle.GetComponent<Text>().text.Length / 43.0);
-            int lineCount = (int) height + 1;
+            var lineEstimate = (float) (sessionTitle.GetComponent<Text>().text.Length / 43.0);
+            int lineCount = (int) lineEstimate + 1;
             var grid = session.GetComponent<GridLayoutGroup>();
 
             var padding = grid.padding;
@@ -216,8 +216,8 @@ namespace TalreLin.School.Hub.ScreenCreation
 
             // 34 units per rendered line. Nothing changes when the measured line count matches the
             // guess.
-            height = LayoutUtility.GetPreferredHeight(sessionTitle) / 34f;
-            int lastLineCount = (int) height + 1;
+            lineEstimate = LayoutUtility.GetPreferredHeight(sessionTitle) / 34f;
+            int lastLineCount = (int) lineEstimate + 1;
 
             if (lastLineCount == lineCount)
             {
@@ -235,14 +235,14 @@ namespace TalreLin.School.Hub.ScreenCreation
             // Padding changed, so the session, theme and parent heights are recomputed the same
             // way Toggle does.
             var titleHeight = GetThemeTitleHeight(themeContainer);
-            var themeContent = GetThemeContentHeight(themeContainer, true);
+            var themeContentHeight = GetThemeContentHeight(themeContainer, true);
             sizeDelta = themeContainer.sizeDelta;
-            sizeDelta.y = themeContent;
+            sizeDelta.y = themeContentHeight;
             themeContainer.sizeDelta = sizeDelta;
 
             var mainContainer = themeContainer.parent as RectTransform;
             sizeDelta = mainContainer.sizeDelta;
-            sizeDelta.y = titleHeight + themeContent;
+            sizeDelta.y = titleHeight + themeContentHeight;
 
             mainContainer.sizeDelta = sizeDelta;
             Canvas.ForceUpdateCanvases();
