@@ -41,8 +41,8 @@ namespace TalreLin.School.Hub.Navigation
 
 			// The vector is an identity UV transform (scale 1,1 and offset 0,0), so the overlay
 			// samples the source unchanged.
-			var mat = new Vector4(1.0f, 0.0f, 0.0f, 1.0f);
-			overlayMaterial.SetVector("_UV_Transform", mat);
+			var uvTransform = new Vector4(1.0f, 0.0f, 0.0f, 1.0f);
+			overlayMaterial.SetVector("_UV_Transform", uvTransform);
 			overlayMaterial.SetFloat("_Intensity", intensity);
 
 			overlayMaterial.SetColor("_Overlay", color);
