@@ -142,13 +142,13 @@ namespace TalreLin.School.Hub.ScreenCreation
         private float GetConfigurationHeight(RectTransform configurationContainer)
         {
             var layout = configurationContainer.GetComponent<GridLayoutGroup>();
-            var height = configurationContainer.childCount / layout.constraintCount;
-            if (height * layout.constraintCount < configurationContainer.childCount)
+            var rows = configurationContainer.childCount / layout.constraintCount;
+            if (rows * layout.constraintCount < configurationContainer.childCount)
             {
-                height++;
+                rows++;
             }
 
-            return height * layout.cellSize.y + (height - 1) * layout.spacing.y + layout.padding.top +
+            return rows * layout.cellSize.y + (rows - 1) * layout.spacing.y + layout.padding.top +
                    layout.padding.bottom;
         }
     }
