@@ -79,13 +79,13 @@ namespace TalreLin.School.Hub.Navigation
             mobilityFactors = new List<float>(otherGrounds.Count);
 
             //We create arrays remebering the reference position and the offset speed of each RectTransforms
-            var width = scrollDirection == ScrollingDirection.Vertical ? referenceGround.rect.height : referenceGround.rect.width; //Size along the scroll axis
+            var sizeAlongScroll = scrollDirection == ScrollingDirection.Vertical ? referenceGround.rect.height : referenceGround.rect.width; //Size along the scroll axis
             var scrollPos = GetScrollPosition();
             // Indexes otherGroundSpeeds with the same i, so that list needs at least as many
             // entries as otherGrounds or this throws.
             for (int i = 0; i < otherGrounds.Count; i++)
             {
-                mobilityFactors.Add(width * otherGroundSpeeds[i]);
+                mobilityFactors.Add(sizeAlongScroll * otherGroundSpeeds[i]);
                 posAt0ForGrounds.Add(otherGrounds[i].anchoredPosition - scrollPos * mobilityFactors[i] * GetAxis());
             }
 
