@@ -216,16 +216,16 @@ namespace TalreLin.School.Hub.ScreenCreation
         /// </summary>
         private void InitTriggers()
         {
-            EventTrigger.Entry entry_1 = new EventTrigger.Entry();
-            entry_1.eventID = EventTriggerType.PointerClick;
-            entry_1.callback.AddListener((data) => navigator.ChangeScreen(ScreenType.StartedSessions, -1, ConstructAllSessionListAccording));
-            sessionListTrigger.triggers.Add(entry_1);
+            EventTrigger.Entry sessionListEntry = new EventTrigger.Entry();
+            sessionListEntry.eventID = EventTriggerType.PointerClick;
+            sessionListEntry.callback.AddListener((data) => navigator.ChangeScreen(ScreenType.StartedSessions, -1, ConstructAllSessionListAccording));
+            sessionListTrigger.triggers.Add(sessionListEntry);
 
-            EventTrigger.Entry entry_2 = new EventTrigger.Entry();
-            entry_2.eventID = EventTriggerType.PointerClick;
+            EventTrigger.Entry themeListEntry = new EventTrigger.Entry();
+            themeListEntry.eventID = EventTriggerType.PointerClick;
 
-            entry_2.callback.AddListener((data) => navigator.ChangeScreen(ScreenType.AllSessions, -1, ConstructAllSessionList));
-            themeListTrigger.triggers.Add(entry_2);
+            themeListEntry.callback.AddListener((data) => navigator.ChangeScreen(ScreenType.AllSessions, -1, ConstructAllSessionList));
+            themeListTrigger.triggers.Add(themeListEntry);
 
             OpenSessionListEvent += (_callback) =>
             {
