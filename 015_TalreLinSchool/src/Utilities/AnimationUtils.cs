@@ -663,7 +663,7 @@ namespace TalreLin.School.Utilities
         /*  Moves a transform from a specified scale to another during a duration
 		 *  with defined ease for x, y and z.
 		 */
-        public static IEnumerator Scale(this Transform transform, float from, float to, float duration, Ease ease = Ease.Linear, Ease ease1 = Ease.Linear, Ease ease2 = Ease.Linear)
+        public static IEnumerator Scale(this Transform transform, float from, float to, float duration, Ease easeX = Ease.Linear, Ease easeY = Ease.Linear, Ease easeZ = Ease.Linear)
         {
 
             if (!transform)
@@ -683,13 +683,13 @@ namespace TalreLin.School.Utilities
                 elapsed = Mathf.Clamp(elapsed, 0.0f, duration);
 
                 float diffx = targetScale.x - originalScale.x;
-                newScale.x = Interpolation.Interpolate(originalScale.x, originalScale.x + diffx, elapsed, duration, ease);
+                newScale.x = Interpolation.Interpolate(originalScale.x, originalScale.x + diffx, elapsed, duration, easeX);
 
                 float diffY = targetScale.y - originalScale.y;
-                newScale.y = Interpolation.Interpolate(originalScale.y, originalScale.y + diffY, elapsed, duration, ease1);
+                newScale.y = Interpolation.Interpolate(originalScale.y, originalScale.y + diffY, elapsed, duration, easeY);
 
                 float diffZ = targetScale.z - originalScale.z;
-                newScale.z = Interpolation.Interpolate(originalScale.z, originalScale.z + diffZ, elapsed, duration, ease2);
+                newScale.z = Interpolation.Interpolate(originalScale.z, originalScale.z + diffZ, elapsed, duration, easeZ);
 
                 transform.localScale = newScale;
 
@@ -706,7 +706,7 @@ namespace TalreLin.School.Utilities
         /*  Moves a transform from a specified scale to another during a duration
 		 *  and delay with defined ease for x, y and z.
 		 */
-        public static IEnumerator Scale(float delay, Transform transform, float from, float to, float duration, Ease ease = Ease.Linear, Ease ease1 = Ease.Linear, Ease ease2 = Ease.Linear)
+        public static IEnumerator Scale(float delay, Transform transform, float from, float to, float duration, Ease easeX = Ease.Linear, Ease easeY = Ease.Linear, Ease easeZ = Ease.Linear)
         {
 
             if (!transform)
@@ -733,13 +733,13 @@ namespace TalreLin.School.Utilities
                 elapsed = Mathf.Clamp(elapsed, 0.0f, duration);
 
                 float diffx = targetScale.x - originalScale.x;
-                newScale.x = Interpolation.Interpolate(originalScale.x, originalScale.x + diffx, elapsed, duration, ease);
+                newScale.x = Interpolation.Interpolate(originalScale.x, originalScale.x + diffx, elapsed, duration, easeX);
 
                 float diffY = targetScale.y - originalScale.y;
-                newScale.y = Interpolation.Interpolate(originalScale.y, originalScale.y + diffY, elapsed, duration, ease1);
+                newScale.y = Interpolation.Interpolate(originalScale.y, originalScale.y + diffY, elapsed, duration, easeY);
 
                 float diffZ = targetScale.z - originalScale.z;
-                newScale.z = Interpolation.Interpolate(originalScale.z, originalScale.z + diffZ, elapsed, duration, ease2);
+                newScale.z = Interpolation.Interpolate(originalScale.z, originalScale.z + diffZ, elapsed, duration, easeZ);
 
                 transform.localScale = newScale;
 
