@@ -26,7 +26,7 @@ public class SgDijkstra {
 		int count = 0; // on sert du COUNT pour sortir car si on a un trou, il ne se debouche pas tout seul
 		// The queue is FIFO with re-insertion on improvement, so a cell can be processed many
 		// times; the loop stops after 10 pops per cell whatever is left.
-		int against = CostMap.GetNb()*10; // au bout d'un moment on sort du while
+		int countMax = CostMap.GetNb()*10; // au bout d'un moment on sort du while
 		
 		if (DistMap == null || DistMap.GetSize () != CostMap.GetSize ()) {
 			DistMap = new SgSignal<float> (CostMap.GetWidth (), CostMap.GetHeight ());
@@ -47,7 +47,7 @@ public class SgDijkstra {
 		int width = CostMap.GetWidth();
 		int height = CostMap.GetHeight();
 		int ind = 0;
-		while (work.Count>ind && count<against) {	// on sort de la boucle si COUNT atteint contre
+		while (work.Count>ind && count<countMax) {	// on sort de la boucle si COUNT atteint countMax
 			count++;
 			P2i Pnt = work [ind];
 			ind++;
