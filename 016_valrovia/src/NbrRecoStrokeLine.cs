@@ -200,7 +200,7 @@ public class NbrRecoStrokeLine : NbrRecoStrokeBase
         out int _IdxSeparationPnt
         )
     {
-        float OutsidePart = 0, InsidePart = 0;
+        float InsidePart = 0, OutsidePart = 0;
         List<NbrRecoPnt> P = L.m_LPnt;
         float PercentageofVsInLoop = 0;
         Vector2 PntContactLoopAvg = new Vector2(0, 0);
@@ -225,7 +225,7 @@ public class NbrRecoStrokeLine : NbrRecoStrokeBase
                 bIn2 = bIn2 && (_LLoop[0].m_LPnt.Find(Pnt => Pnt == refEnd) != null);
                 if (bIn1 && bIn2)
                 {
-                    OutsidePart += Vector2.Distance(refBegin, refEnd);
+                    InsidePart += Vector2.Distance(refBegin, refEnd);
                     PntContactLoopAvg += refBegin;
                     NbntcontactLoop++;
                 }
@@ -234,15 +234,15 @@ public class NbrRecoStrokeLine : NbrRecoStrokeBase
                     // A segment with one end on the loop counts half to each side and records the
                     // last switch as the separation index.
                     float DC = Vector2.Distance(refBegin, refEnd) * 0.5f;
-                    OutsidePart += DC;
                     InsidePart += DC;
+                    OutsidePart += DC;
                     PntContactLoopAvg += (bIn1 ? refBegin : refEnd);
                     NbntcontactLoop++;
                     _IdxSeparationPnt = i-1;
                 }
-                else InsidePart += Vector2.Distance(refBegin, refEnd);
+                else OutsidePart += Vector2.Distance(refBegin, refEnd);
             }
-            PercentageofVsInLoop = InsidePart / (OutsidePart + InsidePart);
+            PercentageofVsInLoop = OutsidePart / (InsidePart + OutsidePart);
             if (PercentageofVsInLoop > c_MinPercentageOfOutsideLoopForOutsideLineAcceptation)
                 L.m_PosOnLoop = NbrRecoStrokeLine.Position.Outside;
             else if (PercentageofVsInLoop < c_MaxPercentageOfOutsideLoopForInsideLineAcceptation)
