@@ -125,8 +125,8 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
     public static float GetMiddleAngle( float A1, float A2)
     {
         float X = Mathf.Cos(A1) + Mathf.Cos(A2);
-        float X2 = Mathf.Sin(A1) + Mathf.Sin(A2);
-        float ResMid = Mathf.Atan2(X2, X);
+        float Y = Mathf.Sin(A1) + Mathf.Sin(A2);
+        float ResMid = Mathf.Atan2(Y, X);
         return ResMid;
     }
     /// <summary>
@@ -205,7 +205,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
 
     static List<NbrRecoStrokeCurve> FindOneCurve_LL(List<NbrRecoPnt> _LPnt, int _startI, List<NbrRecoPnt> _LPOri)
     {
-        int LRes = -1;
+        int LastIdx = -1;
         if(_startI + 2 >= _LPnt.Count)
         {
             return new List<NbrRecoStrokeCurve>();
@@ -228,7 +228,7 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
             AddedRight = true;
 
         // Extends while turning stays one-sided; it stops at the first point where both sides have
-        // bent past the threshold, and LRes is the last index kept.
+        // bent past the threshold, and LastIdx is the last index kept.
         for (int i = _startI+1; i < _LPnt.Count - 2; i++)
         {
             Curv = GetCurvValue(_LPnt[i   ], _LPnt[i + 1], _LPnt[i + 2]);
@@ -243,10 +243,10 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
 
             if(AddedLeft & AddedRight)
                    break;
-            LRes = i+2;
+            LastIdx = i+2;
         }
         // No curve without enough points or without any real bend.
-        if (LRes == -1 || !( AddedLeft | AddedRight))
+        if (LastIdx == -1 || !( AddedLeft | AddedRight))
         {
             return new List<NbrRecoStrokeCurve>();
         }
@@ -255,10 +255,10 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
 
             DoubleID FirstDoublePnt=null;
             // Self-crossings split the curve into the piece before the crossing and the loop
-            // between the two crossing segments; crossings beyond LRes end the split.
+            // between the two crossing segments; crossings beyond LastIdx end the split.
             while ( (FirstDoublePnt = FindFirstCrossing_LL(_LPOri, _startI)) != null)
             {
-                if (FirstDoublePnt.i1 > LRes)  
+                if (FirstDoublePnt.i1 > LastIdx)  
                     break;
                 if (FirstDoublePnt.i0 > _startI + 2)
                 {
@@ -283,11 +283,11 @@ public  class NbrRecoStrokeCurve : NbrRecoStrokeBase
                 // Searching resumes after the loop, so each crossing is handled once.
                 _startI = FirstDoublePnt.i1;
             }
-            if (_startI + 2 < _LPnt.Count && _startI + 2 <= LRes)
+            if (_startI + 2 < _LPnt.Count && _startI + 2 <= LastIdx)
             {
-                NbrRecoStrokeCurve Cu = new NbrRecoStrokeCurve(_LPnt.GetRange(_startI, LRes - _startI + 1));
-                Cu.m_ID1 = _startI; Cu.m_ID2 = LRes;
-                Cu.m_LPnt.AddRange(_LPOri.GetRange(_startI, LRes - _startI + 1));
+                NbrRecoStrokeCurve Cu = new NbrRecoStrokeCurve(_LPnt.GetRange(_startI, LastIdx - _startI + 1));
+                Cu.m_ID1 = _startI; Cu.m_ID2 = LastIdx;
+                Cu.m_LPnt.AddRange(_LPOri.GetRange(_startI, LastIdx - _startI + 1));
                 Cu.ComputeCenterAndRadius();
                 Cu.ComputeAlphaMinMax();
                 LCurv.Add(Cu);
