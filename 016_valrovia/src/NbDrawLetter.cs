@@ -76,7 +76,7 @@ public class NbDrawLetterBk {
         NbrDrawLetter _KLD = new NbrDrawLetter();
         _KLD.m_Name = _Num.ToString();
         // Digit count, e.g. 345 gives floor(2.54)+1 = 3.
-        int mult = Mathf.FloorToInt(Mathf.Log10(_Num)) + 1;
+        int nbDigits = Mathf.FloorToInt(Mathf.Log10(_Num)) + 1;
         int mult2 = 10;
         int num = _Num % 10;
         NbrDrawLetter buf = GetLetter(num);
@@ -87,7 +87,7 @@ public class NbDrawLetterBk {
             decal = 150;
         }
 
-        for (int i = 1; i < mult; i++) {
+        for (int i = 1; i < nbDigits; i++) {
             num = (_Num / mult2) % 10;
             mult2 *= 10;
             buf = GetLetter(num);
@@ -513,10 +513,10 @@ public class NbrDrawLetter {
     /// and y is flipped, e.g. (478,158) gives (1,0).
     /// </summary>
     private Vector2 PntInfoToWorld(Vector2 _P) {
-        Vector3 Amp = Vector3.zero;
-        Amp.x = (_P.x - 128) / 350.0f;
-        Amp.y = (-(_P.y - 158) / 350.0f);
-        return Amp;
+        Vector3 WorldPnt = Vector3.zero;
+        WorldPnt.x = (_P.x - 128) / 350.0f;
+        WorldPnt.y = (-(_P.y - 158) / 350.0f);
+        return WorldPnt;
     }
 
     private List<Vector2> LPntInfoToWorld(List<Vector2> _LP) {
@@ -546,8 +546,8 @@ public class NbrDrawLetter {
     public void LoadLPnt() {
         TextAsset fileToLoad = (Resources.Load("RecoNumber/Lines/" + m_Name)) as TextAsset;
         // Throws if no text asset exists under that name.
-        string readableForReading = fileToLoad.text;
-        List<List<Point>> buf = JsonConvert.DeserializeObject<List<List<Point>>>(readableForReading);
+        string jsonText = fileToLoad.text;
+        List<List<Point>> buf = JsonConvert.DeserializeObject<List<List<Point>>>(jsonText);
         m_LStroke.Clear();
         Color ColLoaded = Color.black;
         // Colour comes from the name's first character, which must be a digit, e.g. "7bis" gives
