@@ -53,9 +53,9 @@ public class NbrDrawTutoHand : MonoBehaviour
                 }
 
                 // Idle threshold starts at 2 s and is then rerolled to 4-7 s after each hint.
-                if (Time.time - m_TimeStamp > m_Timer)
+                if (Time.time - m_TimeStamp > m_IdleDelay)
                 {
-                    m_Timer = 4f + UnityEngine.Random.Range(0f, 3f);
+                    m_IdleDelay = 4f + UnityEngine.Random.Range(0f, 3f);
 
                     StartTuto();
                 }
@@ -74,7 +74,7 @@ public class NbrDrawTutoHand : MonoBehaviour
         }
     }
 
-    private float m_Timer = 2f;
+    private float m_IdleDelay = 2f;
     public void StartTuto()
     {
         // Throws if the tutor trail list is empty.
