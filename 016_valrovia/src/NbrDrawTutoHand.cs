@@ -34,9 +34,9 @@ public class NbrDrawTutoHand : MonoBehaviour
         {
             if (m_ActMgr.GetNbAction() > 0)
             {
-                // A touch of any kind while the hint plays hides the hand and resets the idle
+                // A click down while the hint plays hides the hand and resets the idle
                 // timer.
-                if (m_TouchableMgr.CurrentState == default(MultiTouchMgr.TouchState))
+                if (m_TouchableMgr.CurrentState == MultiTouchMgr.TouchState.ClickDown)
                 {
                     m_ActMgr.Clear();
                     ActionSerie newActSerie0 = new ActionSerie();
