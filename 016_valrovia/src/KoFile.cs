@@ -105,24 +105,24 @@ public class KoFile
 
             // \r is stripped first so files with either line ending split the same way.
             Src = RemoveSlashR(Src);
-            string[] s1 = Src.Split(delimiterChars1);
+            string[] lines = Src.Split(delimiterChars1);
 
             int idx = 0;
 
-            string lineOne = s1[idx];
+            string lineOne = lines[idx];
             if (lineOne == "V1")
                 idx++;
 
-            int nbCurve = int.Parse(s1[idx++]);
+            int nbCurve = int.Parse(lines[idx++]);
             m_LLPnt.Clear();
             Vector2 middle = Vector2.zero;
             int nbValue = 0;
 
             for (int i = 0; i < nbCurve; i++)
             {
-                int nbPnt = int.Parse(s1[idx++]);
+                int nbPnt = int.Parse(lines[idx++]);
                 List<Vector2> lPnt = new List<Vector2>();
-                string[] pnt = s1[idx++].Split(delimiterChars2);
+                string[] pnt = lines[idx++].Split(delimiterChars2);
                 if (pnt.Length != nbPnt)
                 {
                     Debug.Log("Error in reading NbPnt NbPnt = " + nbPnt + " Pnt.Lentgh = " + pnt.Length);
@@ -133,12 +133,12 @@ public class KoFile
                     // Splitting "(1.5,2)" on these characters gives "", "1.5", "2", "", hence
                     // indices 1 and 2.
                     string[] value = pnt[j].Split(delimiterChars3);
-                    Vector2 value2;
-                    value2 = new Vector2(float.Parse(value[1], CultureInfo.InvariantCulture), float.Parse(value[2], CultureInfo.InvariantCulture));
-                    middle.x += value2.x;
-                    middle.y += value2.y;
+                    Vector2 point;
+                    point = new Vector2(float.Parse(value[1], CultureInfo.InvariantCulture), float.Parse(value[2], CultureInfo.InvariantCulture));
+                    middle.x += point.x;
+                    middle.y += point.y;
                     nbValue++;
-                    lPnt.Add(new Vector2(value2.x, value2.y));
+                    lPnt.Add(new Vector2(point.x, point.y));
                 }
                 m_LLPnt.Add(lPnt);
             }
@@ -147,14 +147,14 @@ public class KoFile
             // (-52, -20).
             MoveLetter(-middle.x/nbValue-2.0f, -middle.y/nbValue+10.0f);
 
-            m_LetterFound = bool.Parse(s1[idx++]);
-            m_NameLetterFound = s1[idx++];
-            m_ScaleLetterFound = float.Parse(s1[idx++], CultureInfo.InvariantCulture);
-            m_TimeOfWriting = DateTime.Parse(s1[idx++]);
+            m_LetterFound = bool.Parse(lines[idx++]);
+            m_NameLetterFound = lines[idx++];
+            m_ScaleLetterFound = float.Parse(lines[idx++], CultureInfo.InvariantCulture);
+            m_TimeOfWriting = DateTime.Parse(lines[idx++]);
             if (lineOne == "V1")
             {
-                m_NameLetterTarget = s1[idx++];
-                m_ReadabilityTarget = int.Parse(s1[idx++]);
+                m_NameLetterTarget = lines[idx++];
+                m_ReadabilityTarget = int.Parse(lines[idx++]);
             }
         }
 
