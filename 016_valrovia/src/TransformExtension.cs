@@ -17,18 +17,18 @@ public static class TransformExtension
                 t = FindDeepChildDepthFirst(transform, name);
                 break;
             case SearchType.BreadthFirst:
-                t = FindDeepChildBreadthFirst(transform, name);
+                t = FindDeepChild(transform, name);
                 break;
         }
         return t;
     }
 
     /// <summary>
-    /// Despite its name, this checks direct children first, then recurses fully into each child in
+    /// Checks direct children first, then recurses fully into each child in
     /// turn, so a shallow match in a later branch can lose to a deeper one in an earlier branch.
     /// Find also accepts slash-separated paths here.
     /// </summary>
-    private static Transform FindDeepChildBreadthFirst(this Transform aParent, string aName)
+    private static Transform FindDeepChild(this Transform aParent, string aName)
     {
         Transform t = aParent.Find(aName);
         if (t != null)
@@ -36,7 +36,7 @@ public static class TransformExtension
 
         foreach (Transform child in aParent)
         {
-            t = FindDeepChildBreadthFirst(child, aName);
+            t = FindDeepChild(child, aName);
 
             if (t != null)
                 return t;
