@@ -68,8 +68,8 @@ public class Morpher {
 					
 				// Maps each origin index proportionally onto the destination: index 5 of 10 onto
 				// 20 points takes point 10.
-				int old_i = Mathf.Clamp(Mathf.RoundToInt((i/(float)m_LOrigine.Count)*m_LDestination.Count),0,m_LDestination.Count -1);
-				_l.Add(m_LDestination[old_i]);		
+				int dst_i = Mathf.Clamp(Mathf.RoundToInt((i/(float)m_LOrigine.Count)*m_LDestination.Count),0,m_LDestination.Count -1);
+				_l.Add(m_LDestination[dst_i]);		
 			}
 
 
