@@ -58,15 +58,15 @@ public class BkCamOrthoSync : MonoBehaviour {
         // Scale follows zoom: an ortho size of 10 against a reference of 5 gives rmult 2, doubling
         // the enabled axes.
         float rmult = Camera.main.orthographicSize / m_OrthoSizeOri;
-        Vector3 VecInit = rmult * m_ScaleOri;
-        VecInit.x = m_X ? rmult * m_ScaleOri.x : m_ScaleOri.x;
-        VecInit.y = m_Y ? rmult * m_ScaleOri.y : m_ScaleOri.y;
-        VecInit.z = m_Z ? rmult * m_ScaleOri.z : m_ScaleOri.z;
+        Vector3 newScale = rmult * m_ScaleOri;
+        newScale.x = m_X ? rmult * m_ScaleOri.x : m_ScaleOri.x;
+        newScale.y = m_Y ? rmult * m_ScaleOri.y : m_ScaleOri.y;
+        newScale.z = m_Z ? rmult * m_ScaleOri.z : m_ScaleOri.z;
 
         // The scale is written only when it changed, skipping a transform update on frames where
         // the zoom is stable.
-        if(VecInit != transform.localScale) {
-            transform.localScale = VecInit;
+        if(newScale != transform.localScale) {
+            transform.localScale = newScale;
         }
     }
 
