@@ -170,8 +170,7 @@ public static class NbrRecoStrokeLoop2D
 
         for (int i = 0; i < _LLPnt.Count; i++)
         {
-            List<NbrRecoPnt> splineKeyPnt = _LLPnt;
-            P2i trscPoint = LLPntUtil.TranslateAndRescaleCoordinateSystem(splineKeyPnt[i], _center, newCenter, rescaleRatio);
+            P2i trscPoint = LLPntUtil.TranslateAndRescaleCoordinateSystem(_LLPnt[i], _center, newCenter, rescaleRatio);
 
             _Signal.Set(trscPoint,_color);
         }
