@@ -686,15 +686,15 @@ public class NbrSoundMgr
 	}
 	static string[] ReadListing(string _DirName)
 	{
-		var obj = Resources.Load(_DirName + "/List");
-		if (obj == null)
+		var asset = Resources.Load(_DirName + "/List");
+		if (asset == null)
 		{
 			// A folder with no List asset gives an empty listing, so its lookups always fail.
 			return new string[0];
 		}
 		else
 		{
-			return (obj as TextAsset).text.Split(new char[] {'\n','\r' }, StringSplitOptions.RemoveEmptyEntries);
+			return (asset as TextAsset).text.Split(new char[] {'\n','\r' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 	}
 	
