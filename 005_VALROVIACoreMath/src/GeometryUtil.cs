@@ -276,10 +276,10 @@ namespace VALROVIA.Core.Math
             // Sign of the cross product tells which side of each arm the point is on; b1 requires
             // the point to be on the inner side of both arms.
             float t1 = VectorUtil.Cross(pt_source, va1);
-            Vector2 vaire = _v2 - _sommit;
+            Vector2 va2 = _v2 - _sommit;
 
             Vector2 src = _pt - _sommit;
-            float t2 = VectorUtil.Cross(vaire, src);
+            float t2 = VectorUtil.Cross(va2, src);
             bool b1 = Mathf.Sign(t1) == Mathf.Sign(t2);
 
             // The bisector check rejects the opposite vertical angle, which passes the side tests
