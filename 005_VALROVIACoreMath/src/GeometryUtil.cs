@@ -295,14 +295,14 @@ namespace VALROVIA.Core.Math
         public static bool PntIsInsideTriangle(Vector2 pt, Vector2 v1, Vector2 v2, Vector2 v3)
         {
             // Compute the vector product between the given points and the triangle summits
-            float vManon = VectorUtil.Cross((pt- v1), (v2 - v1));
+            float cross = VectorUtil.Cross((pt- v1), (v2 - v1));
             // If null, the summit is ont the triangle side
-            if(vManon == 0.0f)
+            if(cross == 0.0f)
                 return PntIsInsideSegmentSector(pt, v1, v2);
             // Check if the next summit takes place after the given position
-            bool bCheck1 = VectorUtil.Cross((pt - v2), (v3 - v2)) * vManon >= 0.0f;
+            bool bCheck1 = VectorUtil.Cross((pt - v2), (v3 - v2)) * cross >= 0.0f;
             // Check if the given position is before the origin summit
-            bool bCheck2 = VectorUtil.Cross((pt - v3), (v1 - v3)) * vManon >= 0.0f;
+            bool bCheck2 = VectorUtil.Cross((pt - v3), (v1 - v3)) * cross >= 0.0f;
             
             // Checks
             return bCheck1 && bCheck2;
