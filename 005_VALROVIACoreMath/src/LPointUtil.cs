@@ -161,10 +161,10 @@ namespace VALROVIA.Core.Math
                 _maxY = Mathf.Max(_maxY, _lpnt[i].y);
             }
             // Only XY is kept; the bounds are flat in z.
-            Vector3 _center = new Vector3(_minX, _minY, 0.0f);
+            Vector3 _min = new Vector3(_minX, _minY, 0.0f);
             Vector3 _periph = new Vector3(_maxX, _maxY, 0.0f);
             Bounds _TouchBounds = new Bounds();
-            _TouchBounds.SetMinMax(_center, _periph);
+            _TouchBounds.SetMinMax(_min, _periph);
             return _TouchBounds;
         }
     }
