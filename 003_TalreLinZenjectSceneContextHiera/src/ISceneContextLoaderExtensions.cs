@@ -59,8 +59,8 @@ namespace TalreLin.Zenject.SceneContextHierarchy
 
             // The load is delegated to the ancestor's own loader so the new scene is parented to
             // that ancestor's container, not to this one.
-            var ancestorRunner = ancestorScene.Container.Resolve<ISceneContextLoader>();
-            return ancestorRunner.LoadSceneAsync(sceneName, parameters, relationship, extraBindings,
+            var ancestorLoader = ancestorScene.Container.Resolve<ISceneContextLoader>();
+            return ancestorLoader.LoadSceneAsync(sceneName, parameters, relationship, extraBindings,
                 extraBindingsLate, customOperation);
         }
 
