@@ -12,14 +12,14 @@ namespace TalreLin.Zenject.SceneContextHierarchy
     /// </summary>
     public class SceneContextLoaderSetActiveSceneDecorator : ISceneContextLoader
     {
-        private readonly ISceneContextLoader self;
+        private readonly ISceneContextLoader inner;
 
-        public SceneContext Context => this.self.Context;
-        public SceneContextRegistry Registry => this.self.Registry;
+        public SceneContext Context => this.inner.Context;
+        public SceneContextRegistry Registry => this.inner.Registry;
 
-        public SceneContextLoaderSetActiveSceneDecorator(ISceneContextLoader self)
+        public SceneContextLoaderSetActiveSceneDecorator(ISceneContextLoader inner)
         {
-            this.self = self;
+            this.inner = inner;
         }
 
         public async UniTask<ISceneContextLoader> LoadSceneAsync(
@@ -30,7 +30,7 @@ namespace TalreLin.Zenject.SceneContextHierarchy
             Action<DiContainer> extraBindingsLate = null,
             Action<AsyncOperation> customOperation = null)
         {
-            var result = await this.self.LoadSceneAsync(sceneName, parameters, relationship, extraBindings, extraBindingsLate, customOperation);
+            var result = await this.inner.LoadSceneAsync(sceneName, parameters, relationship, extraBindings, extraBindingsLate, customOperation);
 
             // Runs only after the inner load has finished waiting, so the scene lookup by name
             // finds the loaded scene.
@@ -50,12 +50,12 @@ namespace TalreLin.Zenject.SceneContextHierarchy
 
         public UniTask UnloadSceneAsync(string sceneName)
         {
-            return this.self.UnloadSceneAsync(sceneName);
+            return this.inner.UnloadSceneAsync(sceneName);
         }
 
         public UniTask UnloadSceneAsync(string sceneName, UnloadSceneOptions unloadSceneOptions)
         {
-            return this.self.UnloadSceneAsync(sceneName, unloadSceneOptions);
+            return this.inner.UnloadSceneAsync(sceneName, unloadSceneOptions);
         }
     }
 }
