@@ -135,14 +135,14 @@ namespace VALROVIA.Persistence
         /// so we need to unwrap the current, but keep references to the new
         /// we must be conscious that the model have been written since, and do not overrite those again
         /// </summary>
-        private T Reload<T>(string cause, int remainingRetries)
+        private T Reload<T>(string key, int remainingRetries)
         {
             DataPersistenceObjectModel unserMode = ofs.LoadObject<DataPersistenceObjectModel>();
             try
             {
                 Dictionary<string, object> unserData = unserMode.GetData();
                 Dictionary<string, object> currentData = model.GetData();
-                T targetCase = (T)unserData[cause];
+                T targetCase = (T)unserData[key];
                 foreach (var kv in unserData)
                 {
                     if (currentData.ContainsKey(kv.Key))
@@ -156,7 +156,7 @@ namespace VALROVIA.Persistence
                 if (remainingRetries == 0) throw;
                 Debug.LogError($"RemainingRetries: {remainingRetries}");
                 Debug.LogException(ice);
-                return Reload<T>(cause, remainingRetries = remainingRetries - 1);
+                return Reload<T>(key, remainingRetries = remainingRetries - 1);
             }
         }
 
