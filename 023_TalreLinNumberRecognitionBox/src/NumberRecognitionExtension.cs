@@ -48,11 +48,11 @@ namespace TalreLin.NumberRecognitionBox
             // The size excludes the right and top edges, so the last column and row of the stroke
             // are dropped.
             var origin = new Color[rightPivot - leftPivot, topPivot - bottomPivot];
-            var vLength = origin.GetLength(0);
-            var hLength = origin.GetLength(1);
-            for (int i = 0; i < vLength; i++)
+            var width = origin.GetLength(0);
+            var height = origin.GetLength(1);
+            for (int i = 0; i < width; i++)
             {
-                for (int j = 0; j < hLength; j++)
+                for (int j = 0; j < height; j++)
                 {
                     origin[i, j] = inputTex.GetPixel(i + leftPivot, j + bottomPivot);
                 }
@@ -60,16 +60,16 @@ namespace TalreLin.NumberRecognitionBox
 
             // E.g. a 40x100 crop with border 8 gives a 116x116 square, the crop placed at (38, 8)
             // so it is centred.
-            var squareSize = (vLength > hLength ? vLength : hLength) + borderSpace * 2;
-            var x = (squareSize - vLength) / 2;
-            var y = (squareSize - hLength) / 2;
+            var squareSize = (width > height ? width : height) + borderSpace * 2;
+            var x = (squareSize - width) / 2;
+            var y = (squareSize - height) / 2;
             var tex = new Texture2D(squareSize, squareSize);
             for (var i = 0; i < tex.width; i++)
             {
                 for (var j = 0; j < tex.height; j++)
                 {
                     var color = bgColor;
-                    if (i >= x && i < x + vLength && j >= y && j < y + hLength)
+                    if (i >= x && i < x + width && j >= y && j < y + height)
                     {
                         color = origin[i - x, j - y];
                     }
