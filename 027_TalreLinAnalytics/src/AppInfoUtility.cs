@@ -85,10 +85,10 @@ namespace TalreLin.Analytics
             {
                 // Matching is case-insensitive and not anchored, so "id" also matches inside
                 // "userid=".
-                int partnerParameter = Application.absoluteURL.IndexOf(parameterName + "=", StringComparison.OrdinalIgnoreCase);
-                if (partnerParameter != -1)
+                int parameterIndex = Application.absoluteURL.IndexOf(parameterName + "=", StringComparison.OrdinalIgnoreCase);
+                if (parameterIndex != -1)
                 {
-                    return Application.absoluteURL.Substring(partnerParameter).Split('=', '?', '&')[1];
+                    return Application.absoluteURL.Substring(parameterIndex).Split('=', '?', '&')[1];
                 }
             }
             if (Application.platform == RuntimePlatform.Android)
