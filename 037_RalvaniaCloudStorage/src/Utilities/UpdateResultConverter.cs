@@ -29,7 +29,7 @@ namespace Ralvania.CloudStorage.Utilities
             var metadata = (JObject)(parsedData.Children<JProperty>()
                 .FirstOrDefault(x => x.Name.ToLower() == "metadata")?.Value);
 
-            var readResult = new UpdateResult()
+            var updateResult = new UpdateResult()
             {
                 PathToResource = pathToResource.ToString(),
                 Metadata = new Dictionary<string, string>()
@@ -39,10 +39,10 @@ namespace Ralvania.CloudStorage.Utilities
             {
                 // Keys are lowercased for the MetadataHolderExtensions lookups. Two keys equal
                 // after lowercasing cannot both be added.
-                readResult.Metadata.Add(keyValuePair.Key.ToLower(), keyValuePair.Value.ToString());
+                updateResult.Metadata.Add(keyValuePair.Key.ToLower(), keyValuePair.Value.ToString());
             }
 
-            return readResult;
+            return updateResult;
         }
     }
 }
