@@ -239,12 +239,12 @@ namespace Ralvania.CloudStorage.SasProvider
 				bool is_backend_exception = e.Result == UnityWebRequest.Result.ProtocolError || e.Result == UnityWebRequest.Result.DataProcessingError;
 				// Connection errors, timeouts included, map to CloudStorageNetworkException;
 				// anything else is rethrown unchanged.
-				bool is_timeout_exception = e.Result == UnityWebRequest.Result.ConnectionError;
+				bool is_network_exception = e.Result == UnityWebRequest.Result.ConnectionError;
 				if (is_backend_exception)
 				{
 					throw CloudStorageUtility.ParseBackendException(e);
 				}
-				if (is_timeout_exception)
+				if (is_network_exception)
 				{
 					throw new CloudStorageNetworkException(e.Message, e);
 				}
