@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using Ralvania.CloudStorage.Models;
+using TalreLin.Net.Http;
 
 namespace Ralvania.CloudStorage
 {
@@ -26,7 +27,7 @@ namespace Ralvania.CloudStorage
             }
             catch (CloudStorageBackendException e)
             {
-                if ((int)e.StatusCode == 404)
+                if (e.StatusCode == HttpStatusCode.NotFound)
                 {
                     // The resource does not exist.
                     return;
@@ -52,7 +53,7 @@ namespace Ralvania.CloudStorage
             {
                 peek = await self.GetMetadata(resourcePath, null, cancellationToken);
             }
-            catch (CloudStorageBackendException e) when ((int)e.StatusCode == 404)
+            catch (CloudStorageBackendException e) when (e.StatusCode == HttpStatusCode.NotFound)
             {
                 // Only a 404 leads to Create. Every other failure of the probe propagates.
                 return await self.Create(request, resourcePath, progress, cancellationToken);
