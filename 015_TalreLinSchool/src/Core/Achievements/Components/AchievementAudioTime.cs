@@ -37,10 +37,10 @@ namespace TalreLin.School.Core.Achievements.Components
                                   .Split(new[] { '.', ':', 'h', 'H' }, StringSplitOptions.RemoveEmptyEntries);
             // A default DateTime with hours and minutes added, for example 7h30 gives 07:30 on
             // that base date.
-            var test = new DateTime();
-            test = test.AddHours(int.Parse(values[0]));
-            test = test.AddMinutes(int.Parse(values[1]));
-            return test;
+            var dateTime = new DateTime();
+            dateTime = dateTime.AddHours(int.Parse(values[0]));
+            dateTime = dateTime.AddMinutes(int.Parse(values[1]));
+            return dateTime;
         }
 
         public override bool Evaluate()
