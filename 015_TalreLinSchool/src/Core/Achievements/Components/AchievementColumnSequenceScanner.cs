@@ -65,9 +65,9 @@ namespace TalreLin.School.Core.Achievements.Components
                     // Throws when an entry lacks the '_' value part or the value is not an
                     // integer.
                     var expectedValue = int.Parse(valueSplitted[1]);
-                    var expectedType = (int)columns[i][j].Value;
+                    var currentValue = (int)columns[i][j].Value;
 
-                    string currentName = valueSplitted[0];
+                    string expectedName = valueSplitted[0];
                     string valueName = columns[i][j].GetName();
 
 
@@ -76,13 +76,13 @@ namespace TalreLin.School.Core.Achievements.Components
 
                     // The third part is compared with the NumBox unit name only for NumBox
                     // entries; for other types it is only read as the "Scanned" flag below.
-                    if (currentName.Contains("NumBox") && valueSplitted.Length >= 3)
+                    if (expectedName.Contains("NumBox") && valueSplitted.Length >= 3)
                     {
                         expectedComplement = valueSplitted[2];
                         currentComplement = GetComplement(columns[i][j]);
                     }
 
-                    if (expectedValue != expectedType || !VerifyExpectedName(valueName, currentName) || currentComplement != expectedComplement)
+                    if (expectedValue != currentValue || !VerifyExpectedName(valueName, expectedName) || currentComplement != expectedComplement)
                     {
                         return false;
                     }
@@ -181,12 +181,12 @@ namespace TalreLin.School.Core.Achievements.Components
             return result;
         }
 
-        private bool VerifyExpectedName(string _expectedName, string _name)
+        private bool VerifyExpectedName(string _name, string _expectedName)
         {
-            bool result = _expectedName == _name;
-            if (_expectedName.Contains("Chiffres"))
+            bool result = _name == _expectedName;
+            if (_name.Contains("Chiffres"))
             {
-                result = _name.Contains("Chiffres");
+                result = _expectedName.Contains("Chiffres");
             }
 
             return result;
