@@ -202,32 +202,32 @@ namespace TalreLin.School.Core.Achievements.Components
                 return false;
             }
 
-            foreach (var temp in expectedValues)
+            foreach (var expected in expectedValues)
             {
                 List<int> compareValues = null;
-                if (!TryGetExpectedValues(values, temp.Key, out compareValues))
+                if (!TryGetExpectedValues(values, expected.Key, out compareValues))
                 {
                     return false;
                 }
 
-                if (temp.Key.Contains("NumBox"))
+                if (expected.Key.Contains("NumBox"))
                 {
                     // NumBox entries compare only the sum, e.g. expected 3 and 4 match one scene
                     // box of 7.
-                    if (temp.Value.Sum() != compareValues.Sum())
+                    if (expected.Value.Sum() != compareValues.Sum())
                     {
                         return false;
                     }
                 }
                 else
                 {
-                    if (temp.Value.Count != compareValues.Count)
+                    if (expected.Value.Count != compareValues.Count)
                     {
                         return false;
                     }
 
                     // Other types need the same values in any order, duplicates included.
-                    if (!temp.Value.OrderBy(t => t).SequenceEqual(compareValues.OrderBy(t => t)))
+                    if (!expected.Value.OrderBy(t => t).SequenceEqual(compareValues.OrderBy(t => t)))
                     {
                         return false;
                     }
@@ -276,14 +276,14 @@ namespace TalreLin.School.Core.Achievements.Components
 
         private Dictionary<string, List<int>> GetValues()
         {
-            var temps = FindObjectsOfType<ValuableBase>().ToList();
-            temps.RemoveAll(v => v.transform.parent != null);
+            var valuables = FindObjectsOfType<ValuableBase>().ToList();
+            valuables.RemoveAll(v => v.transform.parent != null);
 
             var values = new Dictionary<string, List<int>>();
 
-            foreach (var temp in temps)
+            foreach (var valuable in valuables)
             {
-                string valueName = temp.GetName();
+                string valueName = valuable.GetName();
 
                 if (!values.ContainsKey(valueName))
                 {
@@ -291,7 +291,7 @@ namespace TalreLin.School.Core.Achievements.Components
                 }
 
                 // Values are truncated to int.
-                values[valueName].Add((int)temp.Value);
+                values[valueName].Add((int)valuable.Value);
             }
 
             return values;
@@ -316,19 +316,19 @@ namespace TalreLin.School.Core.Achievements.Components
             float offsetX = 0.8f;
             float columnX = values[0].transform.position.x;
             List<List<ValuableBase>> Lt_Result = new List<List<ValuableBase>>();
-            List<ValuableBase> temp = new List<ValuableBase>();
+            List<ValuableBase> column = new List<ValuableBase>();
             for (int i = 0; i < values.Count; i++)
             {
                 if (values[i].transform.position.x > columnX + offsetX)
                 {
                     columnX = values[i].transform.position.x;
-                    Lt_Result.Add(temp);
-                    temp = new List<ValuableBase>();
+                    Lt_Result.Add(column);
+                    column = new List<ValuableBase>();
                 }
-                temp.Add(values[i]);
+                column.Add(values[i]);
             }
-            Lt_Result.Add(temp);
-            temp = null;
+            Lt_Result.Add(column);
+            column = null;
 
             for (int i = 0; i < Lt_Result.Count; i++)
             {
