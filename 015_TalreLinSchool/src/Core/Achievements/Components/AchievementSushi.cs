@@ -124,15 +124,15 @@ namespace TalreLin.School.Core.Achievements.Components
 		/// </summary>
 		private bool MatchTotalValue()
 		{
-			var differenceInSushiCount = 0;
+			var sushiTotal = 0;
 			// The solved value is truncated to int, so a fractional result can never be matched.
 			var desiredTotal = string.IsNullOrEmpty(expression) ? result : (int)EquationQuizUtility.SolveEquation(expression);
 			var sushis = sushiModel.GetSushis();
 			foreach (var sushi in sushis)
 			{
-				differenceInSushiCount += sushi.Multiplicand * sushi.Multiplier;
+				sushiTotal += sushi.Multiplicand * sushi.Multiplier;
 			}
-			return desiredTotal == differenceInSushiCount;
+			return desiredTotal == sushiTotal;
 		}
 		
 		/// <summary>
@@ -356,13 +356,13 @@ namespace TalreLin.School.Core.Achievements.Components
 					sushis.Remove(containerSushi);
 					//evaluate single number as value
 					var desiredTotal = (int) EquationQuizUtility.SolveEquation(noMultiplicationExpression);
-					var differenceInSushiCount = 0;
+					var sushiTotal = 0;
 					foreach (var sushi in sushis)
 					{
-						differenceInSushiCount += sushi.Multiplicand * sushi.Multiplier;
+						sushiTotal += sushi.Multiplicand * sushi.Multiplier;
 					}
 
-					return desiredTotal == differenceInSushiCount;
+					return desiredTotal == sushiTotal;
 				}
 			}
 
