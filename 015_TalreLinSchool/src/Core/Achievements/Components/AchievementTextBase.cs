@@ -88,14 +88,14 @@ namespace TalreLin.School.Core.Achievements.Components
         /// Evaluates strictly left to right with no operator precedence: "2+3*4" gives 20, not 14.
         /// Division is integer, a zero divisor throws and an empty operand fails int.Parse.
         /// </summary>
-        protected int ComputeOperation(string tab)
+        protected int ComputeOperation(string operation)
         {
             // parse and calculate operation with checked values
             string tmp = "";
             char lastoperator = '+';
             int optotal = 0; //Opetation total
 
-            foreach (char c in tab)
+            foreach (char c in operation)
             {
                 if (c == '+' || c == '-' || c == '*' || c == '/')
                 {
