@@ -125,7 +125,7 @@ namespace TalreLin.School.Core.Achievements.Components
             var foundPersos = FindObjectsOfType<PersoShapeBase>().ToList();
 
             var results = new List<List<PersoShapeBase>>();
-            var pitch = new List<PersoShapeBase>();
+            var column = new List<PersoShapeBase>();
 
             foundPersos.RemoveAll((ps) => { return ps.transform.parent != null; });
             foundPersos = foundPersos.OrderBy(x => x.transform.position.x).ToList();
@@ -142,14 +142,14 @@ namespace TalreLin.School.Core.Achievements.Components
                 if (foundPersos[i].transform.position.x > testRef + pitchSize)
                 {
                     testRef = foundPersos[i].transform.position.x;
-                    results.Add(pitch);
-                    pitch = new List<PersoShapeBase>();
+                    results.Add(column);
+                    column = new List<PersoShapeBase>();
                 }
-                pitch.Add(foundPersos[i]);
+                column.Add(foundPersos[i]);
             }
-            results.Add(pitch);
+            results.Add(column);
 
-            pitch = null;
+            column = null;
             for (int i = 0; i < results.Count; i++)
             {
                 results[i] = results[i].OrderBy(x => x.transform.position.y).ToList();
