@@ -57,16 +57,16 @@ namespace TalreLin.School.Core.Achievements.Components
             return false;
         }
 
-        private bool ComputeHalf(int total, string tab)
+        private bool ComputeHalf(int total, string number)
         {
-            if (total == (int.Parse(tab) / 2))
+            if (total == (int.Parse(number) / 2))
                 return true;
             return false;
         }
 
-        private bool ComputeDouble(int total, string tab)
+        private bool ComputeDouble(int total, string number)
         {
-            if (total == int.Parse(tab) * 2)
+            if (total == int.Parse(number) * 2)
                 return true;
             return false;
         }
