@@ -43,12 +43,12 @@ namespace TalreLin.School.Core.Achievements.Components
         /// <summary>
         /// Sums float values and truncates once at the end, so 0.5 + 0.5 counts as 1.
         /// </summary>
-        private int Sum(List<ValuableBase> _tmp)
+        private int Sum(List<ValuableBase> valuables)
         {
             float total = 0;
-            for (int i = 0; i < _tmp.Count; i++)
+            for (int i = 0; i < valuables.Count; i++)
             {
-                total += _tmp[i].Value;
+                total += valuables[i].Value;
             }
             return (int)total;
         }
