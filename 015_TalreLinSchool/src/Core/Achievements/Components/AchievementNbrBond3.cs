@@ -27,18 +27,18 @@ namespace TalreLin.School.Core.Achievements.Components
 
             // Both targets and their sum are looked up in the same list. For targets 3 and 4, the
             // list must contain 3, 4 and 7.
-            List<int> lLeftNum = nbrBondSbx3.GetLValue();
-            if (!lLeftNum.Contains(m_TargetLeft))
+            List<int> values = nbrBondSbx3.GetLValue();
+            if (!values.Contains(m_TargetLeft))
             {
                 return false;
             }
 
-            if (!lLeftNum.Contains(m_TargetRight))
+            if (!values.Contains(m_TargetRight))
             {
                 return false;
             }
 
-            if (!lLeftNum.Contains(m_TargetLeft + m_TargetRight))
+            if (!values.Contains(m_TargetLeft + m_TargetRight))
             {
                 return false;
             }
