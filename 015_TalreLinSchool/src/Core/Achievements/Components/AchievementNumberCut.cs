@@ -14,8 +14,8 @@ namespace TalreLin.School.Core.Achievements.Components
 
         public bool Evaluate()
         {
-            ScNumberCut_Sandbox achievement = FindObjectOfType<ScNumberCut_Sandbox>();
-            return achievement.AchievmentEquationIsVisible(m_TargetLeft, m_TargetRight);
+            ScNumberCut_Sandbox sandbox = FindObjectOfType<ScNumberCut_Sandbox>();
+            return sandbox.AchievmentEquationIsVisible(m_TargetLeft, m_TargetRight);
         }
     }
 }
