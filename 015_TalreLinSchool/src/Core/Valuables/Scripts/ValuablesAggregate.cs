@@ -239,9 +239,9 @@ namespace TalreLin.School.Core.Valuables.Scripts {
             }
             else {
                 if (AggregateObjectsCount() > 1) {
-                    Valuable valuableToKeep = m_LSubObjects[m_LSubObjects.Count - 1];
-                    m_LSubObjects.Remove(valuableToKeep);
-                    Destroy(valuableToKeep.gameObject);
+                    Valuable valuableToRemove = m_LSubObjects[m_LSubObjects.Count - 1];
+                    m_LSubObjects.Remove(valuableToRemove);
+                    Destroy(valuableToRemove.gameObject);
                     m_Valuable.ForceValue(SumValue());
                     RefreshValueText();
                 }
