@@ -125,11 +125,11 @@ namespace TalreLin.School.Core.Valuables.Scripts
 
             if (solution is MthTermeGpAdd)
             {
-                var temp = solution as MthTermeGpAdd;
+                var sum = solution as MthTermeGpAdd;
 
-                if (temp.LTerm[0] is MthTermeNum)
+                if (sum.LTerm[0] is MthTermeNum)
                 {
-                    SetValue((temp.LTerm[0] as MthTermeNum).NumSignedValue, _valueMax);
+                    SetValue((sum.LTerm[0] as MthTermeNum).NumSignedValue, _valueMax);
                 }
 
             }
