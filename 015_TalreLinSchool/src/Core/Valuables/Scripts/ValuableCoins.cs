@@ -159,9 +159,9 @@ namespace TalreLin.School.Core.Valuables.Scripts
                 {
                     // Clones this object, so each copy keeps the coin list and settings, then
                     // shows one coin's value.
-                    ValuableCoins temp = instantiator.InstantiatePrefabForComponent<ValuableCoins>(this);
-                    temp.SetValue(this.m_LCoins[i]);
-                    lValuable.Add(temp);
+                    ValuableCoins coin = instantiator.InstantiatePrefabForComponent<ValuableCoins>(this);
+                    coin.SetValue(this.m_LCoins[i]);
+                    lValuable.Add(coin);
                 }
             }
             
