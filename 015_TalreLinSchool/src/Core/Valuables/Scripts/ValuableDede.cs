@@ -47,10 +47,10 @@ namespace TalreLin.School.Core.Valuables.Scripts
 
 			// Splits into full tens and a remainder: 37 gives three dice of 10 and one of 7; a
 			// multiple of ten adds no remainder die.
-			int le = Mathf.FloorToInt(_Value / 10f);
+			int tenCount = Mathf.FloorToInt(_Value / 10f);
 			int mod = _Value % 10;
 						
-			for (int i = 0; i < le; ++i)
+			for (int i = 0; i < tenCount; ++i)
 			{
 				m_LChild.Add(CreateDice_LL(10));
 			}
