@@ -21,8 +21,8 @@ namespace TalreLin.School.Core.Valuables.Scripts
         {
             // The name is lowercased and the "vlb_" prefix removed, so "Vlb_Coins" and "coins"
             // resolve to the same asset.
-            var temp = name.ToLower().Replace("vlb_", "");
-            return resourceBundle.Load<GameObject>(temp).GetComponent<TalreLin.School.Core.Valuables.Scripts.ValuableBase>();
+            var resourceName = name.ToLower().Replace("vlb_", "");
+            return resourceBundle.Load<GameObject>(resourceName).GetComponent<TalreLin.School.Core.Valuables.Scripts.ValuableBase>();
         }
     }
     
@@ -55,8 +55,8 @@ namespace TalreLin.School.Core.Valuables.Scripts
         void ComputeCoins(int _val) 
         {
             m_RootCoins.ClearAllChild();
-            var temp = m_PBk.GetVlb("CoinsDragable");
-            var c = instantiator.InstantiatePrefabForComponent<ValuableBase>(temp);
+            var coinsPrefab = m_PBk.GetVlb("CoinsDragable");
+            var c = instantiator.InstantiatePrefabForComponent<ValuableBase>(coinsPrefab);
             c.SetValue(_val, 1000);
             c.transform.SetParent(m_RootCoins.transform);
             c.transform.localPosition = Vector3.zero;
