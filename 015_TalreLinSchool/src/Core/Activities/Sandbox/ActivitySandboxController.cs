@@ -80,13 +80,13 @@ namespace TalreLin.School.Core.Activities.Sandbox
 
 		int GetStarsFromAchievements()
 		{
-			int nachievements = progression.Achievements.Count;
-			int raccomplished = progression.Achievements.Count(a=> a.Value.accomplished);
+			int achievementCount = progression.Achievements.Count;
+			int accomplishedCount = progression.Achievements.Count(a=> a.Value.accomplished);
 			// Uses the same time sum as GetState: the saved time plus this session's tracker.
 			bool hasStayedLongEnough = timeAccumulated + timeTracker.Elapsed.TotalSeconds >= settings.threeStarZeroAchievementStayTime;
 			var twoStarsThreshold = settings.twoStarsAchievementProgressionThreshold;
 			var threeStarsThreshold = settings.threeStarsAchievementProgressionThreshold;
-			return SandboxUtility.GetStarsFromAchievements(nachievements, raccomplished, hasStayedLongEnough, twoStarsThreshold, threeStarsThreshold);
+			return SandboxUtility.GetStarsFromAchievements(achievementCount, accomplishedCount, hasStayedLongEnough, twoStarsThreshold, threeStarsThreshold);
 		}
 
 		public override ActivitySandboxProgression GetState()
