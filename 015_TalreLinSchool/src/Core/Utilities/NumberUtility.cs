@@ -54,8 +54,8 @@ namespace TalreLin.School.Core.Utilities
 
         public static int GetDigitValue(float number, int digit)
         {
-            int sign = GetAbsoluteDigitValue(number, digit);
-            return number < 0 ? (-sign) : sign;
+            int absoluteDigit = GetAbsoluteDigitValue(number, digit);
+            return number < 0 ? (-absoluteDigit) : absoluteDigit;
         }
 
         /// <summary>
