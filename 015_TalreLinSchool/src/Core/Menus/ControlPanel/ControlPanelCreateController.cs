@@ -249,16 +249,16 @@ namespace TalreLin.School.Core.Menus.ControlPanel
 
         private void OnCreateScannerClick()
         {
-            float localY = Mathf.Max(0f, trashY + 2);
-            Create(scannerPrefab, new Vector3(posX, localY, -5));
+            float posY = Mathf.Max(0f, trashY + 2);
+            Create(scannerPrefab, new Vector3(posX, posY, -5));
             // X advances even when Create refused at the limit.
             IncrementCreationX();
         }
 
         private void OnCreateCacheClick()
         {
-            float localY = Mathf.Max(0f, trashY + 2);
-            Create(cachePrefab, new Vector3(posX, localY, -8));
+            float posY = Mathf.Max(0f, trashY + 2);
+            Create(cachePrefab, new Vector3(posX, posY, -8));
             IncrementCreationX();
         }
 
@@ -266,8 +266,8 @@ namespace TalreLin.School.Core.Menus.ControlPanel
         {
             if (value)
             {
-                float localY = Mathf.Max(0f, trashY + 2);
-                Vector3 targetPosition = new Vector3(posX, localY, -6.5f);
+                float posY = Mathf.Max(0f, trashY + 2);
+                Vector3 targetPosition = new Vector3(posX, posY, -6.5f);
                 ardoise = Create(ardoisePrefab, targetPosition);
                 // X only advances when an ardoise was actually created.
                 if (ardoise)
@@ -286,30 +286,30 @@ namespace TalreLin.School.Core.Menus.ControlPanel
         {
             // Boxes use a lower floor of -4 rather than 0, so they can sit below other tools when
             // trashes are low.
-            float localY = Mathf.Max(-4f, trashY + 2);
-            Create(boxPrefab, new Vector3(posX, localY, 0));
+            float posY = Mathf.Max(-4f, trashY + 2);
+            Create(boxPrefab, new Vector3(posX, posY, 0));
             IncrementCreationX();
         }
 
         public void OnCreateDoubleBoxClick()
         {
-            float localY = Mathf.Max(-4f, trashY + 2);
-            Create(doubleBoxPrefab, new Vector3(posX, localY, 0));
+            float posY = Mathf.Max(-4f, trashY + 2);
+            Create(doubleBoxPrefab, new Vector3(posX, posY, 0));
             IncrementCreationX();
         }
 
         public void OnCreateGhostVerticalClick()
         {
-            float localY = Mathf.Max(-4f, trashY + 2);
+            float posY = Mathf.Max(-4f, trashY + 2);
             // Ghost vertical is never reported through OnCreateValuableTool.
-            Create(ghostVerticalPrefab, new Vector3(posX, localY, 0), false);
+            Create(ghostVerticalPrefab, new Vector3(posX, posY, 0), false);
             IncrementCreationX();
         }
         
         private void OnCreateTeacherBlackBoardClick()
         {
-            float localY = Mathf.Max(0, trashY + 2);
-            Create(teacherBlackBoardPrefab, new Vector3(posX, localY, -5));
+            float posY = Mathf.Max(0, trashY + 2);
+            Create(teacherBlackBoardPrefab, new Vector3(posX, posY, -5));
             IncrementCreationX();
         }
 
