@@ -14,15 +14,14 @@ namespace TalreLin.School.Core.Curriculum
         }
 
         /// <summary>
-        /// Returns null for the last chapter; the flag is named previousExists but checks the next
-        /// index.
+        /// Returns null for the last chapter.
         /// </summary>
         public static IChapterInfo GetNext(this IChapterInfo chapterInfo)
         {
             int index = chapterInfo.Index;
             int nextIndex = chapterInfo.Index + 1;
-            bool previousExists = nextIndex >= 0 && nextIndex < chapterInfo.Curriculum.Chapters.Count;
-            return previousExists ? chapterInfo.Curriculum.Chapters[nextIndex] : null;
+            bool nextExists = nextIndex >= 0 && nextIndex < chapterInfo.Curriculum.Chapters.Count;
+            return nextExists ? chapterInfo.Curriculum.Chapters[nextIndex] : null;
         }
     }
 }
