@@ -117,10 +117,10 @@ namespace TalreLin.School.Core.Curriculum
         /// </summary>
         private ISessionInfo GetSessionFromCodeFromBeginning(int code)
         {
-            int sessionIndex = (code / 10) - 1;
-            int tmpIndex = 0;
+            int themeIndex = (code / 10) - 1;
+            int themesBefore = 0;
 
-            if (sessionIndex < 0)
+            if (themeIndex < 0)
             {
                 return null;
             }
@@ -129,20 +129,20 @@ namespace TalreLin.School.Core.Curriculum
             // one chapter.
             foreach (var chapter in curriculum.Chapters)
             {
-                var children = chapter.Themes.Count();
-                if (sessionIndex < tmpIndex + children)
+                var themeCount = chapter.Themes.Count();
+                if (themeIndex < themesBefore + themeCount)
                 {
-                    var sessionToFind = code % 10 - 1;
-                    var theme = chapter.Themes[sessionIndex - tmpIndex];
-                    if (sessionToFind < 0 || sessionToFind >= theme.Sessions.Count())
+                    var sessionIndex = code % 10 - 1;
+                    var theme = chapter.Themes[themeIndex - themesBefore];
+                    if (sessionIndex < 0 || sessionIndex >= theme.Sessions.Count())
                     {
                         return null;
                     }
 
-                    return theme.Sessions[sessionToFind];
+                    return theme.Sessions[sessionIndex];
                 }
 
-                tmpIndex += children;
+                themesBefore += themeCount;
             }
 
             return null;
