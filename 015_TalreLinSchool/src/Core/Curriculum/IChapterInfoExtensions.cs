@@ -3,11 +3,10 @@ namespace TalreLin.School.Core.Curriculum
     public static class IChapterInfoExtensions
     {
         /// <summary>
-        /// Returns null for the first chapter. The unused local index has no effect.
+        /// Returns null for the first chapter.
         /// </summary>
         public static IChapterInfo GetPrevious(this IChapterInfo chapterInfo)
         {
-            int index = chapterInfo.Index;
             int previousIndex = chapterInfo.Index - 1;
             bool previousExists = previousIndex >= 0 && previousIndex < chapterInfo.Curriculum.Chapters.Count;
             return previousExists ? chapterInfo.Curriculum.Chapters[previousIndex] : null;
@@ -18,7 +17,6 @@ namespace TalreLin.School.Core.Curriculum
         /// </summary>
         public static IChapterInfo GetNext(this IChapterInfo chapterInfo)
         {
-            int index = chapterInfo.Index;
             int nextIndex = chapterInfo.Index + 1;
             bool nextExists = nextIndex >= 0 && nextIndex < chapterInfo.Curriculum.Chapters.Count;
             return nextExists ? chapterInfo.Curriculum.Chapters[nextIndex] : null;
