@@ -79,13 +79,13 @@ namespace TalreLin.School.Core.TagIcons
         /// </summary>
         string GetKeyFromAlias(string alias)
         {
-            var tag = aliases.FirstOrDefault(x => x.alias.Contains(alias));
-            if (tag == null)
+            var aliasEntry = aliases.FirstOrDefault(x => x.alias.Contains(alias));
+            if (aliasEntry == null)
             {
                 return alias;
             }
 
-            return tag.key;
+            return aliasEntry.key;
         }
 
         GameObject CreateIntTag(int value)
