@@ -260,8 +260,8 @@ namespace TalreLin.School.Core.Progression
 
 		public bool GetActivityComplete(IActivityInfo activityInfo)
 		{
-			var activityCount = GetActivityStars(activityInfo);
-			return activityCount >= 1;
+			var stars = GetActivityStars(activityInfo);
+			return stars >= 1;
 		}
 
 		/// <summary>
