@@ -259,9 +259,9 @@ namespace TalreLin.School.Core.Utilities
             }
             else
             {
-                if (TryParse(mthTermeGpAdd.LTerm[0].Print(), out var firstParamInt) && firstParamInt != 0)
+                if (TryParse(mthTermeGpAdd.LTerm[0].Print(), out var firstParamValue) && firstParamValue != 0)
                 {
-                    firstParam = firstParamInt;
+                    firstParam = firstParamValue;
                     secondParam = mthTermeGpAdd.LTerm.Count;
                 }
             }
@@ -284,9 +284,9 @@ namespace TalreLin.School.Core.Utilities
             }
             else
             {
-                if (TryParse(mthTermeGpAdd.LTerm[0].Print(), out var firstParamInt) && firstParamInt != 0)
+                if (TryParse(mthTermeGpAdd.LTerm[0].Print(), out var firstParamValue) && firstParamValue != 0)
                 {
-                    firstParam = firstParamInt;
+                    firstParam = firstParamValue;
                     secondParam = mthTermeGpAdd.LTerm.Count;
                 }
             }
@@ -306,13 +306,13 @@ namespace TalreLin.School.Core.Utilities
             else
             {
                 if (mthTermeGpMult.LTerm.Count == 2 &&
-                    TryParse(mthTermeGpMult.LTerm[0].Print(), out var firstParamInt) &&
-                    TryParse(mthTermeGpMult.LTerm[1].Print(), out var secondParamInt) &&
-                    firstParamInt != 0 &&
-                    secondParamInt != 0)
+                    TryParse(mthTermeGpMult.LTerm[0].Print(), out var firstParamValue) &&
+                    TryParse(mthTermeGpMult.LTerm[1].Print(), out var secondParamValue) &&
+                    firstParamValue != 0 &&
+                    secondParamValue != 0)
                 {
-                    firstParam = firstParamInt;
-                    secondParam = secondParamInt;
+                    firstParam = firstParamValue;
+                    secondParam = secondParamValue;
                 }
             }
         }
@@ -332,13 +332,13 @@ namespace TalreLin.School.Core.Utilities
             else
             {
                 if (mthTermeGpDiv.LTerm.Count == 2 &&
-                    TryParse(mthTermeGpDiv.LTerm[0].Print(), out var firstParamInt) &&
-                    TryParse(mthTermeGpDiv.LTerm[1].Print(), out var secondParamInt) &&
-                    firstParamInt != 0 &&
-                    secondParamInt != 0)
+                    TryParse(mthTermeGpDiv.LTerm[0].Print(), out var firstParamValue) &&
+                    TryParse(mthTermeGpDiv.LTerm[1].Print(), out var secondParamValue) &&
+                    firstParamValue != 0 &&
+                    secondParamValue != 0)
                 {
-                    firstParam = firstParamInt;
-                    secondParam = secondParamInt;
+                    firstParam = firstParamValue;
+                    secondParam = secondParamValue;
                 }
             }
         }
