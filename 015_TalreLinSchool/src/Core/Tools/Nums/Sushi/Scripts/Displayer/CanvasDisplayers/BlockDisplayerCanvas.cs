@@ -89,7 +89,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Displayer.CanvasDisplaye
                 verticalLine.transform.SetParent(linesContainer);
                 verticalLine.transform.localScale = Vector3.one;
                 verticalLine.transform.localPosition = Vector3.zero;
-                // Despite the name, this is an x anchor. Columns are spaced by stepV.
+                // Columns are spaced by stepV.
                 float offsetX = (i + 1) * 5 * stepV;
                 verticalLine.anchorMin = new Vector2(offsetX, 0);
                 verticalLine.anchorMax = new Vector2(offsetX, 1);
