@@ -42,8 +42,8 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
         private void OnPlayerAdded(Player player)
         {
             NumericPad numpad = null;
-            bool multiple = true;
-            // A player whose jumps can be negative gets the negative pad with multiple set to
+            bool showPlusSign = true;
+            // A player whose jumps can be negative gets the negative pad with showPlusSign set to
             // true, placed 1.25 units above the camera's bottom edge. Other players get the
             // standard pad at 0.75.
             if (player.GetMinJump() < 0)
@@ -56,10 +56,10 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
             else
             {
                 numpad = numericPadFactory.Create();
-                multiple = false;
+                showPlusSign = false;
                 positionYNumericPad = Camera.main.transform.position.y - Camera.main.orthographicSize + 0.75f;
             }
-            numpad.SetValues(player.GetMinJump(), player.GetMaxJump(), multiple);
+            numpad.SetValues(player.GetMinJump(), player.GetMaxJump(), showPlusSign);
             numpad.transform.SetParent(numericPadContainer, false);
 
             playerNumericPadMap[player] = numpad;
