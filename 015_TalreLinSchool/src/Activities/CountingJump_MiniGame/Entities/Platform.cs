@@ -26,7 +26,7 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Entities
 
         public bool busy;
         public bool flag;
-        private bool hasBeenUsed;
+        private bool hasBeenSeen;
         private bool canBeDestroyed;
         private bool flagOld;
 
@@ -79,7 +79,7 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Entities
 
         private void OnBecameVisible()
         {
-            hasBeenUsed = true;
+            hasBeenSeen = true;
         }
         /// <summary>
         /// Runs whenever any child becomes invisible; it rechecks all children, so the platform
@@ -98,7 +98,7 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Entities
             }
             // A platform that was seen once and has no visible child now may be destroyed, but
             // never while its explosion is playing.
-            canBeDestroyed = (hasBeenUsed
+            canBeDestroyed = (hasBeenSeen
                            && noneVisible)
                            && !Exploded;
         }
@@ -159,7 +159,7 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Entities
         }
 
         /// <summary>
-        /// Restores the visuals Explode hid; canBeDestroyed and hasBeenUsed are left as they are.
+        /// Restores the visuals Explode hid; canBeDestroyed and hasBeenSeen are left as they are.
         /// </summary>
         public void Reset()
         {
