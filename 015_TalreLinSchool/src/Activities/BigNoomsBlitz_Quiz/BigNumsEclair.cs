@@ -640,23 +640,23 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			(m_BoxLeft as NumBox).m_ComputePos = false;
 			(m_BoxRight as NumBox).m_ComputePos = false;
 
-			List<Box> _LNumsL = (m_BoxLeft as NumBox).m_lBox;
-			List<Box> _LNumsR = (m_BoxRight as NumBox).m_lBox;
+			List<Box> _LBoxL = (m_BoxLeft as NumBox).m_lBox;
+			List<Box> _LBoxR = (m_BoxRight as NumBox).m_lBox;
 
 			// initialCount is the number of left boxes that stay in place; a unit box below 10
 			// moves away, so the right box is placed one slot earlier.
-			int initialCount = _LNumsL.Count;
+			int initialCount = _LBoxL.Count;
 			//Débloquer le complément à dix
-			if (_LNumsL[_LNumsL.Count - 1].m_Value < 10 && _LNumsR[_LNumsR.Count - 1].m_Value < 10)
+			if (_LBoxL[_LBoxL.Count - 1].m_Value < 10 && _LBoxR[_LBoxR.Count - 1].m_Value < 10)
 			{
 				m_UnitRight = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefabBox);
-				m_UnitRight.SetValue(_LNumsR[_LNumsR.Count - 1].m_Value);
-				m_UnitRight.transform.position = _LNumsR[_LNumsR.Count - 1].transform.position + new Vector3((_LNumsR.Count - 1) * 1.2f, 0.0f, 0.0f);
+				m_UnitRight.SetValue(_LBoxR[_LBoxR.Count - 1].m_Value);
+				m_UnitRight.transform.position = _LBoxR[_LBoxR.Count - 1].transform.position + new Vector3((_LBoxR.Count - 1) * 1.2f, 0.0f, 0.0f);
 
 				m_UnitRight.gameObject.SetActive(false);
 
 				m_UnitLeft = instantiator.InstantiatePrefabForComponent<ValuableBase>(m_VlbPrefabBox);
-				m_UnitLeft.SetValue(_LNumsL[_LNumsL.Count - 1].m_Value);
+				m_UnitLeft.SetValue(_LBoxL[_LBoxL.Count - 1].m_Value);
 				m_UnitLeft.gameObject.SetActive(false);
 			}
 
@@ -680,7 +680,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 					_action.AddAction(delegate ()
 					{
 						m_UnitRight.gameObject.SetActive(true);
-						_LNumsR[_LNumsR.Count - 1].gameObject.SetActive(false);
+						_LBoxR[_LBoxR.Count - 1].gameObject.SetActive(false);
 					});
 				}
 
@@ -688,23 +688,23 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			}
 
 			//Translation unité pour complément à dix
-			if (_LNumsL[_LNumsL.Count - 1].m_Value < 10)
+			if (_LBoxL[_LBoxL.Count - 1].m_Value < 10)
 			{
 				initialCount--;
 
 				int padding = 0;
 
-				if(_LNumsR[_LNumsR.Count - 1].m_Value < 10)
+				if(_LBoxR[_LBoxR.Count - 1].m_Value < 10)
 				{
 					padding++;
 				}
 
-				Box _unitLeft = _LNumsL[_LNumsL.Count - 1];
+				Box _unitLeft = _LBoxL[_LBoxL.Count - 1];
 
 				Vector3 _startPos = _unitLeft.transform.localPosition;
 				// With both sides ending in units, one extra slot is kept free so the left unit
 				// lands after the right unit.
-				Vector3 _endPos = _startPos + new Vector3((_LNumsR.Count + padding) * 1.2f, 0.0f, 0.0f);
+				Vector3 _endPos = _startPos + new Vector3((_LBoxR.Count + padding) * 1.2f, 0.0f, 0.0f);
 
 				ActionInterpolateVec3 _actInt3 = new ActionInterpolateVec3(Ease.CubicInOut, _startPos, _endPos, 0.5f);
 				_actInt3.m_UpdateValue += delegate ()
@@ -731,15 +731,15 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 			_action.AddAction(_actInt4);
 
 			//Remplirage unité
-			if (_LNumsL[_LNumsL.Count - 1].m_Value < 10 && _LNumsR[_LNumsR.Count - 1].m_Value < 10)
+			if (_LBoxL[_LBoxL.Count - 1].m_Value < 10 && _LBoxR[_LBoxR.Count - 1].m_Value < 10)
 			{
 				ActionDelegate _showUnitLeft = new ActionDelegate();
 				_showUnitLeft.StartActionEvent += delegate ()
 				{
 					m_UnitLeft.gameObject.SetActive(true);
 
-					m_UnitLeft.transform.position = _LNumsL[_LNumsL.Count - 1].transform.position;
-					_LNumsL[_LNumsL.Count - 1].gameObject.SetActive(false);
+					m_UnitLeft.transform.position = _LBoxL[_LBoxL.Count - 1].transform.position;
+					_LBoxL[_LBoxL.Count - 1].gameObject.SetActive(false);
 				};
 
 				_action.AddAction(_showUnitLeft);
@@ -748,7 +748,7 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 
 				// The filled unit ends after all full boxes of both sides; the two unit boxes
 				// count once together, hence the minus 2.
-				_action.AddAction(new ActionInsertActionArg<Vector3>(ActFillUnits, m_BoxLeft.transform.position + new Vector3((_LNumsL.Count + _LNumsR.Count - 2) * 1.2f, 0.0f, 0.0f)));
+				_action.AddAction(new ActionInsertActionArg<Vector3>(ActFillUnits, m_BoxLeft.transform.position + new Vector3((_LBoxL.Count + _LBoxR.Count - 2) * 1.2f, 0.0f, 0.0f)));
 			}
 
 			return _action;
