@@ -26,7 +26,7 @@ namespace TalreLin.School.Activities.AlgoBot_Sandbox
                 toggle.onValueChanged.AddListener(OnToggleValueChanged);
         }
 
-        private void OnToggleValueChanged(bool arg0)
+        private void OnToggleValueChanged(bool isOn)
         {
             // The toggle is taken from the current UI selection, so changes made from code without
             // a selection raise no event.
