@@ -217,12 +217,12 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
             return -5f + platformDistancePerUnit * number;
         }
 
-        private int GetSmallerNearestPlatformNumber(int index, int maxDistance)
+        private int GetSmallerNearestPlatformNumber(int number, int maxDistance)
         {
             int smaller = -1;
             foreach (Platform platform in platforms)
             {
-                if (platform.number < index && index - platform.number <= maxDistance)
+                if (platform.number < number && number - platform.number <= maxDistance)
                 {
                     if (platform.number > smaller)
                     {
@@ -233,12 +233,12 @@ namespace TalreLin.School.Activities.CountingJump_MiniGame.Systems
             return smaller;
         }
 
-        private int GetGreaterNearestPlatformNumber(int index, int maxDistance)
+        private int GetGreaterNearestPlatformNumber(int number, int maxDistance)
         {
             int bigger = -1;
             foreach (Platform platform in platforms)
             {
-                if (platform.number > index && platform.number - index <= maxDistance)
+                if (platform.number > number && platform.number - number <= maxDistance)
                 {
                     if (bigger == -1 || platform.number < bigger)
                     {
