@@ -68,17 +68,17 @@ namespace TalreLin.School.Activities.FractionShape_Sandbox.InputTools
             // the camera transform.
             if (_args != null && _args.Length == 1 && _args[0] is GameObject)
             {
-                Vector3 screenPoint = Camera.main.ScreenToWorldPoint(_eventData.position);
+                Vector3 pointerPoint = Camera.main.ScreenToWorldPoint(_eventData.position);
                 GameObject gameObject = _args[0] as GameObject;
                 Transform t = gameObject.transform;
                 if (t is RectTransform)
                 {
-                    screenPoint = _eventData.position;
-                    t.position = screenPoint - startAnchor;
+                    pointerPoint = _eventData.position;
+                    t.position = pointerPoint - startAnchor;
                 }
                 else
                 {
-                    gameObject.transform.position = screenPoint - startAnchor;
+                    gameObject.transform.position = pointerPoint - startAnchor;
                 }
             }
             base.Drag(_eventData, _args);
