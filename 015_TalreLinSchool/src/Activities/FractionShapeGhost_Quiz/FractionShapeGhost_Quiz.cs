@@ -163,11 +163,11 @@ namespace TalreLin.School.Activities.FractionShapeGhost_Quiz
                     lineDivider.gameObject.SetActive(false);
             }
 
-            CircleFractionConfigurator config = currentCircle.gameObject.GetComponentRecu<CircleFractionConfigurator>();
-            if (config != null)
+            CircleFractionConfigurator configurator = currentCircle.gameObject.GetComponentRecu<CircleFractionConfigurator>();
+            if (configurator != null)
             {
-                config.circleConfig = circleConfig;
-                config.ConfigureCircle();
+                configurator.circleConfig = circleConfig;
+                configurator.ConfigureCircle();
             }
 
 
