@@ -246,14 +246,14 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 			// The full list feeds fraction cards: with two entries the left card uses the first
 			// and the right card the second.
 			List<string> laLType = AppUtils.SplitText(_conf.LRep, separators);
-			List<string> laLTypeForFractionL = AppUtils.SplitText(_conf.LRep, separators);
+			List<string> laLTypeForFraction = AppUtils.SplitText(_conf.LRep, separators);
 			laLType.RemoveAll(r => r.Contains("fraction"));
 
 			// When both sides are fractions, no plain type is needed, so typeEqt stays null.
 			string typeEqt = isEquationFractionL && isEquationFractionR ? null : AppUtils.GetElt(laLType);
 			if (isEquationFractionL)
 			{
-				m_CardLeft.m_ObjToCreate = m_VlbBk.GetElement(laLTypeForFractionL.Count == 2 ? laLTypeForFractionL[0] : (laLTypeForFractionL.Count == 1 ? laLTypeForFractionL[0] : "fraction_number"));
+				m_CardLeft.m_ObjToCreate = m_VlbBk.GetElement(laLTypeForFraction.Count == 2 ? laLTypeForFraction[0] : (laLTypeForFraction.Count == 1 ? laLTypeForFraction[0] : "fraction_number"));
 			}
 			else if (isEquationOtherL)
 			{
@@ -266,7 +266,7 @@ namespace TalreLin.School.Activities.GreaterThan_Quiz.Scripts{
 
 			if (isEquationFractionR)
 			{
-				m_CardRight.m_ObjToCreate = m_VlbBk.GetElement(laLTypeForFractionL.Count == 2 ? laLTypeForFractionL[1] : (laLTypeForFractionL.Count == 1 ? laLTypeForFractionL[0] : "fraction_number"));
+				m_CardRight.m_ObjToCreate = m_VlbBk.GetElement(laLTypeForFraction.Count == 2 ? laLTypeForFraction[1] : (laLTypeForFraction.Count == 1 ? laLTypeForFraction[0] : "fraction_number"));
 			}
 			else if (isEquationOtherR)
 			{
