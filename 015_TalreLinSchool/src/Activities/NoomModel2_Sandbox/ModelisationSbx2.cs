@@ -68,29 +68,29 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox
             m_MdlMgr.m_OnNewModel += AddEqtDsp;
             m_MdlMgrH.m_OnNewModel += AddEqtDsp;
 
-            // Closing any one of the three item selectors closes the other two, so at most one
+            // Opening any one of the three item selectors closes the other two, so at most one
             // selector stays open.
-            m_ItemSelector.OnToggled += (opened) =>
+            m_ItemSelector.OnToggled += (wasOpen) =>
             {
-                if (!opened)
+                if (!wasOpen)
                 {
                     m_ItemSelectorPipeH.Close();
                     m_ItemSelectorPipeV.Close();
                 }
             };
 
-            m_ItemSelectorPipeH.OnToggled += on =>
+            m_ItemSelectorPipeH.OnToggled += wasOpen =>
             {
-                if (!on)
+                if (!wasOpen)
                 {
                     m_ItemSelector.Close();
                     m_ItemSelectorPipeV.Close();
                 }
             };
 
-            m_ItemSelectorPipeV.OnToggled += on =>
+            m_ItemSelectorPipeV.OnToggled += wasOpen =>
             {
-                if (!on)
+                if (!wasOpen)
                 {
                     m_ItemSelector.Close();
                     m_ItemSelectorPipeH.Close();
