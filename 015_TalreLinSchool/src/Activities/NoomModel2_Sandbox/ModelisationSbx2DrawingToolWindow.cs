@@ -72,9 +72,9 @@ namespace TalreLin.School.Activities.NoomModel2_Sandbox
 			itemSelector.OnToggleAnimationComplete -= HandleItemSelectorToggleAnimationComplete;
 		}
 
-		private void HandleItemSelectorToggled(bool isOpen)
+		private void HandleItemSelectorToggled(bool wasOpen)
 		{
-			if (!isOpen)
+			if (!wasOpen)
 				InstantiateDrawingTool();
 		}
 
