@@ -183,13 +183,13 @@ namespace TalreLin.School.Activities.MultGrid_Sandbox.Script
                     {
                         if (P1.i == P2.i + 1)
                         {
-                            m_LNeighbour[iNb].NRight = true;
-                            m_LNeighbour[jNb].NLeft = true;
+                            m_LNeighbour[iNb].NLeft = true;
+                            m_LNeighbour[jNb].NRight = true;
                         }
                         if (P1.i == P2.i - 1)
                         {
-                            m_LNeighbour[iNb].NLeft = true;
-                            m_LNeighbour[jNb].NRight = true;
+                            m_LNeighbour[iNb].NRight = true;
+                            m_LNeighbour[jNb].NLeft = true;
                         }
                         continue;
                     }
@@ -206,16 +206,16 @@ namespace TalreLin.School.Activities.MultGrid_Sandbox.Script
         {
             float DecalScale = m_ScaleBase * 0.85F;
 
-            if (Nhb.NLeft == Nhb.NRight)
+            if (Nhb.NRight == Nhb.NLeft)
             {
                 Pos.x = 0;
-                Sc.x = (Nhb.NLeft) ? m_ScaleBase : DecalScale;
+                Sc.x = (Nhb.NRight) ? m_ScaleBase : DecalScale;
             }
-            if (Nhb.NLeft != Nhb.NRight)
+            if (Nhb.NRight != Nhb.NLeft)
             {
                 Sc.x = (DecalScale + m_ScaleBase) * 0.5F;
                 float DecalWidth = Sc.x - m_ScaleBase;
-                Pos.x = ((Nhb.NLeft) ? -DecalWidth : DecalWidth) * 0.5F;
+                Pos.x = ((Nhb.NRight) ? -DecalWidth : DecalWidth) * 0.5F;
             }
 
             if (Nhb.NUp == Nhb.NDown)
