@@ -98,7 +98,7 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 		float m_WaitingLengthAfterClick = 3.5f;
 		float m_WaitingLengthMax = 14;
 
-		int m_NbCreated = 0;
+		int m_TotalValueCreated = 0;
 
 		int m_LastNoomCreated = 0;
 		int m_NbNoomCreated = 0;
@@ -140,7 +140,7 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 
 				//// Start the intro
 				StartStateIntro();
-				m_NbCreated = 0;
+				m_TotalValueCreated = 0;
 
 				//// Add a listener to creation Nums
 				TheMainScene.AddPipeListenerToNums(CountValuables);
@@ -279,7 +279,7 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 		///////////////////////////////// State Click On Tube
 		bool StartStateClickOnTube()
 		{
-			if (m_NbCreated == 0)
+			if (m_TotalValueCreated == 0)
 			{
 				m_State = State.ClickOnTube;
 				PanelClickOnTube.SetActive(true);
@@ -292,7 +292,7 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 		}
 		void UpdateStateClickOnTube()
 		{
-			if (m_NbCreated > 0)
+			if (m_TotalValueCreated > 0)
 			{
 				EndStateClickOnTube();
 				ButtonTopLeftGoToQuiz.SetFillRatio(0.2f);
@@ -579,9 +579,7 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 
 		void AValuableHasBeenCreated(ValuableBase _vlb)
 		{
-			// This adds up the rounded values, not the number of objects, so a single 5 counts as
-			// 5.
-			m_NbCreated += Mathf.RoundToInt(_vlb.Value);
+			m_TotalValueCreated += Mathf.RoundToInt(_vlb.Value);
 			m_LastNoomCreated = Mathf.RoundToInt(_vlb.Value);
 			m_NbNoomCreated++;
 
