@@ -250,8 +250,8 @@ namespace TalreLin.School.Activities.Mega_Sandbox
 
 			// The usable width is the share of the camera width the anchors cover. Example: 3
 			// groups use 3/4 of the view.
-			float mPipeWidth = _lMP.Count / (_lMP.Count + 1f);
-			float camWidth = Camera.main.orthographicSize * 2 * Camera.main.aspect * mPipeWidth;
+			float mPipeWidthShare = _lMP.Count / (_lMP.Count + 1f);
+			float camWidth = Camera.main.orthographicSize * 2 * Camera.main.aspect * mPipeWidthShare;
 
 			float excess = width - camWidth;
 			if (excess > 0)
