@@ -55,10 +55,9 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
             foreach (Dragable dragable in platform.Dragables)
             {
                 Touchable touchable = dragable;
-                // Both handlers are attached to the same drag event, so each drag update blocks
-                // the platform's contents and then checks for trashing.
-                touchable.m_DraggedTch += OnPlatformDragStart;
-                touchable.m_DraggedTch += OnPlatformDragEnd;
+                // Each drag update blocks the platform's contents and then checks for trashing.
+                touchable.m_DraggedTch += OnPlatformDragBlockElements;
+                touchable.m_DraggedTch += OnPlatformDragCheckTrash;
             }
         }
 
@@ -67,17 +66,17 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
             foreach (var dragable in platform.Dragables)
             {
                 Touchable touchable = dragable;
-                touchable.m_DraggedTch -= OnPlatformDragStart;
-                touchable.m_DraggedTch -= OnPlatformDragEnd;
+                touchable.m_DraggedTch -= OnPlatformDragBlockElements;
+                touchable.m_DraggedTch -= OnPlatformDragCheckTrash;
             }
         }
 
-        void OnPlatformDragStart(Touchable touchable)
+        void OnPlatformDragBlockElements(Touchable touchable)
         {
             trash.BlockElements(touchable.GetRoot().GetComponent<GroupingPlatform>().Model);
         }
 
-        void OnPlatformDragEnd(Touchable touchable)
+        void OnPlatformDragCheckTrash(Touchable touchable)
         {
             // Counts root platforms, so a group of attached platforms counts once; the last
             // remaining group is never trashed.
