@@ -70,7 +70,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
 
         [SerializeField]
         private int anchorDigit = 0;
-        private int anchorIndexOld;
+        private int anchorDigitOld;
 
         [Header("Debug")]
         [SerializeField]
@@ -173,7 +173,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
         void Update()
         {
             this.blobAnimationDuration = Mathf.Clamp(this.blobAnimationDuration, .1f, 5);
-            this.UpdateAnchorIndex();
+            this.UpdateAnchorDigit();
             this.UpdateAtomsFromValue();
             this.UpdateBlobMode();
             this.CleanDigits();
@@ -181,9 +181,9 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
             this.UpdateDigitZOffsets();
         }
 
-        private void UpdateAnchorIndex()
+        private void UpdateAnchorDigit()
         {
-            if (this.anchorDigit != this.anchorIndexOld)
+            if (this.anchorDigit != this.anchorDigitOld)
             {
                 this.SetAnchorDigit(this.anchorDigit);
             }
@@ -364,9 +364,9 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Entities
                 }
             }
             this.anchorDigit = newAnchorDigit.Digit;
-            // Syncing the old value keeps UpdateAnchorIndex from applying the same anchor again on
+            // Syncing the old value keeps UpdateAnchorDigit from applying the same anchor again on
             // the next frame.
-            this.anchorIndexOld = this.anchorDigit;
+            this.anchorDigitOld = this.anchorDigit;
             this.snake.SetAnchorIndex(this.digits.IndexOf(newAnchorDigit));
         }
 
