@@ -257,14 +257,12 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems
 
     public bool Slice (OsmoNumber n, OsmoDigit d)
     {
-      float sourceSlice = 0;
       float targetSlice = 0;
+      float sourceSlice = 0;
 
-      // The ref arguments are passed in the opposite order to the parameter names, and the values
-      // come back into Slice in that same order.
-      if (IsSlicePossible(n, d, ref targetSlice, ref sourceSlice))
+      if (IsSlicePossible(n, d, ref sourceSlice, ref targetSlice))
       {
-        Slice(n, d, targetSlice, sourceSlice);
+        Slice(n, d, sourceSlice, targetSlice);
         return true;
       }
 
