@@ -53,7 +53,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 		/// raising recolors.
 		/// </summary>
 		private void OnNumberAdded(OsmoNumber n) {
-			n.ValueChange += OnDigitValueChanged;
+			n.ValueChange += OnNumberValueChanged;
 
 			n.Digits.ForEach(d => {
 				d.SetTextColor(GetColor(d.Digit));
@@ -62,7 +62,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 
 
 		private void OnNumberRemoved(OsmoNumber n) {
-			n.ValueChange -= OnDigitValueChanged;
+			n.ValueChange -= OnNumberValueChanged;
 		}
 
 
@@ -70,7 +70,7 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 		/// Recolors both the digit text and every atom under it, since a value change can shift
 		/// digits to other places.
 		/// </summary>
-		private void OnDigitValueChanged(OsmoNumber n) {
+		private void OnNumberValueChanged(OsmoNumber n) {
 			foreach(OsmoDigit digit in n.Digits) {
 				// color digit
 				digit.SetTextColor(GetColor(digit.Digit));
