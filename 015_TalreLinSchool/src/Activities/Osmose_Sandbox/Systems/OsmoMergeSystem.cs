@@ -193,11 +193,11 @@ namespace TalreLin.School.Activities.Osmose_Sandbox.Systems {
 			OsmoNumber guest 	= merge.guest;
 
 			// Get digit range for addition
-			int intMinDigit 	= NumberUtility.GetMinDigit(host.Value);
+			int hostMinDigit 	= NumberUtility.GetMinDigit(host.Value);
 			int guestMinDigit 	= NumberUtility.GetMinDigit(guest.Value);
 			// The lowest place comes from either operand, so decimals in only one number are still
 			// added.
-			int minDigit 		= Mathf.Min(intMinDigit, guestMinDigit);
+			int minDigit 		= Mathf.Min(hostMinDigit, guestMinDigit);
 			// The top place is taken from the sum so a final carry gets its own column, e.g. 95 +
 			// 7 = 102 needs place 2.
 			int maxDigit 		= NumberUtility.GetMaxDigit(NumberUtility.AddFloatsSafely(host.Value, guest.Value));
