@@ -573,8 +573,8 @@ namespace TalreLin.School.Activities.OperationBlitz_Quiz
 				}
 				bool fi = m_ValSmall * 2 > m_ValBig;
 				fi = fi || m_ValSmall % 10 == 0;
-				var value = (m_CurrentAnswer == m_CrtCpt.CurrentValue) ? 2f : 1.5f;
-				m_VlbC.Play(m_VlbQ, _val, false, fi, value, m_Eqt2.gameObject, m_EqtSign.gameObject);
+				var speed = (m_CurrentAnswer == m_CrtCpt.CurrentValue) ? 2f : 1.5f;
+				m_VlbC.Play(m_VlbQ, _val, false, fi, speed, m_Eqt2.gameObject, m_EqtSign.gameObject);
 			};
 
 			ActionDelegate valiAct = new ActionDelegate();
