@@ -191,7 +191,7 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox
     private static decimal OperateNextToken(decimal _currentValue, Token _operatorToken, Token _operandToken)
     {
       decimal result = _currentValue;
-      decimal addValue = new decimal();
+      decimal operandValue = new decimal();
 
       if (!_operatorToken.IsOperator())
       {
@@ -203,25 +203,25 @@ namespace TalreLin.School.Activities.NumberlineStrategy_Sandbox
         throw new ArgumentException(string.Format("StrategyStringParser : {0} is not an operand token", _operandToken.Text));
       }
 
-      addValue = decimal.Parse(_operandToken.Text, CultureInfo.InvariantCulture);
+      operandValue = decimal.Parse(_operandToken.Text, CultureInfo.InvariantCulture);
 
       // Any other token type leaves the value unchanged.
       switch (_operatorToken.Type)
       {
         case ExpressionBinaryOperationType.ADD:
-          result += addValue;
+          result += operandValue;
           break;
 
         case ExpressionBinaryOperationType.SUB:
-          result -= addValue;
+          result -= operandValue;
           break;
 
         case ExpressionBinaryOperationType.MUL:
-          result *= addValue;
+          result *= operandValue;
           break;
 
         case ExpressionBinaryOperationType.DIV:
-          result /= addValue;
+          result /= operandValue;
           break;
       }
 
