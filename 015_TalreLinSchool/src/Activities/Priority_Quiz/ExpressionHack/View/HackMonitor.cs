@@ -107,13 +107,13 @@ namespace TalreLin.School.Activities.Priority_Quiz.ExpressionHack.View
             else
             {
 
-                Vector4 from = new Vector4(errorIntensity, colorOffset.y, colorOffset.z, colorOffset.w);
+                Vector4 to = new Vector4(errorIntensity, colorOffset.y, colorOffset.z, colorOffset.w);
 
                 // Yoyo loops take the offset out to the error intensity and back; an odd loop
                 // count would leave it at the error value.
                 error = DOTween.Sequence()
                     .Append(
-                        DOTween.To(GetColor, SetColor, from, errorDuration)
+                        DOTween.To(GetColor, SetColor, to, errorDuration)
                             .SetLoops(errorLoops, LoopType.Yoyo)
                             .SetEase(errorEase)
                         )
