@@ -334,22 +334,22 @@ namespace TalreLin.School.Activities.Rounding_Quiz.Scripts
         {
             // When the blank being selected is already current, the first blank not yet correct is
             // chosen instead, which moves the pupil on after a right answer.
-            var previous = _filler;
+            var next = _filler;
             if (currentFiller != null)
             {
                 currentFiller.Select(false);
-                if (previous == currentFiller)
+                if (next == currentFiller)
                 {
                     foreach (var item in fillersState.Keys.Where(filler => !fillersState[filler]))
                     {
-                        previous = item;
+                        next = item;
                         break;
                     }
                 }
 
             }
 
-            currentFiller = previous;
+            currentFiller = next;
             if (currentFiller == null)
             {
                 return;
