@@ -145,19 +145,19 @@ namespace TalreLin.School.Activities.Sequence_Quiz
                 // 5.
                 int countToHide = UnityEngine.Mathf.CeilToInt(count * UnityEngine.Random.Range(0.4f, 0.8f));
 
-                List<int> hideList = new List<int>();
-                hideList.AddRange(answerList);
+                List<int> visibleList = new List<int>();
+                visibleList.AddRange(answerList);
                 for (int i = 0; i < countToHide; i++)
                 {
-                    AppUtils.GetElt(hideList, true);
+                    AppUtils.GetElt(visibleList, true);
                 }
 
                 questionList.Clear();
                 for (int i = 0; i < answerList.Count; i++)
                 {
-                    // Numbers removed from hideList become blanks ("x"); those still in it stay
+                    // Numbers removed from visibleList become blanks ("x"); those still in it stay
                     // visible.
-                    if (!hideList.Contains(answerList[i]))
+                    if (!visibleList.Contains(answerList[i]))
                         questionList.Add("x");
                     else
                         questionList.Add(answerList[i].ToString());
