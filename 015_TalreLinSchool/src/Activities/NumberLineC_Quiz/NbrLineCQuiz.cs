@@ -187,11 +187,11 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
             Vector3 pos = _card.transform.position;
             int Spot = Mathf.Clamp(m_NbrLine.GetValueFromWorldPos(pos), 1, 100);
 
-            bool foundStar = _card.StarIsVisible;
+            bool starIsVisible = _card.StarIsVisible;
             bool isCorrect = _card.IntValue == Spot;
             // A card without its own star is correct only if its value matches the spot and that
             // spot holds a star on the line; a card that shows a star needs only the value match.
-            if (!foundStar) isCorrect &= m_DStar.ContainsKey(Spot);
+            if (!starIsVisible) isCorrect &= m_DStar.ContainsKey(Spot);
 
             _card.transform.parent = m_RootCard.transform;
 
@@ -213,7 +213,7 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
                 // the camera at four times normal scale.
                 star.SetActive(false);
 
-                if (!foundStar)
+                if (!starIsVisible)
                 {
                     ActCard.AddAction(() =>
                     {
