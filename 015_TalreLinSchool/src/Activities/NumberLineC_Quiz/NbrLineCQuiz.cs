@@ -67,7 +67,7 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
             }
             m_DStar.Clear();
 
-            List<string> lValue = AppUtils.SplitText(config.LRep, separators);
+            List<string> lRep = AppUtils.SplitText(config.LRep, separators);
             int nbr = UnityEngine.Random.Range(config.NbrMin, config.NbrMax + 1);
             List<int> lSpot = AppUtils.CreateIntList(config.RangeMin, config.RangeMax, 1);
             // Caps the card count at the number of spots in the range, because each card takes its
@@ -79,7 +79,7 @@ namespace TalreLin.School.Activities.NumberLineC_Quiz
                 // Drawing spots with the flag set keeps two cards from sharing a spot, which
                 // m_DStar.Add relies on, since a duplicate key would throw.
                 int spot = AppUtils.GetElt(lSpot, true);
-                string valueable = AppUtils.GetElt(lValue, false);
+                string valueable = AppUtils.GetElt(lRep, false);
                 m_LCard.Add(CreateCard(m_VlbBk.GetElement(valueable), spot));
 
                 int starThreshold = 5;
