@@ -595,20 +595,20 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
 		public static Nums[] Split(Nums num, int value, global::Zenject.IInstantiator instantiator)
 		{
 			var parent = num.transform.parent;
-			Vector3 up = num.transform.position;
-			Vector3 Down = num.transform.position + new Vector3(0, value, 0);
-			int upValue = value;
-			int downValue = num.IntValue - value;
+			Vector3 lowerPos = num.transform.position;
+			Vector3 upperPos = num.transform.position + new Vector3(0, value, 0);
+			int lowerValue = value;
+			int upperValue = num.IntValue - value;
 			
 			var n1 = instantiator.InstantiatePrefabForComponent<Nums>(num);
-			n1.SetValue(upValue);
+			n1.SetValue(lowerValue);
 			n1.transform.parent = parent;
-			n1.transform.position = up;
+			n1.transform.position = lowerPos;
 			
 			var n2 = instantiator.InstantiatePrefabForComponent<Nums>(num);
-			n2.SetValue(downValue);
+			n2.SetValue(upperValue);
 			n2.transform.parent = parent;
-			n2.transform.position = Down;
+			n2.transform.position = upperPos;
 			
 			// Called after SetValue; each call rebuilds the rod again with the inner texture and
 			// label.
