@@ -245,9 +245,9 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
         {
             // The dropped item is swapped for a fresh Nums of the same integer value, and the
             // original is destroyed.
-            Nums _pCS = NumsFactory.CreateNums(instantiator, _vlb.IntValue, "Nums");
+            Nums _numsCpy = NumsFactory.CreateNums(instantiator, _vlb.IntValue, "Nums");
             Destroy(_vlb.gameObject);
-            SetAnswer_LL(_pCS);
+            SetAnswer_LL(_numsCpy);
         }
 
         private void SetAnswer_LL(ValuableBase _vlb)
