@@ -110,20 +110,20 @@ namespace TalreLin.School.Core.Tools.Nums.Scripts
         protected override float Grid_LL(float _pos, float _grid, float _decal )
         {
             float fAbs = Mathf.Abs(_pos);
-            Func<float, int> iSign;
+            Func<float, int> iRound;
 
             // Negatives floor their size and positives ceil it, so both round up; with the y offset of
             // GetPosGrided below this snaps y to the nearest step.
             if (_pos < 0)
             {
-                iSign = Mathf.FloorToInt;
+                iRound = Mathf.FloorToInt;
             }
             else
             {
-                iSign = Mathf.CeilToInt;
+                iRound = Mathf.CeilToInt;
             }
 
-            float fVal = AppUtils.NbrV_LL(ref fAbs, _grid, iSign) * _grid * Mathf.Sign(_pos);
+            float fVal = AppUtils.NbrV_LL(ref fAbs, _grid, iRound) * _grid * Mathf.Sign(_pos);
 
             if (_decal != 0.0f)
             {
