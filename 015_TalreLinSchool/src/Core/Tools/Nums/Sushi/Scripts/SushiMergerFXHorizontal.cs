@@ -78,11 +78,11 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts
             // pieces swap them.
             bool isVerticalOnly = _merger.Mergeable.Orientation == SushiMergeableOrientation.VERTICAL;
 
-            float mX = isVerticalOnly ? _merger.Mergeable.Multiplier : _merger.Mergeable.Multiplicand;
-            float mY = isVerticalOnly ? _merger.Mergeable.Multiplicand : _merger.Mergeable.Multiplier;
+            float mY = isVerticalOnly ? _merger.Mergeable.Multiplier : _merger.Mergeable.Multiplicand;
+            float mX = isVerticalOnly ? _merger.Mergeable.Multiplicand : _merger.Mergeable.Multiplier;
 
-            float mX2 = isVerticalOnly ? _mergeable.Multiplier : _mergeable.Multiplicand;
-            float mY2 = isVerticalOnly ? _mergeable.Multiplicand : _mergeable.Multiplier;
+            float mY2 = isVerticalOnly ? _mergeable.Multiplier : _mergeable.Multiplicand;
+            float mX2 = isVerticalOnly ? _mergeable.Multiplicand : _mergeable.Multiplier;
 
             if (isVerticalOnly)
             {
@@ -91,24 +91,24 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts
                 var backUp = _merger.transform.position.x > _mergeable.transform.position.x;
                 
                 // Up, middle and down sit 0.25 below the top, at half height, and 0.25 above the
-                // bottom; for mX = 4 that is y + 3.75, y + 2 and y + 0.25.
-                middleUp.y = _merger.transform.position.y + mX - 0.25f;
-                middleUp.x = -0.5f + _merger.transform.position.x + (backUp == false ? mY : 0.0f);
+                // bottom; for mY = 4 that is y + 3.75, y + 2 and y + 0.25.
+                middleUp.y = _merger.transform.position.y + mY - 0.25f;
+                middleUp.x = -0.5f + _merger.transform.position.x + (backUp == false ? mX : 0.0f);
 
-                middleMiddle.y = _merger.transform.position.y + mX * 0.5f;
-                middleMiddle.x = -0.5f + _merger.transform.position.x + (backUp == false ? mY : 0.0f);
+                middleMiddle.y = _merger.transform.position.y + mY * 0.5f;
+                middleMiddle.x = -0.5f + _merger.transform.position.x + (backUp == false ? mX : 0.0f);
 
                 middleDown.y = _merger.transform.position.y + 0.25f;
-                middleDown.x = -0.5f + _merger.transform.position.x + (backUp == false ? mY : 0.0f);
+                middleDown.x = -0.5f + _merger.transform.position.x + (backUp == false ? mX : 0.0f);
 
-                middleUp2.y = _mergeable.transform.position.y + mX2 - 0.25f;
-                middleUp2.x = -0.5f + _mergeable.transform.position.x + (backUp == true ? mY2 : 0.0f);
+                middleUp2.y = _mergeable.transform.position.y + mY2 - 0.25f;
+                middleUp2.x = -0.5f + _mergeable.transform.position.x + (backUp == true ? mX2 : 0.0f);
 
-                middleMiddle2.y = _mergeable.transform.position.y + mX2 * 0.5f;
-                middleMiddle2.x = -0.5f + _mergeable.transform.position.x + (backUp == true ? mY2 : 0.0f);
+                middleMiddle2.y = _mergeable.transform.position.y + mY2 * 0.5f;
+                middleMiddle2.x = -0.5f + _mergeable.transform.position.x + (backUp == true ? mX2 : 0.0f);
 
                 middleDown2.y = _mergeable.transform.position.y + 0.25f;
-                middleDown2.x = -0.5f + _mergeable.transform.position.x + (backUp == true ? mY2 : 0.0f);
+                middleDown2.x = -0.5f + _mergeable.transform.position.x + (backUp == true ? mX2 : 0.0f);
                 
                 // Shifts both ends half a unit further toward each other so beams meet the visible
                 // cell edges.
@@ -138,17 +138,17 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts
                 var backUp = _merger.transform.position.y > _mergeable.transform.position.y;
                 
                 middleUp.x = _merger.transform.position.x;
-                middleUp.y = _merger.transform.position.y + (backUp == false ? mX : 0.0f);
+                middleUp.y = _merger.transform.position.y + (backUp == false ? mY : 0.0f);
                 
-                // The down anchor lies at the far end of the row; with mY = 5 it is 4 units right
+                // The down anchor lies at the far end of the row; with mX = 5 it is 4 units right
                 // of the start.
-                middleDown.x = middleUp.x + mY - 1.0f;
+                middleDown.x = middleUp.x + mX - 1.0f;
                 middleDown.y = middleUp.y;
 
                 middleUp2.x = _mergeable.transform.position.x;
-                middleUp2.y = _mergeable.transform.position.y + (backUp == true ? mX2 : 0.0f);
+                middleUp2.y = _mergeable.transform.position.y + (backUp == true ? mY2 : 0.0f);
                 
-                middleDown2.x = middleUp2.x + mY2 - 1.0f;
+                middleDown2.x = middleUp2.x + mX2 - 1.0f;
                 middleDown2.y = middleUp2.y;
                 
                 // Middle anchors are the midpoints of the up and down anchors on each piece.
