@@ -18,10 +18,10 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts
         {
             for (int i = 0; i < _count; i++)
             {
-                var fxMergeParent = Instantiate(fxBeamprefab);
-                fxMergeParent.transform.SetParent(transform);
-                fxMergeParent.transform.localScale = Vector3.one;
-                fxBeams.Add(fxMergeParent);
+                var fxBeam = Instantiate(fxBeamprefab);
+                fxBeam.transform.SetParent(transform);
+                fxBeam.transform.localScale = Vector3.one;
+                fxBeams.Add(fxBeam);
             }
         }
         
