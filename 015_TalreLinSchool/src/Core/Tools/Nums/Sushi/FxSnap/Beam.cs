@@ -39,10 +39,10 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.FxSnap
             float angle = (Mathf.Atan2(diff.y, diff.x) + (Mathf.PI * .5f)) * Mathf.Rad2Deg;
 
             Sprite sprite = sprites[currentIndex];
-            // Sprite height in world units; the y scale stretches it to the full distance, for
-            // example a 2 unit sprite over 6 units scales by 3.
-            float heightPixel = sprite.textureRect.height / sprite.pixelsPerUnit;
-            spriteRenderer.transform.localScale = new Vector3(1f, distance / heightPixel, 1f);
+            // The y scale stretches the sprite to the full distance, for example a 2 unit sprite
+            // over 6 units scales by 3.
+            float heightUnits = sprite.textureRect.height / sprite.pixelsPerUnit;
+            spriteRenderer.transform.localScale = new Vector3(1f, distance / heightUnits, 1f);
             spriteRenderer.transform.rotation = Quaternion.Euler(0f, 0f, angle);
 
             // The beam is centred halfway between the points, so the sprite is expected to be
