@@ -54,16 +54,16 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Interactors
                     // The swipe since last frame is sampled every screen pixel, so a fast swipe
                     // cannot jump over a thin block between two frames.
                     var fStep = 1.0f;
-                    Vector3 localMove = m_TouchMgr.MousePosition() - m_LastPos;
-                    float fDist = localMove.magnitude;
-                    localMove = localMove.normalized;
+                    Vector3 screenMove = m_TouchMgr.MousePosition() - m_LastPos;
+                    float fDist = screenMove.magnitude;
+                    screenMove = screenMove.normalized;
                     float fStepsPassed = 0;
                     // Do-while samples at least once, so a zero-length move still probes the
                     // current position.
                     do
                     {
-                        Vector3 localPos = m_LastPos + localMove * fStepsPassed;
-                        SLice_LL(localPos);
+                        Vector3 screenPos = m_LastPos + screenMove * fStepsPassed;
+                        SLice_LL(screenPos);
                         fStepsPassed += fStep;
                     } while (fStepsPassed < fDist);
                 }
