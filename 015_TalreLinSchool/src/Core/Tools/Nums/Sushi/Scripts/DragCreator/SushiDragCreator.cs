@@ -266,9 +266,9 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts.DragCreator
 
         public void OnDrag(PointerEventData eventData)
         {
-            Vector2 localEventPos = eventData.position;
+            Vector2 screenEventPos = eventData.position;
 
-            var worldPos = mainCamera.ScreenToWorldPoint(localEventPos);
+            var worldPos = mainCamera.ScreenToWorldPoint(screenEventPos);
             dragDelta = worldPos - transform.position;
 
             draggableNoom.transform.position = worldPos;
