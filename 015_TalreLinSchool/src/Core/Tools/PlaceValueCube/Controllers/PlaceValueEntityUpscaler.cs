@@ -198,10 +198,10 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers {
                 //make sure the cubeSettings colors are applied until the upscaling is finished
                 int firstIndex = group.count - 1;
                 int count = group.count;
-                int currentCount = count % 10;
+                int remainder = count % 10;
                 // Same split as the preview: indices from count minus 1 minus remainder down to 0
                 // are the cubes to trade.
-                for(int i = firstIndex - currentCount; i >= 0; i--) {
+                for(int i = firstIndex - remainder; i >= 0; i--) {
                     Entity.PlaceValueCube member = group.members[i];
                     member.animation.StartColor(member.animation.color, 0.5f);
                 }
@@ -219,7 +219,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers {
                     // colorUpscaleDuration, once only.
                     if(elapsed > 0.5f & reset) {
                         reset = false;
-                        for(int i = firstIndex - currentCount; i >= 0; i--) {
+                        for(int i = firstIndex - remainder; i >= 0; i--) {
                             Entity.PlaceValueCube member = group.members[i];
                             member.animation.StartColor(member.originalColor, upscaler.colorUpscaleDuration);
                         }
