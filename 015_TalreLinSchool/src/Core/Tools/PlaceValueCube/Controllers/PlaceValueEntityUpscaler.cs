@@ -296,8 +296,8 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers {
                 }
                 // Layout positions start at 1, not 0.
                 int displacement = 1;
-                var view = entityManager.CreateEntities(nextPlace, entityCount);
-                foreach(Entity.PlaceValueCube entity in view) {
+                var newEntities = entityManager.CreateEntities(nextPlace, entityCount);
+                foreach(Entity.PlaceValueCube entity in newEntities) {
                     Vector3 currentTranslation = translation + PlaceValueLayoutUtility.GetPosition(displacement, nextPlace, nextPlaceSettings.scale, nextPlaceSettings.spacing);
                     // New cubes scale in over 0.45 seconds from the upscale curve.
                     entity.animation.StartScale(upscaleAnimationCurve, 0.0f, 0.45f);
