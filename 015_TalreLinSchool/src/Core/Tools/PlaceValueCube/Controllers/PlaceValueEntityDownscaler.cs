@@ -174,7 +174,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 				var i = 0;
 				var entityGroupBounds = PlaceValueLayoutUtility.GetCoordinates(count, targetPlace);
 
-				var entityCount = entityGroupBounds.x + entityGroupBounds.y + entityGroupBounds.z;
+				var farCornerSum = entityGroupBounds.x + entityGroupBounds.y + entityGroupBounds.z;
 
 				var entitiesCreated = entityManager.CreateEntities(targetPlace, count).ToArray();
 
@@ -197,7 +197,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 						// The delay grows with distance from the corner, 0.02 s per unit of x+y+z,
 						// so blocks fan out in a wave. When reversed, the wave runs from the far
 						// corner.
-						var delay = newEntity.animation.targetDelay = scaleAnimationReversed ? (entityCount - (coordinates.x + coordinates.y + coordinates.z)) * 0.02f : (coordinates.x + coordinates.y + coordinates.z) * 0.02f;
+						var delay = newEntity.animation.targetDelay = scaleAnimationReversed ? (farCornerSum - (coordinates.x + coordinates.y + coordinates.z)) * 0.02f : (coordinates.x + coordinates.y + coordinates.z) * 0.02f;
 
 						newEntity.animation.StartTarget(target3, delay, 0.02f, true);
 						newEntity.animation.StartScale(delay);
