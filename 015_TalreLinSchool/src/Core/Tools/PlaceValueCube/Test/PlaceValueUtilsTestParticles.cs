@@ -83,13 +83,13 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Test
             if (Input.GetMouseButtonDown(0))
             {
                 var mouse = perspective.ScreenPointToRay(Input.mousePosition);
-                var scale = new Bounds();
-                scale.size = Vector3.one;
+                var bounds = new Bounds();
+                bounds.size = Vector3.one;
                 for (var i = 0; i < particles.Length; i++)
                 {
-                    scale.center = particles[i].position;
+                    bounds.center = particles[i].position;
                     // The last particle that the ray hits is the one that gets picked.
-                    if (scale.IntersectRay(mouse))
+                    if (bounds.IntersectRay(mouse))
                     {
                         current = i;
                     }
