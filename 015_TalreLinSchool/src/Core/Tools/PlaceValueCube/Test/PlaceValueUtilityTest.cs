@@ -78,7 +78,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Test
             }
             else
             {
-                var coordinates = PlaceValueLayoutUtility.GetPosition(
+                var position = PlaceValueLayoutUtility.GetPosition(
                                 new Vector3(countIndex.x, countIndex.y, countIndex.z), Vector3.one, spacing);
             }
         }
