@@ -36,12 +36,12 @@ namespace TalreLin.School.Core.Tools.Model
             GameObject _moins = instantiator.InstantiatePrefab(m_MoinsPrefab);
             _moins.transform.parent = m_Root.transform;
 
-            ValuableBase _vlbU = m_DCol[m_LKeys[1]][m_DCol[m_LKeys[1]].Count - 1];
-            ValuableBase _vlbD = m_DCol[m_LKeys[0]][m_DCol[m_LKeys[0]].Count - 1];
+            ValuableBase _vlbD = m_DCol[m_LKeys[1]][m_DCol[m_LKeys[1]].Count - 1];
+            ValuableBase _vlbU = m_DCol[m_LKeys[0]][m_DCol[m_LKeys[0]].Count - 1];
             Vector3 _x0U = m_DCol[m_LKeys[0]][0].transform.position ;
             Vector3 _x0D = m_DCol[m_LKeys[1]][0].transform.position;
-            Vector3 _posRefD = _vlbD.transform.position + new Vector3(0, _vlbD.Value, 0);
             Vector3 _posRefU = _vlbU.transform.position + new Vector3(0, _vlbU.Value, 0);
+            Vector3 _posRefD = _vlbD.transform.position + new Vector3(0, _vlbD.Value, 0);
 
 
 
@@ -59,10 +59,10 @@ namespace TalreLin.School.Core.Tools.Model
             {
                 _pos.y += ModelUtils.SumLVlb(_lD) * 0.5f;
             }
-            else if (_posRefD.y == _posRefU.y)
+            else if (_posRefU.y == _posRefD.y)
             {
 
-                _pos.y = _posRefU.y - ModelUtils.SumLVlb(_lD) * 0.5f;
+                _pos.y = _posRefD.y - ModelUtils.SumLVlb(_lD) * 0.5f;
             }
 
 
