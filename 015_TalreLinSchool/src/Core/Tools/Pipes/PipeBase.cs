@@ -161,12 +161,12 @@ namespace TalreLin.School.Core.Tools.Pipes
 
         public override GameObject CreateGo(float _count)
         {
-            var go = CreateT(_count);
-            go.gameObject.transform.position = transform.position;
-            onCreateObject?.Invoke(go);
-            m_EvtEjectCpt?.Invoke(go);
+            var createdObject = CreateT(_count);
+            createdObject.gameObject.transform.position = transform.position;
+            onCreateObject?.Invoke(createdObject);
+            m_EvtEjectCpt?.Invoke(createdObject);
             
-            return go.gameObject;
+            return createdObject.gameObject;
         }
 
         public virtual T CreateT(float _count)
