@@ -30,11 +30,11 @@ namespace TalreLin.School.Core.Tools.Centinette
 
 
 
-            Vector3 VPosOfNumBox = m_BoxListHundred.GetPositionInList(m_IdxInList);
+            Vector3 VPosInList = m_BoxListHundred.GetPositionInList(m_IdxInList);
 
             // Move and scale share the 0.75 s duration so the piece reaches the box at full box
             // scale on the same frame.
-            m_ActionMove = new ActionInterpolateVec3(Math.Ease.Linear, VPosOfNumBox, m_BoxListHundred.m_InBoxPosition, 0.75f);
+            m_ActionMove = new ActionInterpolateVec3(Math.Ease.Linear, VPosInList, m_BoxListHundred.m_InBoxPosition, 0.75f);
 			m_ActionScale = new ActionInterpolateVec3(Math.Ease.Linear, m_BoxListHundred.m_InListScale, m_BoxListHundred.m_InBoxScale, 0.75f);
 
 			m_ActionMove.StartAction();
