@@ -122,7 +122,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
 
         private void Setup()
         {
-            float currentDepth = 0f;
+            float currentX = 0f;
 
 
             // Height of every wall grows with the cube root of the largest power. Example:
@@ -169,10 +169,10 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                     }
                     size *= 0.75f;
                     // Half width before and half after places the spawner at the centre of its
-                    // slot while currentDepth walks left.
-                    currentDepth -= size * 0.5f;
+                    // slot while currentX walks left.
+                    currentX -= size * 0.5f;
 
-                    Vector3 spawnerPos = new Vector3(currentDepth, 0f, 0f);
+                    Vector3 spawnerPos = new Vector3(currentX, 0f, 0f);
                     PlaceValueSpawner spawner = Instantiate(spawnerPrefab);
                     spawner.transform.SetParent(rootSpawners.transform);
                     spawner.transform.localScale = Vector3.one;
@@ -189,7 +189,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                     // differ.
                     Color col = (j * 3 + l) % 2 == 0 ? unselectedCol : unselectedCol2;
                     spawner.SetColor(col);
-                    currentDepth -= size * 0.5f;
+                    currentX -= size * 0.5f;
 
                     //Create box zone of the spawner
                     Vector3 rangeZone = new Vector3(size, max, sizeBox0 * 30f * (l + 1));
@@ -216,7 +216,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                     {
                         GameObject decimalPart = Instantiate(decimalPrefab);
                         decimalPart.transform.SetParent(root.transform);
-                        decimalPart.transform.localPosition = new Vector3(currentDepth, 0f, 0f);
+                        decimalPart.transform.localPosition = new Vector3(currentX, 0f, 0f);
 
                     }
 
@@ -232,20 +232,20 @@ namespace TalreLin.School.Core.Tools.PlaceValue
             // Closing wall at the far left edge; the per-column walls only cover each column's
             // right side.
             GameObject lastWall = Instantiate(wallPrefab);
-            lastWall.transform.position = new Vector3(currentDepth, 0f, 0);
+            lastWall.transform.position = new Vector3(currentX, 0f, 0);
             lastWall.transform.localScale = new Vector3(1f, max, depth);
             lastWall.transform.SetParent(wallsRoot.transform);
 
 
-            // currentDepth is negative after the loop, so its negation is the total rail length.
-            ground.transform.localScale = new Vector3(-currentDepth, 1f, depth);
-            top.transform.localScale = new Vector3(-currentDepth, 1f, depth);
+            // currentX is negative after the loop, so its negation is the total rail length.
+            ground.transform.localScale = new Vector3(-currentX, 1f, depth);
+            top.transform.localScale = new Vector3(-currentX, 1f, depth);
             top.transform.localPosition = new Vector3(0f, max, 0);
 
 
-            front.transform.localScale = new Vector3(-currentDepth, max, 0.5f);
+            front.transform.localScale = new Vector3(-currentX, max, 0.5f);
             // This is the serialized back field; the local back inside the loop only shadowed it.
-            back.transform.localScale = new Vector3(-currentDepth, max, 0.5f);
+            back.transform.localScale = new Vector3(-currentX, max, 0.5f);
             back.transform.localPosition = new Vector3(0f, 0f, depth);
 
         }
