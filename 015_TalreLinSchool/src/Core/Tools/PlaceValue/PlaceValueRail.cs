@@ -203,11 +203,11 @@ namespace TalreLin.School.Core.Tools.PlaceValue
                     wall.transform.SetParent(wallsRoot.transform);
 
 
-                    GameObject back = Instantiate(backWallPrefab);
-                    back.transform.position = spawnerPos + new Vector3(0f, 0f, sizeBox0 * 30f * (l + 1));
-                    back.transform.localScale = new Vector3(size, max, 1f);
-                    back.transform.SetParent(wallsRoot.transform);
-                    backs.Add(back);
+                    GameObject backWall = Instantiate(backWallPrefab);
+                    backWall.transform.position = spawnerPos + new Vector3(0f, 0f, sizeBox0 * 30f * (l + 1));
+                    backWall.transform.localScale = new Vector3(size, max, 1f);
+                    backWall.transform.SetParent(wallsRoot.transform);
+                    backs.Add(backWall);
 
 
                     // Decimal marker sits on the right edge of the tenths column, between it and
@@ -244,7 +244,6 @@ namespace TalreLin.School.Core.Tools.PlaceValue
 
 
             front.transform.localScale = new Vector3(-currentX, max, 0.5f);
-            // This is the serialized back field; the local back inside the loop only shadowed it.
             back.transform.localScale = new Vector3(-currentX, max, 0.5f);
             back.transform.localPosition = new Vector3(0f, 0f, depth);
 
