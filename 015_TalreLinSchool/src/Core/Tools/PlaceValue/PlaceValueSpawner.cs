@@ -76,12 +76,12 @@ namespace TalreLin.School.Core.Tools.PlaceValue
             name = "Spawner_" + _pow;
 
             //Visibility of spawner
-            float ypos = Mathf.Pow(Mathf.Pow(10f, pow + _nbrDecimal), 1f/3f);
-            plane.transform.localScale = new Vector3(_size * 0.1f, 1f, ypos);
-            plane.transform.localPosition = new Vector3(0f, 0f, ypos * 0.5f * 10f);
+            float boxSize = Mathf.Pow(Mathf.Pow(10f, pow + _nbrDecimal), 1f/3f);
+            plane.transform.localScale = new Vector3(_size * 0.1f, 1f, boxSize);
+            plane.transform.localPosition = new Vector3(0f, 0f, boxSize * 0.5f * 10f);
 
-            quad.transform.localScale = new Vector3(_size, ypos * 4, 1f);
-            quad.transform.localPosition = new Vector3(0f, -ypos * 2f, 0f);
+            quad.transform.localScale = new Vector3(_size, boxSize * 4, 1f);
+            quad.transform.localPosition = new Vector3(0f, -boxSize * 2f, 0f);
 
             // Copies the shared materials so that colour changes stay on this column.
             quad.material = Instantiate(material);
