@@ -56,7 +56,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
         /// <summary>
         /// PlaceValueRail passes its sizeBox0 as _scale.
         /// </summary>
-        public void Setup(int _pow, float _spawnSize, float _size, float _scale, float _scaleCam, float _spawnDepth, PlaceValueSpawnerGrid _prefab, int _nbrDecimal = 0)
+        public void Setup(int _pow, float _spawnSize, float _size, float _scale, float _scaleCam, float _spawnDepth, PlaceValueSpawnerGrid _grid, int _nbrDecimal = 0)
         {
             size = _size;
             pow = _pow;
@@ -67,7 +67,7 @@ namespace TalreLin.School.Core.Tools.PlaceValue
             rootCubes.transform.localPosition = Vector3.zero;
             rootCubes.transform.localScale = Vector3.one;
 
-            spawnerGrid = _prefab;
+            spawnerGrid = _grid;
             spawnerGrid.zoneBox = boxZone;
             spawnerGrid.transform.SetParent(rootCubes.transform);
             spawnerGrid.transform.localScale = Vector3.one;
