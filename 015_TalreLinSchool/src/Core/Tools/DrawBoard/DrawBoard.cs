@@ -153,25 +153,25 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
             var lastPoint = drawBoard.transform.InverseTransformPoint(points.Last());
             var nearLastPoint = drawBoard.transform.InverseTransformPoint(points.ElementAt(points.Count() - 2));
 
-            var snapCoordinates = Enumerable.Empty<Vector3>();
+            var snapPositions = Enumerable.Empty<Vector3>();
 
             var coordinates = drawBoard.GetCoordinatesFromLocalPosition(lastPoint);
             var nearCoordinates = drawBoard.GetCoordinatesFromLocalPosition(nearLastPoint);
 
             if (!coordinates.Equals(nearCoordinates) && drawBoard.Transform.rect.Contains(lastPoint)) {
 
-                snapCoordinates = GetSnapCoordinates(nearCoordinates, coordinates, snapMiddlePoints);
+                snapPositions = GetSnapPositions(nearCoordinates, coordinates, snapMiddlePoints);
             }
 
             // accept is always called, possibly with an empty sequence, so the pencil can reject
             // the stroke.
-            accept(snapCoordinates);
+            accept(snapPositions);
 
             // State is refreshed before the event, so listeners see the new lines.
             RefreshPencils();
 
             // Only accepted strokes are reported, so the history records only real changes.
-            if (snapCoordinates.Any()) {
+            if (snapPositions.Any()) {
                 OnPencilMoveEnd?.Invoke(drawPencil);
             }
         }
@@ -180,7 +180,7 @@ namespace TalreLin.School.Core.Tools.DrawBoard {
         /// Only straight or exact 45° paths snap. From (1,1) to (4,4) the step is (1,1), giving
         /// (2,2), (3,3), (4,4); the origin itself is never yielded. (1,1) to (3,2) yields nothing.
         /// </summary>
-        private IEnumerable<Vector3> GetSnapCoordinates(Vector2Int origin, Vector2Int target, bool snapMiddlePoints) {
+        private IEnumerable<Vector3> GetSnapPositions(Vector2Int origin, Vector2Int target, bool snapMiddlePoints) {
 
             var sameX = target.x == origin.x;
             var sameY = target.y == origin.y;
