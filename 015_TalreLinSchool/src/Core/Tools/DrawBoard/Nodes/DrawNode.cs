@@ -78,10 +78,10 @@ namespace TalreLin.School.Core.Tools.DrawBoard.Nodes
 
             foreach (var pencil in drawBoard.Pencils)
             {
-                var positions = drawBoard.GetPencilPointsCoordinates(pencil);
+                var pointsCoordinates = drawBoard.GetPencilPointsCoordinates(pencil);
 
                 // A pencil with no points starts from cell (0, 0).
-                var last = positions.LastOrDefault();
+                var last = pointsCoordinates.LastOrDefault();
 
                 var nextPoint = last + v;
 
