@@ -30,18 +30,18 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
 
         GameObject CreateObj_LL(Texture _t)
         {
-            Renderer go = instantiator.InstantiatePrefabForComponent<Renderer>(m_GoPRefab);
+            Renderer rnd = instantiator.InstantiatePrefabForComponent<Renderer>(m_GoPRefab);
 
-            go.GetMat().mainTexture = _t;
+            rnd.GetMat().mainTexture = _t;
 
             if (m_BornBox != null)
             {
-                Dragable drg = go.gameObject.GetComponentRecu<Dragable>();
+                Dragable drg = rnd.gameObject.GetComponentRecu<Dragable>();
                 if (drg != null)
                     drg.m_BornBox = m_BornBox;
             }
 
-            return go.gameObject;
+            return rnd.gameObject;
         }
 
         public void SetObj(Texture2D _tex, float _price)
@@ -131,18 +131,18 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
 
         GameObject CreateObj_LL(Texture _t)
         {
-            Renderer go = instantiator.InstantiatePrefabForComponent<Renderer>(m_GoPRefab);
+            Renderer rnd = instantiator.InstantiatePrefabForComponent<Renderer>(m_GoPRefab);
 
-            go.GetMat().mainTexture = _t;
+            rnd.GetMat().mainTexture = _t;
 
             if (m_BornBox != null)
             {
-                Dragable drg = go.gameObject.GetComponentRecu<Dragable>();
+                Dragable drg = rnd.gameObject.GetComponentRecu<Dragable>();
                 if (drg != null)
                     drg.m_BornBox = m_BornBox;
             }
 
-            return go.gameObject;
+            return rnd.gameObject;
         }
 
         public void SetObj(Texture2D _tex, float _price)
