@@ -72,7 +72,7 @@ namespace VALROVIA.MultWario.SuperPolice
 		/// </summary>
 		void NextTurn()
 		{
-            bool stopCreateTile = false;
+            bool hideNumberText = false;
 
             // second sequence
             if (startMultiplier > 1 && turnCount >= maxTurnCount && showSequenceMode == ShowSequenceModes.Short)
@@ -104,11 +104,11 @@ namespace VALROVIA.MultWario.SuperPolice
                         break;
                 }
 
-                stopCreateTile = (turnCount == maxTurnCount);
+                hideNumberText = (turnCount == maxTurnCount);
 				// Argument order matches StartNormalTurn: bombs on from turn 3 or in night mode,
 				// number text hidden on the last turn, centred text on the first short turn,
 				// escape animation on each first turn, spawning stopped on the last turn.
-				main.StartNormalTurn(tableNumber, multiplier, maxMultiplier, createTileSpeed, turnCount >= 3 || showSequenceMode != ShowSequenceModes.Short, stopCreateTile, (turnCount == 1 && showSequenceMode == ShowSequenceModes.Short), (turnCount == 1), (turnCount >= maxTurnCount));
+				main.StartNormalTurn(tableNumber, multiplier, maxMultiplier, createTileSpeed, turnCount >= 3 || showSequenceMode != ShowSequenceModes.Short, hideNumberText, (turnCount == 1 && showSequenceMode == ShowSequenceModes.Short), (turnCount == 1), (turnCount >= maxTurnCount));
 			}
             // end
             else
