@@ -32,19 +32,19 @@ namespace VALROVIA.MultWario.SuperPolice
             {
                 // A zero-length ray from the pointer's world position picks whatever 2D collider
                 // lies under that point.
-                var _ray = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
-                if (_ray.collider != null)
+                var hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+                if (hit.collider != null)
                 {
-                    if (_ray.collider.GetComponent<SuperPolice_Tile>() != null)
+                    if (hit.collider.GetComponent<SuperPolice_Tile>() != null)
                     {
-                        _ray.collider.GetComponent<SuperPolice_Tile>().OnClickTile();
+                        hit.collider.GetComponent<SuperPolice_Tile>().OnClickTile();
                     }
 
                     // This is not an else branch, so one collider carrying both components fires
                     // both handlers.
-                    if (_ray.collider.GetComponent<SuperPolice_Bomb>() != null)
+                    if (hit.collider.GetComponent<SuperPolice_Bomb>() != null)
                     {
-                        _ray.collider.GetComponent<SuperPolice_Bomb>().OnClickBomb();
+                        hit.collider.GetComponent<SuperPolice_Bomb>().OnClickBomb();
                     }
                 }
             }
@@ -62,17 +62,17 @@ namespace VALROVIA.MultWario.SuperPolice
             for (int i = 0; i < Input.touchCount; i++)
             {
                 var t = Input.GetTouch(i);
-                var _ray = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(t.position), Vector2.zero);
-                if (t.phase == TouchPhase.Began && _ray.collider != null)
+                var hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(t.position), Vector2.zero);
+                if (t.phase == TouchPhase.Began && hit.collider != null)
                 {
-                    if (_ray.collider.GetComponent<SuperPolice_Tile>() != null)
+                    if (hit.collider.GetComponent<SuperPolice_Tile>() != null)
                     {
-                        _ray.collider.GetComponent<SuperPolice_Tile>().OnClickTile();
+                        hit.collider.GetComponent<SuperPolice_Tile>().OnClickTile();
                     }
 
-                    if (_ray.collider.GetComponent<SuperPolice_Bomb>() != null)
+                    if (hit.collider.GetComponent<SuperPolice_Bomb>() != null)
                     {
-                        _ray.collider.GetComponent<SuperPolice_Bomb>().OnClickBomb();
+                        hit.collider.GetComponent<SuperPolice_Bomb>().OnClickBomb();
                     }
                 }
             }
