@@ -1828,10 +1828,10 @@ namespace VALROVIA.Basket
                         // Normalised progress, clamped to 1 below. While any item is below 1 the
                         // method reports unfinished. A dt of 0 puts every item at the start of its
                         // animation.
-                        float durationLocal = dt / fTime;
-                        if (durationLocal > 1)
+                        float progress = dt / fTime;
+                        if (progress > 1)
                         {
-                            durationLocal = 1;
+                            progress = 1;
                         }
                         else
                         {
@@ -1841,7 +1841,7 @@ namespace VALROVIA.Basket
 
                         // Offset falls from 1 to 0 with an elastic overshoot and is scaled by 8
                         // into the item's own displacement.
-                        float Y = Interpolation.Interpolate(1, 0, durationLocal, 1, Ease.ElasticOut);
+                        float Y = Interpolation.Interpolate(1, 0, progress, 1, Ease.ElasticOut);
 
                         t.m_TrayItemMgr.GetItem(i).FX_BasketMove(Y * 8);
                     }
