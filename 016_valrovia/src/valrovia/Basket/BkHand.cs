@@ -629,8 +629,8 @@ namespace VALROVIA.Basket {
         {
             if (trayItem == null)
             {
-                Vector3 posLocIb = _ib.GetPos();
-                Vector3 pos = BkTrayMgr.FindNearestCompatiblePos(m_LCompatibleTray, posLocIb);
+                Vector3 posIb = _ib.GetPos();
+                Vector3 pos = BkTrayMgr.FindNearestCompatiblePos(m_LCompatibleTray, posIb);
                 trayItem = BkLevel.Inst.m_TrayMgr.FindTray(pos);
             }
             trayItem.m_TrayItemMgr.AddItem(_ib);
