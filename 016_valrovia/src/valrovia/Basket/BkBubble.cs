@@ -256,9 +256,9 @@ namespace VALROVIA.Basket
         {
             if (GO)
             {
-                var _s = GO.transform.localPosition;
-                _s.x *= -1;
-                GO.transform.localPosition = _s;
+                var _pos = GO.transform.localPosition;
+                _pos.x *= -1;
+                GO.transform.localPosition = _pos;
             }
         }
         
