@@ -564,13 +564,12 @@ namespace VALROVIA.MultWario.SuperPolice
             SuperPolice_PoliceCar carScript = car.GetComponent<SuperPolice_PoliceCar>();
             carScript.Init(tableNumber, target);
 
-            GameObject _target = target;
             if (CheckAnswer(num)) // correct answer
             {
                 tileS.PlayTransformPrisonerFeedback();
                 // The tile is destroyed only when the car reaches it, and the answer is counted
                 // only once the car leaves, so the result shows after the animation.
-                carScript.onTouchTargetAction += () => { Destroy(_target); };
+                carScript.onTouchTargetAction += () => { Destroy(target); };
                 int number = num;
                 // Copied into a local so the handler uses this click's number.
                 carScript.onMoveOutAction += () => AnswerResult(number);
