@@ -340,15 +340,15 @@ namespace VALROVIA.Basket {
 
 					// More than 10 points forces the 1 test to fail, so a long stroke in a transfo
 					// is counted wrong.
-					bool forceTransfo = _toTest.Count > 10;
+					bool isTooLong = _toTest.Count > 10;
 
 					Vector2 deltaLastFirst = _toTest [_toTest.Count - 1] - _toTest [0];
 
 					// A 1 is accepted when the stroke goes mostly down: dy is negative and |dy|
 					// exceeds |dx|, e.g. delta (0.3, -1) passes, (1, -0.3) fails.
-					bool isTransfo1 = !forceTransfo && deltaLastFirst.y < 0f && deltaLastFirst.y < (deltaLastFirst.x < 0f ? deltaLastFirst.x : -deltaLastFirst.x);
+					bool isTransfo1 = !isTooLong && deltaLastFirst.y < 0f && deltaLastFirst.y < (deltaLastFirst.x < 0f ? deltaLastFirst.x : -deltaLastFirst.x);
 
-					if (!isTransfo1 && !forceTransfo) {
+					if (!isTransfo1 && !isTooLong) {
 
 						Vector2 highestPnt = _toTest [0];
 
