@@ -22,7 +22,7 @@ namespace VALROVIA.NumberLine
         public event Action onActionTriggeredBegin, onActionTriggeredEnd;
         /* PRIVATE */
         private Camera areaCamera;
-		private float timestamp;
+		private float timeInArea;
 		private bool trackTriggerArea;
 		private bool isInArea;
 		private bool actionAreaTriggered;
@@ -45,7 +45,7 @@ namespace VALROVIA.NumberLine
 		public void OnPointerUp()
 		{
 			if (actionAreaTriggered) TriggerArea(false);
-			timestamp = 0;
+			timeInArea = 0;
 			trackTriggerArea = false;
 			isInArea = false;
 		}
@@ -72,7 +72,7 @@ namespace VALROVIA.NumberLine
 					{
 						// Leaving resets the timer, so the hold time must be continuous inside the
 						// rect.
-						timestamp = 0;
+						timeInArea = 0;
 						if (actionAreaTriggered)
 							TriggerArea(false);
 					}
@@ -80,8 +80,8 @@ namespace VALROVIA.NumberLine
 
 				if (isInArea)
 				{
-					timestamp += Time.deltaTime;
-					if (!actionAreaTriggered && timestamp > timeTreshold)
+					timeInArea += Time.deltaTime;
+					if (!actionAreaTriggered && timeInArea > timeTreshold)
 						TriggerArea(true);
 				}
 			}
