@@ -136,28 +136,28 @@ namespace VALROVIA.NumberLine
         IEnumerator NextTenPowerAnsyc(Vector3 _screenPos)
         {
             isZooming = true;
-            double startPos = numberLineController.LineZoom;
-            double endPos = numberLineController.NumberLineBornParameters.GetCurrentScaleMaximumZoom(numberLineController.GradutationTenPower);
+            double startZoom = numberLineController.LineZoom;
+            double endZoom = numberLineController.NumberLineBornParameters.GetCurrentScaleMaximumZoom(numberLineController.GradutationTenPower);
 
             float duration = 0;
             // A negative zoom is first brought back to 0 so the step always runs from 0 to the
             // scale maximum.
-            if (startPos < 0)
+            if (startZoom < 0)
             {
-                duration = Mathf.Abs((float)(startPos) * 0.5f)*speedScaleSwitch;
+                duration = Mathf.Abs((float)(startZoom) * 0.5f)*speedScaleSwitch;
 
                 yield return ZoomAsync(0,_screenPos, duration);
-                startPos = 0;
+                startZoom = 0;
             }
 
             // Duration grows with the distance: a maximum of 5 with speed 0.2 takes 0.2 s.
-            duration = Mathf.Abs((((float)endPos - (float)startPos) / 5)) * speedScaleSwitch;
+            duration = Mathf.Abs((((float)endZoom - (float)startZoom) / 5)) * speedScaleSwitch;
 
-            yield return ZoomAsync((float)endPos,_screenPos, duration);
+            yield return ZoomAsync((float)endZoom,_screenPos, duration);
 
             // After reaching the maximum the zoom returns to 0, which by the rules in the born
             // parameters is where the new power applies.
-            if (endPos > 0)
+            if (endZoom > 0)
             {
                 yield return ZoomAsync(0, _screenPos, duration);
             }
@@ -183,26 +183,26 @@ namespace VALROVIA.NumberLine
         IEnumerator PreviousTenPowerAsync(Vector3 _screenPos)
         {
             isZooming = true;
-            double startPos = numberLineController.LineZoom;
-            double endPos = numberLineController.NumberLineBornParameters.GetCurrentScaleMininmumZoom(numberLineController.GradutationTenPower);
+            double startZoom = numberLineController.LineZoom;
+            double endZoom = numberLineController.NumberLineBornParameters.GetCurrentScaleMininmumZoom(numberLineController.GradutationTenPower);
 
             float duration = 0;
             // Mirror of NextTenPower: a positive zoom is first brought back to 0.
-            if (startPos > 0)
+            if (startZoom > 0)
             {
-                duration = ((float)(startPos) / 5) *speedScaleSwitch;
+                duration = ((float)(startZoom) / 5) *speedScaleSwitch;
 
                 yield return ZoomAsync(0,_screenPos, duration);
-                startPos = 0;
+                startZoom = 0;
             }
 
             // Dividing by 0.5 doubles the distance here, so going down takes ten times as long per
             // unit as going up.
-            duration = Mathf.Abs((((float)endPos - (float)startPos) / 0.5f)) * speedScaleSwitch;
+            duration = Mathf.Abs((((float)endZoom - (float)startZoom) / 0.5f)) * speedScaleSwitch;
 
-            yield return ZoomAsync((float)endPos, _screenPos, duration);
+            yield return ZoomAsync((float)endZoom, _screenPos, duration);
 
-            if (endPos < 0)
+            if (endZoom < 0)
             {
                 yield return ZoomAsync(0, _screenPos, duration);
             }
