@@ -136,16 +136,16 @@ namespace VALROVIA.NumberLine
 
         public void SetZoom(double _zoom, Vector3 _screenPosition)
         {
-            double position = numberLine.NumberLinePositionsCalculator.GetNumberLineValueFromPosition(_screenPosition, null);
-            SetZoom(_zoom, position);
+            double zoomOnValue = numberLine.NumberLinePositionsCalculator.GetNumberLineValueFromPosition(_screenPosition, null);
+            SetZoom(_zoom, zoomOnValue);
         }
 
         public void SetLineZoom(double _zoom)
         {
 
             // Zooms around the value under the centre of the screen.
-            double position = numberLine.NumberLinePositionsCalculator.GetNumberLineValueFromPosition(new Vector3(Screen.width, Screen.height, 0)*0.5f, null);
-            SetZoom(_zoom, position);
+            double zoomOnValue = numberLine.NumberLinePositionsCalculator.GetNumberLineValueFromPosition(new Vector3(Screen.width, Screen.height, 0)*0.5f, null);
+            SetZoom(_zoom, zoomOnValue);
 
           
         }
