@@ -70,8 +70,8 @@ public class ValueTile : ValueTileBase
         textName.SetText(ModelVar.Name, true);
         textValue.SetText(ModelVar.ValueVisuel, true);
 
-        string str = (ModelVar.Multiplicator == 1) ? ("") : ("(" + ModelVar.MultiplicatorStr + " parts)");
-        textFraction.SetText(str, true);
+        string fractionText = (ModelVar.Multiplicator == 1) ? ("") : ("(" + ModelVar.MultiplicatorStr + " parts)");
+        textFraction.SetText(fractionText, true);
     }
 
     public override void SetGroup(ValueTileGroup group)
