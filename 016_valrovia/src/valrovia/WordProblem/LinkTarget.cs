@@ -26,7 +26,7 @@ namespace VALROVIA.WordProblem
             part = _part;
 
             // This is part whole fractions in from an edge; FractionSize 50 and part 2 give 100.
-            float leftOffset = tile.FractionSize * part;
+            float partOffset = tile.FractionSize * part;
 
             // Right and Left links start at the opposite edge. The corner sides start at the
             // matching edge moved inward by the offset. Any other side keeps the previous
@@ -41,11 +41,11 @@ namespace VALROVIA.WordProblem
                     break;
                 case LinkTileSide.TopLeft:
                 case LinkTileSide.BottomLeft:
-                    startPointX = tile.LeftPoint.x + leftOffset;
+                    startPointX = tile.LeftPoint.x + partOffset;
                     break;
                 case LinkTileSide.TopRight:
                 case LinkTileSide.BottomRight:
-                    startPointX = tile.RightPoint.x - leftOffset;
+                    startPointX = tile.RightPoint.x - partOffset;
                     break;
                 default:
                     break;
