@@ -96,9 +96,9 @@ namespace VALROVIA.WordProblem
         /// </summary>
         public int? ToNumber()
         {
-            int toNumber = 0;
-            if (!string.IsNullOrEmpty(value) && int.TryParse(value, out toNumber))
-                return toNumber;
+            int number = 0;
+            if (!string.IsNullOrEmpty(value) && int.TryParse(value, out number))
+                return number;
 
             return null;
         }
