@@ -488,7 +488,7 @@ namespace VALROVIA.GeometryBoard
 				foreach (var c in elasticData.CoordList)
 				{
 					ElasticPoint ePo = null;
-					GeometryBoardPointBase tmpPoint = null;
+					GeometryBoardPointBase targetPoint = null;
 
 					if (currentBoard is GeometryBoardSquare)
 					{
@@ -500,23 +500,23 @@ namespace VALROVIA.GeometryBoard
 						{
 							ePo = CreateElasticPoint(newElastic, null);
 							var square = currentBoard as GeometryBoardSquare;
-							tmpPoint = square.BoardPoints[c.x + 10, c.y + 10];
+							targetPoint = square.BoardPoints[c.x + 10, c.y + 10];
 							if (square.mapMode == MapMode.Center)
 							{
-								tmpPoint = square.boardCenterPoints[c.x + 10, c.y + 10];
+								targetPoint = square.boardCenterPoints[c.x + 10, c.y + 10];
 							}
 						}
 					}
 					else if (c.x < currentBoard.BoardPoints.GetLength(0) && c.y < currentBoard.BoardPoints.GetLength(1))
 					{
 						ePo = CreateElasticPoint(newElastic, null);
-						tmpPoint = currentBoard.BoardPoints[c.x, c.y];
+						targetPoint = currentBoard.BoardPoints[c.x, c.y];
 					}
 
 					if (ePo != null)
 					{
-						var targetPos = tmpPoint.RectTransform.position;
-						ePo.SetCurrentBoardPoint(tmpPoint);
+						var targetPos = targetPoint.RectTransform.position;
+						ePo.SetCurrentBoardPoint(targetPoint);
 						ePo.transform.position
 							= new Vector3(targetPos.x, targetPos.y, ePo.transform.position.z);
 					}
@@ -531,7 +531,7 @@ namespace VALROVIA.GeometryBoard
 			{
 				var c = stickerData.coordinate;
 				StickerPoint sPo = null;
-				GeometryBoardPointBase tmpPoint = null;
+				GeometryBoardPointBase targetPoint = null;
 
 				if (currentBoard is GeometryBoardSquare)
 				{
@@ -539,23 +539,23 @@ namespace VALROVIA.GeometryBoard
 					{
 						sPo = CreateStickerPoint(stickerData.color, stickerData.sprite);
 						var square = currentBoard as GeometryBoardSquare;
-						tmpPoint = square.BoardPoints[c.x + 10, c.y + 10];
+						targetPoint = square.BoardPoints[c.x + 10, c.y + 10];
 						if (square.mapMode == MapMode.Center)
 						{
-							tmpPoint = square.boardCenterPoints[c.x + 10, c.y + 10];
+							targetPoint = square.boardCenterPoints[c.x + 10, c.y + 10];
 						}
 					}
 				}
 				else if (c.x < currentBoard.BoardPoints.GetLength(0) && c.y < currentBoard.BoardPoints.GetLength(1))
 				{
 					sPo = CreateStickerPoint(stickerData.color, stickerData.sprite);
-					tmpPoint = currentBoard.BoardPoints[c.x, c.y];
+					targetPoint = currentBoard.BoardPoints[c.x, c.y];
 				}
 
 				if (sPo != null)
 				{
-					var targetPos = tmpPoint.RectTransform.position;
-					sPo.SetCurrentBoardPoint(tmpPoint);
+					var targetPos = targetPoint.RectTransform.position;
+					sPo.SetCurrentBoardPoint(targetPoint);
 					sPo.transform.position
 						= new Vector3(targetPos.x, targetPos.y, sPo.transform.position.z);
 				}
