@@ -55,10 +55,10 @@ namespace VALROVIA.GeometryBoard
 
             if (main.currentBoard.gridSpace > 0)
             {
-                var targetSize2 = new Vector2(main.currentBoard.gridSpace, main.currentBoard.gridSpace);
+                var cellSize = new Vector2(main.currentBoard.gridSpace, main.currentBoard.gridSpace);
                 // While being dragged, the sticker shrinks to 60% of a cell. With a grid space of
                 // 50 it becomes 30.
-                targetSize = b ? targetSize2 - targetSize2 / 2.5f : targetSize2;
+                targetSize = b ? cellSize - cellSize / 2.5f : cellSize;
             }
 
             ((BoxCollider2D)myCol).size = targetSize;
