@@ -47,8 +47,8 @@ namespace VALROVIA.NumberLine
         /// </summary>
         private double GetGraduationStepZoomed()
         {
-            var zoom = 0.91f;
-            var result = graduationStep + (graduationStep * zoom * lineZoom);
+            var zoomStepFactor = 0.91f;
+            var result = graduationStep + (graduationStep * zoomStepFactor * lineZoom);
             return result; 
         }
 
