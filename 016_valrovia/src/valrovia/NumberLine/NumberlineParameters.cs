@@ -48,8 +48,7 @@ namespace VALROVIA.NumberLine
         private double GetGraduationStepZoomed()
         {
             var zoomStepFactor = 0.91f;
-            var result = graduationStep + (graduationStep * zoomStepFactor * lineZoom);
-            return result; 
+            return graduationStep + (graduationStep * zoomStepFactor * lineZoom);
         }
 
         /// <summary>
