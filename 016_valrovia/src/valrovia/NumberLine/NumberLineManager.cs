@@ -35,10 +35,10 @@ namespace VALROVIA.NumberLine
 
             // Screen distance for one unit at this power, e.g. zoomed step 5.73 at power 1 gives
             // 0.573 per unit.
-            var zoom = numberLineController.GraduationStepZoomed / System.Math.Pow(10, numberLineController.GradutationTenPower);
+            var unitDistance = numberLineController.GraduationStepZoomed / System.Math.Pow(10, numberLineController.GradutationTenPower);
             // The line is shifted so the last point, or the starting position when there is none,
             // sits at the origin.
-            var targetPosition = -((lastPoint != null) ? lastPoint.FullValue : numberLineBorn.StartPosition) * (zoom);
+            var targetPosition = -((lastPoint != null) ? lastPoint.FullValue : numberLineBorn.StartPosition) * (unitDistance);
 
             numberLineController.MoveToPosition(targetPosition, 0.1F);
         }
