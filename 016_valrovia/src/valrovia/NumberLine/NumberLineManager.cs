@@ -23,7 +23,7 @@ namespace VALROVIA.NumberLine
         }
 
         /// <summary>
-        /// The ten power is set back to its starting value first, because the zoom used for the
+        /// The ten power is set back to its starting value first, because the unit distance used for the
         /// target position depends on it.
         /// </summary>
         public void Reset ()
