@@ -60,15 +60,13 @@ namespace VALROVIA.FractionTool.Circle
                     remove_currentNumerator /= tmpPGCD;
                 }
 
-                float finalRemove_currentNumerator = currentNumerator;
-
                 // Two candidate rotations: one past this part's start by the other's width, one
                 // past the other's start by this part's width.
                 float remove_angle = partToEat.RotateAngle + ((360.0f / currentDenominator) *
                                                               (remove_currentNumerator));
 
                 float angle = (partToRemove.RotateAngle + ((360.0f / remove_currentDenominator) *
-                                                           (finalRemove_currentNumerator))) % 360.0f;
+                                                           (currentNumerator))) % 360.0f;
 
                 if (remove_angle < 0)
                     remove_angle += 360;
