@@ -17,17 +17,17 @@ namespace VALROVIA.Dice
 
         void Start()
         {
-            int count = 0;
+            int contentHeight = 0;
             foreach (var bundle in spawnerBundles)
             {
                 var spawner = instantiator.InstantiatePrefabForComponent<DiceSpawner>(spawnerPrefab);
                 spawner.Init(bundle);
                 spawner.transform.SetParent(content, false);
-                count += 100;
+                contentHeight += 100;
             }
 
             // Allows 100 units of height per button plus 40 extra; e.g. 3 bundles give 340.
-            content.sizeDelta = new Vector2(content.sizeDelta.x, count + 40);
+            content.sizeDelta = new Vector2(content.sizeDelta.x, contentHeight + 40);
         }
     }
 }
