@@ -163,12 +163,12 @@ namespace VALROVIA.NumericalInputTemporary
             {
                 return;
             }
-            string str = currentValueText + _digit.ToString();
-            if (!isPositive && !str.Contains("-"))
+            string newValueText = currentValueText + _digit.ToString();
+            if (!isPositive && !newValueText.Contains("-"))
             {
-                str = str.Insert(0, "-");
+                newValueText = newValueText.Insert(0, "-");
             }
-            SetValue(str);
+            SetValue(newValueText);
             onDigitChanged?.Invoke();
         }
 
@@ -213,12 +213,12 @@ namespace VALROVIA.NumericalInputTemporary
         public void OnClickDeleteLastDigit()
         {
             // Deleting the last character falls back to "0" rather than leaving empty text.
-            string str = "0";
+            string newValueText = "0";
             if (currentValueText.Length > 1)
             {
-                str = currentValueText.Remove(currentValueText.Length - 1, 1);
+                newValueText = currentValueText.Remove(currentValueText.Length - 1, 1);
             }
-            SetValue(str);
+            SetValue(newValueText);
             onDigitChanged?.Invoke();
         }
 
