@@ -244,14 +244,14 @@ namespace VALROVIA.WebCache
                 return ResourceStatus.NotRequested;
 
             bool _bQueued = false;
-            bool _bDownloaded = false;
+            bool _bDownloading = false;
 
             lock (m_lock)
             {
-                _bDownloaded = m_currentlyDownloaded == _url;
+                _bDownloading = m_currentlyDownloaded == _url;
             }
 
-            if (_bDownloaded)
+            if (_bDownloading)
                 return ResourceStatus.Caching;
 
             lock (m_lock)
