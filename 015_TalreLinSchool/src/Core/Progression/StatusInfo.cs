@@ -126,7 +126,7 @@ namespace TalreLin.School.Core.Progression
 					throw new InvalidOperationException("No current session");
 				}
 
-				var stars = 0;
+				var completedCount = 0;
 				foreach (var activityInfo in LaunchedSession.Activities)
 				{
 					if (!activityInfo.TrackingDisabled)
@@ -136,12 +136,12 @@ namespace TalreLin.School.Core.Progression
 
 						if (starCount >= 1)
 						{
-							stars++;
+							completedCount++;
 						}
 					}
 				}
 
-				return stars;
+				return completedCount;
 			}
 		}
 
