@@ -209,9 +209,9 @@ namespace TalreLin.School.Core.Valuables.Scripts {
                 float ValObjScale = 1;
 
                 GameObject GC = m_LSubObjects[i].gameObject;
-                float scalingZ = 0.06f;
+                float offsetY = 0.06f;
 
-                Vector3 parentPos = LPrev.transform.position + new Vector3(0, -scalingZ, 0.01f);
+                Vector3 parentPos = LPrev.transform.position + new Vector3(0, -offsetY, 0.01f);
                 Vector3 childPos = GC.transform.position;
                 // Speed grows with the square root of the stack size, so larger stacks catch up
                 // faster; for 3 members, 0.25 times the square root of 4 gives 0.5, capped at 0.9.
