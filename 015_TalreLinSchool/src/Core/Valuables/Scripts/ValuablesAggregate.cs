@@ -147,12 +147,12 @@ namespace TalreLin.School.Core.Valuables.Scripts {
             ToggleComponents(gameObject, value);
         }
 
-        void ToggleComponents(GameObject objectToAggregate, bool value) {
-            objectToAggregate.ApplyAll<BoxCollider>((_bxC) => {
+        void ToggleComponents(GameObject target, bool value) {
+            target.ApplyAll<BoxCollider>((_bxC) => {
                 _bxC.enabled = value;
             });
 
-            objectToAggregate.ApplyAll<Dragable>((draggableComponent) => {
+            target.ApplyAll<Dragable>((draggableComponent) => {
                 draggableComponent.enabled = value;
             });
         }
