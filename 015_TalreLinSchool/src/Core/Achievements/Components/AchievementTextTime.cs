@@ -147,12 +147,12 @@ namespace TalreLin.School.Core.Achievements.Components
             School.Activities.Time_Sandbox.TimeSandboxManager timeSandboxManager =
                 (School.Activities.Time_Sandbox.TimeSandboxManager) Object.FindObjectOfType(
                     typeof(School.Activities.Time_Sandbox.TimeSandboxManager));
-            var currentProgram = timeSandboxManager.GetRoundedClock();
-            bool isCorrect = currentProgram.Hour == t.Hour;
+            var clockTime = timeSandboxManager.GetRoundedClock();
+            bool isCorrect = clockTime.Hour == t.Hour;
             // On a 12-hour display, 15:00 and 3:00 count as equal, since 15 % 12 == 3 % 12.
             if (timeSandboxManager.DisplayIs12())
-                isCorrect = (currentProgram.Hour % 12) == (t.Hour % 12);
-            isCorrect &= currentProgram.Minute == t.Minute;
+                isCorrect = (clockTime.Hour % 12) == (t.Hour % 12);
+            isCorrect &= clockTime.Minute == t.Minute;
             return isCorrect;
         }
     }
