@@ -83,21 +83,21 @@ namespace TalreLin.School.Core.Valuables.Scripts
 		/// </summary>
 		protected GameObject CreateDice_LL(int _value)
 		{
-			GameObject gameObject = new GameObject("SubDede_" + _value);
+			GameObject subDede = new GameObject("SubDede_" + _value);
             GameObject subDedexRay = new GameObject("SubDedeXRay_" + _value);
-            SpriteRenderer sp = gameObject.AddComponent<SpriteRenderer>();
+            SpriteRenderer sp = subDede.AddComponent<SpriteRenderer>();
             SpriteRenderer xraySp = subDedexRay.AddComponent<SpriteRenderer>();
 
             sp.sprite = m_LSprites[_value];
             xraySp.sprite = m_LSprites[_value];
             xraySp.color = m_XrayColor;
             Debug.Log("setting parent:" + m_Root.transform.gameObject);
-            gameObject.transform.SetParent(m_Root.transform);
-            subDedexRay.transform.SetParent(gameObject.transform);
+            subDede.transform.SetParent(m_Root.transform);
+            subDedexRay.transform.SetParent(subDede.transform);
 
             subDedexRay.layer = LayerMask.NameToLayer("XRay");
 
-            return gameObject;
+            return subDede;
 		}
 
         /// <summary>
