@@ -65,10 +65,10 @@ namespace TalreLin.School.Core.Valuables.Scripts
 
 			string val = _Value.ToString();
             
-			GameObject gameObject = new GameObject (m_Value.ToString());
-			gameObject.transform.parent = transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject root = new GameObject (m_Value.ToString());
+			root.transform.parent = transform;
+			root.transform.localPosition = Vector3.zero;
+			root.transform.localScale = Vector3.one;
 			
 			GameObject go = instantiator.InstantiatePrefab(m_TextPrefab);
 			GameObject goX = instantiator.InstantiatePrefab(m_TextPrefab);
@@ -79,8 +79,8 @@ namespace TalreLin.School.Core.Valuables.Scripts
 			tmx.text = val;
 			tmx.fontSize = fontSize;
 			tmx.color = m_XrayTextColor;
-			go.transform.parent = gameObject.transform;
-			goX.transform.parent = gameObject.transform;
+			go.transform.parent = root.transform;
+			goX.transform.parent = root.transform;
 			go.transform.localPosition = Vector3.zero;
 			// The XRay copy sits one unit in front of the main text.
 			goX.transform.localPosition = new Vector3(0,0,-1);
@@ -88,13 +88,13 @@ namespace TalreLin.School.Core.Valuables.Scripts
 			goX.transform.localScale = Vector3.one;
 			goX.layer = LayerMask.NameToLayer("XRay");
 			goX.name += "_Xray";
-			m_LChild.Add(gameObject);
+			m_LChild.Add(root);
 
 			ComputeTextSize (go.transform, goX.transform);
 			
 			if (m_DisplayBack)
 			{
-				ComputeBack (gameObject.transform);
+				ComputeBack (root.transform);
 			}
 			
 			if (m_OnComputedLGO != null) {
