@@ -222,12 +222,12 @@ namespace TalreLin.School.Reports
             // Works on a snapshot. Reports enqueued while sending stay in the queue and are sent
             // next.
             var reportsToSendAgain = new List<ActivityReport>(reportsToSend);
-            var actuallySentReports = new List<ActivityReport>(reportsToSend);
+            var attemptedReports = new List<ActivityReport>(reportsToSend);
 
             int failedRequests = 0;
             int successfulRequests = 0;
 
-            foreach (var report in actuallySentReports)
+            foreach (var report in attemptedReports)
             {
                 try
                 {
@@ -253,7 +253,7 @@ namespace TalreLin.School.Reports
             
             // The new queue holds the failures and the reports enqueued meanwhile, and has no
             // capacity handler attached, so capacity hits after this are no longer counted.
-            var enqueuedMeanwhile = reportsToSend.Skip(actuallySentReports.Count).ToList();
+            var enqueuedMeanwhile = reportsToSend.Skip(attemptedReports.Count).ToList();
             this.reportsToSend = new CappedQueue<ActivityReport>(maximalQueueSize, reportsToSendAgain.Concat(enqueuedMeanwhile));
             PersistQueue(this.reportsToSend);
             PersistReachedCount(maximumReportsReachedCount);
