@@ -91,9 +91,9 @@ namespace TalreLin.School.Reports
                     report.errorsPerStep = quiz.errors.ToArray();
                 }
                 
-                if(state is ActivitySandboxProgression ass)
+                if(state is ActivitySandboxProgression sandbox)
                 {
-                    report.achievements = ass.ToReducedMap();
+                    report.achievements = sandbox.ToReducedMap();
                 }
                 
                 reports.Add(report);
