@@ -15,7 +15,7 @@ using Ralvania.Profiles.Synchronization.State;
 using TalreLin.School.Products;
 using TalreLin.School.Core.Progression;
 using TalreLin.School.Stickers.Packs;
-using Profile = TalreLin.AccountServices.Profiles.Storage.ProfileStorageUtility;
+using ProfileStorageUtility = TalreLin.AccountServices.Profiles.Storage.ProfileStorageUtility;
 using Ralvania.CloudStorage;
 
 namespace TalreLin.School.Profiles
@@ -234,7 +234,7 @@ namespace TalreLin.School.Profiles
 
         public void SetState(Ralvania.Synchronization.ICommit state)
         {
-            string filePath = Profile.ProfileStoragePath(profileSession.Profile, productInfo.Name);
+            string filePath = ProfileStorageUtility.ProfileStoragePath(profileSession.Profile, productInfo.Name);
 
             // A null state means the profile has no saved state, so the local file is deleted.
             if (state == null)
@@ -296,7 +296,7 @@ namespace TalreLin.School.Profiles
 
         private DataPersistenceObjectModel GenerateStorageData()
         {
-            string filePath = Profile.ProfileStoragePath(profileSession.Profile, productInfo.Name);
+            string filePath = ProfileStorageUtility.ProfileStoragePath(profileSession.Profile, productInfo.Name);
             var model = new DataPersistenceObjectModel();
             if (File.Exists(filePath))
             {
