@@ -20,7 +20,7 @@ using UnityEngine;
 using VALROVIA.Persistence;
 using static VALROVIA.Persistence.FileBaseDataStorage;
 using DataPersistenceObjectModel = VALROVIA.Persistence.DataPersistenceObjectModel;
-using TeacherMode = TalreLin.AccountServices.TeacherAccess.TeacherMode.State;
+using TeacherModeState = TalreLin.AccountServices.TeacherAccess.TeacherMode.State;
 
 namespace TalreLin.School.Storage
 {
@@ -33,7 +33,7 @@ namespace TalreLin.School.Storage
             {"DataPersistence.CurrentMajorVersion", typeof(DataPersistenceCleaner.VersionState).FullName},
             {"AppUpdateNotifierState", typeof(AppUpdateNotifierViewController.State).FullName},
             {"LoginAccess.Save", typeof(StringWrapper).FullName},
-            {"TeacherMode", typeof(TeacherMode).FullName},
+            {"TeacherMode", typeof(TeacherModeState).FullName},
             {"BookLocation.BookBundle", typeof(BookInfoFetcher.BookInfoBundle).FullName},
             {"UserType", typeof(UserTypeManager.State).FullName},
             {"amplitudeQueue", typeof(AmplitudeWebUnsentEventStorer.State).FullName}
