@@ -74,7 +74,7 @@ namespace TalreLin.School.Books
 
             if (fetchedBookInfoBundle == null || !fetchedBookInfoBundle.Books.Any())
             {
-                OnFetchError?.Invoke(new Exception(LegacyLocalizationManager.Get("Gym.Hub.CouldNotLocateBooks")));
+                OnFetchError?.Invoke(new Exception(LegacyLocalizationManager.Get(locateErrorLocalizationKey)));
 
                 return;
             }
