@@ -88,11 +88,11 @@ namespace TalreLin.School.Hub.ScreenCreation
         private void FillActivity(RectTransform configurationContainer, IGrouping<string, ActivityViewInfo> activityGroup)
 
         {
-            foreach (var theme in activityGroup)
+            foreach (var activityViewInfo in activityGroup)
             {
-                var instance = InstantiateActivityCard(configurationContainer, theme.activity, ViewInstantiator);
+                var instance = InstantiateActivityCard(configurationContainer, activityViewInfo.activity, ViewInstantiator);
                 // Child 3 of the card prefab must hold a Text; it shows the session id.
-                instance.GetChild(3).GetComponent<Text>().text = theme.sessionID;
+                instance.GetChild(3).GetComponent<Text>().text = activityViewInfo.sessionID;
             }
 
             configurationContainer.GetComponent<ContentSizeFitter>().enabled = false;
