@@ -106,11 +106,11 @@ namespace TalreLin.School.Hub.ScreenCreation
         /// children.
         /// </summary>
         private void Toggle(bool toOpen, RectTransform configurationContainer, RectTransform toggler,
-            IGrouping<string, ActivityViewInfo> themeGroup)
+            IGrouping<string, ActivityViewInfo> activityGroup)
         {
             if (toOpen && configurationContainer.childCount == 0)
             {
-                FillActivity(configurationContainer, themeGroup);
+                FillActivity(configurationContainer, activityGroup);
             }
             else if (!toOpen && configurationContainer.childCount > 0)
             {
