@@ -148,14 +148,13 @@ namespace TalreLin.School.Hub.Customizable {
             /// si tous les chapitres du précédent sont complétés
             /// </sumary>
             bool previousChapterComplete = false;
-            int numberOfChapters = this.curriculum.Chapters.Count() - 1;
+            int lastChapterIndex = this.curriculum.Chapters.Count() - 1;
 
-            // Hidden chapters at the end are skipped; numberOfChapters is an inclusive last index,
-            // so with 10 chapters and 2 hidden, indices 0 to 7 are refreshed. hubConfig must be
-            // set through SetConfig before this runs.
-            numberOfChapters -= hubConfig.numberOfHiddenChapters;
-            numberOfChapters = Mathf.Min(numberOfChapters, itemList.Count - 1);
-            for (int chapterIndex = 0; chapterIndex <= numberOfChapters; chapterIndex++) {
+            // Hidden chapters at the end are skipped, so with 10 chapters and 2 hidden, indices 0
+            // to 7 are refreshed. hubConfig must be set through SetConfig before this runs.
+            lastChapterIndex -= hubConfig.numberOfHiddenChapters;
+            lastChapterIndex = Mathf.Min(lastChapterIndex, itemList.Count - 1);
+            for (int chapterIndex = 0; chapterIndex <= lastChapterIndex; chapterIndex++) {
                 
                 uint totalActivityInChapter = 0;
                 uint totalActivityCompletedInChapter = 0;
