@@ -192,13 +192,13 @@ namespace TalreLin.School.Hub.Customizable {
                 // A chapter stays locked only when nothing in it is complete, it isn't the first
                 // chapter and the previous chapter isn't complete; a session opened by digicode or
                 // any recorded progression clears this.
-                bool unlockedWithDigicode = totalActivityCompletedInChapter == 0 && chapterIndex > 0 && !previousChapterComplete;
+                bool staysLocked = totalActivityCompletedInChapter == 0 && chapterIndex > 0 && !previousChapterComplete;
                 
-                if (unlockedWithDigicode) {
+                if (staysLocked) {
                     foreach (var theme in curriculum.Chapters[chapterIndex].Themes) {
                         foreach (var session in theme.Sessions) {
                             if (statusManager.Status.WasSessionUnlockedWithDigicode(session)) {
-                                unlockedWithDigicode = false;
+                                staysLocked = false;
                                 break;
                             }
                             
@@ -207,16 +207,16 @@ namespace TalreLin.School.Hub.Customizable {
                                     return progressionStatusManager.HasProgression(activity.FullyQualifiedName());
                                 })
                             ) {
-                                unlockedWithDigicode = false;
+                                staysLocked = false;
                             }
 
-                            if (!unlockedWithDigicode) {
+                            if (!staysLocked) {
                                 break;
                             }
                         }
                     }
                 }
-                if (!unlockedWithDigicode) {
+                if (!staysLocked) {
                         item.Locked = false;
                 }
                 
