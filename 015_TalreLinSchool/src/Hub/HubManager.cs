@@ -334,7 +334,7 @@ namespace TalreLin.School.Hub
 		private void InitStickers(bool updateStickerPackGlimpse = true) {
 			// Sticker packs are earned from completed activities, not from the star count shown in
 			// the hub.
-			var stars = status.Status.ActivityCompleteCount;
+			var completedActivityCount = status.Status.ActivityCompleteCount;
             var exclusions = stickerInstanceManager.Stickers;
 
 			if (status.Status.firstLaunch) {
@@ -345,15 +345,15 @@ namespace TalreLin.School.Hub
 	        // Pack counts and the glimpse animation only refresh when the star total changed since
 	        // last time or nothing is completed yet; the flag is cleared and saved first so the
 	        // refresh is not repeated.
-	        if (status.Status.updatedStarAmount || stars == 0) {
+	        if (status.Status.updatedStarAmount || completedActivityCount == 0) {
 				status.Status.updatedStarAmount = false;
                 status.SaveStatus();
-	            var stickerPacksToRecollect = stickerPackManager.ObtainStickerPacksToRecollect(stars, exclusions);
+	            var stickerPacksToRecollect = stickerPackManager.ObtainStickerPacksToRecollect(completedActivityCount, exclusions);
                 stickerZoneButton.SetPackCount(stickerPacksToRecollect.Count());
 
 				// We dont want to trigger an animation, if we are loading the hub due to session changes
 				if (updateStickerPackGlimpse)
-					stickerPackGlimpseManager.Check (stars, exclusions);
+					stickerPackGlimpseManager.Check (completedActivityCount, exclusions);
 			}
               
             // The values captured here are fixed at startup, so returning to the main screen
@@ -361,7 +361,7 @@ namespace TalreLin.School.Hub
             navigator.ScreenChanged += delegate(ScreenType newScreen) {
                 if(newScreen == ScreenType.Main)
                 {
-                    var stickerPacksToRecollect = stickerPackManager.ObtainStickerPacksToRecollect(stars, exclusions);
+                    var stickerPacksToRecollect = stickerPackManager.ObtainStickerPacksToRecollect(completedActivityCount, exclusions);
                     stickerZoneButton.SetPackCount(stickerPacksToRecollect.Count());
                 }
             };
