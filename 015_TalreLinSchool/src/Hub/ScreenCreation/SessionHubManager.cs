@@ -194,11 +194,11 @@ namespace TalreLin.School.Hub.ScreenCreation
                 }
 
             },
-            (previousHidden, sessionInfo) =>
+            (isHidden, sessionInfo) =>
             {
                 // Hidden sessions are not opened; their click raises the magnifier request
                 // instead.
-                if (!previousHidden)
+                if (!isHidden)
                 {
                     return () => { OpenSessionListEvent?.Invoke(()=> {
                         ConstructSession(sessionInfo, StatusInfo.FromPath.StartedSessionList);
