@@ -227,32 +227,32 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
         }
 
         // ==========================================================================
-        private void CheckUnitNumber(RectTransform barRT, int amount)
+        private void CheckUnitNumber(RectTransform unitContainerRT, int amount)
         {
             // no merge : create / destroy unit
             if (maxData < maxUnitBeforMerge)
             {
                 // When leaving merge mode, the merged image is reused as Unit0 instead of being
                 // destroyed.
-                if (barRT.childCount == 1 && barRT.GetChild(0).name == "UnitMerged")
+                if (unitContainerRT.childCount == 1 && unitContainerRT.GetChild(0).name == "UnitMerged")
                 {
                     // transform it into a unit
-                    Transform unitMerged = barRT.GetChild(0);
+                    Transform unitMerged = unitContainerRT.GetChild(0);
                     unitMerged.name = "Unit" + 0;
                     unitMerged.GetComponent<Image>().sprite = barUnitSprite;
                 }
                 // destroy extra boxes
-                for (int i = barRT.childCount - 1; i >= amount; --i)
+                for (int i = unitContainerRT.childCount - 1; i >= amount; --i)
                 {
-                    Del.Conditional(barRT.GetChild(i).gameObject);
+                    Del.Conditional(unitContainerRT.GetChild(i).gameObject);
                 }
 
                 // create missing boxes
-                for (int i = barRT.childCount; i < amount; ++i)
+                for (int i = unitContainerRT.childCount; i < amount; ++i)
                 {
                     // create unit image
                     GameObject unitNewGO = new GameObject("Unit" + i);
-                    unitNewGO.AddRectransform(barRT);
+                    unitNewGO.AddRectransform(unitContainerRT);
                     Image unitImage = unitNewGO.AddComponent<Image>();
                     unitImage.sprite = barUnitSprite;
                     unitImage.type = Image.Type.Simple;
@@ -262,18 +262,18 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
             else
             {
                 // merge unit if not yet
-                if (barRT.childCount > 0)
+                if (unitContainerRT.childCount > 0)
                 {
                     // destroy each visible unit
-                    for (int u = barRT.childCount - 1; u > 0; --u)
+                    for (int u = unitContainerRT.childCount - 1; u > 0; --u)
                     {
                         // Child 0 is kept and turned into the merged image, so only one image
                         // remains.
-                        Del.Conditional(barRT.GetChild(u).gameObject);
+                        Del.Conditional(unitContainerRT.GetChild(u).gameObject);
                     }
 
                     // transform first unit into merged unit
-                    Transform unitMerged = barRT.GetChild(0);
+                    Transform unitMerged = unitContainerRT.GetChild(0);
                     unitMerged.name = "UnitMerged";
                     unitMerged.GetComponent<Image>().sprite = fullBarSprite;
                 }
@@ -281,7 +281,7 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphBar
                 {
                     // create merged unit
                     GameObject unitNewGO = new GameObject("UnitMerged");
-                    unitNewGO.AddRectransform(barRT);
+                    unitNewGO.AddRectransform(unitContainerRT);
                     Image unitImage = unitNewGO.AddComponent<Image>();
                     unitImage.sprite = fullBarSprite;
                     unitImage.type = Image.Type.Simple;
