@@ -185,10 +185,10 @@ namespace TalreLin.School.Activities.StatSandbox.Views.GraphPie
 
 				int value = data.GetData(i);
 				RectTransform numberRT = digitsParentRT.GetChild(i) as RectTransform;
-				float halfRadius = partRT.rect.height * 0.5f;
-				// Subtracting (0, -halfRadius) raises the target by half the height, since count
+				float radius = partRT.rect.height * 0.5f;
+				// Subtracting (0, -radius) raises the target by half the height, since count
 				// objects are anchored to the bottom edge rather than the centre.
-				Vector2 target = vector * (halfRadius * centerDigitNormalizedDistance) - new Vector2(0, -halfRadius);
+				Vector2 target = vector * (radius * centerDigitNormalizedDistance) - new Vector2(0, -radius);
 				numberRT.offsetMin = target - Vector2.one;
 				numberRT.offsetMax = target + Vector2.one;
 				Text text = numberRT.GetComponent<Text>();
