@@ -205,16 +205,16 @@ namespace TalreLin.School.Activities.StatSandbox.Views {
                     break;
             }
 
-            var thisSlot = new GameObject(objName);
-            RectTransform thisRT = thisSlot.AddRectransform(parent, anchor, RectTransformPivotPosition.MiddleMiddle);
+            var buttonGO = new GameObject(objName);
+            RectTransform thisRT = buttonGO.AddRectransform(parent, anchor, RectTransformPivotPosition.MiddleMiddle);
 
-            var image = thisSlot.AddComponent<Image>();
+            var image = buttonGO.AddComponent<Image>();
             image.type = Image.Type.Simple;
             image.sprite = upSprite;
 
-            thisSlot.AddComponent<ImagePhotoshop>();
+            buttonGO.AddComponent<ImagePhotoshop>();
 
-            var button = thisSlot.AddComponent<StatCustomButton>();
+            var button = buttonGO.AddComponent<StatCustomButton>();
             button.defaultSprite = upSprite;
             button.hoverSpirte = downSprite;
             // A hold repeats after 0.7 s, then every 0.06 s.
