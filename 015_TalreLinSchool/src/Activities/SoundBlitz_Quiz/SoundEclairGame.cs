@@ -555,7 +555,7 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
         /// </summary>
         public ActionBase WinAnim()
         {
-            ActionSerie tDiPl = new ActionSerie();
+            ActionSerie tActionSerie = new ActionSerie();
             ActionDelegate tDeleg = new ActionDelegate();
             tDeleg.StartActionEvent += () =>
             {
@@ -578,11 +578,11 @@ namespace TalreLin.School.Activities.SoundBlitz_Quiz
                 m_GPRight.transform.localScale = Vector3.one * ActInt2.GetValue();
             };
 
-            tDiPl.AddAction(tDeleg);
-            tDiPl.AddAction(ActInt);
-            tDiPl.AddAction(ActInt2);
+            tActionSerie.AddAction(tDeleg);
+            tActionSerie.AddAction(ActInt);
+            tActionSerie.AddAction(ActInt2);
 
-            return tDiPl;
+            return tActionSerie;
         }
 
         /// <summary>
