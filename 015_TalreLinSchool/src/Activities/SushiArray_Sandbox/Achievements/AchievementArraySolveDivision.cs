@@ -34,8 +34,8 @@ namespace TalreLin.School.Activities.SushiArray_Sandbox.Achievements
             // Group by value
             var groups = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.expectedResult).ToList();;
             var otherCards = sushiModels.Except(groups).ToList();
-            var arrayOfTheDividend = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.denominator).ToList();
-            var otherCardsDividend = sushiModels.Except(arrayOfTheDividend).ToList();
+            var arraysOfTheDivisor = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.denominator).ToList();
+            var otherCardsDivisor = sushiModels.Except(arraysOfTheDivisor).ToList();
             var currentDividend = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.numerator - this.rest).ToList();
             var otherCardsQuotient = sushiModels.Except(currentDividend).ToList();
 
@@ -49,12 +49,12 @@ namespace TalreLin.School.Activities.SushiArray_Sandbox.Achievements
                 // If there are no rest for the division...
                 isCompleted |= expectedResult == totalValue; // ... the sum should be the expected result 
                 isCompleted |= groups.Count == this.denominator && sushiModels.Count == groups.Count; // ... or the same group is made by the denominator occurance
-                isCompleted |= arrayOfTheDividend.Count == this.expectedResult && sushiModels.Count == arrayOfTheDividend.Count;
+                isCompleted |= arraysOfTheDivisor.Count == this.expectedResult && sushiModels.Count == arraysOfTheDivisor.Count;
             } else
             {
                 isCompleted |= groups.Count == 1 && SushiUtils.EvaluateSushis(otherCards) == rest; // There should be a single group which is the groups which is containing the expected value
                 isCompleted |= groups.Count == this.denominator && SushiUtils.EvaluateSushis(otherCards) == rest; // Or the same group is made by the denominator occurance
-                isCompleted |= arrayOfTheDividend.Count == this.expectedResult && SushiUtils.EvaluateSushis(otherCardsDividend) == rest;
+                isCompleted |= arraysOfTheDivisor.Count == this.expectedResult && SushiUtils.EvaluateSushis(otherCardsDivisor) == rest;
             }
             return isCompleted;
         }
