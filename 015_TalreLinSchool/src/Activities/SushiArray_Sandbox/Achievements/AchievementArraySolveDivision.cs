@@ -37,13 +37,13 @@ namespace TalreLin.School.Activities.SushiArray_Sandbox.Achievements
             var arraysOfTheDivisor = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.denominator).ToList();
             var otherCardsDivisor = sushiModels.Except(arraysOfTheDivisor).ToList();
             var currentDividend = sushiModels.Where(sushi => sushi.dimensionX * sushi.dimensionY == this.numerator - this.rest).ToList();
-            var otherCardsQuotient = sushiModels.Except(currentDividend).ToList();
+            var otherCardsDividend = sushiModels.Except(currentDividend).ToList();
 
             // A single array of denominator rows and quotient columns, plus the rest
             var isCompleted = currentDividend.Count == 1
                 && currentDividend[0].dimensionY == this.denominator
                 && currentDividend[0].dimensionX == this.expectedResult
-                && SushiUtils.EvaluateSushis(otherCardsQuotient) == rest;
+                && SushiUtils.EvaluateSushis(otherCardsDividend) == rest;
 
             if (rest == 0) {
                 // If there are no rest for the division...
