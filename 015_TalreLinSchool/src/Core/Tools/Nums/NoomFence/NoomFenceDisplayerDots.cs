@@ -127,11 +127,11 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             //create _value times rod model
             for (int i = 0; i < _value; i++)
             {
-                Transform _me = Instantiate(rod);
-                _me.SetParent(body);
+                Transform rodCopy = Instantiate(rod);
+                rodCopy.SetParent(body);
                 // Rods are stacked one unit apart, starting at the template's position.
-                _me.localPosition = rod.localPosition + Vector3.up * i;
-                _me.gameObject.SetActive(true);
+                rodCopy.localPosition = rod.localPosition + Vector3.up * i;
+                rodCopy.gameObject.SetActive(true);
             }
 
             body.SetParent(rootRods.transform);
