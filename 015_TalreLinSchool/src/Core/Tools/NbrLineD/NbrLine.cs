@@ -523,11 +523,11 @@ namespace TalreLin.School.Core.Tools.NbrLineD
         /// </summary>
         public Box10NbrLine GetBxFromValue(int _value)//Start at 1
         {
-            int zCount = 0;
+            int boxIndex = 0;
             float clampedVal = Mathf.Max(0, _value - 1);
-            zCount = NbrV(ref clampedVal, 10);
-            zCount = Mathf.Min(zCount, m_LBox.Count - 1);
-            return (m_LBox[zCount]);
+            boxIndex = NbrV(ref clampedVal, 10);
+            boxIndex = Mathf.Min(boxIndex, m_LBox.Count - 1);
+            return (m_LBox[boxIndex]);
         }
 
         public int GetValueFromWorldPos(Vector3 _pos)
