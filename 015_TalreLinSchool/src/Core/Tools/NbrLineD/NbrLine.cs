@@ -539,8 +539,8 @@ namespace TalreLin.School.Core.Tools.NbrLineD
             float value = ldPos.x;
             // The gap width is subtracted for every box already passed, so local x = 12 with a gap
             // of 1 gives 12 - 1 = 11, floored plus 1 = 12.
-            float ax = AppUtils.NbrV(ref value, 10 + m_BoxGap) * m_BoxGap;
-            return (Mathf.FloorToInt(ldPos.x - ax) + 1);
+            float passedGapsWidth = AppUtils.NbrV(ref value, 10 + m_BoxGap) * m_BoxGap;
+            return (Mathf.FloorToInt(ldPos.x - passedGapsWidth) + 1);
         }
 
         public GameObject GetSlot(int _v)
