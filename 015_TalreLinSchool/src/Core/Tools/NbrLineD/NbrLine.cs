@@ -410,14 +410,14 @@ namespace TalreLin.School.Core.Tools.NbrLineD
             int lastCount = m_LBox.Count;
             
             float remainder = _value;
-            // zCount = ceil(value / 10), at least 1. For example 95 gives 9 whole boxes plus 1 for
+            // boxCount = ceil(value / 10), at least 1. For example 95 gives 9 whole boxes plus 1 for
             // the remaining 5, so 10 boxes.
-            int zCount = NbrV(ref remainder, 10); //Every number needs to fit in a 10 shoebox
+            int boxCount = NbrV(ref remainder, 10); //Every number needs to fit in a 10 shoebox
             if (remainder > 0)
-                zCount += 1;
+                boxCount += 1;
 
-            zCount = Mathf.Max(1, zCount); //Every number needs to fit in a 10 shoebox            
-            int dif = zCount - m_LBox.Count;
+            boxCount = Mathf.Max(1, boxCount); //Every number needs to fit in a 10 shoebox            
+            int dif = boxCount - m_LBox.Count;
             if (dif > 0)
             {
                 for (int i = 0; i < dif; i++)
