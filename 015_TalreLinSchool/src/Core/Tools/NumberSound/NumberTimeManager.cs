@@ -328,7 +328,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
                 // One o'clock uses the culture's own form of "one" in place of the feminine number
                 // word.
                 if (hour == 1)
-                    word = GetOneMinueTranslation_NO(cultureInfo);
+                    word = GetOneTranslation_NO(cultureInfo);
                 part.Add(word.ToLowerInvariant());
                 // Moves hourIdx from -1 to 0, since the number is the only word.
                 hourIdx++;
@@ -378,20 +378,20 @@ namespace TalreLin.School.Core.Tools.NumberSound
                         switch (minute / 15)
                         {
                             case 0: // Eg. "fem over"
-                                word = minute == 1 ? GetOneMinueTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
+                                word = minute == 1 ? GetOneTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
                                 part.Add(word);
                                 part.Add(wordsNO[2]);
                                 break;
                             case 1: // Eg. "ti på halv"
                                 minute = 30 - minute;
-                                word = minute == 1 ? GetOneMinueTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
+                                word = minute == 1 ? GetOneTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
                                 part.Add(word);
                                 part.Add(wordsNO[4]);
                                 part.Add(wordsNO[5]);
                                 break;
                             case 2: // Eg. "fem over halv"
                                 minute = minute - 30;
-                                word = minute == 1 ? GetOneMinueTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
+                                word = minute == 1 ? GetOneTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
                                 part.Add(word);
                                 part.Add(wordsNO[2]);
                                 part.Add(wordsNO[5]);
@@ -399,7 +399,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
                             case 3: // Eg. "ti på"
                             default:
                                 minute = 60 - minute;
-                                word = minute == 1 ? GetOneMinueTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
+                                word = minute == 1 ? GetOneTranslation_NO(cultureInfo) : minute.ToWords(GrammaticalGender.Feminine, cultureInfo).ToLowerInvariant();
                                 part.Add(word);
                                 part.Add(wordsNO[4]);
                                 break;
@@ -413,7 +413,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
         /// <summary>
         /// "ett" for nb-NO, and "eitt" for any other culture, which means nn-NO here.
         /// </summary>
-        private string GetOneMinueTranslation_NO(CultureInfo cultureInfo)
+        private string GetOneTranslation_NO(CultureInfo cultureInfo)
         {
             if (cultureInfo.Name == "nb-NO")
                 return "ett";
