@@ -135,10 +135,10 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
             SetIsOn_Internal(toOn);
             RefreshColor();
 
-            float timer = Time.time;
-            while (Time.time - timer < duration)
+            float startTime = Time.time;
+            while (Time.time - startTime < duration)
             {
-                var t = Interpolation.GetEasingFromEnum(Ease.BackOut)(Time.time - timer, 0, 1, duration);
+                var t = Interpolation.GetEasingFromEnum(Ease.BackOut)(Time.time - startTime, 0, 1, duration);
                 var angle = Mathf.LerpAngle(startAngle, endAngle, t);
                 Rotate(angle);
 
