@@ -30,7 +30,7 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
 			camera.targetTexture = renderTexture;
 			maskRenderer.GetMat().mainTexture = renderTexture;
 
-			deeperXrayStick.OnSwitch += (eventData) => ToogleXRay2();
+			deeperXrayStick.OnSwitch += (isOn) => ToogleXRay2();
 		}
 		RenderTexture renderTexture;
 		void LateUpdate()
