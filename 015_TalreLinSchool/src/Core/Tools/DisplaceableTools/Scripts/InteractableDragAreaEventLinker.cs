@@ -36,8 +36,8 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
                         eventData,
                         (handler, data) =>
                         {
-                            var clickData = ExecuteEvents.ValidateEventData<PointerEventData>(data);
-                            handler.OnBeginDrag(clickData);
+                            var dragData = ExecuteEvents.ValidateEventData<PointerEventData>(data);
+                            handler.OnBeginDrag(dragData);
                         }
                     );
                 }
@@ -61,8 +61,8 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
                         eventData,
                         (handler, data) =>
                         {
-                            var clickData = ExecuteEvents.ValidateEventData<PointerEventData>(data);
-                            handler.OnDrag(clickData);
+                            var dragData = ExecuteEvents.ValidateEventData<PointerEventData>(data);
+                            handler.OnDrag(dragData);
                         }
                     );
                 }
@@ -86,8 +86,8 @@ namespace TalreLin.School.Core.Tools.DisplaceableTools.Scripts
                         eventData,
                         (handler, data) =>
                         {
-                            var clickData = ExecuteEvents.ValidateEventData<PointerEventData>(data);
-                            handler.OnEndDrag(clickData);
+                            var dragData = ExecuteEvents.ValidateEventData<PointerEventData>(data);
+                            handler.OnEndDrag(dragData);
                         }
                     );
                 }
