@@ -307,8 +307,8 @@ namespace TalreLin.School.Core.Tools.CateBox.Scripts
             };
 
 
-            ActionDelegate actSetParent2 = new ActionDelegate();
-            actSetParent2.StartActionEvent += delegate {
+            ActionDelegate actRejectSound = new ActionDelegate();
+            actRejectSound.StartActionEvent += delegate {
                 SoundMgr.PlaySoundOnCam("Sounds/puuu",0.5F);
             };
 
@@ -324,7 +324,7 @@ namespace TalreLin.School.Core.Tools.CateBox.Scripts
             };
             act.AddAction(actSetParent);
             act.AddAction(ActIntScl);
-            act.AddAction(actSetParent2);
+            act.AddAction(actRejectSound);
             act.AddAction(ActIntScl2);
             act.AddAction(actSetParent3);
             return act;
