@@ -29,11 +29,11 @@ namespace TalreLin.School.Core.Tools.SushiMultiPedestal
 
         public void OnDrag(PointerEventData eventData)
         {
-            var deltaPos = this.GetLocalPos(eventData);
+            var pointerPos = this.GetLocalPos(eventData);
             var newPos = this.startPoint;
             // The 0.5 factor matches the 2-unit pedestal spacing, so a drag of 2 local units to
             // the right adds one pedestal.
-            newPos.x += (deltaPos.x - this.anchorPoint.x) * 0.5f;
+            newPos.x += (pointerPos.x - this.anchorPoint.x) * 0.5f;
             var roundedX = Mathf.RoundToInt(newPos.x);
             // The count is only pushed when the rounded step changes, so the pedestals are not
             // rebuilt on every drag event.
