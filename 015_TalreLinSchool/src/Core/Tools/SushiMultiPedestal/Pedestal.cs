@@ -127,12 +127,12 @@ namespace TalreLin.School.Core.Tools.SushiMultiPedestal
         }
         
         /// <summary>
-        /// A value change keeps the sushi only while its second value stays 1; any other value
+        /// A value change keeps the sushi only while its multiplicand stays 1; any other value
         /// rejects it off the pedestal.
         /// </summary>
-        private void OnSushiValueChange(int _v1, int _v2)
+        private void OnSushiValueChange(int _multiplier, int _multiplicand)
         {
-            if (_v2 != 1)
+            if (_multiplicand != 1)
             {
                 this.Reject();
             }
