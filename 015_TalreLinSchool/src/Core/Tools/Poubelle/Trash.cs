@@ -186,8 +186,8 @@ namespace TalreLin.School.Core.Tools.Poubelle
                     this.ShowExplosion();
                     // A point one viewport height below the screen bottom; adding it to the
                     // position sends the object out of view until the bin destroys it.
-                    var PosToCheck = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, -1, -Camera.main.transform.position.z));
-                    _go.transform.position = _go.transform.position + PosToCheck;
+                    var OffScreenPos = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, -1, -Camera.main.transform.position.z));
+                    _go.transform.position = _go.transform.position + OffScreenPos;
                 }
             };
             ActDestrSerieu.AddAction(ActDelegate);
