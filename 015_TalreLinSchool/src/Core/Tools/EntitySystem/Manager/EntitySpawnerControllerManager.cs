@@ -29,16 +29,16 @@ namespace TalreLin.School.Core.Tools.EntitySystem.Manager
         {
             var type = typeof(T);
 
-            var spawner = type != typeof(Valuables.Scripts.ValuableBase) || valuableType == null
+            var controller = type != typeof(Valuables.Scripts.ValuableBase) || valuableType == null
                 ? controllers.FirstOrDefault(c => c.PrefabType == type)
                 : controllers.FirstOrDefault(c => c.PrefabType == type && c.ValuableType == valuableType);
 
 
             // Throws rather than returning null when no controller matches.
-            if (spawner == null)
+            if (controller == null)
                 throw new ArgumentException($"Can't find current spawner controller of type {type} {valuableType}");
 
-            return spawner as IEntitySpawnerController<T>;
+            return controller as IEntitySpawnerController<T>;
         }
     }
 }
