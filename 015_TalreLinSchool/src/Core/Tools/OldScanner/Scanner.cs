@@ -231,16 +231,16 @@ namespace TalreLin.School.Core.Tools.OldScanner
 			posDown.x -= cam.x * 0.5f;
 			posDown.y -= cam.y * 0.5f;
 
-			Vector2 posSnd = Vector2.zero;
+			Vector2 textureOffset = Vector2.zero;
 			// The screen origin relative to the view's lower-left corner, in view fractions,
 			// becomes the texture offset, so the texture lines up with the world behind it.
-			posSnd.x = pos.x - posDown.x;
-			posSnd.y = pos.y - posDown.y;
+			textureOffset.x = pos.x - posDown.x;
+			textureOffset.y = pos.y - posDown.y;
 
-			posSnd.x /= cam.x;
-			posSnd.y /= cam.y;
+			textureOffset.x /= cam.x;
+			textureOffset.y /= cam.y;
 
-			m_Screen.GetMat().mainTextureOffset = posSnd;
+			m_Screen.GetMat().mainTextureOffset = textureOffset;
 
 			// Rendered by hand after alignment so the texture matches this frame.
 			RenderTexture.active = m_RndTex;
