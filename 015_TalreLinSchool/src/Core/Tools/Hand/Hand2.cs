@@ -47,10 +47,10 @@ namespace TalreLin.School.Core.Tools.Hand {
     	List<int>	l_Value = new List<int>();
     	// Pool of the five finger indices; each draw takes one from the pool, so no finger is
     	// chosen twice while _v stays at 5 or less.
-    	List<int>	l_AlreadyPut = AppUtils.CreateIntList(0,4,1);
+    	List<int>	l_Available = AppUtils.CreateIntList(0,4,1);
     	for (int i = 0; i < _v; i++)
     	{
-    		l_Value.Add(AppUtils.GetElt(l_AlreadyPut, true));
+    		l_Value.Add(AppUtils.GetElt(l_Available, true));
     	}
         // Sorting lets the reveal animation go from thumb to pinky, or the reverse, whatever order
         // the draw gave.
