@@ -171,13 +171,13 @@ namespace TalreLin.School.Core.Tools.Grid {
     private int CountLine()
     {
         // One line per world unit of visible height; an orthographic size of 5 gives 10 lines.
-        int nbBy = Mathf.CeilToInt(Camera.main.orthographicSize*2f);
+        int lineCount = Mathf.CeilToInt(Camera.main.orthographicSize*2f);
         // Any value other than -1 overrides the count, and 0 gives no lines.
         if (m_ForceLineNbr != -1) 
         {
-            nbBy = m_ForceLineNbr;
+            lineCount = m_ForceLineNbr;
         }
-        return nbBy;
+        return lineCount;
     }
     //---------------------------------------------------------------------------------------------------------
     public void	SetLine(int _line, Color _Col, float _width, float _charDecal = 0.5f)
