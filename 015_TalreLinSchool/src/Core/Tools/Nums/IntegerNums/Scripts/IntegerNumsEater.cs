@@ -114,7 +114,7 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
         }
 
         /// <summary>
-        /// Computes the signed result: eater -3 with positive 5 gives resp 2, isPositive true; then
+        /// Computes the signed result: eater -3 with positive 5 gives resultValue 2, isPositive true; then
         /// only the magnitude is kept.
         /// </summary>
         protected override void Eat_LLL(NumsEateable _eatbl, int _value)
@@ -130,7 +130,7 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
             bool isEateablePositive = true;
             bool differentSign = false;
             bool isPositive = nums.IsPositive;
-            int resp = 0;
+            int resultValue = 0;
 
             if (eateableIntegerNums != null)
             {
@@ -142,18 +142,18 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
                 differentSign = true;
                 if (!nums.IsPositive)
                 {
-                    resp = -m_Nums.IntValue + _value;
-                    isPositive = (resp >= 0);
+                    resultValue = -m_Nums.IntValue + _value;
+                    isPositive = (resultValue >= 0);
                 }
                 else
                 {
-                    resp = m_Nums.IntValue - _value;
-                    isPositive = (resp >= 0);
+                    resultValue = m_Nums.IntValue - _value;
+                    isPositive = (resultValue >= 0);
                 }
             }
 
             // Same signs simply add magnitudes.
-            resp = differentSign ? System.Math.Abs(resp) : (m_Nums.IntValue + _value);
+            resultValue = differentSign ? System.Math.Abs(resultValue) : (m_Nums.IntValue + _value);
 
             // HasBeenEated guards against starting a second eat of the same object.
             if (_eatbl != null && !_eatbl.HasBeenEated)
@@ -177,7 +177,7 @@ namespace TalreLin.School.Core.Tools.Nums.IntegerNums.Scripts
                             
                 // Reparenting makes the eateable move with the eater during the animation.
                 _eatbl.transform.parent = transform;
-                StartCoroutine(Eat(_eatbl, eateableIntegerNums, isPositive, resp));
+                StartCoroutine(Eat(_eatbl, eateableIntegerNums, isPositive, resultValue));
             }
         }
 
