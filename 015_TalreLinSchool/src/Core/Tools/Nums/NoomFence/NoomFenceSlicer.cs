@@ -163,8 +163,8 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
 
             // Whole tiles crossed on each axis, rounded up; only the size matters, so direction
             // does not.
-            int signedTileDistanceX = Mathf.CeilToInt(Mathf.Abs(exitPointRelativeToNoomfence.x - entryPointRelativeToNoomfence.x));
-            int signedTileDistanceY = Mathf.CeilToInt(Mathf.Abs(exitPointRelativeToNoomfence.y - entryPointRelativeToNoomfence.y));
+            int tileDistanceX = Mathf.CeilToInt(Mathf.Abs(exitPointRelativeToNoomfence.x - entryPointRelativeToNoomfence.x));
+            int tileDistanceY = Mathf.CeilToInt(Mathf.Abs(exitPointRelativeToNoomfence.y - entryPointRelativeToNoomfence.y));
             // Angle folded into 0-180 degrees, so left-to-right and right-to-left swipes give the
             // same value.
             float localSliceAngle = Mathf.Abs(Mathf.Rad2Deg * (Mathf.Atan2(localDist.y, localDist.x) % Mathf.PI));
@@ -199,7 +199,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             if (shouldSliceHorizontally && !shouldSliceVertically && sliceHorPos > 0 && sliceHorPos < size.y)
             {
                 // A single column cut straight across is split at that row.
-                if (size.x == 1 && signedTileDistanceX == size.x)
+                if (size.x == 1 && tileDistanceX == size.x)
                 {
                     SliceHorizontal(_n, sliceHorPos); //LLL|| on same row
                 }
@@ -227,13 +227,13 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
                 // a full column.
                 if (digits>0 && sliceVerPos == size.x - 1)
                 {
-                    signedTileDistanceY = Mathf.RoundToInt(Mathf.Abs(exitPointRelativeToNoomfence.y - Mathf.Min(entryPointRelativeToNoomfence.y, digits)));
-                    if (signedTileDistanceY < digits)
+                    tileDistanceY = Mathf.RoundToInt(Mathf.Abs(exitPointRelativeToNoomfence.y - Mathf.Min(entryPointRelativeToNoomfence.y, digits)));
+                    if (tileDistanceY < digits)
                     {
                         return false;
                     }
                 }
-                else if (signedTileDistanceY<_n.NumberBase) return false;
+                else if (tileDistanceY<_n.NumberBase) return false;
                 SliceVertical(_n, sliceVerPos);
                 PlayZipScratchAudio();
                 return true;
