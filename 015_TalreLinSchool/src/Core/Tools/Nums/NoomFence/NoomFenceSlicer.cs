@@ -112,14 +112,14 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             // empty.
             int digits = Mathf.Abs(noomFence.Value) % noomFence.NumberBase;
             int width = Mathf.FloorToInt(noomFence.GetSize().x);
-            int entryPointSignedTileX = Mathf.FloorToInt(Mathf.Abs(entryPointRelativeToNoomfence.x) + 0.5f);
+            int entryPointTileX = Mathf.FloorToInt(Mathf.Abs(entryPointRelativeToNoomfence.x) + 0.5f);
             if (digits == 0)
             { 
                 return false;
             }
             // For value 13 with base 10 the last column holds 3, so a point there above y 3 falls
             // in the empty space.
-            return entryPointSignedTileX == width - 1 && entryPointRelativeToNoomfence.y > digits;
+            return entryPointTileX == width - 1 && entryPointRelativeToNoomfence.y > digits;
         }
 
         void SLice_LL(Vector3 _mousePos)
