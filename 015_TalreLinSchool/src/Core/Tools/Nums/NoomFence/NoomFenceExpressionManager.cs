@@ -80,7 +80,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence {
 			}
 		}
 
-		private void RemoveTermAndSign(NoomFenceExpressionTextLabel termToRemove, NoomFenceExpressionTextLabel signForMergedInFence) {
+		private void RemoveTermAndSign(NoomFenceExpressionTextLabel termToRemove, NoomFenceExpressionTextLabel signToRemove) {
 			NoomFenceMergeable nfm = termToRemove.Valuable.gameObject.GetComponentRecu<NoomFenceMergeable>();
 			if (nfm != null) {
 				nfm.mergeStarts -= HandleStartMerge;
@@ -92,9 +92,9 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence {
 			terms.Remove(termToRemove);
 			Destroy(termToRemove.gameObject);
 
-			if (signForMergedInFence != null) {
-				signs.Remove(signForMergedInFence);
-				Destroy(signForMergedInFence.gameObject);
+			if (signToRemove != null) {
+				signs.Remove(signToRemove);
+				Destroy(signToRemove.gameObject);
 			}
 
 			RemoveExcessSigns();
