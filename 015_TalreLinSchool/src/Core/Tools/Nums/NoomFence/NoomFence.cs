@@ -99,9 +99,9 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
             if (_value % numberBase > 0) quotient++;
             // Once at least one full column exists, the height is the whole base. Otherwise it is
             // the value itself: 7 in base 10 gives (1,7), and 0 gives (0,0).
-            int remainder = Mathf.FloorToInt((float)_value / numberBase) >= 1 ? numberBase : _value % numberBase;
+            int height = Mathf.FloorToInt((float)_value / numberBase) >= 1 ? numberBase : _value % numberBase;
             _size.x = quotient;
-            _size.y = remainder;
+            _size.y = height;
             return _size;
         }
         public Vector2 ComputeColliderSize()
