@@ -42,7 +42,7 @@ namespace TALRETRA.Math.Equation
             List<MthTermeBase> l_Move = new List<MthTermeBase>();
             for (int i = 0; i < l_Old.LTerm.Count; i++)
             {
-                bool b_Remove = false;
+                bool b_Keep = false;
                 // Groups are tested by searching their whole subtree for the value; single terms
                 // are compared as printed.
                 if (l_Old.LTerm[i] is MthTermeGpBase)
@@ -51,20 +51,20 @@ namespace TALRETRA.Math.Equation
                     MthTermesUtils.GetTermes(true, ref l_tmp, l_Old.LTerm[i], _value);
                     if (l_tmp.Count > 0)
                     {
-                        b_Remove = true;
+                        b_Keep = true;
                     }
                 }
                 else if (MthTermesUtils.Compare(_value, l_Old.LTerm[i].Print(-1, false)) != 0)
                 {
-                    b_Remove = true;
+                    b_Keep = true;
                 }
 
                 if (_revert)
                 {
-                    b_Remove = !b_Remove;
+                    b_Keep = !b_Keep;
                 }
 
-                if (!b_Remove)
+                if (!b_Keep)
                 {
                     b_Return = true;
                     // Terms are only collected here; moving them inside the loop would alter the
