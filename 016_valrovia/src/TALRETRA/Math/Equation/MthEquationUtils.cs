@@ -29,7 +29,7 @@ namespace TALRETRA.Math.Equation
         }
 
         /// <summary>
-        /// Moves terms with the value off the chosen side; with revert set, moves the terms without
+        /// Moves terms without the value off the chosen side; with revert set, moves the terms with
         /// it. Returns true when anything moved.
         /// </summary>
         public static bool PutOnSameSide_LL(ref MthEquation _equation, string _value, bool _sideLeft = true, bool _revert = false)
