@@ -237,7 +237,7 @@ namespace TALRETRA.Math.Equation
             var baseListe = new List<MthTermeBase>();
             GetTermes(_recurs, ref baseListe, _origin, _Pow);
 
-            // Every term equal to the value is removed. Terms equal to its opposite are removed
+            // Every term not equal to the value is removed. Terms equal to its opposite are kept
             // too, because Compare returns -1 for them, which is non-zero.
             baseListe.RemoveAll(t => Compare(_value, t) == 0);
 
