@@ -122,16 +122,16 @@ namespace TALRETRA.Math.Equation
             for (int i =0; i < m_LFunction.Count;i++)
             {
                 int position = 0;
-                bool stop = true;
-                while (stop)
+                bool found = true;
+                while (found)
                 {
-                    stop = false;
+                    found = false;
                     position = _value.IndexOf(m_LFunction[i], position);
                     if (position >= 0)
                     {
                         _value.Insert(position, " ");
                         position++;
-                        stop = true;
+                        found = true;
                     }
                 }
             }
@@ -139,16 +139,16 @@ namespace TALRETRA.Math.Equation
             for (int i = 0; i < m_LFunction.Count; i++)
             {
                 int position = 0;
-                bool stop = true;
-                while (stop)
+                bool found = true;
+                while (found)
                 {
-                    stop = false;
+                    found = false;
                     position = _value.IndexOf(m_LFunction[i], position);
                     if (position >= 0)
                     {
                         _value.Insert(position, " ");
                         position++;
-                        stop = true;
+                        found = true;
                     }
                 }
             }
