@@ -617,7 +617,7 @@ namespace TALRETRA.Math.Equation
 
                 // The sign is read from the original term, because the clone has just lost its
                 // numeric factors.
-                int initValue = ComputeSign(_trm);
+                int initSign = ComputeSign(_trm);
                 // The remaining term is made positive, and the sign then goes onto the
                 // coefficient. For example, -3x gives the coefficient -3 and the term x.
                 if (ComputeSign(gpBase) < 0)
@@ -625,7 +625,7 @@ namespace TALRETRA.Math.Equation
                     gpBase.InverseSign();
                 }
 
-                if (Mathf.Sign(value) != initValue)
+                if (Mathf.Sign(value) != initSign)
                 {
                     value *= -1;
                 }
