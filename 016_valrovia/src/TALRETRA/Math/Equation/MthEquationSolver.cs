@@ -177,21 +177,21 @@ namespace TALRETRA.Math.Equation
 
                 // FreeX strips one layer around a lone unknown; it is retried up to 4 more times
                 // for nested layers.
-                bool b_revert = FreeX(_eqt);
+                bool b_Freed = FreeX(_eqt);
                 Logger.Log("9-Solver pass : " + i_UnPass + " : " + _eqt.Print(), "Solver");
                 b_OptFind |= MthEquationSimplifier.SimplifyEquation(_eqt);
                 Logger.Log("10-Solver pass : " + i_UnPass + " : " + _eqt.Print(), "Solver");
                 int i_UnS = 0;
-                while (b_revert)
+                while (b_Freed)
                 {
                     b_OptFind = true;
-                    b_revert = FreeX(_eqt);
+                    b_Freed = FreeX(_eqt);
                     b_OptFind |= MthEquationSimplifier.SimplifyEquation(_eqt);
                     i_UnS++;
                     if (i_UnS > 3)
                     {
                         Logger.Log("Security free X", "Solver");
-                        b_revert = false;
+                        b_Freed = false;
                     }
                 }
                 Logger.Log("11-Solver pass : " + i_UnPass + " : " + _eqt.Print(), "Solver");
