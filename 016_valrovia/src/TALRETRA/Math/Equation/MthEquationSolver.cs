@@ -298,20 +298,20 @@ namespace TALRETRA.Math.Equation
                 MthTermesUtils.GetTermes(false, ref l_Addlterm, l_termes[i], false, typeof(MthTermeGpMult), typeof(MthTermeGpDiv));
 
                 List<MthTermeBase> l_unLt = new List<MthTermeBase>();
-                int i_second = 0;
+                int i_WithUnknown = 0;
                 for (int j = 0; j < l_Addlterm.Count; j++)
                 {
                     l_unLt.Clear();
                     MthTermesUtils.GetTermes(false, ref l_unLt, l_Addlterm[j], m_TermeToSolve);
                     if (l_unLt.Count > 0)
                     {
-                        i_second++;
+                        i_WithUnknown++;
                     }
                 }
 
                 // Requires at least one match, so a sum with no product or quotient children is
                 // skipped.
-                if (i_second > 0 && i_second == l_Addlterm.Count)
+                if (i_WithUnknown > 0 && i_WithUnknown == l_Addlterm.Count)
                 {
                     b_Find = true;
                     // Factorise_LL changes the sum in the tree; SimplifyTerm then works on the
