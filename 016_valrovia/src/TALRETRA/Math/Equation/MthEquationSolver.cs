@@ -41,27 +41,27 @@ namespace TALRETRA.Math.Equation
         /// <returns> The resolved Termes</returns>
         public MthTermeBase Solve(params KeyValuePair<string, string>[] _replace)
         {
-            MthEquation m_RepEqt = null;
+            MthEquation repEqt = null;
             // With replacements the equation is rebuilt from its printed form, so substitutions
             // never touch the caller's equation.
             if (_replace.Length > 0)
             {
-                m_RepEqt = MthEquation.Parse(m_Eqt.Print(-1, true));
+                repEqt = MthEquation.Parse(m_Eqt.Print(-1, true));
                 for (int i = 0; i < _replace.Length; i++)
                 {
                     // Replacements run in the order given, so a later pair can rewrite a value
                     // inserted by an earlier one.
-                    MthTermesUtils.FindAndReplace(m_RepEqt.RightMember, _replace[i].Key, _replace[i].Value);
-                    MthTermesUtils.FindAndReplace(m_RepEqt.LeftMember, _replace[i].Key, _replace[i].Value);
+                    MthTermesUtils.FindAndReplace(repEqt.RightMember, _replace[i].Key, _replace[i].Value);
+                    MthTermesUtils.FindAndReplace(repEqt.LeftMember, _replace[i].Key, _replace[i].Value);
                 }
             }
             else
             {
                 // Without replacements the stored equation itself is solved and left rearranged
                 // afterwards.
-                m_RepEqt = m_Eqt;
+                repEqt = m_Eqt;
             }
-            return Solve_LL(m_RepEqt);
+            return Solve_LL(repEqt);
         }
 
         #endregion methods
