@@ -105,7 +105,7 @@ public class NbrDrawMgr : Touchable
 
     private State m_State = State.Empty;
     private bool m_IsComplete = false;
-    private float m_LastDT = 0f;
+    private float m_Tutor_LastTimeInStroke = 0f;
 
     List<Vector3> m_LPointMouse = new List<Vector3>();
 
@@ -518,7 +518,7 @@ public class NbrDrawMgr : Touchable
         {
 
             // 2) Move over the strokes
-            if (!UpdateTutor_Stroke(m_Tutor_CurrentStroke, currentTime, m_LastDT))
+            if (!UpdateTutor_Stroke(m_Tutor_CurrentStroke, currentTime, m_Tutor_LastTimeInStroke))
             {
                 // End of the stroke
 
@@ -544,7 +544,7 @@ public class NbrDrawMgr : Touchable
             }
         }
 
-        m_LastDT = currentTime;
+        m_Tutor_LastTimeInStroke = currentTime;
 
         return true;
     }
@@ -554,7 +554,7 @@ public class NbrDrawMgr : Touchable
         m_AnimTutorIsFinished = true;
         ShowParticleTutor(false);
         // Reset so a later tutor run starts its first stroke from zero.
-        m_LastDT = 0f;
+        m_Tutor_LastTimeInStroke = 0f;
         m_State = State.Finger;
     }
 
