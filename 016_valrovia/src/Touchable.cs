@@ -507,26 +507,26 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 
 		// Only the first component of type T under the root is used. If there is none, the
 		// delegate is silently not registered. Duplicate delegates for the same key are ignored.
-		Component gca = GetRoot().gameObject.GetComponentInChildren(typeof(T));
-		if (gca != null)
+		Component component = GetRoot().gameObject.GetComponentInChildren(typeof(T));
+		if (component != null)
 		{
-			if (!_dico.ContainsKey(gca))
+			if (!_dico.ContainsKey(component))
 			{
-				_dico.Add(gca, new List<System.Delegate>());
+				_dico.Add(component, new List<System.Delegate>());
 			}
-			if (!_dico[gca].Contains(_del))
+			if (!_dico[component].Contains(_del))
 			{
-				_dico[gca].Add(_del);
+				_dico[component].Add(_del);
 			}
 		}
 	}
 
 	private void UnRegisterDel_LL<T>(System.Action<T> _del, ref Dictionary<Component, List<System.Delegate>> _dico) where T : Component
 	{
-		Component gca = GetRoot().gameObject.GetComponentInChildren(typeof(T));
-		if (gca != null && _dico.ContainsKey(gca) && _dico[gca].Contains(_del))
+		Component component = GetRoot().gameObject.GetComponentInChildren(typeof(T));
+		if (component != null && _dico.ContainsKey(component) && _dico[component].Contains(_del))
 		{
-			_dico[gca].Remove(_del);
+			_dico[component].Remove(_del);
 		}
 	}
 
