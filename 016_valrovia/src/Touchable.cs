@@ -417,10 +417,10 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 	/// True between pointer down and pointer up. It turns the single pointer-down event into a
 	/// touch-over on every frame.
 	/// </summary>
-	bool firsTouchDown = false;
+	bool isPointerDown = false;
 	void Update()
 	{
-		if (firsTouchDown)
+		if (isPointerDown)
 			OnTouchOver();
 
 		ManualUpdate();
@@ -635,7 +635,7 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 	{
 		m_IsHold = false;
 		m_Draged = false;
-		firsTouchDown = false;
+		isPointerDown = false;
 	}
 
 	// IMPLEMENTATION OF IPointerDownHandler
@@ -643,14 +643,14 @@ public class Touchable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 	{
 		OnTouchDown();
 		// Set after OnTouchDown, so the over event starts on the next Update, not in this call.
-		firsTouchDown = true;
+		isPointerDown = true;
 	}
 
 	// IMPLEMENTATION OF IPointerUpHandler
 	public void OnPointerUp(PointerEventData eventData)
 	{
 		OnTouchUp();
-		firsTouchDown = false;
+		isPointerDown = false;
 	}
 
 	// IMPLEMENTATION OF IBeginDragHandler
