@@ -189,8 +189,8 @@ public class NbrRecoOneModel {
                 NbrRecoStrokeLine _RecoStroke = m_LLine[n];
                 // A drawn line is accepted only at the same position relative to loops as the
                 // model line, unless the model line accepts InAndOut.
-                bool _RecoStrokeAndStroke = _RecoStroke.m_PosOnLoop == stroke.m_PosOnLoop || stroke.m_PosOnLoop == NbrRecoStrokeLine.Position.InAndOut;
-                if (_RecoStrokeAndStroke && _RecoStroke.CompareAngle(stroke) < localAngleTolerance) {
+                bool _PosOnLoopMatches = _RecoStroke.m_PosOnLoop == stroke.m_PosOnLoop || stroke.m_PosOnLoop == NbrRecoStrokeLine.Position.InAndOut;
+                if (_PosOnLoopMatches && _RecoStroke.CompareAngle(stroke) < localAngleTolerance) {
                     AddLineToHypot_LL(ref LHyp, stroke, m_LLine[n], n);
                 }
             }
