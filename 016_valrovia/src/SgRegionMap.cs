@@ -356,8 +356,8 @@ public class SgRegionMap : MonoBehaviour
 	/// </summary>
 	private static void RenumberRegion( ref SgSignal<int> _DstRegion, SgSignal<int> _IDConnexion )
 	{
-		int nbreg = _DstRegion.GetNb();
-		for( int i=0;i<nbreg;i++ )
+		int nbpix = _DstRegion.GetNb();
+		for( int i=0;i<nbpix;i++ )
 		{
 			int cur_id = _DstRegion.Get(i);
 			int new_id = cur_id==0 ? 0 : _IDConnexion.Get(cur_id-1);
