@@ -1,6 +1,8 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
+using System;
 using System.Reflection;
+using Ralvania.Profiles;
 using UnityEngine;
 using VALROVIA.Persistence;
 using DataPersistenceObjectModel = VALROVIA.Persistence.DataPersistenceObjectModel;
@@ -22,7 +24,8 @@ namespace TalreLin.School.Storage
                     var jsonSerializerSettings = new JsonSerializerSettings
                     {
                         ContractResolver = resolver,
-                        TypeNameHandling = TypeNameHandling.Auto
+                        TypeNameHandling = TypeNameHandling.Auto,
+                        SerializationBinder = new OwnTypesBinder()
                     };
 
                     serializer = JsonSerializer.Create(jsonSerializerSettings);
@@ -48,6 +51,23 @@ namespace TalreLin.School.Storage
             }
 
             return JsonUtility.FromJson<U>(_serialData);
+        }
+
+        /// <summary>
+        /// Embedded type names bind only to the program's own types: the profiles' and this app's.
+        /// </summary>
+        private class OwnTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (type.Assembly != typeof(Profile).Assembly && type.Assembly != typeof(OwnTypesBinder).Assembly)
+                {
+                    throw new JsonSerializationException($"Type {typeName} is not one of the program's own");
+                }
+
+                return type;
+            }
         }
     }
 }
