@@ -8,6 +8,7 @@ using Ralvania.Profiles.Storage;
 using Ralvania.Profiles.Synchronization.State;
 using Ralvania.Synchronization;
 using TalreLin.AccountServices.MainMenu;
+using static TalreLin.AccountServices.Profiles.ProfileExtensions;
 using TalreLin.AccountServices.Profiles.Views;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -39,6 +40,15 @@ namespace School.Tests
             manager.Capacity = 1;
             Assert.Throws<ProfileException>(() => manager.Add(new Profile("3", "Cid")));
             Assert.Throws<ArgumentOutOfRangeException>(() => manager.Capacity = 0);
+        }
+
+        [Fact]
+        public void SettingAProfilesGroupsToItsOwnGroupsKeepsThem()
+        {
+            var ann = new Profile("1", "Ann");
+            ann.SetGroups(new[] { new VALROVIA.Backend.UserBackend.GroupInfo { Id = "g1" } });
+            ann.SetGroups(ann.GetGroups()); // as the backend sync leaves the groups of a user who is no teacher, parent or student
+            Assert.Equal("g1", Assert.Single(ann.GetGroups()).Id);
         }
 
         [Fact]

@@ -18,12 +18,14 @@ namespace TalreLin.AccountServices.Profiles
         public IEnumerable<GroupInfo> Groups
         {
             get => groups;
-            // Replaces the contents in place and keeps the same list instance. A null value throws
-            // from AddRange after Clear, which leaves the list empty.
+            // Replaces the contents in place and keeps the same list instance. The value is copied
+            // first, so a filter over the current groups or the list itself is read before Clear; a
+            // null value throws from the copy and leaves the list as it was.
             set
             {
+                var newGroups = new List<GroupInfo>(value);
                 groups.Clear();
-                groups.AddRange(value);
+                groups.AddRange(newGroups);
             }
         }
 
