@@ -192,6 +192,19 @@ namespace School.Tests
         }
 
         [Fact]
+        public void TheProfileSelectorShowsTheSelectedProfilesName()
+        {
+            var at = new GameObject("Menu").transform;
+            at.gameObject.SetActive(false);
+            var text = Make<Text>(at);
+            var selector = Make<ProfileSelectorView>(at, ("launch", Make<Button>(at)), ("previous", Make<Button>(at)), ("next", Make<Button>(at)), ("profiles", new List<ProfileViewData>()),
+                ("avatar", Make<ProfileAvatarView>(at, ("image", Make<Image>(at)))), ("name", Make<ProfileNameView>(at, ("text", text))));
+            selector.Populate(new[] { new ProfileViewData { id = "1", name = "Ann" }, new ProfileViewData { id = "2", name = "Ben" } });
+            selector.SelectProfile("2");
+            Assert.Equal("Ben", text.text);
+        }
+
+        [Fact]
         public void TheMainMenuListsThePupilsAndStartsTheOneChosen()
         {
             var profiles = app.Resolve<Ralvania.Profiles.Synchronization.ISyncProfileManager>();

@@ -190,6 +190,8 @@ namespace TalreLin.AccountServices.Profiles.Views
             {
                 // clamp the profile index if they're out of bounds after a remove
                 profileIndex = Mathf.Clamp(profileIndex, 0, profiles.Count - 1);
+                avatar.Profile = profiles[profileIndex];
+                name.Profile = profiles[profileIndex];
             }
             else
             {
