@@ -1,14 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using TalreLin.School.Activities.AlgoDraw_Quiz;
+using TalreLin.School.Activities.BigNoomsBlitz_Quiz;
 using TalreLin.School.Activities.Calligraphy_Quiz.Scripts;
 using TalreLin.School.Activities.CardLine.Card.Bundles;
 using TalreLin.School.Activities.CardLine.Card.Model;
 using TalreLin.School.Activities.CardLine.Quiz;
 using TalreLin.School.Activities.Equation_Quiz;
+using TalreLin.School.Core.Tools.Nums.Scripts;
+using TalreLin.School.Core.Valuables.Scripts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
 using VALROVIA.Glocalization;
 using Xunit;
 using Zenject;
@@ -71,6 +76,36 @@ namespace School.Tests
             var metre = new Card { value = 1, unit = "m" };
             Assert.True(bundle.IsDeckOrdered(new[] { new Card { value = 90, unit = "cm" }, metre, new Card { value = 120, unit = "cm" } }));
             Assert.False(bundle.IsDeckOrdered(new[] { new Card { value = 120, unit = "cm" }, metre }));
+        }
+
+        [Fact]
+        public void BigNoomsBlitzTakesTheUnitsOfAWholeTensSubtractionOffItsLastTenRod()
+        {
+            // 40 - 7 on the rods: 33 stays shown.
+            var container = new DiContainer();
+            var left = new GameObject("left").AddComponent<ValuableRod>();
+            for (int i = 0; i < 4; i++)
+            {
+                var rod = new GameObject("rod").AddComponent<Nums>();
+                Serialized(Serialized(Serialized(Serialized(rod, "instantiator", container), "m_Root", new GameObject("root")),
+                    "m_NumMat", new Material(Shader.Find("rod"))), "m_LTex", Enumerable.Range(0, 10).Select(_ => new Texture2D(1, 1)).ToList());
+                rod.SetValue(10);
+                rod.transform.SetParent(left.transform);
+                left.LNums.Add(rod);
+            }
+            var right = new GameObject("right").AddComponent<ValuableRod>();
+            var quizObject = new GameObject("quiz");
+            quizObject.SetActive(false);
+            var quiz = quizObject.AddComponent<BigNumsEclair>();
+            Serialized(Serialized(Serialized(quiz, "instantiator", container), "m_BoxLeft", Serialized(left, "m_Value", 40f)), "m_BoxRight", Serialized(right, "m_Value", 7f));
+            var actions = new ActionMgr();
+            actions.Add((ActionBase)typeof(BigNumsEclair).GetMethod("AnimVerifSoustractionNums", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(quiz, null));
+            for (int frames = 0; frames < 600 && actions.GetNbAction() > 0; frames++)
+            {
+                Player.Frame();
+                actions.Update();
+            }
+            Assert.Equal(33, left.GetComponentsInChildren<Nums>().Sum(rod => rod.IntValue));
         }
 
         [Fact]

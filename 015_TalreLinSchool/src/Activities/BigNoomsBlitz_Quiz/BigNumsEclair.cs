@@ -890,12 +890,13 @@ namespace TalreLin.School.Activities.BigNoomsBlitz_Quiz
 					ActionDelegate _subSpecialUnits = new ActionDelegate();
 					// Borrowing case, e.g. 42 - 7: remainderLeft 2 < remainderRight 7, so the last
 					// ten rod is split at 10 + 2 - 7 = 5, its second part vanishes with the 2
-					// units, leaving 35.
+					// units, leaving 35. With no unit rod (e.g. 40 - 7) the last rod is that ten.
 					_subSpecialUnits.StartActionEvent += delegate ()
 					{
-						Nums[] _lNum = Nums.Split(numListLeft[numListLeft.Count - 2], 10 + remainderLeft - remainderRight, instantiator);
+						Nums[] _lNum = Nums.Split(numListLeft[numListLeft.Count - (remainderLeft > 0 ? 2 : 1)], 10 + remainderLeft - remainderRight, instantiator);
 						disappearingUnits.Add(_lNum[1]);
-						disappearingUnits.Add(numListLeft[numListLeft.Count - 1]);
+						if (remainderLeft > 0)
+							disappearingUnits.Add(numListLeft[numListLeft.Count - 1]);
 					};
 
 					_action.AddAction(_subSpecialUnits);
