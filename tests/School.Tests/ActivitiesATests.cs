@@ -8,6 +8,8 @@ using TalreLin.School.Activities.Calligraphy_Quiz.Scripts;
 using TalreLin.School.Activities.CardLine.Card.Bundles;
 using TalreLin.School.Activities.CardLine.Card.Model;
 using TalreLin.School.Activities.CardLine.Quiz;
+using TalreLin.School.Activities.CountingShape2_Quiz;
+using TalreLin.School.Activities.CountingShape_Quiz;
 using TalreLin.School.Activities.Equation_Quiz;
 using TalreLin.School.Core.Tools.Nums.Scripts;
 using TalreLin.School.Core.Valuables.Scripts;
@@ -106,6 +108,28 @@ namespace School.Tests
                 actions.Update();
             }
             Assert.Equal(33, left.GetComponentsInChildren<Nums>().Sum(rod => rod.IntValue));
+        }
+
+        [Fact]
+        public void CountingShape2ExplainsAFractionQuestionWithACardOfTheRightAnswer()
+        {
+            // A fraction question hid the number to count, which still shows an earlier question's 5.
+            var number = new GameObject("number").AddComponent<CountingShapeShowNum>();
+            new GameObject("text").AddComponent<TextMesh>().transform.SetParent(number.transform);
+            number.SetNumber(5);
+            number.gameObject.SetActive(false);
+            var game = new GameObject("game").AddComponent<CountingShape2Game>();
+            game.m_NumberToCount = number;
+            game.instantiator = new DiContainer();
+            var resolution = new GameObject("Resolution");
+            for (int i = 0; i < 5; i++)
+                new GameObject("NumBoxSgl" + i).transform.SetParent(resolution.transform);
+            var error = new CountingShape2ShowError();
+            error.Init(game, resolution);
+            typeof(CountingShape2ShowError).GetMethod("StartStateShowGoodAnswer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Serialized(error, "m_GoodAnswer", 8), null);
+            var card = (GameObject)typeof(CountingShape2ShowError).GetField("m_TheCard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(error);
+            Assert.True(card.activeSelf);
+            Assert.Equal("8", card.GetComponentInChildren<TextMesh>().text);
         }
 
         [Fact]

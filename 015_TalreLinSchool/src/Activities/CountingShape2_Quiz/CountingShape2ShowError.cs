@@ -234,6 +234,9 @@ namespace TalreLin.School.Activities.CountingShape2_Quiz
 
             GameObject l_NumberPrefab = m_CountingShape2Game.m_NumberToCount.gameObject;
             m_TheCard = m_CountingShape2Game.instantiator.InstantiatePrefab(l_NumberPrefab);
+            // A fraction question leaves the number to count hidden and unset.
+            m_TheCard.SetActive(true);
+            m_TheCard.GetComponent<CountingShapeShowNum>().SetNumber(m_GoodAnswer);
 
             m_TheCard.transform.position = l_NumberPrefab.transform.position;
             // The card starts slightly in front of the prefab (z -0.1) so it draws on top of it.
