@@ -13,7 +13,11 @@ using TalreLin.School.Activities.GeometryBoard_Sandbox;
 using TalreLin.School.Activities.GeometryBoard_Sandbox.Achievement;
 using TalreLin.School.Core.Achievements.Adapter;
 using VALROVIA.Achievements;
+using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers;
 using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Models;
+using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Utils;
+using TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View;
+using TalreLin.School.Core.Tools.Poubelle;
 using TalreLin.School.Activities.MatchMaking_Quiz.Scripts;
 using TalreLin.School.Core.Tools.Levier;
 using TalreLin.School.Core.Tools.MoneyMachine;
@@ -66,6 +70,42 @@ namespace School.Tests
             // A quantity question counts only the total.
             Assert.True(new GroupingMachineSandboxStatus(12).Equals(Machine("5", 7)));
             Assert.Throws<ArgumentException>(() => Machine("three"));
+        }
+
+        [Fact]
+        public void GroupingMachinePlatformDraggedOverTheBinIsTrashedOnlyWhenReleased()
+        {
+            // The manager finds its handlers (the trash controller) on its own object.
+            var machine = new GameObject("machine");
+            machine.SetActive(false);
+            var manager = machine.AddComponent<GroupingPlatformManager>();
+            var trashObject = new GameObject("trash");
+            trashObject.SetActive(false);
+            var trash = trashObject.AddComponent<Trash>();
+            (trash.m_EvtDestroyGo, trash.m_EvtDestroyAll) = (new EventGO(), new UnityEngine.Events.UnityEvent());
+            Serialized(Serialized(Serialized(Serialized(machine.AddComponent<TrashController>(), "trash", trash), "trashCollider", new GameObject("bin").AddComponent<BoxCollider>()),
+                "groupingPlatformManager", manager), "groupableEntityManager", new GameObject("entities").AddComponent<GroupableEntityManager>());
+            machine.SetActive(true);
+            GroupingPlatform Platform(float x)
+            {
+                var go = new GameObject("platform");
+                go.SetActive(false);
+                go.transform.position = new Vector3(x, 0, 0);
+                var platform = go.AddComponent<GroupingPlatform>();
+                var area = go.AddComponent<BoxCollider>();
+                Serialized(Serialized(Serialized(platform, "model", go.AddComponent<GroupingPlatformModel>()), "addPlatformButton", go.AddComponent<DragableEventButton>()), "duplicatePlatformButton", go.AddComponent<DragableEventButton>());
+                Serialized(Serialized(Serialized(platform, "baseArea", area), "dropArea", area), "dragables", new List<Dragable> { go.AddComponent<Dragable>() });
+                go.SetActive(true);
+                manager.PlatformAdded(platform);
+                return platform;
+            }
+            Platform(-5f);
+            var dragged = Platform(0f);
+
+            dragged.Dragables[0].OnDrag();
+            Assert.Equal(2, manager.Platforms.Count);
+            dragged.Dragables[0].OnTouchUp();
+            Assert.Single(manager.Platforms);
         }
 
         [Fact]

@@ -55,9 +55,9 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
             foreach (Dragable dragable in platform.Dragables)
             {
                 Touchable touchable = dragable;
-                // Each drag update blocks the platform's contents and then checks for trashing.
+                // Each drag update blocks the platform's contents; the release checks for trashing.
                 touchable.m_DraggedTch += OnPlatformDragBlockElements;
-                touchable.m_DraggedTch += OnPlatformDragCheckTrash;
+                touchable.m_DraggedEndTch += OnPlatformDragCheckTrash;
             }
         }
 
@@ -67,7 +67,7 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.Controllers
             {
                 Touchable touchable = dragable;
                 touchable.m_DraggedTch -= OnPlatformDragBlockElements;
-                touchable.m_DraggedTch -= OnPlatformDragCheckTrash;
+                touchable.m_DraggedEndTch -= OnPlatformDragCheckTrash;
             }
         }
 
