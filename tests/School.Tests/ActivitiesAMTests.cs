@@ -109,6 +109,21 @@ namespace School.Tests
         }
 
         [Fact]
+        public void GroupingMachineAutoModeIconShowsTheEnabledColourWhileOn()
+        {
+            var button = new GameObject("auto mode");
+            button.SetActive(false);
+            var toggler = button.AddComponent<GroupingPlatformAutoModeToggler>();
+            var icon = new GameObject("icon").AddComponent<UnityEngine.UI.Image>();
+            Serialized(Serialized(Serialized(toggler, "icon", icon), "colorEnabled", Color.green), "colorDisabled", Color.grey);
+            var state = Serialized(new GameObject("state").AddComponent<GroupingPlatformAutoModeStateViewController>(), "toggle", toggler);
+            state.Init(true);
+            Assert.Equal(Color.green, icon.color);
+            state.Init(false);
+            Assert.Equal(Color.grey, icon.color);
+        }
+
+        [Fact]
         public void FingerBlitzShowsAValueAsChildrenOfTenFingersAtMost()
         {
             // The child prefab, inactive as a prefab asset is: ten fingers and five faces.

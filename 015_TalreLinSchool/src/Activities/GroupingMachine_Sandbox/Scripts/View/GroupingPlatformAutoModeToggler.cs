@@ -52,9 +52,8 @@ namespace TalreLin.School.Activities.GroupingMachine_Sandbox.Scripts.View
 
         public void SetState(bool state)
         {
-            // Icon colours are crossed: the on state shows colorDisabled and the off state
-            // colorEnabled.
-            icon.color = state ? colorDisabled : colorEnabled;
+            // The on state shows colorEnabled and the off state colorDisabled.
+            icon.color = state ? colorEnabled : colorDisabled;
 
             // Null-checked because Init may call this before Start has built the tweens; such
             // early calls change only the colour.
