@@ -15,6 +15,7 @@ using TalreLin.School.Activities.StatSandbox;
 using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.SushiBlitz_Quiz;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
+using TalreLin.School.Activities.Time_Sandbox;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz.Views;
@@ -175,6 +176,21 @@ namespace School.Tests
             Assert.Equal(4, DateTimeUtil.ChangeDateTimeFromAngleDayOfWeek(monday, 160).Day);
             // The month dial keeps the day within the new month.
             Assert.Equal(new Date(2024, 4, 30), DateTimeUtil.ChangeDateTimeFromAngleMonth(new Date(2024, 3, 31), 95));
+        }
+
+        [Fact]
+        public void TimeSandboxHourDialReadsThirteenToTwentyFourOnceTheClockPassesNoonIn24HourMode()
+        {
+            var sandbox = new GameObject("time sandbox");
+            sandbox.SetActive(false);
+            var manager = sandbox.AddComponent<TimeSandboxManager>();
+            var clock = sandbox.GetComponent<TimeMgrWithEvent>();
+            var dial = new GameObject("hour dial", typeof(RectTransform)).AddComponent<TimeDigitMapper>();
+            Serialized(Serialized(Serialized(manager, "hourMapper", dial), "btn12_24", new GameObject("12/24").AddComponent<Switch12_24>()), "clock", clock);
+            manager.GetType().GetMethod("LinkAllQuadrants", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+            clock.SetTime(new Date(2024, 3, 4, 9, 0, 0));
+            clock.SetTime(new Date(2024, 3, 4, 14, 0, 0));
+            Assert.Contains("13", dial.GetComponentsInChildren<Text>().Select(label => label.text));
         }
 
         [Fact]

@@ -214,6 +214,10 @@ namespace TalreLin.School.Activities.Time_Sandbox
                 {
                     hourMapper.Remap1_12();
                 }
+                else
+                {
+                    hourMapper.Remap13_24();
+                }
             }
         }
 
