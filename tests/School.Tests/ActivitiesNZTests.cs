@@ -16,6 +16,7 @@ using TalreLin.School.Activities.StatSandbox.Storage;
 using TalreLin.School.Activities.SushiBlitz_Quiz;
 using TalreLin.School.Activities.Time_MiniGame.DateTime;
 using TalreLin.School.Activities.Time_Sandbox;
+using TalreLin.School.Activities._Quarantine.MinerGame;
 using TalreLin.School.Activities.WhatIsUnique_Quiz;
 using TalreLin.School.Core.Activities;
 using TalreLin.School.Core.Activities.Quiz.Views;
@@ -191,6 +192,32 @@ namespace School.Tests
             clock.SetTime(new Date(2024, 3, 4, 9, 0, 0));
             clock.SetTime(new Date(2024, 3, 4, 14, 0, 0));
             Assert.Contains("13", dial.GetComponentsInChildren<Text>().Select(label => label.text));
+        }
+
+        [Fact]
+        public void MinerValueAddedWhileTheCartMovesIsPlayedFromWhereThatMoveEnds()
+        {
+            var cart = new GameObject("cart");
+            cart.SetActive(false);
+            var lever = cart.AddComponent<TalreLin.School.Core.Tools.Levier.Levier>();
+            Serialized(Serialized(Serialized(lever, "m_Tch", cart.AddComponent<Touchable>()), "m_Levier", cart.AddComponent<SpriteRenderer>()), "m_RootLevier", new GameObject("lever"));
+            var miner = cart.AddComponent<Miner>();
+            Serialized(Serialized(Serialized(Serialized(miner, "m_Levier", lever), "m_Root", new GameObject("body")), "m_TextM", cart.AddComponent<TextMesh>()), "m_VlbSpot", cart.AddComponent<ValuableSpot>());
+            cart.SetActive(true);
+            var value = new GameObject("value");
+            value.SetActive(false);
+            var prefab = Serialized(Serialized(Serialized(value.AddComponent<SequenceValue>(), "m_TextMesh", value.AddComponent<TextMesh>()), "m_Moins", new GameObject("-")), "m_Plus", new GameObject("+"));
+            var line = new GameObject("line").AddComponent<MinerLine>();
+            var sequencer = new DiContainer().InstantiateComponent<MinerSequencer>(new GameObject("sequencer"));
+            Serialized(Serialized(Serialized(Serialized(Serialized(sequencer, "m_Miner", miner), "m_Line", line), "m_SqValuePrefab", prefab), "m_RootSqV", new GameObject("values")), "m_BTStart", new GameObject("start"));
+            Player.Frame();
+
+            // +3 from index 0; +2 comes while the cart is past index 1 on its way to 3.
+            sequencer.AddValue(3);
+            for (int frame = 0; frame < 120 && cart.transform.localPosition.x < line.GetPos(1).x + 1f; frame++) Player.Frame();
+            sequencer.AddValue(2);
+            Player.RunFrames(300);
+            Assert.Equal(5, line.GetIdx(cart.transform.localPosition));
         }
 
         [Fact]

@@ -20,6 +20,10 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
         private List<SequenceValue> m_LSqV = new List<SequenceValue>();
         private ActionMgr m_ActMgr = new ActionMgr();
         private bool m_Auto = true;
+        /// <summary>
+        /// Index the last started move ends on; null before any move and after Clear.
+        /// </summary>
+        private int? m_MoveEndIdx;
 
         public Action<Vector3> m_OnMinerStop;
         public Action m_OnSequenceEnd;
@@ -77,6 +81,7 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
             m_RootSqV.ClearAllChild();
             m_LSqV.Clear();
             m_ActMgr.Clear();
+            m_MoveEndIdx = null;
 
             // Snaps a cart stopped mid-move back onto the nearest index.
             int idx = m_Line.GetIdx(m_Miner.transform.localPosition);
@@ -91,8 +96,8 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
             ActionSerie aSq = new ActionSerie();
 
             // Each step starts where the previous one ends: from 2, values +3 then -5 give 5 then
-            // 0.
-            int currentIdx = m_Line.GetIdx(m_Miner.transform.localPosition);
+            // 0. A restart during a move counts from the index that move ends on.
+            int currentIdx = m_MoveEndIdx ?? m_Line.GetIdx(m_Miner.transform.localPosition);
             for (int i = 0; i < m_LSqV.Count; i++)
             {
                 SequenceValue SqV = m_LSqV[i];
@@ -104,6 +109,7 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
                 {
                     // Each value leaves the queue only when its own move begins.
                     m_LSqV.Remove(SqV);
+                    m_MoveEndIdx = EndIdx;
                     Destroy(SqV.gameObject);
                     RefreshPos();
                     // The lever reflects the sign of the step being played.
@@ -113,8 +119,10 @@ namespace TalreLin.School.Activities._Quarantine.MinerGame
 
                 aSq.AddAction(new ActionWait(.25f));
                 aSq.AddAction(aDel);
-                aSq.AddAction(new ActionInsertActionArg<Vector3, Vector3>(m_Miner.Move_LL, m_Line.GetPos(currentIdx),
-                    m_Line.GetPos(EndIdx)));
+                // The first move leaves from where the cart stands, which is off its index after a
+                // restart during a move.
+                aSq.AddAction(new ActionInsertActionArg<Vector3, Vector3>(m_Miner.Move_LL,
+                    i == 0 ? m_Miner.transform.localPosition : m_Line.GetPos(currentIdx), m_Line.GetPos(EndIdx)));
 
                 currentIdx = EndIdx;
 
