@@ -289,5 +289,19 @@ namespace School.Tests
             installer.InstallBindings();
             Assert.Same(UnityEngine.Resources.Load<ControlPanelSettings>("Lab/ControlPanelSettings/Customer_Quiz"), container.Resolve<ControlPanelSettings>());
         }
+
+        [Fact]
+        public void AToolShownOnTheToolbarHidesTheOtherShownTool()
+        {
+            var bar = new GameObject("toolbar").AddComponent<TalreLin.School.Core.Menus.ControlPanel.View.ToolbarView>();
+            var tools = new[] { "a", "b" }.Select(name => new GameObject(name)).ToArray();
+            foreach (var tool in tools) tool.transform.SetParent(bar.transform);
+            var views = tools.Select(tool => tool.AddComponent<valrovia.ViewSystem.View>()).ToArray();
+            UnityEngine.StandIn.Player.Frame();
+
+            views[1].Visible = false;
+            views[1].Visible = true;
+            Assert.False(views[0].Visible);
+        }
     }
 }

@@ -18,8 +18,8 @@ namespace TalreLin.School.Core.Menus.ControlPanel.View
         }
 
         /// <summary>
-        /// Only a tool that becomes visible is brought in front of its siblings. Hiding a tool
-        /// changes nothing.
+        /// A tool that becomes visible hides the other visible tools and is brought in front of its
+        /// siblings. Hiding a tool changes nothing.
         /// </summary>
         private void OnToolVisibleChange(IView view)
         {
@@ -30,7 +30,7 @@ namespace TalreLin.School.Core.Menus.ControlPanel.View
             }
 
             tools.Where(tool => tool != (valrovia.ViewSystem.View) view && tool.Visible).ToList()
-                .ForEach(tool => tool.OnVisibleChange += OnToolVisibleChange);
+                .ForEach(tool => tool.Visible = false);
 
             // Last sibling draws on top in Unity UI.
             requester.transform.SetAsLastSibling();
