@@ -239,6 +239,20 @@ namespace School.Tests
             rod.transform.localScale = new Vector3(-1, 1, 1);
             Assert.Equal(Vector3.zero, slice.GetRightPoint());
         }
+
+        [Fact]
+        public void APulseTurnedOffAndOnAgainWithinACycleRunsOneChain()
+        {
+            var card = new GameObject("card").AddComponent<TalreLin.School.Activities.Sequence_Quiz.TransformPulsion>();
+            UnityEngine.StandIn.Player.Frame();
+            card.Pulse(true);
+            UnityEngine.StandIn.Player.RunFrames(5);
+            card.Pulse(false);
+            card.Pulse(true);
+            UnityEngine.StandIn.Player.RunFrames(200);
+            var actions = (ActionMgr)typeof(TalreLin.School.Activities.Sequence_Quiz.TransformPulsion).GetField("actionManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
+            Assert.Equal(1, actions.GetNbAction());
+        }
     }
 
     /// <summary>015 Activities under the app's project context as the host installs it.</summary>

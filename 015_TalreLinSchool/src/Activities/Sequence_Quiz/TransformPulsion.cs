@@ -52,12 +52,12 @@ namespace TalreLin.School.Activities.Sequence_Quiz
         }
 
         /// <summary>
-        /// Only starts a new chain when not already pulsing; setting false lets the running pulse
+        /// Only starts a new chain when none is running; setting false lets the running pulse
         /// finish and stops it from repeating.
         /// </summary>
         public void Pulse(bool pulsing)
         {
-            if (!this.pulsing)
+            if (actionManager.GetNbAction() == 0)
             {
                 actionManager.Add(PulseActions());
             }
@@ -81,12 +81,15 @@ namespace TalreLin.School.Activities.Sequence_Quiz
             };
 
             // Each cycle ends by queueing the next one, so turning pulsing off stops it after the
-            // current cycle.
+            // current cycle; a stopped chain leaves the manager with this update, so a later Pulse
+            // starts a new one.
             var repeatAction = new ActionDelegate
             {
                 StartActionEvent = () => {
                     if (pulsing)
                         actionManager.Add(PulseActions());
+                    else
+                        actionManager.Remove(ActS);
                 }
             };
 
