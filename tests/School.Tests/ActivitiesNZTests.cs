@@ -253,6 +253,15 @@ namespace School.Tests
             var actions = (ActionMgr)typeof(TalreLin.School.Activities.Sequence_Quiz.TransformPulsion).GetField("actionManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
             Assert.Equal(1, actions.GetNbAction());
         }
+
+        [Fact]
+        public void ASequenceCardOfUpToThreeDigitsHasTheSameBacking()
+        {
+            var back = new GameObject("back").AddComponent<SpriteRenderer>();
+            var card = Serialized(new GameObject("card").AddComponent<TalreLin.School.Activities.Sequence_Quiz.TriDsp>(), "m_SpriteRnd", back);
+            card.ChangeSizeForBigDigit(2);
+            Assert.Equal(0.75f, back.transform.localScale.x, 3);
+        }
     }
 
     /// <summary>015 Activities under the app's project context as the host installs it.</summary>

@@ -28,12 +28,12 @@ namespace TalreLin.School.Activities.Sequence_Quiz
         }
 
         /// <summary>
-        /// Grows the backing sprite by 0.2 per digit beyond two, e.g. 4 digits gives 0.95, up to 3
-        /// digits gives 0.75.
+        /// Grows the backing sprite by 0.2 per digit beyond three, e.g. 4 digits gives 0.95, up to
+        /// 3 digits gives 0.75.
         /// </summary>
         public void ChangeSizeForBigDigit(int NbDigit)
         {
-            float s = 0.55f;
+            float s = 0.75f;
             if (NbDigit >= 3)
             {
                 s = 0.55f + (0.2f * (NbDigit - 2));
