@@ -94,6 +94,22 @@ namespace School.Tests
         }
 
         [Fact]
+        public void FenceCutAcrossItsShortLastColumnKeepsTheRestWhereTheFenceWas()
+        {
+            var fence = new GameObject("Fence").AddComponent<TalreLin.School.Core.Tools.Nums.NoomFence.NoomFence>();
+            fence.SetValue(23);
+            fence.transform.position = new Vector3(4, 2, 0);
+            var slicer = Serialized(new GameObject("Slicer").AddComponent<TalreLin.School.Core.Tools.Nums.NoomFence.NoomFenceSlicer>(), "factory", new DiContainer());
+            Vector3 rest = Vector3.zero;
+            fence.OnSliced += (_, n1, _) => rest = n1.transform.position;
+
+            typeof(TalreLin.School.Core.Tools.Nums.NoomFence.NoomFenceSlicer).GetMethod("SplitRightmostRodAndSliceHorizontally", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(slicer, new object[] { fence, 1, 3 });
+
+            Assert.Equal(new Vector3(4, 2, 0), rest);
+        }
+
+        [Fact]
         public void BlockWithWrongArgumentsIsRefused()
         {
             var program = new Expression("Repeat('twice', DebugLog('r'))");

@@ -250,7 +250,7 @@ namespace TalreLin.School.Core.Tools.Nums.NoomFence
 
         NoomFence SplitRightmostRodAndSliceHorizontally(NoomFence _n, int _v, int _digits)
         {
-            Vector3 firstPos = _n.transform.position + Vector3.left;
+            Vector3 firstPos = _n.transform.position;
             Vector3 secondPos = _n.transform.position + (_n.GetSize().x - 1) * Vector3.right + _v * Vector3.up;
             
             // The top part of the last column becomes its own piece; for 23 in base 10 with a cut
