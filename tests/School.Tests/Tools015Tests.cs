@@ -110,6 +110,22 @@ namespace School.Tests
         }
 
         [Fact]
+        public void UprightSushiDraggedFarIsHeldInByItsOwnWidthAndHeight()
+        {
+            var sushi = new GameObject("Sushi").AddComponent<Sushi>();
+            sushi.SetValues(2, 6);
+            var item = new GameObject("Drag");
+            item.SetActive(false);
+            var drag = Serialized(item.AddComponent<DraggableSushi>(), "m_MultBlock", sushi);
+            item.SetActive(true);
+            drag.m_Born = new Vector3(1, 1, 0);
+            drag.m_BornMax = new Vector3(10, 10, 0);
+
+            // Upright, the block is 6 wide (multiplicand) and 2 high (multiplier).
+            Assert.Equal(new Vector3(7, 9, 0), drag.BornPos(new Vector3(100, 100, 0)));
+        }
+
+        [Fact]
         public void BlockWithWrongArgumentsIsRefused()
         {
             var program = new Expression("Repeat('twice', DebugLog('r'))");

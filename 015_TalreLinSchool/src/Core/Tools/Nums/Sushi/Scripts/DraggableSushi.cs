@@ -112,7 +112,7 @@ namespace TalreLin.School.Core.Tools.Nums.Sushi.Scripts
 
                 // Bounds are pulled in by half the block's extent so the whole block stays inside,
                 // not just its pivot.
-                if (m_MultBlock.IsVertical)
+                if (!m_MultBlock.IsVertical)
                 {
                     bornMin -= new Vector3(m_MultBlock.Multiplier * 0.5f, m_MultBlock.Multiplicand * 0.5f);
                     bornMax -= new Vector3(m_MultBlock.Multiplier * 0.5f, m_MultBlock.Multiplicand * 0.5f);
