@@ -126,6 +126,23 @@ namespace School.Tests
         }
 
         [Fact]
+        public void PacPixThatDoesNotBeatOnAwakeIsNotBeating()
+        {
+            var item = new GameObject("PacPix");
+            item.SetActive(false);
+            var pix = item.AddComponent<TalreLin.School.Core.Tools.SignGLE.PacPix>();
+            pix.m_BeatOnAwake = false;
+            pix.m_EyeL = new GameObject("EyeL");
+            pix.m_EyeR = new GameObject("EyeR");
+            foreach (var part in new[] { "m_RootUp", "m_RootDown", "m_LipUp", "m_LipDown" })
+                Serialized(pix, part, new GameObject(part));
+            item.SetActive(true);
+            UnityEngine.StandIn.Player.RunFrames(2);
+
+            Assert.False(pix.IsBeating);
+        }
+
+        [Fact]
         public void BlockWithWrongArgumentsIsRefused()
         {
             var program = new Expression("Repeat('twice', DebugLog('r'))");

@@ -27,9 +27,9 @@ namespace TalreLin.School.Core.Tools.SignGLE
 
         private void Start()
         {
-            // Set before Beat queues anything, so IsBeating reads true from the first frame even
-            // when m_BeatOnAwake is false and no beat will ever clear it.
-            this.m_IsBeating = true;
+            // Set before Beat queues anything, so IsBeating reads true from the first frame when
+            // a beat is coming, and stays false when m_BeatOnAwake is off.
+            this.m_IsBeating = this.m_BeatOnAwake;
             this.SetColor(this.m_Col);
             this.AppearEyes();
             if (this.m_BeatOnAwake)
