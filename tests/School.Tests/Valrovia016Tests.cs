@@ -370,5 +370,30 @@ namespace School.Tests
             Assert.Equal((-1, 3), (board.startCoordX, board.startCoordX + board.coordRange - 1));
             Assert.False(main.CheckDataCoordEqual(new List<List<GeoCoordinate>> { new List<GeoCoordinate> { new GeoCoordinate(0, 0) } }.GetBoardDataFromCoordinates()));
         }
+
+        class DiceModel : VALROVIA.Basket.BkModelBase
+        {
+            public override VALROVIA.Basket.BkItemBase CreateItem(GameObject _Parent, Vector3 Pos, int _Column, VALROVIA.Basket.BkItemBase.ModelType _ModelType)
+            {
+                var item = new GameObject("item").AddComponent<VALROVIA.Basket.GoldItem>();
+                item.m_GO = item.gameObject;
+                item.m_Pos = Pos;
+                return item;
+            }
+        }
+
+        [Fact]
+        public void NegativeItemsPutInOrderShareOneDiceSpacing()
+        {
+            var basket = new GameObject("basket");
+            basket.SetActive(false);
+            VALROVIA.Basket.BkBasket2.Inst = basket.AddComponent<VALROVIA.Basket.BkBasket2>();
+            VALROVIA.Basket.BkBasket2.Inst.m_CurrentModel = new DiceModel();
+            var tray = new VALROVIA.Basket.BkTray(Vector3.zero, Vector3.zero, 0, 0);
+            // An inner area of 4 by 2 about the origin: the dice spacing is 1, and 1.5 for negative items.
+            Serialized(Serialized(tray, "m_PosIntMin", new Vector3(-2, -1, 0)), "m_PosIntMax", new Vector3(2, 1, 0));
+            tray.CreateItem(-4, true);
+            Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(1.5f, Mathf.Abs(tray.m_TrayItemMgr.GetItem(i).m_Pos.x), 3));
+        }
     }
 }

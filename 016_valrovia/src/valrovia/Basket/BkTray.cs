@@ -85,13 +85,14 @@ namespace VALROVIA.Basket
 				// scattered at random inside the inner bounds.
 				if(_PutInOrder == true && Nb < 10)
 				{
+					float SizePlace = SizeMinPlace;
 					if(NbSigned < 0)
 					{
-						// The spacing grows by 1.5 on every pass of the loop, so for negative
-						// counts the pattern widens with each item: 1, 1.5, 2.25 and so on.
-						SizeMinPlace *= 1.5f;
+						// Negative counts are laid out 1.5 times wider, with the same spacing for
+						// every item: 1.5 instead of 1.
+						SizePlace *= 1.5f;
 					}
-					PosRandom = BkHandFunc.PosInDice(i , Nb , SizeMinPlace) + new Vector3(0f,0f,-0.1f-4f);
+					PosRandom = BkHandFunc.PosInDice(i , Nb , SizePlace) + new Vector3(0f,0f,-0.1f-4f);
 					PosRandom += (m_PosIntMax + m_PosIntMin) * 0.5f;
 				}
 				else
