@@ -395,5 +395,27 @@ namespace School.Tests
             tray.CreateItem(-4, true);
             Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(1.5f, Mathf.Abs(tray.m_TrayItemMgr.GetItem(i).m_Pos.x), 3));
         }
+
+        [Fact]
+        public void ACirclePresetWithMultipleWholesKeepsAFractionAboveOne()
+        {
+            var go = new GameObject("circle");
+            go.SetActive(false);
+            var circle = go.AddComponent<VALROVIA.FractionTool.Circle.CircleFractionable>();
+            var filler = Part<VALROVIA.FractionTool.Circle.CircleLinePartFiller>(go);
+            var part = Part<VALROVIA.FractionTool.Circle.CirclePart>(go);
+            Serialized(part, "spriteRenderer", part.gameObject.AddComponent<SpriteRenderer>());
+            Serialized(Serialized(Serialized(filler, "fractionable", circle), "circlePartPrefab", part), "rootCirclePart", filler.gameObject);
+            var line = Part<VALROVIA.FractionTool.Circle.CircleLine>(go);
+            Serialized(line, "sprite", line.gameObject.AddComponent<SpriteRenderer>());
+            foreach (var (field, value) in new (string, object)[] { ("circleLinePartFiller", filler), ("front", go.AddComponent<SpriteRenderer>()),
+                ("linePrefab", line), ("circleLines", new List<VALROVIA.FractionTool.Circle.CircleLine>()), ("rootCircle", go), ("rootLines", go) })
+                Serialized(circle, field, value);
+            var preset = ScriptableObject.CreateInstance<VALROVIA.FractionTool.Circle.CircleFractionConfig>();
+            Serialized(Serialized(Serialized(preset, "enableMultiplewhole", true), "numerator", 5), "denominator", 4);
+
+            preset.Configure(circle);
+            Assert.Equal(5, circle.Numerator);
+        }
     }
 }

@@ -37,8 +37,8 @@ namespace VALROVIA.FractionTool.Circle {
 
 
         /// <summary>
-        /// The fraction is set before the multiple-whole flag, so a numerator above the denominator
-        /// is clamped by whatever flag the circle already had.
+        /// The multiple-whole flag is set before the fraction, so a numerator above the denominator
+        /// is kept when the preset enables multiple wholes.
         /// </summary>
         public void Configure(CircleFractionable _circle) {
             if (_circle != null) {
@@ -46,10 +46,10 @@ namespace VALROVIA.FractionTool.Circle {
                 _circle.SetSprite(circleSprite);
                 _circle.SetSubDivTickness(subdivisionTickness);
                 _circle.SetColor(circleColor);
+                _circle.EnableMultipleWhole = enableMultiplewhole;
                 // The denominator rebuilds the divider lines, so the thickness set just above
                 // applies only to lines that already existed.
                 _circle.SetFraction(numerator, denominator);
-                _circle.EnableMultipleWhole = enableMultiplewhole;
                 _circle.PartFiller.SetColors(fillerColor1, fillerColor2); 
             }
         }
