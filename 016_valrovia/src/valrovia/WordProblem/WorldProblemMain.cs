@@ -249,9 +249,9 @@ namespace VALROVIA.WordProblem
             //connect type Left or Right
             if (side == LinkTileSide.Left || side == LinkTileSide.Right)
             {
+                canLinkToSide = true;
                 if (_tile is ValueBracket)
                     LinkBrackeToLRSide(_tile as ValueBracket, closest);
-                canLinkToSide = true;
                 linkTileGhosts[ghostIndex].Show(_tile, new Vector2(linkTarget.startPointX, closest.AnchorPos.y), new Vector2(linkTarget.sizeX, closest.SizeDelta.y), linkClosestSide, canLinkToSide);
                 return;
             }
