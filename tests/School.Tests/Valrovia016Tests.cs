@@ -417,5 +417,13 @@ namespace School.Tests
             preset.Configure(circle);
             Assert.Equal(5, circle.Numerator);
         }
+
+        [Fact]
+        public void RegisteringStreamingAssetsPagesIsDoneAtOnce()
+        {
+            var operation = new LocalStreamingAssetsCache().Register(new List<string> { "page_1.png", "page_2.png" });
+            Assert.True(operation.IsDone);
+            Assert.Equal(2, operation.Progression);
+        }
     }
 }

@@ -91,7 +91,10 @@ namespace VALROVIA.WebCache
                 resourceCache[u]	= true;
             }
 
-            return new RegisterOperation(uris.Count);
+            RegisterOperation operation = new RegisterOperation(uris.Count);
+            operation.Progression	= uris.Count;
+            operation.IsDone	= true;
+            return operation;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace VALROVIA.WebCache
                 }
                 return ret;
             }
-            protected set
+            protected internal set
             {
                 lock (m_lock)
                 {
@@ -65,7 +65,7 @@ namespace VALROVIA.WebCache
                 }
                 return ret;
             }
-            protected set
+            protected internal set
             {
                 lock (m_lock)
                 {
