@@ -425,5 +425,13 @@ namespace School.Tests
             Assert.True(operation.IsDone);
             Assert.Equal(2, operation.Progression);
         }
+
+        [Fact]
+        public void RegisteringLocalResourcesIsDoneAtOnce()
+        {
+            var operation = new LocalResourcesCache().Register(new List<string> { "book.txt" });
+            Assert.True(operation.IsDone);
+            Assert.Equal(1, operation.Progression);
+        }
     }
 }

@@ -69,8 +69,11 @@ namespace VALROVIA.WebCache
                 resourceCache[u]	= true;
             }
 
-            // Registration is instant, yet the operation returned is never marked done.
-            return new RegisterOperation(uris.Count);
+            // Registration is instant, so the operation returned is already done.
+            RegisterOperation operation = new RegisterOperation(uris.Count);
+            operation.Progression	= uris.Count;
+            operation.IsDone	= true;
+            return operation;
         }
     }
 }
