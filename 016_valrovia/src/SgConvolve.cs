@@ -42,9 +42,9 @@ public class SgConvolve
 		float sum = 0;
 		for (int i=-range ; i<=range ; i++)
 		{
-			// The weight is _sigma to the power -|i|, so it grows with distance when _sigma is
-			// below 1; the normalisation below still makes the taps sum to 1.
-			tab [i+range] = Mathf.Pow (_sigma, -Mathf.Abs(i));
+			// The weight is _sigma to the power |i|, so it decays with distance when _sigma is
+			// below 1; the normalisation below makes the taps sum to 1.
+			tab [i+range] = Mathf.Pow (_sigma, Mathf.Abs(i));
 			sum += tab [i + range];
 		}
 		for (int i=-range ; i<=range ; i++)

@@ -153,5 +153,15 @@ namespace School.Tests
             int three = reco.Recognition(new List<List<Vector2>> { Stroke(corners.ToArray()) }, out var model);
             Assert.Equal((3, "3Inv"), (three, model.Model.m_Name));
         }
+
+        [Fact]
+        public void APowerBlurredDotStaysBrightestAtItsCentre()
+        {
+            var dot = new SgSignal<float>(15, 15);
+            dot.Set(7, 7, 1f);
+            SgSignal<float> blurred = null;
+            SgConvolve.PowerFuzz(ref blurred, dot, 0.5f);
+            Assert.True(blurred.Get(7, 7) > blurred.Get(10, 7));
+        }
     }
 }
