@@ -433,5 +433,49 @@ namespace School.Tests
             Assert.True(operation.IsDone);
             Assert.Equal(1, operation.Progression);
         }
+
+        class CentredLineView : INumberLineView
+        {
+            public Action<INumberLineView> OnViewRefreshed { get; set; }
+            public void InitializeView(INumberLineParametersGetters _numberLine) { }
+            public void RefreshView(List<NumberLinePoint> _graduations, double _valueMin, double _valueMax) { }
+            public Vector3 GetCenterPosition() => Vector3.zero;
+        }
+
+        [Fact]
+        public void SpreadingTwoFingersZoomsTheNumberLine()
+        {
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            var container = new DiContainer();
+            container.Bind<INumberLine>().FromInstance(new GameObject("line").AddComponent<NumberLineBehaviour>());
+            var line = container.InstantiateComponent<NumberLineController>(new GameObject("controller"));
+            container.Bind<INumberLineController>().FromInstance(line);
+            container.Bind<INumberLineView>().FromInstance(new CentredLineView());
+            container.Bind<IPinchController>().FromInstance(new GameObject("pinch").AddComponent<TouchPinchController>());
+            var tracker = container.InstantiateComponent<NumberLineInputsTracker>(new GameObject("tracker"));
+            container.Bind<INumberLineInputsTracker>().FromInstance(tracker);
+            container.Bind<ICancelableManager>().FromInstance(new GameObject("cancel").AddComponent<CancelableManager>());
+            var zoom = new GameObject("zoom", typeof(Image));
+            zoom.SetActive(false);
+            var controller = zoom.AddComponent<NumberLineZoomController>();
+            Serialized(controller, "pinchEnabled", true);
+            foreach (var (field, part) in new[] { ("mouseScroll", typeof(MouseScrollController)), ("originController", typeof(NumberLineInputOriginController)),
+                ("dragPoint", typeof(VALROVIA.NumberLine.Strategy.StrategyDragPoint)), ("currentPointView", typeof(VALROVIA.NumberLine.Strategy.StrategyCreatorCurrentPointView)) })
+                Serialized(controller, field, zoom.AddComponent(part));
+            container.InjectGameObject(zoom);
+            zoom.SetActive(true);
+            double zoomed = 0;
+            line.OnParametersChanged += parameters => zoomed = Math.Max(zoomed, parameters.LineZoom);
+
+            // Two fingers spread from 200 to 400 pixels apart, then lift.
+            foreach (var half in new[] { 100f, 200f })
+            {
+                Input.touches = new[] { -half, half }.Select((x, i) => TouchCreator.CreateTouch(i, 1, new Vector2(500 + x, 300), Vector2.zero, 0f, TouchPhase.Moved)).ToArray();
+                UnityEngine.StandIn.Player.Frame();
+            }
+            Input.touches = new Touch[0];
+            UnityEngine.StandIn.Player.RunFrames(60);
+            Assert.Equal(NumberLineBornParameters.MaximumZoom, zoomed);
+        }
     }
 }

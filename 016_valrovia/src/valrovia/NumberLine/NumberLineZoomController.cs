@@ -51,11 +51,13 @@ namespace VALROVIA.NumberLine
         private void Awake()
         {
             mouseScroll.onScrollEnd += MouseScrollZoom;
+            if (pinchEnabled) touchPinch.OnEndPinch += OnPinchEnd;
         }
 
         private void OnDestroy()
         {
             mouseScroll.onScrollEnd -= MouseScrollZoom;
+            if (pinchEnabled) touchPinch.OnEndPinch -= OnPinchEnd;
         }
 
         void Update()
