@@ -6,6 +6,7 @@ using Ralvania.CloudStorage.Config;
 using Ralvania.CloudStorage.FrontEndProxy;
 using Ralvania.CloudStorage.Models;
 using Ralvania.CloudStorage.SasProvider;
+using Ralvania.CloudStorage.Stubs;
 using Ralvania.CloudStorage.Utilities;
 using TalreLin.Net.Http;
 using UnityEngine;
@@ -65,6 +66,20 @@ namespace School.Tests
             Assert.Empty(JsonConvert.DeserializeObject<MetadataListResult>("{}", new ListResultConverter()).Inventory);
             Assert.Empty(JsonConvert.DeserializeObject<ReadResult>("{\"file\":\"b25l\"}", new ReadResultConverter()).Metadata);
             Assert.Empty(JsonConvert.DeserializeObject<UpdateResult>("{\"pathToResource\":\"a\"}", new UpdateResultConverter()).Metadata);
+        }
+
+        [Fact]
+        public void AUserDeletesTheirOwnResourceAtAPathAnotherUserAlsoUses()
+        {
+            var storage = new CloudStorageStub();
+            var ann = new CloudStorageServiceStub("ann", new NetworkStub(0), storage);
+            var bob = new CloudStorageServiceStub("bob", new NetworkStub(0), storage);
+            SyncFrames.Run(ann.Create(new CreateRequest { File = Bytes("ann") }, path));
+            SyncFrames.Run(bob.Create(new CreateRequest { File = Bytes("bob") }, path));
+
+            SyncFrames.Run(bob.Delete(path, SyncFrames.Run(bob.GetMetadata(path)).GetIdentifier()));
+            Assert.Throws<CloudStorageBackendException>(() => SyncFrames.Run(bob.Read(path)));
+            Assert.Equal("ann", Encoding.UTF8.GetString(SyncFrames.Run(ann.Read(path)).File));
         }
     }
 }

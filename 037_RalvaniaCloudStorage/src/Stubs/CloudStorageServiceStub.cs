@@ -195,9 +195,10 @@ namespace Ralvania.CloudStorage.Stubs
             CloudStorageUtility.AssertUriLength(resourcePath);
             await EmulateNetwork(cancellationToken);
 
-            // The lookup ignores the token, so a missing resource (412, not 404) is told apart
-            // from another user's resource (401).
-            var resource = storageStub.Get(resourcePath);
+            // The caller's own resource is looked up first; only without one does the lookup ignore
+            // the token, so a missing resource (412, not 404) is told apart from another user's
+            // resource (401).
+            var resource = storageStub.Get(resourcePath, AuthToken) ?? storageStub.Get(resourcePath);
             if (resource == null)
                 throw new CloudStorageBackendException(HttpStatusCode.PreconditionFailed, $"Resource {resourcePath} not found for token");
             if (resource.authToken != AuthToken)
