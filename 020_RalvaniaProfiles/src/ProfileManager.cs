@@ -100,8 +100,8 @@ namespace Ralvania.Profiles
             profiles = new List<IProfile>(capacity);
         }
 
-        public ProfileManager(IEnumerable<IProfile> profiles) {
-            this.profiles = new List<IProfile>(profiles);
+        public ProfileManager(IEnumerable<IProfile> profiles) : this(defaultCapacity) {
+            this.profiles.AddRange(profiles);
         }
 
         public void Update(IProfile profile) {

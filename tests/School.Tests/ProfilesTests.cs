@@ -110,6 +110,14 @@ namespace School.Tests
             stateManager.UpdateState(commit);
             Assert.Same(commit, seen.Single());
         }
+
+        [Fact]
+        public void ProfileManagerMadeFromProfilesTakesAnotherProfile()
+        {
+            var manager = new ProfileManager(new IProfile[] { new Profile("1", "Ann") });
+            manager.Add(new Profile("2", "Bob"));
+            Assert.Equal(new[] { "Ann", "Bob" }, manager.Select(p => p.Nickname));
+        }
     }
 
     /// <summary>The profile screens on the host's offline School account services, their objects made as the scene holds them.</summary>
