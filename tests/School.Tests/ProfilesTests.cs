@@ -259,5 +259,29 @@ namespace School.Tests
             Assert.Equal(3, saved.Get<TalreLin.School.Core.Progression.StatusInfo>("Status").ActivityStarMap["1.1.Sushi_Quiz"]);
             Assert.False(File.Exists(TalreLin.AccountServices.Profiles.Storage.ProfileStorageUtility.ProfileStoragePath(profiles.Get("1"), "School")));
         }
+
+        [Fact]
+        public void RepopulatingTheMultiListShowsAProfilesChangedData()
+        {
+            ProfileMultiList list = null;
+            ProfileListView rows = null;
+            Zenject.SceneContext.Create(UnityEngine.SceneManagement.SceneManager.GetActiveScene(), context =>
+            {
+                var at = context.transform;
+                var tab = Make<Toggle>(new GameObject("Assets").transform);
+                tab.transform.parent.gameObject.SetActive(false);
+                Make<Text>(tab.transform);
+                var row = Row();
+                rows = List(at, row);
+                list = Make<ProfileMultiList>(at, ("profileList", rows), ("toggleGroup", Make<ToggleGroup>(at)), ("profiles", new List<ProfileViewData>()),
+                    ("settings", new ProfileMultiList.Settings { tabPrefab = tab, listSettings = new ProfileListView.Settings { profileListItemPrefab = row } }));
+            });
+            Player.RunFrames(2);
+            ProfileViewData Ann(string name) => new ProfileViewData { id = "1", name = name, groups = new List<ProfileViewData.Group> { new ProfileViewData.Group { name = "Class A" } } };
+
+            list.Populate(new[] { Ann("Ann") });
+            list.Populate(new[] { Ann("Anna") });
+            Assert.Equal("Anna", rows.GetProfileItem("1").Profile.name);
+        }
     }
 }

@@ -186,13 +186,17 @@ namespace TalreLin.AccountServices.Profiles.Views
         /// </summary>
         private void RefreshProfiles()
         {
-            // create items for new profiles
+            // create items for new profiles, give existing items their profile's new data
             foreach(var p in profiles)
             {
                 // create item if it's needed
                 if (!profileList.ContainsProfileItem(p.id))
                 {
                     profileList.CreateProfileItem(p);
+                }
+                else
+                {
+                    profileList.GetProfileItem(p.id).Profile = p;
                 }
             }
 
