@@ -262,6 +262,21 @@ namespace School.Tests
             card.ChangeSizeForBigDigit(2);
             Assert.Equal(0.75f, back.transform.localScale.x, 3);
         }
+
+        [Fact]
+        public void APulseStillOnGoesOnAfterTheObjectIsDisabledAndEnabledAgain()
+        {
+            var card = new GameObject("card").AddComponent<TalreLin.School.Activities.Sequence_Quiz.TransformPulsion>();
+            UnityEngine.StandIn.Player.Frame();
+            card.Pulse(true);
+            UnityEngine.StandIn.Player.RunFrames(100);
+            card.gameObject.SetActive(false);
+            card.gameObject.SetActive(true);
+            UnityEngine.StandIn.Player.RunFrames(10);
+            var scale = card.transform.localScale;
+            UnityEngine.StandIn.Player.Frame();
+            Assert.NotEqual(scale, card.transform.localScale);
+        }
     }
 
     /// <summary>015 Activities under the app's project context as the host installs it.</summary>

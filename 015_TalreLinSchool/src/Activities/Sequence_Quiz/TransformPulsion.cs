@@ -34,6 +34,8 @@ namespace TalreLin.School.Activities.Sequence_Quiz
         void OnEnable()
         {
             Reset();
+            if (pulsing)
+                Pulse(true);
         }
 
         /// <summary>
