@@ -277,6 +277,20 @@ namespace School.Tests
             UnityEngine.StandIn.Player.Frame();
             Assert.NotEqual(scale, card.transform.localScale);
         }
+
+        [Fact]
+        public void APulseCutOffByADisableLeavesTheObjectAtItsOwnScale()
+        {
+            var card = new GameObject("card").AddComponent<TalreLin.School.Activities.Sequence_Quiz.TransformPulsion>();
+            UnityEngine.StandIn.Player.Frame();
+            card.Pulse(true);
+            UnityEngine.StandIn.Player.RunFrames(20);
+            card.Pulse(false);
+            card.gameObject.SetActive(false);
+            card.gameObject.SetActive(true);
+            UnityEngine.StandIn.Player.RunFrames(100);
+            Assert.Equal(Vector3.one, card.transform.localScale);
+        }
     }
 
     /// <summary>015 Activities under the app's project context as the host installs it.</summary>

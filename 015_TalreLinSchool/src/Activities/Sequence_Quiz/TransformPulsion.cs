@@ -39,11 +39,13 @@ namespace TalreLin.School.Activities.Sequence_Quiz
         }
 
         /// <summary>
-        /// Stores the current scale as the base, so a disable during a pulse keeps the enlarged
-        /// scale as the new base.
+        /// Stores the current scale as the base, after putting back the base that a pulse cut off
+        /// by a disable left enlarged.
         /// </summary>
         void Reset()
         {
+            if (actionManager.GetNbAction() > 0)
+                transform.localScale = originalScale;
             actionManager.Clear();
             originalScale = transform.localScale;
         }
