@@ -148,5 +148,31 @@ namespace School.Tests
             var program = new Expression("Repeat('twice', DebugLog('r'))");
             Assert.Throws<ArgumentException>(() => new AlgoBuilder(program, Library()).Build());
         }
+
+        [Fact]
+        public void PacPixSayingANewLineDropsTheCutOffLinesCallback()
+        {
+            UnityEngine.StandIn.Player.Boot(DataPath, RepoPath("016_valrovia/Resources"));
+            new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
+            var item = new GameObject("PacPix");
+            item.SetActive(false);
+            var pix = item.AddComponent<TalreLin.School.Core.Tools.SignGLE.PacPix>();
+            pix.m_BeatOnAwake = false;
+            pix.m_EyeL = new GameObject("EyeL");
+            pix.m_EyeR = new GameObject("EyeR");
+            foreach (var part in new[] { "m_RootUp", "m_RootDown", "m_LipUp", "m_LipDown" })
+                Serialized(pix, part, new GameObject(part));
+            item.SetActive(true);
+            var clip = (AudioClip)Activator.CreateInstance(typeof(AudioClip), true);
+            typeof(AudioClip).GetProperty("length").SetValue(clip, 1f);
+            var said = new List<string>();
+
+            pix.Say(clip, () => said.Add("first"));
+            UnityEngine.StandIn.Player.RunFrames(30);
+            pix.Say(clip, () => said.Add("second"));
+            UnityEngine.StandIn.Player.RunFrames(120);
+
+            Assert.Equal(new[] { "second" }, said);
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace TalreLin.School.Core.Tools.SignGLE
         public Action m_OnDied;
         private bool m_IsBeating;
         private ActionBase m_ActTalk;
+        private ActionSerie m_ActSay;
         private AudioSource m_CurrentSpeak;
 
         public bool IsBeating
@@ -427,13 +428,18 @@ namespace TalreLin.School.Core.Tools.SignGLE
         }
 
         /// <summary>
-        /// Stops the previous voice source before a new one starts, so lines never overlap.
+        /// Stops the previous voice source and empties its queued series before a new one starts,
+        /// so lines never overlap and a cut-off line neither stops the new one nor runs its callback.
         /// </summary>
         public void Say(AudioClip _clip, Action _act = null, float _delay = 0)
         {
             if (this.m_CurrentSpeak != null)
             {
                 Destroy(this.m_CurrentSpeak.gameObject);
+            }
+            if (this.m_ActSay != null)
+            {
+                this.m_ActSay.RemoveAllAction();
             }
             // Mouth movement lasts exactly the clip length; _delay is used only when _act is
             // given.
@@ -449,6 +455,7 @@ namespace TalreLin.School.Core.Tools.SignGLE
                 ActSerie.AddAction(_act);
             }
 
+            this.m_ActSay = ActSerie;
             this.m_ActMgr.Add(ActSerie);
         }
     }
