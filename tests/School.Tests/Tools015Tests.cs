@@ -174,5 +174,32 @@ namespace School.Tests
 
             Assert.Equal(new[] { "second" }, said);
         }
+
+        [Fact]
+        public void PacPixHitWithItsMouthOpenReopensFromClosedWithoutAJump()
+        {
+            var item = new GameObject("PacPix");
+            item.SetActive(false);
+            var pix = item.AddComponent<TalreLin.School.Core.Tools.SignGLE.PacPix>();
+            pix.m_BeatOnAwake = false;
+            foreach (var part in new[] { "m_EyeL", "m_EyeR", "m_EyeDeadL", "m_EyeDeadR", "m_RootUp", "m_RootDown", "m_LipUp", "m_LipDown" })
+                Serialized(pix, part, new GameObject(part));
+            item.SetActive(true);
+            UnityEngine.StandIn.Player.RunFrames(60);
+            pix.m_RootUp.transform.localPosition = new Vector3(0, 0.75f, 0);
+            pix.m_RootDown.transform.localPosition = new Vector3(0, -0.75f, 0);
+
+            pix.Hited();
+            var jump = 0f;
+            for (int i = 0; i < 30; i++)
+            {
+                var y = pix.m_RootUp.transform.localPosition.y;
+                UnityEngine.StandIn.Player.Frame();
+                jump = Mathf.Max(jump, Mathf.Abs(pix.m_RootUp.transform.localPosition.y - y));
+            }
+
+            Assert.Equal(0.75f, pix.m_RootUp.transform.localPosition.y, 3);
+            Assert.True(jump < 0.4f, $"jaw jumped {jump}");
+        }
     }
 }

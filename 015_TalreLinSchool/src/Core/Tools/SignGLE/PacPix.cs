@@ -240,10 +240,10 @@ namespace TalreLin.School.Core.Tools.SignGLE
             this.SetDeadEye(true);
             ActionSerie ActHitSerie = new ActionSerie();
             ActHitSerie.AddAction(()=> SoundMgr.PlaySoundOnCam("Sounds/Canard"));
-            // Both steps are built now, so the reopen starts from the pose at the hit, not from
-            // closed.
+            // The reopen is built when it is reached, so it starts from closed, not from the pose
+            // at the hit.
             ActHitSerie.AddAction(this.OpenMouth_LL(0f, VALROVIA.Core.Math.Ease.QuadIn, 3.5f));
-            ActHitSerie.AddAction(this.OpenMouth_LL(1f, VALROVIA.Core.Math.Ease.QuadIn, 4f));
+            ActHitSerie.AddAction(new ActionInsertAction(() => this.OpenMouth_LL(1f, VALROVIA.Core.Math.Ease.QuadIn, 4f)));
             this.m_ActMgr.Add(ActHitSerie);
         }
 
