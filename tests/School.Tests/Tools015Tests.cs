@@ -201,5 +201,24 @@ namespace School.Tests
             Assert.Equal(0.75f, pix.m_RootUp.transform.localPosition.y, 3);
             Assert.True(jump < 0.4f, $"jaw jumped {jump}");
         }
+
+        [Fact]
+        public void PedestalThatRejectsASushiWhileLinkingItNoLongerHearsItsValueChanges()
+        {
+            var item = new GameObject("Pedestal");
+            item.SetActive(false);
+            var spot = item.AddComponent<SushiSpot>();
+            var pedestal = Serialized(Serialized(item.AddComponent<TalreLin.School.Core.Tools.SushiMultiPedestal.Pedestal>(), "spot", spot), "anchorPoint", new GameObject("Anchor"));
+            item.SetActive(true);
+            var sushi = new GameObject("Sushi").AddComponent<Sushi>();
+            sushi.SetValues(3, 1);
+            var spotted = 0;
+            pedestal.OnSushiSpoted += p => { spotted++; p.Reject(); };
+
+            spot.m_OnCompute(sushi.gameObject.AddComponent<TalreLin.School.Core.Tools.Nums.Sushi.Scripts.Merger.SushiMergeable>());
+            sushi.SetValues(4, 1);
+
+            Assert.Equal((1, null), (spotted, pedestal.CurrentSushi));
+        }
     }
 }

@@ -84,16 +84,16 @@ namespace TalreLin.School.Core.Tools.SushiMultiPedestal
             this.currentSushi.transform.position = this.anchorPoint.transform.position;
             this.OnSushiSpoted?.Invoke(this);
             this.UnLinkSushi(_sushi);
-            _sushi.OnValueChange += this.OnSushiValueChange;
-            _sushi.OnSliced += this.OnSushiSliced;
 
             // A listener of OnSushiSpoted may have rejected this sushi and cleared currentSushi;
-            // if so the drag and merger hooks are skipped.
+            // if so the value, slice, drag and merger hooks are skipped.
             if (this.currentSushi == null)
             {
                 return;
             }
 
+            _sushi.OnValueChange += this.OnSushiValueChange;
+            _sushi.OnSliced += this.OnSushiSliced;
             this.currentDraggableSushi = this.currentSushi.GetComponentInChildren<DraggableSushi>();
             this.currentDraggableSushi.m_DraggedStart += this.OnLinkedSushiDragStart;
 
