@@ -220,5 +220,30 @@ namespace School.Tests
 
             Assert.Equal((1, null), (spotted, pedestal.CurrentSushi));
         }
+
+        [Fact]
+        public void SmallMachineGivenFewerSizesWhileALaterOneIsChosenPaysTheFirstNewSize()
+        {
+            var machine = new GameObject("Machine");
+            machine.SetActive(false);
+            var small = Serialized(machine.AddComponent<TalreLin.School.Core.Tools.MoneyMachine.SmallMachine>(), "m_RndYeux", machine.AddComponent<MeshRenderer>());
+            var item = new GameObject("Switch");
+            item.SetActive(false);
+            var tap = item.AddComponent<Touchable>();
+            var output = item.AddComponent<TalreLin.School.Core.Tools.MoneyMachine.OutputSwitch>();
+            foreach (var (field, value) in new (string, object)[] { ("instantiator", new DiContainer()), ("m_Machine", small), ("m_Tch", tap), ("m_Text", item.AddComponent<TextMesh>()), ("m_BoxCl", item.AddComponent<BoxCollider>()) })
+                Serialized(output, field, value);
+            output.m_VlbPrefab = new GameObject("Coin").AddComponent<TalreLin.School.Core.Valuables.Scripts.ValuableBase>();
+            Serialized(small, "m_OS", output);
+            small.SetLOutput(new List<float> { 1, 2, 5 });
+            item.SetActive(true);
+            UnityEngine.StandIn.Player.Frame();
+            tap.m_TouchUp();
+            tap.m_TouchUp();
+
+            small.SetLOutput(new List<float> { 10 });
+
+            Assert.Equal(10f, (float)typeof(TalreLin.School.Core.Tools.MoneyMachine.MoneyMachineBase).GetField("m_Output", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(small));
+        }
     }
 }

@@ -39,12 +39,13 @@ namespace TalreLin.School.Core.Tools.MoneyMachine
         }
 
         /// <summary>
-        /// _clear false appends to the existing sizes without resetting the index.
+        /// _clear empties the sizes and puts the index back on the first; _clear false appends
+        /// to the existing sizes without resetting the index.
         /// </summary>
         public void SetLOutput(List<float> _lv, bool _clear = true)
         {
             if (_clear)
-                m_OS.m_LOutput.Clear();
+                m_OS.SetChanges(new List<float>());
             m_OS.m_LOutput.AddRange(_lv);
             m_OS.Compute();
         }
