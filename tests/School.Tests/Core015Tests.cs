@@ -155,5 +155,11 @@ namespace School.Tests
             var sentence = new NumberTimeManager().GetTime(new DateTime(2020, 1, 1, hour, minute, 0), CultureInfo.GetCultureInfo(culture));
             Assert.Equal(words, string.Join(" ", sentence));
         }
+
+        [Fact]
+        public void TimeGoalTakesEachLaterTermAsADuration()
+        {
+            Assert.Equal(new TimeSpan(8, 0, 0), NumberTimeUtils.GetDateTime(NumberTimeUtils.ParseSignedDateTimes("10:00-1:00-1:00")).TimeOfDay);
+        }
     }
 }

@@ -821,8 +821,8 @@ namespace TalreLin.School.Core.Tools.NumberSound
             result = signedTimes[0].dateTime;
             for (int i = 1; i < signedTimes.Count; ++i)
             {
-                result = signedTimes[i].sign < 0 ? result.AddTicks(-signedTimes[i].dateTime.Ticks)
-                    : result.AddTicks(signedTimes[i].dateTime.Ticks);
+                result = signedTimes[i].sign < 0 ? result.AddTicks(-signedTimes[i].dateTime.TimeOfDay.Ticks)
+                    : result.AddTicks(signedTimes[i].dateTime.TimeOfDay.Ticks);
             }
             return result;
         }
