@@ -161,5 +161,12 @@ namespace School.Tests
         {
             Assert.Equal(new TimeSpan(8, 0, 0), NumberTimeUtils.GetDateTime(NumberTimeUtils.ParseSignedDateTimes("10:00-1:00-1:00")).TimeOfDay);
         }
+
+        [Fact]
+        public void FrenchTimeCountedToTheComingHourIsSaidWithThatHour()
+        {
+            var sentence = new NumberTimeManager().GetTime(new DateTime(2020, 1, 1, 14, 50, 0), CultureInfo.GetCultureInfo("fr-FR"), NumberTimeManager.Style.Remaining);
+            Assert.Equal("15 heures moins 10 minutes", string.Join(" ", sentence.GetSayableEquivalent()));
+        }
     }
 }

@@ -80,7 +80,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
             List<string> sentence = new List<string>();
 
             // Hours
-            sentence.AddRange(GetHourPart_FR(hour, minute, isOn12H, isNegative, isDigit, isApprox, out hourIdx));
+            sentence.AddRange(GetHourPart_FR(ref hour, minute, isOn12H, isNegative, isDigit, isApprox, out hourIdx));
 
             // Minutes
             int minutePartStart = sentence.Count;
@@ -90,7 +90,7 @@ namespace TalreLin.School.Core.Tools.NumberSound
             return sentence;
         }
 
-        private List<string> GetHourPart_FR(int hour, int minute, bool isOn12H, bool isNegative,bool isDigit, bool isApprox, out int hourIdx)
+        private List<string> GetHourPart_FR(ref int hour, int minute, bool isOn12H, bool isNegative,bool isDigit, bool isApprox, out int hourIdx)
         {
             List<string> part = new List<string>();
             hourIdx = -1;
