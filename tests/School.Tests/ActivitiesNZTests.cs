@@ -576,5 +576,35 @@ namespace School.Tests
             Until(() => sheets != first && sheets && sheets.transform.Find("Grid/AddNew"));
             Assert.Equal(new[] { "SnapShot0", "AddNew" }, sheets.transform.Find("Grid").Cast<Transform>().Select(t => t.name));
         }
+
+        [Fact]
+        public void RoundingAsksAgainForABlankValidatedEmpty()
+        {
+            NumericalInputKeyController keys = null;
+            var quiz = Launch("ScRounding", "Rounding_Quiz", ActivityToolType.Quiz, scene =>
+            {
+                keys = Keypad(scene);
+                var prefabs = Child(null, "Prefabs");
+                prefabs.gameObject.SetActive(false);
+                var settings = ScriptableObject.CreateInstance<EquationViewSettings>();
+                foreach (var sign in new[] { "signPlusPrefab", "signMinusPrefab", "signMultiplicationPrefab", "signDivisionPrefab", "signEqualPrefab" })
+                    Serialized(settings, sign, Child(prefabs, sign).gameObject);
+                Serialized(Serialized(settings, "numberViewPrefab", Make<NumberView>(prefabs, "Number")), "numberViewFillerPrefab", Make<NumberViewFiller>(prefabs, "Blank"));
+                return Activity<Rounding_Quiz>(scene, "Rounding_Quiz", "Expression;RoundTo\n347;10", q =>
+                {
+                    Serialized(q, "equationViewBuilder", Make<EquationViewBuilder>(q.transform, "Equation", b => Serialized(b, "equationViewSettings", settings)));
+                    Serialized(q, "equationViewTemplateA", Serialized(ScriptableObject.CreateInstance<EquationViewTemplate>(), "fillerOnRight", true));
+                    Serialized(q, "endAnim", EndAnimation(q.transform));
+                });
+            });
+            Until(() => quiz.currentFiller && keys.GetComponent<NumericalTextInputUInt>().Visible);
+
+            // The child presses enter before typing anything; the keypad comes back and takes the answer.
+            keys.EnterKeyDown();
+            UnityEngine.StandIn.Player.RunFrames(3);
+            Type(keys, 350);
+            var status = Profile<StatusManager>();
+            Until(() => status.GetActivityStars("Rounding_Quiz_Default") > 0);
+        }
     }
 }

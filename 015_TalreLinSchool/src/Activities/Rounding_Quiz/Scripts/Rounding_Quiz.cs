@@ -323,6 +323,11 @@ namespace TalreLin.School.Activities.Rounding_Quiz.Scripts
                 currentFiller.onSelected -= SetCurrentFiller;
                 currentFiller.Select();
                 currentFiller.onSelected += SetCurrentFiller;
+                // A wrong blank was asked again in WrongAnswer; an empty one is asked again here.
+                if (!currentFiller.IsFilled)
+                {
+                    OpenInputAndRequest();
+                }
                 return;
             }
 
