@@ -7,6 +7,8 @@ using TalreLin.School.Activities.BigNoomsBlitz_Quiz;
 using TalreLin.School.Activities.Calligraphy_Quiz.Scripts;
 using TalreLin.School.Activities.CardLine.Card.Bundles;
 using TalreLin.School.Activities.CardLine.Card.Model;
+using TalreLin.School.Activities.CardLine.Card.View;
+using TalreLin.School.Activities.CardLine.Card.View.Deck;
 using TalreLin.School.Activities.CardLine.Quiz;
 using TalreLin.School.Activities.CountingShape2_Quiz;
 using TalreLin.School.Activities.CountingShape_Quiz;
@@ -154,6 +156,40 @@ namespace School.Tests
             PointCloudOp.ResizeAndCenter(ref strokes, 2f);
             Assert.Equal(2f, strokes[0][1].y - strokes[0][0].y, 3);
             Assert.Equal(0f, strokes.SelectMany(s => s).Aggregate(Vector2.zero, (a, p) => a + p).magnitude, 3);
+        }
+
+        [Fact]
+        public void CardLineCardDroppedOverTwoTargetDecksIsOfferedToTheFirstOnly()
+        {
+            Transform Part(string name, Transform parent) { var part = new GameObject(name, typeof(RectTransform)).transform; part.SetParent(parent, false); return part; }
+            CardDeck Deck(string name, Transform card)
+            {
+                var deck = new GameObject(name, typeof(RectTransform)).AddComponent<CardDeck>();
+                var (cards, slots) = (Part("Cards", deck.transform), Part("Slots", deck.transform));
+                Serialized(Serialized(Serialized(deck, "cardContainer", cards), "slotContainer", slots), "layoutMode", CardDeck.LayoutMode.Horizontal);
+                Serialized(Serialized(Serialized(deck, "elementSize", new Vector2(100, 100)), "cardSlot1", Part("Slot1", slots).gameObject.AddComponent<CardSlot>()), "cardSlot2", Part("Slot2", slots).gameObject.AddComponent<CardSlot>());
+                card.SetParent(cards, false);
+                return deck;
+            }
+            CardView Card() => new GameObject("Card", typeof(RectTransform)).AddComponent<CardView>();
+            var dragged = Card();
+            var source = Deck("Hand", dragged.transform);
+            source.transform.position = new Vector3(500, 0, 0);
+            // Two target decks in the same place, each with one card: their left slots open under the same spot.
+            var (line, house) = (Deck("Line", Card().transform), Deck("House", Card().transform));
+            var manager = new GameObject("Decks").AddComponent<CardDeckManager>();
+            foreach (var deck in new[] { source, line, house }) manager.AddDeck(deck);
+            manager.AddTransition(source, line);
+            manager.AddTransition(source, house);
+            var operations = new List<CardDeckOperation>();
+            manager.onCandidateOperation += operations.Add;
+
+            void Raise(string drag) => typeof(CardDeck).GetMethod(drag, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(source, new object[] { dragged });
+            Raise("OnCardBeginDrag");
+            dragged.transform.position = new Vector3(-100, 0, 0);
+            Raise("OnCardDrag");
+            Raise("OnCardEndDrag");
+            Assert.Same(line, Assert.Single(operations).transition.target);
         }
     }
 }

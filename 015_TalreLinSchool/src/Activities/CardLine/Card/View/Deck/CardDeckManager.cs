@@ -228,15 +228,18 @@ namespace TalreLin.School.Activities.CardLine.Card.View.Deck
 			{
 				draggingCards.Remove(card);
 				CardDeck sourceDeck = card.GetComponentInParent<CardDeck>();
+				bool dropped = false;
 				foreach (CardDeckTransition transition in GetPotentialTransitions(sourceDeck))
 				{
 					CardDeck targetDeck = transition.target;
 					int overlappingIndex = targetDeck.GetClosestOverlappingIndex(card);
+					// Only the first overlapped target takes the card.
 					// With a listener, the card stays in its source deck until Accept or Refuse is
 					// called. Without one, the card is appended at the end of the target and the
 					// slot index is ignored.
-					if (overlappingIndex >= 0)
+					if (overlappingIndex >= 0 && !dropped)
 					{
+						dropped = true;
 						if (onCandidateOperation != null)
 						{
 							onCandidateOperation(new CardDeckOperation {
@@ -253,8 +256,8 @@ namespace TalreLin.School.Activities.CardLine.Card.View.Deck
 					}
 					else
 					{
-						// The card returns to its place in the source deck for each target it
-						// missed.
+						// The card returns to its place in the source deck for each target that
+						// does not take it.
 						sourceDeck.UpdateLayout();
 					}
 					// Slots close on every target whatever the outcome, after any listener has
