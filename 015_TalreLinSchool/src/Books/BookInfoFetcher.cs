@@ -18,7 +18,8 @@ namespace TalreLin.School.Books
 {
     /// <summary>
     /// Resolves the book list for one product in the current UI locale, keeping it in persistent
-    /// storage under storageKey so later runs can skip the network.
+    /// storage under storageKey (plus the culture name when the UI locale is not the default) so
+    /// later runs can skip the network.
     /// </summary>
     public class BookInfoFetcher
     {
@@ -68,8 +69,7 @@ namespace TalreLin.School.Books
         /// </summary>
         public void Initialize(bool forceRefresh = false)
         {
-            // Without forceRefresh a stored bundle wins, even if the locale has changed since it
-            // was stored, because the storage key does not include the locale.
+            // Without forceRefresh a bundle stored for the current UI locale wins.
             var fetchedBookInfoBundle = GetRawBookBundle(forceRefresh);
 
             if (fetchedBookInfoBundle == null || !fetchedBookInfoBundle.Books.Any())
@@ -279,9 +279,13 @@ namespace TalreLin.School.Books
         /// </summary>
         private BookInfoBundle GetRawBookBundle(bool forceRefresh = false)
         {
+            // The key names the culture as BookBundleUri does, so each UI locale keeps its own list.
+            var key = localeManager.DefaultLocaleUI != localeManager.CurrentLocaleUI
+                ? storageKey + "." + localeManager.CurrentLocaleUI.CultureName : storageKey;
+
             // check persistence
-            if (!forceRefresh && dataStorage.HasKey(storageKey)
-                              && dataStorage.TryGetSafe<BookInfoBundle>(storageKey, out var cachedBundle,
+            if (!forceRefresh && dataStorage.HasKey(key)
+                              && dataStorage.TryGetSafe<BookInfoBundle>(key, out var cachedBundle,
                                   (k, v) => dataStorage.DeleteKey(k)))
             {
                 return cachedBundle;
@@ -299,7 +303,7 @@ namespace TalreLin.School.Books
                 // Empty bundles are not stored, so a bad response does not overwrite the cache.
                 if (bundle.Books.Any())
                 {
-                    dataStorage.Set(storageKey, bundle);
+                    dataStorage.Set(key, bundle);
                 }
             }
             else
