@@ -542,5 +542,23 @@ namespace School.Tests
             Assert.True(read[0].HasFlag(GeometryTypes.TriangleRightAngle));
             Assert.Equal(GeometryTypes.Rectangle, read[1]);
         }
+
+        [Fact]
+        public void ASandboxPlayedOnItsSceneConfigResumesTheProgressSavedForThatConfig()
+        {
+            TalreLin.School.Activities.MultGrid_Sandbox.Script.ScMultSandbox sandbox = null;
+            RegisterScene("ScMultGrid", context =>
+            {
+                Child(context.transform, "Main Camera", typeof(Camera)).tag = "MainCamera";
+                sandbox = Sandbox<TalreLin.School.Activities.MultGrid_Sandbox.Script.ScMultSandbox>(context.transform, "MultGrid_Sandbox", "Name;Eraser\nDefault;False");
+            });
+            var hub = StartHub("ScMultGrid:MultGrid_Sandbox");
+            // Ten minutes played in an earlier launch that fell back to the scene's config, saved under its _Default name.
+            Profile<ProgressionStatusManager>().SetProgression(new TalreLin.School.Core.Activities.Sandbox.ActivitySandboxProgression { name = "MultGrid_Sandbox_Default", time = 600 });
+
+            // The card names a config the app does not ship, so the scene's config is played again.
+            hub.LaunchActivity(new ActivityInfo("MultGrid_Sandbox", "9", ActivityAdvancementType.Basic, ActivityToolType.Sandbox, ActivityTrackingMode.Disabled), StatusInfo.FromPath.Main);
+            Until(() => sandbox && sandbox.GetState().time >= 600);
+        }
     }
 }

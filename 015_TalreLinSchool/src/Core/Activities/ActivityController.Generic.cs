@@ -120,20 +120,22 @@ namespace TalreLin.School.Core.Activities
         /// Sources are tried in this order: the bypasser text, then the WIP asset (only when the
         /// hub scene was not started), then the named config from ConfigManager, then the
         /// serialized default. Every source except ConfigManager sets isDefaultConfig, which
-        /// switches GetActivityName to the _Default name. When no source applies, configs is left
-        /// unchanged and Initialize does not run.
+        /// switches GetActivityName to the _Default name, and loads the progression again under
+        /// it. When no source applies, configs is left unchanged and Initialize does not run.
         /// </summary>
         protected virtual void Load()
         {            
             string activity = GetActivityName();
 
             // This runs before any branch sets isDefaultConfig, so the progression is looked up
-            // under the name that matches the flag's value on entry.
+            // under the name that matches the flag's value on entry; a branch that sets the flag
+            // looks it up again under the _Default name it is saved under.
             SetState( LoadProgression() );
 
             if ( configBypasser.HasAConfigFile() )
             {
                 isDefaultConfig = true;
+                SetState( LoadProgression() );
                 ConfigFromString( configBypasser.GetConfigTxt() );
                 Debug.Log("===> Using LDAuto config file!!");
                 Debug.Log("===> " + activityName + " -> LDAuto config File");
@@ -145,6 +147,7 @@ namespace TalreLin.School.Core.Activities
             else if( !hubManagerInfo.m_SceneHubHasBeenStarted && m_WIPConfig != null )
             {
                 isDefaultConfig = true;
+                SetState( LoadProgression() );
                 ConfigFromString( m_WIPConfig.text );
                 Debug.Log("===> Using WIP config file!!");
                 Debug.Log("===> " + activityName + " -> Load WIP config File");
@@ -158,6 +161,7 @@ namespace TalreLin.School.Core.Activities
             else if(m_DefaultConfig != null)
             {
                 isDefaultConfig = true;
+                SetState( LoadProgression() );
 
                 ConfigFromString( m_DefaultConfig.text );
 
