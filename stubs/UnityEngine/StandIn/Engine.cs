@@ -33,6 +33,8 @@ namespace UnityEngine.StandIn
 
         internal static int RootIndex(Transform t) => s_GameObjects.Where(g => g.m_Transform.m_Parent == null && g.m_Scene == t.m_GameObject.m_Scene).ToList().IndexOf(t.m_GameObject);
 
+        static readonly List<(GameObject, Type)> s_Adding = new List<(GameObject, Type)>();
+
         internal static Component AddComponent(GameObject go, Type type)
         {
             if (go == null) throw new NullReferenceException("AddComponent on a destroyed GameObject");
@@ -52,9 +54,14 @@ namespace UnityEngine.StandIn
                 Debug.LogWarning($"The component {type.Name} can't be added because {go.name} already contains the same component.");
                 return null;
             }
+            // A requirement met by a component being added on the same object (two components that
+            // require each other) adds nothing more.
+            s_Adding.Add((go, type));
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && !t.IsAbstract && !t.IsInterface && go.GetComponent(t) == null) AddComponent(go, t);
+                    if (t != null && !t.IsAbstract && !t.IsInterface && go.GetComponent(t) == null
+                        && !s_Adding.Exists(a => a.Item1 == go && t.IsAssignableFrom(a.Item2))) AddComponent(go, t);
+            s_Adding.Remove((go, type));
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(go, c);
             if (c is MonoBehaviour mb && Suspended == 0 && go.activeInHierarchy)
