@@ -443,7 +443,7 @@ namespace School.Tests
         }
 
         [Fact]
-        public void SpreadingTwoFingersZoomsTheNumberLine()
+        public void SpreadingTwoFingersTakesTheNumberLineToTheNextTenPower()
         {
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             var container = new DiContainer();
@@ -464,8 +464,6 @@ namespace School.Tests
                 Serialized(controller, field, zoom.AddComponent(part));
             container.InjectGameObject(zoom);
             zoom.SetActive(true);
-            double zoomed = 0;
-            line.OnParametersChanged += parameters => zoomed = Math.Max(zoomed, parameters.LineZoom);
 
             // Two fingers spread from 200 to 400 pixels apart, then lift.
             foreach (var half in new[] { 100f, 200f })
@@ -475,7 +473,7 @@ namespace School.Tests
             }
             Input.touches = new Touch[0];
             UnityEngine.StandIn.Player.RunFrames(60);
-            Assert.Equal(NumberLineBornParameters.MaximumZoom, zoomed);
+            Assert.Equal((-1, 0d), (line.GradutationTenPower, line.LineZoom));
         }
     }
 }

@@ -72,7 +72,7 @@ namespace VALROVIA.NumberLine
         {
             int power = _parameters.GradutationTenPower;
             double zoom = _zoom;
-            while (zoom > MaximumZoom && BornTenPower(power - 1) != power)
+            while (zoom >= MaximumZoom && BornTenPower(power - 1) != power)
             {
                 power--;
                 zoom = ((1d + ZoomStepFactor * zoom) / 10d - 1d) / ZoomStepFactor;
