@@ -475,5 +475,65 @@ namespace School.Tests
             UnityEngine.StandIn.Player.RunFrames(60);
             Assert.Equal((-1, 0d), (line.GradutationTenPower, line.LineZoom));
         }
+
+        [Fact]
+        public void ABracketDroppedBesideAGroupedTileWhereTheOtherLineSticksOutUnder25IsRefused()
+        {
+            // The scene's prefabs (asleep under an inactive holder): a tile and a bracket, 100 by 100, and a group.
+            var prefabs = new GameObject("prefabs");
+            prefabs.SetActive(false);
+            T Tile<T>(params string[] images) where T : VALROVIA.WordProblem.ValueTileBase
+            {
+                var tile = Part<T>(prefabs);
+                tile.gameObject.AddComponent<BoxCollider2D>();
+                tile.gameObject.AddComponent<Animator>();
+                foreach (var field in new[] { "resizePointL", "resizePointR" }) Serialized(tile, field, Part<VALROVIA.WordProblem.TileResizePoint>(tile.gameObject));
+                foreach (var field in new[] { "textName", "textValue" }) Serialized(tile, field, Part<VALROVIA.WordProblem.ShakeText>(tile.gameObject));
+                foreach (var field in images) Serialized(tile, field, Part<Image>(tile.gameObject));
+                return tile;
+            }
+            var tilePrefab = Tile<VALROVIA.WordProblem.ValueTile>("background", "borderImg");
+            Serialized(tilePrefab, "textFraction", Part<VALROVIA.WordProblem.ShakeText>(tilePrefab.gameObject));
+            var bracketPrefab = Tile<VALROVIA.WordProblem.ValueBracket>("background", "bracketsCenter");
+            Serialized(bracketPrefab, "bracketsImages", new[] { Part<Image>(bracketPrefab.gameObject), Part<Image>(bracketPrefab.gameObject) });
+            var groupPrefab = Part<VALROVIA.WordProblem.ValueTileGroup>(prefabs);
+            Part<VALROVIA.WordProblem.TileGroupDragBtn>(groupPrefab.gameObject).gameObject.AddComponent<Image>();
+            Serialized(groupPrefab, "errorSign", Part<VALROVIA.WordProblem.ErrorSign>(groupPrefab.gameObject));
+
+            // The word problem with its one link ghost, green for a link and red for a refused one.
+            var scene = new GameObject("word problem", typeof(AudioSource), typeof(VALROVIA.WordProblem.SoundMain));
+            scene.SetActive(false);
+            var ghost = Part<VALROVIA.WordProblem.LinkTileGhost>(scene);
+            ghost.gameObject.AddComponent<Image>();
+            Serialized(Serialized(Serialized(ghost, "colorDefault", Color.green), "colorDisable", Color.red), "errorSign", Part<Image>(scene));
+            var main = scene.AddComponent<VALROVIA.WordProblem.WorldProblemMain>();
+            foreach (var (field, value) in new (string, object)[] { ("linkTileGhosts", new[] { ghost }), ("tileParent", scene.transform), ("tileGroupParent", scene.transform) })
+                Serialized(main, field, value);
+            var container = new DiContainer();
+            container.BindInstance(new VALROVIA.WordProblem.WorldProblemMain.Settings { tilePrefab = tilePrefab, bracketPrefab = bracketPrefab, tileGroupPrefab = groupPrefab });
+            container.Inject(main);
+            scene.SetActive(true);
+            UnityEngine.StandIn.Player.Frame();
+            void Drag(VALROVIA.WordProblem.ValueTileBase tile, float x, float y)
+            {
+                tile.StartMove(tile.transform.position);
+                // The first move only starts the drag.
+                tile.Move(new Vector2(x, y));
+                tile.Move(new Vector2(x, y));
+                tile.EndMove();
+            }
+
+            var top = main.SpawnTile();
+            top.SetAnchorPos(new Vector2(50, 0));
+            var bottom = main.SpawnTile();
+            bottom.SetSize(new Vector2(110, 100));
+            // Dropped under the top tile, left edges lined up: a group of two lines, the lower one 10 longer on the right.
+            Drag(bottom, 55, -100);
+            var bracket = main.SpawnBracket();
+            Drag(bracket, 150, 0);
+
+            Assert.Equal(Color.red, ghost.GetComponent<Image>().color);
+            Assert.Null(bracket.CurrentGroup);
+        }
     }
 }
