@@ -389,8 +389,7 @@ namespace School.Tests
                 "animationStartSound", new List<AudioClip> { Activator.CreateInstance(typeof(AudioClip), true) as AudioClip }), "animationStartFx", new List<AudioClip> { Activator.CreateInstance(typeof(AudioClip), true) as AudioClip }));
         }
 
-        [Fact]
-        public void RoundingTakes302For300AndFinishesATwoBlankSumCountingAWrongBlank()
+        Rounding_Quiz LaunchRounding(string config, out NumericalInputKeyController keypad)
         {
             NumericalInputKeyController keys = null;
             var quiz = Launch("ScRounding", "Rounding_Quiz", ActivityToolType.Quiz, scene =>
@@ -403,13 +402,21 @@ namespace School.Tests
                     Serialized(settings, sign, Child(prefabs, sign).gameObject);
                 Serialized(Serialized(settings, "numberViewPrefab", Make<NumberView>(prefabs, "Number")), "numberViewFillerPrefab", Make<NumberViewFiller>(prefabs, "Blank"));
                 EquationViewTemplate Template(string side) => Serialized(ScriptableObject.CreateInstance<EquationViewTemplate>(), side, true);
-                return Activity<Rounding_Quiz>(scene, "Rounding_Quiz", "Expression;RoundTo\n300;10\n34+27;10", q =>
+                return Activity<Rounding_Quiz>(scene, "Rounding_Quiz", config, q =>
                 {
                     Serialized(q, "equationViewBuilder", Make<EquationViewBuilder>(q.transform, "Equation", b => Serialized(b, "equationViewSettings", settings)));
                     Serialized(Serialized(Serialized(q, "equationViewTemplateA", Template("fillerOnRight")), "equationViewTemplateB", Template("fillerOnLeft")), "equationViewTemplateC", Template("fillerOnLeft"));
                     Serialized(q, "endAnim", EndAnimation(q.transform));
                 });
             });
+            keypad = keys;
+            return quiz;
+        }
+
+        [Fact]
+        public void RoundingTakes302For300AndFinishesATwoBlankSumCountingAWrongBlank()
+        {
+            var quiz = LaunchRounding("Expression;RoundTo\n300;10\n34+27;10", out var keys);
             Until(() => quiz.currentFiller);
 
             // 302 is 300 to the tens.
@@ -580,23 +587,7 @@ namespace School.Tests
         [Fact]
         public void RoundingAsksAgainForABlankValidatedEmpty()
         {
-            NumericalInputKeyController keys = null;
-            var quiz = Launch("ScRounding", "Rounding_Quiz", ActivityToolType.Quiz, scene =>
-            {
-                keys = Keypad(scene);
-                var prefabs = Child(null, "Prefabs");
-                prefabs.gameObject.SetActive(false);
-                var settings = ScriptableObject.CreateInstance<EquationViewSettings>();
-                foreach (var sign in new[] { "signPlusPrefab", "signMinusPrefab", "signMultiplicationPrefab", "signDivisionPrefab", "signEqualPrefab" })
-                    Serialized(settings, sign, Child(prefabs, sign).gameObject);
-                Serialized(Serialized(settings, "numberViewPrefab", Make<NumberView>(prefabs, "Number")), "numberViewFillerPrefab", Make<NumberViewFiller>(prefabs, "Blank"));
-                return Activity<Rounding_Quiz>(scene, "Rounding_Quiz", "Expression;RoundTo\n347;10", q =>
-                {
-                    Serialized(q, "equationViewBuilder", Make<EquationViewBuilder>(q.transform, "Equation", b => Serialized(b, "equationViewSettings", settings)));
-                    Serialized(q, "equationViewTemplateA", Serialized(ScriptableObject.CreateInstance<EquationViewTemplate>(), "fillerOnRight", true));
-                    Serialized(q, "endAnim", EndAnimation(q.transform));
-                });
-            });
+            var quiz = LaunchRounding("Expression;RoundTo\n347;10", out var keys);
             Until(() => quiz.currentFiller && keys.GetComponent<NumericalTextInputUInt>().Visible);
 
             // The child presses enter before typing anything; the keypad comes back and takes the answer.

@@ -125,18 +125,22 @@ namespace School.Tests
             Assert.Equal(new Vector3(7, 9, 0), drag.BornPos(new Vector3(100, 100, 0)));
         }
 
-        [Fact]
-        public void PacPixThatDoesNotBeatOnAwakeIsNotBeating()
+        static TalreLin.School.Core.Tools.SignGLE.PacPix PacPixNotBeatingOnAwake()
         {
             var item = new GameObject("PacPix");
             item.SetActive(false);
             var pix = item.AddComponent<TalreLin.School.Core.Tools.SignGLE.PacPix>();
             pix.m_BeatOnAwake = false;
-            pix.m_EyeL = new GameObject("EyeL");
-            pix.m_EyeR = new GameObject("EyeR");
-            foreach (var part in new[] { "m_RootUp", "m_RootDown", "m_LipUp", "m_LipDown" })
+            foreach (var part in new[] { "m_EyeL", "m_EyeR", "m_EyeDeadL", "m_EyeDeadR", "m_RootUp", "m_RootDown", "m_LipUp", "m_LipDown" })
                 Serialized(pix, part, new GameObject(part));
             item.SetActive(true);
+            return pix;
+        }
+
+        [Fact]
+        public void PacPixThatDoesNotBeatOnAwakeIsNotBeating()
+        {
+            var pix = PacPixNotBeatingOnAwake();
             UnityEngine.StandIn.Player.RunFrames(2);
 
             Assert.False(pix.IsBeating);
@@ -154,15 +158,7 @@ namespace School.Tests
         {
             UnityEngine.StandIn.Player.Boot(DataPath, RepoPath("016_valrovia/Resources"));
             new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
-            var item = new GameObject("PacPix");
-            item.SetActive(false);
-            var pix = item.AddComponent<TalreLin.School.Core.Tools.SignGLE.PacPix>();
-            pix.m_BeatOnAwake = false;
-            pix.m_EyeL = new GameObject("EyeL");
-            pix.m_EyeR = new GameObject("EyeR");
-            foreach (var part in new[] { "m_RootUp", "m_RootDown", "m_LipUp", "m_LipDown" })
-                Serialized(pix, part, new GameObject(part));
-            item.SetActive(true);
+            var pix = PacPixNotBeatingOnAwake();
             var clip = (AudioClip)Activator.CreateInstance(typeof(AudioClip), true);
             typeof(AudioClip).GetProperty("length").SetValue(clip, 1f);
             var said = new List<string>();
@@ -178,13 +174,7 @@ namespace School.Tests
         [Fact]
         public void PacPixHitWithItsMouthOpenReopensFromClosedWithoutAJump()
         {
-            var item = new GameObject("PacPix");
-            item.SetActive(false);
-            var pix = item.AddComponent<TalreLin.School.Core.Tools.SignGLE.PacPix>();
-            pix.m_BeatOnAwake = false;
-            foreach (var part in new[] { "m_EyeL", "m_EyeR", "m_EyeDeadL", "m_EyeDeadR", "m_RootUp", "m_RootDown", "m_LipUp", "m_LipDown" })
-                Serialized(pix, part, new GameObject(part));
-            item.SetActive(true);
+            var pix = PacPixNotBeatingOnAwake();
             UnityEngine.StandIn.Player.RunFrames(60);
             pix.m_RootUp.transform.localPosition = new Vector3(0, 0.75f, 0);
             pix.m_RootDown.transform.localPosition = new Vector3(0, -0.75f, 0);
