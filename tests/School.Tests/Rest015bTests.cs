@@ -208,28 +208,13 @@ namespace School.Tests
             Assert.Equal(2, Assert.Single(cached.GetAllBookInfo()).PageCount);
             Assert.Single(server.Log);
 
+            // Another profile's language: its own list is fetched, not the one stored for the first; a forced refresh fetches again.
             app.Resolve<LocaleManager>().SetLocaleUI("fr-FR");
             var french = Fetcher();
-            french.Initialize(forceRefresh: true);
-            Assert.Equal(new[] { BookName.Story2 }, french.GetAllBookName());
-        }
-
-        [Fact]
-        public void BooksStoredInOneLocaleAreNotListedInAnother()
-        {
-            using var server = LocalServer.Server.Start();
-            BookInfoFetcher.root = server.BaseUri.ToString();
-            foreach (var (folder, book) in new[] { ("", "Story1"), ("fr-FR/", "Story2") })
-                server.Map("GET", $"/{TalreLin.Analytics.AppInfoUtility.GetVersionMajor()}/School/Gym/{folder}BookInfoBundle.json", _ => LocalServer.Response.Text(
-                    "{\"books\":[{\"bookName\":\"" + book + "\",\"pageFormat\":\"" + book + "_{0}\",\"pathFormat\":\"story/{0}.jpg\",\"firstPageIndex\":3,\"lastPageIndex\":4}]}"));
-            var (storage, locales) = (app.ResolveId<IFullDataStorage>("App"), app.Resolve<LocaleManager>());
-            new BookInfoFetcher("School", storage, locales).Initialize();
-
-            // Another profile's language: its own list is fetched, not the one stored for the first.
-            locales.SetLocaleUI("fr-FR");
-            var french = new BookInfoFetcher("School", storage, locales);
             french.Initialize();
             Assert.Equal(new[] { BookName.Story2 }, french.GetAllBookName());
+            french.Initialize(forceRefresh: true);
+            Assert.Equal(3, server.Log.Count);
         }
     }
 }
