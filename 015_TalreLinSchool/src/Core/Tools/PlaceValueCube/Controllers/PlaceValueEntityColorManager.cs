@@ -22,7 +22,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 
                 public void OnEntityAdded(PlaceValueCube.Entity.PlaceValueCube entity)
                 {
-                        // Skips cubes that are already showing their original colour in Original
+                        // Skips cubes that are already showing their original colour in Color
                         // mode. A newly added cube is recoloured instantly rather than animated.
                         if ((colorMode != PlaceValueEntityColorMode.Color) || (!entity.color.Equals(entity.originalColor)))
                         {
@@ -63,7 +63,7 @@ namespace TalreLin.School.Core.Tools.PlaceValueCube.Controllers
 
 		private static void SetEntityColorMode(PlaceValueEntityColorMode mode, PlaceValueCube.Entity.PlaceValueCube entity, bool animated = true)
 		{
-			// Any mode other than Original or BlackAndWhite leaves the colour as default
+			// Any mode other than Color or BlackAndWhite leaves the colour as default
 			// (transparent black).
 			Color color = default;
 			if (mode == PlaceValueEntityColorMode.Color)
