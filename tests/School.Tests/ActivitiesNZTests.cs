@@ -240,13 +240,20 @@ namespace School.Tests
             Assert.Equal(Vector3.zero, slice.GetRightPoint());
         }
 
-        [Fact]
-        public void APulseTurnedOffAndOnAgainWithinACycleRunsOneChain()
+        /// <summary>A sequence card whose pulse has run the given frames.</summary>
+        static TalreLin.School.Activities.Sequence_Quiz.TransformPulsion PulsingCard(int frames)
         {
             var card = new GameObject("card").AddComponent<TalreLin.School.Activities.Sequence_Quiz.TransformPulsion>();
             UnityEngine.StandIn.Player.Frame();
             card.Pulse(true);
-            UnityEngine.StandIn.Player.RunFrames(5);
+            UnityEngine.StandIn.Player.RunFrames(frames);
+            return card;
+        }
+
+        [Fact]
+        public void APulseTurnedOffAndOnAgainWithinACycleRunsOneChain()
+        {
+            var card = PulsingCard(5);
             card.Pulse(false);
             card.Pulse(true);
             UnityEngine.StandIn.Player.RunFrames(200);
@@ -266,10 +273,7 @@ namespace School.Tests
         [Fact]
         public void APulseStillOnGoesOnAfterTheObjectIsDisabledAndEnabledAgain()
         {
-            var card = new GameObject("card").AddComponent<TalreLin.School.Activities.Sequence_Quiz.TransformPulsion>();
-            UnityEngine.StandIn.Player.Frame();
-            card.Pulse(true);
-            UnityEngine.StandIn.Player.RunFrames(100);
+            var card = PulsingCard(100);
             card.gameObject.SetActive(false);
             card.gameObject.SetActive(true);
             UnityEngine.StandIn.Player.RunFrames(10);
@@ -281,10 +285,7 @@ namespace School.Tests
         [Fact]
         public void APulseCutOffByADisableLeavesTheObjectAtItsOwnScale()
         {
-            var card = new GameObject("card").AddComponent<TalreLin.School.Activities.Sequence_Quiz.TransformPulsion>();
-            UnityEngine.StandIn.Player.Frame();
-            card.Pulse(true);
-            UnityEngine.StandIn.Player.RunFrames(20);
+            var card = PulsingCard(20);
             card.Pulse(false);
             card.gameObject.SetActive(false);
             card.gameObject.SetActive(true);
